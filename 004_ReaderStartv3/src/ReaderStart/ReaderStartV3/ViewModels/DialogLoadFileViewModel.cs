@@ -1,0 +1,92 @@
+using ReaderStartV3.Caliburn;
+using System.Collections.Generic;
+using System.ComponentModel.Composition;
+using System.IO;
+using System.Linq.Expressions;
+
+namespace ReaderStartV3.ViewModels
+{
+    [Export(typeof(DialogLoadFileViewModel))]
+    [PartCreationPolicy(CreationPolicy.NonShared)]
+    public class DialogLoadFileViewModel : DialogViewModel<string>
+    {
+        private string _title;
+        public string Title
+        {
+            get => _title;
+            set
+            {
+                if (_title != value)
+                {
+                    _title = value;
+                    NotifyOfPropertyChange(nameof(Title));
+                }
+            }
+        }
+
+        private string _filter;
+        public string Filter
+        {
+            get => _filter;
+            set
+            {
+                if (_filter != value)
+                {
+                    _filter = value;
+                    NotifyOfPropertyChange(nameof(Filter));
+                }
+            }
+        }
+
+        private string _fileName;
+        public string FileName
+        {
+            get => _fileName;
+            set
+            {
+                if (_fileName != value)
+                {
+                    _fileName = value;
+                    NotifyOfPropertyChange(nameof(FileName));
+
+                    NotifyOfPropertyChange(() => CanOK);
+                }
+            }
+        }
+
+        private IEnumerable<string> _recentFilesList;
+        public IEnumerable<string> RecentFilesList
+        {
+            get => _recentFilesList;
+            set
+            {
+                _recentFilesList = value;
+                NotifyOfPropertyChange(nameof(RecentFilesList));
+            }
+        }
+
+        #region constructor
+
+        private DialogLoadFileViewModel()
+        {
+        }
+
+        #endregion
+
+        #region DialogResult
+
+        public bool CanOK => File.Exists(_fileName);
+
+        public void OK()
+        {
+            TryClose(_fileName);
+        }
+
+        public void Cancel()
+        {
+            TryClose(null);
+        }
+
+        #endregion
+    }
+}

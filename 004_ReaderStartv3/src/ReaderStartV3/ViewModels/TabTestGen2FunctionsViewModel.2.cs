@@ -1,0 +1,57 @@
+using Caliburn.Micro;
+using Effects;
+using ReaderFunctionsClass;
+using ReaderStartV3.Caliburn;
+using ReaderStartV3.Classes;
+using ReaderStartV3.Contracts.ViewModel;
+using ReaderStartV3.Globals;
+using ReaderStartV3.Helper;
+using RRU4DotNet;
+using System;
+using System.ComponentModel.Composition;
+using System.ComponentModel.Composition.Hosting;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
+using ReaderStartV3.Properties;
+
+namespace ReaderStartV3.ViewModels
+{
+    #region Interface
+    [Export(typeof(TabViewModelClass))]
+    #endregion
+    internal sealed partial class TabTestGen2FunctionsViewModel : TabViewModelClass, IHandle<CaliburnMessageClass>
+	{
+		#region Service functions
+		/// <summary>
+		/// Writes masked data
+		/// </summary>
+		public async Task SyncWriteMaskedDataSpecificTask(CEPC epc)
+		{
+			var successful = false;
+			var result = await ReaderFunctions.SyncWriteMaskedDataSpecificTask(epc, _password, _memoryBankWrite.Value, _memoryAddressWrite, _data.ToArray(), _dataMask.ToArray());
+			if (result.ReaderErrorCode != tReaderErrorCode.RR_E_NOERROR)
+				await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteMaskedDataSpecific: {TranslateReaderErrorCode.Translate(result.ReaderErrorCode)}", EnumMessageType.Error));
+			else if (result.Timeout)
+				await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteMaskedDataSpecific: {Resources.Timeout}", EnumMessageType.Error));
+			else if (result.ResultData.ResultFlag != tResultFlag.RR_F_NOFLAG)
+				await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteMaskedDataSpecific: {TranslateResultFlag.Translate(result.ResultData.ResultFlag)}", EnumMessageType.Error));
+			else
+			{
+				await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteMaskedDataSpecific: {Resources.Successful}", EnumMessageType.Info));
+				successful = true;
+
+				foreach (var entry in result.ResultData.EPCList)
+				{
+					if (entry.enTagErrorCode == tTagErrorCode.RR_T_NOERROR)
+						await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(entry.pEPC, " ")}: {TranslateTagErrorCode.Translate(entry.enTagErrorCode)}", EnumMessageType.Info));
+					else
+						await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(entry.pEPC, " ")}: {TranslateTagErrorCode.Translate(entry.enTagErrorCode)}", EnumMessageType.Error));
+				}
+			}
+
+			WriteMaskedDataSpecificGlowState = successful ? GlowBehavior.GlowState.Successful : GlowBehavior.GlowState.Warning;
+		}
+		#endregion
+	}
+}

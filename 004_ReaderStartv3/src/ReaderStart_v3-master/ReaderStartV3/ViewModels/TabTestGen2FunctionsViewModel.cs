@@ -1,0 +1,179 @@
+using Caliburn.Micro;
+using ReaderFunctionsClass;
+using RRU4DotNetEventHandlerClass;
+using ReaderStartV3.Caliburn;
+using ReaderStartV3.Classes;
+using ReaderStartV3.Helper;
+using ReaderStartV3.Properties;
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using RRU4Dot = RRU4DotNet;
+
+namespace ReaderStartV3.ViewModels
+{
+	#region class TabTestGen2FunctionsViewModel
+	internal sealed partial class TabTestGen2FunctionsViewModel : TabViewModelClass, IHandle<CaliburnMessageClass>
+	{
+        #region Member Functions
+		#region private async Task FillTagListAsync(TagWithDataAndTypeClass tag)
+		private async Task FillTagListAsync(TagWithDataAndTypeClass tag)
+		{
+				var resultSyncReadDataAny = await ReaderFunctions.SyncReadDataSpecificTask(
+					tag.EPC,
+					this._password, 
+					RRU4Dot.tTagMemoryBank.TID,
+					0,
+					2,
+                    false);
+
+			if (resultSyncReadDataAny.ReaderErrorCode == RRU4Dot.tReaderErrorCode.RCS_OK)
+			{
+			    if (resultSyncReadDataAny.Timeout)
+			    {
+			        await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
+			                $"SyncReadDataSpecific: {ReaderStartV3.Properties.Resources.Timeout}",
+			                EnumMessageType.Error));
+			    }
+			    else if (resultSyncReadDataAny.ResultData.ResultFlag == RRU4Dot.tResultFlag.NO_ERROR)
+				{
+					await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
+						$"SyncReadDataSpecific: {ReaderStartV3.Properties.Resources.Successful}",
+						EnumMessageType.Info));
+
+					RRU4Dot.tEPCListEntry[] epcListEntries = resultSyncReadDataAny.ResultData.EPCList;
+
+					foreach (RRU4Dot.tEPCListEntry epclistentry in epcListEntries)
+					{
+						if (epclistentry.enTagErrorCode == RRU4Dot.tTagErrorCode.RCS_OK)
+						{
+							await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
+								$@"{ReaderStartV3.Properties.Resources.Tag}: {EPCToString.FormatNullEPC(epclistentry.pEPC, " ")}: {epclistentry.rguwData[0]:X4} {epclistentry.rguwData[1]:X4}: {TranslateTagErrorCode.Translate(epclistentry.enTagErrorCode)}",
+								EnumMessageType.Info));
+
+							// If a Gen2 tag ( class identifier 0xE2 )
+							uint TagHeaderValue = ((uint)epclistentry.rguwData[0] << 16) | (uint)(epclistentry.rguwData[1]);
+							if ((TagHeaderValue & 0xFF000000) == 0xE2000000)
+							{
+								uint tagManufacturerValue = (TagHeaderValue >> 12) & 0xFFF;
+								uint tagTypeValue = TagHeaderValue & 0xFFF;
+
+								var tagIdentification = TagIdentificationClass.TagIdentifications.FirstOrDefault(c => c.TagManufacturer.Id == tagManufacturerValue);
+
+							    tag.TagManufacturer = tagIdentification?.TagManufacturer.Description ?? 
+							                                $"{Resources.UnknownManufacturer} (0x{tagManufacturerValue:X3})";
+
+							    tag.TagType = tagIdentification?.TagTypes?.FirstOrDefault(c => c.Id == (c.Mask & tagTypeValue))?.Description ??
+							                        $"{Resources.UnknownType} (0x{tagTypeValue:X3})";
+							}
+							else
+							{
+								await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
+									$"{ReaderStartV3.Properties.Resources.NotAGen2Tag}",
+									EnumMessageType.Error));
+							}
+						}
+						else
+						{
+							await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
+								$"{ReaderStartV3.Properties.Resources.Tag}: {EPCToString.FormatNullEPC(epclistentry.pEPC, " ")}: {TranslateTagErrorCode.Translate(epclistentry.enTagErrorCode)}",
+								EnumMessageType.Error));
+						}
+					}
+				}
+				else
+				{
+					await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
+						$"SyncReadDataSpecific: {TranslateResultFlag.Translate(resultSyncReadDataAny.ResultData.ResultFlag)}",
+						EnumMessageType.Error));
+				}
+			}
+			else
+			{
+				await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
+					$"SyncReadDataSpecific: {TranslateReaderErrorCode.Translate(resultSyncReadDataAny.ReaderErrorCode)}",
+					EnumMessageType.Error));
+			}
+        }
+		#endregion
+		#region private async Task WriteDataAsync()
+		private async Task WriteDataAsync()
+		{
+		    BindableCollection<TagWithDataAndTypeClass> tags = new BindableCollection<TagWithDataAndTypeClass>();
+
+		    bool paintTooltipSimple = false;
+            var tag = this._tag?.EPC;
+
+            var resultSyncReadDataSpecific = await ReaderFunctions.SyncWriteDataAnyTask(
+					this._password,
+					this._memoryBankWrite.Value,
+					this._memoryAddressWrite,
+					this._data.ToArray());
+
+			if (resultSyncReadDataSpecific.ReaderErrorCode == RRU4Dot.tReaderErrorCode.RCS_OK)
+			{
+			    if (resultSyncReadDataSpecific.Timeout)
+			    {
+			        await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
+			            $"SyncWriteDataAny: {ReaderStartV3.Properties.Resources.Timeout}",
+			            EnumMessageType.Error));
+			    }
+			    else if (resultSyncReadDataSpecific.ResultData.ResultFlag == RRU4Dot.tResultFlag.NO_ERROR)
+				{
+					await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
+						$"SyncWriteDataAny: {ReaderStartV3.Properties.Resources.Successful}",
+						EnumMessageType.Info));
+
+                    paintTooltipSimple = true;
+
+                    RRU4Dot.tEPCListEntry[] epcListEntries = resultSyncReadDataSpecific.ResultData.EPCList;
+
+					foreach (RRU4Dot.tEPCListEntry epclistentry in epcListEntries)
+					{
+						TagWithDataAndTypeClass newTag = new TagWithDataAndTypeClass(epclistentry.pEPC, epclistentry.ubPort);
+
+                        foreach (var c in tags.Where(c => c.EPC.Equals(newTag.EPC)))
+                        {
+                            c.MultipleTag = true;
+                            newTag.MultipleTag = true;
+                        }
+
+                        if (epclistentry.enTagErrorCode == RRU4Dot.tTagErrorCode.RCS_OK)
+						{
+							await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
+								$"{ReaderStartV3.Properties.Resources.Tag}: {EPCToString.FormatNullEPC(newTag.EPC, " ")}: {TranslateTagErrorCode.Translate(epclistentry.enTagErrorCode)}",
+								EnumMessageType.Info));
+						}
+						else
+						{
+							await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
+								$"{ReaderStartV3.Properties.Resources.Tag}: {EPCToString.FormatNullEPC(newTag.EPC, " ")}: {TranslateTagErrorCode.Translate(epclistentry.enTagErrorCode)}",
+								EnumMessageType.Error));
+						}
+
+                        tags.Add(newTag);
+					}
+				}
+				else
+				{
+					await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
+						$"SyncWriteDataAny: {TranslateResultFlag.Translate(resultSyncReadDataSpecific.ResultData.ResultFlag)}",
+						EnumMessageType.Error));
+				}
+			}
+			else
+			{
+				await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
+					$"SyncWriteDataAny: {TranslateReaderErrorCode.Translate(resultSyncReadDataSpecific.ReaderErrorCode)}",
+					EnumMessageType.Error));
+			}
+
+		    this.Tags = tags;
+		    this.Tag = this.Tags.FirstOrDefault(c => c.EPC.Equals(tag));
+		    this.WriteDataAnyGlowState = paintTooltipSimple ? Effects.GlowBehavior.GlowState.On : Effects.GlowBehavior.GlowState.Off;
+		}
+		#endregion
+        #endregion
+	}
+	#endregion
+}

@@ -1,0 +1,154 @@
+using Caliburn.Micro;
+using System;
+using ReaderStartV3.Properties;
+using System.Linq;
+using System.Threading.Tasks;
+using RRU4DotNet;
+using ReaderStartV3.Caliburn;
+using ReaderStartV3.Classes;
+using Effects;
+using ReaderStartV3.Helper;
+
+namespace ReaderStartV3.ViewModels
+{
+    internal sealed partial class TabTestGen2FunctionsViewModel : TabViewModelClass, IHandle<CaliburnMessageClass>
+    {
+        private async Task WriteDataSpecificAsync(CEPC epc)
+        {
+            var writeDataSpecificSuccess = false;
+            var resultOperationWriteTag = await ReaderFunctionsClass.ReaderFunctions.SyncWriteDataSpecificTask(epc, _password, _memoryBankWrite.Value, _memoryAddressWrite, _data.ToArray()).ConfigureAwait(true);
+
+            if (resultOperationWriteTag.ReaderErrorCode != tReaderErrorCode.RR_ERROR_NO_ERROR)
+            {
+                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteDataSpecific: {TranslateReaderErrorCode.Translate(resultOperationWriteTag.ReaderErrorCode)}", EnumMessageType.Error)).ConfigureAwait(true);
+            }
+            else if (resultOperationWriteTag.Timeout)
+            {
+                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteDataSpecific: {Resources.Timeout}", EnumMessageType.Error)).ConfigureAwait(true);
+            }
+            else
+            {
+                if (resultOperationWriteTag.ResultData.ResultFlag == tResultFlag.RESULT)
+                {
+                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteDataSpecific: {Resources.Successful}", EnumMessageType.Info)).ConfigureAwait(true);
+                    writeDataSpecificSuccess = true;
+
+                    foreach (var item in resultOperationWriteTag.ResultData.EPCList)
+                    {
+                        if (item.enTagErrorCode == tTagErrorCode.OPERATION_OK)
+                        {
+                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(item.pEPC)}: {TranslateTagErrorCode.Translate(item.enTagErrorCode)}", EnumMessageType.Info)).ConfigureAwait(true);
+                        }
+                        else
+                        {
+                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(item.pEPC)}: {TranslateTagErrorCode.Translate(item.enTagErrorCode)}", EnumMessageType.Error)).ConfigureAwait(true);
+                        }
+                    }
+                }
+                else
+                {
+                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteDataSpecific: {TranslateResultFlag.Translate(resultOperationWriteTag.ResultData.ResultFlag)}", EnumMessageType.Error)).ConfigureAwait(true);
+                }
+            }
+
+            WriteDataSpecificGlowState = writeDataSpecificSuccess == true ? GlowBehavior.GlowState.On : GlowBehavior.GlowState.Off;
+        }
+
+        private async Task WriteMaskedDataSpecificAsync(CEPC epc)
+        {
+            var resultOperationWriteTag = await ReaderFunctionsClass.ReaderFunctions.SyncWriteMaskedDataSpecificTask(epc, _password, _memoryBankWrite.Value, _memoryAddressWrite, _data.ToArray(), _dataMask.ToArray()).ConfigureAwait(true);
+
+            if (resultOperationWriteTag.ReaderErrorCode != tReaderErrorCode.RR_ERROR_NO_ERROR)
+            {
+                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteMaskedDataSpecific: {TranslateReaderErrorCode.Translate(resultOperationWriteTag.ReaderErrorCode)}", EnumMessageType.Error)).ConfigureAwait(true);
+            }
+            else if (resultOperationWriteTag.Timeout)
+            {
+                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteMaskedDataSpecific: {Resources.Timeout}", EnumMessageType.Error)).ConfigureAwait(true);
+            }
+            else
+            {
+                if (resultOperationWriteTag.ResultData.ResultFlag == tResultFlag.RESULT)
+                {
+                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteMaskedDataSpecific: {Resources.Successful}", EnumMessageType.Info)).ConfigureAwait(true);
+                    var writeMaskedDataSpecificSuccess = false;
+
+                    foreach (var item in resultOperationWriteTag.ResultData.EPCList)
+                    {
+                        if (item.enTagErrorCode == tTagErrorCode.OPERATION_OK)
+                        {
+                            writeMaskedDataSpecificSuccess = true;
+                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(item.pEPC)}: {TranslateTagErrorCode.Translate(item.enTagErrorCode)}", EnumMessageType.Info)).ConfigureAwait(true);
+                        }
+                        else
+                        {
+                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(item.pEPC)}: {TranslateTagErrorCode.Translate(item.enTagErrorCode)}", EnumMessageType.Error)).ConfigureAwait(true);
+                        }
+                    }
+
+                    WriteMaskedDataSpecificGlowState = writeMaskedDataSpecificSuccess == true ? GlowBehavior.GlowState.On : GlowBehavior.GlowState.Off;
+                }
+                else
+                {
+                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteMaskedDataSpecific: {TranslateResultFlag.Translate(resultOperationWriteTag.ResultData.ResultFlag)}", EnumMessageType.Error)).ConfigureAwait(true);
+                    WriteMaskedDataSpecificGlowState = GlowBehavior.GlowState.Off;
+                }
+            }
+        }
+
+        private async Task WriteMaskedDataAnyAsync()
+        {
+            var writeMaskedDataAnySuccess = false;
+            var tag = _tag?.EPC;
+            var lTags = new BindableCollection<TagWithDataAndTypeClass>();
+            var resultOperationWriteTag = await ReaderFunctionsClass.ReaderFunctions.SyncWriteMaskedDataAnyTask(_password, _memoryBankWrite.Value, _memoryAddressWrite, _data.ToArray(), _dataMask.ToArray()).ConfigureAwait(true);
+
+            if (resultOperationWriteTag.ReaderErrorCode != tReaderErrorCode.RR_ERROR_NO_ERROR)
+            {
+                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteMaskedDataAny: {TranslateReaderErrorCode.Translate(resultOperationWriteTag.ReaderErrorCode)}", EnumMessageType.Error)).ConfigureAwait(true);
+            }
+            else if (resultOperationWriteTag.Timeout)
+            {
+                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteMaskedDataAny: {Resources.Timeout}", EnumMessageType.Error)).ConfigureAwait(true);
+            }
+            else
+            {
+                if (resultOperationWriteTag.ResultData.ResultFlag == tResultFlag.RESULT)
+                {
+                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteMaskedDataAny: {Resources.Successful}", EnumMessageType.Info)).ConfigureAwait(true);
+                    writeMaskedDataAnySuccess = true;
+
+                    foreach (var item in resultOperationWriteTag.ResultData.EPCList)
+                    {
+                        var newTag = new TagWithDataAndTypeClass(item.pEPC, item.ubPort);
+
+                        foreach (var itemInside in lTags.Where(t => t.EPC == newTag.EPC))
+                        {
+                            itemInside.MultipleTag = true;
+                            newTag.MultipleTag = true;
+                        }
+
+                        if (item.enTagErrorCode == tTagErrorCode.OPERATION_OK)
+                        {
+                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(newTag.EPC)}: {TranslateTagErrorCode.Translate(item.enTagErrorCode)}", EnumMessageType.Info)).ConfigureAwait(true);
+                        }
+                        else
+                        {
+                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(newTag.EPC)}: {TranslateTagErrorCode.Translate(item.enTagErrorCode)}", EnumMessageType.Error)).ConfigureAwait(true);
+                        }
+
+                        lTags.Add(newTag);
+                    }
+                }
+                else
+                {
+                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteMaskedDataAny: {TranslateResultFlag.Translate(resultOperationWriteTag.ResultData.ResultFlag)}", EnumMessageType.Error)).ConfigureAwait(true);
+                }
+            }
+
+            Tags = lTags;
+            Tag = lTags.FirstOrDefault(t => t.EPC == tag);
+            WriteMaskedDataAnyGlowState = writeMaskedDataAnySuccess == true ? GlowBehavior.GlowState.On : GlowBehavior.GlowState.Off;
+        }
+    }
+}
