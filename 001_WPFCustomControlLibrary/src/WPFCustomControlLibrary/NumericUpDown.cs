@@ -151,7 +151,7 @@ namespace WPFCustomControlLibrary
         {
             if (sender is TextBox textBox)
             {
-                string validInputText = IsHex ? @"[0-9a-fA-F]" : string.Format("[0-9]|{0}|{1}", CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator, CultureInfo.CurrentCulture.NumberFormat.NegativeSign);
+                string validInputText = IsHex ? @"[0-9a-fA-F]" : string.Format("[0-9]|{0}|{1}", Regex.Escape(CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator), CultureInfo.CurrentCulture.NumberFormat.NegativeSign);
 
                 if (Regex.IsMatch(e.Text, validInputText))
                 {
@@ -214,11 +214,11 @@ namespace WPFCustomControlLibrary
 
         private double CoerceValue(double valueToCoerce)
         {
-            valueToCoerce = Math.Max(Minimum, Math.Min(Maximum, valueToCoerce));
             if (IsSnapToStep)
             {
                 valueToCoerce = (Math.Round(valueToCoerce / Step) * Step);
             }
+            valueToCoerce = Math.Max(Minimum, Math.Min(Maximum, valueToCoerce));
             return valueToCoerce;
         }
 

@@ -96,6 +96,7 @@ namespace WPFCustomControlLibrary
                 _canvas.MouseDown += CanvasMouseDown;
                 _canvas.MouseUp += CanvasOnMouseUp;
             }
+            PlotData(ItemsSource);
 
             base.OnApplyTemplate();
         }
@@ -129,6 +130,7 @@ namespace WPFCustomControlLibrary
                     break;
                 case MouseButton.Middle:
                     _transformMatrix.ResetView();
+                    TransformChart();
                     _canvas.InvalidateVisual();
                     break;
             }
@@ -252,7 +254,7 @@ namespace WPFCustomControlLibrary
 
             xMin = _3dChart.XMin;
             xMax = _3dChart.XMax;
-            _transformMatrix.CalculateProjectionMatrix(xMin, xMax, xMin, xMax, ZMin, ZMax, 0.4);
+            _transformMatrix.CalculateProjectionMatrix(xMin, xMax, yMin, yMax, ZMin, ZMax, 0.4);
             TransformChart();
         }
 
