@@ -2,7 +2,7 @@ using System;
 
 namespace RRU4DotNetEventHandlerClass
 {
-    static class RRU4DotNetEventHandler
+    static partial class RRU4DotNetEventHandler
     {
         public class InternalErrorClass
         {

@@ -4,8 +4,6 @@ using System.Net.NetworkInformation;
 using System.Threading;
 using RRU4DotNetEventHandlerClass;
 using RRU4DotNet;
-using static Effects;
-using static WPFCustomControlLibrary.ucGen2MemoryMap;
 
 namespace ReaderFunctionsClass
 {
@@ -19,7 +17,7 @@ namespace ReaderFunctionsClass
 			{
 				Reset(RRU4DotNetEventHandler.EventTxGen2CommandCustomCommand);
 				operation.ReaderErrorCode = await Task.Run(() => _reader.TxGen2CommandCustomCommand(txBitCount, txData, rxBitCount, flagRegister));
-				if (operation.ReaderErrorCode == tReaderErrorCode.ERR_NO_ERROR)
+				if (operation.ReaderErrorCode == tReaderErrorCode.NOERROR)
 				{
 					if (await RRU4DotNetEventHandler.EventTxGen2CommandCustomCommand.WaitAsync(_timeout))
 					{
@@ -48,7 +46,7 @@ namespace ReaderFunctionsClass
 			{
 				Reset(RRU4DotNetEventHandler.EventGetPortPower);
 				operation.ReaderErrorCode = await Task.Run(() => _reader.GetPortPower(port));
-				if (operation.ReaderErrorCode == tReaderErrorCode.ERR_NO_ERROR)
+				if (operation.ReaderErrorCode == tReaderErrorCode.NOERROR)
 				{
 					if (await RRU4DotNetEventHandler.EventGetPortPower.WaitAsync(_timeout))
 					{
@@ -75,7 +73,7 @@ namespace ReaderFunctionsClass
 			{
 				Reset(RRU4DotNetEventHandler.EventSetPortPower);
 				operation.ReaderErrorCode = await Task.Run(() => _reader.SetPortPower(port, power));
-				if (operation.ReaderErrorCode == tReaderErrorCode.ERR_NO_ERROR)
+				if (operation.ReaderErrorCode == tReaderErrorCode.NOERROR)
 				{
 					if (await RRU4DotNetEventHandler.EventSetPortPower.WaitAsync(_timeout))
 					{
@@ -102,7 +100,7 @@ namespace ReaderFunctionsClass
 			{
 				Reset(RRU4DotNetEventHandler.EventSetIOCardHwConfig);
 				operation.ReaderErrorCode = await Task.Run(() => _reader.SetIOCardHwConfig(ioCard, ioCardConfigData));
-				if (operation.ReaderErrorCode == tReaderErrorCode.ERR_NO_ERROR)
+				if (operation.ReaderErrorCode == tReaderErrorCode.NOERROR)
 				{
 					if (await RRU4DotNetEventHandler.EventSetIOCardHwConfig.WaitAsync(_timeout))
 					{
@@ -129,7 +127,7 @@ namespace ReaderFunctionsClass
 			{
 				Reset(RRU4DotNetEventHandler.EventGetHwVersion);
 				operation.ReaderErrorCode = await Task.Run(() => _reader.GetHwVersion());
-				if (operation.ReaderErrorCode == tReaderErrorCode.ERR_NO_ERROR)
+				if (operation.ReaderErrorCode == tReaderErrorCode.NOERROR)
 				{
 					if (await RRU4DotNetEventHandler.EventGetHwVersion.WaitAsync(_timeout))
 					{
@@ -156,7 +154,7 @@ namespace ReaderFunctionsClass
 			{
 				Reset(RRU4DotNetEventHandler.EventGetProfileList);
 				operation.ReaderErrorCode = await Task.Run(() => _reader.GetProfileList());
-				if (operation.ReaderErrorCode == tReaderErrorCode.ERR_NO_ERROR)
+				if (operation.ReaderErrorCode == tReaderErrorCode.NOERROR)
 				{
 					if (await RRU4DotNetEventHandler.EventGetProfileList.WaitAsync(_timeout))
 					{
@@ -185,7 +183,7 @@ namespace ReaderFunctionsClass
 			{
 				Reset(RRU4DotNetEventHandler.EventLoadFactoryDefaults);
 				operation.ReaderErrorCode = await Task.Run(() => _reader.LoadFactoryDefaults(allParameterSets, parameterSet));
-				if (operation.ReaderErrorCode == tReaderErrorCode.ERR_NO_ERROR)
+				if (operation.ReaderErrorCode == tReaderErrorCode.NOERROR)
 				{
 					if (await RRU4DotNetEventHandler.EventLoadFactoryDefaults.WaitAsync(_timeout))
 					{
@@ -212,7 +210,7 @@ namespace ReaderFunctionsClass
 			{
 				Reset(RRU4DotNetEventHandler.EventSetProfile);
 				operation.ReaderErrorCode = await Task.Run(() => _reader.SetProfile(profile));
-				if (operation.ReaderErrorCode == tReaderErrorCode.ERR_NO_ERROR)
+				if (operation.ReaderErrorCode == tReaderErrorCode.NOERROR)
 				{
 					if (await RRU4DotNetEventHandler.EventSetProfile.WaitAsync(_timeout))
 					{
@@ -239,7 +237,7 @@ namespace ReaderFunctionsClass
 			{
 				Reset(RRU4DotNetEventHandler.EventSetParameterByConfigID);
 				operation.ReaderErrorCode = await Task.Run(() => _reader.SetParameterByConfigId(configID, value));
-				if (operation.ReaderErrorCode == tReaderErrorCode.ERR_NO_ERROR)
+				if (operation.ReaderErrorCode == tReaderErrorCode.NOERROR)
 				{
 					if (await RRU4DotNetEventHandler.EventSetParameterByConfigID.WaitAsync(_timeout))
 					{
@@ -266,7 +264,7 @@ namespace ReaderFunctionsClass
 			{
 				Reset(RRU4DotNetEventHandler.EventSetDefaultParameterSet);
 				operation.ReaderErrorCode = await Task.Run(() => _reader.SetDefaultParameterSet(parameterSet));
-				if (operation.ReaderErrorCode == tReaderErrorCode.ERR_NO_ERROR)
+				if (operation.ReaderErrorCode == tReaderErrorCode.NOERROR)
 				{
 					if (await RRU4DotNetEventHandler.EventSetDefaultParameterSet.WaitAsync(_timeout))
 					{
@@ -293,7 +291,7 @@ namespace ReaderFunctionsClass
 			{
 				Reset(RRU4DotNetEventHandler.EventGetExtendedResultFlag);
 				operation.ReaderErrorCode = await Task.Run(() => _reader.GetExtendedResultFlag());
-				if (operation.ReaderErrorCode == tReaderErrorCode.ERR_NO_ERROR)
+				if (operation.ReaderErrorCode == tReaderErrorCode.NOERROR)
 				{
 					if (await RRU4DotNetEventHandler.EventGetExtendedResultFlag.WaitAsync(_timeout))
 					{
@@ -320,7 +318,7 @@ namespace ReaderFunctionsClass
 			{
 				Reset(RRU4DotNetEventHandler.EventSetExtendedResultFlag);
 				operation.ReaderErrorCode = await Task.Run(() => _reader.SetExtendedResultFlag(extendedResultFlag));
-				if (operation.ReaderErrorCode == tReaderErrorCode.ERR_NO_ERROR)
+				if (operation.ReaderErrorCode == tReaderErrorCode.NOERROR)
 				{
 					if (await RRU4DotNetEventHandler.EventSetExtendedResultFlag.WaitAsync(_timeout))
 					{
@@ -347,7 +345,7 @@ namespace ReaderFunctionsClass
 			{
 				Reset(RRU4DotNetEventHandler.EventASyncGetEPCsSync);
 				operation.ReaderErrorCode = await Task.Run(() => _reader.ASyncGetEPCs());
-				if (operation.ReaderErrorCode == tReaderErrorCode.ERR_NO_ERROR)
+				if (operation.ReaderErrorCode == tReaderErrorCode.NOERROR)
 				{
 					if (await RRU4DotNetEventHandler.EventASyncGetEPCsSync.WaitAsync(_timeout))
 					{
@@ -374,7 +372,7 @@ namespace ReaderFunctionsClass
 			{
 				Reset(RRU4DotNetEventHandler.EventASyncGetRawEPCsSync);
 				operation.ReaderErrorCode = await Task.Run(() => _reader.ASyncGetRawEPCs());
-				if (operation.ReaderErrorCode == tReaderErrorCode.ERR_NO_ERROR)
+				if (operation.ReaderErrorCode == tReaderErrorCode.NOERROR)
 				{
 					if (await RRU4DotNetEventHandler.EventASyncGetRawEPCsSync.WaitAsync(_timeout))
 					{
@@ -401,7 +399,7 @@ namespace ReaderFunctionsClass
 			{
 				Reset(RRU4DotNetEventHandler.EventASyncGetTagRate);
 				operation.ReaderErrorCode = await Task.Run(() => _reader.ASyncGetTagRate());
-				if (operation.ReaderErrorCode == tReaderErrorCode.ERR_NO_ERROR)
+				if (operation.ReaderErrorCode == tReaderErrorCode.NOERROR)
 				{
 					if (await RRU4DotNetEventHandler.EventASyncGetTagRate.WaitAsync(_timeout))
 					{
@@ -428,7 +426,7 @@ namespace ReaderFunctionsClass
 			{
 				Reset(RRU4DotNetEventHandler.EventASyncStopCommand);
 				operation.ReaderErrorCode = await Task.Run(() => _reader.ASyncStopCommand());
-				if (operation.ReaderErrorCode == tReaderErrorCode.ERR_NO_ERROR)
+				if (operation.ReaderErrorCode == tReaderErrorCode.NOERROR)
 				{
 					if (await RRU4DotNetEventHandler.EventASyncStopCommand.WaitAsync(_timeout))
 					{
@@ -455,7 +453,7 @@ namespace ReaderFunctionsClass
 			{
 				Reset(RRU4DotNetEventHandler.EventGetCableLossAndAntennaGain);
 				operation.ReaderErrorCode = await Task.Run(() => _reader.GetCableLossAndAntennaGain(port));
-				if (operation.ReaderErrorCode == tReaderErrorCode.ERR_NO_ERROR)
+				if (operation.ReaderErrorCode == tReaderErrorCode.NOERROR)
 				{
 					if (await RRU4DotNetEventHandler.EventGetCableLossAndAntennaGain.WaitAsync(_timeout))
 					{

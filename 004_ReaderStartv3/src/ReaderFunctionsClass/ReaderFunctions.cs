@@ -32,7 +32,7 @@ namespace ReaderFunctionsClass
             {
                 RRU4DotNetEventHandler.EventGetMode.Reset();
                 result.ReaderErrorCode = await Task.Run(() => _reader.GetMode());
-                if (result.ReaderErrorCode == tReaderErrorCode.RREC_SUCCESS)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (await RRU4DotNetEventHandler.EventGetMode.WaitAsync(_timeout))
                     {
@@ -63,7 +63,7 @@ namespace ReaderFunctionsClass
             {
                 RRU4DotNetEventHandler.EventSetMode.Reset();
                 result.ReaderErrorCode = await Task.Run(() => _reader.SetMode(commandFunctionMode));
-                if (result.ReaderErrorCode == tReaderErrorCode.RREC_SUCCESS)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (await RRU4DotNetEventHandler.EventSetMode.WaitAsync(_timeout))
                     {
@@ -93,7 +93,7 @@ namespace ReaderFunctionsClass
             {
                 RRU4DotNetEventHandler.EventGetActiveParameterSet.Reset();
                 result.ReaderErrorCode = await Task.Run(() => _reader.GetActiveParameterSet());
-                if (result.ReaderErrorCode == tReaderErrorCode.RREC_SUCCESS)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (await RRU4DotNetEventHandler.EventGetActiveParameterSet.WaitAsync(_timeout))
                     {
@@ -123,7 +123,7 @@ namespace ReaderFunctionsClass
             {
                 RRU4DotNetEventHandler.EventSetActiveParameterSet.Reset();
                 result.ReaderErrorCode = await Task.Run(() => _reader.SetActiveParameterSet(parameterSet));
-                if (result.ReaderErrorCode == tReaderErrorCode.RREC_SUCCESS)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (await RRU4DotNetEventHandler.EventSetActiveParameterSet.WaitAsync(_timeout))
                     {
@@ -153,7 +153,7 @@ namespace ReaderFunctionsClass
             {
                 RRU4DotNetEventHandler.EventSaveActiveParameterSet.Reset();
                 result.ReaderErrorCode = await Task.Run(() => _reader.SaveActiveParameterSet());
-                if (result.ReaderErrorCode == tReaderErrorCode.RREC_SUCCESS)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (await RRU4DotNetEventHandler.EventSaveActiveParameterSet.WaitAsync(_timeout))
                     {
@@ -183,7 +183,7 @@ namespace ReaderFunctionsClass
             {
                 RRU4DotNetEventHandler.EventGetDefaultParameterSet.Reset();
                 result.ReaderErrorCode = await Task.Run(() => _reader.GetDefaultParameterSet());
-                if (result.ReaderErrorCode == tReaderErrorCode.RREC_SUCCESS)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (await RRU4DotNetEventHandler.EventGetDefaultParameterSet.WaitAsync(_timeout))
                     {
@@ -213,7 +213,7 @@ namespace ReaderFunctionsClass
             {
                 RRU4DotNetEventHandler.EventGetAntennaList.Reset();
                 result.ReaderErrorCode = await Task.Run(() => _reader.GetAntennaList());
-                if (result.ReaderErrorCode == tReaderErrorCode.RREC_SUCCESS)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (await RRU4DotNetEventHandler.EventGetAntennaList.WaitAsync(_timeout))
                     {
@@ -241,18 +241,18 @@ namespace ReaderFunctionsClass
             var result = new ResultClass<RRU4DotNetEventHandler.StructRebootSystem>();
             if (await _rebootSystemLock.WaitAsync(_timeout))
             {
-                RRU4DotNetEventHandler.EventRebootSystem.Reset();
+                RRU4DotNetEventHandler.EventCustomCommand.Reset();
                 result.ReaderErrorCode = await Task.Run(() => _reader.ReaderCustomCommand(68, data));
-                if (result.ReaderErrorCode == tReaderErrorCode.RREC_SUCCESS)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
-                    if (await RRU4DotNetEventHandler.EventRebootSystem.WaitAsync(_timeout))
+                    if (await RRU4DotNetEventHandler.EventCustomCommand.WaitAsync(_timeout))
                     {
                         result.ResultData = RRU4DotNetEventHandler.DataRebootSystem;
                     }
                     else
                     {
                         result.Timeout = true;
-                        Debug.WriteLine("EventRebootSystem timeout");
+                        Debug.WriteLine("EventCustomCommand timeout");
                     }
                 }
                 _rebootSystemLock.Release();
@@ -273,7 +273,7 @@ namespace ReaderFunctionsClass
             {
                 RRU4DotNetEventHandler.EventRebootSystem.Reset();
                 result.ReaderErrorCode = await Task.Run(() => _reader.RebootSystem(data));
-                if (result.ReaderErrorCode == tReaderErrorCode.RREC_SUCCESS)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (await RRU4DotNetEventHandler.EventRebootSystem.WaitAsync(_timeout))
                     {
@@ -303,7 +303,7 @@ namespace ReaderFunctionsClass
             {
                 RRU4DotNetEventHandler.EventGetErrorStatus.Reset();
                 result.ReaderErrorCode = await Task.Run(() => _reader.GetErrorStatus());
-                if (result.ReaderErrorCode == tReaderErrorCode.RREC_SUCCESS)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (await RRU4DotNetEventHandler.EventGetErrorStatus.WaitAsync(_timeout))
                     {
@@ -333,7 +333,7 @@ namespace ReaderFunctionsClass
             {
                 RRU4DotNetEventHandler.EventClearErrorStatus.Reset();
                 result.ReaderErrorCode = await Task.Run(() => _reader.ClearErrorStatus());
-                if (result.ReaderErrorCode == tReaderErrorCode.RREC_SUCCESS)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (await RRU4DotNetEventHandler.EventClearErrorStatus.WaitAsync(_timeout))
                     {
@@ -363,7 +363,7 @@ namespace ReaderFunctionsClass
             {
                 RRU4DotNetEventHandler.EventGetSwVersion.Reset();
                 result.ReaderErrorCode = await Task.Run(() => _reader.GetSwVersion());
-                if (result.ReaderErrorCode == tReaderErrorCode.RREC_SUCCESS)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (await RRU4DotNetEventHandler.EventGetSwVersion.WaitAsync(_timeout))
                     {
@@ -393,7 +393,7 @@ namespace ReaderFunctionsClass
             {
                 RRU4DotNetEventHandler.EventGetDeviceSerialNumber.Reset();
                 result.ReaderErrorCode = await Task.Run(() => _reader.GetDeviceSerialNumber());
-                if (result.ReaderErrorCode == tReaderErrorCode.RREC_SUCCESS)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (await RRU4DotNetEventHandler.EventGetDeviceSerialNumber.WaitAsync(_timeout))
                     {
@@ -423,7 +423,7 @@ namespace ReaderFunctionsClass
             {
                 RRU4DotNetEventHandler.EventGetDeviceTypeNumber.Reset();
                 result.ReaderErrorCode = await Task.Run(() => _reader.GetDeviceTypeNumber());
-                if (result.ReaderErrorCode == tReaderErrorCode.RREC_SUCCESS)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (await RRU4DotNetEventHandler.EventGetDeviceTypeNumber.WaitAsync(_timeout))
                     {
@@ -453,7 +453,7 @@ namespace ReaderFunctionsClass
             {
                 RRU4DotNetEventHandler.EventGetCommunicationStandard.Reset();
                 result.ReaderErrorCode = await Task.Run(() => _reader.GetCommunicationStandard());
-                if (result.ReaderErrorCode == tReaderErrorCode.RREC_SUCCESS)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (await RRU4DotNetEventHandler.EventGetCommunicationStandard.WaitAsync(_timeout))
                     {
@@ -497,7 +497,7 @@ namespace ReaderFunctionsClass
             {
                 RRU4DotNetEventHandler.EventCustomCommand.Reset();
                 result.ReaderErrorCode = await Task.Run(() => _reader.ReaderCustomCommand(customCommand, parameter));
-                if (result.ReaderErrorCode == tReaderErrorCode.RREC_SUCCESS)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (await RRU4DotNetEventHandler.EventCustomCommand.WaitAsync(timeout))
                     {

@@ -16,7 +16,7 @@ namespace ReaderFunctionsClass
             {                
                 Reset(RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.EventSyncAuthenticateSpecific);
                 result.ReaderErrorCode = (await Task.Run(() => { return _reader.SyncAuthenticateSpecific(epc, password, csi, messageLength, message); }));
-                if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.TR_NO_ERROR)
+                if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                 {
                     if (await RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.EventSyncAuthenticateSpecific.WaitAsync(_timeout))
                         result.ResultData = RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.DataSyncAuthenticateSpecific;
@@ -38,7 +38,7 @@ namespace ReaderFunctionsClass
             {                
                 Reset(RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.EventSyncAuthenticateAny);
                 result.ReaderErrorCode = (await Task.Run(() => { return _reader.SyncAuthenticateAny(password, csi, messageLength, message); }));
-                if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.TR_NO_ERROR)
+                if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                 {
                     if (await RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.EventSyncAuthenticateAny.WaitAsync(_timeout))
                         result.ResultData = RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.DataSyncAuthenticateAny;
@@ -60,7 +60,7 @@ namespace ReaderFunctionsClass
             {                
                 Reset(RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.EventSyncUntraceableSpecific);
                 result.ReaderErrorCode = (await Task.Run(() => { return _reader.SyncUntraceableSpecific(epc, password, u, memoryBankEPC, memoryBankTID, memoryBankUser, range); }));
-                if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.TR_NO_ERROR)
+                if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                 {
                     if (await RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.EventSyncUntraceableSpecific.WaitAsync(_timeout))
                         result.ResultData = RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.DataSyncUntraceableSpecific;
@@ -87,7 +87,7 @@ namespace ReaderFunctionsClass
             {                
                 Reset(RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.EventSyncReadDataAny);
                 result.ReaderErrorCode = (await Task.Run(() => { return _reader.SyncReadDataAny(password, memoryBank, pointer, wordCount); }));
-                if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.TR_NO_ERROR)
+                if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                 {
                     if (await RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.EventSyncReadDataAny.WaitAsync(_timeout))
                         result.ResultData = RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.DataSyncReadDataAny;
@@ -110,7 +110,7 @@ namespace ReaderFunctionsClass
             {                
                 Reset(RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.EventSyncReadDataSpecific);
                 result.ReaderErrorCode = (await Task.Run(() => { return _reader.SyncReadDataSpecific(epc, password, memoryBank, pointer, wordCount); }));
-                if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.TR_NO_ERROR)
+                if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                 {
                     if (await RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.EventSyncReadDataSpecific.WaitAsync(_timeout))
                         result.ResultData = RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.DataSyncReadDataSpecific;
@@ -133,7 +133,7 @@ namespace ReaderFunctionsClass
             {                
                 Reset(RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.EventSyncReadDataUntilEndOfBankSpecific);
                 result.ReaderErrorCode = (await Task.Run(() => { return _reader.SyncReadDataUntilEndOfBankSpecific(epc, password, memoryBank, pointer, wordCount); }));
-                if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.TR_NO_ERROR)
+                if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                 {
                     if (await RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.EventSyncReadDataUntilEndOfBankSpecific.WaitAsync(_timeout))
                         result.ResultData = RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.DataSyncReadDataUntilEndOfBankSpecific;
@@ -155,7 +155,7 @@ namespace ReaderFunctionsClass
             {                
                 Reset(RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.EventSyncMultiReadDataSpecific);
                 result.ReaderErrorCode = (await Task.Run(() => { return _reader.SyncMultiReadDataSpecific(epc, password, multiReadDataCall); }));
-                if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.TR_NO_ERROR)
+                if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                 {
                     if (await RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.EventSyncMultiReadDataSpecific.WaitAsync(_timeout))
                         result.ResultData = RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.DataSyncMultiReadDataSpecific;
@@ -178,7 +178,7 @@ namespace ReaderFunctionsClass
             {                
                 Reset(RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.EventSyncReadAndAuthenticateSpecific);
                 result.ReaderErrorCode = (await Task.Run(() => { return _reader.SyncReadAndAuthenticateSpecific(epc, password, memoryBank, pointer, wordCount, csi, messageLength, message); }));
-                if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.TR_NO_ERROR)
+                if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                 {
                     if (await RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.EventSyncReadAndAuthenticateSpecific.WaitAsync(_timeout))
                         result.ResultData = RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.DataSyncReadAndAuthenticateSpecific;
@@ -201,7 +201,7 @@ namespace ReaderFunctionsClass
             {                
                 Reset(RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.EventSyncWriteDataSpecific);
                 result.ReaderErrorCode = (await Task.Run(() => { return _reader.SyncWriteDataSpecific(epc, password, memoryBank, pointer, data); }));
-                if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.TR_NO_ERROR)
+                if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                 {
                     if (await RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.EventSyncWriteDataSpecific.WaitAsync(_timeout))
                         result.ResultData = RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.DataSyncWriteDataSpecific;
@@ -224,7 +224,7 @@ namespace ReaderFunctionsClass
             {                
                 Reset(RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.EventSyncReadAfterWriteAny);
                 result.ReaderErrorCode = (await Task.Run(() => { return _reader.SyncReadAfterWriteAny(password, memoryBank, pointer, data); }));
-                if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.TR_NO_ERROR)
+                if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                 {
                     if (await RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.EventSyncReadAfterWriteAny.WaitAsync(_timeout))
                         result.ResultData = RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.DataSyncReadAfterWriteAny;
@@ -247,7 +247,7 @@ namespace ReaderFunctionsClass
             {                
                 Reset(RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.EventSyncReadAfterWriteSpecific);
                 result.ReaderErrorCode = (await Task.Run(() => { return _reader.SyncReadAfterWriteSpecific(epc, password, memoryBank, pointer, data); }));
-                if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.TR_NO_ERROR)
+                if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                 {
                     if (await RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.EventSyncReadAfterWriteSpecific.WaitAsync(_timeout))
                         result.ResultData = RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.DataSyncReadAfterWriteSpecific;
@@ -269,7 +269,7 @@ namespace ReaderFunctionsClass
             {                
                 Reset(RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.EventSyncWriteEPCToSingleTag);
                 result.ReaderErrorCode = (await Task.Run(() => { return _reader.SyncWriteEPCToSingleTag(epc, password); }));
-                if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.TR_NO_ERROR)
+                if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                 {
                     if (await RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.EventSyncWriteEPCToSingleTag.WaitAsync(_timeout))
                         result.ResultData = RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.DataSyncWriteEPCToSingleTag;
@@ -292,7 +292,7 @@ namespace ReaderFunctionsClass
             {                
                 Reset(RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.EventSyncWriteEPCSpecific);
                 result.ReaderErrorCode = (await Task.Run(() => { return _reader.SyncWriteEPCSpecific(epc, password, newEPC); }));
-                if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.TR_NO_ERROR)
+                if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                 {
                     if (await RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.EventSyncWriteEPCSpecific.WaitAsync(_timeout))
                         result.ResultData = RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.DataSyncWriteEPCSpecific;
@@ -317,7 +317,7 @@ namespace ReaderFunctionsClass
             {                
                 Reset(RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.EventTxGen2CommandBlockWrite);
                 result.ReaderErrorCode = (await Task.Run(() => { return _reader.TxGen2CommandBlockWrite(handle, memoryBank, pointer, data); }));
-                if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.TR_NO_ERROR)
+                if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                 {
                     if (await RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.EventTxGen2CommandBlockWrite.WaitAsync(_timeout))
                         result.ResultData = RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.DataTxGen2CommandBlockWrite;
@@ -338,7 +338,7 @@ namespace ReaderFunctionsClass
             {                
                 Reset(RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.EventTxGen2CommandWrite);
                 result.ReaderErrorCode = (await Task.Run(() => { return _reader.TxGen2CommandWrite(handle, memoryBank, pointer, data); }));
-                if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.TR_NO_ERROR)
+                if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                 {
                     if (await RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.EventTxGen2CommandWrite.WaitAsync(_timeout))
                         result.ResultData = RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.DataTxGen2CommandWrite;
@@ -359,7 +359,7 @@ namespace ReaderFunctionsClass
             {                
                 Reset(RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.EventTxGen2CommandReqRN);
                 result.ReaderErrorCode = (await Task.Run(() => { return _reader.TxGen2CommandReqRN(handle); }));
-                if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.TR_NO_ERROR)
+                if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                 {
                     if (await RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.EventTxGen2CommandReqRN.WaitAsync(_timeout))
                         result.ResultData = RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.DataTxGen2CommandReqRN;

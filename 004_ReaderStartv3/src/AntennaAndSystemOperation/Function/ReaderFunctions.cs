@@ -15,7 +15,7 @@ namespace ReaderFunctionsClass
             {
                 Reset(RRU4DotNetEventHandler.EventGetSelectFilterOnOff);
                 result.ReaderErrorCode = await Task.Run(() => _reader.GetSelectFilterOnOff(selectFilter));
-                if (result.ReaderErrorCode == tReaderErrorCode.READER_OK)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if(await RRU4DotNetEventHandler.EventGetSelectFilterOnOff.WaitAsync(_timeout))
                     {
@@ -43,7 +43,7 @@ namespace ReaderFunctionsClass
             {
                 Reset(RRU4DotNetEventHandler.EventSetSelectFilterOnOff);
                 result.ReaderErrorCode = await Task.Run(() => _reader.SetSelectFilterOnOff(selectFilter, onOffFlag));
-                if (result.ReaderErrorCode == tReaderErrorCode.READER_OK)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if(await RRU4DotNetEventHandler.EventSetSelectFilterOnOff.WaitAsync(_timeout))
                     {
@@ -71,7 +71,7 @@ namespace ReaderFunctionsClass
             {
                 Reset(RRU4DotNetEventHandler.EventGPIOAddActionToActionlist);
                 result.ReaderErrorCode = await Task.Run(() => _reader.GPIOAddActionToActionlist(actionlist, action));
-                if (result.ReaderErrorCode == tReaderErrorCode.READER_OK)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if(await RRU4DotNetEventHandler.EventGPIOAddActionToActionlist.WaitAsync(_timeout))
                     {
@@ -99,7 +99,7 @@ namespace ReaderFunctionsClass
             {
                 Reset(RRU4DotNetEventHandler.EventGPIOClearActionlist);
                 result.ReaderErrorCode = await Task.Run(() => _reader.GPIOClearActionlist(actionlist));
-                if (result.ReaderErrorCode == tReaderErrorCode.READER_OK)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if(await RRU4DotNetEventHandler.EventGPIOClearActionlist.WaitAsync(_timeout))
                     {
@@ -127,7 +127,7 @@ namespace ReaderFunctionsClass
             {
                 Reset(RRU4DotNetEventHandler.EventGPIOAssignInputToActionlist);
                 result.ReaderErrorCode = await Task.Run(() => _reader.GPIOAssignInputToActionlist(ioCard, input, edge, actionlist));
-                if (result.ReaderErrorCode == tReaderErrorCode.READER_OK)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if(await RRU4DotNetEventHandler.EventGPIOAssignInputToActionlist.WaitAsync(_timeout))
                     {
@@ -155,7 +155,7 @@ namespace ReaderFunctionsClass
             {
                 Reset(RRU4DotNetEventHandler.EventActivateBuzzer);
                 result.ReaderErrorCode = await Task.Run(() => _reader.ActivateBuzzer(duration));
-                if (result.ReaderErrorCode == tReaderErrorCode.READER_OK)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if(await RRU4DotNetEventHandler.EventActivateBuzzer.WaitAsync(_timeout))
                     {
@@ -183,7 +183,7 @@ namespace ReaderFunctionsClass
             {
                 Reset(RRU4DotNetEventHandler.EventGPIOSetOutput);
                 result.ReaderErrorCode = await Task.Run(() => _reader.GPIOSetOutput(ioCard, output, duration));
-                if (result.ReaderErrorCode == tReaderErrorCode.READER_OK)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if(await RRU4DotNetEventHandler.EventGPIOSetOutput.WaitAsync(_timeout))
                     {
@@ -211,7 +211,7 @@ namespace ReaderFunctionsClass
             {
                 Reset(RRU4DotNetEventHandler.EventGPIOGetIOData);
                 result.ReaderErrorCode = await Task.Run(() => _reader.GPIOGetIOData(ioCard));
-                if (result.ReaderErrorCode == tReaderErrorCode.READER_OK)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if(await RRU4DotNetEventHandler.EventGPIOGetIOData.WaitAsync(_timeout))
                     {
@@ -239,7 +239,7 @@ namespace ReaderFunctionsClass
             {
                 Reset(RRU4DotNetEventHandler.EventGetAntennaMode);
                 result.ReaderErrorCode = await Task.Run(() => _reader.GetAntennaMode());
-                if (result.ReaderErrorCode == tReaderErrorCode.READER_OK)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if(await RRU4DotNetEventHandler.EventGetAntennaMode.WaitAsync(_timeout))
                     {
@@ -267,7 +267,7 @@ namespace ReaderFunctionsClass
             {
                 Reset(RRU4DotNetEventHandler.EventSetAntennaMode);
                 result.ReaderErrorCode = await Task.Run(() => _reader.SetAntennaMode(antennaModeSync, antennaModeAsync));
-                if (result.ReaderErrorCode == tReaderErrorCode.READER_OK)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if(await RRU4DotNetEventHandler.EventSetAntennaMode.WaitAsync(_timeout))
                     {
@@ -296,7 +296,7 @@ namespace ReaderFunctionsClass
             {
                 Reset(RRU4DotNetEventHandler.EventCarrierOnOff);
                 result.ReaderErrorCode = await Task.Run(() => _reader.CarrierOnOff(onOffFlag));
-                if (result.ReaderErrorCode == tReaderErrorCode.READER_OK)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (await RRU4DotNetEventHandler.EventCarrierOnOff.WaitAsync(_timeout))
                     {
@@ -325,7 +325,7 @@ namespace ReaderFunctionsClass
             {
                 Reset(RRU4DotNetEventHandler.EventSetFrequency);
                 result.ReaderErrorCode = await Task.Run(() => _reader.SetFrequency(frequency));
-                if (result.ReaderErrorCode == tReaderErrorCode.READER_OK)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (await RRU4DotNetEventHandler.EventSetFrequency.WaitAsync(_timeout))
                     {
@@ -354,7 +354,7 @@ namespace ReaderFunctionsClass
             {
                 Reset(RRU4DotNetEventHandler.EventSetAntenna);
                 result.ReaderErrorCode = await Task.Run(() => _reader.SetAntenna(antenna));
-                if (result.ReaderErrorCode == tReaderErrorCode.READER_OK)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (await RRU4DotNetEventHandler.EventSetAntenna.WaitAsync(_timeout))
                     {
@@ -384,7 +384,7 @@ namespace ReaderFunctionsClass
             {
                 Reset(RRU4DotNetEventHandler.EventEN302208TestmodulationOnOff);
                 result.ReaderErrorCode = await Task.Run(() => _reader.EN302208TestmodulationOnOff(onOffFlag));
-                if (result.ReaderErrorCode == tReaderErrorCode.READER_OK)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (await RRU4DotNetEventHandler.EventEN302208TestmodulationOnOff.WaitAsync(_timeout))
                     {
@@ -413,7 +413,7 @@ namespace ReaderFunctionsClass
             {
                 Reset(RRU4DotNetEventHandler.EventRandomModulationOnOff);
                 result.ReaderErrorCode = await Task.Run(() => _reader.RandomModulationOnOff(onOffFlag));
-                if (result.ReaderErrorCode == tReaderErrorCode.READER_OK)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (await RRU4DotNetEventHandler.EventRandomModulationOnOff.WaitAsync(_timeout))
                     {
@@ -443,7 +443,7 @@ namespace ReaderFunctionsClass
             {
                 Reset(RRU4DotNetEventHandler.EventGetNoiseValue);
                 result.ReaderErrorCode = await Task.Run(() => _reader.GetNoiseValue());
-                if (result.ReaderErrorCode == tReaderErrorCode.READER_OK)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (await RRU4DotNetEventHandler.EventGetNoiseValue.WaitAsync(_timeout))
                     {
@@ -472,7 +472,7 @@ namespace ReaderFunctionsClass
             {
                 Reset(RRU4DotNetEventHandler.EventGetETSILBTReferenceNoiseValue);
                 result.ReaderErrorCode = await Task.Run(() => _reader.GetETSILBTReferenceNoiseValue());
-                if (result.ReaderErrorCode == tReaderErrorCode.READER_OK)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (await RRU4DotNetEventHandler.EventGetETSILBTReferenceNoiseValue.WaitAsync(_timeout))
                     {

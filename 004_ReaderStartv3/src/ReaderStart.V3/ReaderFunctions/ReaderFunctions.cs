@@ -141,7 +141,7 @@ namespace ReaderFunctionsClass
                         return _reader.KBRPTInterProcComm((ushort)5, tagBlowerData);
                     });
 
-                    if (result.ReaderErrorCode == tReaderErrorCode.READERERR_OK)
+                    if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                     {
                         if (!await semaphoreSlim.WaitAsync(timeout))
                             result.Timeout = true;
@@ -295,7 +295,7 @@ namespace ReaderFunctionsClass
                         return _reader.KBRPTInterProcComm((ushort)6, profinetIOData);
                     });
 
-                    if (result.ReaderErrorCode == tReaderErrorCode.READERERR_OK)
+                    if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                     {
                         if (!await semaphoreSlim.WaitAsync(timeout))
                             result.Timeout = true;
@@ -414,7 +414,7 @@ namespace ReaderFunctionsClass
                         return _reader.KBRPTInterProcComm((ushort)256, sj5511Data);
                     });
 
-                    if (result.ReaderErrorCode == tReaderErrorCode.READERERR_OK)
+                    if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                     {
                         if (!await semaphoreSlim.WaitAsync(timeout))
                             result.Timeout = true;
@@ -512,7 +512,7 @@ namespace ReaderFunctionsClass
                         return _reader.KBRPTInterProcComm((ushort)9, moBiLEAxessData);
                     });
 
-                    if (result.ReaderErrorCode == tReaderErrorCode.READERERR_OK)
+                    if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                     {
                         if (!await semaphoreSlim.WaitAsync(timeout))
                             result.Timeout = true;

@@ -279,7 +279,7 @@ namespace ReaderFunctionsClass
                         return _reader.KBRPTInterProcComm(2, accessManagerData);
                     });
 
-                    if (result.ReaderErrorCode == tReaderErrorCode.NONE)
+                    if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                     {
                         if (!await semaphoreSlim.WaitAsync(timeout))
                             result.Timeout = true;
@@ -530,7 +530,7 @@ namespace ReaderFunctionsClass
                         return _reader.KBRPTInterProcComm(3, torvozoEthernetData);
                     });
 
-                    if (result.ReaderErrorCode == tReaderErrorCode.NONE)
+                    if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                     {
                         if (!await semaphoreSlim.WaitAsync(timeout))
                             result.Timeout = true;

@@ -1,13 +1,11 @@
-using ReaderStartV3.Client.Presenters.Functionalities;
 using RRU4DotNet;
 using NLog;
 using ReaderHelperClass;
-using EventAggregatorClass;
 using System.Windows.Controls;
 
 namespace RRU4DotNetEventHandlerClass
 {
-    static class RRU4DotNetEventHandler
+    static partial class RRU4DotNetEventHandler
     {
         public struct StructSyncAuthenticateAny
         {

@@ -1,5 +1,3 @@
-using LicenseClass;
-using ReaderStartV3.Client.Presenters.Functionalities;
 using RRU4DotNet;
 using System;
 using System.Collections.Generic;

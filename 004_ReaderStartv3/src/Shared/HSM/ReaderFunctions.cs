@@ -16,7 +16,7 @@ namespace ReaderFunctionsClass
             {
                 Reset(RRU4DotNetEventHandler.EventSyncNXPG2XReadProtectAny);
                 result.ReaderErrorCode = await Task.Run(() => { return _reader.SyncNXPG2XReadProtectAny(password); });
-                if (result.ReaderErrorCode == tReaderErrorCode.RE_SUCCESS)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (await RRU4DotNetEventHandler.EventSyncNXPG2XReadProtectAny.WaitAsync(_timeout))
                     {
@@ -43,7 +43,7 @@ namespace ReaderFunctionsClass
             {
                 Reset(RRU4DotNetEventHandler.EventSyncNXPG2XReadProtectSpecific);
                 result.ReaderErrorCode = await Task.Run(() => { return _reader.SyncNXPG2XReadProtectSpecific(epc, password); });
-                if (result.ReaderErrorCode == tReaderErrorCode.RE_SUCCESS)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (await RRU4DotNetEventHandler.EventSyncNXPG2XReadProtectSpecific.WaitAsync(_timeout))
                     {
@@ -70,7 +70,7 @@ namespace ReaderFunctionsClass
             {
                 Reset(RRU4DotNetEventHandler.EventSyncKillAny);
                 result.ReaderErrorCode = await Task.Run(() => { return _reader.SyncKillAny(password, recommissioningBits); });
-                if (result.ReaderErrorCode == tReaderErrorCode.RE_SUCCESS)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (await RRU4DotNetEventHandler.EventSyncKillAny.WaitAsync(_timeout))
                     {
@@ -97,7 +97,7 @@ namespace ReaderFunctionsClass
             {
                 Reset(RRU4DotNetEventHandler.EventSyncKillSpecific);
                 result.ReaderErrorCode = await Task.Run(() => { return _reader.SyncKillSpecific(epc, password, recommissioningBits); });
-                if (result.ReaderErrorCode == tReaderErrorCode.RE_SUCCESS)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (await RRU4DotNetEventHandler.EventSyncKillSpecific.WaitAsync(_timeout))
                     {
@@ -124,7 +124,7 @@ namespace ReaderFunctionsClass
             {
                 Reset(RRU4DotNetEventHandler.EventSyncLockAny);
                 result.ReaderErrorCode = await Task.Run(() => { return _reader.SyncLockAny(password, payload); });
-                if (result.ReaderErrorCode == tReaderErrorCode.RE_SUCCESS)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (await RRU4DotNetEventHandler.EventSyncLockAny.WaitAsync(_timeout))
                     {
@@ -151,7 +151,7 @@ namespace ReaderFunctionsClass
             {
                 Reset(RRU4DotNetEventHandler.EventSyncLockSpecific);
                 result.ReaderErrorCode = await Task.Run(() => { return _reader.SyncLockSpecific(epc, password, payload); });
-                if (result.ReaderErrorCode == tReaderErrorCode.RE_SUCCESS)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (await RRU4DotNetEventHandler.EventSyncLockSpecific.WaitAsync(_timeout))
                     {
@@ -178,7 +178,7 @@ namespace ReaderFunctionsClass
             {
                 Reset(RRU4DotNetEventHandler.EventSyncWriteMaskedDataAny);
                 result.ReaderErrorCode = await Task.Run(() => { return _reader.SyncWriteMaskedDataAny(password, memoryBank, wordPointer, data, mask); });
-                if (result.ReaderErrorCode == tReaderErrorCode.RE_SUCCESS)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (await RRU4DotNetEventHandler.EventSyncWriteMaskedDataAny.WaitAsync(_timeout))
                     {
@@ -205,7 +205,7 @@ namespace ReaderFunctionsClass
             {
                 Reset(RRU4DotNetEventHandler.EventSyncWriteMaskedDataSpecific);
                 result.ReaderErrorCode = await Task.Run(() => { return _reader.SyncWriteMaskedDataSpecific(epc, password, memoryBank, wordPointer, data, mask); });
-                if (result.ReaderErrorCode == tReaderErrorCode.RE_SUCCESS)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (await RRU4DotNetEventHandler.EventSyncWriteMaskedDataSpecific.WaitAsync(_timeout))
                     {
@@ -232,7 +232,7 @@ namespace ReaderFunctionsClass
             {
                 Reset(RRU4DotNetEventHandler.EventSyncWriteDataAny);
                 result.ReaderErrorCode = await Task.Run(() => { return _reader.SyncWriteDataAny(password, memoryBank, wordPointer, data); });
-                if (result.ReaderErrorCode == tReaderErrorCode.RE_SUCCESS)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (await RRU4DotNetEventHandler.EventSyncWriteDataAny.WaitAsync(_timeout))
                     {
@@ -259,7 +259,7 @@ namespace ReaderFunctionsClass
             {
                 Reset(RRU4DotNetEventHandler.EventHSMEncrypt);
                 result.ReaderErrorCode = await Task.Run(() => { return _reader.HSMEncrypt(keyIndex, aesMode, plaintext, iv, diversificationData); });
-                if (result.ReaderErrorCode == tReaderErrorCode.RE_SUCCESS)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (await RRU4DotNetEventHandler.EventHSMEncrypt.WaitAsync(_timeout))
                     {
@@ -288,7 +288,7 @@ namespace ReaderFunctionsClass
             {
                 Reset(RRU4DotNetEventHandler.EventHSMDecrypt);
                 result.ReaderErrorCode = await Task.Run(() => { return _reader.HSMDecrypt(keyIndex, aesMode, ciphertext, iv, diversificationData); });
-                if (result.ReaderErrorCode == tReaderErrorCode.RE_SUCCESS)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (await RRU4DotNetEventHandler.EventHSMDecrypt.WaitAsync(_timeout))
                     {
@@ -317,7 +317,7 @@ namespace ReaderFunctionsClass
             {
                 Reset(RRU4DotNetEventHandler.EventHSMGetRandomData);
                 result.ReaderErrorCode = await Task.Run(() => { return _reader.HSMGetRandomData(randomDataLength); });
-                if (result.ReaderErrorCode == tReaderErrorCode.RE_SUCCESS)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (await RRU4DotNetEventHandler.EventHSMGetRandomData.WaitAsync(_timeout))
                     {
@@ -346,7 +346,7 @@ namespace ReaderFunctionsClass
             {
                 Reset(RRU4DotNetEventHandler.EventHSMGetChallenge);
                 result.ReaderErrorCode = await Task.Run(() => { return _reader.HSMGetChallenge(); });
-                if (result.ReaderErrorCode == tReaderErrorCode.RE_SUCCESS)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (await RRU4DotNetEventHandler.EventHSMGetChallenge.WaitAsync(_timeout))
                     {
@@ -375,7 +375,7 @@ namespace ReaderFunctionsClass
             {
                 Reset(RRU4DotNetEventHandler.EventHSMAuthenticate);
                 result.ReaderErrorCode = await Task.Run(() => { return _reader.HSMAuthenticate(signedChallenge); });
-                if (result.ReaderErrorCode == tReaderErrorCode.RE_SUCCESS)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (await RRU4DotNetEventHandler.EventHSMAuthenticate.WaitAsync(_timeout))
                     {
@@ -402,7 +402,7 @@ namespace ReaderFunctionsClass
             {
                 Reset(RRU4DotNetEventHandler.EventHSMSetPublicCertificate);
                 result.ReaderErrorCode = await Task.Run(() => { return _reader.HSMSetPublicCertificate(publicCertificate); });
-                if (result.ReaderErrorCode == tReaderErrorCode.RE_SUCCESS)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (await RRU4DotNetEventHandler.EventHSMSetPublicCertificate.WaitAsync(_timeout))
                     {
@@ -429,7 +429,7 @@ namespace ReaderFunctionsClass
             {
                 Reset(RRU4DotNetEventHandler.EventHSMSetWrappingKey);
                 result.ReaderErrorCode = await Task.Run(() => { return _reader.HSMSetWrappingKey(wrappingKey, iv, hsmWrappingAlgorithm); });
-                if (result.ReaderErrorCode == tReaderErrorCode.RE_SUCCESS)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (await RRU4DotNetEventHandler.EventHSMSetWrappingKey.WaitAsync(_timeout))
                     {

@@ -19,7 +19,7 @@ namespace ReaderFunctionsClass
 
                 result.ReaderErrorCode = await Task.Run(() => _reader.TxGen2CommandRead(handle, tagMemoryBank, pointer, wordCount));
 
-                if (result.ReaderErrorCode == tReaderErrorCode.ERR_NO_ERR_UNKNOWN)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (await EventTxGen2CommandRead.WaitAsync(_timeout))
                         result.ResultData = DataTxGen2CommandRead;
@@ -46,7 +46,7 @@ namespace ReaderFunctionsClass
 
                 result.ReaderErrorCode = await Task.Run(() => _reader.SyncReadDataUntilEndOfBankAny(password, memoryBank, pointer, wordCount));
 
-                if (result.ReaderErrorCode == tReaderErrorCode.ERR_NO_ERR_UNKNOWN)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (await EventSyncReadDataUntilEndOfBankAny.WaitAsync(_timeout))
                         result.ResultData = DataSyncReadDataUntilEndOfBankAny;
@@ -73,7 +73,7 @@ namespace ReaderFunctionsClass
 
                 result.ReaderErrorCode = await Task.Run(() => _reader.SyncMultiReadDataAny(password, multiReadDataCall));
 
-                if (result.ReaderErrorCode == tReaderErrorCode.ERR_NO_ERR_UNKNOWN)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (await EventSyncMultiReadDataAny.WaitAsync(_timeout))
                         result.ResultData = DataSyncMultiReadDataAny;
@@ -102,7 +102,7 @@ namespace ReaderFunctionsClass
                 result.ReaderErrorCode = await Task.Run(() => _reader.SyncReadAndAuthenticateAny(password, memoryBank, pointer, wordCount,
                     csi, messageLength, message));
 
-                if (result.ReaderErrorCode == tReaderErrorCode.ERR_NO_ERR_UNKNOWN)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (await EventSyncReadAndAuthenticateAny.WaitAsync(_timeout))
                         result.ResultData = DataSyncReadAndAuthenticateAny;
@@ -129,7 +129,7 @@ namespace ReaderFunctionsClass
 
                 result.ReaderErrorCode = await Task.Run(() => _reader.GetLEDMode());
 
-                if (result.ReaderErrorCode == tReaderErrorCode.ERR_NO_ERR_UNKNOWN)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (await EventGetLEDMode.WaitAsync(_timeout))
                         result.ResultData = DataGetLEDMode;
@@ -156,7 +156,7 @@ namespace ReaderFunctionsClass
 
                 result.ReaderErrorCode = await Task.Run(() => _reader.SetLEDMode(ledMode));
 
-                if (result.ReaderErrorCode == tReaderErrorCode.ERR_NO_ERR_UNKNOWN)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (await EventSetLEDMode.WaitAsync(_timeout))
                         result.ResultData = DataSetLEDMode;
@@ -183,7 +183,7 @@ namespace ReaderFunctionsClass
 
                 result.ReaderErrorCode = await Task.Run(() => _reader.ASyncReadDataUntilEndOfBankAny(password, memoryBank, pointer, wordCount));
 
-                if (result.ReaderErrorCode == tReaderErrorCode.ERR_NO_ERR_UNKNOWN)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (await EventASyncReadDataUntilEndOfBankAnySync.WaitAsync(_timeout))
                         result.ResultData = DataASyncReadDataUntilEndOfBankAnySync;
@@ -210,7 +210,7 @@ namespace ReaderFunctionsClass
 
                 result.ReaderErrorCode = await Task.Run(() => _reader.ASyncMultiReadDataAny(password, multiReadDataCall));
 
-                if (result.ReaderErrorCode == tReaderErrorCode.ERR_NO_ERR_UNKNOWN)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (await EventASyncMultiReadDataAnySync.WaitAsync(_timeout))
                         result.ResultData = DataASyncMultiReadDataAnySync;
@@ -239,7 +239,7 @@ namespace ReaderFunctionsClass
                 result.ReaderErrorCode = await Task.Run(() => _reader.ASyncReadAndAuthenticateAny(password, memoryBank, pointer, wordCount,
                     csi, messageLength, message));
 
-                if (result.ReaderErrorCode == tReaderErrorCode.ERR_NO_ERR_UNKNOWN)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (await EventASyncReadAndAuthenticateAnySync.WaitAsync(_timeout))
                         result.ResultData = DataASyncReadAndAuthenticateAnySync;

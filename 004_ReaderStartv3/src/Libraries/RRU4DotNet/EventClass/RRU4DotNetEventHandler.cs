@@ -252,6 +252,7 @@ namespace RRU4DotNetEventHandlerClass
 
 		public static BlockingCollection<ASyncGetRawEPCsASyncClass> ListASyncGetRawEPCs = new BlockingCollection<ASyncGetRawEPCsASyncClass>();
 		public static BlockingCollection<ASyncGetEPCsASyncClass> ListASyncWriteDataAny = new BlockingCollection<ASyncGetEPCsASyncClass>();
+		public static BlockingCollection<ASyncGetEPCsASyncClass> ListASyncWriteMaskedDataAny = new BlockingCollection<ASyncGetEPCsASyncClass>();
 		public static BlockingCollection<InternalErrorClass> ListInternalError = new BlockingCollection<InternalErrorClass>();
 		public static BlockingCollection<ReaderMessageClass> ListReaderMessage = new BlockingCollection<ReaderMessageClass>();
 		

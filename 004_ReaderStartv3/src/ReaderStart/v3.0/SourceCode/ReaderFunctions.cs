@@ -22,7 +22,7 @@ namespace ReaderFunctionsClass
             {
                 Reset(EventEVSANEXInitializePort);
                 result.ReaderErrorCode = await Task.Run(() => _reader.EVSANEXInitializePort(port));
-                if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.READER_ERROR_NO_ERROR)
+                if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                 {
                     if (await EventEVSANEXInitializePort.WaitAsync(_timeout))
                         result.ResultData = DataEVSANEXInitializePort;
@@ -43,7 +43,7 @@ namespace ReaderFunctionsClass
             {
                 Reset(EventEVSANEXGetPortInfo);
                 result.ReaderErrorCode = await Task.Run(() => _reader.EVSANEXGetPortInfo(port));
-                if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.READER_ERROR_NO_ERROR)
+                if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                 {
                     if (await EventEVSANEXGetPortInfo.WaitAsync(_timeout))
                         result.ResultData = DataEVSANEXGetPortInfo;
@@ -64,7 +64,7 @@ namespace ReaderFunctionsClass
             {
                 Reset(EventEVSANEXSetLED);
                 result.ReaderErrorCode = await Task.Run(() => _reader.EVSANEXSetLED(port, led, time));
-                if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.READER_ERROR_NO_ERROR)
+                if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                 {
                     if (await EventEVSANEXSetLED.WaitAsync(_timeout))
                         result.ResultData = DataEVSANEXSetLED;
@@ -85,7 +85,7 @@ namespace ReaderFunctionsClass
             {
                 Reset(EventEVSANEXGetSwVersion);
                 result.ReaderErrorCode = await Task.Run(() => _reader.EVSANEXGetSwVersion());
-                if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.READER_ERROR_NO_ERROR)
+                if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                 {
                     if (await EventEVSANEXGetSwVersion.WaitAsync(_timeout))
                         result.ResultData = DataEVSANEXGetSwVersion;
@@ -106,7 +106,7 @@ namespace ReaderFunctionsClass
             {
                 Reset(EventStartInventory);
                 result.ReaderErrorCode = await Task.Run(() => _reader.StartInventory());
-                if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.READER_ERROR_NO_ERROR)
+                if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                 {
                     if (await EventStartInventory.WaitAsync(_timeout))
                         result.ResultData = DataStartInventory;
@@ -127,7 +127,7 @@ namespace ReaderFunctionsClass
             {
                 Reset(EventOpenSpecificTag);
                 result.ReaderErrorCode = await Task.Run(() => _reader.OpenSpecificTag(tag));
-                if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.READER_ERROR_NO_ERROR)
+                if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                 {
                     if (await EventOpenSpecificTag.WaitAsync(_timeout))
                         result.ResultData = DataOpenSpecificTag;
@@ -148,7 +148,7 @@ namespace ReaderFunctionsClass
             {
                 Reset(EventOpenNoninventoriedTag);
                 result.ReaderErrorCode = await Task.Run(() => _reader.OpenNoninventoriedTag(flag));
-                if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.READER_ERROR_NO_ERROR)
+                if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                 {
                     if (await EventOpenNoninventoriedTag.WaitAsync(_timeout))
                         result.ResultData = DataOpenNoninventoriedTag;
@@ -169,7 +169,7 @@ namespace ReaderFunctionsClass
             {
                 Reset(EventDirectBulkGetEPCs);
                 result.ReaderErrorCode = await Task.Run(() => _reader.DirectBulkGetEPCs(timeToRead));
-                if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.READER_ERROR_NO_ERROR)
+                if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                 {
                     if (await EventDirectBulkGetEPCs.WaitAsync(timeToRead + _timeout))
                         result.ResultData = DataDirectBulkGetEPCs;
@@ -191,7 +191,7 @@ namespace ReaderFunctionsClass
             {
                 Reset(EventSetConfigPassword);
                 result.ReaderErrorCode = await Task.Run(() => _reader.SetConfigPassword(password, newPassword));
-                if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.READER_ERROR_NO_ERROR)
+                if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                 {
                     if (await EventSetConfigPassword.WaitAsync(_timeout))
                         result.ResultData = DataSetConfigPassword;
@@ -212,7 +212,7 @@ namespace ReaderFunctionsClass
             {
                 Reset(EventEnterConfigPassword);
                 result.ReaderErrorCode = await Task.Run(() => _reader.EnterConfigPassword(password));
-                if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.READER_ERROR_NO_ERROR)
+                if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                 {
                     if (await EventEnterConfigPassword.WaitAsync(_timeout))
                         result.ResultData = DataEnterConfigPassword;
@@ -233,7 +233,7 @@ namespace ReaderFunctionsClass
             {
                 Reset(EventGPIOGetActionlist);
                 result.ReaderErrorCode = await Task.Run(() => _reader.GPIOGetActionlist(actionlist));
-                if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.READER_ERROR_NO_ERROR)
+                if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                 {
                     if (await EventGPIOGetActionlist.WaitAsync(_timeout))
                     {
@@ -257,7 +257,7 @@ namespace ReaderFunctionsClass
             {
                 Reset(EventGPIOSetActionlist);
                 result.ReaderErrorCode = await Task.Run(() => _reader.GPIOSetActionlist(actionlist, actions));
-                if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.READER_ERROR_NO_ERROR)
+                if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                 {
                     if (await EventGPIOSetActionlist.WaitAsync(_timeout))
                         result.ResultData = DataGPIOSetActionlist;
@@ -278,7 +278,7 @@ namespace ReaderFunctionsClass
             {
                 Reset(EventSetLED);
                 result.ReaderErrorCode = await Task.Run(() => _reader.SetLED(ledNumber, duration));
-                if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.READER_ERROR_NO_ERROR)
+                if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                 {
                     if (await EventSetLED.WaitAsync(_timeout))
                         result.ResultData = DataSetLED;
@@ -300,7 +300,7 @@ namespace ReaderFunctionsClass
             {
                 Reset(EventSyncBlockPermalockAny);
                 result.ReaderErrorCode = await Task.Run(() => _reader.SyncBlockPermalockAny(password, readLock, memoryBank, blockPointer, mask));
-                if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.READER_ERROR_NO_ERROR)
+                if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                 {
                     if (await EventSyncBlockPermalockAny.WaitAsync(_timeout))
                         result.ResultData = DataSyncBlockPermalockAny;
@@ -323,7 +323,7 @@ namespace ReaderFunctionsClass
             {
                 Reset(EventSyncBlockPermalockSpecific);
                 result.ReaderErrorCode = await Task.Run(() => _reader.SyncBlockPermalockSpecific(epc, password, readLock, memoryBank, blockPointer, mask));
-                if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.READER_ERROR_NO_ERROR)
+                if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                 {
                     if (await EventSyncBlockPermalockSpecific.WaitAsync(_timeout))
                         result.ResultData = DataSyncBlockPermalockSpecific;
@@ -345,7 +345,7 @@ namespace ReaderFunctionsClass
             {
                 Reset(EventSyncNXPG2XResetReadProtectAny);
                 result.ReaderErrorCode = await Task.Run(() => _reader.SyncNXPG2XResetReadProtectAny(password));
-                if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.READER_ERROR_NO_ERROR)
+                if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                 {
                     if (await EventSyncNXPG2XResetReadProtectAny.WaitAsync(_timeout))
                         result.ResultData = DataSyncNXPG2XResetReadProtectAny;
@@ -366,7 +366,7 @@ namespace ReaderFunctionsClass
             {
                 Reset(EventSyncNXPG2XResetReadProtectSpecific);
                 result.ReaderErrorCode = await Task.Run(() => _reader.SyncNXPG2XResetReadProtectSpecific(epc, password));
-                if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.READER_ERROR_NO_ERROR)
+                if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                 {
                     if (await EventSyncNXPG2XResetReadProtectSpecific.WaitAsync(_timeout))
                         result.ResultData = DataSyncNXPG2XResetReadProtectSpecific;

@@ -26,7 +26,7 @@ namespace ReaderFunctionsClass
 
                 result.ReaderErrorCode = await Task.Run(() => { return _reader.GetPortMultiplexSequenceAndExposureTime(); });
 
-                if (result.ReaderErrorCode == tReaderErrorCode.tReaderErrorCode_NoError)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (await RRU4DotNetEventHandler.EventGetPortMultiplexSequenceAndExposureTime.WaitAsync(_timeout))
                     {
@@ -62,7 +62,7 @@ namespace ReaderFunctionsClass
 
                 result.ReaderErrorCode = await Task.Run(() => { return _reader.GetModulationType(); });
 
-                if (result.ReaderErrorCode == tReaderErrorCode.tReaderErrorCode_NoError)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (await RRU4DotNetEventHandler.EventGetModulationType.WaitAsync(_timeout))
                     {
@@ -98,7 +98,7 @@ namespace ReaderFunctionsClass
 
                 result.ReaderErrorCode = await Task.Run(() => { return _reader.GetProfile(); });
 
-                if (result.ReaderErrorCode == tReaderErrorCode.tReaderErrorCode_NoError)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (await RRU4DotNetEventHandler.EventGetProfile.WaitAsync(_timeout))
                     {
@@ -135,7 +135,7 @@ namespace ReaderFunctionsClass
 
                 result.ReaderErrorCode = await Task.Run(() => { return _reader.GetETSIPortChannelList(port); });
 
-                if (result.ReaderErrorCode == tReaderErrorCode.tReaderErrorCode_NoError)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (await RRU4DotNetEventHandler.EventGetETSIPortChannelList.WaitAsync(_timeout))
                     {
@@ -175,7 +175,7 @@ namespace ReaderFunctionsClass
 
                 result.ReaderErrorCode = await Task.Run(() => { return _reader.GetCarrierFollowUpTime(); });
 
-                if (result.ReaderErrorCode == tReaderErrorCode.tReaderErrorCode_NoError)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (await RRU4DotNetEventHandler.EventGetCarrierFollowUpTime.WaitAsync(_timeout))
                     {
@@ -211,7 +211,7 @@ namespace ReaderFunctionsClass
 
                 result.ReaderErrorCode = await Task.Run(() => { return _reader.GetInitialQ(); });
 
-                if (result.ReaderErrorCode == tReaderErrorCode.tReaderErrorCode_NoError)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (await RRU4DotNetEventHandler.EventGetInitialQ.WaitAsync(_timeout))
                     {
@@ -247,7 +247,7 @@ namespace ReaderFunctionsClass
 
                 result.ReaderErrorCode = await Task.Run(() => { return _reader.GetSelSessionAndTarget(); });
 
-                if (result.ReaderErrorCode == tReaderErrorCode.tReaderErrorCode_NoError)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (await RRU4DotNetEventHandler.EventGetSelSessionAndTarget.WaitAsync(_timeout))
                     {
@@ -286,7 +286,7 @@ namespace ReaderFunctionsClass
 
                 result.ReaderErrorCode = await Task.Run(() => { return _reader.SetCableLossAndAntennaGain(port, cableLoss, antennaGain); });
 
-                if (result.ReaderErrorCode == tReaderErrorCode.tReaderErrorCode_NoError)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (await RRU4DotNetEventHandler.EventSetCableLossAndAntennaGain.WaitAsync(_timeout))
                     {
@@ -323,7 +323,7 @@ namespace ReaderFunctionsClass
 
                 result.ReaderErrorCode = await Task.Run(() => { return _reader.SetPortMultiplexSequenceAndExposureTime(portMultiplexAndExposureTimeList); });
 
-                if (result.ReaderErrorCode == tReaderErrorCode.tReaderErrorCode_NoError)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (await RRU4DotNetEventHandler.EventSetPortMultiplexSequenceAndExposureTime.WaitAsync(_timeout))
                     {
@@ -360,7 +360,7 @@ namespace ReaderFunctionsClass
 
                 result.ReaderErrorCode = await Task.Run(() => { return _reader.SetCommunicationStandard(communicationStandard); });
 
-                if (result.ReaderErrorCode == tReaderErrorCode.tReaderErrorCode_NoError)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (await RRU4DotNetEventHandler.EventSetCommunicationStandard.WaitAsync(_timeout))
                     {
@@ -398,7 +398,7 @@ namespace ReaderFunctionsClass
 
                 result.ReaderErrorCode = await Task.Run(() => { return _reader.SetETSIPortChannelList(port, channelList); });
 
-                if (result.ReaderErrorCode == tReaderErrorCode.tReaderErrorCode_NoError)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (await RRU4DotNetEventHandler.EventSetETSIPortChannelList.WaitAsync(_timeout))
                     {
@@ -435,7 +435,7 @@ namespace ReaderFunctionsClass
 
                 result.ReaderErrorCode = await Task.Run(() => { return _reader.SetCarrierFollowUpTime(carrierFollowUpTime); });
 
-                if (result.ReaderErrorCode == tReaderErrorCode.tReaderErrorCode_NoError)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (await RRU4DotNetEventHandler.EventSetCarrierFollowUpTime.WaitAsync(_timeout))
                     {
@@ -472,7 +472,7 @@ namespace ReaderFunctionsClass
 
                 result.ReaderErrorCode = await Task.Run(() => { return _reader.SetInitialQ(initialQ); });
 
-                if (result.ReaderErrorCode == tReaderErrorCode.tReaderErrorCode_NoError)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (await RRU4DotNetEventHandler.EventSetInitialQ.WaitAsync(_timeout))
                     {
@@ -511,7 +511,7 @@ namespace ReaderFunctionsClass
 
                 result.ReaderErrorCode = await Task.Run(() => { return _reader.SetSelSessionAndTarget(sel, session, target); });
 
-                if (result.ReaderErrorCode == tReaderErrorCode.tReaderErrorCode_NoError)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (await RRU4DotNetEventHandler.EventSetSelSessionAndTarget.WaitAsync(_timeout))
                     {
@@ -548,7 +548,7 @@ namespace ReaderFunctionsClass
 
                 result.ReaderErrorCode = await Task.Run(() => { return _reader.GetParameterByConfigId(configID); });
 
-                if (result.ReaderErrorCode == tReaderErrorCode.tReaderErrorCode_NoError)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (await RRU4DotNetEventHandler.EventGetParameterByConfigID.WaitAsync(_timeout))
                     {
@@ -585,7 +585,7 @@ namespace ReaderFunctionsClass
 
                 result.ReaderErrorCode = await Task.Run(() => { return _reader.GetSelectFilterData(selectFilter); });
 
-                if (result.ReaderErrorCode == tReaderErrorCode.tReaderErrorCode_NoError)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (await RRU4DotNetEventHandler.EventGetSelectFilterData.WaitAsync(_timeout))
                     {
@@ -633,7 +633,7 @@ namespace ReaderFunctionsClass
 
                 result.ReaderErrorCode = await Task.Run(() => { return _reader.SetSelectFilterData(selectFilter, onOffFlag, target, action, memoryBank, bitPointer, maskBitLength, maskData); });
 
-                if (result.ReaderErrorCode == tReaderErrorCode.tReaderErrorCode_NoError)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (await RRU4DotNetEventHandler.EventSetSelectFilterData.WaitAsync(_timeout))
                     {

@@ -17,7 +17,7 @@ namespace ReaderFunctionsClass
             {
                 Reset(EventMeasureTxPower);
                 result.ReaderErrorCode = await Task.Run(() => _reader.MeasureTxPower());
-                if (result.ReaderErrorCode == tReaderErrorCode.RRU_SUCCESS)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     success = await EventMeasureTxPower.WaitAsync(_timeout);
                     if (success)
@@ -48,7 +48,7 @@ namespace ReaderFunctionsClass
             {
                 Reset(EventMeasureRxPower);
                 result.ReaderErrorCode = await Task.Run(() => _reader.MeasureRxPower());
-                if (result.ReaderErrorCode == tReaderErrorCode.RRU_SUCCESS)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     success = await EventMeasureRxPower.WaitAsync(_timeout);
                     if (success)
@@ -78,7 +78,7 @@ namespace ReaderFunctionsClass
             {
                 Reset(EventMeasureVSWR);
                 result.ReaderErrorCode = await Task.Run(() => _reader.MeasureVSWR());
-                if (result.ReaderErrorCode == tReaderErrorCode.RRU_SUCCESS)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     success = await EventMeasureVSWR.WaitAsync(_timeout);
                     if (success)
@@ -109,7 +109,7 @@ namespace ReaderFunctionsClass
             {
                 Reset(EventGetTemperature);
                 result.ReaderErrorCode = await Task.Run(() => _reader.GetTemperature());
-                if (result.ReaderErrorCode == tReaderErrorCode.RRU_SUCCESS)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     success = await EventGetTemperature.WaitAsync(_timeout);
                     if (success)
@@ -140,7 +140,7 @@ namespace ReaderFunctionsClass
             {
                 Reset(EventGetTime);
                 result.ReaderErrorCode = await Task.Run(() => _reader.GetTime());
-                if (result.ReaderErrorCode == tReaderErrorCode.RRU_SUCCESS)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     success = await EventGetTime.WaitAsync(_timeout);
                     if (success)
@@ -171,7 +171,7 @@ namespace ReaderFunctionsClass
             {
                 Reset(EventGetUptimeInMilliseconds);
                 result.ReaderErrorCode = await Task.Run(() => _reader.GetUptimeInMilliseconds());
-                if (result.ReaderErrorCode == tReaderErrorCode.RRU_SUCCESS)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     success = await EventGetUptimeInMilliseconds.WaitAsync(_timeout);
                     if (success)
@@ -202,7 +202,7 @@ namespace ReaderFunctionsClass
             {
                 Reset(EventGetUptimeInSeconds);
                 result.ReaderErrorCode = await Task.Run(() => _reader.GetUptimeInSeconds());
-                if (result.ReaderErrorCode == tReaderErrorCode.RRU_SUCCESS)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     success = await EventGetUptimeInSeconds.WaitAsync(_timeout);
                     if (success)
@@ -233,7 +233,7 @@ namespace ReaderFunctionsClass
             {
                 Reset(EventSetTime);
                 result.ReaderErrorCode = await Task.Run(() => _reader.SetTime(time));
-                if (result.ReaderErrorCode == tReaderErrorCode.RRU_SUCCESS)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     success = await EventSetTime.WaitAsync(_timeout);
                     if (success)
@@ -264,7 +264,7 @@ namespace ReaderFunctionsClass
             {
                 Reset(EventGetLicenseKey);
                 result.ReaderErrorCode = await Task.Run(() => _reader.GetLicenseKey());
-                if (result.ReaderErrorCode == tReaderErrorCode.RRU_SUCCESS)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     success = await EventGetLicenseKey.WaitAsync(_timeout);
                     if (success)
@@ -295,7 +295,7 @@ namespace ReaderFunctionsClass
             {
                 Reset(EventSetLicenseKey);
                 result.ReaderErrorCode = await Task.Run(() => _reader.SetLicenseKey(licenseKey));
-                if (result.ReaderErrorCode == tReaderErrorCode.RRU_SUCCESS)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     success = await EventSetLicenseKey.WaitAsync(_timeout);
                     if (success)
@@ -326,7 +326,7 @@ namespace ReaderFunctionsClass
                 Reset(EventGetIOCardExtendedInfo);
 
                 result.ReaderErrorCode = await Task.Run(() => _reader.GetIOCardExtendedInfo(cardNumber));
-                if (result.ReaderErrorCode == tReaderErrorCode.RRU_SUCCESS)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     success = await EventGetIOCardExtendedInfo.WaitAsync(_timeout);
                     if (success)
@@ -358,7 +358,7 @@ namespace ReaderFunctionsClass
             {
                 Reset(EventGetIOCardHwConfig);
                 result.ReaderErrorCode = await Task.Run(() => _reader.GetIOCardHwConfig(cardNumber));
-                if (result.ReaderErrorCode == tReaderErrorCode.RRU_SUCCESS)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     success = await EventGetIOCardHwConfig.WaitAsync(_timeout);
                     if (success)
@@ -389,7 +389,7 @@ namespace ReaderFunctionsClass
                 Reset(EventFirmwareUpdatePrepare);
                 result.ReaderErrorCode = await Task.Run(() => _reader.FirmwareUpdatePrepare(length, crc));
 
-                if (result.ReaderErrorCode == tReaderErrorCode.RRU_SUCCESS)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     success = await EventFirmwareUpdatePrepare.WaitAsync(_timeout);
                     if (success)
@@ -418,7 +418,7 @@ namespace ReaderFunctionsClass
             {
                 Reset(EventFirmwareUpdateTransmitData);
                 result.ReaderErrorCode = await Task.Run(() => _reader.FirmwareUpdateTransmitData(data));
-                if (result.ReaderErrorCode == tReaderErrorCode.RRU_SUCCESS)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     success = await EventFirmwareUpdateTransmitData.WaitAsync(_timeout);
                     if (success)
@@ -452,7 +452,7 @@ namespace ReaderFunctionsClass
                 Reset(EventFirmwareUpdateFlash);
                 result.ReaderErrorCode = await Task.Run(() => _reader.FirmwareUpdateFlash());
 
-                if (result.ReaderErrorCode == tReaderErrorCode.RRU_SUCCESS)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     success = await EventFirmwareUpdateFlash.WaitAsync(flashTimeout);
                     if (success)
@@ -479,7 +479,7 @@ namespace ReaderFunctionsClass
             {
                 Reset(EventSyncGetEPCs);
                 result.ReaderErrorCode = await Task.Run(() => _reader.SyncBulkGetEPCs(time));
-                if (result.ReaderErrorCode == tReaderErrorCode.RRU_SUCCESS)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     success = await EventSyncGetEPCs.WaitAsync(time + _timeout);
                     if (success)
@@ -510,7 +510,7 @@ namespace ReaderFunctionsClass
             {
                 Reset(EventSyncGetEPCs);
                 result.ReaderErrorCode = await Task.Run(() => _reader.SyncGetEPCs());
-                if (result.ReaderErrorCode == tReaderErrorCode.RRU_SUCCESS)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     success = await EventSyncGetEPCs.WaitAsync(_timeout);
                     if (success)
@@ -541,7 +541,7 @@ namespace ReaderFunctionsClass
             {
                 Reset(EventSyncRSSILEDBarSpecific);
                 result.ReaderErrorCode = await Task.Run(() => _reader.SyncRSSILedBarSpecific(epc, rssiLEDBarControlFlag, port));
-                if (result.ReaderErrorCode == tReaderErrorCode.RRU_SUCCESS)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     success = await EventSyncRSSILEDBarSpecific.WaitAsync(_timeout);
                     if (success)

@@ -255,7 +255,7 @@ namespace RRU4DotNetEventHandlerClass
 
         private static void ResultHandlerASyncWriteMaskedDataAnyASync(CRRU4 rru4, tComingGoingFlag comingGoingFlag, tExtendedResultFlagMask extendedResultFlag, tEPCListEntry[] epcList)
         {
-            ListASyncWriteDataAny.Add(new ASyncGetEPCsASyncClass(rru4, comingGoingFlag, extendedResultFlag, epcList));
+            ListASyncWriteMaskedDataAny.Add(new ASyncGetEPCsASyncClass(rru4, comingGoingFlag, extendedResultFlag, epcList));
 
             EventASyncWriteMaskedDataAnyASync.Release();
         }

@@ -196,7 +196,7 @@ namespace ReaderFunctionsClass
 
                     return ec;
                 }));
-                if (rc.ReaderErrorCode == tReaderErrorCode.RRU_SUCCESS)
+                if (rc.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     success = await RRU4DotNetEventHandler.EventHSMSetAESKey.WaitAsync(_timeout);
                     if (success)
@@ -235,7 +235,7 @@ namespace ReaderFunctionsClass
 
                     return ec;
                 }));
-                if (rc.ReaderErrorCode == tReaderErrorCode.RRU_SUCCESS)
+                if (rc.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     success = await RRU4DotNetEventHandler.EventTxGen2CommandSelect.WaitAsync(_timeout);
                     if (success)
@@ -458,7 +458,7 @@ namespace ReaderFunctionsClass
             
             public ResultClass()
             {
-                this.ReaderErrorCode = tReaderErrorCode.RRU_FAILURE;
+                this.ReaderErrorCode = tReaderErrorCode.COMMUNICATIONERROR;
             }        
         }
         #endregion
@@ -467,7 +467,7 @@ namespace ReaderFunctionsClass
 
         public class AppResultClass
         {
-            public tReaderErrorCode ReaderErrorCode { get; set; } = tReaderErrorCode.RRU_FAILURE;
+            public tReaderErrorCode ReaderErrorCode { get; set; } = tReaderErrorCode.COMMUNICATIONERROR;
             public bool Timeout { get; set; }
             public tResultFlag ResultFlag { get; set; }
             public byte[] ResultData { get; set; }

@@ -1,0 +1,223 @@
+// Stands in for the RRU4DotNet driver and the reader device behind it: inventories and tag commands, run on the
+// simulated tags in the reader's field (Any: every tag; Specific: the tag with the EPC; none there: NOTAG).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace RRU4DotNet
+{
+    public partial class CRRU4
+    {
+        private string _runningASync;
+        private SimulatedTag _openTag;
+        private ushort _handle;
+
+        #region Inventories
+
+        public tReaderErrorCode SyncGetEPCs() => Command(nameof(SyncGetEPCs), () => Tags(Field, null));
+        public tReaderErrorCode SyncBulkGetEPCs(ushort time) => Command(nameof(SyncBulkGetEPCs), () => Tags(Field, null));
+        public tReaderErrorCode DirectBulkGetEPCs(ushort timeToRead) => Command(nameof(DirectBulkGetEPCs), () => Tags(Field, null));
+        public tReaderErrorCode SyncRSSILedBarSpecific(CEPC epc, tRSSILedBarControlFlag flag, byte port) => Command(nameof(SyncRSSILedBarSpecific), () => Tags(Specific(epc).Where(c => c.Port == port), null));
+        public tReaderErrorCode StartInventory() => Command(nameof(StartInventory), () => A(Field.Count > 0 ? OK : tResultFlag.NOTAG));
+        public tReaderErrorCode ASyncGetTagRate() => Command(nameof(ASyncGetTagRate), () => A(OK, (ushort)Field.Count));
+
+        public tReaderErrorCode ASyncGetEPCs() => ASync(nameof(ASyncGetEPCs), null);
+        public tReaderErrorCode ASyncReadDataAny(uint password, tTagMemoryBank memoryBank, uint pointer, byte wordCount) => ASync(nameof(ASyncReadDataAny), t => ReadEntry(t, memoryBank, pointer, wordCount));
+        public tReaderErrorCode ASyncReadDataUntilEndOfBankAny(uint password, tTagMemoryBank memoryBank, uint pointer, byte wordCount) => ASync(nameof(ASyncReadDataUntilEndOfBankAny), t => ReadEntry(t, memoryBank, pointer, 0));
+        public tReaderErrorCode ASyncMultiReadDataAny(uint password, tMultiReadDataCall[] calls) => ASync(nameof(ASyncMultiReadDataAny), t => MultiReadEntry(t, calls));
+        public tReaderErrorCode ASyncReadAndAuthenticateAny(uint password, tTagMemoryBank memoryBank, uint pointer, byte wordCount, byte csi, ushort messageLength, byte[] message)
+            => ASync(nameof(ASyncReadAndAuthenticateAny), t => Entry(t, null, tTagErrorCode.ERROR_NOT_SUPPORTED));
+
+        public tReaderErrorCode ASyncGetRawEPCs() => Command(nameof(ASyncGetRawEPCs), () =>
+        {
+            _runningASync = nameof(ASyncGetRawEPCs);
+            Send(_runningASync, OK, tStartStopHeartbeatFlag.START);
+            if (Field.Count > 0) Send(_runningASync + ".ASync", ExtendedResultFlag, Field.Select(t => Entry(t, null, tTagErrorCode.NOERROR)).ToArray());
+            return null;
+        });
+
+        /// <summary>Stops the running asynchronous command: its start/stop handler gets STOP.</summary>
+        public tReaderErrorCode ASyncStopCommand() => Command(nameof(ASyncStopCommand), () =>
+        {
+            if (_runningASync != null) Send(_runningASync, OK, tStartStopHeartbeatFlag.STOP);
+            _runningASync = null;
+            return A(OK);
+        });
+
+        /// <summary>Starts an asynchronous command: START, then the tags in the field as coming, until ASyncStopCommand.</summary>
+        private tReaderErrorCode ASync(string name, Func<SimulatedTag, tEPCListEntry> entry) => Command(name, () =>
+        {
+            _runningASync = name;
+            Send(name, OK, tStartStopHeartbeatFlag.START);
+            if (Field.Count > 0) Send(name + ".ASync", tComingGoingFlag.EPC_COMING, ExtendedResultFlag, Field.Select(t => entry?.Invoke(t) ?? Entry(t, null, tTagErrorCode.NOERROR)).ToArray());
+            return null;
+        });
+
+        #endregion
+
+        #region Tag memory
+
+        public tReaderErrorCode SyncReadDataAny(uint password, tTagMemoryBank memoryBank, uint pointer, byte wordCount) => Command(nameof(SyncReadDataAny), () => Tags(Field, t => ReadEntry(t, memoryBank, pointer, wordCount)));
+        public tReaderErrorCode SyncReadDataSpecific(CEPC epc, uint password, tTagMemoryBank memoryBank, uint pointer, byte wordCount) => Command(nameof(SyncReadDataSpecific), () => Tags(Specific(epc), t => ReadEntry(t, memoryBank, pointer, wordCount)));
+        public tReaderErrorCode SyncReadDataUntilEndOfBankAny(uint password, tTagMemoryBank memoryBank, uint pointer, byte wordCount) => Command(nameof(SyncReadDataUntilEndOfBankAny), () => Tags(Field, t => ReadEntry(t, memoryBank, pointer, 0)));
+        public tReaderErrorCode SyncReadDataUntilEndOfBankSpecific(CEPC epc, uint password, tTagMemoryBank memoryBank, uint pointer, byte wordCount) => Command(nameof(SyncReadDataUntilEndOfBankSpecific), () => Tags(Specific(epc), t => ReadEntry(t, memoryBank, pointer, 0)));
+        public tReaderErrorCode SyncMultiReadDataAny(uint password, tMultiReadDataCall[] calls) => Command(nameof(SyncMultiReadDataAny), () => Tags(Field, t => MultiReadEntry(t, calls)));
+        public tReaderErrorCode SyncMultiReadDataSpecific(CEPC epc, uint password, tMultiReadDataCall[] calls) => Command(nameof(SyncMultiReadDataSpecific), () => Tags(Specific(epc), t => MultiReadEntry(t, calls)));
+        public tReaderErrorCode SyncWriteDataAny(uint password, tTagMemoryBank memoryBank, uint pointer, ushort[] data) => Command(nameof(SyncWriteDataAny), () => Tags(Field, t => Entry(t, null, Write(t, memoryBank, pointer, data, null))));
+        public tReaderErrorCode SyncWriteDataSpecific(CEPC epc, uint password, tTagMemoryBank memoryBank, uint pointer, ushort[] data) => Command(nameof(SyncWriteDataSpecific), () => Tags(Specific(epc), t => Entry(t, null, Write(t, memoryBank, pointer, data, null))));
+        public tReaderErrorCode SyncWriteMaskedDataAny(uint password, tTagMemoryBank memoryBank, uint pointer, ushort[] data, ushort[] mask) => Command(nameof(SyncWriteMaskedDataAny), () => Tags(Field, t => Entry(t, null, Write(t, memoryBank, pointer, data, mask))));
+        public tReaderErrorCode SyncWriteMaskedDataSpecific(CEPC epc, uint password, tTagMemoryBank memoryBank, uint pointer, ushort[] data, ushort[] mask) => Command(nameof(SyncWriteMaskedDataSpecific), () => Tags(Specific(epc), t => Entry(t, null, Write(t, memoryBank, pointer, data, mask))));
+        public tReaderErrorCode SyncReadAfterWriteAny(uint password, tTagMemoryBank memoryBank, uint pointer, ushort[] data) => Command(nameof(SyncReadAfterWriteAny), () => Tags(Field, t => WriteRead(t, memoryBank, pointer, data)));
+        public tReaderErrorCode SyncReadAfterWriteSpecific(CEPC epc, uint password, tTagMemoryBank memoryBank, uint pointer, ushort[] data) => Command(nameof(SyncReadAfterWriteSpecific), () => Tags(Specific(epc), t => WriteRead(t, memoryBank, pointer, data)));
+
+        /// <summary>Writes a new EPC (and its length into the PC word) into the only tag in the field.</summary>
+        public tReaderErrorCode SyncWriteEPCToSingleTag(CEPC epc, uint password) => Command(nameof(SyncWriteEPCToSingleTag), () =>
+            Field.Count > 1 ? A(tResultFlag.MORETHANONETAGINFIELD, ExtendedResultFlag, Array.Empty<tEPCListEntry>()) : Tags(Field, t => WriteEPC(t, epc)));
+        public tReaderErrorCode SyncWriteEPCSpecific(CEPC epc, uint password, CEPC newEPC) => Command(nameof(SyncWriteEPCSpecific), () => Tags(Specific(epc), t => WriteEPC(t, newEPC)));
+
+        #endregion
+
+        #region Tag access: kill (removes the tag), lock and protection (access password), crypto (not supported by these tags)
+
+        public tReaderErrorCode SyncKillAny(uint password, byte recommissioningBits) => Command(nameof(SyncKillAny), () => Tags(Field, t => Kill(t, password)));
+        public tReaderErrorCode SyncKillSpecific(CEPC epc, uint password, byte recommissioningBits) => Command(nameof(SyncKillSpecific), () => Tags(Specific(epc), t => Kill(t, password)));
+        public tReaderErrorCode SyncLockAny(uint password, uint payload) => Command(nameof(SyncLockAny), () => Tags(Field, t => Access(t, password)));
+        public tReaderErrorCode SyncLockSpecific(CEPC epc, uint password, uint payload) => Command(nameof(SyncLockSpecific), () => Tags(Specific(epc), t => Access(t, password)));
+        public tReaderErrorCode SyncBlockPermalockAny(uint password, byte readLock, tTagMemoryBank memoryBank, uint blockPointer, ushort[] mask) => Command(nameof(SyncBlockPermalockAny), () => Tags(Field, t => Access(t, password)));
+        public tReaderErrorCode SyncBlockPermalockSpecific(CEPC epc, uint password, byte readLock, tTagMemoryBank memoryBank, uint blockPointer, ushort[] mask) => Command(nameof(SyncBlockPermalockSpecific), () => Tags(Specific(epc), t => Access(t, password)));
+        public tReaderErrorCode SyncNXPG2XReadProtectAny(uint password) => Command(nameof(SyncNXPG2XReadProtectAny), () => Tags(Field, t => Access(t, password)));
+        public tReaderErrorCode SyncNXPG2XReadProtectSpecific(CEPC epc, uint password) => Command(nameof(SyncNXPG2XReadProtectSpecific), () => Tags(Specific(epc), t => Access(t, password)));
+        public tReaderErrorCode SyncNXPG2XResetReadProtectAny(uint password) => Command(nameof(SyncNXPG2XResetReadProtectAny), () => Tags(Field, t => Access(t, password)));
+        public tReaderErrorCode SyncNXPG2XResetReadProtectSpecific(CEPC epc, uint password) => Command(nameof(SyncNXPG2XResetReadProtectSpecific), () => Tags(Specific(epc), t => Access(t, password)));
+        public tReaderErrorCode SyncUntraceableSpecific(CEPC epc, uint password, bool u, byte memoryBankEPC, byte memoryBankTID, bool memoryBankUser, byte range) => Command(nameof(SyncUntraceableSpecific), () => Tags(Specific(epc), t => Access(t, password)));
+        public tReaderErrorCode SyncAuthenticateAny(uint password, byte csi, ushort messageLength, byte[] message) => Command(nameof(SyncAuthenticateAny), () => Tags(Field, t => Entry(t, null, tTagErrorCode.ERROR_NOT_SUPPORTED)));
+        public tReaderErrorCode SyncAuthenticateSpecific(CEPC epc, uint password, byte csi, ushort messageLength, byte[] message) => Command(nameof(SyncAuthenticateSpecific), () => Tags(Specific(epc), t => Entry(t, null, tTagErrorCode.ERROR_NOT_SUPPORTED)));
+        public tReaderErrorCode SyncReadAndAuthenticateAny(uint password, tTagMemoryBank memoryBank, uint pointer, byte wordCount, byte csi, ushort messageLength, byte[] message) => Command(nameof(SyncReadAndAuthenticateAny), () => Tags(Field, t => Entry(t, null, tTagErrorCode.ERROR_NOT_SUPPORTED)));
+        public tReaderErrorCode SyncReadAndAuthenticateSpecific(CEPC epc, uint password, tTagMemoryBank memoryBank, uint pointer, byte wordCount, byte csi, ushort messageLength, byte[] message) => Command(nameof(SyncReadAndAuthenticateSpecific), () => Tags(Specific(epc), t => Entry(t, null, tTagErrorCode.ERROR_NOT_SUPPORTED)));
+
+        #endregion
+
+        #region Single Gen2 commands on the opened tag
+
+        public tReaderErrorCode OpenSpecificTag(CEPC epc) => Command(nameof(OpenSpecificTag), () => Open(Specific(epc).FirstOrDefault()));
+        public tReaderErrorCode OpenNoninventoriedTag(byte flag) => Command(nameof(OpenNoninventoriedTag), () => Open(Field.FirstOrDefault()));
+        public tReaderErrorCode TxGen2CommandSelect(byte target, byte action, tTagMemoryBank memoryBank, uint pointer, byte maskBitLength, byte[] mask) => Command(nameof(TxGen2CommandSelect), () => A(OK));
+        public tReaderErrorCode TxGen2CommandReqRN(ushort handle) => Command(nameof(TxGen2CommandReqRN), () => _openTag == null ? A(tResultFlag.NOTAG, (ushort)0) : A(OK, _handle = (ushort)Random.Shared.Next(1, 0x10000)));
+        public tReaderErrorCode TxGen2CommandRead(ushort handle, tTagMemoryBank memoryBank, uint pointer, byte wordCount) => Command(nameof(TxGen2CommandRead), () =>
+        {
+            if (_openTag == null || handle != _handle) return A(tResultFlag.NOTAG, tTagErrorCode.NOERROR, handle, Array.Empty<ushort>());
+            var error = Read(_openTag, memoryBank, pointer, wordCount, out var data);
+            return A(OK, error, handle, data);
+        });
+        public tReaderErrorCode TxGen2CommandWrite(ushort handle, tTagMemoryBank memoryBank, uint pointer, ushort data) => Command(nameof(TxGen2CommandWrite), () => TxWrite(handle, memoryBank, pointer, new[] { data }));
+        public tReaderErrorCode TxGen2CommandBlockWrite(ushort handle, tTagMemoryBank memoryBank, uint pointer, ushort[] data) => Command(nameof(TxGen2CommandBlockWrite), () => TxWrite(handle, memoryBank, pointer, data));
+        /// <summary>The simulated tags know no custom commands: they stay silent.</summary>
+        public tReaderErrorCode TxGen2CommandCustomCommand(byte txBitCount, byte[] txData, byte rxBitCount, byte flagRegister) => Command(nameof(TxGen2CommandCustomCommand), () => A(tResultFlag.NOTAG, NoBytes));
+
+        private object[] Open(SimulatedTag tag)
+        {
+            _openTag = tag;
+            _handle = 0;
+            return Tags(tag == null ? Enumerable.Empty<SimulatedTag>() : new[] { tag }, null);
+        }
+
+        private object[] TxWrite(ushort handle, tTagMemoryBank memoryBank, uint pointer, ushort[] data) =>
+            _openTag == null || handle != _handle ? A(tResultFlag.NOTAG, tTagErrorCode.NOERROR, handle) : A(OK, Write(_openTag, memoryBank, pointer, data, null), handle);
+
+        #endregion
+
+        #region Helpers
+
+        private IEnumerable<SimulatedTag> Specific(CEPC epc) => Field.Where(t => new CEPC(t.EPC).Compare(epc));
+
+        /// <summary>The answer (result flag, extended result flag, one entry per tag) of a tag command.</summary>
+        private object[] Tags(IEnumerable<SimulatedTag> tags, Func<SimulatedTag, tEPCListEntry> entry)
+        {
+            var entries = tags.ToList().Select(t => entry?.Invoke(t) ?? Entry(t, null, tTagErrorCode.NOERROR)).ToArray();
+            return A(entries.Length > 0 ? OK : tResultFlag.NOTAG, ExtendedResultFlag, entries);
+        }
+
+        private tEPCListEntry Entry(SimulatedTag tag, ushort[] data, tTagErrorCode error) => new tEPCListEntry
+        {
+            pEPC = new CEPC(tag.EPC),
+            rguwData = data ?? Array.Empty<ushort>(),
+            ubCountWords = (byte)(data?.Length ?? 0),
+            enTagErrorCode = error,
+            ubPort = tag.Port,
+            ubRSSI = tag.RSSI,
+            swRSSIdBmValue = (short)(tag.RSSI / 2 - 128),
+            rguwPC = new[] { tag.PC },
+            udwFrequency = V("Frequency", 865700u),
+            uwReadCount = 1,
+            udwTimestamp = (uint)(DateTime.UtcNow - _connectedAt).TotalMilliseconds,
+        };
+
+        /// <summary>Reads words of a bank; a word count of 0 reads to the end of the bank.</summary>
+        private static tTagErrorCode Read(SimulatedTag tag, tTagMemoryBank bank, uint pointer, int wordCount, out ushort[] data)
+        {
+            var memory = tag.Banks[bank];
+            var count = wordCount == 0 ? memory.Length - (int)Math.Min(pointer, memory.Length) : wordCount;
+            data = pointer + count > memory.Length ? Array.Empty<ushort>() : memory.Skip((int)pointer).Take(count).ToArray();
+            return pointer + count > memory.Length ? tTagErrorCode.ERROR_MEMORY_OVERRUN : tTagErrorCode.NOERROR;
+        }
+
+        /// <summary>Writes words into a bank; with a mask only the mask's bits change.</summary>
+        private static tTagErrorCode Write(SimulatedTag tag, tTagMemoryBank bank, uint pointer, ushort[] data, ushort[] mask)
+        {
+            var memory = tag.Banks[bank];
+            data ??= Array.Empty<ushort>();
+            if (pointer + data.Length > memory.Length) return tTagErrorCode.ERROR_MEMORY_OVERRUN;
+            for (var i = 0; i < data.Length; i++)
+            {
+                var bits = mask == null || i >= mask.Length ? (ushort)0xFFFF : mask[i];
+                memory[pointer + i] = (ushort)(memory[pointer + i] & ~bits | data[i] & bits);
+            }
+            return tTagErrorCode.NOERROR;
+        }
+
+        private tEPCListEntry ReadEntry(SimulatedTag tag, tTagMemoryBank bank, uint pointer, int wordCount)
+        {
+            var error = Read(tag, bank, pointer, wordCount, out var data);
+            return Entry(tag, data, error);
+        }
+
+        private tEPCListEntry MultiReadEntry(SimulatedTag tag, tMultiReadDataCall[] calls)
+        {
+            var entry = Entry(tag, null, tTagErrorCode.NOERROR);
+            entry.rgstMultiReadDataResult = (calls ?? Array.Empty<tMultiReadDataCall>()).Select(c =>
+            {
+                var error = Read(tag, c.enMemoryBank, c.udwPointer, c.ubWordCount, out var data);
+                return new tMultiReadDataResult { enTagErrorCode = error, rguwData = data };
+            }).ToArray();
+            return entry;
+        }
+
+        private tEPCListEntry WriteRead(SimulatedTag tag, tTagMemoryBank bank, uint pointer, ushort[] data)
+        {
+            var error = Write(tag, bank, pointer, data, null);
+            return error == tTagErrorCode.NOERROR ? ReadEntry(tag, bank, pointer, data?.Length ?? 0) : Entry(tag, null, error);
+        }
+
+        private tEPCListEntry WriteEPC(SimulatedTag tag, CEPC newEPC)
+        {
+            var epc = newEPC?.GetEPC() ?? Array.Empty<ushort>();
+            var before = Entry(tag, null, tTagErrorCode.NOERROR);
+            var error = Write(tag, tTagMemoryBank.EPC, 2, epc, null);
+            if (error == tTagErrorCode.NOERROR) Write(tag, tTagMemoryBank.EPC, 1, new[] { (ushort)(epc.Length << 11) }, new ushort[] { 0xF800 });
+            before.enTagErrorCode = error;
+            return before;
+        }
+
+        private tEPCListEntry Access(SimulatedTag tag, uint password) => Entry(tag, null, password == tag.AccessPassword ? tTagErrorCode.NOERROR : tTagErrorCode.ACCESS_DENIED);
+
+        /// <summary>A tag with a kill password other than 0 dies when given it and leaves the field.</summary>
+        private tEPCListEntry Kill(SimulatedTag tag, uint password)
+        {
+            var ok = tag.KillPassword != 0 && password == tag.KillPassword;
+            if (ok) Field.Remove(tag);
+            return Entry(tag, null, ok ? tTagErrorCode.NOERROR : tTagErrorCode.ACCESS_DENIED);
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,183 @@
+// Stands in for the RRU4DotNet driver (class CRRU4) and the reader device behind it, which cannot be had: an in-process
+// simulated reader, no network. Every command is refused before ConnectReaderEx; once connected it returns NOERROR and
+// answers on another thread through the result handler registered for it, with values from the state below. Tests set
+// up that state; the program never does. The reader holds no licence unless a test's own call gives it one.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Threading.Tasks;
+
+namespace RRU4DotNet
+{
+    /// <summary>A tag in the simulated field: Gen2 memory banks of 16-bit words (EPC bank: CRC, PC, EPC).</summary>
+    public class SimulatedTag
+    {
+        public SimulatedTag(ushort[] epc, ushort[] tid = null, ushort[] user = null, byte port = 1, byte rssi = 200)
+        {
+            Banks[tTagMemoryBank.reserved] = new ushort[4];
+            Banks[tTagMemoryBank.EPC] = new ushort[] { 0, (ushort)(epc.Length << 11) }.Concat(epc).ToArray();
+            Banks[tTagMemoryBank.TID] = tid ?? new ushort[] { 0xE280, 0x1100 };
+            Banks[tTagMemoryBank.USER] = user ?? new ushort[32];
+            Port = port;
+            RSSI = rssi;
+        }
+
+        public Dictionary<tTagMemoryBank, ushort[]> Banks { get; } = new Dictionary<tTagMemoryBank, ushort[]>();
+        public byte Port { get; set; }
+        public byte RSSI { get; set; }
+        public ushort PC => Banks[tTagMemoryBank.EPC][1];
+        public ushort[] EPC => Banks[tTagMemoryBank.EPC].Skip(2).Take(PC >> 11).ToArray();
+        public uint KillPassword => (uint)(Banks[tTagMemoryBank.reserved][0] << 16 | Banks[tTagMemoryBank.reserved][1]);
+        public uint AccessPassword => (uint)(Banks[tTagMemoryBank.reserved][2] << 16 | Banks[tTagMemoryBank.reserved][3]);
+    }
+
+    public partial class CRRU4
+    {
+        #region Simulated reader state (set up by tests)
+
+        /// <summary>Tags in the reader's field.</summary>
+        public List<SimulatedTag> Field { get; } = new List<SimulatedTag>();
+        /// <summary>Hardware description, answered by custom command 16161.</summary>
+        public string HardwareIni { get; set; } = "";
+        /// <summary>Restriction data, answered by custom command 16167 (first byte 0: an INI text follows).</summary>
+        public byte[] RestrictionData { get; set; } = Array.Empty<byte>();
+        /// <summary>Configuration and device values by name (what Set commands store, Get commands answer).</summary>
+        public Dictionary<string, object> Values { get; } = new Dictionary<string, object>();
+        /// <summary>Apps on the reader by IPC client id: request data (without the command word) to answer data.</summary>
+        public Dictionary<ushort, Func<ushort, byte[], byte[]>> Apps { get; } = new Dictionary<ushort, Func<ushort, byte[], byte[]>>();
+        /// <summary>Commands the reader accepts but never answers.</summary>
+        public HashSet<string> Unanswered { get; } = new HashSet<string>();
+        /// <summary>The reader's licence (an INI text); empty: no licence.</summary>
+        public string LicenseKey { get; private set; } = "";
+        /// <summary>Only a test's own call gives the simulated reader a licence; SetLicenseKey is always refused.</summary>
+        public void InstallLicense(string licenseIni) => LicenseKey = licenseIni ?? "";
+        public bool IsConnected { get; private set; }
+
+        #endregion
+
+        private readonly object _lock = new object();
+        private readonly Dictionary<string, Delegate> _handlers = new Dictionary<string, Delegate>();
+        private Task _answers = Task.CompletedTask;
+        private DateTime _connectedAt;
+
+        #region Connection
+
+        public tReaderErrorCode ConnectReaderEx(tCommunicationConfigData communicationConfigData, ref int error)
+        {
+            error = 0;
+            _connectedAt = DateTime.UtcNow;
+            IsConnected = true;
+            return tReaderErrorCode.NOERROR;
+        }
+
+        public tReaderErrorCode DisconnectReader()
+        {
+            if (!IsConnected) return tReaderErrorCode.NOVALIDHANDLE;
+            IsConnected = false;
+            return tReaderErrorCode.NOERROR;
+        }
+
+        #endregion
+
+        #region Answering
+
+        private void Handler(string name, Delegate handler)
+        {
+            lock (_lock) _handlers[name] = handler;
+        }
+
+        /// <summary>Refused when not connected; else builds the answer now and sends it through the command's handler.</summary>
+        private tReaderErrorCode Command(string name, Func<object[]> answer)
+        {
+            if (!IsConnected) return tReaderErrorCode.NOVALIDHANDLE;
+            object[] args;
+            lock (_lock) args = answer();
+            if (args != null && !Unanswered.Contains(name)) Send(name, args);
+            return tReaderErrorCode.NOERROR;
+        }
+
+        /// <summary>Calls a registered handler on another thread, after the answers sent before it.</summary>
+        private void Send(string name, params object[] args)
+        {
+            lock (_lock)
+            {
+                if (!_handlers.TryGetValue(name, out var handler) || handler == null) return;
+                var all = new object[] { this }.Concat(args).ToArray();
+                _answers = _answers.ContinueWith(_ => handler.DynamicInvoke(all), TaskScheduler.Default);
+            }
+        }
+
+        private static object[] A(params object[] args) => args;
+
+        private T V<T>(string key, T defaultValue) => Values.TryGetValue(key, out var value) ? (T)value : defaultValue;
+
+        /// <summary>Stores a setting; answers NOERROR followed by the echoed values.</summary>
+        private object[] Store(string key, object value, params object[] echo)
+        {
+            Values[key] = value;
+            _stored.Add(key);
+            return new object[] { tResultFlag.NOERROR }.Concat(echo).ToArray();
+        }
+
+        #endregion
+
+        #region Static members (no network here: a search finds no reader)
+
+        private static Action<tFoundReaderIP> _foundReaderIP;
+        private static Action<byte, byte[], string> _sendFactoryDefaultBroadcast;
+        private static Action<uint[]> _usbDevice;
+
+        public static void GetLibraryVersion(ref ushort major, ref ushort minor, ref ushort build, ref uint revision)
+        {
+            var version = typeof(CRRU4).Assembly.GetName().Version ?? new Version(0, 0, 0, 0);
+            major = (ushort)version.Major; minor = (ushort)version.Minor; build = (ushort)version.Build; revision = (uint)version.Revision;
+        }
+
+        public static tReaderErrorCode StartSearchReaderIP() => tReaderErrorCode.NOERROR;
+        public static tReaderErrorCode StopSearchReaderIP() => tReaderErrorCode.NOERROR;
+        public static tReaderErrorCode SendFactoryDefaultBroadcast(ref byte[] scrambledMACAddress) => tReaderErrorCode.NOERROR;
+        public static void SetResultHandlerFoundReaderIP(Action<tFoundReaderIP> handler) => _foundReaderIP = handler;
+        public static void SetResultHandlerSendFactoryDefaultBroadcast(Action<byte, byte[], string> handler) => _sendFactoryDefaultBroadcast = handler;
+        public static void SetEventHandlerUSBDevice(Action<uint[]> handler) => _usbDevice = handler;
+
+        #endregion
+
+        #region HSM helpers of the driver (keys travel wrapped: AES-CBC under the wrapping key, with a fresh IV)
+
+        public static tResultFlag HSMCalculateDiversifiedKey(tHSMDiversifyAlgorithm algorithm, byte[] masterKey, byte[] diversifyData, ref byte[] diversifiedKey)
+        {
+            using var hmac = new HMACSHA256(masterKey);
+            diversifiedKey = hmac.ComputeHash(diversifyData).Take(16).ToArray();
+            return tResultFlag.NOERROR;
+        }
+
+        public static tResultFlag HSMWrapAESKey(tHSMWrappingAlgorithm algorithm, byte keyIndex, byte[] aesKey, byte[] wrappingKey, ref byte[] wrappedAESKey, ref byte[] iv)
+            => Wrap(aesKey, wrappingKey, ref wrappedAESKey, ref iv);
+
+        public static tResultFlag HSMWrapWrappingKey(tHSMWrappingAlgorithm algorithm, byte[] newWrappingKey, byte[] oldWrappingKey, ref byte[] wrappedNewKey, ref byte[] iv)
+            => Wrap(newWrappingKey, oldWrappingKey, ref wrappedNewKey, ref iv);
+
+        public static tResultFlag HSMWrapKey(byte[] newWrappingKey, byte[] oldWrappingKey, ref byte[] wrappedNewKey, ref byte[] iv, tHSMWrappingAlgorithm algorithm)
+            => Wrap(newWrappingKey, oldWrappingKey, ref wrappedNewKey, ref iv);
+
+        public static tResultFlag HSMSignChallenge(byte[] challenge, byte[] privateCertificate, ref byte[] signedChallenge)
+        {
+            using var hmac = new HMACSHA256(privateCertificate);
+            signedChallenge = hmac.ComputeHash(challenge);
+            return tResultFlag.NOERROR;
+        }
+
+        private static tResultFlag Wrap(byte[] key, byte[] wrappingKey, ref byte[] wrapped, ref byte[] iv)
+        {
+            if (key?.Length != 16 || wrappingKey?.Length != 16) return tResultFlag.OUTOFRANGE;
+            iv = RandomNumberGenerator.GetBytes(16);
+            using var aes = Aes.Create();
+            aes.Key = wrappingKey;
+            wrapped = aes.EncryptCbc(key, iv, PaddingMode.None);
+            return tResultFlag.NOERROR;
+        }
+
+        #endregion
+    }
+}
