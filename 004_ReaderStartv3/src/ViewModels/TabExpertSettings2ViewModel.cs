@@ -668,7 +668,7 @@ namespace ReaderStartV3.ViewModels
         {
             var taskResultGetDefaultParameterSet = await ReaderFunctionsClass.ReaderFunctions.GetDefaultParameterSetTask();
 
-            if(taskResultGetDefaultParameterSet.ReaderErrorCode == tReaderErrorCode.RREC_NO_ERROR)
+            if(taskResultGetDefaultParameterSet.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (taskResultGetDefaultParameterSet.Timeout == false)
                 {
@@ -692,11 +692,11 @@ namespace ReaderStartV3.ViewModels
         {
             var taskResultSetDefaultParameterSet = await ReaderFunctionsClass.ReaderFunctions.SetDefaultParameterSetTask(parameterSet);
 
-            if (taskResultSetDefaultParameterSet.ReaderErrorCode == tReaderErrorCode.RREC_NO_ERROR)
+            if (taskResultSetDefaultParameterSet.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (taskResultSetDefaultParameterSet.Timeout == false)
                 {
-                    if (taskResultSetDefaultParameterSet.ResultData.ResultFlag == tResultFlag.RRES_SUCCEED)
+                    if (taskResultSetDefaultParameterSet.ResultData.ResultFlag == tResultFlag.NOERROR)
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new Classes.StatusDataClass($"SetDefaultParameterSet({parameterSet}): " + Properties.Resources.Successful, Classes.EnumMessageType.Info));
                         SetDefaultParameterSetGlowState = GlowBehavior.GlowState.Green;
@@ -762,7 +762,7 @@ namespace ReaderStartV3.ViewModels
 
             var taskResultGetActiveParameterSet = await ReaderFunctionsClass.ReaderFunctions.GetActiveParameterSetTask();
 
-            if (taskResultGetActiveParameterSet.ReaderErrorCode == tReaderErrorCode.RREC_NO_ERROR)
+            if (taskResultGetActiveParameterSet.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (taskResultGetActiveParameterSet.Timeout == false)
                 {
@@ -770,11 +770,11 @@ namespace ReaderStartV3.ViewModels
 
                     var taskResultSetActiveParameterSet = await ReaderFunctionsClass.ReaderFunctions.SetActiveParameterSetTask(parameterSetSource);
 
-                    if (taskResultSetActiveParameterSet.ReaderErrorCode == tReaderErrorCode.RREC_NO_ERROR)
+                    if (taskResultSetActiveParameterSet.ReaderErrorCode == tReaderErrorCode.NOERROR)
                     {
                         if (taskResultSetActiveParameterSet.Timeout == false)
                         {
-                            if (taskResultSetActiveParameterSet.ResultData.ResultFlag == tResultFlag.RRES_SUCCEED)
+                            if (taskResultSetActiveParameterSet.ResultData.ResultFlag == tResultFlag.NOERROR)
                             {
                                 ActiveParameterSet = _copyParameterSetSource;
 
@@ -782,11 +782,11 @@ namespace ReaderStartV3.ViewModels
                                 {
                                     var taskResultGetParameterByConfigID = await ReaderFunctionsClass.ReaderFunctions.GetParameterByConfigIDTask(configID);
 
-                                    if (taskResultGetParameterByConfigID.ReaderErrorCode == tReaderErrorCode.RREC_NO_ERROR)
+                                    if (taskResultGetParameterByConfigID.ReaderErrorCode == tReaderErrorCode.NOERROR)
                                     {
                                         if (taskResultGetParameterByConfigID.Timeout == false)
                                         {
-                                            if (taskResultGetParameterByConfigID.ResultData.ResultFlag == tResultFlag.RRES_SUCCEED)
+                                            if (taskResultGetParameterByConfigID.ResultData.ResultFlag == tResultFlag.NOERROR)
                                             {
                                                 parameterDictionary.Add(configID, taskResultGetParameterByConfigID.ResultData.Value);
                                                 CopyParameterSetProgress = ++currentParameter * 100.0 / totalParameter;
@@ -814,11 +814,11 @@ namespace ReaderStartV3.ViewModels
                                 {
                                     taskResultSetActiveParameterSet = await ReaderFunctionsClass.ReaderFunctions.SetActiveParameterSetTask(parameterSetTarget);
 
-                                    if (taskResultSetActiveParameterSet.ReaderErrorCode == tReaderErrorCode.RREC_NO_ERROR)
+                                    if (taskResultSetActiveParameterSet.ReaderErrorCode == tReaderErrorCode.NOERROR)
                                     {
                                         if (taskResultSetActiveParameterSet.Timeout == false)
                                         {
-                                            if (taskResultSetActiveParameterSet.ResultData.ResultFlag == tResultFlag.RRES_SUCCEED)
+                                            if (taskResultSetActiveParameterSet.ResultData.ResultFlag == tResultFlag.NOERROR)
                                             {
                                                 ActiveParameterSet = Classes.ParameterSetClass.ParameterSets0To7.FirstOrDefault(c => c.Value == parameterSetTarget);
 
@@ -826,11 +826,11 @@ namespace ReaderStartV3.ViewModels
                                                 {
                                                     var taskResultSetParameterByConfigID = await ReaderFunctionsClass.ReaderFunctions.SetParameterByConfigIDTask(configID.Key, configID.Value);
 
-                                                    if (taskResultSetParameterByConfigID.ReaderErrorCode == tReaderErrorCode.RREC_NO_ERROR)
+                                                    if (taskResultSetParameterByConfigID.ReaderErrorCode == tReaderErrorCode.NOERROR)
                                                     {
                                                         if (taskResultSetParameterByConfigID.Timeout == false)
                                                         {
-                                                            if (taskResultSetParameterByConfigID.ResultData.ResultFlag == tResultFlag.RRES_SUCCEED)
+                                                            if (taskResultSetParameterByConfigID.ResultData.ResultFlag == tResultFlag.NOERROR)
                                                             {
                                                                 CopyParameterSetProgress = ++currentParameter * 100.0 / totalParameter;
                                                             }
@@ -857,11 +857,11 @@ namespace ReaderStartV3.ViewModels
                                                 {
                                                     var taskResultSaveActiveParameterSet = await ReaderFunctionsClass.ReaderFunctions.SaveActiveParameterSetTask();
 
-                                                    if (taskResultSaveActiveParameterSet.ReaderErrorCode == tReaderErrorCode.RREC_NO_ERROR)
+                                                    if (taskResultSaveActiveParameterSet.ReaderErrorCode == tReaderErrorCode.NOERROR)
                                                     {
                                                         if (taskResultSaveActiveParameterSet.Timeout == false)
                                                         {
-                                                            if (taskResultSaveActiveParameterSet.ResultData.ResultFlag != tResultFlag.RRES_SUCCEED)
+                                                            if (taskResultSaveActiveParameterSet.ResultData.ResultFlag != tResultFlag.NOERROR)
                                                             {
                                                                 error = true;
                                                                 info = $"SaveActiveParameterSet: " + Helper.TranslateResultFlag.Translate(taskResultSaveActiveParameterSet.ResultData.ResultFlag);
@@ -883,11 +883,11 @@ namespace ReaderStartV3.ViewModels
                                                     {
                                                         taskResultSetActiveParameterSet = await ReaderFunctionsClass.ReaderFunctions.SetActiveParameterSetTask(currentParameterSet.Value);
 
-                                                        if (taskResultSetActiveParameterSet.ReaderErrorCode == tReaderErrorCode.RREC_NO_ERROR)
+                                                        if (taskResultSetActiveParameterSet.ReaderErrorCode == tReaderErrorCode.NOERROR)
                                                         {
                                                             if (taskResultSetActiveParameterSet.Timeout == false)
                                                             {
-                                                                if (taskResultSetActiveParameterSet.ResultData.ResultFlag == tResultFlag.RRES_SUCCEED)
+                                                                if (taskResultSetActiveParameterSet.ResultData.ResultFlag == tResultFlag.NOERROR)
                                                                 {
                                                                     ActiveParameterSet = currentParameterSet;
                                                                 }
@@ -1046,11 +1046,11 @@ namespace ReaderStartV3.ViewModels
 
                 var taskResultGetParameterByConfigID = await ReaderFunctionsClass.ReaderFunctions.GetParameterByConfigIDTask(configID);
 
-                if (taskResultGetParameterByConfigID.ReaderErrorCode == tReaderErrorCode.RREC_NO_ERROR)
+                if (taskResultGetParameterByConfigID.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (taskResultGetParameterByConfigID.Timeout == false)
                     {
-                        if (taskResultGetParameterByConfigID.ResultData.ResultFlag == tResultFlag.RRES_SUCCEED)
+                        if (taskResultGetParameterByConfigID.ResultData.ResultFlag == tResultFlag.NOERROR)
                         {
                             _parameterByConfigIDValue = taskResultGetParameterByConfigID.ResultData.Value;
                             ParameterByConfigIDValueAsText = _parameterByConfigIDValue.ToString(_parameterByConfigIDValueAsHex ? "X" : "D");
@@ -1141,22 +1141,22 @@ namespace ReaderStartV3.ViewModels
 
                 var taskResultSetParameterByConfigID = await ReaderFunctionsClass.ReaderFunctions.SetParameterByConfigIDTask(configID, _parameterByConfigIDValue);
 
-                if (taskResultSetParameterByConfigID.ReaderErrorCode == tReaderErrorCode.RREC_NO_ERROR)
+                if (taskResultSetParameterByConfigID.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (taskResultSetParameterByConfigID.Timeout == false)
                     {
-                        if (taskResultSetParameterByConfigID.ResultData.ResultFlag == tResultFlag.RRES_SUCCEED)
+                        if (taskResultSetParameterByConfigID.ResultData.ResultFlag == tResultFlag.NOERROR)
                         {
                             await _eventAggregator.PublishOnCurrentThreadAsync(new Classes.StatusDataClass(statusText + ": " + Properties.Resources.Successful, Classes.EnumMessageType.Info));
                             SetParameterByConfigIDGlowState = GlowBehavior.GlowState.Green;
 
                             var taskResultSaveActiveParameterSet = await ReaderFunctionsClass.ReaderFunctions.SaveActiveParameterSetTask();
 
-                            if (taskResultSaveActiveParameterSet.ReaderErrorCode == tReaderErrorCode.RREC_NO_ERROR)
+                            if (taskResultSaveActiveParameterSet.ReaderErrorCode == tReaderErrorCode.NOERROR)
                             {
                                 if (taskResultSaveActiveParameterSet.Timeout == false)
                                 {
-                                    if (taskResultSaveActiveParameterSet.ResultData.ResultFlag == tResultFlag.RRES_SUCCEED)
+                                    if (taskResultSaveActiveParameterSet.ResultData.ResultFlag == tResultFlag.NOERROR)
                                     {
                                         await _eventAggregator.PublishOnCurrentThreadAsync(new Classes.StatusDataClass("SaveActiveParameterSet: " + Properties.Resources.Successful, Classes.EnumMessageType.Info));
                                     }
@@ -1219,15 +1219,15 @@ namespace ReaderStartV3.ViewModels
         {
             var taskResultGetSelectFilterData = await ReaderFunctionsClass.ReaderFunctions.GetSelectFilterDataTask(selectFilter);
 
-            if (taskResultGetSelectFilterData.ReaderErrorCode == tReaderErrorCode.RREC_NO_ERROR)
+            if (taskResultGetSelectFilterData.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (taskResultGetSelectFilterData.Timeout == false)
                 {
-                    if (taskResultGetSelectFilterData.ResultData.ResultFlag == tResultFlag.RRES_SUCCEED)
+                    if (taskResultGetSelectFilterData.ResultData.ResultFlag == tResultFlag.NOERROR)
                     {
                         SelectMemoryBank = Classes.MemoryBankClass.MemoryBanks.FirstOrDefault(c => (byte)c.Value == (byte)taskResultGetSelectFilterData.ResultData.TagMemoryBank);
 
-                        SelectFilterOn = taskResultGetSelectFilterData.ResultData.OnOffFlag == tOnOffFlag.RONOFF_ON;
+                        SelectFilterOn = taskResultGetSelectFilterData.ResultData.OnOffFlag == tOnOffFlag.on;
 
                         SelectMaskLength = taskResultGetSelectFilterData.ResultData.MaskBitLength;
                         
@@ -1289,7 +1289,7 @@ namespace ReaderStartV3.ViewModels
 
                             IsBusy = true;
 
-                            await SetSelectFilterDataTask((byte)selectFilter, _selectFilterOn ? tOnOffFlag.RONOFF_ON : 0, (byte)selectTarget, (byte)selectAction, (tTagMemoryBank)memoryBank, _selectBitPointer, _selectMaskLength, _selectMaskData.ToArray());
+                            await SetSelectFilterDataTask((byte)selectFilter, _selectFilterOn ? tOnOffFlag.on : 0, (byte)selectTarget, (byte)selectAction, (tTagMemoryBank)memoryBank, _selectBitPointer, _selectMaskLength, _selectMaskData.ToArray());
                             await GetSelectFilterDataTask((byte)selectFilter);
 
                             IsBusy = false;
@@ -1303,22 +1303,22 @@ namespace ReaderStartV3.ViewModels
         {
             var taskResultSetSelectFilterData = await ReaderFunctionsClass.ReaderFunctions.SetSelectFilterDataTask(filter, onOff, target, action, memoryBank, bitPointer, maskLength, maskData);
 
-            if (taskResultSetSelectFilterData.ReaderErrorCode == tReaderErrorCode.RREC_NO_ERROR)
+            if (taskResultSetSelectFilterData.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (taskResultSetSelectFilterData.Timeout == false)
                 {
-                    if (taskResultSetSelectFilterData.ResultData.ResultFlag == tResultFlag.RRES_SUCCEED)
+                    if (taskResultSetSelectFilterData.ResultData.ResultFlag == tResultFlag.NOERROR)
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new Classes.StatusDataClass($"SetSelectFilterData({filter}): " + Properties.Resources.Successful, Classes.EnumMessageType.Info));
                         SetSelectFilterDataGlowState = GlowBehavior.GlowState.Green;
 
                         var taskResultSaveActiveParameterSet = await ReaderFunctionsClass.ReaderFunctions.SaveActiveParameterSetTask();
 
-                        if (taskResultSaveActiveParameterSet.ReaderErrorCode == tReaderErrorCode.RREC_NO_ERROR)
+                        if (taskResultSaveActiveParameterSet.ReaderErrorCode == tReaderErrorCode.NOERROR)
                         {
                             if (taskResultSaveActiveParameterSet.Timeout == false)
                             {
-                                if (taskResultSaveActiveParameterSet.ResultData.ResultFlag == tResultFlag.RRES_SUCCEED)
+                                if (taskResultSaveActiveParameterSet.ResultData.ResultFlag == tResultFlag.NOERROR)
                                 {
                                     await _eventAggregator.PublishOnCurrentThreadAsync(new Classes.StatusDataClass("SaveActiveParameterSet: " + Properties.Resources.Successful, Classes.EnumMessageType.Info));
                                 }
@@ -1681,11 +1681,11 @@ namespace ReaderStartV3.ViewModels
         {
             var taskResultEnterConfigPassword = await ReaderFunctionsClass.ReaderFunctions.EnterConfigPasswordTask(configPassword);
 
-            if (taskResultEnterConfigPassword.ReaderErrorCode == tReaderErrorCode.RREC_NO_ERROR)
+            if (taskResultEnterConfigPassword.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (taskResultEnterConfigPassword.Timeout == false)
                 {
-                    if (taskResultEnterConfigPassword.ResultData.ResultFlag == tResultFlag.RRES_SUCCEED)
+                    if (taskResultEnterConfigPassword.ResultData.ResultFlag == tResultFlag.NOERROR)
                     {
                         EnterConfigPasswordGlowState = GlowBehavior.GlowState.Green;
                         await _eventAggregator.PublishOnCurrentThreadAsync(new Classes.StatusDataClass("EnterConfigPassword: " + Properties.Resources.Successful, Classes.EnumMessageType.Info));
@@ -1722,11 +1722,11 @@ namespace ReaderStartV3.ViewModels
         {
             var taskResultSetConfigPassword = await ReaderFunctionsClass.ReaderFunctions.SetConfigPasswordTask(configPassword, newConfigPassword);
 
-            if (taskResultSetConfigPassword.ReaderErrorCode == tReaderErrorCode.RREC_NO_ERROR)
+            if (taskResultSetConfigPassword.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (taskResultSetConfigPassword.Timeout == false)
                 {
-                    if (taskResultSetConfigPassword.ResultData.ResultFlag == tResultFlag.RRES_SUCCEED)
+                    if (taskResultSetConfigPassword.ResultData.ResultFlag == tResultFlag.NOERROR)
                     {
                         SetConfigPasswordGlowState = GlowBehavior.GlowState.Green;
                         await _eventAggregator.PublishOnCurrentThreadAsync(new Classes.StatusDataClass("SetConfigPassword: " + Properties.Resources.Successful, Classes.EnumMessageType.Info));
@@ -1767,7 +1767,7 @@ namespace ReaderStartV3.ViewModels
 
                 var taskResultGetActiveParameterSet = await ReaderFunctionsClass.ReaderFunctions.GetActiveParameterSetTask();
 
-                if (taskResultGetActiveParameterSet.ReaderErrorCode == tReaderErrorCode.RREC_NO_ERROR)
+                if (taskResultGetActiveParameterSet.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (taskResultGetActiveParameterSet.Timeout == false)
                     {

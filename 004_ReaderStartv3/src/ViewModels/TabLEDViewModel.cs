@@ -140,11 +140,11 @@ namespace ReaderStartV3.ViewModels
 				{
 					_brightnessLive = value;
 					if (_brightnessLive)
-						_ = Task.Run(() => ReaderFunctionsClass.ReaderFunctions.SetParameterByConfigIDTask(tConfigId.rprm_GeneralBrightnessLED, _brightness));
+						_ = Task.Run(() => ReaderFunctionsClass.ReaderFunctions.SetParameterByConfigIDTask(tConfigId.CID_GENERAL_BRIGHTNESS_LED, _brightness));
 					else
 					{
 						if (!_ignoreChanges)
-							_ = Task.Run(() => ReaderFunctionsClass.ReaderFunctions.SetParameterByConfigIDTask(tConfigId.rprm_GeneralBrightnessLED, _brightnessBackup));
+							_ = Task.Run(() => ReaderFunctionsClass.ReaderFunctions.SetParameterByConfigIDTask(tConfigId.CID_GENERAL_BRIGHTNESS_LED, _brightnessBackup));
 					}
 
 					NotifyOfPropertyChange();
@@ -164,7 +164,7 @@ namespace ReaderStartV3.ViewModels
 					_brightness = (byte)newValue;
 
 					if (_brightnessLive)
-						_ = Task.Run(() => ReaderFunctionsClass.ReaderFunctions.SetParameterByConfigIDTask(tConfigId.rprm_GeneralBrightnessLED, _brightness));
+						_ = Task.Run(() => ReaderFunctionsClass.ReaderFunctions.SetParameterByConfigIDTask(tConfigId.CID_GENERAL_BRIGHTNESS_LED, _brightness));
 
 					NotifyOfPropertyChange();
 				}
@@ -364,11 +364,11 @@ namespace ReaderStartV3.ViewModels
 				// Color
 				var configID = led.ConfigIDColor;
 				var taskResult = await ReaderFunctionsClass.ReaderFunctions.GetParameterByConfigIDTask(configID);
-				if (taskResult.ReaderErrorCode == tReaderErrorCode.RRU_SUCCESS)
+				if (taskResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
 				{
 					if (!taskResult.Timeout)
 					{
-						if (taskResult.ResultData.ResultFlag == tResultFlag.is_Success)
+						if (taskResult.ResultData.ResultFlag == tResultFlag.NOERROR)
 						{
 							color = Color.FromRgb(
 								(byte)((taskResult.ResultData.Value >> 16) & 0xFF),
@@ -410,11 +410,11 @@ namespace ReaderStartV3.ViewModels
 				// LED function
 				configID = led.ConfigIDFunction;
 				taskResult = await ReaderFunctionsClass.ReaderFunctions.GetParameterByConfigIDTask(configID);
-				if (taskResult.ReaderErrorCode == tReaderErrorCode.RRU_SUCCESS)
+				if (taskResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
 				{
 					if (!taskResult.Timeout)
 					{
-						if (taskResult.ResultData.ResultFlag == tResultFlag.is_Success)
+						if (taskResult.ResultData.ResultFlag == tResultFlag.NOERROR)
 						{
 							ledOutputFunction = LEDOutputFunctionClass.LEDOutputFunctions.FirstOrDefault(c => c?.Value == (EnumLEDOutputFunction)taskResult.ResultData.Value);
 							if (ledOutputFunction == null)
@@ -458,11 +458,11 @@ namespace ReaderStartV3.ViewModels
 				// First antenna port
 				configID = led.ConfigIDFirstAntennaPort;
 				taskResult = await ReaderFunctionsClass.ReaderFunctions.GetParameterByConfigIDTask(configID);
-				if (taskResult.ReaderErrorCode == tReaderErrorCode.RRU_SUCCESS)
+				if (taskResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
 				{
 					if (!taskResult.Timeout)
 					{
-						if (taskResult.ResultData.ResultFlag == tResultFlag.is_Success)
+						if (taskResult.ResultData.ResultFlag == tResultFlag.NOERROR)
 						{
 							firstAntennaPort = AntennaPortClass.AntennaPorts1To4.FirstOrDefault<AntennaPortClass>(c => c.Port == (long)taskResult.ResultData.Value);
 							if (firstAntennaPort == null)
@@ -507,11 +507,11 @@ namespace ReaderStartV3.ViewModels
 				// Last antenna port
 				configID = led.ConfigIDLastAntennaPort;
 				taskResult = await ReaderFunctionsClass.ReaderFunctions.GetParameterByConfigIDTask(configID);
-				if (taskResult.ReaderErrorCode == tReaderErrorCode.RRU_SUCCESS)
+				if (taskResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
 				{
 					if (!taskResult.Timeout)
 					{
-						if (taskResult.ResultData.ResultFlag == tResultFlag.is_Success)
+						if (taskResult.ResultData.ResultFlag == tResultFlag.NOERROR)
 						{
 							lastAntennaPort = AntennaPortClass.AntennaPorts1To4.FirstOrDefault(c => c.Port == (long)taskResult.ResultData.Value);
 							if (lastAntennaPort == null)
@@ -555,11 +555,11 @@ namespace ReaderStartV3.ViewModels
 				// Time to switch off
 				configID = led.ConfigIDTimeToSwitchOff;
 				taskResult = await ReaderFunctionsClass.ReaderFunctions.GetParameterByConfigIDTask(configID);
-				if (taskResult.ReaderErrorCode == tReaderErrorCode.RRU_SUCCESS)
+				if (taskResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
 				{
 					if (!taskResult.Timeout)
 					{
-						if (taskResult.ResultData.ResultFlag == tResultFlag.is_Success)
+						if (taskResult.ResultData.ResultFlag == tResultFlag.NOERROR)
 						{
 							timeToSwitchOff = (ushort)taskResult.ResultData.Value;
 
@@ -608,13 +608,13 @@ namespace ReaderStartV3.ViewModels
 			}
 
 			// Brightness
-			var configIDBrightness = tConfigId.rprm_GeneralBrightnessLED;
+			var configIDBrightness = tConfigId.CID_GENERAL_BRIGHTNESS_LED;
 			var taskResultBrightness = await ReaderFunctionsClass.ReaderFunctions.GetParameterByConfigIDTask(configIDBrightness);
-			if (taskResultBrightness.ReaderErrorCode == tReaderErrorCode.RRU_SUCCESS)
+			if (taskResultBrightness.ReaderErrorCode == tReaderErrorCode.NOERROR)
 			{
 				if (!taskResultBrightness.Timeout)
 				{
-					if (taskResultBrightness.ResultData.ResultFlag == tResultFlag.is_Success)
+					if (taskResultBrightness.ResultData.ResultFlag == tResultFlag.NOERROR)
 					{
 						brightness = (byte)taskResultBrightness.ResultData.Value;
 
@@ -678,11 +678,11 @@ namespace ReaderStartV3.ViewModels
 					configID = led.ConfigIDColor;
 					var value = (uint)(led.Color.R << 16 | led.Color.G << 8 | led.Color.B);
 					taskResult = await ReaderFunctionsClass.ReaderFunctions.SetParameterByConfigIDTask(configID, value);
-					if (taskResult.ReaderErrorCode == tReaderErrorCode.RRU_SUCCESS)
+					if (taskResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
 					{
 						if (!taskResult.Timeout)
 						{
-							if (taskResult.ResultData.ResultFlag == tResultFlag.is_Success)
+							if (taskResult.ResultData.ResultFlag == tResultFlag.NOERROR)
 							{
 								led.Backup(nameof(led.Color));
 								await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
@@ -723,11 +723,11 @@ namespace ReaderStartV3.ViewModels
 					configID = led.ConfigIDFunction;
 					var value = (EnumLEDOutputFunction)led.LEDOutputFunction!.Value!;
 					taskResult = await ReaderFunctionsClass.ReaderFunctions.SetParameterByConfigIDTask(led.ConfigIDFunction, (uint)value);
-					if (taskResult.ReaderErrorCode == tReaderErrorCode.RRU_SUCCESS)
+					if (taskResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
 					{
 						if (!taskResult.Timeout)
 						{
-							if (taskResult.ResultData.ResultFlag == tResultFlag.is_Success)
+							if (taskResult.ResultData.ResultFlag == tResultFlag.NOERROR)
 							{
 								led.Backup(nameof(led.LEDOutputFunction));
 								await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
@@ -768,11 +768,11 @@ namespace ReaderStartV3.ViewModels
 					configID = led.ConfigIDFirstAntennaPort;
 					var value = led.FirstAntennaPort?.Port ?? 0;
 					taskResult = await ReaderFunctionsClass.ReaderFunctions.SetParameterByConfigIDTask(configID, (uint)value);
-					if (taskResult.ReaderErrorCode == tReaderErrorCode.RRU_SUCCESS)
+					if (taskResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
 					{
 						if (!taskResult.Timeout)
 						{
-							if (taskResult.ResultData.ResultFlag == tResultFlag.is_Success)
+							if (taskResult.ResultData.ResultFlag == tResultFlag.NOERROR)
 							{
 								led.Backup(nameof(led.FirstAntennaPort));
 								await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
@@ -813,11 +813,11 @@ namespace ReaderStartV3.ViewModels
 					configID = led.ConfigIDLastAntennaPort;
 					var value = led.LastAntennaPort?.Value ?? AntennaPortClass.EnumAntennaPort.AntennaPortAll;
 					taskResult = await ReaderFunctionsClass.ReaderFunctions.SetParameterByConfigIDTask(configID, (uint)value);
-					if (taskResult.ReaderErrorCode == tReaderErrorCode.RRU_SUCCESS)
+					if (taskResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
 					{
 						if (!taskResult.Timeout)
 						{
-							if (taskResult.ResultData.ResultFlag == tResultFlag.is_Success)
+							if (taskResult.ResultData.ResultFlag == tResultFlag.NOERROR)
 							{
 								led.Backup(nameof(led.LastAntennaPort));
 								await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
@@ -858,11 +858,11 @@ namespace ReaderStartV3.ViewModels
 					configID = led.ConfigIDTimeToSwitchOff;
 					var value = led.TimeToSwitchOff ?? 0;
 					taskResult = await ReaderFunctionsClass.ReaderFunctions.SetParameterByConfigIDTask(configID, value);
-					if (taskResult.ReaderErrorCode == tReaderErrorCode.RRU_SUCCESS)
+					if (taskResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
 					{
 						if (!taskResult.Timeout)
 						{
-							if (taskResult.ResultData.ResultFlag == tResultFlag.is_Success)
+							if (taskResult.ResultData.ResultFlag == tResultFlag.NOERROR)
 							{
 								led.Backup(nameof(led.TimeToSwitchOff));
 								await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
@@ -902,14 +902,14 @@ namespace ReaderStartV3.ViewModels
 			// Brightness
 			if (_brightnessBackup != _brightness)
 			{
-				configID = tConfigId.rprm_GeneralBrightnessLED;
+				configID = tConfigId.CID_GENERAL_BRIGHTNESS_LED;
 				var value = _brightness;
 				var taskResultBrightness = await ReaderFunctionsClass.ReaderFunctions.SetParameterByConfigIDTask(configID, value);
-				if (taskResultBrightness.ReaderErrorCode == tReaderErrorCode.RRU_SUCCESS)
+				if (taskResultBrightness.ReaderErrorCode == tReaderErrorCode.NOERROR)
 				{
 					if (!taskResultBrightness.Timeout)
 					{
-						if (taskResultBrightness.ResultData.ResultFlag == tResultFlag.is_Success)
+						if (taskResultBrightness.ResultData.ResultFlag == tResultFlag.NOERROR)
 						{
 							_brightnessBackup = _brightness;
 							await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
@@ -947,11 +947,11 @@ namespace ReaderStartV3.ViewModels
 
 			// Save Active Parameter Set
 			var taskResultSaveActiveParameterSet = await ReaderFunctionsClass.ReaderFunctions.SaveActiveParameterSetTask();
-			if (taskResultSaveActiveParameterSet.ReaderErrorCode == tReaderErrorCode.RRU_SUCCESS)
+			if (taskResultSaveActiveParameterSet.ReaderErrorCode == tReaderErrorCode.NOERROR)
 			{
 				if (!taskResultSaveActiveParameterSet.Timeout)
 				{
-					if (taskResultSaveActiveParameterSet.ResultData.ResultFlag == tResultFlag.is_Success)
+					if (taskResultSaveActiveParameterSet.ResultData.ResultFlag == tResultFlag.NOERROR)
 					{
 						await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
 							"SaveActiveParameterSet: " + Resources.Successful,
@@ -991,11 +991,11 @@ namespace ReaderStartV3.ViewModels
 		private async Task SetLEDTestOnTask(byte ledNumber, ushort duration)
 		{
 			var taskResult = await ReaderFunctionsClass.ReaderFunctions.SetLEDTask(ledNumber, duration);
-			if (taskResult.ReaderErrorCode == tReaderErrorCode.RRU_SUCCESS)
+			if (taskResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
 			{
 				if (!taskResult.Timeout)
 				{
-					if (taskResult.ResultData.ResultFlag == tResultFlag.is_Success)
+					if (taskResult.ResultData.ResultFlag == tResultFlag.NOERROR)
 					{
 						SetLEDTestOnGlowState = GlowBehavior.GlowState.GlowOK;
 						await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
@@ -1003,7 +1003,7 @@ namespace ReaderStartV3.ViewModels
 							EnumMessageType.Info
 						));
 					}
-					else if (taskResult.ResultData.ResultFlag == tResultFlag.is_UnkownConfigID)
+					else if (taskResult.ResultData.ResultFlag == tResultFlag.ACCESS_DENIED)
 					{
 						SetLEDTestOnGlowState = GlowBehavior.GlowState.GlowError;
 						await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
@@ -1042,11 +1042,11 @@ namespace ReaderStartV3.ViewModels
 		private async Task SetLEDTestOffTask(byte ledNumber, ushort duration)
 		{
 			var taskResult = await ReaderFunctionsClass.ReaderFunctions.SetLEDTask(ledNumber, duration);
-			if (taskResult.ReaderErrorCode == tReaderErrorCode.RRU_SUCCESS)
+			if (taskResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
 			{
 				if (!taskResult.Timeout)
 				{
-					if (taskResult.ResultData.ResultFlag == tResultFlag.is_Success)
+					if (taskResult.ResultData.ResultFlag == tResultFlag.NOERROR)
 					{
 						SetLEDTestOffGlowState = GlowBehavior.GlowState.GlowOK;
 						await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
@@ -1219,7 +1219,7 @@ namespace ReaderStartV3.ViewModels
 			{
 				BrightnessLive = false;
 
-				await ReaderFunctionsClass.ReaderFunctions.SetParameterByConfigIDTask(tConfigId.rprm_GeneralBrightnessLED, _brightnessBackup);
+				await ReaderFunctionsClass.ReaderFunctions.SetParameterByConfigIDTask(tConfigId.CID_GENERAL_BRIGHTNESS_LED, _brightnessBackup);
 			}
 
 			_ignoreChanges = false;

@@ -221,11 +221,11 @@ namespace ReaderStartV3.ViewModels.Apps.TagBlower
 		{
 			string hardwareKey = null;
 			var readerResult = await TagBlowerTask(EnumTagBlower.GetHardwareKey, null, -1, -1);
-			if (readerResult.ReaderErrorCode == tReaderErrorCode.RRReaderErrorCode_NoError)
+			if (readerResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
 			{
 				if (!readerResult.Timeout)
 				{
-					if (readerResult.ResultFlag == tResultFlag.RRResultFlag_NoError)
+					if (readerResult.ResultFlag == tResultFlag.NOERROR)
 					{
 						if (readerResult.ResultData?.Length > 0)
 						{
@@ -280,11 +280,11 @@ namespace ReaderStartV3.ViewModels.Apps.TagBlower
 			var licenseDataDemo = (uint)0;
 			var licenseType = LTNone;
 			var readerResult = await TagBlowerTask(EnumTagBlower.GetLicenseKey, null, -1, -1);
-			if (readerResult.ReaderErrorCode == tReaderErrorCode.RRReaderErrorCode_NoError)
+			if (readerResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
 			{
 				if (!readerResult.Timeout)
 				{
-					if (readerResult.ResultFlag == tResultFlag.RRResultFlag_NoError)
+					if (readerResult.ResultFlag == tResultFlag.NOERROR)
 					{
 						if (readerResult.ResultData?.Length > 5)
 						{
@@ -394,11 +394,11 @@ namespace ReaderStartV3.ViewModels.Apps.TagBlower
 		private async Task SetLicenseKeyTask()
 		{
 			var readerResult = await TagBlowerTask(EnumTagBlower.SetLicenseKey, Encoding.ASCII.GetBytes($"{LicenseKey}\0"), -1, -1);
-			if (readerResult.ReaderErrorCode == tReaderErrorCode.RRReaderErrorCode_NoError)
+			if (readerResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
 			{
 				if (!readerResult.Timeout)
 				{
-					if (readerResult.ResultFlag == tResultFlag.RRResultFlag_NoError)
+					if (readerResult.ResultFlag == tResultFlag.NOERROR)
 					{
 						await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: SetLicenseKey: {Successful}", EnumMessageType.Info));
 						SetLicenseKeyGlowState = GlowBehavior.GlowState.IsConnected;
@@ -435,11 +435,11 @@ namespace ReaderStartV3.ViewModels.Apps.TagBlower
 		{
 			string releaseKey = null;
 			var readerResult = await TagBlowerTask(EnumTagBlower.ReleaseLicenseKey, null, -1, -1);
-			if (readerResult.ReaderErrorCode == tReaderErrorCode.RRReaderErrorCode_NoError)
+			if (readerResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
 			{
 				if (!readerResult.Timeout)
 				{
-					if (readerResult.ResultFlag == tResultFlag.RRResultFlag_NoError)
+					if (readerResult.ResultFlag == tResultFlag.NOERROR)
 					{
 						if (readerResult.ResultData?.Length > 0)
 						{
@@ -518,11 +518,11 @@ namespace ReaderStartV3.ViewModels.Apps.TagBlower
 		private async Task GetPortTask()
 		{
 			var readerResult = await TagBlowerTask(EnumTagBlower.GetPort, null, -1, -1);
-			if (readerResult.ReaderErrorCode == tReaderErrorCode.RRReaderErrorCode_NoError)
+			if (readerResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
 			{
 				if (!readerResult.Timeout)
 				{
-					if (readerResult.ResultFlag == tResultFlag.RRResultFlag_NoError)
+					if (readerResult.ResultFlag == tResultFlag.NOERROR)
 					{
 						if (readerResult.ResultData != null)
 						{
@@ -598,11 +598,11 @@ namespace ReaderStartV3.ViewModels.Apps.TagBlower
 			}
 
 			var readerResult = await TagBlowerTask(EnumTagBlower.SetPort, bytes, -1, -1);
-			if (readerResult.ReaderErrorCode == tReaderErrorCode.RRReaderErrorCode_NoError)
+			if (readerResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
 			{
 				if (!readerResult.Timeout)
 				{
-					if (readerResult.ResultFlag == tResultFlag.RRResultFlag_NoError)
+					if (readerResult.ResultFlag == tResultFlag.NOERROR)
 					{
 						await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: SetPort: {Successful}", EnumMessageType.Info));
 						SetPortGlowState = GlowBehavior.GlowState.IsConnected;
@@ -658,11 +658,11 @@ namespace ReaderStartV3.ViewModels.Apps.TagBlower
 		{
 			var magicWords = new List<MagicWordClass>();
 			var readerResult = await TagBlowerTask(EnumTagBlower.GetMagicWords, null, -1, -1);
-			if (readerResult.ReaderErrorCode == tReaderErrorCode.RRReaderErrorCode_NoError)
+			if (readerResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
 			{
 				if (!readerResult.Timeout)
 				{
-					if (readerResult.ResultFlag == tResultFlag.RRResultFlag_NoError)
+					if (readerResult.ResultFlag == tResultFlag.NOERROR)
 					{
 						if (readerResult.ResultData != null)
 						{
@@ -810,11 +810,11 @@ namespace ReaderStartV3.ViewModels.Apps.TagBlower
 			var stopTextChecked = false;
 			string stopText = null;
 			var readerResult = await TagBlowerTask(EnumTagBlower.GetDatagrams, null, -1, -1);
-			if (readerResult.ReaderErrorCode == tReaderErrorCode.RRReaderErrorCode_NoError)
+			if (readerResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
 			{
 				if (!readerResult.Timeout)
 				{
-					if (readerResult.ResultFlag == tResultFlag.RRResultFlag_NoError)
+					if (readerResult.ResultFlag == tResultFlag.NOERROR)
 					{
 						if (readerResult.ResultData != null)
 						{
@@ -968,11 +968,11 @@ namespace ReaderStartV3.ViewModels.Apps.TagBlower
 			}
 
 			var readerResult = await TagBlowerTask(EnumTagBlower.SetDatagrams, bytes, -1, -1);
-			if (readerResult.ReaderErrorCode == tReaderErrorCode.RRReaderErrorCode_NoError)
+			if (readerResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
 			{
 				if (!readerResult.Timeout)
 				{
-					if (readerResult.ResultFlag == tResultFlag.RRResultFlag_NoError)
+					if (readerResult.ResultFlag == tResultFlag.NOERROR)
 					{
 						await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: SetDatagrams: {Successful}", EnumMessageType.Info));
 						SetDatagramsGlowState = GlowBehavior.GlowState.IsConnected;

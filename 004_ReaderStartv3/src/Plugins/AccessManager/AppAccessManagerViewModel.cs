@@ -28,11 +28,11 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
         private async Task GetHeartbeatTask()
         {
             var dataRead = await ReaderFunctions.AccessManagerTask(ReaderFunctions.EnumAccessManager.GetHeartbeat);
-            if (dataRead.ReaderErrorCode == tReaderErrorCode.RRU_SUCCESS)
+            if (dataRead.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!dataRead.Timeout)
                 {
-                    if (dataRead.ResultFlag == tResultFlag.RRU_SUCCESS)
+                    if (dataRead.ResultFlag == tResultFlag.NOERROR)
                     {
                         if (dataRead.ResultData?.Length > 3)
                         {
@@ -82,11 +82,11 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
             data[2] = (byte)(_heartbeat >> 16);
             data[3] = (byte)(_heartbeat >> 24);
             var dataRead = await ReaderFunctions.AccessManagerTask(ReaderFunctions.EnumAccessManager.SetHeartbeat, data);
-            if (dataRead.ReaderErrorCode == tReaderErrorCode.RRU_SUCCESS)
+            if (dataRead.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!dataRead.Timeout)
                 {
-                    if (dataRead.ResultFlag == tResultFlag.RRU_SUCCESS)
+                    if (dataRead.ResultFlag == tResultFlag.NOERROR)
                     {
                         // Erfolgreich
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": SetHeartbeat: " + Resources.Successful, EnumMessageType.Info));
@@ -167,11 +167,11 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
         {
             string hardwareKey = null;
             var dataRead = await ReaderFunctions.AccessManagerTask(ReaderFunctions.EnumAccessManager.GetHardwareKey);
-            if (dataRead.ReaderErrorCode == tReaderErrorCode.RRU_SUCCESS)
+            if (dataRead.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!dataRead.Timeout)
                 {
-                    if (dataRead.ResultFlag == tResultFlag.RRU_SUCCESS)
+                    if (dataRead.ResultFlag == tResultFlag.NOERROR)
                     {
                         if (dataRead.ResultData?.Length > 0)
                         {
@@ -221,11 +221,11 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
             uint licenseKeyReaderCnt = 0;
             LicenseType licenseType = LicenseType.ReaderStart;
             var dataRead = await ReaderFunctions.AccessManagerTask(ReaderFunctions.EnumAccessManager.GetLicenseKey);
-            if (dataRead.ReaderErrorCode == tReaderErrorCode.RRU_SUCCESS)
+            if (dataRead.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!dataRead.Timeout)
                 {
-                    if (dataRead.ResultFlag == tResultFlag.RRU_SUCCESS)
+                    if (dataRead.ResultFlag == tResultFlag.NOERROR)
                     {
                         if (dataRead.ResultData?.Length > 0)
                         {
@@ -580,11 +580,11 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
         private async Task SetLicenseKeyTask()
         {
             var dataRead = await ReaderFunctions.AccessManagerTask(ReaderFunctions.EnumAccessManager.SetLicenseKey, Encoding.ASCII.GetBytes(LicenseKey + '\0'));
-            if (dataRead.ReaderErrorCode == tReaderErrorCode.RRU_SUCCESS)
+            if (dataRead.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!dataRead.Timeout)
                 {
-                    if (dataRead.ResultFlag == tResultFlag.RRU_SUCCESS)
+                    if (dataRead.ResultFlag == tResultFlag.NOERROR)
                     {
                         // Erfolgreich
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": SetLicenseKey: " + Resources.Successful, EnumMessageType.Info));
@@ -619,11 +619,11 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
         {
             string releaseKey = null;
             var dataRead = await ReaderFunctions.AccessManagerTask(ReaderFunctions.EnumAccessManager.ReleaseLicenseKey);
-            if (dataRead.ReaderErrorCode == tReaderErrorCode.RRU_SUCCESS)
+            if (dataRead.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!dataRead.Timeout)
                 {
-                    if (dataRead.ResultFlag == tResultFlag.RRU_SUCCESS)
+                    if (dataRead.ResultFlag == tResultFlag.NOERROR)
                     {
                         if (dataRead.ResultData?.Length > 0)
                         {

@@ -41,31 +41,31 @@ namespace ReaderStartV3.ViewModels
         {
             new tConfigId[]
             {
-                tConfigId.KRAILEDFunctionPort1LED1,
-                tConfigId.KRAILEDFunctionPort1LED2,
-                tConfigId.KRAILEDFunctionPort1LED3,
-                tConfigId.KRAILEDFunctionPort1LED4
+                tConfigId.CID_EVSANEX_LED_FUNCTION_PORT1_LED1,
+                tConfigId.CID_EVSANEX_LED_FUNCTION_PORT1_LED2,
+                tConfigId.CID_EVSANEX_LED_FUNCTION_PORT1_LED3,
+                tConfigId.CID_EVSANEX_LED_FUNCTION_PORT1_LED4
             },
             new tConfigId[]
             {
-                tConfigId.KRAILEDFunctionPort2LED1,
-                tConfigId.KRAILEDFunctionPort2LED2,
-                tConfigId.KRAILEDFunctionPort2LED3,
-                tConfigId.KRAILEDFunctionPort2LED4
+                tConfigId.CID_EVSANEX_LED_FUNCTION_PORT2_LED1,
+                tConfigId.CID_EVSANEX_LED_FUNCTION_PORT2_LED2,
+                tConfigId.CID_EVSANEX_LED_FUNCTION_PORT2_LED3,
+                tConfigId.CID_EVSANEX_LED_FUNCTION_PORT2_LED4
             },
             new tConfigId[]
             {
-                tConfigId.KRAILEDFunctionPort3LED1,
-                tConfigId.KRAILEDFunctionPort3LED2,
-                tConfigId.KRAILEDFunctionPort3LED3,
-                tConfigId.KRAILEDFunctionPort3LED4
+                tConfigId.CID_EVSANEX_LED_FUNCTION_PORT3_LED1,
+                tConfigId.CID_EVSANEX_LED_FUNCTION_PORT3_LED2,
+                tConfigId.CID_EVSANEX_LED_FUNCTION_PORT3_LED3,
+                tConfigId.CID_EVSANEX_LED_FUNCTION_PORT3_LED4
             },
             new tConfigId[]
             {
-                tConfigId.KRAILEDFunctionPort4LED1,
-                tConfigId.KRAILEDFunctionPort4LED2,
-                tConfigId.KRAILEDFunctionPort4LED3,
-                tConfigId.KRAILEDFunctionPort4LED4
+                tConfigId.CID_EVSANEX_LED_FUNCTION_PORT4_LED1,
+                tConfigId.CID_EVSANEX_LED_FUNCTION_PORT4_LED2,
+                tConfigId.CID_EVSANEX_LED_FUNCTION_PORT4_LED3,
+                tConfigId.CID_EVSANEX_LED_FUNCTION_PORT4_LED4
             }
         };
 
@@ -73,48 +73,48 @@ namespace ReaderStartV3.ViewModels
         {
             new tConfigId[]
             {
-                tConfigId.KRAILEDTimeToSwitchOffPort1LED1,
-                tConfigId.KRAILEDTimeToSwitchOffPort1LED2,
-                tConfigId.KRAILEDTimeToSwitchOffPort1LED3,
-                tConfigId.KRAILEDTimeToSwitchOffPort1LED4
+                tConfigId.CID_EVSANEX_LED_TIME_TO_SWITCH_OFF_PORT1_LED1,
+                tConfigId.CID_EVSANEX_LED_TIME_TO_SWITCH_OFF_PORT1_LED2,
+                tConfigId.CID_EVSANEX_LED_TIME_TO_SWITCH_OFF_PORT1_LED3,
+                tConfigId.CID_EVSANEX_LED_TIME_TO_SWITCH_OFF_PORT1_LED4
             },
             new tConfigId[]
             {
-                tConfigId.KRAILEDTimeToSwitchOffPort2LED1,
-                tConfigId.KRAILEDTimeToSwitchOffPort2LED2,
-                tConfigId.KRAILEDTimeToSwitchOffPort2LED3,
-                tConfigId.KRAILEDTimeToSwitchOffPort2LED4
+                tConfigId.CID_EVSANEX_LED_TIME_TO_SWITCH_OFF_PORT2_LED1,
+                tConfigId.CID_EVSANEX_LED_TIME_TO_SWITCH_OFF_PORT2_LED2,
+                tConfigId.CID_EVSANEX_LED_TIME_TO_SWITCH_OFF_PORT2_LED3,
+                tConfigId.CID_EVSANEX_LED_TIME_TO_SWITCH_OFF_PORT2_LED4
             },
             new tConfigId[]
             {
-                tConfigId.KRAILEDTimeToSwitchOffPort3LED1,
-                tConfigId.KRAILEDTimeToSwitchOffPort3LED2,
-                tConfigId.KRAILEDTimeToSwitchOffPort3LED3,
-                tConfigId.KRAILEDTimeToSwitchOffPort3LED4
+                tConfigId.CID_EVSANEX_LED_TIME_TO_SWITCH_OFF_PORT3_LED1,
+                tConfigId.CID_EVSANEX_LED_TIME_TO_SWITCH_OFF_PORT3_LED2,
+                tConfigId.CID_EVSANEX_LED_TIME_TO_SWITCH_OFF_PORT3_LED3,
+                tConfigId.CID_EVSANEX_LED_TIME_TO_SWITCH_OFF_PORT3_LED4
             },
             new tConfigId[]
             {
-                tConfigId.KRAILEDTimeToSwitchOffPort4LED1,
-                tConfigId.KRAILEDTimeToSwitchOffPort4LED2,
-                tConfigId.KRAILEDTimeToSwitchOffPort4LED3,
-                tConfigId.KRAILEDTimeToSwitchOffPort4LED4
+                tConfigId.CID_EVSANEX_LED_TIME_TO_SWITCH_OFF_PORT4_LED1,
+                tConfigId.CID_EVSANEX_LED_TIME_TO_SWITCH_OFF_PORT4_LED2,
+                tConfigId.CID_EVSANEX_LED_TIME_TO_SWITCH_OFF_PORT4_LED3,
+                tConfigId.CID_EVSANEX_LED_TIME_TO_SWITCH_OFF_PORT4_LED4
             }
         };
 
         private readonly tConfigId[] _configIDsEVSANEXAntennaProperty = new tConfigId[]
         {
-            tConfigId.EVSANEXAntennaPropertyPort1,
-            tConfigId.EVSANEXAntennaPropertyPort2,
-            tConfigId.EVSANEXAntennaPropertyPort3,
-            tConfigId.EVSANEXAntennaPropertyPort4
+            tConfigId.CID_EVSANEX_ANTENNA_PROPERTY_PORT1,
+            tConfigId.CID_EVSANEX_ANTENNA_PROPERTY_PORT2,
+            tConfigId.CID_EVSANEX_ANTENNA_PROPERTY_PORT3,
+            tConfigId.CID_EVSANEX_ANTENNA_PROPERTY_PORT4
         };
 
         private readonly tConfigId[] _configIDsEVSANEXJumpercableCableLoss = new tConfigId[]
         {
-            tConfigId.EVSANEXJumpercableCableLossPort1,
-            tConfigId.EVSANEXJumpercableCableLossPort2,
-            tConfigId.EVSANEXJumpercableCableLossPort3,
-            tConfigId.EVSANEXJumpercableCableLossPort4
+            tConfigId.CID_EVSANEX_JUMPERCABLE_CABLE_LOSS_PORT1,
+            tConfigId.CID_EVSANEX_JUMPERCABLE_CABLE_LOSS_PORT2,
+            tConfigId.CID_EVSANEX_JUMPERCABLE_CABLE_LOSS_PORT3,
+            tConfigId.CID_EVSANEX_JUMPERCABLE_CABLE_LOSS_PORT4
 
         };
 
@@ -639,11 +639,11 @@ namespace ReaderStartV3.ViewModels
             if (portAndEVSANEXAntenna != null)
             {
                 var taskResult = await EVSANEXInitializePortTask((byte)portAndEVSANEXAntenna.AntennaPort.Port).ConfigureAwait(false);
-                if (taskResult.ReaderErrorCode == tReaderErrorCode.RRU_ReaderErrorCode_NoError)
+                if (taskResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (taskResult.Timeout == false)
                     {
-                        if (taskResult.ResultData.ResultFlag == tResultFlag.RRU_ResultFlag_NoError)
+                        if (taskResult.ResultData.ResultFlag == tResultFlag.NOERROR)
                         {
                             if (portAndEVSANEXAntenna.AntennaPort.Value == AntennaPortClass.EnumAntennaPort.AntennaPortAll)
                             {
@@ -691,9 +691,9 @@ namespace ReaderStartV3.ViewModels
             if (antennaPort != AntennaPortClass.EnumAntennaPort.AntennaPortAll)
             {
                 var taskResult = await EVSANEXGetPortInfoTask((byte)antennaPort).ConfigureAwait(false);
-                if (taskResult.ReaderErrorCode == tReaderErrorCode.RRU_ReaderErrorCode_NoError &&
+                if (taskResult.ReaderErrorCode == tReaderErrorCode.NOERROR &&
                     taskResult.Timeout == false &&
-                    taskResult.ResultData.ResultFlag == tResultFlag.RRU_ResultFlag_NoError)
+                    taskResult.ResultData.ResultFlag == tResultFlag.NOERROR)
                 {
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(EVSANEXGetPortInfo)}({antennaPort}): {Resources.Successful}", EnumMessageType.Info)).ConfigureAwait(false);
                     evsanexAntenna = new(taskResult.ResultData.AntennaId, taskResult.ResultData.AntennaCount);
@@ -751,11 +751,11 @@ namespace ReaderStartV3.ViewModels
                 var vp = false;
                 var configID = _configIDsEVSANEXAntennaProperty[portAndEVSANEXAntenna.AntennaPort.Port - 1];
                 var taskResult = await GetParameterByConfigIDTask(configID).ConfigureAwait(false);
-                if (taskResult.ReaderErrorCode == tReaderErrorCode.RRU_ReaderErrorCode_NoError)
+                if (taskResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (taskResult.Timeout == false)
                     {
-                        if (taskResult.ResultData.ResultFlag == tResultFlag.RRU_ResultFlag_NoError)
+                        if (taskResult.ResultData.ResultFlag == tResultFlag.NOERROR)
                         {
                             var evsanexPolarization = (EVSANEXAntennaClass.EnumEVSANEXPolarization)taskResult.ResultData.Value;
                             rhcp = evsanexPolarization.HasFlag(EVSANEXAntennaClass.EnumEVSANEXPolarization.RightHandCircular);
@@ -813,11 +813,11 @@ namespace ReaderStartV3.ViewModels
                     value |= 0x08;
                 }
                 var taskResult = await SetParameterByConfigIDTask(configID, value).ConfigureAwait(false);
-                if (taskResult.ReaderErrorCode == tReaderErrorCode.RRU_ReaderErrorCode_NoError)
+                if (taskResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (taskResult.Timeout == false)
                     {
-                        if (taskResult.ResultData.ResultFlag == tResultFlag.RRU_ResultFlag_NoError)
+                        if (taskResult.ResultData.ResultFlag == tResultFlag.NOERROR)
                         {
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(SetParameterByConfigID)}({configID}, {value}): {Resources.Successful}", EnumMessageType.Info)).ConfigureAwait(false);
                             SetEVSANEXAntennaPolarizationGlowState = GlowBehavior.GlowState.Success;
@@ -855,11 +855,11 @@ namespace ReaderStartV3.ViewModels
                     var configID = _configIDsKRAILEDFunction[portAndEVSANEXAntenna.AntennaPort.Port - 1][index];
                     var evsanexLEDConfig = new EVSANEXAntennaLEDConfigClass();
                     taskResult = await GetParameterByConfigIDTask(configID).ConfigureAwait(false);
-                    if (taskResult.ReaderErrorCode == tReaderErrorCode.RRU_ReaderErrorCode_NoError)
+                    if (taskResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
                     {
                         if (taskResult.Timeout == false)
                         {
-                            if (taskResult.ResultData.ResultFlag == tResultFlag.RRU_ResultFlag_NoError)
+                            if (taskResult.ResultData.ResultFlag == tResultFlag.NOERROR)
                             {
                                 evsanexLEDConfig.Function = EVSANEXAntennaLEDFunctionClass.KRAILEDFunctions.FirstOrDefault(c => (byte)c.Value == (byte)taskResult.ResultData.Value);
                                 if (evsanexLEDConfig.Function == EVSANEXAntennaLEDFunctionClass.KRAILEDFunctionProtocolAccess)
@@ -887,11 +887,11 @@ namespace ReaderStartV3.ViewModels
                     }
                     configID = _configIDsKRAILEDTimeToSwitchOff[portAndEVSANEXAntenna.AntennaPort.Port - 1][index];
                     taskResult = await GetParameterByConfigIDTask(configID).ConfigureAwait(false);
-                    if (taskResult.ReaderErrorCode == tReaderErrorCode.RRU_ReaderErrorCode_NoError)
+                    if (taskResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
                     {
                         if (taskResult.Timeout == false)
                         {
-                            if (taskResult.ResultData.ResultFlag == tResultFlag.RRU_ResultFlag_NoError)
+                            if (taskResult.ResultData.ResultFlag == tResultFlag.NOERROR)
                             {
                                 evsanexLEDConfig.TimeToSwitchOff = (ushort)Math.Min(taskResult.ResultData.Value, ushort.MaxValue);
                                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(GetParameterByConfigID)}({configID}): {Resources.Successful}", EnumMessageType.Info)).ConfigureAwait(false);
@@ -934,11 +934,11 @@ namespace ReaderStartV3.ViewModels
                     if (portAndEVSANEXAntenna.EVSANEXAntenna.LEDConfig[index].Function?.Value is EnumKRAILEDFunction value)
                     {
                         var taskResult = await SetParameterByConfigIDTask(configID, (byte)value).ConfigureAwait(false);
-                        if (taskResult.ReaderErrorCode == tReaderErrorCode.RRU_ReaderErrorCode_NoError)
+                        if (taskResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
                         {
                             if (taskResult.Timeout == false)
                             {
-                                if (taskResult.ResultData.ResultFlag == tResultFlag.RRU_ResultFlag_NoError)
+                                if (taskResult.ResultData.ResultFlag == tResultFlag.NOERROR)
                                 {
                                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(SetParameterByConfigID)}({configID}, {value}): {Resources.Successful}", EnumMessageType.Info)).ConfigureAwait(false);
                                 }
@@ -965,11 +965,11 @@ namespace ReaderStartV3.ViewModels
                     var time = portAndEVSANEXAntenna.EVSANEXAntenna.LEDConfig[index].TimeToSwitchOff ?? 2000;
                     {
                         var taskResult = await SetParameterByConfigIDTask(configID, time).ConfigureAwait(false);
-                        if (taskResult.ReaderErrorCode == tReaderErrorCode.RRU_ReaderErrorCode_NoError)
+                        if (taskResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
                         {
                             if (taskResult.Timeout == false)
                             {
-                                if (taskResult.ResultData.ResultFlag == tResultFlag.RRU_ResultFlag_NoError)
+                                if (taskResult.ResultData.ResultFlag == tResultFlag.NOERROR)
                                 {
                                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(SetParameterByConfigID)}({configID}, {time}): {Resources.Successful}", EnumMessageType.Info)).ConfigureAwait(false);
                                 }
@@ -1009,11 +1009,11 @@ namespace ReaderStartV3.ViewModels
                 var right = false;
                 var configID = _configIDsEVSANEXAntennaProperty[portAndEVSANEXAntenna.AntennaPort.Port - 1];
                 var taskResult = await GetParameterByConfigIDTask(configID).ConfigureAwait(false);
-                if (taskResult.ReaderErrorCode == tReaderErrorCode.RRU_ReaderErrorCode_NoError)
+                if (taskResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (taskResult.Timeout == false)
                     {
-                        if (taskResult.ResultData.ResultFlag == tResultFlag.RRU_ResultFlag_NoError)
+                        if (taskResult.ResultData.ResultFlag == tResultFlag.NOERROR)
                         {
                             var evsanexDirection = (EVSANEXAntennaClass.EnumEVSANEXDirection)taskResult.ResultData.Value;
                             left = evsanexDirection.HasFlag(EVSANEXAntennaClass.EnumEVSANEXDirection.Left);
@@ -1065,11 +1065,11 @@ namespace ReaderStartV3.ViewModels
                     value |= 0x04;
                 }
                 var taskResult = await SetParameterByConfigIDTask(configID, value).ConfigureAwait(false);
-                if (taskResult.ReaderErrorCode == tReaderErrorCode.RRU_ReaderErrorCode_NoError)
+                if (taskResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (taskResult.Timeout == false)
                     {
-                        if (taskResult.ResultData.ResultFlag == tResultFlag.RRU_ResultFlag_NoError)
+                        if (taskResult.ResultData.ResultFlag == tResultFlag.NOERROR)
                         {
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(SetParameterByConfigID)}({configID}, {value}): {Resources.Successful}", EnumMessageType.Info)).ConfigureAwait(false);
                             SetEVSANEXAntennaDirectionGlowState = GlowBehavior.GlowState.Success;
@@ -1102,11 +1102,11 @@ namespace ReaderStartV3.ViewModels
                 var jumperCableLoss = 0.0;
                 var configID = _configIDsEVSANEXJumpercableCableLoss[portAndEVSANEXAntenna.AntennaPort.Port - 1];
                 var taskResult = await GetParameterByConfigIDTask(configID).ConfigureAwait(false);
-                if (taskResult.ReaderErrorCode == tReaderErrorCode.RRU_ReaderErrorCode_NoError)
+                if (taskResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (taskResult.Timeout == false)
                     {
-                        if (taskResult.ResultData.ResultFlag == tResultFlag.RRU_ResultFlag_NoError)
+                        if (taskResult.ResultData.ResultFlag == tResultFlag.NOERROR)
                         {
                             jumperCableLoss = Math.Min(taskResult.ResultData.Value, 255) / 4.0;
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(GetParameterByConfigID)}({configID}): {Resources.Successful}", EnumMessageType.Info)).ConfigureAwait(false);
@@ -1142,11 +1142,11 @@ namespace ReaderStartV3.ViewModels
                 var value = (uint)((4 * portAndEVSANEXAntenna.EVSANEXAntenna.JumperCableLoss) ?? 0);
                 var taskResult = await SetParameterByConfigIDTask(configID, value).ConfigureAwait(false);
 
-                if (taskResult.ReaderErrorCode == tReaderErrorCode.RRU_ReaderErrorCode_NoError)
+                if (taskResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (taskResult.Timeout == false)
                     {
-                        if (taskResult.ResultData.ResultFlag == tResultFlag.RRU_ResultFlag_NoError)
+                        if (taskResult.ResultData.ResultFlag == tResultFlag.NOERROR)
                         {
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(SetParameterByConfigID)}({configID}, {value}): {Resources.Successful}", EnumMessageType.Info)).ConfigureAwait(false);
                             SetJumperCableAttenuationGlowState = GlowBehavior.GlowState.Success;
@@ -1175,11 +1175,11 @@ namespace ReaderStartV3.ViewModels
         private async Task SaveActiveParameterSetTask()
         {
             var taskResult = await ReaderFunctionsClass.ReaderFunctions.SaveActiveParameterSetTask().ConfigureAwait(false);
-            if (taskResult.ReaderErrorCode == tReaderErrorCode.RRU_ReaderErrorCode_NoError)
+            if (taskResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (taskResult.Timeout == false)
                 {
-                    if (taskResult.ResultData.ResultFlag == tResultFlag.RRU_ResultFlag_NoError)
+                    if (taskResult.ResultData.ResultFlag == tResultFlag.NOERROR)
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(SaveActiveParameterSet)}: {Resources.Successful}", EnumMessageType.Info)).ConfigureAwait(false);
                     }
@@ -1205,11 +1205,11 @@ namespace ReaderStartV3.ViewModels
             {
                 var time = on ? _timeToSwitchOff : (ushort)0;
                 var taskResult = await EVSANEXSetLEDTask((byte)portAndEVSANEXAntenna.AntennaPort.Port, (byte)_protocolAccessLED.Value, time).ConfigureAwait(false);
-                if (taskResult.ReaderErrorCode == tReaderErrorCode.RRU_ReaderErrorCode_NoError)
+                if (taskResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (taskResult.Timeout == false)
                     {
-                        if (taskResult.ResultData.ResultFlag == tResultFlag.RRU_ResultFlag_NoError)
+                        if (taskResult.ResultData.ResultFlag == tResultFlag.NOERROR)
                         {
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(EVSANEXSetLED)}({portAndEVSANEXAntenna.AntennaPort.Port}, {(byte)_protocolAccessLED.Value}, {time}): {Resources.Successful}", EnumMessageType.Info)).ConfigureAwait(false);
                             SetLEDOnGlowState = GlowBehavior.GlowState.Success;

@@ -698,17 +698,17 @@ namespace ReaderStartV3.ViewModels
         {
             ReaderFunctions.ResultClass<RRU4DotNetEventHandler.StructSyncUntraceableSpecific> taskResult = await ReaderFunctions.SyncUntraceableSpecificTask(this._tag.EPC, this._password, this._untraceableU.Value == UntraceableUClass.UntraceableUEnum.AssertU, (byte)(((int)this._untraceableEPC.Value << 5) | (this._newEPCLength & 0x1F)), (byte)this._untraceableTID.Value, this._untraceableUser.Value == UntraceableUserClass.UntraceableUserEnum.Hide, (byte)this._untraceableRange.Value);
 
-            if (taskResult.ReaderErrorCode == tReaderErrorCode.RCODE_OK)
+            if (taskResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!taskResult.Timeout)
                 {
-                    if (taskResult.ResultData.ResultFlag == tResultFlag.FLAG_NONE)
+                    if (taskResult.ResultData.ResultFlag == tResultFlag.NOERROR)
                     {
                         this.UntraceableSpecificGlowState = GlowBehavior.GlowState.Okay;
                         await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncUntraceableSpecific: " + Resources.Successful, EnumMessageType.Info));
                         foreach (tEPCListEntry epcListEntry in taskResult.ResultData.EPCList)
                         {
-                            if (epcListEntry.enTagErrorCode == tTagErrorCode.TAG_ERROR_CODE_NONE)
+                            if (epcListEntry.enTagErrorCode == tTagErrorCode.NOERROR)
                             {
                                 await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Resources.Tag + ": " + EPCToString.FormatNullEPC(epcListEntry.pEPC, " ") + ": " + TranslateTagErrorCode.Translate(epcListEntry.enTagErrorCode), EnumMessageType.Info));
                             }
@@ -774,16 +774,16 @@ namespace ReaderStartV3.ViewModels
 
             ReaderFunctions.ResultClass<RRU4DotNetEventHandler.StructSyncAuthenticateSpecific> taskResult = await ReaderFunctions.SyncAuthenticateSpecificTask(this._tag.EPC, this._password, (byte)this._cryptoSuite.Value, (ushort)(8 * authenticateData.Length), authenticateData);
 
-            if (taskResult.ReaderErrorCode == tReaderErrorCode.RCODE_OK)
+            if (taskResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!taskResult.Timeout)
                 {
-                    if (taskResult.ResultData.ResultFlag == tResultFlag.FLAG_NONE)
+                    if (taskResult.ResultData.ResultFlag == tResultFlag.NOERROR)
                     {
                         await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncAuthenticateSpecific: " + Resources.Successful, EnumMessageType.Info));
                         foreach (tEPCListEntry epcListEntry in taskResult.ResultData.EPCList)
                         {
-                            if (epcListEntry.enTagErrorCode == tTagErrorCode.TAG_ERROR_CODE_NONE)
+                            if (epcListEntry.enTagErrorCode == tTagErrorCode.NOERROR)
                             {
                                 if (epcListEntry.stGen2V2Message.rgubMessage != null && epcListEntry.stGen2V2Message.udwMessageLength > 0)
                                 {
@@ -910,16 +910,16 @@ namespace ReaderStartV3.ViewModels
 
             ReaderFunctions.ResultClass<RRU4DotNetEventHandler.StructSyncAuthenticateSpecific> taskResult = await ReaderFunctions.SyncAuthenticateSpecificTask(this._tag.EPC, this._password, (byte)this._cryptoSuite.Value, (ushort)(8 * authenticateData.Length), authenticateData);
 
-            if (taskResult.ReaderErrorCode == tReaderErrorCode.RCODE_OK)
+            if (taskResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!taskResult.Timeout)
                 {
-                    if (taskResult.ResultData.ResultFlag == tResultFlag.FLAG_NONE)
+                    if (taskResult.ResultData.ResultFlag == tResultFlag.NOERROR)
                     {
                         await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncAuthenticateSpecific: " + Resources.Successful, EnumMessageType.Info));
                         foreach (tEPCListEntry epcListEntry in taskResult.ResultData.EPCList)
                         {
-                            if (epcListEntry.enTagErrorCode == tTagErrorCode.TAG_ERROR_CODE_NONE)
+                            if (epcListEntry.enTagErrorCode == tTagErrorCode.NOERROR)
                             {
                                 if (epcListEntry.stGen2V2Message.rgubMessage != null && epcListEntry.stGen2V2Message.udwMessageLength > 0)
                                 {
@@ -1017,19 +1017,19 @@ namespace ReaderStartV3.ViewModels
         private async Task ReadDataUntilEndOfBankAnyTask()
         {
             List<TagWithDataClass> tags = new List<TagWithDataClass>();
-            ReaderFunctions.ResultClass<RRU4DotNetEventHandler.StructSyncReadDataUntilEndOfBankAny> taskResult = await ReaderFunctions.SyncReadDataUntilEndOfBankAnyTask(this._password, tTagMemoryBank.BANK_TID, 0, 255);
+            ReaderFunctions.ResultClass<RRU4DotNetEventHandler.StructSyncReadDataUntilEndOfBankAny> taskResult = await ReaderFunctions.SyncReadDataUntilEndOfBankAnyTask(this._password, tTagMemoryBank.TID, 0, 255);
 
-            if (taskResult.ReaderErrorCode == tReaderErrorCode.RCODE_OK)
+            if (taskResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!taskResult.Timeout)
                 {
-                    if (taskResult.ResultData.ResultFlag == tResultFlag.FLAG_NONE)
+                    if (taskResult.ResultData.ResultFlag == tResultFlag.NOERROR)
                     {
                         foreach (tEPCListEntry epcListEntry in taskResult.ResultData.EPCList)
                         {
                             TagWithDataClass newTag = new TagWithDataClass(epcListEntry.pEPC, epcListEntry.ubPort);
 
-                            if (epcListEntry.enTagErrorCode == tTagErrorCode.TAG_ERROR_CODE_NONE)
+                            if (epcListEntry.enTagErrorCode == tTagErrorCode.NOERROR)
                             {
                                 newTag.Data.AddRange(epcListEntry.rguwData.Select(c => new TagDataClass(0, c)));
                             }
@@ -1044,12 +1044,12 @@ namespace ReaderStartV3.ViewModels
                     }
                     else
                     {
-                        if (taskResult.ResultData.ResultFlag == tResultFlag.FLAG_E_RADIO_NO_COMMUNICATION_STANDARD)
+                        if (taskResult.ResultData.ResultFlag == tResultFlag.NOSTANDARD)
                         {
                             await this._eventAggregator.PublishOnBackgroundThreadAsync(new CaliburnMessageClass(EnumMessageType.NoCommunicationStandard));
                         }
 
-                        this.ReadDataUntilEndOfBankGlowState = taskResult.ResultData.ResultFlag == tResultFlag.FLAG_E_RADIO_NO_TAG && this._applicationSettings.ShowNoTagAsWarning ? GlowBehavior.GlowState.Warning : GlowBehavior.GlowState.Error;
+                        this.ReadDataUntilEndOfBankGlowState = taskResult.ResultData.ResultFlag == tResultFlag.NOTAG && this._applicationSettings.ShowNoTagAsWarning ? GlowBehavior.GlowState.Warning : GlowBehavior.GlowState.Error;
                         await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncReadDataUntilEndOfBankAny: " + TranslateResultFlag.Translate(taskResult.ResultData.ResultFlag), EnumMessageType.Error));
                     }
                 }
@@ -1085,20 +1085,20 @@ namespace ReaderStartV3.ViewModels
         private async Task GetNXPUCODEAESKeyTask()
         {
             string aesKeyAsString = null;
-            ReaderFunctions.ResultClass<RRU4DotNetEventHandler.StructSyncReadDataSpecific> taskResult = await ReaderFunctions.SyncReadDataSpecificTask(this._tag.EPC, this._password, tTagMemoryBank.BANK_USER, 192 + (uint)(this._keyID * 16), 8, false);
+            ReaderFunctions.ResultClass<RRU4DotNetEventHandler.StructSyncReadDataSpecific> taskResult = await ReaderFunctions.SyncReadDataSpecificTask(this._tag.EPC, this._password, tTagMemoryBank.USER, 192 + (uint)(this._keyID * 16), 8, false);
 
-            if (taskResult.ReaderErrorCode == tReaderErrorCode.RCODE_OK)
+            if (taskResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!taskResult.Timeout)
                 {
-                    if (taskResult.ResultData.ResultFlag == tResultFlag.FLAG_NONE)
+                    if (taskResult.ResultData.ResultFlag == tResultFlag.NOERROR)
                     {
                         await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncReadDataSpecific: " + Resources.Successful, EnumMessageType.Info));
                         this.GetNXPUCODEAESKeyGlowState = GlowBehavior.GlowState.Okay;
 
                         foreach (tEPCListEntry epcListEntry in taskResult.ResultData.EPCList)
                         {
-                            if (epcListEntry.enTagErrorCode == tTagErrorCode.TAG_ERROR_CODE_NONE)
+                            if (epcListEntry.enTagErrorCode == tTagErrorCode.NOERROR)
                             {
                                 if (epcListEntry.rguwData?.Length > 0)
                                 {
@@ -1153,20 +1153,20 @@ namespace ReaderStartV3.ViewModels
 
         private async Task SetNXPUCODEAESKeyTask()
         {
-            ReaderFunctions.ResultClass<RRU4DotNetEventHandler.StructSyncWriteDataSpecific> taskResult = await ReaderFunctions.SyncWriteDataSpecificTask(this._tag.EPC, this._password, tTagMemoryBank.BANK_USER, 192 + (uint)(this._keyID * 16), ReaderHelper.HexToUshortList(this._aesKeyAsString).ToArray());
+            ReaderFunctions.ResultClass<RRU4DotNetEventHandler.StructSyncWriteDataSpecific> taskResult = await ReaderFunctions.SyncWriteDataSpecificTask(this._tag.EPC, this._password, tTagMemoryBank.USER, 192 + (uint)(this._keyID * 16), ReaderHelper.HexToUshortList(this._aesKeyAsString).ToArray());
 
-            if (taskResult.ReaderErrorCode == tReaderErrorCode.RCODE_OK)
+            if (taskResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!taskResult.Timeout)
                 {
-                    if (taskResult.ResultData.ResultFlag == tResultFlag.FLAG_NONE)
+                    if (taskResult.ResultData.ResultFlag == tResultFlag.NOERROR)
                     {
                         await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncWriteDataSpecific: " + Resources.Successful, EnumMessageType.Info));
                         this.SetNXPUCODEAESKeyGlowState = GlowBehavior.GlowState.Okay;
 
                         foreach (tEPCListEntry epcListEntry in taskResult.ResultData.EPCList)
                         {
-                            if (epcListEntry.enTagErrorCode == tTagErrorCode.TAG_ERROR_CODE_NONE)
+                            if (epcListEntry.enTagErrorCode == tTagErrorCode.NOERROR)
                             {
                                 await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Resources.Tag + ": " + EPCToString.FormatNullEPC(epcListEntry.pEPC, " ") + ": " + Resources.SetKey + ": " + Resources.Successful, EnumMessageType.Info));
                             }
@@ -1216,13 +1216,13 @@ namespace ReaderStartV3.ViewModels
 
         private async Task ActivateNXPUCODEAESKeyTask()
         {
-            ReaderFunctions.ResultClass<RRU4DotNetEventHandler.StructSyncReadDataSpecific> taskResultSyncReadDataSpecific = await ReaderFunctions.SyncReadDataSpecificTask(this._tag.EPC, this._password, tTagMemoryBank.BANK_USER, 192 + (uint)(this._keyID * 16), 8, false);
+            ReaderFunctions.ResultClass<RRU4DotNetEventHandler.StructSyncReadDataSpecific> taskResultSyncReadDataSpecific = await ReaderFunctions.SyncReadDataSpecificTask(this._tag.EPC, this._password, tTagMemoryBank.USER, 192 + (uint)(this._keyID * 16), 8, false);
 
-            if (taskResultSyncReadDataSpecific.ReaderErrorCode == tReaderErrorCode.RCODE_OK)
+            if (taskResultSyncReadDataSpecific.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!taskResultSyncReadDataSpecific.Timeout)
                 {
-                    if (taskResultSyncReadDataSpecific.ResultData.ResultFlag == tResultFlag.FLAG_NONE)
+                    if (taskResultSyncReadDataSpecific.ResultData.ResultFlag == tResultFlag.NOERROR)
                     {
                         await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncReadDataSpecific: " + Resources.Successful, EnumMessageType.Info));
 
@@ -1230,19 +1230,19 @@ namespace ReaderStartV3.ViewModels
                         {
                             switch (epcListEntrySyncReadDataSpecific.enTagErrorCode)
                             {
-                                case tTagErrorCode.TAG_ERROR_CODE_NONE:
+                                case tTagErrorCode.NOERROR:
                                     {
                                         if (epcListEntrySyncReadDataSpecific.ubCountWords > 0 && epcListEntrySyncReadDataSpecific.rguwData?.Length > 0)
                                         {
                                             if (ReaderHelper.UshortListToHex(epcListEntrySyncReadDataSpecific.rguwData.ToList()).Equals(this._aesKeyAsString))
                                             {
-                                                ReaderFunctions.ResultClass<RRU4DotNetEventHandler.StructSyncWriteDataSpecific> taskResultSyncWriteDataSpecific = await ReaderFunctions.SyncWriteDataSpecificTask(this._tag.EPC, this._password, tTagMemoryBank.BANK_USER, 200 + (uint)(this._keyID * 16), new ushort[] { 0xE200 });
+                                                ReaderFunctions.ResultClass<RRU4DotNetEventHandler.StructSyncWriteDataSpecific> taskResultSyncWriteDataSpecific = await ReaderFunctions.SyncWriteDataSpecificTask(this._tag.EPC, this._password, tTagMemoryBank.USER, 200 + (uint)(this._keyID * 16), new ushort[] { 0xE200 });
 
-                                                if (taskResultSyncWriteDataSpecific.ReaderErrorCode == tReaderErrorCode.RCODE_OK)
+                                                if (taskResultSyncWriteDataSpecific.ReaderErrorCode == tReaderErrorCode.NOERROR)
                                                 {
                                                     if (!taskResultSyncWriteDataSpecific.Timeout)
                                                     {
-                                                        if (taskResultSyncWriteDataSpecific.ResultData.ResultFlag == tResultFlag.FLAG_NONE)
+                                                        if (taskResultSyncWriteDataSpecific.ResultData.ResultFlag == tResultFlag.NOERROR)
                                                         {
                                                             await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncWriteDataSpecific: " + Resources.Successful, EnumMessageType.Info));
                                                             this.ActivateNXPUCODEAESKeyGlowState = GlowBehavior.GlowState.Okay;
@@ -1251,8 +1251,8 @@ namespace ReaderStartV3.ViewModels
                                                             {
                                                                 switch (epcListEntrySyncWriteDataSpecific.enTagErrorCode)
                                                                 {
-                                                                    case tTagErrorCode.TAG_ERROR_CODE_NONE:
-                                                                    case tTagErrorCode.TAG_ERROR_CODE_CANNOT_OVERWRIDE_FIXED_VALUE:
+                                                                    case tTagErrorCode.NOERROR:
+                                                                    case tTagErrorCode.ERROR_MEMORY_LOCKED:
                                                                         await this._dialogManager.ShowDialogAsync(new WindowMessageBoxViewModel(Resources.ActivateKey + ": " + Resources.Successful, null, MessageBoxImage.Information, MessageBoxButton.OK, false));
                                                                         await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Resources.Tag + ": " + EPCToString.FormatNullEPC(epcListEntrySyncWriteDataSpecific.pEPC, " ") + ": " + Resources.ActivateKey + ": " + Resources.Successful, EnumMessageType.Info));
                                                                         break;
@@ -1294,7 +1294,7 @@ namespace ReaderStartV3.ViewModels
                                         }
                                         break;
                                     }
-                                case tTagErrorCode.TAG_ERROR_CODE_PWD_ALREADY_ACTIVATED:
+                                case tTagErrorCode.ERROR_MEMORY_LOCKED:
                                     await this._dialogManager.ShowDialogAsync(new WindowMessageBoxViewModel(Resources.KeyAlreadyActivated, null, MessageBoxImage.Hand, MessageBoxButton.OK, false));
                                     await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Resources.Tag + ": " + EPCToString.FormatNullEPC(epcListEntrySyncReadDataSpecific.pEPC, " ") + ": " + Resources.KeyAlreadyActivated, EnumMessageType.Error));
                                     this.ActivateNXPUCODEAESKeyGlowState = GlowBehavior.GlowState.Error;
@@ -1332,17 +1332,17 @@ namespace ReaderStartV3.ViewModels
 
         public async void GetTIDAsDiversificationData()
         {
-            var result = await ReaderFunctions.SyncReadDataUntilEndOfBankSpecificTask(this._tag.EPC, this._password, tTagMemoryBank.BANK_TID, 0, 255);
+            var result = await ReaderFunctions.SyncReadDataUntilEndOfBankSpecificTask(this._tag.EPC, this._password, tTagMemoryBank.TID, 0, 255);
 
-            if (result.ReaderErrorCode == tReaderErrorCode.RCODE_OK)
+            if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!result.Timeout)
                 {
-                    if (result.ResultData.ResultFlag == tResultFlag.FLAG_NONE)
+                    if (result.ResultData.ResultFlag == tResultFlag.NOERROR)
                     {
                         if (result.ResultData.EPCList.Length == 1)
                         {
-                            if (result.ResultData.EPCList[0].enTagErrorCode == tTagErrorCode.TAG_ERROR_CODE_NONE)
+                            if (result.ResultData.EPCList[0].enTagErrorCode == tTagErrorCode.NOERROR)
                             {
                                 this.DiversificationDataAsString = string.Join(null, result.ResultData.EPCList[0].rguwData.Select(c => c.ToString("X4")));
                                 this.GetTIDAsDiversificationDataGlowState = GlowBehavior.GlowState.Okay;
@@ -1385,17 +1385,17 @@ namespace ReaderStartV3.ViewModels
 
         public async void GetEPCAsDiversificationData()
         {
-            var result = await ReaderFunctions.SyncReadDataUntilEndOfBankSpecificTask(this._tag.EPC, this._password, tTagMemoryBank.BANK_EPC, 0, 255);
+            var result = await ReaderFunctions.SyncReadDataUntilEndOfBankSpecificTask(this._tag.EPC, this._password, tTagMemoryBank.EPC, 0, 255);
 
-            if (result.ReaderErrorCode == tReaderErrorCode.RCODE_OK)
+            if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!result.Timeout)
                 {
-                    if (result.ResultData.ResultFlag == tResultFlag.FLAG_NONE)
+                    if (result.ResultData.ResultFlag == tResultFlag.NOERROR)
                     {
                         if (result.ResultData.EPCList.Length == 1)
                         {
-                            if (result.ResultData.EPCList[0].enTagErrorCode == tTagErrorCode.TAG_ERROR_CODE_NONE)
+                            if (result.ResultData.EPCList[0].enTagErrorCode == tTagErrorCode.NOERROR)
                             {
                                 this.DiversificationDataAsString = string.Join(null, result.ResultData.EPCList[0].rguwData.Select(c => c.ToString("X4")));
                                 this.GetEPCAsDiversificationDataGlowState = GlowBehavior.GlowState.Okay;
@@ -1447,7 +1447,7 @@ namespace ReaderStartV3.ViewModels
             byte[] randomData = new byte[16];
             var result = await ReaderFunctions.HSMGetRandomDataTask(16);
 
-            if (result.ReaderErrorCode == tReaderErrorCode.RCODE_OK && !result.Timeout && result.ResultData.ResultFlag == tResultFlag.FLAG_NONE)
+            if (result.ReaderErrorCode == tReaderErrorCode.NOERROR && !result.Timeout && result.ResultData.ResultFlag == tResultFlag.NOERROR)
             {
                 randomData = result.ResultData.RandomData;
             }
@@ -1470,7 +1470,7 @@ namespace ReaderStartV3.ViewModels
             byte[] diversifiedKey = Array.Empty<byte>();
 
             var resultFlag = CRRU4.HSMCalculateDiversifiedKey(tHSMDiversifyAlgorithm.HSM_DIVERSIFY_ALGORITHM_FAST_AES_128_3X_INCREMENTAL_V3, masterKey.ToArray(), diversifyData.ToArray(), ref diversifiedKey);
-            if (resultFlag == tResultFlag.FLAG_NONE)
+            if (resultFlag == tResultFlag.NOERROR)
             {
                 this.DiversifiedKeyAsString = string.Join(null, diversifiedKey.Select(c => c.ToString("X2")));
                 this.CalculateDiversifiedKeyGlowState = GlowBehavior.GlowState.Okay;

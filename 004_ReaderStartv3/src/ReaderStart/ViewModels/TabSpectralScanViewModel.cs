@@ -249,10 +249,10 @@ namespace ReaderStartV3.ViewModels
             if (Values.Any())
             {
                 // Set Mode
-                var taskResultSetMode = await ReaderFunctions.SetModeTask(RRU4DotNet.tCommandFunctionMode.cfmDirect);
-                if (taskResultSetMode.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.reNoError)
+                var taskResultSetMode = await ReaderFunctions.SetModeTask(RRU4DotNet.tCommandFunctionMode.direct);
+                if (taskResultSetMode.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                     if (!taskResultSetMode.Timeout)
-                        if (taskResultSetMode.ResultData.ResultFlag == RRU4DotNet.tResultFlag.rtOk)
+                        if (taskResultSetMode.ResultData.ResultFlag == RRU4DotNet.tResultFlag.NOERROR)
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SetMode(Direct): {Resources.Successful}"));
                         else
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SetMode(Direct): {TranslateResultFlag.Translate(taskResultSetMode.ResultData.ResultFlag)}", EnumMessageType.Error));
@@ -265,10 +265,10 @@ namespace ReaderStartV3.ViewModels
                 await SpectralScanTask((byte)_antennaPort.Port, Values);
 
                 // Reset Mode
-                taskResultSetMode = await ReaderFunctions.SetModeTask(RRU4DotNet.tCommandFunctionMode.cfmNormal);
-                if (taskResultSetMode.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.reNoError)
+                taskResultSetMode = await ReaderFunctions.SetModeTask(RRU4DotNet.tCommandFunctionMode.normal);
+                if (taskResultSetMode.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                     if (!taskResultSetMode.Timeout)
-                        if (taskResultSetMode.ResultData.ResultFlag == RRU4DotNet.tResultFlag.rtOk)
+                        if (taskResultSetMode.ResultData.ResultFlag == RRU4DotNet.tResultFlag.NOERROR)
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SetMode(Normal): {Resources.Successful}"));
                         else
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SetMode(Normal): {TranslateResultFlag.Translate(taskResultSetMode.ResultData.ResultFlag)}", EnumMessageType.Error));
@@ -323,10 +323,10 @@ namespace ReaderStartV3.ViewModels
 
             // SetAntenna
             var taskResultSetAntenna = await ReaderFunctions.SetAntennaTask(antennaPort);
-            if (taskResultSetAntenna.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.reNoError)
+            if (taskResultSetAntenna.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                 if (!taskResultSetAntenna.Timeout)
                 {
-                    if (taskResultSetAntenna.ResultData.ResultFlag == RRU4DotNet.tResultFlag.rtOk)
+                    if (taskResultSetAntenna.ResultData.ResultFlag == RRU4DotNet.tResultFlag.NOERROR)
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SetAntenna({antennaPort}): {Resources.Successful}"));
 
@@ -335,17 +335,17 @@ namespace ReaderStartV3.ViewModels
                             {
                                 // SetFrequency
                                 var taskResultSetFrequency = await ReaderFunctions.SetFrequencyTask((uint)dataPoint.X);
-                                if (taskResultSetFrequency.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.reNoError)
+                                if (taskResultSetFrequency.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                                     if (!taskResultSetFrequency.Timeout)
                                     {
-                                        if (taskResultSetFrequency.ResultData.ResultFlag == RRU4DotNet.tResultFlag.rtOk)
+                                        if (taskResultSetFrequency.ResultData.ResultFlag == RRU4DotNet.tResultFlag.NOERROR)
                                         {
                                             // GetNoiseValue
                                             var taskResultGetNoiseValue = await ReaderFunctions.GetNoiseValueTask();
-                                            if (taskResultGetNoiseValue.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.reNoError)
+                                            if (taskResultGetNoiseValue.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                                                 if (!taskResultGetNoiseValue.Timeout)
                                                 {
-                                                    if (taskResultGetNoiseValue.ResultData.ResultFlag == RRU4DotNet.tResultFlag.rtOk)
+                                                    if (taskResultGetNoiseValue.ResultData.ResultFlag == RRU4DotNet.tResultFlag.NOERROR)
                                                         dataPoint.Y = taskResultGetNoiseValue.ResultData.NoiseLevel / 100.0;
                                                     else
                                                     {
@@ -414,7 +414,7 @@ namespace ReaderStartV3.ViewModels
             {
                 IsBusy = true;
                 var taskResultGetAntennaList = await ReaderFunctions.GetAntennaListTask();
-                if (taskResultGetAntennaList.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.reNoError)
+                if (taskResultGetAntennaList.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                     if (!taskResultGetAntennaList.Timeout)
                     {
                         if ((taskResultGetAntennaList.ResultData.AntennaPortMask & 0x01) == 0x01) antennaPorts.Add(AntennaPortClass.AntennaPort1);
@@ -430,7 +430,7 @@ namespace ReaderStartV3.ViewModels
 
                 // Get CommunicationStandard
                 var taskResultGetCommunicationStandard = await ReaderFunctions.GetCommunicationStandardTask();
-                if (taskResultGetCommunicationStandard.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.reNoError)
+                if (taskResultGetCommunicationStandard.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                     if (!taskResultGetCommunicationStandard.Timeout)
                     {
                         communicationStandard = GlobalReader.CommunicationStandards?.FirstOrDefault(c => (byte)c.Value == taskResultGetCommunicationStandard.ResultData.CommunicationStandard);

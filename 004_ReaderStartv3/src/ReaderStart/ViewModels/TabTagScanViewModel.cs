@@ -275,19 +275,19 @@ namespace ReaderStartV3.ViewModels
 
             ReaderFunctions.ResultClass<RRU4DotNetEventHandler.StructSyncGetEPCs> taskResult = await ReaderFunctions.SyncGetEPCsTask();
 
-            if (taskResult.ReaderErrorCode == tReaderErrorCode.RR_SUCCESS) {
+            if (taskResult.ReaderErrorCode == tReaderErrorCode.NOERROR) {
                 if (!taskResult.Timeout) {
-                    if (taskResult.ResultData.ResultFlag == tResultFlag.RF_SUCCESS) {                        
+                    if (taskResult.ResultData.ResultFlag == tResultFlag.NOERROR) {                        
                         tags.AddRange(taskResult.ResultData.EPCList.Select(c => new TagClass(c.pEPC, c.ubPort)));
                         RefreshTagsGlowState = GlowBehavior.GlowState.GreenLonely;                        
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncGetEPCs: " + Properties.Resources.Successful, Classes.EnumMessageType.Info));
                     }
                     else {
-                        if(taskResult.ResultData.ResultFlag == tResultFlag.REQU_ERR_NOT_SUPPORTED)
+                        if(taskResult.ResultData.ResultFlag == tResultFlag.NOSTANDARD)
                         {
                             await _eventAggregator.PublishOnBackgroundThreadAsync(new CaliburnMessageClass(Caliburn.EnumMessageType.NoCommunicationStandard));
                         }
-                        RefreshTagsGlowState = taskResult.ResultData.ResultFlag == tResultFlag.RF_ERR_NOT_FOUND && _applicationSettings.ShowNoTagAsWarning ? GlowBehavior.GlowState.GoldenLonely : GlowBehavior.GlowState.RedLonely;
+                        RefreshTagsGlowState = taskResult.ResultData.ResultFlag == tResultFlag.NOTAG && _applicationSettings.ShowNoTagAsWarning ? GlowBehavior.GlowState.GoldenLonely : GlowBehavior.GlowState.RedLonely;
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncGetEPCs: " + TranslateResultFlag.Translate(taskResult.ResultData.ResultFlag), Classes.EnumMessageType.Error));
                     }
                 }
@@ -313,7 +313,7 @@ namespace ReaderStartV3.ViewModels
         /// <returns></returns>
         private async Task TagScanTask(TagClass tag)
         {
-            tExtendedResultFlagMask targetExtendedResultFlag = tExtendedResultFlagMask.ERFM_BACKSCATTER_SIGNAL_STRENGTH | tExtendedResultFlagMask.ERFM_TAG_PHASE;
+            tExtendedResultFlagMask targetExtendedResultFlag = tExtendedResultFlagMask.EXTENDED_RESULT_FLAG_RSSI | tExtendedResultFlagMask.TAGMETAFLAGS_PHASE;
 
             bool ok = true;
 
@@ -322,15 +322,15 @@ namespace ReaderStartV3.ViewModels
 
             //Get Extended Result Flag
             ReaderFunctions.ResultClass<RRU4DotNetEventHandler.StructGetExtendedResultFlag> taskResultGetExtendedResultFlag = await ReaderFunctions.GetExtendedResultFlagTask();
-            if (taskResultGetExtendedResultFlag.ReaderErrorCode == tReaderErrorCode.RR_SUCCESS) {
+            if (taskResultGetExtendedResultFlag.ReaderErrorCode == tReaderErrorCode.NOERROR) {
                 if (!taskResultGetExtendedResultFlag.Timeout) {
                     if (!taskResultGetExtendedResultFlag.ResultData.ExtendedResultFlag.HasFlag(targetExtendedResultFlag)) {
                         //Set Extended Result Flag
                         ReaderFunctions.ResultClass<RRU4DotNetEventHandler.StructSetExtendedResultFlag> taskResultSetExtendedResultFlag = await ReaderFunctions.SetExtendedResultFlagTask(taskResultGetExtendedResultFlag.ResultData.ExtendedResultFlag | targetExtendedResultFlag);
 
-                        if (taskResultSetExtendedResultFlag.ReaderErrorCode == tReaderErrorCode.RR_SUCCESS) {
+                        if (taskResultSetExtendedResultFlag.ReaderErrorCode == tReaderErrorCode.NOERROR) {
                             if (!taskResultSetExtendedResultFlag.Timeout) {
-                                if (taskResultSetExtendedResultFlag.ResultData.ResultFlag == tResultFlag.RF_SUCCESS) {
+                                if (taskResultSetExtendedResultFlag.ResultData.ResultFlag == tResultFlag.NOERROR) {
                                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("SetExtendedResultFlag({0}): {1}", taskResultGetExtendedResultFlag.ResultData.ExtendedResultFlag | targetExtendedResultFlag, Properties.Resources.Successful), Classes.EnumMessageType.Info));
                                 }
                                 else {
@@ -364,9 +364,9 @@ namespace ReaderStartV3.ViewModels
                     ChartDataPoint lastRSSIValue = TagScanValuesRSSI.DefaultIfEmpty(_defaultChartDataPoint).Last();
                     ChartDataPoint lastPhaseValue = TagScanValuesPhase.DefaultIfEmpty(_defaultChartDataPoint).Last();
 
-                    ReaderFunctions.ResultClass<RRU4DotNetEventHandler.StructSyncReadDataSpecific> taskResultSyncReadData = await ReaderFunctions.SyncReadDataSpecificTask(tag.EPC, 0, tTagMemoryBank.MB_BANK_EPC, 2, 1, false);
+                    ReaderFunctions.ResultClass<RRU4DotNetEventHandler.StructSyncReadDataSpecific> taskResultSyncReadData = await ReaderFunctions.SyncReadDataSpecificTask(tag.EPC, 0, tTagMemoryBank.EPC, 2, 1, false);
 
-                    if (taskResultSyncReadData.ReaderErrorCode == tReaderErrorCode.RR_SUCCESS && !taskResultSyncReadData.Timeout && taskResultSyncReadData.ResultData.ResultFlag == tResultFlag.RF_SUCCESS && taskResultSyncReadData.ResultData.EPCList.Length == 1 && taskResultSyncReadData.ResultData.EPCList[0].enTagErrorCode == tTagErrorCode.TAG_ERR_SUCCESS) {
+                    if (taskResultSyncReadData.ReaderErrorCode == tReaderErrorCode.NOERROR && !taskResultSyncReadData.Timeout && taskResultSyncReadData.ResultData.ResultFlag == tResultFlag.NOERROR && taskResultSyncReadData.ResultData.EPCList.Length == 1 && taskResultSyncReadData.ResultData.EPCList[0].enTagErrorCode == tTagErrorCode.NOERROR) {
                         TagScanValuesRSSI.Add(new ChartDataPoint(lastRSSIValue.X + 1, taskResultSyncReadData.ResultData.EPCList[0].ubRSSI));
                         TagScanValuesPhase.Add(new ChartDataPoint(lastPhaseValue.X + 1, (Math.Cos(Math.PI/2 + taskResultSyncReadData.ResultData.EPCList[0].uwTagPhase*Math.PI/900)*90)));
                         TagPhaseAngle = taskResultSyncReadData.ResultData.EPCList[0].uwTagPhase / -5d;
@@ -388,13 +388,13 @@ namespace ReaderStartV3.ViewModels
             }
 
             //Reset Extended Result Flag (if success)
-            if (taskResultGetExtendedResultFlag.ReaderErrorCode == tReaderErrorCode.RR_SUCCESS && !taskResultGetExtendedResultFlag.Timeout) {
+            if (taskResultGetExtendedResultFlag.ReaderErrorCode == tReaderErrorCode.NOERROR && !taskResultGetExtendedResultFlag.Timeout) {
                 if (!taskResultGetExtendedResultFlag.ResultData.ExtendedResultFlag.HasFlag(targetExtendedResultFlag)) {
                     ReaderFunctions.ResultClass<RRU4DotNetEventHandler.StructSetExtendedResultFlag> taskResultSetExtendedResultFlag = await ReaderFunctions.SetExtendedResultFlagTask(taskResultGetExtendedResultFlag.ResultData.ExtendedResultFlag);
 
-                    if (taskResultSetExtendedResultFlag.ReaderErrorCode == tReaderErrorCode.RR_SUCCESS) {
+                    if (taskResultSetExtendedResultFlag.ReaderErrorCode == tReaderErrorCode.NOERROR) {
                         if (!taskResultSetExtendedResultFlag.Timeout) {
-                            if (taskResultSetExtendedResultFlag.ResultData.ResultFlag == tResultFlag.RF_SUCCESS) {
+                            if (taskResultSetExtendedResultFlag.ResultData.ResultFlag == tResultFlag.NOERROR) {
                                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("SetExtendedResultFlag({0}): {1}", taskResultGetExtendedResultFlag.ResultData.ExtendedResultFlag, Properties.Resources.Successful), Classes.EnumMessageType.Info));
                             }
                             else {

@@ -618,11 +618,11 @@ namespace ReaderStartV3.ViewModels
         {
             string plaintext = null;
             var result = await ReaderFunctionsClass.ReaderFunctions.HSMDecryptTask(_hsmKeyIndex, _aesMode.Value, _ciphertext?.ToArray(), _aesMode == AESModeClass.AESModeCBC ? _iv?.ToArray() : null, _diversificationData?.ToArray());
-            if (result.ReaderErrorCode == tReaderErrorCode.OK)
+            if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!result.Timeout)
                 {
-                    if (result.ResultData.ResultFlag == tResultFlag.OK)
+                    if (result.ResultData.ResultFlag == tResultFlag.NOERROR)
                     {
                         plaintext = string.Join(" ", result.ResultData.Plaintext.Select(c => c.ToString("X2")));
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"HSMDecrypt: {TranslateResultFlag.Translate(result.ResultData.ResultFlag)}", EnumMessageType.Info));
@@ -667,11 +667,11 @@ namespace ReaderStartV3.ViewModels
         {
             string ciphertext = null;
             var result = await ReaderFunctionsClass.ReaderFunctions.HSMEncryptTask(_hsmKeyIndex, _aesMode.Value, _plaintext?.ToArray(), _aesMode == AESModeClass.AESModeCBC ? _iv?.ToArray() : null, _diversificationData?.ToArray());
-            if (result.ReaderErrorCode == tReaderErrorCode.OK)
+            if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!result.Timeout)
                 {
-                    if (result.ResultData.ResultFlag == tResultFlag.OK)
+                    if (result.ResultData.ResultFlag == tResultFlag.NOERROR)
                     {
                         ciphertext = string.Join(" ", result.ResultData.Ciphertext.Select(c => c.ToString("X2")));
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"HSMEncrypt: {TranslateResultFlag.Translate(result.ResultData.ResultFlag)}", EnumMessageType.Info));
@@ -710,11 +710,11 @@ namespace ReaderStartV3.ViewModels
         {
             string randomData = null;
             var result = await ReaderFunctionsClass.ReaderFunctions.HSMGetRandomDataTask(_randomDataLength);
-            if (result.ReaderErrorCode == tReaderErrorCode.OK)
+            if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!result.Timeout)
                 {
-                    if (result.ResultData.ResultFlag == tResultFlag.OK)
+                    if (result.ResultData.ResultFlag == tResultFlag.NOERROR)
                     {
                         randomData = string.Join(" ", result.ResultData.RandomData.Select(c => c.ToString("X2")));
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"HSMGetRandomData: {TranslateResultFlag.Translate(result.ResultData.ResultFlag)}", EnumMessageType.Info));
@@ -758,14 +758,14 @@ namespace ReaderStartV3.ViewModels
         {
             byte[] aesKeyA = Array.Empty<byte>();
             byte[] wrappingKeyA = Array.Empty<byte>();
-            if (CRRU4.HSMWrapAESKey(_wrappingAlgorithm, _hsmKeyIndex, aesKey.ToArray(), wrappingKey.ToArray(), ref aesKeyA, ref wrappingKeyA) == tResultFlag.OK)
+            if (CRRU4.HSMWrapAESKey(_wrappingAlgorithm, _hsmKeyIndex, aesKey.ToArray(), wrappingKey.ToArray(), ref aesKeyA, ref wrappingKeyA) == tResultFlag.NOERROR)
             {
                 var result = await ReaderFunctionsClass.ReaderFunctions.HSMSetAESKeyTask(_hsmKeyIndex, aesKeyA, wrappingKeyA, _wrappingAlgorithm);
-                if (result.ReaderErrorCode == tReaderErrorCode.OK)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (!result.Timeout)
                     {
-                        if (result.ResultData.ResultFlag == tResultFlag.OK)
+                        if (result.ResultData.ResultFlag == tResultFlag.NOERROR)
                         {
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"HSMSetAESKey: {TranslateResultFlag.Translate(result.ResultData.ResultFlag)}", EnumMessageType.Info));
                             HSMSetAESKeyGlowState = Effects.GlowBehavior.GlowState.On;
@@ -830,14 +830,14 @@ namespace ReaderStartV3.ViewModels
             {
                 byte[] newWrappingKeyA = Array.Empty<byte>();
                 byte[] oldWrappingKeyA = Array.Empty<byte>();
-                if (CRRU4.HSMWrapWrappingKey(_wrappingAlgorithm, newWrappingKey.ToArray(), oldWrappingKey.ToArray(), ref newWrappingKeyA, ref oldWrappingKeyA) == tResultFlag.OK)
+                if (CRRU4.HSMWrapWrappingKey(_wrappingAlgorithm, newWrappingKey.ToArray(), oldWrappingKey.ToArray(), ref newWrappingKeyA, ref oldWrappingKeyA) == tResultFlag.NOERROR)
                 {
                     var result = await ReaderFunctionsClass.ReaderFunctions.HSMSetWrappingKeyTask(newWrappingKeyA, oldWrappingKeyA, _wrappingAlgorithm);
-                    if (result.ReaderErrorCode == tReaderErrorCode.OK)
+                    if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                     {
                         if (!result.Timeout)
                         {
-                            if (result.ResultData.ResultFlag == tResultFlag.OK)
+                            if (result.ResultData.ResultFlag == tResultFlag.NOERROR)
                             {
                                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"HSMSetWrappingKey: {TranslateResultFlag.Translate(result.ResultData.ResultFlag)}", EnumMessageType.Info));
                                 HSMSetWrappingKeyGlowState = Effects.GlowBehavior.GlowState.On;
@@ -869,35 +869,35 @@ namespace ReaderStartV3.ViewModels
             else
             {
                 var resultFirst = await ReaderFunctionsClass.ReaderFunctions.HSMGetChallengeTask();
-                if (resultFirst.ReaderErrorCode == tReaderErrorCode.OK)
+                if (resultFirst.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (!resultFirst.Timeout)
                     {
-                        if (resultFirst.ResultData.ResultFlag == tResultFlag.OK)
+                        if (resultFirst.ResultData.ResultFlag == tResultFlag.NOERROR)
                         {
                             try
                             {
                                 string privateCertificate = File.ReadAllText(privateCertificateFile);
                                 byte[] signedChallengeA = Array.Empty<byte>();
-                                if (CRRU4.HSMSignChallenge(resultFirst.ResultData.Challenge, System.Text.Encoding.UTF8.GetBytes(privateCertificate), ref signedChallengeA) == tResultFlag.OK)
+                                if (CRRU4.HSMSignChallenge(resultFirst.ResultData.Challenge, System.Text.Encoding.UTF8.GetBytes(privateCertificate), ref signedChallengeA) == tResultFlag.NOERROR)
                                 {
                                     var resultSecond = await ReaderFunctionsClass.ReaderFunctions.HSMAuthenticateTask(signedChallengeA);
-                                    if (resultSecond.ReaderErrorCode == tReaderErrorCode.OK)
+                                    if (resultSecond.ReaderErrorCode == tReaderErrorCode.NOERROR)
                                     {
                                         if (!resultSecond.Timeout)
                                         {
-                                            if (resultSecond.ResultData.ResultFlag == tResultFlag.OK)
+                                            if (resultSecond.ResultData.ResultFlag == tResultFlag.NOERROR)
                                             {
                                                 byte[] newWrappingKeyA = Array.Empty<byte>();
                                                 byte[] oldWrappingKeyA = Array.Empty<byte>();
-                                                if (CRRU4.HSMWrapKey(newWrappingKey.ToArray(), oldWrappingKey.ToArray(), ref newWrappingKeyA, ref oldWrappingKeyA, _wrappingAlgorithm) == tResultFlag.OK)
+                                                if (CRRU4.HSMWrapKey(newWrappingKey.ToArray(), oldWrappingKey.ToArray(), ref newWrappingKeyA, ref oldWrappingKeyA, _wrappingAlgorithm) == tResultFlag.NOERROR)
                                                 {
                                                     var result = await ReaderFunctionsClass.ReaderFunctions.HSMSetWrappingKeyTask(newWrappingKeyA, oldWrappingKeyA, _wrappingAlgorithm);
-                                                    if (result.ReaderErrorCode == tReaderErrorCode.OK)
+                                                    if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                                                     {
                                                         if (!result.Timeout)
                                                         {
-                                                            if (result.ResultData.ResultFlag == tResultFlag.OK)
+                                                            if (result.ResultData.ResultFlag == tResultFlag.NOERROR)
                                                             {
                                                                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"HSMSetWrappingKey: {TranslateResultFlag.Translate(result.ResultData.ResultFlag)}", EnumMessageType.Info));
                                                                 HSMSetWrappingKeyGlowState = Effects.GlowBehavior.GlowState.On;
@@ -1014,32 +1014,32 @@ namespace ReaderStartV3.ViewModels
         private async Task HSMSetPublicCertificateTask(string oldPrivateCertificateFile, string newPublicCertificateFile)
         {
             var resultFirst = await ReaderFunctionsClass.ReaderFunctions.HSMGetChallengeTask();
-            if (resultFirst.ReaderErrorCode == tReaderErrorCode.OK)
+            if (resultFirst.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!resultFirst.Timeout)
                 {
-                    if (resultFirst.ResultData.ResultFlag == tResultFlag.OK)
+                    if (resultFirst.ResultData.ResultFlag == tResultFlag.NOERROR)
                     {
                         try
                         {
                             string oldPrivateCertificate = File.ReadAllText(oldPrivateCertificateFile);
                             string newPublicCertificate = File.ReadAllText(newPublicCertificateFile);
                             byte[] signedChallengeA = Array.Empty<byte>();
-                            if (CRRU4.HSMSignChallenge(resultFirst.ResultData.Challenge, System.Text.Encoding.UTF8.GetBytes(oldPrivateCertificate), ref signedChallengeA) == tResultFlag.OK)
+                            if (CRRU4.HSMSignChallenge(resultFirst.ResultData.Challenge, System.Text.Encoding.UTF8.GetBytes(oldPrivateCertificate), ref signedChallengeA) == tResultFlag.NOERROR)
                             {
                                 var resultSecond = await ReaderFunctionsClass.ReaderFunctions.HSMAuthenticateTask(signedChallengeA);
-                                if (resultSecond.ReaderErrorCode == tReaderErrorCode.OK)
+                                if (resultSecond.ReaderErrorCode == tReaderErrorCode.NOERROR)
                                 {
                                     if (!resultSecond.Timeout)
                                     {
-                                        if (resultSecond.ResultData.ResultFlag == tResultFlag.OK)
+                                        if (resultSecond.ResultData.ResultFlag == tResultFlag.NOERROR)
                                         {
                                             var result = await ReaderFunctionsClass.ReaderFunctions.HSMSetPublicCertificateTask(System.Text.Encoding.UTF8.GetBytes(newPublicCertificate));
-                                            if (result.ReaderErrorCode == tReaderErrorCode.OK)
+                                            if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                                             {
                                                 if (!result.Timeout)
                                                 {
-                                                    if (result.ResultData.ResultFlag == tResultFlag.OK)
+                                                    if (result.ResultData.ResultFlag == tResultFlag.NOERROR)
                                                     {
                                                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"HSMSetPublicCertificate: {TranslateResultFlag.Translate(result.ResultData.ResultFlag)}", EnumMessageType.Info));
                                                         HSMSetPublicCertificateGlowState = Effects.GlowBehavior.GlowState.On;

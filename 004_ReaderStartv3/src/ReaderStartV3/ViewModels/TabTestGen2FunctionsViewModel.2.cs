@@ -30,11 +30,11 @@ namespace ReaderStartV3.ViewModels
 		{
 			var successful = false;
 			var result = await ReaderFunctions.SyncWriteMaskedDataSpecificTask(epc, _password, _memoryBankWrite.Value, _memoryAddressWrite, _data.ToArray(), _dataMask.ToArray());
-			if (result.ReaderErrorCode != tReaderErrorCode.RR_E_NOERROR)
+			if (result.ReaderErrorCode != tReaderErrorCode.NOERROR)
 				await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteMaskedDataSpecific: {TranslateReaderErrorCode.Translate(result.ReaderErrorCode)}", EnumMessageType.Error));
 			else if (result.Timeout)
 				await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteMaskedDataSpecific: {Resources.Timeout}", EnumMessageType.Error));
-			else if (result.ResultData.ResultFlag != tResultFlag.RR_F_NOFLAG)
+			else if (result.ResultData.ResultFlag != tResultFlag.NOERROR)
 				await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteMaskedDataSpecific: {TranslateResultFlag.Translate(result.ResultData.ResultFlag)}", EnumMessageType.Error));
 			else
 			{
@@ -43,7 +43,7 @@ namespace ReaderStartV3.ViewModels
 
 				foreach (var entry in result.ResultData.EPCList)
 				{
-					if (entry.enTagErrorCode == tTagErrorCode.RR_T_NOERROR)
+					if (entry.enTagErrorCode == tTagErrorCode.NOERROR)
 						await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(entry.pEPC, " ")}: {TranslateTagErrorCode.Translate(entry.enTagErrorCode)}", EnumMessageType.Info));
 					else
 						await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(entry.pEPC, " ")}: {TranslateTagErrorCode.Translate(entry.enTagErrorCode)}", EnumMessageType.Error));

@@ -286,7 +286,7 @@ namespace ReaderStartV3.ViewModels
 				10000 + _applicationSettings.CommandTimeout);
 			configuration.Close();
 
-			if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.RR_E_NOERROR && !result.Timeout && result.ResultFlag == RRU4DotNet.tResultFlag.RR_F_NOFLAG && result.ResultData != null)
+			if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR && !result.Timeout && result.ResultFlag == RRU4DotNet.tResultFlag.NOERROR && result.ResultData != null)
 			{
 				using (var memoryStream = new MemoryStream(result.ResultData))
 				{

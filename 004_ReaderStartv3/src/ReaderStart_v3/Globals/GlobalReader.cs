@@ -477,7 +477,7 @@ namespace ReaderStartV3.Globals
             var communicationStandards = new List<CommunicationStandardClass>();
             var allowedFeatures = new BindableCollection<AllowedFeatureClass>();
             var customCommandResult = await ReaderCustomCommandTask(16161).ConfigureAwait(false);
-            if (customCommandResult.ReaderErrorCode == tReaderErrorCode.RRU_ERR_NONE && !customCommandResult.Timeout && customCommandResult.ResultData.Data.Length != 0)
+            if (customCommandResult.ReaderErrorCode == tReaderErrorCode.NOERROR && !customCommandResult.Timeout && customCommandResult.ResultData.Data.Length != 0)
             {
                 using (var ini = new INIParser(customCommandResult.ResultData.Data))
                 {
@@ -516,7 +516,7 @@ namespace ReaderStartV3.Globals
                 }
             }
             var licenseKeyResult = await GetLicenseKeyTask().ConfigureAwait(false);
-            if (licenseKeyResult.ReaderErrorCode == tReaderErrorCode.RRU_ERR_NONE && !licenseKeyResult.Timeout)
+            if (licenseKeyResult.ReaderErrorCode == tReaderErrorCode.NOERROR && !licenseKeyResult.Timeout)
             {
                 using (var iniParser = new INIParser(licenseKeyResult.ResultData.LicenseKey))
                 {
@@ -573,7 +573,7 @@ namespace ReaderStartV3.Globals
                 }
             }
             customCommandResult = await ReaderCustomCommandTask(16167).ConfigureAwait(false);
-            if (customCommandResult.ReaderErrorCode == tReaderErrorCode.RRU_ERR_NONE && !customCommandResult.Timeout && customCommandResult.ResultData.Data.Length != 0 && customCommandResult.ResultData.Data[0] == 0)
+            if (customCommandResult.ReaderErrorCode == tReaderErrorCode.NOERROR && !customCommandResult.Timeout && customCommandResult.ResultData.Data.Length != 0 && customCommandResult.ResultData.Data[0] == 0)
             {
                 using (var iniParserCustomCommand = new INIParser(customCommandResult.ResultData.Data.Skip(1).ToArray()))
                 {
@@ -709,7 +709,7 @@ namespace ReaderStartV3.Globals
                 }
             }
             var profileListResult = await GetProfileListTask().ConfigureAwait(false);
-            if (profileListResult.ReaderErrorCode == tReaderErrorCode.RRU_ERR_NONE && !profileListResult.Timeout)
+            if (profileListResult.ReaderErrorCode == tReaderErrorCode.NOERROR && !profileListResult.Timeout)
                 communicationProfiles = new BindableCollection<ReaderStartV3.Classes.CommunicationProfileClass>(profileListResult.ResultData.ProfileList.Select(c => new ReaderStartV3.Classes.CommunicationProfileClass(c.ubProfile, c.sDescription, true)));
             NumberOfAntennaPorts = numberOfAntennaPorts;
             CommunicationProfiles = communicationProfiles;
@@ -740,7 +740,7 @@ namespace ReaderStartV3.Globals
             var extendedResultFlag = tExtendedResultFlagMask.RRU_EXTENDED_RESULT_FLAG_MFE_TAG_LENGTH_ZERO_ALLOWED;
             string message;
             var resultInstance = await GetExtendedResultFlagTask().ConfigureAwait(false);
-            if (resultInstance.ReaderErrorCode == tReaderErrorCode.RRU_ERR_NONE)
+            if (resultInstance.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!resultInstance.Timeout)
                 {
@@ -760,11 +760,11 @@ namespace ReaderStartV3.Globals
             var ok = false;
             string message;
             var customCommandResult = await SetExtendedResultFlagTask(extendedResultFlagMask).ConfigureAwait(false);
-            if (customCommandResult.ReaderErrorCode == tReaderErrorCode.RRU_ERR_NONE)
+            if (customCommandResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!customCommandResult.Timeout)
                 {
-                    if (customCommandResult.ResultData.ResultFlag == tResultFlag.RRU_SUCCESS)
+                    if (customCommandResult.ResultData.ResultFlag == tResultFlag.NOERROR)
                     {
                         ok = true;
                         message = $@"{nameof(SetExtendedResultFlag)}({extendedResultFlagMask}): {Properties.Resources.Successful}";

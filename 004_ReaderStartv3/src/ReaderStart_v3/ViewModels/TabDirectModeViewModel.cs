@@ -696,11 +696,11 @@ namespace ReaderStartV3.ViewModels
         {
             ReaderFunctions.ResultClass<RRU4DotNetEventHandler.StructGetNoiseValue> result = await ReaderFunctions.GetNoiseValueTask();
 
-            if (result.ReaderErrorCode == tReaderErrorCode.NoError)
+            if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!result.Timeout)
                 {
-                    if (result.ResultData.ResultFlag == tResultFlag.Success)
+                    if (result.ResultData.ResultFlag == tResultFlag.NOERROR)
 #pragma warning disable GCop305 // Possible SC_STRING_FORMAT_ERROR error. Some of the format specifiers do not have matched argument (they are empty or out of range), formatting will fail.
                     {
                         MeasurementValue = string.Format("{0}", result.ResultData.NoiseValue);
@@ -733,7 +733,7 @@ namespace ReaderStartV3.ViewModels
         {
             ReaderFunctions.ResultClass<RRU4DotNetEventHandler.StructGetETSILBTReferenceNoiseValue> result = await ReaderFunctions.GetETSILBTReferenceNoiseValueTask();
 
-            if (result.ReaderErrorCode == tReaderErrorCode.NoError)
+            if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!result.Timeout)
                 {
@@ -761,7 +761,7 @@ namespace ReaderStartV3.ViewModels
         {
             ReaderFunctions.ResultClass<RRU4DotNetEventHandler.StructMeasureTxPower> result = await ReaderFunctions.MeasureTxPowerTask();
 
-            if (result.ReaderErrorCode == tReaderErrorCode.NoError)
+            if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!result.Timeout)
                 {
@@ -791,7 +791,7 @@ namespace ReaderStartV3.ViewModels
         {
             ReaderFunctions.ResultClass<RRU4DotNetEventHandler.StructMeasureRxPower> result = await ReaderFunctions.MeasureRxPowerTask();
 
-            if (result.ReaderErrorCode == tReaderErrorCode.NoError)
+            if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!result.Timeout)
                 {
@@ -819,7 +819,7 @@ namespace ReaderStartV3.ViewModels
         {
             ReaderFunctions.ResultClass<RRU4DotNetEventHandler.StructMeasureVSWR> result = await ReaderFunctions.MeasureVSWRTask();
 
-            if (result.ReaderErrorCode == tReaderErrorCode.NoError)
+            if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!result.Timeout)
                 {
@@ -848,12 +848,12 @@ namespace ReaderStartV3.ViewModels
         private async Task MeasureIsolationTask()
         {
             ReaderFunctions.ResultClass<RRU4DotNetEventHandler.StructMeasureTxPower> taskResultTx = await ReaderFunctions.MeasureTxPowerTask();
-            if (taskResultTx.ReaderErrorCode == tReaderErrorCode.NoError)
+            if (taskResultTx.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!taskResultTx.Timeout)
                 {
                     ReaderFunctions.ResultClass<RRU4DotNetEventHandler.StructMeasureRxPower> taskResultRx = await ReaderFunctions.MeasureRxPowerTask();
-                    if (taskResultRx.ReaderErrorCode == tReaderErrorCode.NoError)
+                    if (taskResultRx.ReaderErrorCode == tReaderErrorCode.NOERROR)
                     {
                         if (!taskResultRx.Timeout)
                         {
@@ -894,12 +894,12 @@ namespace ReaderStartV3.ViewModels
         private async Task MeasureIsolation2Task()
         {
             ReaderFunctions.ResultClass<RRU4DotNetEventHandler.StructMeasureTxPower> taskResultMeasureTxPower = await ReaderFunctions.MeasureTxPowerTask();
-            if (taskResultMeasureTxPower.ReaderErrorCode == tReaderErrorCode.NoError)
+            if (taskResultMeasureTxPower.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!taskResultMeasureTxPower.Timeout)
                 {
                     ReaderFunctions.ResultClass<RRU4DotNetEventHandler.StructReaderCustomCommand> taskResultReaderCustomCommand = await ReaderFunctions.ReaderCustomCommandTask(0x3F24);
-                    if (taskResultReaderCustomCommand.ReaderErrorCode == tReaderErrorCode.NoError)
+                    if (taskResultReaderCustomCommand.ReaderErrorCode == tReaderErrorCode.NOERROR)
                     {
                         if (!taskResultReaderCustomCommand.Timeout)
                         {
@@ -951,7 +951,7 @@ namespace ReaderStartV3.ViewModels
         {
             ReaderFunctions.ResultClass<RRU4DotNetEventHandler.StructGetTemperature> result = await ReaderFunctions.GetTemperatureTask();
 
-            if (result.ReaderErrorCode == tReaderErrorCode.NoError)
+            if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!result.Timeout)
                 {
@@ -991,11 +991,11 @@ namespace ReaderStartV3.ViewModels
 
             ReaderFunctions.ResultClass<RRU4DotNetEventHandler.StructSetFrequency> result = await ReaderFunctions.SetFrequencyTask(frequency);
 
-            if (result.ReaderErrorCode == tReaderErrorCode.NoError)
+            if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!result.Timeout)
                 {
-                    if (result.ResultData.ResultFlag == tResultFlag.Success)
+                    if (result.ResultData.ResultFlag == tResultFlag.NOERROR)
                     {
 #pragma warning disable GCop305 // Possible SC_STRING_FORMAT_ERROR error. Some of the format specifiers do not have matched argument (they are empty or out of range), formatting will fail.
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("SetFrequency({0}): {1}", frequency, Resources.Successful), EnumMessageType.Info));
@@ -1036,11 +1036,11 @@ namespace ReaderStartV3.ViewModels
         {
             ReaderFunctions.ResultClass<RRU4DotNetEventHandler.StructSetAntenna> result = await ReaderFunctions.SetAntennaTask(antennaPort);
 
-            if (result.ReaderErrorCode == tReaderErrorCode.NoError)
+            if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!result.Timeout)
                 {
-                    if (result.ResultData.ResultFlag == tResultFlag.Success)
+                    if (result.ResultData.ResultFlag == tResultFlag.NOERROR)
                     {
 #pragma warning disable GCop305 // Possible SC_STRING_FORMAT_ERROR error. Some of the format specifiers do not have matched argument (they are empty or out of range), formatting will fail.
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("SetAntenna({0}): {1}", antennaPort, Resources.Successful), EnumMessageType.Info));
@@ -1080,23 +1080,23 @@ namespace ReaderStartV3.ViewModels
 
         private async Task SetCarrierOnTask()
         {
-            ReaderFunctions.ResultClass<RRU4DotNetEventHandler.StructCarrierOnOff> result = await ReaderFunctions.CarrierOnOffTask(tOnOffFlag.Set);
+            ReaderFunctions.ResultClass<RRU4DotNetEventHandler.StructCarrierOnOff> result = await ReaderFunctions.CarrierOnOffTask(tOnOffFlag.on);
 
-            if (result.ReaderErrorCode == tReaderErrorCode.NoError)
+            if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!result.Timeout)
                 {
-                    if (result.ResultData.ResultFlag == tResultFlag.Success)
+                    if (result.ResultData.ResultFlag == tResultFlag.NOERROR)
                     {
                         CarrierOn = true;
 
 #pragma warning disable GCop305 // Possible SC_STRING_FORMAT_ERROR error. Some of the format specifiers do not have matched argument (they are empty or out of range), formatting will fail.
-                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("CarrierOnOff({0}): {1}", tOnOffFlag.Set, Resources.Successful), EnumMessageType.Info));
+                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("CarrierOnOff({0}): {1}", tOnOffFlag.on, Resources.Successful), EnumMessageType.Info));
 #pragma warning restore GCop305 // Possible SC_STRING_FORMAT_ERROR error. Some of the format specifiers do not have matched argument (they are empty or out of range), formatting will fail.
                         CarrierOnGlowState = Effects.GlowBehavior.GlowState.On;
 
                         ReaderFunctions.ResultClass<RRU4DotNetEventHandler.StructMeasureTxPower> resultMeasureTx = await ReaderFunctions.MeasureTxPowerTask();
-                        if (resultMeasureTx.ReaderErrorCode == tReaderErrorCode.NoError)
+                        if (resultMeasureTx.ReaderErrorCode == tReaderErrorCode.NOERROR)
                         {
                             if (!resultMeasureTx.Timeout)
                             {
@@ -1109,7 +1109,7 @@ namespace ReaderStartV3.ViewModels
                     else
                     {
 #pragma warning disable GCop305 // Possible SC_STRING_FORMAT_ERROR error. Some of the format specifiers do not have matched argument (they are empty or out of range), formatting will fail.
-                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("CarrierOnOff({0}): {1}", tOnOffFlag.Set, Helper.TranslateResultFlag.Translate(result.ResultData.ResultFlag)), EnumMessageType.Error));
+                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("CarrierOnOff({0}): {1}", tOnOffFlag.on, Helper.TranslateResultFlag.Translate(result.ResultData.ResultFlag)), EnumMessageType.Error));
 #pragma warning restore GCop305 // Possible SC_STRING_FORMAT_ERROR error. Some of the format specifiers do not have matched argument (they are empty or out of range), formatting will fail.
                         CarrierOnGlowState = Effects.GlowBehavior.GlowState.Error;
 
@@ -1119,7 +1119,7 @@ namespace ReaderStartV3.ViewModels
                 else
                 {
 #pragma warning disable GCop305 // Possible SC_STRING_FORMAT_ERROR error. Some of the format specifiers do not have matched argument (they are empty or out of range), formatting will fail.
-                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("CarrierOnOff({0}): {1}", tOnOffFlag.Set, Resources.Timeout), EnumMessageType.Error));
+                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("CarrierOnOff({0}): {1}", tOnOffFlag.on, Resources.Timeout), EnumMessageType.Error));
 #pragma warning restore GCop305 // Possible SC_STRING_FORMAT_ERROR error. Some of the format specifiers do not have matched argument (they are empty or out of range), formatting will fail.
                     CarrierOnGlowState = Effects.GlowBehavior.GlowState.Error;
                 }
@@ -1127,7 +1127,7 @@ namespace ReaderStartV3.ViewModels
             else
             {
 #pragma warning disable GCop305 // Possible SC_STRING_FORMAT_ERROR error. Some of the format specifiers do not have matched argument (they are empty or out of range), formatting will fail.
-                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("CarrierOnOff({0}): {1}", tOnOffFlag.Set, Helper.TranslateReaderErrorCode.Translate(result.ReaderErrorCode)), EnumMessageType.Error));
+                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("CarrierOnOff({0}): {1}", tOnOffFlag.on, Helper.TranslateReaderErrorCode.Translate(result.ReaderErrorCode)), EnumMessageType.Error));
 #pragma warning restore GCop305 // Possible SC_STRING_FORMAT_ERROR error. Some of the format specifiers do not have matched argument (they are empty or out of range), formatting will fail.
                 CarrierOnGlowState = Effects.GlowBehavior.GlowState.Error;
 
@@ -1138,25 +1138,25 @@ namespace ReaderStartV3.ViewModels
 
         private async Task SetCarrierOffTask()
         {
-            ReaderFunctions.ResultClass<RRU4DotNetEventHandler.StructCarrierOnOff> result = await ReaderFunctions.CarrierOnOffTask(tOnOffFlag.Unset);
+            ReaderFunctions.ResultClass<RRU4DotNetEventHandler.StructCarrierOnOff> result = await ReaderFunctions.CarrierOnOffTask(tOnOffFlag.off);
 
-            if (result.ReaderErrorCode == tReaderErrorCode.NoError)
+            if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!result.Timeout)
                 {
-                    if (result.ResultData.ResultFlag == tResultFlag.Success)
+                    if (result.ResultData.ResultFlag == tResultFlag.NOERROR)
                     {
                         PowerAntennaPort = Resources.AvailableAfterCarrierOn;
                         CarrierOn = false;
 #pragma warning disable GCop305 // Possible SC_STRING_FORMAT_ERROR error. Some of the format specifiers do not have matched argument (they are empty or out of range), formatting will fail.
-                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("CarrierOnOff({0}): {1}", tOnOffFlag.Unset, Resources.Successful), EnumMessageType.Info));
+                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("CarrierOnOff({0}): {1}", tOnOffFlag.off, Resources.Successful), EnumMessageType.Info));
 #pragma warning restore GCop305 // Possible SC_STRING_FORMAT_ERROR error. Some of the format specifiers do not have matched argument (they are empty or out of range), formatting will fail.
                         CarrierOffGlowState = Effects.GlowBehavior.GlowState.On;
                     }
                     else
                     {
 #pragma warning disable GCop305 // Possible SC_STRING_FORMAT_ERROR error. Some of the format specifiers do not have matched argument (they are empty or out of range), formatting will fail.
-                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("CarrierOnOff({0}): {1}", tOnOffFlag.Unset, Helper.TranslateResultFlag.Translate(result.ResultData.ResultFlag)), EnumMessageType.Error));
+                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("CarrierOnOff({0}): {1}", tOnOffFlag.off, Helper.TranslateResultFlag.Translate(result.ResultData.ResultFlag)), EnumMessageType.Error));
 #pragma warning restore GCop305 // Possible SC_STRING_FORMAT_ERROR error. Some of the format specifiers do not have matched argument (they are empty or out of range), formatting will fail.
                         CarrierOffGlowState = Effects.GlowBehavior.GlowState.Error;
                     }
@@ -1164,7 +1164,7 @@ namespace ReaderStartV3.ViewModels
                 else
                 {
 #pragma warning disable GCop305 // Possible SC_STRING_FORMAT_ERROR error. Some of the format specifiers do not have matched argument (they are empty or out of range), formatting will fail.
-                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("CarrierOnOff({0}): {1}", tOnOffFlag.Unset, Resources.Timeout), EnumMessageType.Error));
+                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("CarrierOnOff({0}): {1}", tOnOffFlag.off, Resources.Timeout), EnumMessageType.Error));
 #pragma warning restore GCop305 // Possible SC_STRING_FORMAT_ERROR error. Some of the format specifiers do not have matched argument (they are empty or out of range), formatting will fail.
                     CarrierOffGlowState = Effects.GlowBehavior.GlowState.Error;
                 }
@@ -1172,7 +1172,7 @@ namespace ReaderStartV3.ViewModels
             else
             {
 #pragma warning disable GCop305 // Possible SC_STRING_FORMAT_ERROR error. Some of the format specifiers do not have matched argument (they are empty or out of range), formatting will fail.
-                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("CarrierOnOff({0}): {1}", tOnOffFlag.Unset, Helper.TranslateReaderErrorCode.Translate(result.ReaderErrorCode)), EnumMessageType.Error));
+                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("CarrierOnOff({0}): {1}", tOnOffFlag.off, Helper.TranslateReaderErrorCode.Translate(result.ReaderErrorCode)), EnumMessageType.Error));
 #pragma warning restore GCop305 // Possible SC_STRING_FORMAT_ERROR error. Some of the format specifiers do not have matched argument (they are empty or out of range), formatting will fail.
                 CarrierOffGlowState = Effects.GlowBehavior.GlowState.Error;
             }
@@ -1184,16 +1184,16 @@ namespace ReaderStartV3.ViewModels
             StartTagReadingGlowState = Effects.GlowBehavior.GlowState.On;
 
             ReaderFunctions.ResultClass<RRU4DotNetEventHandler.StructGetExtendedResultFlag> taskResultGetExtendedResultFlag = await ReaderFunctions.GetExtendedResultFlagTask();
-            if (taskResultGetExtendedResultFlag.ReaderErrorCode == tReaderErrorCode.NoError &&
+            if (taskResultGetExtendedResultFlag.ReaderErrorCode == tReaderErrorCode.NOERROR &&
                 !taskResultGetExtendedResultFlag.Timeout &&
                 !taskResultGetExtendedResultFlag.ResultData.ExtendedResultFlag.HasFlag(tExtendedResultFlagMask.TAGMETAFLAGS_SELECT | tExtendedResultFlagMask.TAGMETAFLAGS_PHASE | tExtendedResultFlagMask.TAGMETAFLAGS_RFIDFREQUENCY))
             {
                 ReaderFunctions.ResultClass<RRU4DotNetEventHandler.StructSetExtendedResultFlag> taskResultSetExtendedResultFlag = await ReaderFunctions.SetExtendedResultFlagTask(taskResultGetExtendedResultFlag.ResultData.ExtendedResultFlag | tExtendedResultFlagMask.TAGMETAFLAGS_SELECT | tExtendedResultFlagMask.TAGMETAFLAGS_PHASE | tExtendedResultFlagMask.TAGMETAFLAGS_RFIDFREQUENCY);
-                if (taskResultSetExtendedResultFlag.ReaderErrorCode == tReaderErrorCode.NoError)
+                if (taskResultSetExtendedResultFlag.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (!taskResultSetExtendedResultFlag.Timeout)
                     {
-                        if (taskResultSetExtendedResultFlag.ResultData.ResultFlag == tResultFlag.Success)
+                        if (taskResultSetExtendedResultFlag.ResultData.ResultFlag == tResultFlag.NOERROR)
                         {
 #pragma warning disable GCop305 // Possible SC_STRING_FORMAT_ERROR error. Some of the format specifiers do not have matched argument (they are empty or out of range), formatting will fail.
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("SetExtendedResultFlag({0}): {1}", taskResultGetExtendedResultFlag.ResultData.ExtendedResultFlag | tExtendedResultFlagMask.TAGMETAFLAGS_SELECT | tExtendedResultFlagMask.TAGMETAFLAGS_PHASE | tExtendedResultFlagMask.TAGMETAFLAGS_RFIDFREQUENCY, Resources.Successful), EnumMessageType.Info));
@@ -1226,11 +1226,11 @@ namespace ReaderStartV3.ViewModels
             {
                 ReaderFunctions.ResultClass<RRU4DotNetEventHandler.StructStartInventory> taskResultStartInventory = await ReaderFunctions.StartInventoryTask();
 
-                if (taskResultStartInventory.ReaderErrorCode == tReaderErrorCode.NoError)
+                if (taskResultStartInventory.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (!taskResultStartInventory.Timeout)
                     {
-                        if (taskResultStartInventory.ResultData.ResultFlag == tResultFlag.Success)
+                        if (taskResultStartInventory.ResultData.ResultFlag == tResultFlag.NOERROR)
                         {
                             List<tEPCListEntry> tagList = new List<tEPCListEntry>();
 
@@ -1240,9 +1240,9 @@ namespace ReaderStartV3.ViewModels
                                 taskResultOpenNoninventoriedTag = await ReaderFunctions.OpenNoninventoriedTagTask(0);
                                 tagList.AddRange(taskResultOpenNoninventoriedTag.ResultData.EPCList);
 
-                            } while (taskResultOpenNoninventoriedTag.ReaderErrorCode == tReaderErrorCode.NoError &&
+                            } while (taskResultOpenNoninventoriedTag.ReaderErrorCode == tReaderErrorCode.NOERROR &&
                                                 taskResultOpenNoninventoriedTag.Timeout == false &&
-                                                taskResultOpenNoninventoriedTag.ResultData.ResultFlag == tResultFlag.Success);
+                                                taskResultOpenNoninventoriedTag.ResultData.ResultFlag == tResultFlag.NOERROR);
 
                             _readTags.Apply(c => { c.ReadThisCycle = false; c.IncrementCycles(); });
                             foreach (tEPCListEntry tag in tagList)
@@ -1292,16 +1292,16 @@ namespace ReaderStartV3.ViewModels
                 }
             }
 
-            if (taskResultGetExtendedResultFlag.ReaderErrorCode == tReaderErrorCode.NoError &&
+            if (taskResultGetExtendedResultFlag.ReaderErrorCode == tReaderErrorCode.NOERROR &&
                 !taskResultGetExtendedResultFlag.Timeout &&
                 !taskResultGetExtendedResultFlag.ResultData.ExtendedResultFlag.HasFlag(tExtendedResultFlagMask.TAGMETAFLAGS_SELECT | tExtendedResultFlagMask.TAGMETAFLAGS_PHASE | tExtendedResultFlagMask.TAGMETAFLAGS_RFIDFREQUENCY))
             {
                 ReaderFunctions.ResultClass<RRU4DotNetEventHandler.StructSetExtendedResultFlag> taskResultSetExtendedResultFlag = await ReaderFunctions.SetExtendedResultFlagTask(taskResultGetExtendedResultFlag.ResultData.ExtendedResultFlag);
-                if (taskResultSetExtendedResultFlag.ReaderErrorCode == tReaderErrorCode.NoError)
+                if (taskResultSetExtendedResultFlag.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (!taskResultSetExtendedResultFlag.Timeout)
                     {
-                        if (taskResultSetExtendedResultFlag.ResultData.ResultFlag == tResultFlag.Success)
+                        if (taskResultSetExtendedResultFlag.ResultData.ResultFlag == tResultFlag.NOERROR)
                         {
 #pragma warning disable GCop305 // Possible SC_STRING_FORMAT_ERROR error. Some of the format specifiers do not have matched argument (they are empty or out of range), formatting will fail.
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("SetExtendedResultFlag({0}): {1}", taskResultGetExtendedResultFlag.ResultData.ExtendedResultFlag, Resources.Successful), EnumMessageType.Info));
@@ -1338,16 +1338,16 @@ namespace ReaderStartV3.ViewModels
             StartBulkTagReadingGlowState = Effects.GlowBehavior.GlowState.On;
 
             ReaderFunctions.ResultClass<RRU4DotNetEventHandler.StructGetExtendedResultFlag> taskResultGetExtendedResultFlag = await ReaderFunctions.GetExtendedResultFlagTask();
-            if (taskResultGetExtendedResultFlag.ReaderErrorCode == tReaderErrorCode.NoError &&
+            if (taskResultGetExtendedResultFlag.ReaderErrorCode == tReaderErrorCode.NOERROR &&
                 !taskResultGetExtendedResultFlag.Timeout &&
                 !taskResultGetExtendedResultFlag.ResultData.ExtendedResultFlag.HasFlag(tExtendedResultFlagMask.TAGMETAFLAGS_SELECT | tExtendedResultFlagMask.TAGMETAFLAGS_PHASE | tExtendedResultFlagMask.TAGMETAFLAGS_RFIDFREQUENCY))
             {
                 ReaderFunctions.ResultClass<RRU4DotNetEventHandler.StructSetExtendedResultFlag> taskResultSetExtendedResultFlag = await ReaderFunctions.SetExtendedResultFlagTask(tExtendedResultFlagMask.TAGMETAFLAGS_SELECT | tExtendedResultFlagMask.TAGMETAFLAGS_PHASE | tExtendedResultFlagMask.TAGMETAFLAGS_RFIDFREQUENCY);
-                if (taskResultSetExtendedResultFlag.ReaderErrorCode == tReaderErrorCode.NoError)
+                if (taskResultSetExtendedResultFlag.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (!taskResultSetExtendedResultFlag.Timeout)
                     {
-                        if (taskResultSetExtendedResultFlag.ResultData.ResultFlag == tResultFlag.Success)
+                        if (taskResultSetExtendedResultFlag.ResultData.ResultFlag == tResultFlag.NOERROR)
                         {
 #pragma warning disable GCop305 // Possible SC_STRING_FORMAT_ERROR error. Some of the format specifiers do not have matched argument (they are empty or out of range), formatting will fail.
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("SetExtendedResultFlag({0}): {1}", tExtendedResultFlagMask.TAGMETAFLAGS_SELECT | tExtendedResultFlagMask.TAGMETAFLAGS_PHASE | tExtendedResultFlagMask.TAGMETAFLAGS_RFIDFREQUENCY, Resources.Successful), EnumMessageType.Info));
@@ -1380,12 +1380,12 @@ namespace ReaderStartV3.ViewModels
             {
                 ReaderFunctions.ResultClass<RRU4DotNetEventHandler.StructDirectBulkGetEPCs> taskResultDirectBulkGetEPCs = await ReaderFunctions.DirectBulkGetEPCsTask(_bulkReadingFor);
 
-                if (taskResultDirectBulkGetEPCs.ReaderErrorCode == tReaderErrorCode.NoError)
+                if (taskResultDirectBulkGetEPCs.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (!taskResultDirectBulkGetEPCs.Timeout)
                     {
                         tResultFlag resultFlag = taskResultDirectBulkGetEPCs.ResultData.ResultFlag;
-                        if (resultFlag == tResultFlag.Success || resultFlag == tResultFlag.EPCFound)
+                        if (resultFlag == tResultFlag.NOERROR || resultFlag == tResultFlag.MORETHANONETAGINFIELD)
                         {
                             _readTags.Apply(c => { c.ReadThisCycle = false; c.IncrementCycles(); });
                             foreach (tEPCListEntry tag in taskResultDirectBulkGetEPCs.ResultData.EPCList)
@@ -1441,16 +1441,16 @@ namespace ReaderStartV3.ViewModels
                 }
             }
 
-            if (taskResultGetExtendedResultFlag.ReaderErrorCode == tReaderErrorCode.NoError &&
+            if (taskResultGetExtendedResultFlag.ReaderErrorCode == tReaderErrorCode.NOERROR &&
                 !taskResultGetExtendedResultFlag.Timeout &&
                 !taskResultGetExtendedResultFlag.ResultData.ExtendedResultFlag.HasFlag(tExtendedResultFlagMask.TAGMETAFLAGS_SELECT | tExtendedResultFlagMask.TAGMETAFLAGS_PHASE | tExtendedResultFlagMask.TAGMETAFLAGS_RFIDFREQUENCY))
             {
                 ReaderFunctions.ResultClass<RRU4DotNetEventHandler.StructSetExtendedResultFlag> taskResultSetExtendedResultFlag = await ReaderFunctions.SetExtendedResultFlagTask(taskResultGetExtendedResultFlag.ResultData.ExtendedResultFlag);
-                if (taskResultSetExtendedResultFlag.ReaderErrorCode == tReaderErrorCode.NoError)
+                if (taskResultSetExtendedResultFlag.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (!taskResultSetExtendedResultFlag.Timeout)
                     {
-                        if (taskResultSetExtendedResultFlag.ResultData.ResultFlag == tResultFlag.Success)
+                        if (taskResultSetExtendedResultFlag.ResultData.ResultFlag == tResultFlag.NOERROR)
                         {
 #pragma warning disable GCop305 // Possible SC_STRING_FORMAT_ERROR error. Some of the format specifiers do not have matched argument (they are empty or out of range), formatting will fail.
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("SetExtendedResultFlag({0}): {1}", taskResultGetExtendedResultFlag.ResultData.ExtendedResultFlag, Resources.Successful), EnumMessageType.Info));
@@ -1494,40 +1494,40 @@ namespace ReaderStartV3.ViewModels
                 string communicationProfile = null;
 
                 IsBusy = true;
-                ReaderFunctions.ResultClass<RRU4DotNetEventHandler.StructSetMode> taskResultSetMode = await ReaderFunctions.SetModeTask(tCommandFunctionMode.DirectMode);
-                if (taskResultSetMode.ReaderErrorCode == tReaderErrorCode.NoError)
+                ReaderFunctions.ResultClass<RRU4DotNetEventHandler.StructSetMode> taskResultSetMode = await ReaderFunctions.SetModeTask(tCommandFunctionMode.direct);
+                if (taskResultSetMode.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (!taskResultSetMode.Timeout)
                     {
-                        if (taskResultSetMode.ResultData.ResultFlag == tResultFlag.Success)
+                        if (taskResultSetMode.ResultData.ResultFlag == tResultFlag.NOERROR)
                         {
 #pragma warning disable GCop305 // Possible SC_STRING_FORMAT_ERROR error. Some of the format specifiers do not have matched argument (they are empty or out of range), formatting will fail.
-                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("SetMode({0}): {1}", tCommandFunctionMode.DirectMode, Resources.Successful), EnumMessageType.Info));
+                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("SetMode({0}): {1}", tCommandFunctionMode.direct, Resources.Successful), EnumMessageType.Info));
 #pragma warning restore GCop305 // Possible SC_STRING_FORMAT_ERROR error. Some of the format specifiers do not have matched argument (they are empty or out of range), formatting will fail.
                         }
                         else
                         {
 #pragma warning disable GCop305 // Possible SC_STRING_FORMAT_ERROR error. Some of the format specifiers do not have matched argument (they are empty or out of range), formatting will fail.
-                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("SetMode({0}): {1}", tCommandFunctionMode.DirectMode, Helper.TranslateResultFlag.Translate(taskResultSetMode.ResultData.ResultFlag)), EnumMessageType.Error));
+                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("SetMode({0}): {1}", tCommandFunctionMode.direct, Helper.TranslateResultFlag.Translate(taskResultSetMode.ResultData.ResultFlag)), EnumMessageType.Error));
 #pragma warning restore GCop305 // Possible SC_STRING_FORMAT_ERROR error. Some of the format specifiers do not have matched argument (they are empty or out of range), formatting will fail.
                         }
                     }
                     else
                     {
 #pragma warning disable GCop305 // Possible SC_STRING_FORMAT_ERROR error. Some of the format specifiers do not have matched argument (they are empty or out of range), formatting will fail.
-                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("SetMode({0}): {1}", tCommandFunctionMode.DirectMode, Resources.Timeout), EnumMessageType.Error));
+                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("SetMode({0}): {1}", tCommandFunctionMode.direct, Resources.Timeout), EnumMessageType.Error));
 #pragma warning restore GCop305 // Possible SC_STRING_FORMAT_ERROR error. Some of the format specifiers do not have matched argument (they are empty or out of range), formatting will fail.
                     }
                 }
                 else
                 {
 #pragma warning disable GCop305 // Possible SC_STRING_FORMAT_ERROR error. Some of the format specifiers do not have matched argument (they are empty or out of range), formatting will fail.
-                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("SetMode({0}): {1}", tCommandFunctionMode.DirectMode, Helper.TranslateReaderErrorCode.Translate(taskResultSetMode.ReaderErrorCode)), EnumMessageType.Error));
+                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("SetMode({0}): {1}", tCommandFunctionMode.direct, Helper.TranslateReaderErrorCode.Translate(taskResultSetMode.ReaderErrorCode)), EnumMessageType.Error));
 #pragma warning restore GCop305 // Possible SC_STRING_FORMAT_ERROR error. Some of the format specifiers do not have matched argument (they are empty or out of range), formatting will fail.
                 }
 
                 ReaderFunctions.ResultClass<RRU4DotNetEventHandler.StructGetAntennaList> taskResultGetAntennaList = await ReaderFunctions.GetAntennaListTask();
-                if (taskResultGetAntennaList.ReaderErrorCode == tReaderErrorCode.NoError)
+                if (taskResultGetAntennaList.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (!taskResultGetAntennaList.Timeout)
                     {
@@ -1561,7 +1561,7 @@ namespace ReaderStartV3.ViewModels
                 }
 
                 ReaderFunctions.ResultClass<RRU4DotNetEventHandler.StructGetCommunicationStandard> taskResultGetCommunicationStandard = await ReaderFunctions.GetCommunicationStandardTask();
-                if (taskResultGetCommunicationStandard.ReaderErrorCode == tReaderErrorCode.NoError)
+                if (taskResultGetCommunicationStandard.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (!taskResultGetCommunicationStandard.Timeout)
                     {
@@ -1583,12 +1583,12 @@ namespace ReaderStartV3.ViewModels
                 }
 
                 ReaderFunctions.ResultClass<RRU4DotNetEventHandler.StructGetProfile> taskGetProfile = await ReaderFunctions.GetProfileTask();
-                if (taskGetProfile.ReaderErrorCode == tReaderErrorCode.NoError)
+                if (taskGetProfile.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (!taskGetProfile.Timeout)
                     {
                         ReaderFunctions.ResultClass<RRU4DotNetEventHandler.StructGetProfileList> taskResultGetProfileList = await ReaderFunctions.GetProfileListTask();
-                        if (taskResultGetProfileList.ReaderErrorCode == tReaderErrorCode.NoError)
+                        if (taskResultGetProfileList.ReaderErrorCode == tReaderErrorCode.NOERROR)
                         {
                             if (!taskResultGetProfileList.Timeout)
                             {
@@ -1639,37 +1639,37 @@ namespace ReaderStartV3.ViewModels
                 {
                     await SetCarrierOffTask().ConfigureAwait(continueOnCapturedContext: false);
                 }
-                ReaderFunctions.ResultClass<RRU4DotNetEventHandler.StructSetMode> taskResultSetMode = await ReaderFunctions.SetModeTask(tCommandFunctionMode.Default);
-                if (taskResultSetMode.ReaderErrorCode == tReaderErrorCode.NoError)
+                ReaderFunctions.ResultClass<RRU4DotNetEventHandler.StructSetMode> taskResultSetMode = await ReaderFunctions.SetModeTask(tCommandFunctionMode.normal);
+                if (taskResultSetMode.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (!taskResultSetMode.Timeout)
                     {
-                        if (taskResultSetMode.ResultData.ResultFlag == tResultFlag.Success)
+                        if (taskResultSetMode.ResultData.ResultFlag == tResultFlag.NOERROR)
                         {
                             CarrierOn = false;
                             PowerAntennaPort = Resources.AvailableAfterCarrierOn;
 #pragma warning disable GCop305 // Possible SC_STRING_FORMAT_ERROR error. Some of the format specifiers do not have matched argument (they are empty or out of range), formatting will fail.
-                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("SetMode({0}): {1}", tCommandFunctionMode.Default, Resources.Successful), EnumMessageType.Info));
+                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("SetMode({0}): {1}", tCommandFunctionMode.normal, Resources.Successful), EnumMessageType.Info));
 #pragma warning restore GCop305 // Possible SC_STRING_FORMAT_ERROR error. Some of the format specifiers do not have matched argument (they are empty or out of range), formatting will fail.
                         }
                         else
                         {
 #pragma warning disable GCop305 // Possible SC_STRING_FORMAT_ERROR error. Some of the format specifiers do not have matched argument (they are empty or out of range), formatting will fail.
-                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("SetMode({0}): {1}", tCommandFunctionMode.Default, Helper.TranslateResultFlag.Translate(taskResultSetMode.ResultData.ResultFlag)), EnumMessageType.Error));
+                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("SetMode({0}): {1}", tCommandFunctionMode.normal, Helper.TranslateResultFlag.Translate(taskResultSetMode.ResultData.ResultFlag)), EnumMessageType.Error));
 #pragma warning restore GCop305 // Possible SC_STRING_FORMAT_ERROR error. Some of the format specifiers do not have matched argument (they are empty or out of range), formatting will fail.
                         }
                     }
                     else
                     {
 #pragma warning disable GCop305 // Possible SC_STRING_FORMAT_ERROR error. Some of the format specifiers do not have matched argument (they are empty or out of range), formatting will fail.
-                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("SetMode({0}): {1}", tCommandFunctionMode.Default, Resources.Timeout), EnumMessageType.Error));
+                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("SetMode({0}): {1}", tCommandFunctionMode.normal, Resources.Timeout), EnumMessageType.Error));
 #pragma warning restore GCop305 // Possible SC_STRING_FORMAT_ERROR error. Some of the format specifiers do not have matched argument (they are empty or out of range), formatting will fail.
                     }
                 }
                 else
                 {
 #pragma warning disable GCop305 // Possible SC_STRING_FORMAT_ERROR error. Some of the format specifiers do not have matched argument (they are empty or out of range), formatting will fail.
-                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("SetMode({0}): {1}", tCommandFunctionMode.Default, Helper.TranslateReaderErrorCode.Translate(taskResultSetMode.ReaderErrorCode)), EnumMessageType.Error));
+                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("SetMode({0}): {1}", tCommandFunctionMode.normal, Helper.TranslateReaderErrorCode.Translate(taskResultSetMode.ReaderErrorCode)), EnumMessageType.Error));
 #pragma warning restore GCop305 // Possible SC_STRING_FORMAT_ERROR error. Some of the format specifiers do not have matched argument (they are empty or out of range), formatting will fail.
                 }
                 IsBusy = false;

@@ -255,11 +255,11 @@ namespace ReaderStartV3.ViewModels
             var tags = new List<TagClass>();
 
             var taskResult = await ReaderFunctionsClass.ReaderFunctions.SyncGetEPCsTask();
-            if(tReaderErrorCode.RRU_SUCCESS == taskResult.ReaderErrorCode)
+            if(tReaderErrorCode.NOERROR == taskResult.ReaderErrorCode)
             {
                 if(false == taskResult.Timeout)
                 {
-                    if(tResultFlag.RESULT_SUCCESS == taskResult.ResultData.ResultFlag)
+                    if(tResultFlag.NOERROR == taskResult.ResultData.ResultFlag)
                     {
                         foreach(var epc in taskResult.ResultData.EPCList)
                         {
@@ -275,13 +275,13 @@ namespace ReaderStartV3.ViewModels
                     }
                     else
                     {
-                        if(tResultFlag.RESULT_COMMUNICATION_STANDARD_NO_PRIOR_COMMUNICATION == taskResult.ResultData.ResultFlag)
+                        if(tResultFlag.NOSTANDARD == taskResult.ResultData.ResultFlag)
                         {
                             await _eventAggregator.PublishOnBackgroundThreadAsync(new ReaderStartV3.Caliburn.CaliburnMessageClass(ReaderStartV3.Caliburn.EnumMessageType.NoCommunicationStandard, null));
                         }
 
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("SyncGetEPCs: {0}", Helper.TranslateResultFlag.Translate(taskResult.ResultData.ResultFlag)), EnumMessageType.Error));
-                        RefreshTagsGlowState = (tResultFlag.RESULT_EPC_SELECT_FAIL == taskResult.ResultData.ResultFlag && ApplicationSettings.ShowNoTagAsWarning) ? GlowBehavior.GlowState.Warning : GlowBehavior.GlowState.Error;
+                        RefreshTagsGlowState = (tResultFlag.NOTAG == taskResult.ResultData.ResultFlag && ApplicationSettings.ShowNoTagAsWarning) ? GlowBehavior.GlowState.Warning : GlowBehavior.GlowState.Error;
                     }
                 }
                 else
@@ -307,7 +307,7 @@ namespace ReaderStartV3.ViewModels
             InitializeColors();
 
             var taskResultGetExtendedResultFlag = await ReaderFunctionsClass.ReaderFunctions.GetExtendedResultFlagTask();
-            if(taskResultGetExtendedResultFlag.ReaderErrorCode == tReaderErrorCode.RRU_SUCCESS)
+            if(taskResultGetExtendedResultFlag.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if(taskResultGetExtendedResultFlag.Timeout)
                 {
@@ -322,11 +322,11 @@ namespace ReaderStartV3.ViewModels
             if(taskResultGetExtendedResultFlag.ResultData.ExtendedResultFlag != tExtendedResultFlagMask.EXTENDED_RESULT_FLAG_RSSI)
             {
                 var taskResultSetExtendedResultFlag = await ReaderFunctionsClass.ReaderFunctions.SetExtendedResultFlagTask(tExtendedResultFlagMask.EXTENDED_RESULT_FLAG_RSSI);
-                if(tReaderErrorCode.RRU_SUCCESS == taskResultSetExtendedResultFlag.ReaderErrorCode)
+                if(tReaderErrorCode.NOERROR == taskResultSetExtendedResultFlag.ReaderErrorCode)
                 {
                     if(false == taskResultSetExtendedResultFlag.Timeout)
                     {
-                        if(tResultFlag.RESULT_SUCCESS != taskResultSetExtendedResultFlag.ResultData.ResultFlag)
+                        if(tResultFlag.NOERROR != taskResultSetExtendedResultFlag.ResultData.ResultFlag)
                         {
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("SetExtendedResultFlag({0}): {1}", tExtendedResultFlagMask.EXTENDED_RESULT_FLAG_RSSI, Helper.TranslateResultFlag.Translate(taskResultSetExtendedResultFlag.ResultData.ResultFlag)), EnumMessageType.Error));
                             StartLEDBarGlowState = GlowBehavior.GlowState.Error;
@@ -346,14 +346,14 @@ namespace ReaderStartV3.ViewModels
             }
 
             var taskResultSyncRSSILedBarSpecific = await ReaderFunctionsClass.ReaderFunctions.SyncRSSILedBarSpecificTask(_tag.EPC, tRSSILedBarControlFlag.RSSI_LED_BAR_CONTROL_START, (byte)selectedAntenna.AntennaPort);
-            if(tReaderErrorCode.RRU_SUCCESS == taskResultSyncRSSILedBarSpecific.ReaderErrorCode)
+            if(tReaderErrorCode.NOERROR == taskResultSyncRSSILedBarSpecific.ReaderErrorCode)
             {
                 if(false == taskResultSyncRSSILedBarSpecific.Timeout)
                 {
                     switch(taskResultSyncRSSILedBarSpecific.ResultData.ResultFlag)
                     {
-                        case tResultFlag.RESULT_REALTIME_INVENTORY_END:
-                        case tResultFlag.RESULT_SUCCESS:
+                        case tResultFlag.MORETHANONETAGINFIELD:
+                        case tResultFlag.NOERROR:
                             {
                                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("SyncRSSILedBarSpecific(Start, 0x{0:X2}): {1}", selectedAntenna.AntennaPort, Resources.Successful), EnumMessageType.Info));
                                 if(taskResultSyncRSSILedBarSpecific.ResultData.EPCList.Length > 0)
@@ -391,14 +391,14 @@ namespace ReaderStartV3.ViewModels
                                     }
 
                                     taskResultSyncRSSILedBarSpecific = await ReaderFunctionsClass.ReaderFunctions.SyncRSSILedBarSpecificTask(_tag.EPC, tRSSILedBarControlFlag.RSSI_LED_BAR_CONTROL_DO, (byte)selectedAntenna.AntennaPort);
-                                    if(tReaderErrorCode.RRU_SUCCESS == taskResultSyncRSSILedBarSpecific.ReaderErrorCode)
+                                    if(tReaderErrorCode.NOERROR == taskResultSyncRSSILedBarSpecific.ReaderErrorCode)
                                     {
                                         if(false == taskResultSyncRSSILedBarSpecific.Timeout)
                                         {
                                             switch(taskResultSyncRSSILedBarSpecific.ResultData.ResultFlag)
                                             {
-                                                case tResultFlag.RESULT_REALTIME_INVENTORY_END:
-                                                case tResultFlag.RESULT_SUCCESS:
+                                                case tResultFlag.MORETHANONETAGINFIELD:
+                                                case tResultFlag.NOERROR:
                                                     {
                                                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("SyncRSSILedBarSpecific(Do, 0x{0:X2}): {1}", selectedAntenna.AntennaPort, Resources.Successful), EnumMessageType.Info));
                                                         if(taskResultSyncRSSILedBarSpecific.ResultData.EPCList.Length > 0)
@@ -469,13 +469,13 @@ namespace ReaderStartV3.ViewModels
                                 }
 
                                 taskResultSyncRSSILedBarSpecific = await ReaderFunctionsClass.ReaderFunctions.SyncRSSILedBarSpecificTask(_tag.EPC, tRSSILedBarControlFlag.RSSI_LED_BAR_CONTROL_STOP, (byte)selectedAntenna.AntennaPort);
-                                if(tReaderErrorCode.RRU_SUCCESS == taskResultSyncRSSILedBarSpecific.ReaderErrorCode)
+                                if(tReaderErrorCode.NOERROR == taskResultSyncRSSILedBarSpecific.ReaderErrorCode)
                                 {
                                     if(false == taskResultSyncRSSILedBarSpecific.Timeout)
                                     {
                                         switch(taskResultSyncRSSILedBarSpecific.ResultData.ResultFlag)
                                         {
-                                            case tResultFlag.RESULT_SUCCESS:
+                                            case tResultFlag.NOERROR:
                                                 {
                                                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("SyncRSSILedBarSpecific(Stop, 0x{0:X2}): {1}", selectedAntenna.AntennaPort, Resources.Successful), EnumMessageType.Info));
                                                 }
@@ -517,16 +517,16 @@ namespace ReaderStartV3.ViewModels
                 StartLEDBarGlowState = GlowBehavior.GlowState.Error;
             }
 
-            if((tReaderErrorCode.RRU_SUCCESS == taskResultGetExtendedResultFlag.ReaderErrorCode) && (false == taskResultGetExtendedResultFlag.Timeout))
+            if((tReaderErrorCode.NOERROR == taskResultGetExtendedResultFlag.ReaderErrorCode) && (false == taskResultGetExtendedResultFlag.Timeout))
             {
                 if(taskResultGetExtendedResultFlag.ResultData.ExtendedResultFlag != tExtendedResultFlagMask.EXTENDED_RESULT_FLAG_RSSI)
                 {
                     var taskResultSetExtendedResultFlagOld = await ReaderFunctionsClass.ReaderFunctions.SetExtendedResultFlagTask(taskResultGetExtendedResultFlag.ResultData.ExtendedResultFlag);
-                    if(tReaderErrorCode.RRU_SUCCESS == taskResultSetExtendedResultFlagOld.ReaderErrorCode)
+                    if(tReaderErrorCode.NOERROR == taskResultSetExtendedResultFlagOld.ReaderErrorCode)
                     {
                         if(false == taskResultSetExtendedResultFlagOld.Timeout)
                         {
-                            if(tResultFlag.RESULT_SUCCESS != taskResultSetExtendedResultFlagOld.ResultData.ResultFlag)
+                            if(tResultFlag.NOERROR != taskResultSetExtendedResultFlagOld.ResultData.ResultFlag)
                             {
                                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("SetExtendedResultFlag({0}): {1}", taskResultGetExtendedResultFlag.ResultData.ExtendedResultFlag, Helper.TranslateResultFlag.Translate(taskResultSetExtendedResultFlagOld.ResultData.ResultFlag)), EnumMessageType.Error));
                                 StartLEDBarGlowState = GlowBehavior.GlowState.Error;
@@ -727,7 +727,7 @@ namespace ReaderStartV3.ViewModels
                 antenna.AntennaProperties.Add(new TabRSSILEDBarViewModelAntennaClass() { AntennaPort = (byte)((antenna.AntennaPort) << 0), Description = Resources.All });
 
                 var evsanexResult = await ReaderFunctionsClass.ReaderFunctions.EVSANEXGetPortInfoTask((byte)(n + 1));
-                if((tReaderErrorCode.RRU_SUCCESS == evsanexResult.ReaderErrorCode) && (false == evsanexResult.Timeout) && (tResultFlag.RESULT_SUCCESS == evsanexResult.ResultData.ResultFlag))
+                if((tReaderErrorCode.NOERROR == evsanexResult.ReaderErrorCode) && (false == evsanexResult.Timeout) && (tResultFlag.NOERROR == evsanexResult.ResultData.ResultFlag))
                 {
                     var evsanexAntenna = new EVSANEXAntennaClass(evsanexResult.ResultData.AntennaId, evsanexResult.ResultData.AntennaCount);
 

@@ -20,11 +20,11 @@ namespace ReaderStartV3.ViewModels
             var oldEPC = tag.EPC;
             var oldPortAndProperty = tag.PortAndProperty;
             ReaderFunctions.ResultClass<RRU4DotNetEventHandler.StructSyncReadDataSpecific> result = await ReaderFunctions.SyncReadDataSpecificTask(tag.EPC, this._password, this._memoryBankRead!.Value, this._memoryAddressRead, this._wordCount, false);
-            if (result.ReaderErrorCode == tReaderErrorCode.PC_RESP_RCV_OK)
+            if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (result.Timeout == false)
                 {
-                    if (result.ResultData!.ResultFlag == tResultFlag.RRU_OPCODE_SUCCESS)
+                    if (result.ResultData!.ResultFlag == tResultFlag.NOERROR)
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncReadDataSpecific: {Resources.Successful}", EnumMessageType.Info));
                         var EPCList = result.ResultData.EPCList;
@@ -50,7 +50,7 @@ namespace ReaderStartV3.ViewModels
                                 newTag.MultipleTag = true;
                             }
 
-                            if (tEPCListEntry.enTagErrorCode == tTagErrorCode.RRU_TAG_OPSUCCESS)
+                            if (tEPCListEntry.enTagErrorCode == tTagErrorCode.NOERROR)
                             {
                                 newTag.DataMemoryBank = $"{Resources.Data} ({Resources.ResourceManager.GetString(this._memoryBankRead.Value.ToString(), Resources.Culture)})";
                                 for (uint loopCountRRUWordData = 0; loopCountRRUWordData < tEPCListEntry.rguwData!.Length; loopCountRRUWordData++)
@@ -99,11 +99,11 @@ namespace ReaderStartV3.ViewModels
             BindableCollection<TagWithDataAndTypeClass> tags = new BindableCollection<TagWithDataAndTypeClass>();
 
             var result = await ReaderFunctions.SyncReadDataAnyTask(this._password, this._memoryBankRead!.Value, this._memoryAddressRead, this._wordCount, false);
-            if (result.ReaderErrorCode == tReaderErrorCode.PC_RESP_RCV_OK)
+            if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (result.Timeout == false)
                 {
-                    if (result.ResultData!.ResultFlag == tResultFlag.RRU_OPCODE_SUCCESS)
+                    if (result.ResultData!.ResultFlag == tResultFlag.NOERROR)
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncReadDataAny: {Resources.Successful}", EnumMessageType.Info));
                         _readDataAnyGlowState = GlowBehavior.GlowState.GlowGreen;
@@ -122,7 +122,7 @@ namespace ReaderStartV3.ViewModels
                                 newTag.MultipleTag = true;
                             }
 
-                            if (tEPCListEntry.enTagErrorCode == tTagErrorCode.RRU_TAG_OPSUCCESS)
+                            if (tEPCListEntry.enTagErrorCode == tTagErrorCode.NOERROR)
                             {
                                 newTag.DataMemoryBank = $"{Resources.Data} ({Resources.ResourceManager.GetString(this._memoryBankRead.Value.ToString(), Resources.Culture)})";
                                 for (uint loopCountRRUWordData = 0; loopCountRRUWordData < tEPCListEntry.rguwData!.Length; loopCountRRUWordData++)

@@ -308,11 +308,11 @@ namespace ReaderStartV3.ViewModels
                 ReaderFunctions.ResultClass<RRU4DotNetEventHandler.StructRebootSystem> result = await ReaderFunctions.RebootSystemTask();
                 string info;
 
-                if (result.ReaderErrorCode == tReaderErrorCode.ReaderErrorCode_OK)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (!result.Timeout)
                     {
-                        if (result.ResultData.ResultFlag == tResultFlag.ResultFlag_Successful)
+                        if (result.ResultData.ResultFlag == tResultFlag.NOERROR)
                         {
                             ok = true;
                             info = "RebootSystem: " + Resources.Successful;
@@ -475,11 +475,11 @@ namespace ReaderStartV3.ViewModels
                         ushort crc16 = await HelperClass.CRC16(fileStream);
 
                         ReaderFunctions.ResultClass<RRU4DotNetEventHandler.StructFirmwareUpdatePrepare> result = await ReaderFunctions.FirmwareUpdatePrepareTask(fileLength, crc16);
-                        if (result.ReaderErrorCode == tReaderErrorCode.ReaderErrorCode_OK)
+                        if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                         {
                             if (!result.Timeout)
                             {
-                                if (result.ResultData.ResultFlag == tResultFlag.ResultFlag_Successful)
+                                if (result.ResultData.ResultFlag == tResultFlag.NOERROR)
                                 {
                                     UpdateStatus = Resources.Preparing + ": " + Resources.Done;
 
@@ -521,11 +521,11 @@ namespace ReaderStartV3.ViewModels
                                                     bytesLeft -= bytesToSendLength;
 
                                                     ReaderFunctions.ResultClass<RRU4DotNetEventHandler.StructFirmwareUpdateTransmitData> resultTransmitData = await ReaderFunctions.FirmwareUpdateTransmitDataTask(bytesToSend);
-                                                    if (resultTransmitData.ReaderErrorCode == tReaderErrorCode.ReaderErrorCode_OK)
+                                                    if (resultTransmitData.ReaderErrorCode == tReaderErrorCode.NOERROR)
                                                     {
                                                         if (!resultTransmitData.Timeout)
                                                         {
-                                                            if (resultTransmitData.ResultData.ResultFlag == tResultFlag.ResultFlag_Successful)
+                                                            if (resultTransmitData.ResultData.ResultFlag == tResultFlag.NOERROR)
                                                             {
                                                                 UpdateStatus = Resources.TransferringData + ": " + string.Format(Resources.BytesSent, bytesSent, fileLength);
                                                                 UpdateProgress = bytesSent;
@@ -593,11 +593,11 @@ namespace ReaderStartV3.ViewModels
                             _dispatcherTimerUpdateFlash.Start();
 
                             ReaderFunctions.ResultClass<RRU4DotNetEventHandler.StructFirmwareUpdateFlash> result = await ReaderFunctions.FirmwareUpdateFlashTask((int)TimeSpan.FromMinutes(3).TotalMilliseconds);
-                            if (result.ReaderErrorCode == tReaderErrorCode.ReaderErrorCode_OK)
+                            if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                             {
                                 if (!result.Timeout)
                                 {
-                                    if (result.ResultData.ResultFlag == tResultFlag.ResultFlag_Successful)
+                                    if (result.ResultData.ResultFlag == tResultFlag.NOERROR)
                                     {
                                         UpdateStatus = Resources.FirmwareUpdateSuccessful;
                                     }

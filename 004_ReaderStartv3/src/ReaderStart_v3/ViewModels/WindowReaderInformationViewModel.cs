@@ -213,7 +213,7 @@ namespace ReaderStartV3.ViewModels
                             await xmlWriter.WriteElementStringAsync(null, "LinuxUptime", null, _linuxUptime);
 
                             var linuxStatusResult = await ReaderFunctions.RRU4ConfiguratorTask(ReaderFunctions.EnumRRU4Configurator.GetLinuxStatus);
-                            if (linuxStatusResult.ReaderErrorCode == tReaderErrorCode.RR_ERR_OK && !linuxStatusResult.Timeout && linuxStatusResult.ResultFlag == tResultFlag.RR_RESULT_OK && linuxStatusResult.ResultData?.Length > 0)
+                            if (linuxStatusResult.ReaderErrorCode == tReaderErrorCode.NOERROR && !linuxStatusResult.Timeout && linuxStatusResult.ResultFlag == tResultFlag.NOERROR && linuxStatusResult.ResultData?.Length > 0)
                             {
                                 using var memoryStream = new MemoryStream(linuxStatusResult.ResultData);
                                 using var xmlReader = XmlReader.Create(new StreamReader(memoryStream));
@@ -247,7 +247,7 @@ namespace ReaderStartV3.ViewModels
                             }
 
                             var linuxInterfaceStatusResult = await ReaderFunctions.RRU4ConfiguratorTask(ReaderFunctions.EnumRRU4Configurator.GetInterfaceStatus, setBuffer);
-                            if (linuxInterfaceStatusResult.ReaderErrorCode == tReaderErrorCode.RR_ERR_OK && !linuxInterfaceStatusResult.Timeout && linuxInterfaceStatusResult.ResultFlag == tResultFlag.RR_RESULT_OK && linuxInterfaceStatusResult.ResultData?.Length > 0)
+                            if (linuxInterfaceStatusResult.ReaderErrorCode == tReaderErrorCode.NOERROR && !linuxInterfaceStatusResult.Timeout && linuxInterfaceStatusResult.ResultFlag == tResultFlag.NOERROR && linuxInterfaceStatusResult.ResultData?.Length > 0)
                             {
                                 using var memoryStream = new MemoryStream(linuxInterfaceStatusResult.ResultData);
                                 using var xmlReader = XmlReader.Create(new StreamReader(memoryStream));
@@ -284,11 +284,11 @@ namespace ReaderStartV3.ViewModels
             var ok = true;
 
             var result = await ReaderFunctions.GetUptimeInSecondsTask();
-            if (result.ReaderErrorCode == tReaderErrorCode.RR_ERR_OK)
+            if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!result.Timeout)
                 {
-                    if (result.ResultData.ResultFlag == tResultFlag.RR_RESULT_OK)
+                    if (result.ResultData.ResultFlag == tResultFlag.NOERROR)
                     {
                         ReaderUptime = $"{TimeSpan.FromSeconds(result.ResultData.Seconds):dd'.'hh':'mm':'ss}";
                         ReaderUptimeGlowState = GlowBehavior.GlowState.GlowGreen;
@@ -296,7 +296,7 @@ namespace ReaderStartV3.ViewModels
                     else
                     {
                         var result1 = await ReaderFunctions.GetUptimeInMillisecondsTask();
-                        if (result1.ReaderErrorCode == tReaderErrorCode.RR_ERR_OK)
+                        if (result1.ReaderErrorCode == tReaderErrorCode.NOERROR)
                         {
                             if (!result1.Timeout)
                             {
@@ -342,11 +342,11 @@ namespace ReaderStartV3.ViewModels
             if (GlobalReader.HasLinuxModule)
             {
                 var result = await ReaderFunctions.RRU4ConfiguratorTask(ReaderFunctions.EnumRRU4Configurator.GetUptime);
-                if (result.ReaderErrorCode == tReaderErrorCode.RR_ERR_OK)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (!result.Timeout)
                     {
-                        if (result.ResultFlag == tResultFlag.RR_RESULT_OK)
+                        if (result.ResultFlag == tResultFlag.NOERROR)
                         {
                             if (result.ResultData?.Length > 3)
                             {
@@ -398,11 +398,11 @@ namespace ReaderStartV3.ViewModels
             if (GlobalReader.HasLinuxModule)
             {
                 var result = await ReaderFunctions.RRU4ConfiguratorTask(ReaderFunctions.EnumRRU4Configurator.GetLinuxStatus);
-                if (result.ReaderErrorCode == tReaderErrorCode.RR_ERR_OK)
+                if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (!result.Timeout)
                     {
-                        if (result.ResultFlag == tResultFlag.RR_RESULT_OK)
+                        if (result.ResultFlag == tResultFlag.NOERROR)
                         {
                             if (result.ResultData?.Length > 0)
                             {

@@ -236,11 +236,11 @@ namespace ReaderStartV3.ViewModels
       ReaderFunctions.AppResultClass result = await ReaderFunctions.RRU4ConfiguratorTask(
         ReaderFunctions.EnumRRU4Configurator.GetTime);
 
-      if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.RE_ERROR_SUCCESS)
+      if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
       {
         if (!result.Timeout)
         {
-          if (result.ResultFlag == RRU4DotNet.tResultFlag.RF_RESULT_Good)
+          if (result.ResultFlag == RRU4DotNet.tResultFlag.NOERROR)
           {
             if ((result.ResultData?.Length ?? 0) > 3)
             {
@@ -289,11 +289,11 @@ namespace ReaderStartV3.ViewModels
         ReaderFunctions.EnumRRU4Configurator.SetTimeViaNTP,
         null, 0, 2 * _applicationSettings.CommandTimeout);
 
-      if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.RE_ERROR_SUCCESS)
+      if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
       {
         if (!result.Timeout)
         {
-          if (result.ResultFlag == RRU4DotNet.tResultFlag.RF_RESULT_Good)
+          if (result.ResultFlag == RRU4DotNet.tResultFlag.NOERROR)
           {
             Status = "RRU4Configurator: SetTimeViaNTP: " + Resources.Successful;
             SetTimeViaNTPGlowState = GlowBehavior.GlowState.Successful;
@@ -343,11 +343,11 @@ namespace ReaderStartV3.ViewModels
       ReaderFunctions.AppResultClass result = await ReaderFunctions.RRU4ConfiguratorTask(
         ReaderFunctions.EnumRRU4Configurator.GetConfig, yData);
 
-      if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.RE_ERROR_SUCCESS)
+      if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
       {
         if (!result.Timeout)
         {
-          if (result.ResultFlag == RRU4DotNet.tResultFlag.RF_RESULT_Good)
+          if (result.ResultFlag == RRU4DotNet.tResultFlag.NOERROR)
           {
             if ((result.ResultData?.Length ?? 0) > 0)
             {
@@ -419,11 +419,11 @@ namespace ReaderStartV3.ViewModels
       ReaderFunctions.AppResultClass result = await ReaderFunctions.RRU4ConfiguratorTask(
         ReaderFunctions.EnumRRU4Configurator.SetConfig, yData);
 
-      if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.RE_ERROR_SUCCESS)
+      if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
       {
         if (!result.Timeout)
         {
-          if (result.ResultFlag == RRU4DotNet.tResultFlag.RF_RESULT_Good)
+          if (result.ResultFlag == RRU4DotNet.tResultFlag.NOERROR)
           {
             Status = "RRU4Configurator: SetNTPServer: " + Resources.Successful;
             SetNTPServerGlowState = GlowBehavior.GlowState.Successful;
@@ -474,11 +474,11 @@ namespace ReaderStartV3.ViewModels
       ReaderFunctions.AppResultClass result = await ReaderFunctions.RRU4ConfiguratorTask(
         ReaderFunctions.EnumRRU4Configurator.GetConfig, yData);
 
-      if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.RE_ERROR_SUCCESS)
+      if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
       {
         if (!result.Timeout)
         {
-          if (result.ResultFlag == RRU4DotNet.tResultFlag.RF_RESULT_Good)
+          if (result.ResultFlag == RRU4DotNet.tResultFlag.NOERROR)
           {
             if ((result.ResultData?.Length ?? 0) > 0)
             {
@@ -558,11 +558,11 @@ namespace ReaderStartV3.ViewModels
       ReaderFunctions.AppResultClass result = await ReaderFunctions.RRU4ConfiguratorTask(
         ReaderFunctions.EnumRRU4Configurator.SetConfig, yData);
 
-      if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.RE_ERROR_SUCCESS)
+      if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
       {
         if (!result.Timeout)
         {
-          if (result.ResultFlag == RRU4DotNet.tResultFlag.RF_RESULT_Good)
+          if (result.ResultFlag == RRU4DotNet.tResultFlag.NOERROR)
           {
             Status = "RRU4Configurator: SetNTPInterval: " + Resources.Successful;
             SetNTPIntervalGlowState = GlowBehavior.GlowState.Successful;

@@ -247,11 +247,11 @@ namespace ReaderStartV3.ViewModels
             {
                 ReaderFunctions.AppResultClass appResult = await ReaderFunctions.RRU4ConfiguratorTask(ReaderFunctions.EnumRRU4Configurator.Reboot, new byte[] { 0x5A, 0xA5 });
 
-                if (appResult.ReaderErrorCode == tReaderErrorCode.ERR_OK)
+                if (appResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (!appResult.Timeout)
                     {
-                        if (appResult.ResultFlag == tResultFlag.SUCC)
+                        if (appResult.ResultFlag == tResultFlag.NOERROR)
                         {
                             RebootGlowState = Effects.GlowBehavior.GlowState.Enabled;
                             AddStatus("RRU4Configurator: Reboot" + @": " + Resources.Successful);
@@ -373,11 +373,11 @@ namespace ReaderStartV3.ViewModels
 
                     ReaderFunctions.AppResultClass appResult = await ReaderFunctions.RRU4ConfiguratorTask(ReaderFunctions.EnumRRU4Configurator.FirmwareUpdatePrepare, updateData);
 
-                    if (appResult.ReaderErrorCode == tReaderErrorCode.ERR_OK)
+                    if (appResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
                     {
                         if (!appResult.Timeout)
                         {
-                            if (appResult.ResultFlag == tResultFlag.SUCC)
+                            if (appResult.ResultFlag == tResultFlag.NOERROR)
                             {
                                 EditLastStatus(lastStatus = Resources.Preparing + @": " + Resources.Done);
 
@@ -439,11 +439,11 @@ namespace ReaderStartV3.ViewModels
 
                                     appResult = await ReaderFunctions.RRU4ConfiguratorTask(ReaderFunctions.EnumRRU4Configurator.FirmwareUpdateTransmitData, bytesToSend);
 
-                                    if (appResult.ReaderErrorCode == tReaderErrorCode.ERR_OK)
+                                    if (appResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
                                     {
                                         if (!appResult.Timeout)
                                         {
-                                            if (appResult.ResultFlag == tResultFlag.SUCC)
+                                            if (appResult.ResultFlag == tResultFlag.NOERROR)
                                             {
                                                 EditLastStatus(lastStatus = Resources.TransferringData + @": " + string.Format(Resources.BytesSent, bytesSent, fileLength));
 
@@ -525,7 +525,7 @@ namespace ReaderStartV3.ViewModels
 
                         RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.RRU4ConfiguratorFirmwareUpdateFlash = (RRU4DotNet.CRRU4 b, RRU4DotNet.tResultFlag resultFlag, byte[] data) =>
                         {
-                            if (resultFlag == tResultFlag.SUCC)
+                            if (resultFlag == tResultFlag.NOERROR)
                             {
                                 if (data.Length > 0)
                                 {
@@ -568,7 +568,7 @@ namespace ReaderStartV3.ViewModels
                         };
 
                         tReaderErrorCode readerErrorCode;
-                        if ((readerErrorCode = await Task.Run(() => _globalReader.Reader.KBRPTInterProcComm(1, updateOptionData))) == tReaderErrorCode.ERR_OK)
+                        if ((readerErrorCode = await Task.Run(() => _globalReader.Reader.KBRPTInterProcComm(1, updateOptionData))) == tReaderErrorCode.NOERROR)
                             await semaphoreSlim.WaitAsync();
                         else
                         {

@@ -34,11 +34,11 @@ namespace ReaderStartV3.ViewModels
 
             var taskResult = await ReaderFunctions.SyncGetEPCsTask();
 
-            if (taskResult.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.RR_ERR_OKAY)
+            if (taskResult.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
             {
                 if (taskResult.Timeout == false)
                 {
-                    if (taskResult.ResultData.ResultFlag == RRU4DotNet.tResultFlag.RR_RESULT_SUCCESS)
+                    if (taskResult.ResultData.ResultFlag == RRU4DotNet.tResultFlag.NOERROR)
                     {
                         foreach (TagWithDataAndTypeClass newTag in from c in taskResult.ResultData.EPCList
                                                                    select new TagWithDataAndTypeClass(c.pEPC, c.ubPort))
@@ -60,12 +60,12 @@ namespace ReaderStartV3.ViewModels
                     }
                     else
                     {
-                        if (taskResult.ResultData.ResultFlag == RRU4DotNet.tResultFlag.RR_RESULT_NOXPC_PRESENT)
+                        if (taskResult.ResultData.ResultFlag == RRU4DotNet.tResultFlag.NOSTANDARD)
                         {
                             await _eventAggregator.PublishOnBackgroundThreadAsync(new CaliburnMessageClass(Caliburn.EnumMessageType.NoCommunicationStandard, null));
                         }
 
-                        SyncGetEPCsGlowState = (taskResult.ResultData.ResultFlag == RRU4DotNet.tResultFlag.RR_RESULT_ZERO_TAGS_FOUND) && _applicationSettings.ShowNoTagAsWarning
+                        SyncGetEPCsGlowState = (taskResult.ResultData.ResultFlag == RRU4DotNet.tResultFlag.NOTAG) && _applicationSettings.ShowNoTagAsWarning
                             ? GlowBehavior.GlowState.Warning
                             : GlowBehavior.GlowState.Error;
 
@@ -131,11 +131,11 @@ namespace ReaderStartV3.ViewModels
 
             var taskResult = await ReaderFunctions.SyncWriteEPCSpecificTask(epc, _password, _newEPC);
 
-            if (taskResult.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.RR_ERR_OKAY)
+            if (taskResult.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
             {
                 if (taskResult.Timeout == false)
                 {
-                    if (taskResult.ResultData.ResultFlag == RRU4DotNet.tResultFlag.RR_RESULT_SUCCESS)
+                    if (taskResult.ResultData.ResultFlag == RRU4DotNet.tResultFlag.NOERROR)
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteEPCSpecific: {Resources.Successful}", EnumMessageType.Info));
 
@@ -143,7 +143,7 @@ namespace ReaderStartV3.ViewModels
 
                         foreach (var e in taskResult.ResultData.EPCList)
                         {
-                            if (e.enTagErrorCode == RRU4DotNet.tTagErrorCode.RR_TAG_ERR_NO_ERROR)
+                            if (e.enTagErrorCode == RRU4DotNet.tTagErrorCode.NOERROR)
                             {
                                 if (_autoIncrement)
                                 {
@@ -201,11 +201,11 @@ namespace ReaderStartV3.ViewModels
 
             var taskResult = await ReaderFunctions.SyncWriteEPCToSingleTagTask(_newEPC, _password);
 
-            if (taskResult.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.RR_ERR_OKAY)
+            if (taskResult.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
             {
                 if (taskResult.Timeout == false)
                 {
-                    if (taskResult.ResultData.ResultFlag == RRU4DotNet.tResultFlag.RR_RESULT_SUCCESS)
+                    if (taskResult.ResultData.ResultFlag == RRU4DotNet.tResultFlag.NOERROR)
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteEPCToSingleTag: {Resources.Successful}", EnumMessageType.Info));
 
@@ -213,7 +213,7 @@ namespace ReaderStartV3.ViewModels
 
                         foreach (var e in taskResult.ResultData.EPCList)
                         {
-                            if (e.enTagErrorCode == RRU4DotNet.tTagErrorCode.RR_TAG_ERR_NO_ERROR)
+                            if (e.enTagErrorCode == RRU4DotNet.tTagErrorCode.NOERROR)
                             {
                                 if (_autoIncrement)
                                 {
@@ -284,13 +284,13 @@ namespace ReaderStartV3.ViewModels
         {
             var ok = false;
 
-            var taskResult = await ReaderFunctions.SyncWriteDataSpecificTask(epc, _password, tTagMemoryBank.RR_TAG_MEMORY_BANK_RESERVED, 2, new[] { (ushort)((_newPassword & 0xFFFF0000) >> 16), (ushort)(_newPassword & 0xFFFF) });
+            var taskResult = await ReaderFunctions.SyncWriteDataSpecificTask(epc, _password, tTagMemoryBank.reserved, 2, new[] { (ushort)((_newPassword & 0xFFFF0000) >> 16), (ushort)(_newPassword & 0xFFFF) });
 
-            if (taskResult.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.RR_ERR_OKAY)
+            if (taskResult.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
             {
                 if (taskResult.Timeout == false)
                 {
-                    if (taskResult.ResultData.ResultFlag == RRU4DotNet.tResultFlag.RR_RESULT_SUCCESS)
+                    if (taskResult.ResultData.ResultFlag == RRU4DotNet.tResultFlag.NOERROR)
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteDataSpecific: {Resources.Successful}", EnumMessageType.Info));
 
@@ -298,7 +298,7 @@ namespace ReaderStartV3.ViewModels
 
                         foreach (var e in taskResult.ResultData.EPCList)
                         {
-                            if (e.enTagErrorCode == RRU4DotNet.tTagErrorCode.RR_TAG_ERR_NO_ERROR)
+                            if (e.enTagErrorCode == RRU4DotNet.tTagErrorCode.NOERROR)
                             {
                                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(e.pEPC)}: {TranslateTagErrorCode.Translate(e.enTagErrorCode)}", EnumMessageType.Info));
                             }
@@ -364,13 +364,13 @@ namespace ReaderStartV3.ViewModels
         {
             var ok = false;
 
-            var taskResult = await ReaderFunctions.SyncWriteDataSpecificTask(epc, _password, tTagMemoryBank.RR_TAG_MEMORY_BANK_RESERVED, 0, new[] { (ushort)((_newKillPassword & 0xFFFF0000) >> 16), (ushort)(_newKillPassword & 0xFFFF) });
+            var taskResult = await ReaderFunctions.SyncWriteDataSpecificTask(epc, _password, tTagMemoryBank.reserved, 0, new[] { (ushort)((_newKillPassword & 0xFFFF0000) >> 16), (ushort)(_newKillPassword & 0xFFFF) });
 
-            if (taskResult.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.RR_ERR_OKAY)
+            if (taskResult.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
             {
                 if (taskResult.Timeout == false)
                 {
-                    if (taskResult.ResultData.ResultFlag == RRU4DotNet.tResultFlag.RR_RESULT_SUCCESS)
+                    if (taskResult.ResultData.ResultFlag == RRU4DotNet.tResultFlag.NOERROR)
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteDataSpecific: {Resources.Successful}", EnumMessageType.Info));
 
@@ -378,7 +378,7 @@ namespace ReaderStartV3.ViewModels
 
                         foreach (var e in taskResult.ResultData.EPCList)
                         {
-                            if (e.enTagErrorCode == RRU4DotNet.tTagErrorCode.RR_TAG_ERR_NO_ERROR)
+                            if (e.enTagErrorCode == RRU4DotNet.tTagErrorCode.NOERROR)
                             {
                                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(e.pEPC)}: {TranslateTagErrorCode.Translate(e.enTagErrorCode)}", EnumMessageType.Info));
                             }
@@ -446,11 +446,11 @@ namespace ReaderStartV3.ViewModels
 
             var taskResult = await ReaderFunctions.SyncGetDataSpecificTask(tag, _password, TestGloballyVariables.LatestTestSettingsSpecificClass.OffsetTag, TestGloballyVariables.LatestTestSettingsSpecificClass.Len).ConfigureAwait(false);
 
-            if (taskResult.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.RR_ERR_OKAY)
+            if (taskResult.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
             {
                 if (taskResult.Timeout == false)
                 {
-                    if (taskResult.ResultData.ResultFlag == RRU4DotNet.tResultFlag.RR_RESULT_SUCCESS)
+                    if (taskResult.ResultData.ResultFlag == RRU4DotNet.tResultFlag.NOERROR)
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncGetDataSpecific: {Resources.Successful}", EnumMessageType.Info));
 
@@ -458,7 +458,7 @@ namespace ReaderStartV3.ViewModels
 
                         foreach (var e in taskResult.ResultData.DataList)
                         {
-                            if (e.enTagErrorCode == RRU4DotNet.tTagErrorCode.RR_TAG_ERR_NO_ERROR)
+                            if (e.enTagErrorCode == RRU4DotNet.tTagErrorCode.NOERROR)
                             {
                                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(e.pEPC)}: {Resources.Data}HEX: {DataToString.Format(e.uiDataSize, e.pData,BlockFormat.HEX)}; TXT: {DataToString.Format(e.uiDataSize, e.pData,BlockFormat.ASCII)}; DEC: {DataToString.Format(e.uiDataSize, e.pData,BlockFormat.DEC)}; BINÄR: {DataToString.Format(e.uiDataSize, e.pData,BlockFormat.BIN)}; OCT: {DataToString.Format(e.uiDataSize, e.pData,BlockFormat.OCT)}"));
                             }
@@ -524,11 +524,11 @@ namespace ReaderStartV3.ViewModels
 
             var taskResult = await ReaderFunctions.SyncGetDataSpecificTask(tag, _password, TestGloballyVariables.LatestTestSettingsSpecificClass.OffsetTag, 0).ConfigureAwait(false);
 
-            if (taskResult.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.RR_ERR_OKAY)
+            if (taskResult.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
             {
                 if (taskResult.Timeout == false)
                 {
-                    if (taskResult.ResultData.ResultFlag == RRU4DotNet.tResultFlag.RR_RESULT_SUCCESS)
+                    if (taskResult.ResultData.ResultFlag == RRU4DotNet.tResultFlag.NOERROR)
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncGetDataSpecific: {Resources.Successful}", EnumMessageType.Info));
 
@@ -536,7 +536,7 @@ namespace ReaderStartV3.ViewModels
 
                         foreach (var e in taskResult.ResultData.DataList)
                         {
-                            if (e.enTagErrorCode == RRU4DotNet.tTagErrorCode.RR_TAG_ERR_NO_ERROR)
+                            if (e.enTagErrorCode == RRU4DotNet.tTagErrorCode.NOERROR)
                             {
                                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(e.pEPC)}: {Resources.Data}HEX: {DataToString.Format(e.uiDataSize, e.pData,BlockFormat.HEX)}; TXT: {DataToString.Format(e.uiDataSize, e.pData,BlockFormat.ASCII)}; DEC: {DataToString.Format(e.uiDataSize, e.pData,BlockFormat.DEC)}; BINÄR: {DataToString.Format(e.uiDataSize, e.pData,BlockFormat.BIN)}; OCT: {DataToString.Format(e.uiDataSize, e.pData,BlockFormat.OCT)}"));
                             }
@@ -618,11 +618,11 @@ namespace ReaderStartV3.ViewModels
 
             var taskResult = await ReaderFunctions.SyncWriteDataSpecificTask(epc, _password, (tTagMemoryBank)TestGloballyVariables.LatestTestSettingsSpecificClass.MemoryBank, TestGloballyVariables.LatestTestSettingsSpecificClass.OffsetTag >> 4, data.ToUShort()).ConfigureAwait(false);
 
-            if (taskResult.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.RR_ERR_OKAY)
+            if (taskResult.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
             {
                 if (taskResult.Timeout == false)
                 {
-                    if (taskResult.ResultData.ResultFlag == RRU4DotNet.tResultFlag.RR_RESULT_SUCCESS)
+                    if (taskResult.ResultData.ResultFlag == RRU4DotNet.tResultFlag.NOERROR)
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteDataSpecific: {Resources.Successful}", EnumMessageType.Info));
 
@@ -630,7 +630,7 @@ namespace ReaderStartV3.ViewModels
 
                         foreach (var e in taskResult.ResultData.EPCList)
                         {
-                            if (e.enTagErrorCode == RRU4DotNet.tTagErrorCode.RR_TAG_ERR_NO_ERROR)
+                            if (e.enTagErrorCode == RRU4DotNet.tTagErrorCode.NOERROR)
                             {
                                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(e.pEPC)}: {TranslateTagErrorCode.Translate(e.enTagErrorCode)}", EnumMessageType.Info));
                             }
@@ -729,11 +729,11 @@ namespace ReaderStartV3.ViewModels
 
             var taskResult = await ReaderFunctions.SyncWriteMaskedAsmPro88GeneralBitsTask(epc, _password, TestGloballyVariables.LatestTestSettingsSpecificClass.OffsetTag, TestGloballyVariables.LatestTestSettingsSpecificClass.OffsetTagMask, data.ToUShort(), dataMask.ToUShort()).ConfigureAwait(false);
 
-            if (taskResult.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.RR_ERR_OKAY)
+            if (taskResult.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
             {
                 if (taskResult.Timeout == false)
                 {
-                    if (taskResult.ResultData.ResultFlag == RRU4DotNet.tResultFlag.RR_RESULT_SUCCESS)
+                    if (taskResult.ResultData.ResultFlag == RRU4DotNet.tResultFlag.NOERROR)
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteMaskedAsmPro88GeneralBits: {Resources.Successful}", EnumMessageType.Info));
 
@@ -741,7 +741,7 @@ namespace ReaderStartV3.ViewModels
 
                         foreach (var e in taskResult.ResultData.EPCList)
                         {
-                            if (e.enTagErrorCode == RRU4DotNet.tTagErrorCode.RR_TAG_ERR_NO_ERROR)
+                            if (e.enTagErrorCode == RRU4DotNet.tTagErrorCode.NOERROR)
                             {
                                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(e.pEPC)}: {TranslateTagErrorCode.Translate(e.enTagErrorCode)}", EnumMessageType.Info));
                             }
@@ -782,11 +782,11 @@ namespace ReaderStartV3.ViewModels
 
             var taskResult = await ReaderFunctions.SyncGetDataSpecificTask(null, _password, TestGloballyVariables.LatestTestSettingsSpecificClass.OffsetTag, TestGloballyVariables.LatestTestSettingsSpecificClass.Len).ConfigureAwait(false);
 
-            if (taskResult.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.RR_ERR_OKAY)
+            if (taskResult.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
             {
                 if (taskResult.Timeout == false)
                 {
-                    if (taskResult.ResultData.ResultFlag == RRU4DotNet.tResultFlag.RR_RESULT_SUCCESS)
+                    if (taskResult.ResultData.ResultFlag == RRU4DotNet.tResultFlag.NOERROR)
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncGetDataSpecific (Any): {Resources.Successful}", EnumMessageType.Info));
 
@@ -794,7 +794,7 @@ namespace ReaderStartV3.ViewModels
 
                         foreach (var e in taskResult.ResultData.DataList)
                         {
-                            if (e.enTagErrorCode == RRU4DotNet.tTagErrorCode.RR_TAG_ERR_NO_ERROR)
+                            if (e.enTagErrorCode == RRU4DotNet.tTagErrorCode.NOERROR)
                             {
                                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(e.pEPC)}: {Resources.Data}HEX: {DataToString.Format(e.uiDataSize, e.pData,BlockFormat.HEX)}; TXT: {DataToString.Format(e.uiDataSize, e.pData,BlockFormat.ASCII)}; DEC: {DataToString.Format(e.uiDataSize, e.pData,BlockFormat.DEC)}; BINÄR: {DataToString.Format(e.uiDataSize, e.pData,BlockFormat.BIN)}; OCT: {DataToString.Format(e.uiDataSize, e.pData,BlockFormat.OCT)}"));
                             }
@@ -833,11 +833,11 @@ namespace ReaderStartV3.ViewModels
 
             var taskResult = await ReaderFunctions.SyncGetDataSpecificTask(null, _password, TestGloballyVariables.LatestTestSettingsSpecificClass.OffsetTag, 0).ConfigureAwait(false);
 
-            if (taskResult.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.RR_ERR_OKAY)
+            if (taskResult.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
             {
                 if (taskResult.Timeout == false)
                 {
-                    if (taskResult.ResultData.ResultFlag == RRU4DotNet.tResultFlag.RR_RESULT_SUCCESS)
+                    if (taskResult.ResultData.ResultFlag == RRU4DotNet.tResultFlag.NOERROR)
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncGetDataSpecific (Any): {Resources.Successful}", EnumMessageType.Info));
 
@@ -845,7 +845,7 @@ namespace ReaderStartV3.ViewModels
 
                         foreach (var e in taskResult.ResultData.DataList)
                         {
-                            if (e.enTagErrorCode == RRU4DotNet.tTagErrorCode.RR_TAG_ERR_NO_ERROR)
+                            if (e.enTagErrorCode == RRU4DotNet.tTagErrorCode.NOERROR)
                             {
                                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(e.pEPC)}: {Resources.Data}HEX: {DataToString.Format(e.uiDataSize, e.pData,BlockFormat.HEX)}; TXT: {DataToString.Format(e.uiDataSize, e.pData,BlockFormat.ASCII)}; DEC: {DataToString.Format(e.uiDataSize, e.pData,BlockFormat.DEC)}; BINÄR: {DataToString.Format(e.uiDataSize, e.pData,BlockFormat.BIN)}; OCT: {DataToString.Format(e.uiDataSize, e.pData,BlockFormat.OCT)}"));
                             }
@@ -900,11 +900,11 @@ namespace ReaderStartV3.ViewModels
 
             var taskResult = await ReaderFunctions.SyncWriteDataSpecificTask(null, _password, (tTagMemoryBank)TestGloballyVariables.LatestTestSettingsSpecificClass.MemoryBank, TestGloballyVariables.LatestTestSettingsSpecificClass.OffsetTag >> 4, data.ToUShort()).ConfigureAwait(false);
 
-            if (taskResult.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.RR_ERR_OKAY)
+            if (taskResult.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
             {
                 if (taskResult.Timeout == false)
                 {
-                    if (taskResult.ResultData.ResultFlag == RRU4DotNet.tResultFlag.RR_RESULT_SUCCESS)
+                    if (taskResult.ResultData.ResultFlag == RRU4DotNet.tResultFlag.NOERROR)
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteDataSpecific (Any): {Resources.Successful}", EnumMessageType.Info));
 
@@ -912,7 +912,7 @@ namespace ReaderStartV3.ViewModels
 
                         foreach (var e in taskResult.ResultData.EPCList)
                         {
-                            if (e.enTagErrorCode == RRU4DotNet.tTagErrorCode.RR_TAG_ERR_NO_ERROR)
+                            if (e.enTagErrorCode == RRU4DotNet.tTagErrorCode.NOERROR)
                             {
                                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(e.pEPC)}: {TranslateTagErrorCode.Translate(e.enTagErrorCode)}", EnumMessageType.Info));
                             }
@@ -983,11 +983,11 @@ namespace ReaderStartV3.ViewModels
 
             var taskResult = await ReaderFunctions.SyncWriteMaskedAsmPro88GeneralBitsTask(null, _password, TestGloballyVariables.LatestTestSettingsSpecificClass.OffsetTag, TestGloballyVariables.LatestTestSettingsSpecificClass.OffsetTagMask, data.ToUShort(), dataMask.ToUShort()).ConfigureAwait(false);
 
-            if (taskResult.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.RR_ERR_OKAY)
+            if (taskResult.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
             {
                 if (taskResult.Timeout == false)
                 {
-                    if (taskResult.ResultData.ResultFlag == RRU4DotNet.tResultFlag.RR_RESULT_SUCCESS)
+                    if (taskResult.ResultData.ResultFlag == RRU4DotNet.tResultFlag.NOERROR)
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteMaskedAsmPro88GeneralBits (Any): {Resources.Successful}", EnumMessageType.Info));
 
@@ -995,7 +995,7 @@ namespace ReaderStartV3.ViewModels
 
                         foreach (var e in taskResult.ResultData.EPCList)
                         {
-                            if (e.enTagErrorCode == RRU4DotNet.tTagErrorCode.RR_TAG_ERR_NO_ERROR)
+                            if (e.enTagErrorCode == RRU4DotNet.tTagErrorCode.NOERROR)
                             {
                                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(e.pEPC)}: {TranslateTagErrorCode.Translate(e.enTagErrorCode)}", EnumMessageType.Info));
                             }
@@ -1067,11 +1067,11 @@ namespace ReaderStartV3.ViewModels
 
             var taskResult = await ReaderFunctions.SyncLockSpecificTask(epc, _password, lockValue);
 
-            if (taskResult.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.RR_ERR_OKAY)
+            if (taskResult.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
             {
                 if (taskResult.Timeout == false)
                 {
-                    if (taskResult.ResultData.ResultFlag == RRU4DotNet.tResultFlag.RR_RESULT_SUCCESS)
+                    if (taskResult.ResultData.ResultFlag == RRU4DotNet.tResultFlag.NOERROR)
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncLockSpecific: {Resources.Successful}", EnumMessageType.Info));
 
@@ -1079,7 +1079,7 @@ namespace ReaderStartV3.ViewModels
 
                         foreach (var e in taskResult.ResultData.EPCList)
                         {
-                            if (e.enTagErrorCode == RRU4DotNet.tTagErrorCode.RR_TAG_ERR_NO_ERROR)
+                            if (e.enTagErrorCode == RRU4DotNet.tTagErrorCode.NOERROR)
                             {
                                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(e.pEPC)}: {TranslateTagErrorCode.Translate(e.enTagErrorCode)}", EnumMessageType.Info));
                             }

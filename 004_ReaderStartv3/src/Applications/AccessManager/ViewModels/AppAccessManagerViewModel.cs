@@ -119,11 +119,11 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
 
             var result = await ReaderFunctions.AccessManagerTask(ReaderFunctions.EnumAccessManager.GetLogEnabled, null, -1, -1);
 
-            if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NoError)
+            if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
             {
                 if (result.Timeout == false)
                 {
-                    if (result.ResultFlag == RRU4DotNet.tResultFlag.TRF_REQUEST_DONE)
+                    if (result.ResultFlag == RRU4DotNet.tResultFlag.NOERROR)
                     {
                         if (result.ResultData?.Length > 0)
                         {
@@ -174,11 +174,11 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
 
                 var result = await ReaderFunctions.AccessManagerTask(ReaderFunctions.EnumAccessManager.SetLogEnabled, data, -1, -1);
 
-                if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NoError)
+                if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                 {
                     if (result.Timeout == false)
                     {
-                        if (result.ResultFlag == RRU4DotNet.tResultFlag.TRF_REQUEST_DONE)
+                        if (result.ResultFlag == RRU4DotNet.tResultFlag.NOERROR)
                         {
                             await _eventAggregator.PublishOnCurrentThreadAsync(new ReaderStartV3.Classes.StatusDataClass(Name + ": SetLogEnabled: " + ReaderStartV3.Properties.Resources.Successful, ReaderStartV3.Classes.EnumMessageType.Info));
 
@@ -219,7 +219,7 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
 
             var result = await ReaderFunctions.AccessManagerTask(ReaderFunctions.EnumAccessManager.SQLTableCommand, data, -1, -1);
 
-            if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NoError && result.Timeout == false && result.ResultFlag == RRU4DotNet.tResultFlag.TRF_REQUEST_DONE)
+            if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR && result.Timeout == false && result.ResultFlag == RRU4DotNet.tResultFlag.NOERROR)
             {
                 if (result.ResultData?.Length > 7)
                 {
@@ -343,11 +343,11 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
         {
             var result = await ReaderFunctions.AccessManagerTask(ReaderFunctions.EnumAccessManager.GetLogDelay, null, -1, -1);
 
-            if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NoError)
+            if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
             {
                 if (result.Timeout == false)
                 {
-                    if (result.ResultFlag == RRU4DotNet.tResultFlag.TRF_REQUEST_DONE)
+                    if (result.ResultFlag == RRU4DotNet.tResultFlag.NOERROR)
                     {
                         if (result.ResultData?.Length > 3)
                         {
@@ -400,11 +400,11 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
 
             var result = await ReaderFunctions.AccessManagerTask(ReaderFunctions.EnumAccessManager.SetLogDelay, data, -1, -1);
 
-            if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NoError)
+            if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
             {
                 if (result.Timeout == false)
                 {
-                    if (result.ResultFlag == RRU4DotNet.tResultFlag.TRF_REQUEST_DONE)
+                    if (result.ResultFlag == RRU4DotNet.tResultFlag.NOERROR)
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new ReaderStartV3.Classes.StatusDataClass(Name + ": SetLogDelay: " + ReaderStartV3.Properties.Resources.Successful, ReaderStartV3.Classes.EnumMessageType.Info));
 
@@ -438,11 +438,11 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
         {
             var result = await ReaderFunctions.AccessManagerTask(ReaderFunctions.EnumAccessManager.GetLogDelayMode, null, -1, -1);
 
-            if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NoError)
+            if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
             {
                 if (result.Timeout == false)
                 {
-                    if (result.ResultFlag == RRU4DotNet.tResultFlag.TRF_REQUEST_DONE)
+                    if (result.ResultFlag == RRU4DotNet.tResultFlag.NOERROR)
                     {
                         if (result.ResultData?.Length > 3)
                         {
@@ -495,11 +495,11 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
 
             var result = await ReaderFunctions.AccessManagerTask(ReaderFunctions.EnumAccessManager.SetLogDelayMode, data, -1, -1);
 
-            if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NoError)
+            if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
             {
                 if (result.Timeout == false)
                 {
-                    if (result.ResultFlag == RRU4DotNet.tResultFlag.TRF_REQUEST_DONE)
+                    if (result.ResultFlag == RRU4DotNet.tResultFlag.NOERROR)
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new ReaderStartV3.Classes.StatusDataClass(Name + ": SetLogDelayMode: " + ReaderStartV3.Properties.Resources.Successful, ReaderStartV3.Classes.EnumMessageType.Info));
 

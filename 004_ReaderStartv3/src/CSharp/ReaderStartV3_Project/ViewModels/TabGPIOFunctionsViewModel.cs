@@ -657,7 +657,7 @@ namespace ReaderStartV3.ViewModels
                     {
                         tConfigId configIdDebounceTime = input.ConfigIdDebounceTime.GetValueOrDefault();
                         var taskResultDebounceTime = await ReaderFunctions.GetParameterByConfigIDTask(configIdDebounceTime);
-                        if (taskResultDebounceTime.ReaderErrorCode == tReaderErrorCode.RRU4MSG_OKAY)
+                        if (taskResultDebounceTime.ReaderErrorCode == tReaderErrorCode.NOERROR)
                         {
                             if (!taskResultDebounceTime.Timeout)
                             {
@@ -688,7 +688,7 @@ namespace ReaderStartV3.ViewModels
                     {
                         tConfigId configIdLogicalInputInvert = input.ConfigIdLogicalInputInvert.GetValueOrDefault();
                         var taskResultLogicalInputInvert = await ReaderFunctions.GetParameterByConfigIDTask(configIdLogicalInputInvert);
-                        if (taskResultLogicalInputInvert.ReaderErrorCode == tReaderErrorCode.RRU4MSG_OKAY)
+                        if (taskResultLogicalInputInvert.ReaderErrorCode == tReaderErrorCode.NOERROR)
                         {
                             if (!taskResultLogicalInputInvert.Timeout)
                             {
@@ -730,7 +730,7 @@ namespace ReaderStartV3.ViewModels
                     {
                         tConfigId configIdLogicalOutputInvert = output.ConfigIdLogicalOutputInvert.GetValueOrDefault();
                         var taskResultLogicalOutputInvert = await ReaderFunctions.GetParameterByConfigIDTask(configIdLogicalOutputInvert);
-                        if (taskResultLogicalOutputInvert.ReaderErrorCode == tReaderErrorCode.RRU4MSG_OKAY)
+                        if (taskResultLogicalOutputInvert.ReaderErrorCode == tReaderErrorCode.NOERROR)
                         {
                             if (!taskResultLogicalOutputInvert.Timeout)
                             {
@@ -761,7 +761,7 @@ namespace ReaderStartV3.ViewModels
                     {
                         tConfigId configIdFirstAntennaPort = output.ConfigIdFirstAntennaPort.GetValueOrDefault();
                         var taskResultFirstAntennaPort = await ReaderFunctions.GetParameterByConfigIDTask(configIdFirstAntennaPort);
-                        if (taskResultFirstAntennaPort.ReaderErrorCode == tReaderErrorCode.RRU4MSG_OKAY)
+                        if (taskResultFirstAntennaPort.ReaderErrorCode == tReaderErrorCode.NOERROR)
                         {
                             if (!taskResultFirstAntennaPort.Timeout)
                             {
@@ -798,7 +798,7 @@ namespace ReaderStartV3.ViewModels
                     {
                         tConfigId configIdFunction = output.ConfigIdFunction.GetValueOrDefault();
                         var taskResultFunction = await ReaderFunctions.GetParameterByConfigIDTask(configIdFunction);
-                        if (taskResultFunction.ReaderErrorCode == tReaderErrorCode.RRU4MSG_OKAY)
+                        if (taskResultFunction.ReaderErrorCode == tReaderErrorCode.NOERROR)
                         {
                             if (!taskResultFunction.Timeout)
                             {
@@ -835,7 +835,7 @@ namespace ReaderStartV3.ViewModels
                     {
                         tConfigId configIdLastAntennaPort = output.ConfigIdLastAntennaPort.GetValueOrDefault();
                         var taskResultLastAntennaPort = await ReaderFunctions.GetParameterByConfigIDTask(configIdLastAntennaPort);
-                        if (taskResultLastAntennaPort.ReaderErrorCode == tReaderErrorCode.RRU4MSG_OKAY)
+                        if (taskResultLastAntennaPort.ReaderErrorCode == tReaderErrorCode.NOERROR)
                         {
                             if (!taskResultLastAntennaPort.Timeout)
                             {
@@ -872,7 +872,7 @@ namespace ReaderStartV3.ViewModels
                     {
                         tConfigId configIdTimeToSwitchOff = output.ConfigIdTimeToSwitchOff.GetValueOrDefault();
                         var taskResultTimeToSwitchOff = await ReaderFunctions.GetParameterByConfigIDTask(configIdTimeToSwitchOff);
-                        if (taskResultTimeToSwitchOff.ReaderErrorCode == tReaderErrorCode.RRU4MSG_OKAY)
+                        if (taskResultTimeToSwitchOff.ReaderErrorCode == tReaderErrorCode.NOERROR)
                         {
                             if (!taskResultTimeToSwitchOff.Timeout)
                             {
@@ -919,7 +919,7 @@ namespace ReaderStartV3.ViewModels
                         tConfigId configIdDebounceTime = input.ConfigIdDebounceTime.GetValueOrDefault();
                         ushort valueDebounceTime = input.DebounceTime.GetValueOrDefault();
                         var taskResultDebounceTime = await ReaderFunctions.SetParameterByConfigIDTask(configIdDebounceTime, valueDebounceTime);
-                        if (taskResultDebounceTime.ReaderErrorCode == tReaderErrorCode.RRU4MSG_OKAY)
+                        if (taskResultDebounceTime.ReaderErrorCode == tReaderErrorCode.NOERROR)
                         {
                             if (!taskResultDebounceTime.Timeout)
                             {
@@ -950,7 +950,7 @@ namespace ReaderStartV3.ViewModels
                         tConfigId configIdLogicalInputInvert = input.ConfigIdLogicalInputInvert.GetValueOrDefault();
                         bool valueLogicalInputInvert = input.LogicalInputInvert;
                         var taskResultLogicalInputInvert = await ReaderFunctions.SetParameterByConfigIDTask(configIdLogicalInputInvert, (uint)(valueLogicalInputInvert ? 255 : 0));
-                        if (taskResultLogicalInputInvert.ReaderErrorCode == tReaderErrorCode.RRU4MSG_OKAY)
+                        if (taskResultLogicalInputInvert.ReaderErrorCode == tReaderErrorCode.NOERROR)
                         {
                             if (!taskResultLogicalInputInvert.Timeout)
                             {
@@ -989,7 +989,7 @@ namespace ReaderStartV3.ViewModels
                         tConfigId configIdLogicalInputInvert = output.ConfigIdLogicalOutputInvert.GetValueOrDefault();
                         bool valueLogicalInputInvert = output.LogicalOutputInvert;
                         var taskResultLogicalInputInvert = await ReaderFunctions.SetParameterByConfigIDTask(configIdLogicalInputInvert, (uint)(valueLogicalInputInvert ? 255 : 0));
-                        if (taskResultLogicalInputInvert.ReaderErrorCode == tReaderErrorCode.RRU4MSG_OKAY)
+                        if (taskResultLogicalInputInvert.ReaderErrorCode == tReaderErrorCode.NOERROR)
                         {
                             if (!taskResultLogicalInputInvert.Timeout)
                             {
@@ -1023,7 +1023,7 @@ namespace ReaderStartV3.ViewModels
                         {
                             int valueFirstAntennaPort = firstAntennaPort.Port;
                             var taskResultFirstAntennaPort = await ReaderFunctions.SetParameterByConfigIDTask(configIdFirstAntennaPort, (uint)valueFirstAntennaPort);
-                            if (taskResultFirstAntennaPort.ReaderErrorCode == tReaderErrorCode.RRU4MSG_OKAY)
+                            if (taskResultFirstAntennaPort.ReaderErrorCode == tReaderErrorCode.NOERROR)
                             {
                                 if (!taskResultFirstAntennaPort.Timeout)
                                 {
@@ -1058,7 +1058,7 @@ namespace ReaderStartV3.ViewModels
                         {
                             EnumOutputFunction valueFunction = function.Value;
                             var taskResultFunction = await ReaderFunctions.SetParameterByConfigIDTask(configIdFunction, (byte)valueFunction);
-                            if (taskResultFunction.ReaderErrorCode == tReaderErrorCode.RRU4MSG_OKAY)
+                            if (taskResultFunction.ReaderErrorCode == tReaderErrorCode.NOERROR)
                             {
                                 if (!taskResultFunction.Timeout)
                                 {
@@ -1093,7 +1093,7 @@ namespace ReaderStartV3.ViewModels
                         {
                             EnumAntennaPort valueLastAntennaPort = lastAntennaPort.Value;
                             var taskResultLastAntennaPort = await ReaderFunctions.SetParameterByConfigIDTask(configIdLastAntennaPort, (uint)valueLastAntennaPort);
-                            if (taskResultLastAntennaPort.ReaderErrorCode == tReaderErrorCode.RRU4MSG_OKAY)
+                            if (taskResultLastAntennaPort.ReaderErrorCode == tReaderErrorCode.NOERROR)
                             {
                                 if (!taskResultLastAntennaPort.Timeout)
                                 {
@@ -1126,7 +1126,7 @@ namespace ReaderStartV3.ViewModels
                         tConfigId configIdTimeToSwitchOff = output.ConfigIdTimeToSwitchOff.GetValueOrDefault();
                         ushort valueTimeToSwitchOff = output.TimeToSwitchOff.GetValueOrDefault();
                         var taskResultTimeToSwitchOff = await ReaderFunctions.SetParameterByConfigIDTask(configIdTimeToSwitchOff, valueTimeToSwitchOff);
-                        if (taskResultTimeToSwitchOff.ReaderErrorCode == tReaderErrorCode.RRU4MSG_OKAY)
+                        if (taskResultTimeToSwitchOff.ReaderErrorCode == tReaderErrorCode.NOERROR)
                         {
                             if (!taskResultTimeToSwitchOff.Timeout)
                             {
@@ -1156,7 +1156,7 @@ namespace ReaderStartV3.ViewModels
             }
 
             var taskResultSaveActiveParameterSet = await ReaderFunctions.SaveActiveParameterSetTask();
-            if (taskResultSaveActiveParameterSet.ReaderErrorCode == tReaderErrorCode.RRU4MSG_OKAY)
+            if (taskResultSaveActiveParameterSet.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!taskResultSaveActiveParameterSet.Timeout)
                 {
@@ -1300,7 +1300,7 @@ namespace ReaderStartV3.ViewModels
             {
                 var actions = new BindableCollection<ActionListActionClass>();
                 var taskResult = await ReaderFunctions.GPIOGetActionlistTask((byte)actionList.Value);
-                if (taskResult.ReaderErrorCode == tReaderErrorCode.RRU4MSG_OKAY)
+                if (taskResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (!taskResult.Timeout)
                     {
@@ -1346,7 +1346,7 @@ namespace ReaderStartV3.ViewModels
                 }
 
                 var taskResult = await ReaderFunctions.GPIOSetActionlistTask((byte)actionList.Value, acitonsData);
-                if (taskResult.ReaderErrorCode == tReaderErrorCode.RRU4MSG_OKAY)
+                if (taskResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (!taskResult.Timeout)
                     {
@@ -1378,7 +1378,7 @@ namespace ReaderStartV3.ViewModels
         private async Task GPIOSetOutputTask(bool on, byte ioCard, byte output, ushort duration)
         {
             var taskResult = await ReaderFunctions.GPIOSetOutputTask(ioCard, output, duration);
-            if (taskResult.ReaderErrorCode == tReaderErrorCode.RRU4MSG_OKAY)
+            if (taskResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!taskResult.Timeout)
                 {
@@ -1396,7 +1396,7 @@ namespace ReaderStartV3.ViewModels
                     }
                     else
                     {
-                        if (taskResult.ResultData.ResultFlag == tResultFlag.RRU4MSG_ACCESS)
+                        if (taskResult.ResultData.ResultFlag == tResultFlag.ACCESS_DENIED)
                         {
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("GPIOSetOutput({0}, {1}, {2}): {3} ({4})", ioCard, output, duration, TranslateResultFlag.Translate(taskResult.ResultData.ResultFlag), Properties.Resources.IsTheFunctionSetToProtocolAccess), EnumMessageType.Error));
                         }
@@ -1444,7 +1444,7 @@ namespace ReaderStartV3.ViewModels
         private async Task GPIOAssignInputToActionListTask(byte ioCard, byte input, byte edge, byte actionList)
         {
             var taskResult = await ReaderFunctions.GPIOAssignInputToActionlistTask(ioCard, input, edge, actionList);
-            if (taskResult.ReaderErrorCode == tReaderErrorCode.RRU4MSG_OKAY)
+            if (taskResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!taskResult.Timeout)
                 {
@@ -1504,7 +1504,7 @@ namespace ReaderStartV3.ViewModels
         {
             bool result = false;
             var taskResult = await ReaderFunctions.GPIOGetIODataTask(0);
-            if (taskResult.ReaderErrorCode == tReaderErrorCode.RRU4MSG_OKAY)
+            if (taskResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!taskResult.Timeout)
                 {

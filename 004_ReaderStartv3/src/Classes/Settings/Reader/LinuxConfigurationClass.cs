@@ -470,11 +470,11 @@ namespace ReaderStartV3.Classes
 
             ReaderFunctions.AppResultClass appResult = await ReaderFunctions.RRU4ConfiguratorTask(ReaderFunctions.EnumRRU4Configurator.GetConfig, requestBytes);
 
-            if (appResult.ReaderErrorCode == tReaderErrorCode.NO_ERROR)
+            if (appResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!appResult.Timeout)
                 {
-                    if (appResult.ResultFlag == tResultFlag.FUNCTIONHASBEENSUCCESSFULLYCOMPLETED)
+                    if (appResult.ResultFlag == tResultFlag.NOERROR)
                     {
                         if (appResult.ResultData != null && appResult.ResultData.Length > 0)
                         {
@@ -577,11 +577,11 @@ namespace ReaderStartV3.Classes
 
             ReaderFunctions.AppResultClass appResult = await ReaderFunctions.RRU4ConfiguratorTask(ReaderFunctions.EnumRRU4Configurator.SetConfig, requestBytes);
 
-            if (appResult.ReaderErrorCode == tReaderErrorCode.NO_ERROR)
+            if (appResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!appResult.Timeout)
                 {
-                    if (appResult.ResultFlag == tResultFlag.FUNCTIONHASBEENSUCCESSFULLYCOMPLETED)
+                    if (appResult.ResultFlag == tResultFlag.NOERROR)
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: SetConfig({Interface}): {Properties.Resources.Successful}", EnumMessageType.Info));
                         SetGeneralConfigurationGlowState = Effects.GlowBehavior.GlowState.Success;
@@ -690,11 +690,11 @@ namespace ReaderStartV3.Classes
 
             ReaderFunctions.AppResultClass appResult = await ReaderFunctions.RRU4ConfiguratorTask(ReaderFunctions.EnumRRU4Configurator.GetConfig, requestBytes);
 
-            if (appResult.ReaderErrorCode == tReaderErrorCode.NO_ERROR)
+            if (appResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!appResult.Timeout)
                 {
-                    if (appResult.ResultFlag == tResultFlag.FUNCTIONHASBEENSUCCESSFULLYCOMPLETED)
+                    if (appResult.ResultFlag == tResultFlag.NOERROR)
                     {
                         if (appResult.ResultData != null && appResult.ResultData.Length > 0)
                         {
@@ -794,11 +794,11 @@ namespace ReaderStartV3.Classes
 
             ReaderFunctions.AppResultClass appResult = await ReaderFunctions.RRU4ConfiguratorTask(ReaderFunctions.EnumRRU4Configurator.SetConfig, requestBytes);
 
-            if (appResult.ReaderErrorCode == tReaderErrorCode.NO_ERROR)
+            if (appResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!appResult.Timeout)
                 {
-                    if (appResult.ResultFlag == tResultFlag.FUNCTIONHASBEENSUCCESSFULLYCOMPLETED)
+                    if (appResult.ResultFlag == tResultFlag.NOERROR)
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: SetConfig({Interface}): {Properties.Resources.Successful}", EnumMessageType.Info));
                         SetIPv4ConfigurationGlowState = Effects.GlowBehavior.GlowState.Success;
@@ -911,11 +911,11 @@ namespace ReaderStartV3.Classes
 
             ReaderFunctions.AppResultClass appResult = await ReaderFunctions.RRU4ConfiguratorTask(ReaderFunctions.EnumRRU4Configurator.GetConfig, requestBytes);
 
-            if (appResult.ReaderErrorCode == tReaderErrorCode.NO_ERROR)
+            if (appResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!appResult.Timeout)
                 {
-                    if (appResult.ResultFlag == tResultFlag.FUNCTIONHASBEENSUCCESSFULLYCOMPLETED)
+                    if (appResult.ResultFlag == tResultFlag.NOERROR)
                     {
                         if (appResult.ResultData != null && appResult.ResultData.Length > 0)
                         {
@@ -1007,11 +1007,11 @@ namespace ReaderStartV3.Classes
 
             ReaderFunctions.AppResultClass appResult = await ReaderFunctions.RRU4ConfiguratorTask(ReaderFunctions.EnumRRU4Configurator.SetConfig, requestBytes);
 
-            if (appResult.ReaderErrorCode == tReaderErrorCode.NO_ERROR)
+            if (appResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!appResult.Timeout)
                 {
-                    if (appResult.ResultFlag == tResultFlag.FUNCTIONHASBEENSUCCESSFULLYCOMPLETED)
+                    if (appResult.ResultFlag == tResultFlag.NOERROR)
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: SetConfig({Interface}): {Properties.Resources.Successful}", EnumMessageType.Info));
                         SetIPv6ConfigurationGlowState = Effects.GlowBehavior.GlowState.Success;
@@ -1091,11 +1091,11 @@ namespace ReaderStartV3.Classes
 
             ReaderFunctions.AppResultClass appResult = await ReaderFunctions.RRU4ConfiguratorTask(ReaderFunctions.EnumRRU4Configurator.GetInterfaceStatus, requestBytes);
 
-            if (appResult.ReaderErrorCode == tReaderErrorCode.NO_ERROR)
+            if (appResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!appResult.Timeout)
                 {
-                    if (appResult.ResultFlag == tResultFlag.FUNCTIONHASBEENSUCCESSFULLYCOMPLETED)
+                    if (appResult.ResultFlag == tResultFlag.NOERROR)
                     {
                         if (appResult.ResultData != null && appResult.ResultData.Length > 0)
                         {
@@ -1339,11 +1339,11 @@ namespace ReaderStartV3.Classes
 
             ReaderFunctions.AppResultClass appResult = await ReaderFunctions.RRU4ConfiguratorTask(ReaderFunctions.EnumRRU4Configurator.GetConfig, requestBytes);
 
-            if (appResult.ReaderErrorCode == tReaderErrorCode.NO_ERROR)
+            if (appResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!appResult.Timeout)
                 {
-                    if (appResult.ResultFlag == tResultFlag.FUNCTIONHASBEENSUCCESSFULLYCOMPLETED)
+                    if (appResult.ResultFlag == tResultFlag.NOERROR)
                     {
                         if (appResult.ResultData != null && appResult.ResultData.Length > 0)
                         {
@@ -1447,11 +1447,11 @@ namespace ReaderStartV3.Classes
 
             ReaderFunctions.AppResultClass appResult = await ReaderFunctions.RRU4ConfiguratorTask(ReaderFunctions.EnumRRU4Configurator.SetConfig, requestBytes);
 
-            if (appResult.ReaderErrorCode == tReaderErrorCode.NO_ERROR)
+            if (appResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!appResult.Timeout)
                 {
-                    if (appResult.ResultFlag == tResultFlag.FUNCTIONHASBEENSUCCESSFULLYCOMPLETED)
+                    if (appResult.ResultFlag == tResultFlag.NOERROR)
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: SetConfig({Interface}): {Properties.Resources.Successful}", EnumMessageType.Info));
                         WLANSetConfigurationGlowState = Effects.GlowBehavior.GlowState.Success;
@@ -1607,11 +1607,11 @@ namespace ReaderStartV3.Classes
 
             ReaderFunctions.AppResultClass appResult = await ReaderFunctions.RRU4ConfiguratorTask(ReaderFunctions.EnumRRU4Configurator.SetInterfaceStatus, requestBytes);
 
-            if (appResult.ReaderErrorCode == tReaderErrorCode.NO_ERROR)
+            if (appResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!appResult.Timeout)
                 {
-                    if (appResult.ResultFlag == tResultFlag.FUNCTIONHASBEENSUCCESSFULLYCOMPLETED)
+                    if (appResult.ResultFlag == tResultFlag.NOERROR)
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: SetInterfaceStatus({Interface}): {Properties.Resources.Successful}", EnumMessageType.Info));
                         if (on)
@@ -1692,11 +1692,11 @@ namespace ReaderStartV3.Classes
 
             ReaderFunctions.AppResultClass appResult = await ReaderFunctions.RRU4ConfiguratorTask(ReaderFunctions.EnumRRU4Configurator.GetInterfaceStatus, requestBytes);
 
-            if (appResult.ReaderErrorCode == tReaderErrorCode.NO_ERROR)
+            if (appResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!appResult.Timeout)
                 {
-                    if (appResult.ResultFlag == tResultFlag.FUNCTIONHASBEENSUCCESSFULLYCOMPLETED)
+                    if (appResult.ResultFlag == tResultFlag.NOERROR)
                     {
                         if (appResult.ResultData != null && appResult.ResultData.Length > 0)
                         {
@@ -1838,11 +1838,11 @@ namespace ReaderStartV3.Classes
 
             ReaderFunctions.AppResultClass appResult = await ReaderFunctions.RRU4ConfiguratorTask(ReaderFunctions.EnumRRU4Configurator.GetConfig, requestBytes);
 
-            if (appResult.ReaderErrorCode == tReaderErrorCode.NO_ERROR)
+            if (appResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!appResult.Timeout)
                 {
-                    if (appResult.ResultFlag == tResultFlag.FUNCTIONHASBEENSUCCESSFULLYCOMPLETED)
+                    if (appResult.ResultFlag == tResultFlag.NOERROR)
                     {
                         if (appResult.ResultData != null && appResult.ResultData.Length > 0)
                         {
@@ -1936,11 +1936,11 @@ namespace ReaderStartV3.Classes
 
             ReaderFunctions.AppResultClass appResult = await ReaderFunctions.RRU4ConfiguratorTask(ReaderFunctions.EnumRRU4Configurator.SetConfig, requestBytes);
 
-            if (appResult.ReaderErrorCode == tReaderErrorCode.NO_ERROR)
+            if (appResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!appResult.Timeout)
                 {
-                    if (appResult.ResultFlag == tResultFlag.FUNCTIONHASBEENSUCCESSFULLYCOMPLETED)
+                    if (appResult.ResultFlag == tResultFlag.NOERROR)
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: SetConfig({Interface}): {Properties.Resources.Successful}", EnumMessageType.Info));
                         BluetoothSetConfigurationGlowState = Effects.GlowBehavior.GlowState.Success;
@@ -1998,11 +1998,11 @@ namespace ReaderStartV3.Classes
             // ---------------------------
 
             ReaderFunctions.AppResultClass appResult = await ReaderFunctions.RRU4ConfiguratorTask(ReaderFunctions.EnumRRU4Configurator.SetInterfaceStatus, requestBytes);
-            if (appResult.ReaderErrorCode == tReaderErrorCode.NO_ERROR)
+            if (appResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!appResult.Timeout)
                 {
-                    if (appResult.ResultFlag == tResultFlag.FUNCTIONHASBEENSUCCESSFULLYCOMPLETED)
+                    if (appResult.ResultFlag == tResultFlag.NOERROR)
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: SetInterfaceStatus({Interface}): {Properties.Resources.Successful}", EnumMessageType.Info));
                         if (on)
@@ -2168,11 +2168,11 @@ namespace ReaderStartV3.Classes
 
             ReaderFunctions.AppResultClass appResult = await ReaderFunctions.RRU4ConfiguratorTask(ReaderFunctions.EnumRRU4Configurator.GetInterfaceStatus, requestBytes);
 
-            if (appResult.ReaderErrorCode == tReaderErrorCode.NO_ERROR)
+            if (appResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!appResult.Timeout)
                 {
-                    if (appResult.ResultFlag == tResultFlag.FUNCTIONHASBEENSUCCESSFULLYCOMPLETED)
+                    if (appResult.ResultFlag == tResultFlag.NOERROR)
                     {
                         if (appResult.ResultData != null && appResult.ResultData.Length > 0)
                         {
@@ -2354,11 +2354,11 @@ namespace ReaderStartV3.Classes
 
             ReaderFunctions.AppResultClass appResult = await ReaderFunctions.RRU4ConfiguratorTask(ReaderFunctions.EnumRRU4Configurator.GetConfig, requestBytes);
 
-            if (appResult.ReaderErrorCode == tReaderErrorCode.NO_ERROR)
+            if (appResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!appResult.Timeout)
                 {
-                    if (appResult.ResultFlag == tResultFlag.FUNCTIONHASBEENSUCCESSFULLYCOMPLETED)
+                    if (appResult.ResultFlag == tResultFlag.NOERROR)
                     {
                         if (appResult.ResultData != null && appResult.ResultData.Length > 0)
                         {
@@ -2462,11 +2462,11 @@ namespace ReaderStartV3.Classes
 
             ReaderFunctions.AppResultClass appResult = await ReaderFunctions.RRU4ConfiguratorTask(ReaderFunctions.EnumRRU4Configurator.SetConfig, requestBytes);
 
-            if (appResult.ReaderErrorCode == tReaderErrorCode.NO_ERROR)
+            if (appResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!appResult.Timeout)
                 {
-                    if (appResult.ResultFlag == tResultFlag.FUNCTIONHASBEENSUCCESSFULLYCOMPLETED)
+                    if (appResult.ResultFlag == tResultFlag.NOERROR)
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: SetConfig({Interface}): {Properties.Resources.Successful}", EnumMessageType.Info));
                         GSMSetConfigurationGlowState = Effects.GlowBehavior.GlowState.Success;
@@ -2525,11 +2525,11 @@ namespace ReaderStartV3.Classes
 
             ReaderFunctions.AppResultClass appResult = await ReaderFunctions.RRU4ConfiguratorTask(ReaderFunctions.EnumRRU4Configurator.SetInterfaceStatus, requestBytes);
 
-            if (appResult.ReaderErrorCode == tReaderErrorCode.NO_ERROR)
+            if (appResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!appResult.Timeout)
                 {
-                    if (appResult.ResultFlag == tResultFlag.FUNCTIONHASBEENSUCCESSFULLYCOMPLETED)
+                    if (appResult.ResultFlag == tResultFlag.NOERROR)
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: SetInterfaceStatus({Interface}): {Properties.Resources.Successful}", EnumMessageType.Info));
                         if (on)
@@ -2685,11 +2685,11 @@ namespace ReaderStartV3.Classes
 
             ReaderFunctions.AppResultClass appResult = await ReaderFunctions.RRU4ConfiguratorTask(ReaderFunctions.EnumRRU4Configurator.GetInterfaceStatus, requestBytes);
 
-            if (appResult.ReaderErrorCode == tReaderErrorCode.NO_ERROR)
+            if (appResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!appResult.Timeout)
                 {
-                    if (appResult.ResultFlag == tResultFlag.FUNCTIONHASBEENSUCCESSFULLYCOMPLETED)
+                    if (appResult.ResultFlag == tResultFlag.NOERROR)
                     {
                         if (appResult.ResultData != null && appResult.ResultData.Length > 0)
                         {

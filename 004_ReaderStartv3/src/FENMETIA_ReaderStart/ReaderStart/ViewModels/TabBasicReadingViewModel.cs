@@ -554,7 +554,7 @@ namespace ReaderStartV3.ViewModels
         private async void TagRateTimerOnElapsed(object o, ElapsedEventArgs __)
         {
             var result = await ReaderFunctionsClass.ReaderFunctions.ASyncGetTagRateTask();
-            if (result.ReaderErrorCode == tReaderErrorCode.RRU_SUCCESS && result.Timeout == false && result.ResultData.ResultFlag == tResultFlag.RESULT_SUCCESS)
+            if (result.ReaderErrorCode == tReaderErrorCode.NOERROR && result.Timeout == false && result.ResultData.ResultFlag == tResultFlag.NOERROR)
             {
                 TagRate = result.ResultData.TagRate;
                 _tagRateTimer.Start();
@@ -606,11 +606,11 @@ namespace ReaderStartV3.ViewModels
                 else
                 {
                     var result = await ReaderFunctionsClass.ReaderFunctions.ASyncStopCommandTask();
-                    if (result.ReaderErrorCode == tReaderErrorCode.RRU_SUCCESS)
+                    if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                     {
                         if (result.Timeout == false)
                         {
-                            if (result.ResultData.ResultFlag == tResultFlag.RESULT_SUCCESS)
+                            if (result.ResultData.ResultFlag == tResultFlag.NOERROR)
                             {
                                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"ASyncStopCommand: {Resources.Successful}", EnumMessageType.Info));
                                 StopReadingGlowState = Effects.GlowBehavior.GlowState.Info;
@@ -764,7 +764,7 @@ namespace ReaderStartV3.ViewModels
             async void ResultHandlerSyncEventHandler(string function, tResultFlag resultFlag, tEPCListEntry[] epcList)
             {
                 stopwatch.Stop();
-                if (resultFlag == tResultFlag.RESULT_SUCCESS || resultFlag == tResultFlag.RESULT_ENDMARK)
+                if (resultFlag == tResultFlag.NOERROR || resultFlag == tResultFlag.MORETHANONETAGINFIELD)
                 {
                     if (stopwatch.ElapsedMilliseconds > 0)
                     {
@@ -790,7 +790,7 @@ namespace ReaderStartV3.ViewModels
                         stopwatch.Restart();
                         // Enter new Command...
                         (readerErrorCode, info) = await callReaderCommand();
-                        if (readerErrorCode != tReaderErrorCode.RRU_SUCCESS)
+                        if (readerErrorCode != tReaderErrorCode.NOERROR)
                         {
                             // Command rejected
                             stopwatch.Stop();
@@ -802,7 +802,7 @@ namespace ReaderStartV3.ViewModels
                 }
                 else
                 {
-                    if (resultFlag == tResultFlag.RESULT_OUTOFRANGE)
+                    if (resultFlag == tResultFlag.OUTOFRANGE)
                     {
                         await _eventAggregator.PublishOnBackgroundThreadAsync(new CaliburnMessageClass(Caliburn.EnumMessageType.NoCommunicationStandard, null));
                     }
@@ -819,7 +819,7 @@ namespace ReaderStartV3.ViewModels
             await SetNewExtendedResultFlagMask();
 
             (readerErrorCode, info) = await callReaderCommand();
-            if (readerErrorCode != tReaderErrorCode.RRU_SUCCESS)
+            if (readerErrorCode != tReaderErrorCode.NOERROR)
             {
                 TaskCancelled = true;
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(info, EnumMessageType.Error));
@@ -903,7 +903,7 @@ namespace ReaderStartV3.ViewModels
                                 {
                                     tagInList.DataMemoryBank = _memoryBank.Key;
                                     tagInList.Data.Clear();
-                                    if (epcListEntry.enTagErrorCode == tTagErrorCode.RRM_SUCCESS)
+                                    if (epcListEntry.enTagErrorCode == tTagErrorCode.NOERROR)
                                     {
                                         if (epcListEntry.rguwData != null)
                                         {
@@ -1064,13 +1064,13 @@ namespace ReaderStartV3.ViewModels
 
             void process(string method, tResultFlag resultFlag, tStartStopHeartbeatFlag startStopHeartbeatFlag)
             {
-                if (resultFlag == tResultFlag.RESULT_SUCCESS || resultFlag == tResultFlag.RESULT_ENDMARK)
+                if (resultFlag == tResultFlag.NOERROR || resultFlag == tResultFlag.MORETHANONETAGINFIELD)
                 {
                     _ = _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{method}: {TranslateResultFlag.Translate(resultFlag)}: {TranslateStarStopHeartbeatFlag.Translate(startStopHeartbeatFlag)}", EnumMessageType.Info));
                 }
                 else
                 {
-                    if (resultFlag == tResultFlag.RESULT_OUTOFRANGE)
+                    if (resultFlag == tResultFlag.OUTOFRANGE)
                     {
                         _ = _eventAggregator.PublishOnBackgroundThreadAsync(new CaliburnMessageClass(Caliburn.EnumMessageType.NoCommunicationStandard, null));
                     }
@@ -1078,13 +1078,13 @@ namespace ReaderStartV3.ViewModels
                     TaskCancelled = true;
                 }
 
-                if (startStopHeartbeatFlag == tStartStopHeartbeatFlag.BEAT_STOP)
+                if (startStopHeartbeatFlag == tStartStopHeartbeatFlag.STOP)
                 {
                     TaskCancelled = true;
                 }
                 else
                 {
-                    if (startStopHeartbeatFlag == tStartStopHeartbeatFlag.BEAT_END)
+                    if (startStopHeartbeatFlag == tStartStopHeartbeatFlag.START)
                     {
                         _ = semaphoreSlimSync.Release();
                     }
@@ -1122,7 +1122,7 @@ namespace ReaderStartV3.ViewModels
                 info = $"ASyncGetEPCs: {TranslateReaderErrorCode.Translate(readerErrorCode)}";
             }
 
-            if (readerErrorCode == tReaderErrorCode.RRU_SUCCESS)
+            if (readerErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (await semaphoreSlimSync.WaitAsync(TimeSpan.FromMilliseconds(ApplicationSettings.CommandTimeout)))
                 {
@@ -1192,7 +1192,7 @@ namespace ReaderStartV3.ViewModels
                                                 {
                                                     tagInList.DataMemoryBank = _memoryBank.Key;
                                                     tagInList.Data.Clear();
-                                                    if (epcListEntry.enTagErrorCode == tTagErrorCode.RRM_SUCCESS)
+                                                    if (epcListEntry.enTagErrorCode == tTagErrorCode.NOERROR)
                                                     {
                                                         if (epcListEntry.rguwData != null)
                                                         {
@@ -1312,7 +1312,7 @@ namespace ReaderStartV3.ViewModels
             var reader = GlobalReader.Reader;
             reader.SetResultHandlerSyncGetEPCs((_, resultFlag, _, epcList) =>
             {
-                if (resultFlag == tResultFlag.RESULT_SUCCESS || resultFlag == tResultFlag.RESULT_ENDMARK)
+                if (resultFlag == tResultFlag.NOERROR || resultFlag == tResultFlag.MORETHANONETAGINFIELD)
                 {
                     tagList.Enqueue(epcList);
                     _ = _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncGetEPCs: {TranslateResultFlag.Translate(resultFlag)}", EnumMessageType.Info));
@@ -1326,7 +1326,7 @@ namespace ReaderStartV3.ViewModels
             );
             reader.SetResultHandlerSyncBulkGetEPCs((_, resultFlag, _, epcList) =>
             {
-                if (resultFlag == tResultFlag.RESULT_SUCCESS || resultFlag == tResultFlag.RESULT_ENDMARK)
+                if (resultFlag == tResultFlag.NOERROR || resultFlag == tResultFlag.MORETHANONETAGINFIELD)
                 {
                     tagList.Enqueue(epcList);
                     _ = _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncBulkGetEPCs: {TranslateResultFlag.Translate(resultFlag)}", EnumMessageType.Info));
@@ -1651,7 +1651,7 @@ namespace ReaderStartV3.ViewModels
             var configID = (tConfigId)configIDAsUInt;
             switch (configID)
             {
-                case tConfigId.RCID_TRANSMIT_GETEPCS_PRESELECT:
+                case tConfigId.CID_TAGCOMM_TRANSMIT_GETEPCS_PRESELECT:
                     {
                         var (ok, message) = await SetParameterByConfigIDTask(configID, _transmitGetEPCsPreSelect ? 1u : 0u).ConfigureAwait(false);
                         if (ok)
@@ -1680,7 +1680,7 @@ namespace ReaderStartV3.ViewModels
                         }
                     }
                     break;
-                case tConfigId.RCID_SELF_JAMMER_CANCELATION:
+                case tConfigId.CID_SELF_JAMMER_CANCELATION:
                     {
                         var (ok, message) = await SetParameterByConfigIDTask(configID, _selfJammerCancelation ? 1 : 0u).ConfigureAwait(false);
                         if (ok)
@@ -1708,7 +1708,7 @@ namespace ReaderStartV3.ViewModels
                         }
                     }
                     break;
-                case tConfigId.RCID_TRANSMIT_SELECT_IF_NO_FILTER_IS_ON:
+                case tConfigId.CID_TAGCOMM_TRANSMIT_SELECT_IF_NO_FILTER_IS_ON:
                     {
                         var (ok, message) = await SetParameterByConfigIDTask(configID, _transmitSelectIfNoFilterIsOn ? 1 : 0u).ConfigureAwait(false);
                         if (ok)
@@ -1749,11 +1749,11 @@ namespace ReaderStartV3.ViewModels
             uint value = 0u;
 
             var result = await ReaderFunctions.GetParameterByConfigIDTask(configID).ConfigureAwait(false);
-            if (result.ReaderErrorCode == tReaderErrorCode.RRU_SUCCESS)
+            if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (result.Timeout == false)
                 {
-                    if (result.ResultData.ResultFlag == tResultFlag.RESULT_SUCCESS)
+                    if (result.ResultData.ResultFlag == tResultFlag.NOERROR)
                     {
                         ok = true;
                         value = result.ResultData.Value;
@@ -1780,11 +1780,11 @@ namespace ReaderStartV3.ViewModels
             bool ok = false;
 
             var result = await ReaderFunctions.SetParameterByConfigIDTask(configID, value).ConfigureAwait(false);
-            if (result.ReaderErrorCode == tReaderErrorCode.RRU_SUCCESS)
+            if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (result.Timeout == false)
                 {
-                    if (result.ResultData.ResultFlag == tResultFlag.RESULT_SUCCESS)
+                    if (result.ResultData.ResultFlag == tResultFlag.NOERROR)
                     {
                         ok = true;
                         return (ok, $"SetParameterByConfigId({configID}, {value}): {Resources.Successful}");
@@ -1810,11 +1810,11 @@ namespace ReaderStartV3.ViewModels
             bool ok = false;
 
             var result = await ReaderFunctions.SaveActiveParameterSetTask().ConfigureAwait(false);
-            if (result.ReaderErrorCode == tReaderErrorCode.RRU_SUCCESS)
+            if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (result.Timeout == false)
                 {
-                    if (result.ResultData.ResultFlag == tResultFlag.RESULT_SUCCESS)
+                    if (result.ResultData.ResultFlag == tResultFlag.NOERROR)
                     {
                         ok = true;
                         return (ok, $"SaveActiveParameterSet: {Resources.Successful}");
@@ -1863,7 +1863,7 @@ namespace ReaderStartV3.ViewModels
         {
             // TransmitSelectIfNoFilterIsOn
             {
-                var (ok, transmitSelectIfNoFilterIsOn, message) = await GetParameterByConfigIDTask(tConfigId.RCID_TRANSMIT_SELECT_IF_NO_FILTER_IS_ON);
+                var (ok, transmitSelectIfNoFilterIsOn, message) = await GetParameterByConfigIDTask(tConfigId.CID_TAGCOMM_TRANSMIT_SELECT_IF_NO_FILTER_IS_ON);
                 if (ok)
                 {
                     TransmitSelectIfNoFilterIsOn = transmitSelectIfNoFilterIsOn != 0;
@@ -1874,7 +1874,7 @@ namespace ReaderStartV3.ViewModels
             }
             // TransmitGetEPCsPreSelect
             {
-                var (ok, transmitGetEPCsPreSelect, message) = await GetParameterByConfigIDTask(tConfigId.RCID_TRANSMIT_GETEPCS_PRESELECT);
+                var (ok, transmitGetEPCsPreSelect, message) = await GetParameterByConfigIDTask(tConfigId.CID_TAGCOMM_TRANSMIT_GETEPCS_PRESELECT);
                 if (ok)
                 {
                     TransmitGetEPCsPreSelect = transmitGetEPCsPreSelect != 0;
@@ -1886,7 +1886,7 @@ namespace ReaderStartV3.ViewModels
             // SelfJammerCancelation
             if (GlobalReader.SJCPresent)
             {
-                var (ok, selfJammerCancelation, message) = await GetParameterByConfigIDTask(tConfigId.RCID_SELF_JAMMER_CANCELATION);
+                var (ok, selfJammerCancelation, message) = await GetParameterByConfigIDTask(tConfigId.CID_SELF_JAMMER_CANCELATION);
                 if (ok)
                 {
                     SelfJammerCancelation = selfJammerCancelation != 0;
@@ -1906,7 +1906,7 @@ namespace ReaderStartV3.ViewModels
             for (var port = 0; port < _evsanexAntennas.Length; port++)
             {
                 var response = await ReaderFunctions.EVSANEXGetPortInfoTask((byte)(port + 1));
-                if (port < GlobalReader.NumberOfAntennaPorts && response.ReaderErrorCode == tReaderErrorCode.RRU_SUCCESS && response.Timeout == false && response.ResultData.ResultFlag == tResultFlag.RESULT_SUCCESS)
+                if (port < GlobalReader.NumberOfAntennaPorts && response.ReaderErrorCode == tReaderErrorCode.NOERROR && response.Timeout == false && response.ResultData.ResultFlag == tResultFlag.NOERROR)
                 {
                     _evsanexAntennas[port] = new EVSANEXAntennaClass(response.ResultData.AntennaId, response.ResultData.AntennaCount);
                 }

@@ -264,7 +264,7 @@ namespace ReaderStartV3.ViewModels
             EnableGUI = false;
 
             var readerFunctionsResultDataGetActiveParameterSet = await GetActiveParameterSetTask();
-            if (readerFunctionsResultDataGetActiveParameterSet.ReaderErrorCode == tReaderErrorCode.NoError)
+            if (readerFunctionsResultDataGetActiveParameterSet.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!readerFunctionsResultDataGetActiveParameterSet.Timeout)
                 {
@@ -308,11 +308,11 @@ namespace ReaderStartV3.ViewModels
 
                                 ParameterSets[parameterSet].IsBusy = true;
                                 readerFunctionsResultDataParameterSet = await SetActiveParameterSetTask(parameterSet);
-                                if (readerFunctionsResultDataParameterSet.ReaderErrorCode == tReaderErrorCode.NoError)
+                                if (readerFunctionsResultDataParameterSet.ReaderErrorCode == tReaderErrorCode.NOERROR)
                                 {
                                     if (!readerFunctionsResultDataParameterSet.Timeout)
                                     {
-                                        if (readerFunctionsResultDataParameterSet.ResultData.ResultFlag == tResultFlag.Success)
+                                        if (readerFunctionsResultDataParameterSet.ResultData.ResultFlag == tResultFlag.NOERROR)
                                         {
                                             Status = $"{nameof(RRU4DotNet.RRU4DotNet.SetActiveParameterSet)}({parameterSet}): {ReaderStartV3.Properties.Resources.Successful}";
                                             await xmlWriter.WriteStartElementAsync(null, $"ParameterSet{parameterSet}", null);
@@ -331,11 +331,11 @@ namespace ReaderStartV3.ViewModels
                                                 }
 
                                                 var taskResultGetParameterByConfigId = await GetParameterByConfigIDTask(configID);
-                                                if (taskResultGetParameterByConfigId.ReaderErrorCode == tReaderErrorCode.NoError)
+                                                if (taskResultGetParameterByConfigId.ReaderErrorCode == tReaderErrorCode.NOERROR)
                                                 {
                                                     if (!taskResultGetParameterByConfigId.Timeout)
                                                     {
-                                                        if (taskResultGetParameterByConfigId.ResultData.ResultFlag == tResultFlag.Success)
+                                                        if (taskResultGetParameterByConfigId.ResultData.ResultFlag == tResultFlag.NOERROR)
                                                         {
                                                             Status = $"GetParameterByConfigId({configID}): {ReaderStartV3.Properties.Resources.Successful}";
                                                             await xmlWriter.WriteStartElementAsync(null, "Parameter", null);
@@ -396,11 +396,11 @@ namespace ReaderStartV3.ViewModels
 
                     // Reset active parameter set
                     readerFunctionsResultDataParameterSet = await SetActiveParameterSetTask(currentParameterSet);
-                    if (readerFunctionsResultDataParameterSet.ReaderErrorCode == tReaderErrorCode.NoError)
+                    if (readerFunctionsResultDataParameterSet.ReaderErrorCode == tReaderErrorCode.NOERROR)
                     {
                         if (!readerFunctionsResultDataParameterSet.Timeout)
                         {
-                            if (readerFunctionsResultDataParameterSet.ResultData.ResultFlag == tResultFlag.Success)
+                            if (readerFunctionsResultDataParameterSet.ResultData.ResultFlag == tResultFlag.NOERROR)
                             {
                                 Status = $"{nameof(RRU4DotNet.RRU4DotNet.SetActiveParameterSet)}({currentParameterSet}): {ReaderStartV3.Properties.Resources.Successful}";
                             }

@@ -213,11 +213,11 @@ namespace ReaderStartV3.ViewModels
       {
         var result = await RRU4ConfiguratorTask(EnumRRU4Configurator.GetTime, null);
 
-        if (result.ReaderErrorCode == tReaderErrorCode.SUCCESS)
+        if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
         {
           if (!result.Timeout)
           {
-            if (result.ResultFlag == tResultFlag.OK)
+            if (result.ResultFlag == tResultFlag.NOERROR)
             {
               if (result.ResultData?.Length > 3)
               {
@@ -256,7 +256,7 @@ namespace ReaderStartV3.ViewModels
       {
         var result = await ReaderFunctionsClass.ReaderFunctions.GetTimeTask();
 
-        if (result.ReaderErrorCode == tReaderErrorCode.SUCCESS)
+        if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
         {
           if (!result.Timeout)
           {
@@ -302,11 +302,11 @@ namespace ReaderStartV3.ViewModels
 
       var result = await RRU4ConfiguratorTask(EnumRRU4Configurator.GetConfig, data);
 
-      if (result.ReaderErrorCode == tReaderErrorCode.SUCCESS)
+      if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
       {
         if (!result.Timeout)
         {
-          if (result.ResultFlag == tResultFlag.OK)
+          if (result.ResultFlag == tResultFlag.NOERROR)
           {
             if (result.ResultData?.Length > 0)
             {
@@ -372,11 +372,11 @@ namespace ReaderStartV3.ViewModels
 
       var result = await RRU4ConfiguratorTask(EnumRRU4Configurator.SetConfig, data);
 
-      if (result.ReaderErrorCode == tReaderErrorCode.SUCCESS)
+      if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
       {
         if (!result.Timeout)
         {
-          if (result.ResultFlag == tResultFlag.OK)
+          if (result.ResultFlag == tResultFlag.NOERROR)
           {
             Status = $"RRU4Configurator: SetTimeZone: {Resources.Successful}";
             SetTimeZoneGlowState = GlowBehavior.GlowState.Success;
@@ -411,11 +411,11 @@ namespace ReaderStartV3.ViewModels
         data[3] = (byte)(time >> 24);
         var result = await RRU4ConfiguratorTask(EnumRRU4Configurator.SetTime, data);
 
-        if (result.ReaderErrorCode == tReaderErrorCode.SUCCESS)
+        if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
         {
           if (!result.Timeout)
           {
-            if (result.ResultFlag == tResultFlag.OK)
+            if (result.ResultFlag == tResultFlag.NOERROR)
             {
               Status = $"RRU4Configurator: SetTime: {Resources.Successful}";
               if (systemTime)
@@ -456,11 +456,11 @@ namespace ReaderStartV3.ViewModels
       {
         var result = await ReaderFunctionsClass.ReaderFunctions.SetTimeTask(time);
 
-        if (result.ReaderErrorCode == tReaderErrorCode.SUCCESS)
+        if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
         {
           if (!result.Timeout)
           {
-            if (result.ResultData.ResultFlag == tResultFlag.OK)
+            if (result.ResultData.ResultFlag == tResultFlag.NOERROR)
             {
               Status = $"SetTime: {Resources.Successful}";
               if (systemTime)

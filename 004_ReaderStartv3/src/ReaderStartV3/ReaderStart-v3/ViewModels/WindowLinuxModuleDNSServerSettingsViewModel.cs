@@ -228,11 +228,11 @@ namespace ReaderStartV3.ViewModels
                 dataToWrite = memStream.ToArray();
             }
             ReaderFunctions.AppResultClass result = await ReaderFunctions.RRU4ConfiguratorTask(ReaderFunctions.EnumRRU4Configurator.GetConfig, dataToWrite);
-            if (result.ReaderErrorCode == tReaderErrorCode.OK)
+            if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!result.Timeout)
                 {
-                    if (result.ResultFlag == tResultFlag.Ok)
+                    if (result.ResultFlag == tResultFlag.NOERROR)
                     {
                         if (result.ResultData != null && result.ResultData.Length > 0)
                         {
@@ -342,11 +342,11 @@ namespace ReaderStartV3.ViewModels
             dataToWrite.Add(0);
 
             ReaderFunctions.AppResultClass result = await ReaderFunctions.RRU4ConfiguratorTask(ReaderFunctions.EnumRRU4Configurator.SetDNSServer, dataToWrite.ToArray());
-            if (result.ReaderErrorCode == tReaderErrorCode.OK)
+            if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!result.Timeout)
                 {
-                    if (result.ResultFlag == tResultFlag.Ok)
+                    if (result.ResultFlag == tResultFlag.NOERROR)
                     {
                         Status = $"RRU4Configurator: SetDNSServer: {ReaderStartV3.Properties.Resources.Successful}";
                         SetDNSServerGlowState = GlowBehavior.GlowState.Success;

@@ -314,7 +314,7 @@ namespace ReaderStartV3.ViewModels
 
             // get the current parameter set
             var task_GetActiveParameterSetTask = await ReaderFunctions.GetActiveParameterSetTask();
-            if ((task_GetActiveParameterSetTask.ReaderErrorCode == tReaderErrorCode.RRU_RESULTOK) && !task_GetActiveParameterSetTask.Timeout)
+            if ((task_GetActiveParameterSetTask.ReaderErrorCode == tReaderErrorCode.NOERROR) && !task_GetActiveParameterSetTask.Timeout)
             {
                 byte currentParameterSet = task_GetActiveParameterSetTask.ResultData.ParameterSet;
                 this.Status = $"{nameof(RRU4DotNetEventHandler.ReaderEventStartingClass.GetActiveParameterSet)}: {Properties.Resources.Successful}";
@@ -368,11 +368,11 @@ namespace ReaderStartV3.ViewModels
                                     if (xmlNodeParameterSet != null)
                                     {
                                         var task_SetActiveParameterSetTask = await ReaderFunctions.SetActiveParameterSetTask(parameterSet);
-                                        if (task_SetActiveParameterSetTask.ReaderErrorCode == tReaderErrorCode.RRU_RESULTOK)
+                                        if (task_SetActiveParameterSetTask.ReaderErrorCode == tReaderErrorCode.NOERROR)
                                         {
                                             if (!task_SetActiveParameterSetTask.Timeout)
                                             {
-                                                if (task_SetActiveParameterSetTask.ResultData.ResultFlag == tResultFlag.RRU_OK)
+                                                if (task_SetActiveParameterSetTask.ResultData.ResultFlag == tResultFlag.NOERROR)
                                                 {
                                                     this.Status = $"{nameof(RRU4DotNetEventHandler.ReaderEventStartingClass.SetActiveParameterSet)}({parameterSet}): {Properties.Resources.Successful}";
 
@@ -459,11 +459,11 @@ namespace ReaderStartV3.ViewModels
                                                                 uint configIDValueAsInt = configIDValue.Value;
 
                                                                 var task_SetParameterByConfigIDTask = await ReaderFunctions.SetParameterByConfigIDTask((tConfigId)configIDAsUInt, configIDValueAsInt);
-                                                                if (task_SetParameterByConfigIDTask.ReaderErrorCode == tReaderErrorCode.RRU_RESULTOK)
+                                                                if (task_SetParameterByConfigIDTask.ReaderErrorCode == tReaderErrorCode.NOERROR)
                                                                 {
                                                                     if (!task_SetParameterByConfigIDTask.Timeout)
                                                                     {
-                                                                        if (task_SetParameterByConfigIDTask.ResultData.ResultFlag == tResultFlag.RRU_OK)
+                                                                        if (task_SetParameterByConfigIDTask.ResultData.ResultFlag == tResultFlag.NOERROR)
                                                                         {
                                                                             anyParameterLoaded = true;
                                                                             this.Status = $"SetParameterByConfigId(0x{configIDAsDec:X8}, {configIDValue}): {Properties.Resources.Successful}";
@@ -498,11 +498,11 @@ namespace ReaderStartV3.ViewModels
                                                     }
 
                                                     var task_SaveActiveParameterSetTask = await ReaderFunctions.SaveActiveParameterSetTask();
-                                                    if (task_SaveActiveParameterSetTask.ReaderErrorCode == tReaderErrorCode.RRU_RESULTOK)
+                                                    if (task_SaveActiveParameterSetTask.ReaderErrorCode == tReaderErrorCode.NOERROR)
                                                     {
                                                         if (!task_SaveActiveParameterSetTask.Timeout)
                                                         {
-                                                            if (task_SaveActiveParameterSetTask.ResultData.ResultFlag == tResultFlag.RRU_OK)
+                                                            if (task_SaveActiveParameterSetTask.ResultData.ResultFlag == tResultFlag.NOERROR)
                                                             {
                                                                 this.Status = $"{nameof(RRU4DotNetEventHandler.ReaderEventStartingClass.SaveActiveParameterSet)}({parameterSet}): {Properties.Resources.Successful}";
                                                             }
@@ -555,11 +555,11 @@ namespace ReaderStartV3.ViewModels
                         }
 
                         var task_SetActiveParameterSetTask_OriginalSet = await ReaderFunctions.SetActiveParameterSetTask(currentParameterSet);
-                        if (task_SetActiveParameterSetTask_OriginalSet.ReaderErrorCode == tReaderErrorCode.RRU_RESULTOK)
+                        if (task_SetActiveParameterSetTask_OriginalSet.ReaderErrorCode == tReaderErrorCode.NOERROR)
                         {
                             if (!task_SetActiveParameterSetTask_OriginalSet.Timeout)
                             {
-                                if (task_SetActiveParameterSetTask_OriginalSet.ResultData.ResultFlag == tResultFlag.RRU_OK)
+                                if (task_SetActiveParameterSetTask_OriginalSet.ResultData.ResultFlag == tResultFlag.NOERROR)
                                 {
                                     this.Status = $"{nameof(RRU4DotNetEventHandler.ReaderEventStartingClass.SetActiveParameterSet)}({currentParameterSet}): {Properties.Resources.Successful}";
                                 }
@@ -596,7 +596,7 @@ namespace ReaderStartV3.ViewModels
             else
             {
                 error = true;
-                if (task_GetActiveParameterSetTask.ReaderErrorCode == tReaderErrorCode.RRU_RESULTOK)
+                if (task_GetActiveParameterSetTask.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     this.Status = $"{nameof(RRU4DotNetEventHandler.ReaderEventStartingClass.GetActiveParameterSet)}: {Properties.Resources.Timeout}";
                 }

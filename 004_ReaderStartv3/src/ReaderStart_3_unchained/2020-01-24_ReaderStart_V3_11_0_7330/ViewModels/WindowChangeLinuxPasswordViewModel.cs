@@ -198,11 +198,11 @@ namespace ReaderStartV3.ViewModels
           ReaderFunctions.EnumRRU4Configurator.GetPassword,
           System.Text.Encoding.UTF8.GetBytes($"{_username}\0"));
 
-        if ((RRU4DotNet.tReaderErrorCode)rc.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.RE_SUCCESS)
+        if ((RRU4DotNet.tReaderErrorCode)rc.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
         {
           if (rc.Timeout == false)
           {
-            if (rc.ResultFlag == RRU4DotNet.tResultFlag.RF_SUCCESS)
+            if (rc.ResultFlag == RRU4DotNet.tResultFlag.NOERROR)
             {
               if (rc.ResultData != null)
               {
@@ -218,11 +218,11 @@ namespace ReaderStartV3.ViewModels
                     rc = await ReaderFunctions.RRU4ConfiguratorTask(
                       ReaderFunctions.EnumRRU4Configurator.SetPassword,
                       System.Text.Encoding.UTF8.GetBytes($"{_username}\0{ClassLibrary.MD5SaltEncryptionClass.MD5SaltEncrypt(_newPassword)}\0{ClassLibrary.MD5SaltEncryptionClass.MD5SaltEncrypt(_oldPassword, md5Old)}\0"));
-                    if ((RRU4DotNet.tReaderErrorCode)rc.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.RE_SUCCESS)
+                    if ((RRU4DotNet.tReaderErrorCode)rc.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                     {
                       if (rc.Timeout == false)
                       {
-                        if (rc.ResultFlag == RRU4DotNet.tResultFlag.RF_SUCCESS)
+                        if (rc.ResultFlag == RRU4DotNet.tResultFlag.NOERROR)
                         {
                           ok = true;
                           result = $"RRU4Configurator: SetPassword: {ReaderStartV3.Properties.Resources.Successful}";
@@ -249,11 +249,11 @@ namespace ReaderStartV3.ViewModels
                         ReaderFunctions.EnumRRU4Configurator.SetPassword,
                         System.Text.Encoding.UTF8.GetBytes($"{_username}\0{ClassLibrary.MD5SaltEncryptionClass.MD5SaltEncrypt(_newPassword)}\0"));
 
-                      if ((RRU4DotNet.tReaderErrorCode)rc.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.RE_SUCCESS)
+                      if ((RRU4DotNet.tReaderErrorCode)rc.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                       {
                         if (rc.Timeout == false)
                         {
-                          if (rc.ResultFlag == RRU4DotNet.tResultFlag.RF_SUCCESS)
+                          if (rc.ResultFlag == RRU4DotNet.tResultFlag.NOERROR)
                           {
                             ok = true;
                             result = $"RRU4Configurator: SetPassword: {ReaderStartV3.Properties.Resources.Successful}";

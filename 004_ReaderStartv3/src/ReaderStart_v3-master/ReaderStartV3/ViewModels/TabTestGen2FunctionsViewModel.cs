@@ -27,7 +27,7 @@ namespace ReaderStartV3.ViewModels
 					2,
                     false);
 
-			if (resultSyncReadDataAny.ReaderErrorCode == RRU4Dot.tReaderErrorCode.RCS_OK)
+			if (resultSyncReadDataAny.ReaderErrorCode == RRU4Dot.tReaderErrorCode.NOERROR)
 			{
 			    if (resultSyncReadDataAny.Timeout)
 			    {
@@ -35,7 +35,7 @@ namespace ReaderStartV3.ViewModels
 			                $"SyncReadDataSpecific: {ReaderStartV3.Properties.Resources.Timeout}",
 			                EnumMessageType.Error));
 			    }
-			    else if (resultSyncReadDataAny.ResultData.ResultFlag == RRU4Dot.tResultFlag.NO_ERROR)
+			    else if (resultSyncReadDataAny.ResultData.ResultFlag == RRU4Dot.tResultFlag.NOERROR)
 				{
 					await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
 						$"SyncReadDataSpecific: {ReaderStartV3.Properties.Resources.Successful}",
@@ -45,7 +45,7 @@ namespace ReaderStartV3.ViewModels
 
 					foreach (RRU4Dot.tEPCListEntry epclistentry in epcListEntries)
 					{
-						if (epclistentry.enTagErrorCode == RRU4Dot.tTagErrorCode.RCS_OK)
+						if (epclistentry.enTagErrorCode == RRU4Dot.tTagErrorCode.NOERROR)
 						{
 							await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
 								$@"{ReaderStartV3.Properties.Resources.Tag}: {EPCToString.FormatNullEPC(epclistentry.pEPC, " ")}: {epclistentry.rguwData[0]:X4} {epclistentry.rguwData[1]:X4}: {TranslateTagErrorCode.Translate(epclistentry.enTagErrorCode)}",
@@ -110,7 +110,7 @@ namespace ReaderStartV3.ViewModels
 					this._memoryAddressWrite,
 					this._data.ToArray());
 
-			if (resultSyncReadDataSpecific.ReaderErrorCode == RRU4Dot.tReaderErrorCode.RCS_OK)
+			if (resultSyncReadDataSpecific.ReaderErrorCode == RRU4Dot.tReaderErrorCode.NOERROR)
 			{
 			    if (resultSyncReadDataSpecific.Timeout)
 			    {
@@ -118,7 +118,7 @@ namespace ReaderStartV3.ViewModels
 			            $"SyncWriteDataAny: {ReaderStartV3.Properties.Resources.Timeout}",
 			            EnumMessageType.Error));
 			    }
-			    else if (resultSyncReadDataSpecific.ResultData.ResultFlag == RRU4Dot.tResultFlag.NO_ERROR)
+			    else if (resultSyncReadDataSpecific.ResultData.ResultFlag == RRU4Dot.tResultFlag.NOERROR)
 				{
 					await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
 						$"SyncWriteDataAny: {ReaderStartV3.Properties.Resources.Successful}",
@@ -138,7 +138,7 @@ namespace ReaderStartV3.ViewModels
                             newTag.MultipleTag = true;
                         }
 
-                        if (epclistentry.enTagErrorCode == RRU4Dot.tTagErrorCode.RCS_OK)
+                        if (epclistentry.enTagErrorCode == RRU4Dot.tTagErrorCode.NOERROR)
 						{
 							await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
 								$"{ReaderStartV3.Properties.Resources.Tag}: {EPCToString.FormatNullEPC(newTag.EPC, " ")}: {TranslateTagErrorCode.Translate(epclistentry.enTagErrorCode)}",

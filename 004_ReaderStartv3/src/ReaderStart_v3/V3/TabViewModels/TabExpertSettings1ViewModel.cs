@@ -624,7 +624,7 @@ namespace ReaderStartV3.ViewModels
             ReaderFunctions.ResultClass<RRU4DotNetEventHandler.StructGetActiveParameterSet> taskResultGetActiveParameterSet = 
                 await ReaderFunctions.GetActiveParameterSetTask();
 
-            if (taskResultGetActiveParameterSet.ReaderErrorCode == tReaderErrorCode.RREOkay && !taskResultGetActiveParameterSet.Timeout)
+            if (taskResultGetActiveParameterSet.ReaderErrorCode == tReaderErrorCode.NOERROR && !taskResultGetActiveParameterSet.Timeout)
             {
                 currentParameterSet = ParameterSetClass.ParameterSets0To7.FirstOrDefault(c => c.Value == taskResultGetActiveParameterSet.ResultData.ParameterSet);
 
@@ -635,7 +635,7 @@ namespace ReaderStartV3.ViewModels
             {
                 ok = false;
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
-                    $@"GetActiveParameterSet: {(taskResultGetActiveParameterSet.ReaderErrorCode != tReaderErrorCode.RREOkay ? Helper.TranslateReaderErrorCode.Translate(taskResultGetActiveParameterSet.ReaderErrorCode) : Properties.Resources.Timeout)}",
+                    $@"GetActiveParameterSet: {(taskResultGetActiveParameterSet.ReaderErrorCode != tReaderErrorCode.NOERROR ? Helper.TranslateReaderErrorCode.Translate(taskResultGetActiveParameterSet.ReaderErrorCode) : Properties.Resources.Timeout)}",
                     EnumMessageType.Error));
             }
 
@@ -649,8 +649,8 @@ namespace ReaderStartV3.ViewModels
 
             var tConfigIds = new[]
             {
-                tConfigId.PortConfigAntennaJumperCableAttenuation0, tConfigId.PortConfigAntennaJumperCableAttenuation1,
-                tConfigId.PortConfigAntennaJumperCableAttenuation2, tConfigId.PortConfigAntennaJumperCableAttenuation3,
+                tConfigId.CID_PORT_CONFIG_ANTENNA_JUMPER_CABLE_ATTENUATION0, tConfigId.CID_PORT_CONFIG_ANTENNA_JUMPER_CABLE_ATTENUATION1,
+                tConfigId.CID_PORT_CONFIG_ANTENNA_JUMPER_CABLE_ATTENUATION2, tConfigId.CID_PORT_CONFIG_ANTENNA_JUMPER_CABLE_ATTENUATION3,
             };
 
             for (int i = 0; i < GlobalReader.NumberOfAntennaPorts; i++)
@@ -663,7 +663,7 @@ namespace ReaderStartV3.ViewModels
 
                 var taskResultEVSANEXGetPortInfo = await ReaderFunctions.EVSANEXGetPortInfoTask(port.PortNumber);
 
-                if (taskResultEVSANEXGetPortInfo.ReaderErrorCode == tReaderErrorCode.RREOkay && !taskResultEVSANEXGetPortInfo.Timeout && taskResultEVSANEXGetPortInfo.ResultData.ResultFlag == tResultFlag.RFAccept)
+                if (taskResultEVSANEXGetPortInfo.ReaderErrorCode == tReaderErrorCode.NOERROR && !taskResultEVSANEXGetPortInfo.Timeout && taskResultEVSANEXGetPortInfo.ResultData.ResultFlag == tResultFlag.NOERROR)
                 {
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
                         $@"EVSANEXGetPortInfo({port.PortNumber}): {Properties.Resources.Successful}",
@@ -677,9 +677,9 @@ namespace ReaderStartV3.ViewModels
                         var taskResultGetParameterByConfigIDJumperCableAttenuation =
                             await ReaderFunctions.GetParameterByConfigIDTask(tConfigIds[port.PortNumber - 1]);
 
-                        if (taskResultGetParameterByConfigIDJumperCableAttenuation.ReaderErrorCode == tReaderErrorCode.RREOkay && !taskResultGetParameterByConfigIDJumperCableAttenuation.Timeout)
+                        if (taskResultGetParameterByConfigIDJumperCableAttenuation.ReaderErrorCode == tReaderErrorCode.NOERROR && !taskResultGetParameterByConfigIDJumperCableAttenuation.Timeout)
                         {
-                            if (taskResultGetParameterByConfigIDJumperCableAttenuation.ResultData.ResultFlag == tResultFlag.RFAccept)
+                            if (taskResultGetParameterByConfigIDJumperCableAttenuation.ResultData.ResultFlag == tResultFlag.NOERROR)
                             {
                                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
                                     $@"GetParameterByConfigId({tConfigIds[port.PortNumber - 1]}): {Properties.Resources.Successful}",
@@ -700,7 +700,7 @@ namespace ReaderStartV3.ViewModels
                             ok = false;
 
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
-                                $@"GetParameterByConfigId({tConfigIds[port.PortNumber - 1]}): {(taskResultGetParameterByConfigIDJumperCableAttenuation.ReaderErrorCode != tReaderErrorCode.RREOkay ? Helper.TranslateReaderErrorCode.Translate(taskResultGetParameterByConfigIDJumperCableAttenuation.ReaderErrorCode) : Properties.Resources.Timeout)}",
+                                $@"GetParameterByConfigId({tConfigIds[port.PortNumber - 1]}): {(taskResultGetParameterByConfigIDJumperCableAttenuation.ReaderErrorCode != tReaderErrorCode.NOERROR ? Helper.TranslateReaderErrorCode.Translate(taskResultGetParameterByConfigIDJumperCableAttenuation.ReaderErrorCode) : Properties.Resources.Timeout)}",
                                 EnumMessageType.Error));
                         }
                     }
@@ -708,9 +708,9 @@ namespace ReaderStartV3.ViewModels
 
                 var taskResultGetPortPower = await ReaderFunctions.GetPortPowerTask(port.PortNumber);
 
-                if (taskResultGetPortPower.ReaderErrorCode == tReaderErrorCode.RREOkay && !taskResultGetPortPower.Timeout)
+                if (taskResultGetPortPower.ReaderErrorCode == tReaderErrorCode.NOERROR && !taskResultGetPortPower.Timeout)
                 {
-                    if (taskResultGetPortPower.ResultData.ResultFlag == tResultFlag.RFAccept)
+                    if (taskResultGetPortPower.ResultData.ResultFlag == tResultFlag.NOERROR)
                     {
                         portPower = taskResultGetPortPower.ResultData.PortPower;
                         port.PortSelected = taskResultGetPortPower.ResultData.PortPower != 0;
@@ -733,16 +733,16 @@ namespace ReaderStartV3.ViewModels
                     ok = false;
 
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
-                        $@"GetPortPower({port.PortNumber}): {(taskResultGetPortPower.ReaderErrorCode != tReaderErrorCode.RREOkay ? Helper.TranslateReaderErrorCode.Translate(taskResultGetPortPower.ReaderErrorCode) : Properties.Resources.Timeout)}",
+                        $@"GetPortPower({port.PortNumber}): {(taskResultGetPortPower.ReaderErrorCode != tReaderErrorCode.NOERROR ? Helper.TranslateReaderErrorCode.Translate(taskResultGetPortPower.ReaderErrorCode) : Properties.Resources.Timeout)}",
                         EnumMessageType.Error));
                 }
 
                 var taskResultGetCableLossAndAntennaGain =
                     await ReaderFunctions.GetCableLossAndAntennaGainTask(port.PortNumber);
 
-                if (taskResultGetCableLossAndAntennaGain.ReaderErrorCode == tReaderErrorCode.RREOkay && !taskResultGetCableLossAndAntennaGain.Timeout)
+                if (taskResultGetCableLossAndAntennaGain.ReaderErrorCode == tReaderErrorCode.NOERROR && !taskResultGetCableLossAndAntennaGain.Timeout)
                 {
-                    if (taskResultGetCableLossAndAntennaGain.ResultData.ResultFlag == tResultFlag.RFAccept)
+                    if (taskResultGetCableLossAndAntennaGain.ResultData.ResultFlag == tResultFlag.NOERROR)
                     {
                         cableLoss = taskResultGetCableLossAndAntennaGain.ResultData.CableLoss;
                         antennaGain = taskResultGetCableLossAndAntennaGain.ResultData.AntennaGain;
@@ -765,14 +765,14 @@ namespace ReaderStartV3.ViewModels
                     ok = false;
 
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
-                        $@"GetCableLossAndAntennaGain({port.PortNumber}): {(taskResultGetCableLossAndAntennaGain.ReaderErrorCode != tReaderErrorCode.RREOkay ? Helper.TranslateReaderErrorCode.Translate(taskResultGetCableLossAndAntennaGain.ReaderErrorCode) : Properties.Resources.Timeout)}",
+                        $@"GetCableLossAndAntennaGain({port.PortNumber}): {(taskResultGetCableLossAndAntennaGain.ReaderErrorCode != tReaderErrorCode.NOERROR ? Helper.TranslateReaderErrorCode.Translate(taskResultGetCableLossAndAntennaGain.ReaderErrorCode) : Properties.Resources.Timeout)}",
                         EnumMessageType.Error));
                 }
 
                 var taskResultReaderCustomCommand =
                     await ReaderFunctions.ReaderCustomCommandTask((ushort)49, port.PortNumber);
 
-                if (taskResultReaderCustomCommand.ReaderErrorCode == tReaderErrorCode.RREOkay && !taskResultReaderCustomCommand.Timeout && taskResultReaderCustomCommand.ResultData.Data.Length > 4)
+                if (taskResultReaderCustomCommand.ReaderErrorCode == tReaderErrorCode.NOERROR && !taskResultReaderCustomCommand.Timeout && taskResultReaderCustomCommand.ResultData.Data.Length > 4)
                 {
                     port.MaxERPPowerInternal = (int)taskResultReaderCustomCommand.ResultData.Data[2];
                     port.MaxEndOfCablePowerInternal = (int)taskResultReaderCustomCommand.ResultData.Data[3];
@@ -826,7 +826,7 @@ namespace ReaderStartV3.ViewModels
                 (0, AntennaPortClass.AntennaPortOff)
             };
 
-            if (taskResultGetPortMultiplexSequenceAndExposureTime.ReaderErrorCode == tReaderErrorCode.RREOkay && !taskResultGetPortMultiplexSequenceAndExposureTime.Timeout)
+            if (taskResultGetPortMultiplexSequenceAndExposureTime.ReaderErrorCode == tReaderErrorCode.NOERROR && !taskResultGetPortMultiplexSequenceAndExposureTime.Timeout)
             {
                 for (var i = 0; i < tmpportMultiplexExposureTimes.Length; i++)
                 {
@@ -847,7 +847,7 @@ namespace ReaderStartV3.ViewModels
                 ok = false;
 
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
-                        $@"GetPortMultiplexSequenceAndExposureTime: {(taskResultGetPortMultiplexSequenceAndExposureTime.ReaderErrorCode != tReaderErrorCode.RREOkay ? Helper.TranslateReaderErrorCode.Translate(taskResultGetPortMultiplexSequenceAndExposureTime.ReaderErrorCode) : Properties.Resources.Timeout)}",
+                        $@"GetPortMultiplexSequenceAndExposureTime: {(taskResultGetPortMultiplexSequenceAndExposureTime.ReaderErrorCode != tReaderErrorCode.NOERROR ? Helper.TranslateReaderErrorCode.Translate(taskResultGetPortMultiplexSequenceAndExposureTime.ReaderErrorCode) : Properties.Resources.Timeout)}",
                         EnumMessageType.Error));
             }
 
@@ -881,7 +881,7 @@ namespace ReaderStartV3.ViewModels
 
             var taskResultGetCommunicationStandard = await ReaderFunctions.GetCommunicationStandardTask();
 
-            if (taskResultGetCommunicationStandard.ReaderErrorCode == tReaderErrorCode.RREOkay && !taskResultGetCommunicationStandard.Timeout)
+            if (taskResultGetCommunicationStandard.ReaderErrorCode == tReaderErrorCode.NOERROR && !taskResultGetCommunicationStandard.Timeout)
             {
                 communicationStandard = CommunicationStandards.FirstOrDefault(c =>
                     (byte)c.Value == taskResultGetCommunicationStandard.ResultData.CommunicationStandard);
@@ -903,7 +903,7 @@ namespace ReaderStartV3.ViewModels
                 ok = false;
 
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
-                    $@"GetCommunicationStandard: {(taskResultGetCommunicationStandard.ReaderErrorCode != tReaderErrorCode.RREOkay ? Helper.TranslateReaderErrorCode.Translate(taskResultGetCommunicationStandard.ReaderErrorCode) : Properties.Resources.Timeout)}",
+                    $@"GetCommunicationStandard: {(taskResultGetCommunicationStandard.ReaderErrorCode != tReaderErrorCode.NOERROR ? Helper.TranslateReaderErrorCode.Translate(taskResultGetCommunicationStandard.ReaderErrorCode) : Properties.Resources.Timeout)}",
                     EnumMessageType.Error));
             }
 
@@ -913,7 +913,7 @@ namespace ReaderStartV3.ViewModels
 
             var taskResultGetProfileList = await ReaderFunctions.GetProfileListTask();
 
-            if (taskResultGetProfileList.ReaderErrorCode == tReaderErrorCode.RREOkay && !taskResultGetProfileList.Timeout)
+            if (taskResultGetProfileList.ReaderErrorCode == tReaderErrorCode.NOERROR && !taskResultGetProfileList.Timeout)
             {
                 tmpcommunicationProfiles.AddRange(taskResultGetProfileList.ResultData.ProfileList.Select(profile =>
                     new CommunicationProfileClass(profile.ubProfile, profile.sDescription, true)));
@@ -927,7 +927,7 @@ namespace ReaderStartV3.ViewModels
                 ok = false;
 
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
-                    $@"GetProfileList: {(taskResultGetProfileList.ReaderErrorCode != tReaderErrorCode.RREOkay ? Helper.TranslateReaderErrorCode.Translate(taskResultGetProfileList.ReaderErrorCode) : Properties.Resources.Timeout)}",
+                    $@"GetProfileList: {(taskResultGetProfileList.ReaderErrorCode != tReaderErrorCode.NOERROR ? Helper.TranslateReaderErrorCode.Translate(taskResultGetProfileList.ReaderErrorCode) : Properties.Resources.Timeout)}",
                     EnumMessageType.Error));
             }
 
@@ -935,7 +935,7 @@ namespace ReaderStartV3.ViewModels
 
             var taskResultGetProfile = await ReaderFunctions.GetProfileTask();
 
-            if (taskResultGetProfile.ReaderErrorCode == tReaderErrorCode.RREOkay && !taskResultGetProfile.Timeout)
+            if (taskResultGetProfile.ReaderErrorCode == tReaderErrorCode.NOERROR && !taskResultGetProfile.Timeout)
             {
                 communicationProfile = CommunicationProfiles.FirstOrDefault(c =>
                     c.Value == taskResultGetProfile.ResultData.ProfileNumber);
@@ -957,17 +957,17 @@ namespace ReaderStartV3.ViewModels
                 ok = false;
 
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
-                    $@"GetProfile: {(taskResultGetProfile.ReaderErrorCode != tReaderErrorCode.RREOkay ? Helper.TranslateReaderErrorCode.Translate(taskResultGetProfile.ReaderErrorCode) : Properties.Resources.Timeout)}",
+                    $@"GetProfile: {(taskResultGetProfile.ReaderErrorCode != tReaderErrorCode.NOERROR ? Helper.TranslateReaderErrorCode.Translate(taskResultGetProfile.ReaderErrorCode) : Properties.Resources.Timeout)}",
                     EnumMessageType.Error));
             }
 
             CommunicationProfile = communicationProfile;
 
-            var taskResultGetParameterByConfigIDChannels = await ReaderFunctions.GetParameterByConfigIDTask(tConfigId.PortConfigETSIChannels);
+            var taskResultGetParameterByConfigIDChannels = await ReaderFunctions.GetParameterByConfigIDTask(tConfigId.CID_PORT_CONFIG_ETSI_CHANNELS);
 
-            if (taskResultGetParameterByConfigIDChannels.ReaderErrorCode == tReaderErrorCode.RREOkay && !taskResultGetParameterByConfigIDChannels.Timeout)
+            if (taskResultGetParameterByConfigIDChannels.ReaderErrorCode == tReaderErrorCode.NOERROR && !taskResultGetParameterByConfigIDChannels.Timeout)
             {
-                if (taskResultGetParameterByConfigIDChannels.ResultData.ResultFlag == tResultFlag.RFAccept)
+                if (taskResultGetParameterByConfigIDChannels.ResultData.ResultFlag == tResultFlag.NOERROR)
                 {
                     channel4Selected = (taskResultGetParameterByConfigIDChannels.ResultData.Value &
                                         8u) != 0;
@@ -979,7 +979,7 @@ namespace ReaderStartV3.ViewModels
                                          4096u) != 0;
 
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
-                        $@"GetParameterByConfigId({tConfigId.PortConfigETSIChannels}): {Properties.Resources.Successful}",
+                        $@"GetParameterByConfigId({tConfigId.CID_PORT_CONFIG_ETSI_CHANNELS}): {Properties.Resources.Successful}",
                         EnumMessageType.Info));
                 }
                 else
@@ -987,7 +987,7 @@ namespace ReaderStartV3.ViewModels
                     ok = false;
 
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
-                        $@"GetParameterByConfigId({tConfigId.PortConfigETSIChannels}): {Helper.TranslateResultFlag.Translate(taskResultGetParameterByConfigIDChannels.ResultData.ResultFlag)}",
+                        $@"GetParameterByConfigId({tConfigId.CID_PORT_CONFIG_ETSI_CHANNELS}): {Helper.TranslateResultFlag.Translate(taskResultGetParameterByConfigIDChannels.ResultData.ResultFlag)}",
                         EnumMessageType.Error));
                 }
             }
@@ -996,7 +996,7 @@ namespace ReaderStartV3.ViewModels
                 ok = false;
 
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
-                    $@"GetParameterByConfigId({tConfigId.PortConfigETSIChannels}): {(taskResultGetParameterByConfigIDChannels.ReaderErrorCode != tReaderErrorCode.RREOkay ? Helper.TranslateReaderErrorCode.Translate(taskResultGetParameterByConfigIDChannels.ReaderErrorCode) : Properties.Resources.Timeout)}",
+                    $@"GetParameterByConfigId({tConfigId.CID_PORT_CONFIG_ETSI_CHANNELS}): {(taskResultGetParameterByConfigIDChannels.ReaderErrorCode != tReaderErrorCode.NOERROR ? Helper.TranslateReaderErrorCode.Translate(taskResultGetParameterByConfigIDChannels.ReaderErrorCode) : Properties.Resources.Timeout)}",
                     EnumMessageType.Error));
             }
 
@@ -1009,7 +1009,7 @@ namespace ReaderStartV3.ViewModels
 
             var taskResultGetInitialQ = await ReaderFunctions.GetInitialQTask();
 
-            if (taskResultGetInitialQ.ReaderErrorCode == tReaderErrorCode.RREOkay && !taskResultGetInitialQ.Timeout)
+            if (taskResultGetInitialQ.ReaderErrorCode == tReaderErrorCode.NOERROR && !taskResultGetInitialQ.Timeout)
             {
                 initialQ = InitialQs?.FirstOrDefault(c =>
                     c.Value == (EnumInitialQ)taskResultGetInitialQ.ResultData.InitialQ);
@@ -1029,7 +1029,7 @@ namespace ReaderStartV3.ViewModels
                 ok = false;
 
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
-                    $@"GetInitialQ: {(taskResultGetInitialQ.ReaderErrorCode != tReaderErrorCode.RREOkay ? Helper.TranslateReaderErrorCode.Translate(taskResultGetInitialQ.ReaderErrorCode) : Properties.Resources.Timeout)}",
+                    $@"GetInitialQ: {(taskResultGetInitialQ.ReaderErrorCode != tReaderErrorCode.NOERROR ? Helper.TranslateReaderErrorCode.Translate(taskResultGetInitialQ.ReaderErrorCode) : Properties.Resources.Timeout)}",
                     EnumMessageType.Error));
             }
 
@@ -1041,7 +1041,7 @@ namespace ReaderStartV3.ViewModels
 
             var taskResultGetSelSessionAndTarget = await ReaderFunctions.GetSelSessionAndTargetTask();
 
-            if (taskResultGetSelSessionAndTarget.ReaderErrorCode == tReaderErrorCode.RREOkay && !taskResultGetSelSessionAndTarget.Timeout)
+            if (taskResultGetSelSessionAndTarget.ReaderErrorCode == tReaderErrorCode.NOERROR && !taskResultGetSelSessionAndTarget.Timeout)
             {
                 sel = Sels.FirstOrDefault(c => (byte)c.Value == taskResultGetSelSessionAndTarget.ResultData.Sel);
 
@@ -1081,7 +1081,7 @@ namespace ReaderStartV3.ViewModels
                 ok = false;
 
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
-                    $@"GetSelSessionAndTarget: {(taskResultGetSelSessionAndTarget.ReaderErrorCode != tReaderErrorCode.RREOkay ? Helper.TranslateReaderErrorCode.Translate(taskResultGetSelSessionAndTarget.ReaderErrorCode) : Properties.Resources.Timeout)}",
+                    $@"GetSelSessionAndTarget: {(taskResultGetSelSessionAndTarget.ReaderErrorCode != tReaderErrorCode.NOERROR ? Helper.TranslateReaderErrorCode.Translate(taskResultGetSelSessionAndTarget.ReaderErrorCode) : Properties.Resources.Timeout)}",
                     EnumMessageType.Error));
             }
 
@@ -1960,9 +1960,9 @@ namespace ReaderStartV3.ViewModels
                 var taskResultSetActiveParameterSet =
                    await ReaderFunctions.SetActiveParameterSetTask(_currentParameterSet.Value);
 
-                if (taskResultSetActiveParameterSet.ReaderErrorCode == tReaderErrorCode.RREOkay && !taskResultSetActiveParameterSet.Timeout)
+                if (taskResultSetActiveParameterSet.ReaderErrorCode == tReaderErrorCode.NOERROR && !taskResultSetActiveParameterSet.Timeout)
                 {
-                    if (taskResultSetActiveParameterSet.ResultData.ResultFlag == tResultFlag.RFAccept)
+                    if (taskResultSetActiveParameterSet.ResultData.ResultFlag == tResultFlag.NOERROR)
                     {
                         CurrentParameterSetGlowState = GlowBehavior.GlowState.Ok;
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
@@ -1987,7 +1987,7 @@ namespace ReaderStartV3.ViewModels
 
                     CurrentParameterSetGlowState = GlowBehavior.GlowState.Failed;
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
-                        $@"SetActiveParameterSet({_currentParameterSet.Value}): {(taskResultSetActiveParameterSet.ReaderErrorCode != tReaderErrorCode.RREOkay ? Helper.TranslateReaderErrorCode.Translate(taskResultSetActiveParameterSet.ReaderErrorCode) : Properties.Resources.Timeout)}",
+                        $@"SetActiveParameterSet({_currentParameterSet.Value}): {(taskResultSetActiveParameterSet.ReaderErrorCode != tReaderErrorCode.NOERROR ? Helper.TranslateReaderErrorCode.Translate(taskResultSetActiveParameterSet.ReaderErrorCode) : Properties.Resources.Timeout)}",
                         EnumMessageType.Error));
                 }
             }
@@ -1997,7 +1997,7 @@ namespace ReaderStartV3.ViewModels
                 var taskResultGetActiveParameterSet =
                     await ReaderFunctions.GetActiveParameterSetTask();
 
-                if (taskResultGetActiveParameterSet.ReaderErrorCode == tReaderErrorCode.RREOkay && !taskResultGetActiveParameterSet.Timeout)
+                if (taskResultGetActiveParameterSet.ReaderErrorCode == tReaderErrorCode.NOERROR && !taskResultGetActiveParameterSet.Timeout)
                 {
                     CurrentParameterSet = ParameterSetClass.ParameterSets0To7.FirstOrDefault(c => c.Value == taskResultGetActiveParameterSet.ResultData.ParameterSet);
                 }

@@ -83,7 +83,7 @@ namespace ReaderStartV3.ViewModels.Apps.TagBlower
             var taskResult = await ReaderFunctions.TagBlowerTask(ReaderFunctions.EnumTagBlower.GetMagicWords);
             if (taskResult is { ReaderErrorCode: default(tReaderErrorCode), Timeout: false })
             {
-                if (taskResult is { ResultFlag: tResultFlag.FTDL_Ok })
+                if (taskResult is { ResultFlag: tResultFlag.NOERROR })
                 {
                     if (taskResult.ResultData != null) 
                     {

@@ -337,7 +337,7 @@ namespace ReaderStartV3.ViewModels
             bool error = false;
 
             var resultGetProfileList = await ReaderFunctions.GetProfileListTask();
-            if ( resultGetProfileList.ReaderErrorCode == tReaderErrorCode.RRU_SUCCESS )
+            if ( resultGetProfileList.ReaderErrorCode == tReaderErrorCode.NOERROR )
             {
                 if ( !resultGetProfileList.Timeout )
                     profiles.AddRange(resultGetProfileList.ResultData.ProfileList.Select(
@@ -362,11 +362,11 @@ namespace ReaderStartV3.ViewModels
             {
                 var resultSetActiveParameterSet =
                     await ReaderFunctions.SetActiveParameterSetTask(_parameterSet!.Value);
-                if ( resultSetActiveParameterSet.ReaderErrorCode == tReaderErrorCode.RRU_SUCCESS )
+                if ( resultSetActiveParameterSet.ReaderErrorCode == tReaderErrorCode.NOERROR )
                 {
                     if ( !resultSetActiveParameterSet.Timeout )
                     {
-                        if ( resultSetActiveParameterSet.ResultData.ResultFlag != tResultFlag.SUCCESS )
+                        if ( resultSetActiveParameterSet.ResultData.ResultFlag != tResultFlag.NOERROR )
                         {
                             await _eventAggregator.PublishOnCurrentThreadAsync(
                                 new StatusDataClass(
@@ -396,11 +396,11 @@ namespace ReaderStartV3.ViewModels
             {
                 var resultLoadFactoryDefaults =
                     await ReaderFunctions.LoadFactoryDefaultsTask(false, _parameterSet!.Value);
-                if ( resultLoadFactoryDefaults.ReaderErrorCode == tReaderErrorCode.RRU_SUCCESS )
+                if ( resultLoadFactoryDefaults.ReaderErrorCode == tReaderErrorCode.NOERROR )
                 {
                     if ( !resultLoadFactoryDefaults.Timeout )
                     {
-                        if ( resultLoadFactoryDefaults.ResultData.ResultFlag != tResultFlag.SUCCESS )
+                        if ( resultLoadFactoryDefaults.ResultData.ResultFlag != tResultFlag.NOERROR )
                         {
                             await _eventAggregator.PublishOnCurrentThreadAsync(
                                 new StatusDataClass(
@@ -436,11 +436,11 @@ namespace ReaderStartV3.ViewModels
             if ( !error )
             {
                 var resultSetProfile = await ReaderFunctions.SetProfileTask(profile);
-                if ( resultSetProfile.ReaderErrorCode == tReaderErrorCode.RRU_SUCCESS )
+                if ( resultSetProfile.ReaderErrorCode == tReaderErrorCode.NOERROR )
                 {
                     if ( !resultSetProfile.Timeout )
                     {
-                        if ( resultSetProfile.ResultData.ResultFlag != tResultFlag.SUCCESS )
+                        if ( resultSetProfile.ResultData.ResultFlag != tResultFlag.NOERROR )
                         {
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
                                 $"SetProfile({profile}): {TranslateResultFlag.Translate(resultSetProfile.ResultData.ResultFlag)}",
@@ -481,11 +481,11 @@ namespace ReaderStartV3.ViewModels
                 if ( portPower != null )
                 {
                     var result = await ReaderFunctions.SetPortPowerTask(antennaPort, (byte)portPower);
-                    if ( result.ReaderErrorCode == tReaderErrorCode.RRU_SUCCESS )
+                    if ( result.ReaderErrorCode == tReaderErrorCode.NOERROR )
                     {
                         if ( !result.Timeout )
                         {
-                            if ( result.ResultData.ResultFlag != tResultFlag.SUCCESS )
+                            if ( result.ResultData.ResultFlag != tResultFlag.NOERROR )
                             {
                                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
                                     $"SetPortPower({antennaPort}, {portPower}): {TranslateResultFlag.Translate(result.ResultData.ResultFlag)}",
@@ -519,14 +519,14 @@ namespace ReaderStartV3.ViewModels
             uint value;
             if ( !error )
             {
-                configID = tConfigId.RRU_CONFIGID_LINKTIMING_ALGORITHM_START_Q;
+                configID = tConfigId.CID_LINKTIMING_ALGORITHM_START_Q;
                 value = (uint)TagCommInitialQ;
                 var result = await ReaderFunctions.SetParameterByConfigIDTask(configID, value);
-                if ( result.ReaderErrorCode == tReaderErrorCode.RRU_SUCCESS )
+                if ( result.ReaderErrorCode == tReaderErrorCode.NOERROR )
                 {
                     if ( !result.Timeout )
                     {
-                        if ( result.ResultData.ResultFlag != tResultFlag.SUCCESS )
+                        if ( result.ResultData.ResultFlag != tResultFlag.NOERROR )
                         {
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
                                 $"SetParameterByConfigID({configID}, {value}): {TranslateResultFlag.Translate(result.ResultData.ResultFlag)}",
@@ -557,11 +557,11 @@ namespace ReaderStartV3.ViewModels
                 value = _application.TagCommSession;
 
                 var result = await ReaderFunctions.SetParameterByConfigIDTask(configID, (uint)value);
-                if ( result.ReaderErrorCode == tReaderErrorCode.RRU_SUCCESS )
+                if ( result.ReaderErrorCode == tReaderErrorCode.NOERROR )
                 {
                     if ( !result.Timeout )
                     {
-                        if ( result.ResultData.ResultFlag != tResultFlag.SUCCESS )
+                        if ( result.ResultData.ResultFlag != tResultFlag.NOERROR )
                         {
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
                                 $"SetParameterByConfigID({configID}, {value}): {TranslateResultFlag.Translate(result.ResultData.ResultFlag)}",
@@ -589,15 +589,15 @@ namespace ReaderStartV3.ViewModels
             if ( _application.TagCommQueryTarget != null
                  && !error )
             {
-                configID = tConfigId.RRU_CONFIGID_TAGCOMM_QUERY_TARGET;
+                configID = tConfigId.CID_TAGCOMM_QUERY_TARGET;
                 value = (byte)_application.TagCommQueryTarget;
 
                 var result = await ReaderFunctions.SetParameterByConfigIDTask(configID, value);
-                if ( result.ReaderErrorCode == tReaderErrorCode.RRU_SUCCESS )
+                if ( result.ReaderErrorCode == tReaderErrorCode.NOERROR )
                 {
                     if ( !result.Timeout )
                     {
-                        if ( result.ResultData.ResultFlag != tResultFlag.SUCCESS )
+                        if ( result.ResultData.ResultFlag != tResultFlag.NOERROR )
                         {
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
                                 $"SetParameterByConfigID({configID}, {value}): {TranslateResultFlag.Translate(result.ResultData.ResultFlag)}",
@@ -625,14 +625,14 @@ namespace ReaderStartV3.ViewModels
             if ( _application.TagCommIntelligentWrite != null
                  && !error )
             {
-                configID = tConfigId.RRU_CONFIGID_TAGCOMM_INTELLIGENT_WRITE;
+                configID = tConfigId.CID_TAGCOMM_INTELLIGENT_WRITE;
                 value = (uint)(_application.TagCommIntelligentWrite!.Value ? 1 : 0);
                 var result = await ReaderFunctions.SetParameterByConfigIDTask(configID, value);
-                if ( result.ReaderErrorCode == tReaderErrorCode.RRU_SUCCESS )
+                if ( result.ReaderErrorCode == tReaderErrorCode.NOERROR )
                 {
                     if ( !result.Timeout )
                     {
-                        if ( result.ResultData.ResultFlag != tResultFlag.SUCCESS )
+                        if ( result.ResultData.ResultFlag != tResultFlag.NOERROR )
                         {
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
                                 $"SetParameterByConfigID({configID}, {value}): {TranslateResultFlag.Translate(result.ResultData.ResultFlag)}",
@@ -660,14 +660,14 @@ namespace ReaderStartV3.ViewModels
             if ( _application.TagCommVerifyWrite != null
                  && !error )
             {
-                configID = tConfigId.RRU_CONFIGID_TAGCOMM_WRITE_VERIFY;
+                configID = tConfigId.CID_TAGCOMM_WRITE_VERIFY;
                 value = (uint)(_application.TagCommVerifyWrite!.Value ? 1 : 0);
                 var result = await ReaderFunctions.SetParameterByConfigIDTask(configID, value);
-                if ( result.ReaderErrorCode == tReaderErrorCode.RRU_SUCCESS )
+                if ( result.ReaderErrorCode == tReaderErrorCode.NOERROR )
                 {
                     if ( !result.Timeout )
                     {
-                        if ( result.ResultData.ResultFlag != tResultFlag.SUCCESS )
+                        if ( result.ResultData.ResultFlag != tResultFlag.NOERROR )
                         {
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
                                 $"SetParameterByConfigID({configID}, {value}): {TranslateResultFlag.Translate(result.ResultData.ResultFlag)}",
@@ -694,14 +694,14 @@ namespace ReaderStartV3.ViewModels
 
             if ( !error )
             {
-                configID = tConfigId.RRU_CONFIGID_OBSERVED_THRESHOLD_COUNT;
+                configID = tConfigId.CID_OBSERVED_THRESHOLD_COUNT;
                 value = _application.ObservedListObservedThresholdCount;
                 var result = await ReaderFunctions.SetParameterByConfigIDTask(configID, value);
-                if ( result.ReaderErrorCode == tReaderErrorCode.RRU_SUCCESS )
+                if ( result.ReaderErrorCode == tReaderErrorCode.NOERROR )
                 {
                     if ( !result.Timeout )
                     {
-                        if ( result.ResultData.ResultFlag != tResultFlag.SUCCESS )
+                        if ( result.ResultData.ResultFlag != tResultFlag.NOERROR )
                         {
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
                                 $"SetParameterByConfigID({configID}, {value}): {TranslateResultFlag.Translate(result.ResultData.ResultFlag)}",
@@ -728,14 +728,14 @@ namespace ReaderStartV3.ViewModels
 
             if ( !error )
             {
-                configID = tConfigId.RRU_CONFIGID_OBSERVED_TIMEOUT_COUNT;
+                configID = tConfigId.CID_OBSERVED_TIMEOUT_COUNT;
                 value = _application.ObservedListObservedTimeoutCount;
                 var result = await ReaderFunctions.SetParameterByConfigIDTask(configID, value);
-                if ( result.ReaderErrorCode == tReaderErrorCode.RRU_SUCCESS )
+                if ( result.ReaderErrorCode == tReaderErrorCode.NOERROR )
                 {
                     if ( !result.Timeout )
                     {
-                        if ( result.ResultData.ResultFlag != tResultFlag.SUCCESS )
+                        if ( result.ResultData.ResultFlag != tResultFlag.NOERROR )
                         {
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
                                 $"SetParameterByConfigID({configID}, {value}): {TranslateResultFlag.Translate(result.ResultData.ResultFlag)}",
@@ -762,15 +762,15 @@ namespace ReaderStartV3.ViewModels
 
             if ( !error )
             {
-                configID = tConfigId.RRU_CONFIGID_TAGCOMM_TRANSMIT_GETEPCSPRESELECT;
+                configID = tConfigId.CID_TAGCOMM_TRANSMIT_GETEPCS_PRESELECT;
                 value = (uint)(_application.TagCommTransmitGetEPCsPreSelect ? 1 : 0);
 
                 var result = await ReaderFunctions.SetParameterByConfigIDTask(configID, value);
-                if ( result.ReaderErrorCode == tReaderErrorCode.RRU_SUCCESS )
+                if ( result.ReaderErrorCode == tReaderErrorCode.NOERROR )
                 {
                     if ( !result.Timeout )
                     {
-                        if ( result.ResultData.ResultFlag != tResultFlag.SUCCESS )
+                        if ( result.ResultData.ResultFlag != tResultFlag.NOERROR )
                         {
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
                                 $"SetParameterByConfigID({configID}, {value}): {TranslateResultFlag.Translate(result.ResultData.ResultFlag)}",
@@ -797,15 +797,15 @@ namespace ReaderStartV3.ViewModels
 
             if ( !error )
             {
-                configID = tConfigId.RRU_CONFIGID_TAGCOMM_TRANSMIT_SELECT_IF_NO_FILTER_IS_ON;
+                configID = tConfigId.CID_TAGCOMM_TRANSMIT_SELECT_IF_NO_FILTER_IS_ON;
                 value = (uint)(_application.TagCommTransmitSelectIfNoFilterIsOn ? 1 : 0);
 
                 var result = await ReaderFunctions.SetParameterByConfigIDTask(configID, value);
-                if ( result.ReaderErrorCode == tReaderErrorCode.RRU_SUCCESS )
+                if ( result.ReaderErrorCode == tReaderErrorCode.NOERROR )
                 {
                     if ( !result.Timeout )
                     {
-                        if ( result.ResultData.ResultFlag != tResultFlag.SUCCESS )
+                        if ( result.ResultData.ResultFlag != tResultFlag.NOERROR )
                         {
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
                                 $"SetParameterByConfigID({configID}, {value}): {TranslateResultFlag.Translate(result.ResultData.ResultFlag)}",
@@ -835,15 +835,15 @@ namespace ReaderStartV3.ViewModels
 
             if ( !error )
             {
-                configID = tConfigId.RRU_CONFIGID_RF_INTERFACE_FLASH_WRITE_ADDITIONAL_POWER;
+                configID = tConfigId.CID_RF_INTERFACE_FLASH_WRITE_ADDITIONAL_POWER;
                 value = _application.RFInterfaceFlashWriteAdditionalPower;
 
                 var result = await ReaderFunctions.SetParameterByConfigIDTask(configID, value);
-                if ( result.ReaderErrorCode == tReaderErrorCode.RRU_SUCCESS )
+                if ( result.ReaderErrorCode == tReaderErrorCode.NOERROR )
                 {
                     if ( !result.Timeout )
                     {
-                        if ( result.ResultData.ResultFlag != tResultFlag.SUCCESS )
+                        if ( result.ResultData.ResultFlag != tResultFlag.NOERROR )
                         {
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
                                 $"SetParameterByConfigID({configID}, {value}): {TranslateResultFlag.Translate(result.ResultData.ResultFlag)}",
@@ -875,10 +875,10 @@ namespace ReaderStartV3.ViewModels
             {
                 tConfigId[] configIds =
                 {
-                    tConfigId.RRU_CONFIGID_RF_INTERFACE_MULTIPLEXING_EXPOSURE_TIME0,
-                    tConfigId.RRU_CONFIGID_RF_INTERFACE_MULTIPLEXING_EXPOSURE_TIME1,
-                    tConfigId.RRU_CONFIGID_RF_INTERFACE_MULTIPLEXING_EXPOSURE_TIME2,
-                    tConfigId.RRU_CONFIGID_RF_INTERFACE_MULTIPLEXING_EXPOSURE_TIME3
+                    tConfigId.CID_RF_INTERFACE_MULTIPLEXING_EXPOSURE_TIME0,
+                    tConfigId.CID_RF_INTERFACE_MULTIPLEXING_EXPOSURE_TIME1,
+                    tConfigId.CID_RF_INTERFACE_MULTIPLEXING_EXPOSURE_TIME2,
+                    tConfigId.CID_RF_INTERFACE_MULTIPLEXING_EXPOSURE_TIME3
                 };
 
                 for ( int i = 0;
@@ -899,11 +899,11 @@ namespace ReaderStartV3.ViewModels
                         ushort exposureTime = _application.RFInterfaceMultiplexingExposureTime;
 
                         var result = await ReaderFunctions.SetParameterByConfigIDTask(configID, exposureTime);
-                        if ( result.ReaderErrorCode == tReaderErrorCode.RRU_SUCCESS )
+                        if ( result.ReaderErrorCode == tReaderErrorCode.NOERROR )
                         {
                             if ( !result.Timeout )
                             {
-                                if ( result.ResultData.ResultFlag != tResultFlag.SUCCESS )
+                                if ( result.ResultData.ResultFlag != tResultFlag.NOERROR )
                                 {
                                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
                                         $"SetParameterByConfigID({configID}, {exposureTime}): {TranslateResultFlag.Translate(result.ResultData.ResultFlag)}",
@@ -936,11 +936,11 @@ namespace ReaderStartV3.ViewModels
             {
                 var resultSaveActiveParameterSet =
                     await ReaderFunctions.SaveActiveParameterSetTask();
-                if ( resultSaveActiveParameterSet.ReaderErrorCode == tReaderErrorCode.RRU_SUCCESS )
+                if ( resultSaveActiveParameterSet.ReaderErrorCode == tReaderErrorCode.NOERROR )
                 {
                     if ( !resultSaveActiveParameterSet.Timeout )
                     {
-                        if ( resultSaveActiveParameterSet.ResultData.ResultFlag != tResultFlag.SUCCESS )
+                        if ( resultSaveActiveParameterSet.ResultData.ResultFlag != tResultFlag.NOERROR )
                         {
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
                                 $"SaveActiveParameterSet: {TranslateResultFlag.Translate(resultSaveActiveParameterSet.ResultData.ResultFlag)}",
@@ -971,11 +971,11 @@ namespace ReaderStartV3.ViewModels
             {
                 var resultSetDefaultParameterSet =
                     await ReaderFunctions.SetDefaultParameterSetTask(_parameterSet!.Value);
-                if ( resultSetDefaultParameterSet.ReaderErrorCode == tReaderErrorCode.RRU_SUCCESS )
+                if ( resultSetDefaultParameterSet.ReaderErrorCode == tReaderErrorCode.NOERROR )
                 {
                     if ( !resultSetDefaultParameterSet.Timeout )
                     {
-                        if ( resultSetDefaultParameterSet.ResultData.ResultFlag != tResultFlag.SUCCESS )
+                        if ( resultSetDefaultParameterSet.ResultData.ResultFlag != tResultFlag.NOERROR )
                         {
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
                                 $"SetDefaultParameterSet({_parameterSet.Value}): {TranslateResultFlag.Translate(resultSetDefaultParameterSet.ResultData.ResultFlag)}",

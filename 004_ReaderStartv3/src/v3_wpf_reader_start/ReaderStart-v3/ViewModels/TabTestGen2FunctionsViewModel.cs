@@ -28,11 +28,11 @@ namespace ReaderStartV3.ViewModels
             //Wait for result
             var result = await readDataTask;
 
-            if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.SUCCESS)
+            if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
             {
                 if (result.Timeout == false)
                 {
-                    if (result.ResultData.ResultFlag == RRU4DotNet.tResultFlag.RESULTFLAG_NOERROR)
+                    if (result.ResultData.ResultFlag == RRU4DotNet.tResultFlag.NOERROR)
                     {
                         //Publish status: Successful
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(nameof(SyncReadDataSpecificTaskAsync) + ": " + Properties.Resources.Successful, EnumMessageType.Info));
@@ -47,7 +47,7 @@ namespace ReaderStartV3.ViewModels
                             tag.FlashGreenStart();
 
                             //Set precise status message
-                            if (tagFromResult.enTagErrorCode == RRU4DotNet.tTagErrorCode.TAGERROR_NONE)
+                            if (tagFromResult.enTagErrorCode == RRU4DotNet.tTagErrorCode.NOERROR)
                             {
                                 tag.Message = Properties.Resources.EpcUnchanged;
 
@@ -99,7 +99,7 @@ namespace ReaderStartV3.ViewModels
                                     }
                                 }
 
-                                if (tagFromResult.enTagErrorCode == RRU4DotNet.tTagErrorCode.TAGERROR_NONE)
+                                if (tagFromResult.enTagErrorCode == RRU4DotNet.tTagErrorCode.NOERROR)
                                 {
                                     //Read data successfully
                                     ushort address = 0;
@@ -164,11 +164,11 @@ namespace ReaderStartV3.ViewModels
             //Wait for result
             var result = await readDataTask;
 
-            if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.SUCCESS)
+            if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
             {
                 if (result.Timeout == false)
                 {
-                    if (result.ResultData.ResultFlag == RRU4DotNet.tResultFlag.RESULTFLAG_NOERROR)
+                    if (result.ResultData.ResultFlag == RRU4DotNet.tResultFlag.NOERROR)
                     {
                         //Publish status: Successful
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(nameof(SyncReadDataUntilEndOfBankSpecific) + ": " + Properties.Resources.Successful, EnumMessageType.Info));
@@ -197,7 +197,7 @@ namespace ReaderStartV3.ViewModels
                                 newTag.MultipleTag = true;
                             }
 
-                            if (tagFromResult.enTagErrorCode == RRU4DotNet.tTagErrorCode.TAGERROR_NONE)
+                            if (tagFromResult.enTagErrorCode == RRU4DotNet.tTagErrorCode.NOERROR)
                             {
                                 //Read data successfully
                                 uint address = 0;
@@ -268,11 +268,11 @@ namespace ReaderStartV3.ViewModels
             //Wait for result
             var result = await readDataUntilEndOfBankAnyTask;
 
-            if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.SUCCESS)
+            if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
             {
                 if (result.Timeout == false)
                 {
-                    if (result.ResultData.ResultFlag == RRU4DotNet.tResultFlag.RESULTFLAG_NOERROR)
+                    if (result.ResultData.ResultFlag == RRU4DotNet.tResultFlag.NOERROR)
                     {
                         //Publish status: Successful
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(nameof(SyncReadDataUntilEndOfBankAny) + ": " + Properties.Resources.Successful, EnumMessageType.Info));
@@ -293,7 +293,7 @@ namespace ReaderStartV3.ViewModels
                                 newTag.MultipleTag = true;
                             }
 
-                            if (tagFromResult.enTagErrorCode == RRU4DotNet.tTagErrorCode.TAGERROR_NONE)
+                            if (tagFromResult.enTagErrorCode == RRU4DotNet.tTagErrorCode.NOERROR)
                             {
                                 //Read data successfully
                                 uint address = 0;

@@ -384,11 +384,11 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
         private async Task BackupDBTask(string fileName)
         {
             var appResult = await AccessManagerTask(EnumAccessManager.BackupDB);
-            if (appResult.ReaderErrorCode == tReaderErrorCode.OK)
+            if (appResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!appResult.Timeout)
                 {
-                    if (appResult.ResultFlag == tResultFlag.Success)
+                    if (appResult.ResultFlag == tResultFlag.NOERROR)
                     {
                         if (appResult.ResultData?.Length > 0)
                         {
@@ -435,11 +435,11 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
             {
                 var fileContent = File.ReadAllBytes(fileName);
                 var appResult = await AccessManagerTask(EnumAccessManager.RestoreDB, fileContent);
-                if (appResult.ReaderErrorCode == tReaderErrorCode.OK)
+                if (appResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (!appResult.Timeout)
                     {
-                        if (appResult.ResultFlag == tResultFlag.Success)
+                        if (appResult.ResultFlag == tResultFlag.NOERROR)
                         {
                             RestoreDBGlowState = Effects.GlowBehavior.GlowState.Success;
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {nameof(RestoreDB)}: {Resources.Successful}", EnumMessageType.Info));
@@ -474,11 +474,11 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
         {
             var tagUserGroupCommand = AccessManagerTagUserGroupClass.Add(tagUserGroup);
             var appResult = await AccessManagerTask(EnumAccessManager.SQLTableCommand, System.Text.Encoding.UTF8.GetBytes($"{tagUserGroupCommand}\0"));
-            if (appResult.ReaderErrorCode == tReaderErrorCode.OK)
+            if (appResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!appResult.Timeout)
                 {
-                    if (appResult.ResultFlag == tResultFlag.Success)
+                    if (appResult.ResultFlag == tResultFlag.NOERROR)
                     {
                         AddTagUserGroupGlowState = Effects.GlowBehavior.GlowState.Success;
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {nameof(AddTagUserGroup)}: {Resources.Successful}", EnumMessageType.Info));
@@ -505,11 +505,11 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
         private async Task DeleteTagUserGroupTask(AccessManagerTagUserGroupClass tagUserGroup)
         {
             var appResult = await AccessManagerTask(EnumAccessManager.SQLTableCommand, System.Text.Encoding.UTF8.GetBytes($"{AccessManagerTagUserGroupClass.Delete(tagUserGroup)}\0"));
-            if (appResult.ReaderErrorCode == tReaderErrorCode.OK)
+            if (appResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!appResult.Timeout)
                 {
-                    if (appResult.ResultFlag == tResultFlag.Success)
+                    if (appResult.ResultFlag == tResultFlag.NOERROR)
                     {
                         DeleteTagUserGroupGlowState = Effects.GlowBehavior.GlowState.Success;
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {nameof(DeleteTagUserGroup)}: {Resources.Successful}", EnumMessageType.Info));
@@ -542,11 +542,11 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
             #endregion
 
             var appResult = await AccessManagerTask(EnumAccessManager.SQLTableCommand, System.Text.Encoding.UTF8.GetBytes($"{AccessManagerTagUserGroupClass.Select}\0"));
-            if (appResult.ReaderErrorCode == tReaderErrorCode.OK)
+            if (appResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!appResult.Timeout)
                 {
-                    if (appResult.ResultFlag == tResultFlag.Success)
+                    if (appResult.ResultFlag == tResultFlag.NOERROR)
                     {
                         if (appResult.ResultData?.Length > 7)
                         {

@@ -802,7 +802,7 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
             uint build = 0;
 
             var result = await ReaderFunctions.AccessManagerTask(ReaderFunctions.EnumAccessManager.GetVersion);
-            if (result.ReaderErrorCode == tReaderErrorCode.RRU_SUCCESS && result.Timeout == false && result.ResultFlag == tResultFlag.OK)
+            if (result.ReaderErrorCode == tReaderErrorCode.NOERROR && result.Timeout == false && result.ResultFlag == tResultFlag.NOERROR)
             {
                 if (result.ResultData?.Length > 9)
                 {

@@ -109,11 +109,11 @@ namespace ReaderStartV3.ViewModels.Apps.SJ5511
 
             AppResultClass result = await SJ5511Task(EnumSJ5511.GetHardwareKey, null);
 
-            if (result.ReaderErrorCode == tReaderErrorCode.RRU4_RET_SUCCESS)
+            if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!result.Timeout)
                 {
-                    if (result.ResultFlag == tResultFlag.RESPONSE_FRAME_STATE_SUCCESS)
+                    if (result.ResultFlag == tResultFlag.NOERROR)
                     {
                         if (result.ResultData?.Length > 0)
                         {
@@ -188,11 +188,11 @@ namespace ReaderStartV3.ViewModels.Apps.SJ5511
             LicenseType licenseType = LicenseType.WirelessUnknown;
             AppResultClass result = await SJ5511Task(EnumSJ5511.GetLicenseKey, null);
 
-            if (result.ReaderErrorCode == tReaderErrorCode.RRU4_RET_SUCCESS)
+            if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!result.Timeout)
                 {
-                    if (result.ResultFlag == tResultFlag.RESPONSE_FRAME_STATE_SUCCESS)
+                    if (result.ResultFlag == tResultFlag.NOERROR)
                     {
                         if (result.ResultData?.Length > 5)
                         {
@@ -332,11 +332,11 @@ namespace ReaderStartV3.ViewModels.Apps.SJ5511
             AppResultClass result = await SJ5511Task(EnumSJ5511.SetLicenseKey, 
                 Encoding.ASCII.GetBytes(string.Format("{0}{1}", LicenseKey, '\0')));
 
-            if (result.ReaderErrorCode == tReaderErrorCode.RRU4_RET_SUCCESS)
+            if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!result.Timeout)
                 {
-                    if (result.ResultFlag == tResultFlag.RESPONSE_FRAME_STATE_SUCCESS)
+                    if (result.ResultFlag == tResultFlag.NOERROR)
                     {
                         //publish an event
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
@@ -390,11 +390,11 @@ namespace ReaderStartV3.ViewModels.Apps.SJ5511
 
             AppResultClass result = await SJ5511Task(EnumSJ5511.ReleaseLicenseKey, null);
 
-            if (result.ReaderErrorCode == tReaderErrorCode.RRU4_RET_SUCCESS)
+            if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!result.Timeout)
                 {
-                    if (result.ResultFlag == tResultFlag.RESPONSE_FRAME_STATE_SUCCESS)
+                    if (result.ResultFlag == tResultFlag.NOERROR)
                     {
                         if (result.ResultData?.Length > 0)
                         {

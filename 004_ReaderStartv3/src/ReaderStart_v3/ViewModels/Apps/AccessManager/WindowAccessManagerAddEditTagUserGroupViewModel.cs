@@ -243,9 +243,9 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
         {
             var tags = new List<TagWithDataClass>();
             var result = await SyncReadDataUntilEndOfBankAnyTask(0, tTagMemoryBank.TID, 0, 255);
-            if (result.ReaderErrorCode == tReaderErrorCode.Succeed && result.Timeout == false && (result.ResultData.ResultFlag == tResultFlag.Succeed || result.ResultData.ResultFlag == tResultFlag.ResultTruncated))
+            if (result.ReaderErrorCode == tReaderErrorCode.NOERROR && result.Timeout == false && (result.ResultData.ResultFlag == tResultFlag.NOERROR || result.ResultData.ResultFlag == tResultFlag.MORETHANONETAGINFIELD))
             {
-                foreach (var tag in result.ResultData.EPCList.Where(x => x.enTagErrorCode == tTagErrorCode.Succeed))
+                foreach (var tag in result.ResultData.EPCList.Where(x => x.enTagErrorCode == tTagErrorCode.NOERROR))
                 {
                     var ok = false;
                     if (tag.rguwData.Length > 6)

@@ -118,11 +118,11 @@ namespace ReaderStartV3.ViewModels.Apps.ProfinetIO
         {
             string hardwareKey = null;
             var result = await ReaderFunctions.ProfinetIOTask(ReaderFunctions.EnumProfinetIO.GetHardwareKey);
-            if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.READER_ERR_OK)
+            if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
             {
                 if (result.Timeout == false)
                 {
-                    if (result.ResultFlag == RRU4DotNet.tResultFlag.RC_ACKNOWLEDGED)
+                    if (result.ResultFlag == RRU4DotNet.tResultFlag.NOERROR)
                     {
                         if (result.ResultData?.Length > 0)
                         {
@@ -165,11 +165,11 @@ namespace ReaderStartV3.ViewModels.Apps.ProfinetIO
             LicenseType licenseType = LicenseType.NoLicense;
 
             var result = await ReaderFunctions.ProfinetIOTask(ReaderFunctions.EnumProfinetIO.GetLicenseKey);
-            if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.READER_ERR_OK)
+            if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
             {
                 if (result.Timeout == false)
                 {
-                    if (result.ResultFlag == RRU4DotNet.tResultFlag.RC_ACKNOWLEDGED)
+                    if (result.ResultFlag == RRU4DotNet.tResultFlag.NOERROR)
                     {
                         if (result.ResultData?.Length > 5)
                         {
@@ -264,11 +264,11 @@ namespace ReaderStartV3.ViewModels.Apps.ProfinetIO
         private async Task SetLicenseKeyTask()
         {
             var result = await ReaderFunctions.ProfinetIOTask(ReaderFunctions.EnumProfinetIO.SetLicenseKey, System.Text.Encoding.ASCII.GetBytes($"{LicenseKey}{'\0'}"));
-            if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.READER_ERR_OK)
+            if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
             {
                 if (result.Timeout == false)
                 {
-                    if (result.ResultFlag == RRU4DotNet.tResultFlag.RC_ACKNOWLEDGED)
+                    if (result.ResultFlag == RRU4DotNet.tResultFlag.NOERROR)
                     {
                         SetLicenseKeyGlowState = GlowBehavior.GlowState.Success;
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": SetLicenseKey: " + Resources.Successful, EnumMessageType.Info));
@@ -296,11 +296,11 @@ namespace ReaderStartV3.ViewModels.Apps.ProfinetIO
         {
             string releaseKey = null;
             var result = await ReaderFunctions.ProfinetIOTask(ReaderFunctions.EnumProfinetIO.ReleaseLicenseKey);
-            if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.READER_ERR_OK)
+            if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
             {
                 if (result.Timeout == false)
                 {
-                    if (result.ResultFlag == RRU4DotNet.tResultFlag.RC_ACKNOWLEDGED)
+                    if (result.ResultFlag == RRU4DotNet.tResultFlag.NOERROR)
                     {
                         if (result.ResultData?.Length > 0)
                         {

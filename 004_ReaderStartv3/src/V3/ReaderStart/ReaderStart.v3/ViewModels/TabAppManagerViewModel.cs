@@ -175,14 +175,14 @@ namespace ReaderStartV3.ViewModels
                 bool? autoStart = null;
 
                 var ret = await ReaderFunctions.RRU4ConfiguratorTask(ReaderFunctions.EnumRRU4Configurator.IsAppAlive, Encoding.UTF8.GetBytes(appContract.UUID + '\0'), -1, appContract.Timeout).ConfigureAwait(false);
-                if (ret.ReaderErrorCode == tReaderErrorCode.OK && !ret.Timeout && ret.ResultFlag == tResultFlag.OK)
+                if (ret.ReaderErrorCode == tReaderErrorCode.NOERROR && !ret.Timeout && ret.ResultFlag == tResultFlag.NOERROR)
                     if (ret.ResultData != null && ret.ResultData.Length > 0)
                         isAlive = ret.ResultData[0] > 0;
 
                 appContract.IsAlive = isAlive;
 
                 ret = await ReaderFunctions.RRU4ConfiguratorTask(ReaderFunctions.EnumRRU4Configurator.GetAutoStartApp, Encoding.UTF8.GetBytes(appContract.UUID + '\0'), -1, appContract.Timeout).ConfigureAwait(false);
-                if (ret.ReaderErrorCode == tReaderErrorCode.OK && !ret.Timeout && ret.ResultFlag == tResultFlag.OK)
+                if (ret.ReaderErrorCode == tReaderErrorCode.NOERROR && !ret.Timeout && ret.ResultFlag == tResultFlag.NOERROR)
                     if (ret.ResultData != null && ret.ResultData.Length > 0)
                         autoStart = ret.ResultData[0] > 0;
 
@@ -419,11 +419,11 @@ namespace ReaderStartV3.ViewModels
             if (GlobalReader.HasLinuxModule)
             {
                 var ret = await ReaderFunctions.RRU4ConfiguratorTask(ReaderFunctions.EnumRRU4Configurator.GetAllApps);
-                if (ret.ReaderErrorCode == tReaderErrorCode.OK)
+                if (ret.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (!ret.Timeout)
                     {
-                        if (ret.ResultFlag == tResultFlag.OK)
+                        if (ret.ResultFlag == tResultFlag.NOERROR)
                         {
                             if (ret.ResultData != null && ret.ResultData.Length > 0)
                             {
@@ -521,11 +521,11 @@ namespace ReaderStartV3.ViewModels
                 foreach (IAppContract app in apps)
                 {
                     ret = await ReaderFunctions.RRU4ConfiguratorTask(ReaderFunctions.EnumRRU4Configurator.IsAppAlive, Encoding.UTF8.GetBytes(app.UUID + '\0'), -1, app.Timeout);
-                    if (ret.ReaderErrorCode == tReaderErrorCode.OK)
+                    if (ret.ReaderErrorCode == tReaderErrorCode.NOERROR)
                     {
                         if (!ret.Timeout)
                         {
-                            if (ret.ResultFlag == tResultFlag.OK)
+                            if (ret.ResultFlag == tResultFlag.NOERROR)
                             {
                                 if (ret.ResultData != null && ret.ResultData.Length > 0)
                                 {
@@ -587,7 +587,7 @@ namespace ReaderStartV3.ViewModels
                     data[4] = (byte)(crc);
                     data[5] = (byte)(crc >> 0x8);
                     ret = await ReaderFunctions.RRU4ConfiguratorTask(ReaderFunctions.EnumRRU4Configurator.InstallAppPrepare, data);
-                    if (ret.ReaderErrorCode == tReaderErrorCode.OK && !ret.Timeout && ret.ResultFlag == tResultFlag.OK)
+                    if (ret.ReaderErrorCode == tReaderErrorCode.NOERROR && !ret.Timeout && ret.ResultFlag == tResultFlag.NOERROR)
                         installApp = true;
                 }
                 IsBusy = false;
@@ -615,11 +615,11 @@ namespace ReaderStartV3.ViewModels
                     ret = await ReaderFunctions.RRU4ConfiguratorTask(ReaderFunctions.EnumRRU4Configurator.InstallApp, appsbin, -1, timout * _applicationSettings.CommandTimeout);
                     bool error;
                     string info;
-                    if (ret.ReaderErrorCode == tReaderErrorCode.OK)
+                    if (ret.ReaderErrorCode == tReaderErrorCode.NOERROR)
                     {
                         if (!ret.Timeout)
                         {
-                            if (ret.ResultFlag == tResultFlag.OK)
+                            if (ret.ResultFlag == tResultFlag.NOERROR)
                             {
                                 error = false;
                                 info = Resources.Successful;
@@ -666,11 +666,11 @@ namespace ReaderStartV3.ViewModels
         {
             bool ok = false;
             var ret = await ReaderFunctions.RRU4ConfiguratorTask(ReaderFunctions.EnumRRU4Configurator.StartApp, Encoding.UTF8.GetBytes(appContract.UUID + '\0'), -1, appContract.Timeout);
-            if (ret.ReaderErrorCode == tReaderErrorCode.OK)
+            if (ret.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!ret.Timeout)
                 {
-                    if (ret.ResultFlag == tResultFlag.OK)
+                    if (ret.ResultFlag == tResultFlag.NOERROR)
                     {
                         ok = true;
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("RRU4Configurator: StartApp: " + appContract.Name + ": " + Resources.Successful, EnumMessageType.Info));
@@ -696,7 +696,7 @@ namespace ReaderStartV3.ViewModels
             if (ok)
             {
                 ret = await ReaderFunctions.RRU4ConfiguratorTask(ReaderFunctions.EnumRRU4Configurator.IsAppAlive, Encoding.UTF8.GetBytes(appContract.UUID + '\0'), -1, appContract.Timeout);
-                if (ret.ReaderErrorCode == tReaderErrorCode.OK && !ret.Timeout && ret.ResultFlag == tResultFlag.OK && ret.ResultData != null && ret.ResultData.Length > 0)
+                if (ret.ReaderErrorCode == tReaderErrorCode.NOERROR && !ret.Timeout && ret.ResultFlag == tResultFlag.NOERROR && ret.ResultData != null && ret.ResultData.Length > 0)
                     appContract.IsAlive = BitConverter.ToBoolean(ret.ResultData, 0);
                 else
                     appContract.IsAlive = null;
@@ -711,11 +711,11 @@ namespace ReaderStartV3.ViewModels
             bool ok = false;
             await appContract.DoBeforeStop();
             var ret = await ReaderFunctions.RRU4ConfiguratorTask(ReaderFunctions.EnumRRU4Configurator.StopApp, Encoding.UTF8.GetBytes(appContract.UUID + '\0'), -1, appContract.Timeout);
-            if (ret.ReaderErrorCode == tReaderErrorCode.OK)
+            if (ret.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!ret.Timeout)
                 {
-                    if (ret.ResultFlag == tResultFlag.OK)
+                    if (ret.ResultFlag == tResultFlag.NOERROR)
                     {
                         ok = true;
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("RRU4Configurator: StopApp: " + appContract.Name + ": " + Resources.Successful, EnumMessageType.Info));
@@ -741,7 +741,7 @@ namespace ReaderStartV3.ViewModels
             if (ok)
             {
                 ret = await ReaderFunctions.RRU4ConfiguratorTask(ReaderFunctions.EnumRRU4Configurator.IsAppAlive, Encoding.UTF8.GetBytes(appContract.UUID + '\0'), -1, appContract.Timeout);
-                if (ret.ReaderErrorCode == tReaderErrorCode.OK && !ret.Timeout && ret.ResultFlag == tResultFlag.OK && ret.ResultData != null && ret.ResultData.Length > 0)
+                if (ret.ReaderErrorCode == tReaderErrorCode.NOERROR && !ret.Timeout && ret.ResultFlag == tResultFlag.NOERROR && ret.ResultData != null && ret.ResultData.Length > 0)
                     appContract.IsAlive = BitConverter.ToBoolean(ret.ResultData, 0);
                 else
                     appContract.IsAlive = null;
@@ -756,11 +756,11 @@ namespace ReaderStartV3.ViewModels
             var ret = await ReaderFunctions.RRU4ConfiguratorTask(ReaderFunctions.EnumRRU4Configurator.UninstallApp, Encoding.UTF8.GetBytes(appContract.UUID + '\0'), -1, appContract.Timeout);
             bool error;
             string info;
-            if (ret.ReaderErrorCode == tReaderErrorCode.OK)
+            if (ret.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!ret.Timeout)
                 {
-                    if (ret.ResultFlag == tResultFlag.OK)
+                    if (ret.ResultFlag == tResultFlag.NOERROR)
                     {
                         info = "RRU4Configurator: UninstallApp: " + appContract.Name + ": " + Resources.Successful;
                         error = false;
@@ -796,11 +796,11 @@ namespace ReaderStartV3.ViewModels
             bool? autoStart = null;
 
             var ret = await ReaderFunctions.RRU4ConfiguratorTask(ReaderFunctions.EnumRRU4Configurator.GetAutoStartApp, Encoding.UTF8.GetBytes(appContract.UUID + '\0'), -1, appContract.Timeout);
-            if (ret.ReaderErrorCode == tReaderErrorCode.OK)
+            if (ret.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!ret.Timeout)
                 {
-                    if (ret.ResultFlag == tResultFlag.OK)
+                    if (ret.ResultFlag == tResultFlag.NOERROR)
                     {
                         if (ret.ResultData != null && ret.ResultData.Length > 0)
                         {
@@ -830,11 +830,11 @@ namespace ReaderStartV3.ViewModels
             Array.Resize(ref data, data.Length + 1);
             data[data.Length - 1] = (byte)(autoStart ? 1 : 0);
             var ret = await ReaderFunctions.RRU4ConfiguratorTask(ReaderFunctions.EnumRRU4Configurator.SetAutoStartApp, data, -1, appContract.Timeout);
-            if (ret.ReaderErrorCode == tReaderErrorCode.OK)
+            if (ret.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!ret.Timeout)
                 {
-                    if (ret.ResultFlag == tResultFlag.OK)
+                    if (ret.ResultFlag == tResultFlag.NOERROR)
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("RRU4Configurator: SetAutoStartApp: " + appContract.Name + ": " + Resources.Successful, EnumMessageType.Info));
                     else
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("RRU4Configurator: SetAutoStartApp: " + appContract.Name + ": " + ret.ResultFlag.Translate(), EnumMessageType.Error));

@@ -663,7 +663,7 @@ namespace ReaderStartV3.ViewModels
 
                 var error = 0;
                 var connectResult = await Task.Run(() => GlobalReader.Reader.ConnectReaderEx(communicationConfigData, ref error)).ConfigureAwait(false);
-                if (connectResult == tReaderErrorCode.OK)
+                if (connectResult == tReaderErrorCode.NOERROR)
                 {
                     await _eventAggregator.PublishOnBackgroundThreadAsync(new CaliburnMessageClass(CaliburnMessageType.UpdateWindowTitle, $"{Properties.Resources.COM} {ApplicationSettings.ComPort.Value}")).ConfigureAwait(false);
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Properties.Resources.Connected + " via " + Properties.Resources.COM, EnumMessageType.Info)).ConfigureAwait(false);
@@ -712,7 +712,7 @@ namespace ReaderStartV3.ViewModels
 
                 var error = 0;
                 var connectResult = await Task.Run(() => GlobalReader.Reader.ConnectReaderEx(communicationConfigData, ref error)).ConfigureAwait(false);
-                if (connectResult == tReaderErrorCode.OK)
+                if (connectResult == tReaderErrorCode.NOERROR)
                 {
                     await _eventAggregator.PublishOnBackgroundThreadAsync(new CaliburnMessageClass(CaliburnMessageType.UpdateWindowTitle, $"{Properties.Resources.USB} {ApplicationSettings.ReaderUSBNumber.Value}")).ConfigureAwait(false);
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Properties.Resources.Connected + " via " + Properties.Resources.USB, EnumMessageType.Info)).ConfigureAwait(false);
@@ -786,7 +786,7 @@ namespace ReaderStartV3.ViewModels
                 var error = 0;
 
                 var connectResult = await Task.Run(() => GlobalReader.Reader.ConnectReaderEx(communicationConfigData, ref error)).ConfigureAwait(false);
-                if (connectResult == tReaderErrorCode.OK)
+                if (connectResult == tReaderErrorCode.NOERROR)
                 {
                     if (_connectWithIPAddress)
                     {
@@ -915,7 +915,7 @@ namespace ReaderStartV3.ViewModels
 
             bool success;
             var disconnectResult = await Task.Run(() => GlobalReader.Reader.DisconnectReader()).ConfigureAwait(false);
-            if (disconnectResult == tReaderErrorCode.OK)
+            if (disconnectResult == tReaderErrorCode.NOERROR)
             {
                 GlobalReader.IsConnected = false;
                 ApplicationSettings.ConnectionType = EnumConnectionType.None;
@@ -950,7 +950,7 @@ namespace ReaderStartV3.ViewModels
             if (GlobalReader.IsConnected)
             {
                 var returnData = await ReaderFunctions.GetDeviceTypeNumberTask().ConfigureAwait(false);
-                if (returnData.ReaderErrorCode == tReaderErrorCode.OK)
+                if (returnData.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (!returnData.Timeout)
                     {
@@ -984,7 +984,7 @@ namespace ReaderStartV3.ViewModels
             if (GlobalReader.IsConnected)
             {
                 var returnData = await ReaderFunctions.GetSwVersionTask().ConfigureAwait(false);
-                if (returnData.ReaderErrorCode == tReaderErrorCode.OK)
+                if (returnData.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (!returnData.Timeout)
                     {
@@ -1038,7 +1038,7 @@ namespace ReaderStartV3.ViewModels
                 var tasks = new[] { WaitForRRU4Configurator(), WaitForDefault() };
 
                 var returnDataAError = await Task.Run(() => GlobalReader.Reader.KBRPTInterProcComm(1, new byte[] { 0x00, 0x00 }));
-                if (returnDataAError == tReaderErrorCode.OK)
+                if (returnDataAError == tReaderErrorCode.NOERROR)
                 {
                     var taskAResult = await Task.WhenAny(tasks);
                     if (taskAResult.Status == TaskStatus.RanToCompletion)
@@ -1048,7 +1048,7 @@ namespace ReaderStartV3.ViewModels
                         var classKBRPTInterProcComm = await taskAResult;
                         if (classKBRPTInterProcComm != null)
                         {
-                            GlobalReader.HasLinuxModule = classKBRPTInterProcComm.ResultFlag == tResultFlag.OK;
+                            GlobalReader.HasLinuxModule = classKBRPTInterProcComm.ResultFlag == tResultFlag.NOERROR;
 
                             await _eventAggregator.PublishOnBackgroundThreadAsync(new CaliburnMessageClass(CaliburnMessageType.LinuxModuleHasChanged, null));
                         }
@@ -1061,11 +1061,11 @@ namespace ReaderStartV3.ViewModels
             if (GlobalReader.IsConnected && GlobalReader.HasLinuxModule)
             {
                 var returnData = await ReaderFunctions.RRU4ConfiguratorTask(ReaderFunctions.EnumRRU4Configurator.GetLinuxVersion).ConfigureAwait(false);
-                if (returnData.ReaderErrorCode == tReaderErrorCode.OK)
+                if (returnData.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (!returnData.Timeout)
                     {
-                        if (returnData.ResultFlag == tResultFlag.OK)
+                        if (returnData.ResultFlag == tResultFlag.NOERROR)
                         {
                             if (returnData.ResultData != null && returnData.ResultData.Length != 0)
                             {
@@ -1113,11 +1113,11 @@ namespace ReaderStartV3.ViewModels
             if (GlobalReader.IsConnected && GlobalReader.HasLinuxModule)
             {
                 var returnData = await ReaderFunctions.RRU4ConfiguratorTask(ReaderFunctions.EnumRRU4Configurator.GetKernelVersion).ConfigureAwait(false);
-                if (returnData.ReaderErrorCode == tReaderErrorCode.OK)
+                if (returnData.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (!returnData.Timeout)
                     {
-                        if (returnData.ResultFlag == tResultFlag.OK)
+                        if (returnData.ResultFlag == tResultFlag.NOERROR)
                         {
                             if (returnData.ResultData != null && returnData.ResultData.Length != 0)
                             {
@@ -1163,7 +1163,7 @@ namespace ReaderStartV3.ViewModels
             if (GlobalReader.IsConnected && GlobalReader.HasLinuxModule)
             {
                 var taskResultGetAllApps = await ReaderFunctions.RRU4ConfiguratorTask(ReaderFunctions.EnumRRU4Configurator.GetAllApps);
-                if (taskResultGetAllApps.ReaderErrorCode == tReaderErrorCode.OK && !taskResultGetAllApps.Timeout && taskResultGetAllApps.ResultFlag == tResultFlag.OK && taskResultGetAllApps.ResultData != null && taskResultGetAllApps.ResultData.Length != 0)
+                if (taskResultGetAllApps.ReaderErrorCode == tReaderErrorCode.NOERROR && !taskResultGetAllApps.Timeout && taskResultGetAllApps.ResultFlag == tResultFlag.NOERROR && taskResultGetAllApps.ResultData != null && taskResultGetAllApps.ResultData.Length != 0)
                 {
                     var indexOfUUID = 0;
 
@@ -1212,16 +1212,16 @@ namespace ReaderStartV3.ViewModels
             {
                 var returnData = await ReaderFunctions.EVSANEXGetPortInfoTask(1).ConfigureAwait(false);
 
-                GlobalReader.HasEVSANEX = returnData.ReaderErrorCode == tReaderErrorCode.OK && !returnData.Timeout && (returnData.ResultData.ResultFlag != tResultFlag.NOT_SUPPORTED);
+                GlobalReader.HasEVSANEX = returnData.ReaderErrorCode == tReaderErrorCode.NOERROR && !returnData.Timeout && (returnData.ResultData.ResultFlag != tResultFlag.NONSPECIFIC);
 
                 if (GlobalReader.HasEVSANEX)
                 {
                     var returnDataSwVersion = await ReaderFunctions.EVSANEXGetSwVersionTask().ConfigureAwait(false);
-                    if (returnDataSwVersion.ReaderErrorCode == tReaderErrorCode.OK)
+                    if (returnDataSwVersion.ReaderErrorCode == tReaderErrorCode.NOERROR)
                     {
                         if (!returnDataSwVersion.Timeout)
                         {
-                            if (returnDataSwVersion.ResultData.ResultFlag == tResultFlag.OK)
+                            if (returnDataSwVersion.ResultData.ResultFlag == tResultFlag.NOERROR)
                             {
                                 GlobalReader.EVSANEXFirmwareVersion.Set(returnDataSwVersion.ResultData.HVer, returnDataSwVersion.ResultData.LVer, returnDataSwVersion.ResultData.SubVer, returnDataSwVersion.ResultData.Build);
 
@@ -1229,7 +1229,7 @@ namespace ReaderStartV3.ViewModels
                             }
                             else
                             {
-                                if (GlobalDevelopment.DevelopmentTrue || (returnDataSwVersion.ResultData.ResultFlag != tResultFlag.NOT_SUPPORTED))
+                                if (GlobalDevelopment.DevelopmentTrue || (returnDataSwVersion.ResultData.ResultFlag != tResultFlag.NONSPECIFIC))
                                 {
                                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("EVSANEXGetSwVersion: " + TranslateResultFlag.Translate(returnDataSwVersion.ResultData.ResultFlag), GlobalDevelopment.DevelopmentTrue ? EnumMessageType.Error : EnumMessageType.Info)).ConfigureAwait(false);
                                 }
@@ -1253,18 +1253,18 @@ namespace ReaderStartV3.ViewModels
             {
                 var gpioInput = new List<GPIOInputClass>
                 {
-                    new GPIOInputClass(0, tConfigId.CONFIG_ID_SENSORSTAND_VALUE, tConfigId.CONFIG_ID_SENSORSTAND_VALUE_0),
-                    new GPIOInputClass(1, tConfigId.CONFIG_ID_SENSORSTAND_VALUE_1, tConfigId.CONFIG_ID_SENSORSTAND_VALUE_1_0),
-                    new GPIOInputClass(2, tConfigId.CONFIG_ID_SENSORSTAND_VALUE_2, tConfigId.CONFIG_ID_SENSORSTAND_VALUE_2_0),
-                    new GPIOInputClass(3, tConfigId.CONFIG_ID_SENSORSTAND_VALUE_3, tConfigId.CONFIG_ID_SENSORSTAND_VALUE_3_0)
+                    new GPIOInputClass(0, tConfigId.CID_SENSORSTAND_VALUE, tConfigId.CID_SENSORSTAND_VALUE_0),
+                    new GPIOInputClass(1, tConfigId.CID_SENSORSTAND_VALUE_1, tConfigId.CID_SENSORSTAND_VALUE_1_0),
+                    new GPIOInputClass(2, tConfigId.CID_SENSORSTAND_VALUE_2, tConfigId.CID_SENSORSTAND_VALUE_2_0),
+                    new GPIOInputClass(3, tConfigId.CID_SENSORSTAND_VALUE_3, tConfigId.CID_SENSORSTAND_VALUE_3_0)
                 };
 
                 var gpioOutput = new List<GPIOOutputClass>
                 {
-                    new GPIOOutputClass(0, tConfigId.CONFIG_ID_SENSORSTAND, tConfigId.CONFIG_ID_GPIO0_SELECT, tConfigId.CONFIG_ID_GPIO0_FUNCTION, tConfigId.CONFIG_ID_GPIO0_VALUE_TIME, tConfigId.CONFIG_ID_SENSORSTAND_0),
-                    new GPIOOutputClass(1, tConfigId.CONFIG_ID_SENSORSTAND_1, tConfigId.CONFIG_ID_GPIO1_SELECT, tConfigId.CONFIG_ID_GPIO1_FUNCTION, tConfigId.CONFIG_ID_GPIO1_VALUE_TIME, tConfigId.CONFIG_ID_SENSORSTAND_1_0),
-                    new GPIOOutputClass(2, tConfigId.CONFIG_ID_SENSORSTAND_2, tConfigId.CONFIG_ID_GPIO2_SELECT, tConfigId.CONFIG_ID_GPIO2_FUNCTION, tConfigId.CONFIG_ID_GPIO2_VALUE_TIME, tConfigId.CONFIG_ID_SENSORSTAND_2_0),
-                    new GPIOOutputClass(3, tConfigId.CONFIG_ID_SENSORSTAND_3, tConfigId.CONFIG_ID_GPIO3_SELECT, tConfigId.CONFIG_ID_GPIO3_FUNCTION, tConfigId.CONFIG_ID_GPIO3_VALUE_TIME, tConfigId.CONFIG_ID_SENSORSTAND_3_0)
+                    new GPIOOutputClass(0, tConfigId.CID_SENSORSTAND, tConfigId.CID_GPIO0_SELECT, tConfigId.CID_GPIO0_FUNCTION, tConfigId.CID_GPIO0_VALUE_TIME, tConfigId.CID_SENSORSTAND_0),
+                    new GPIOOutputClass(1, tConfigId.CID_SENSORSTAND_1, tConfigId.CID_GPIO1_SELECT, tConfigId.CID_GPIO1_FUNCTION, tConfigId.CID_GPIO1_VALUE_TIME, tConfigId.CID_SENSORSTAND_1_0),
+                    new GPIOOutputClass(2, tConfigId.CID_SENSORSTAND_2, tConfigId.CID_GPIO2_SELECT, tConfigId.CID_GPIO2_FUNCTION, tConfigId.CID_GPIO2_VALUE_TIME, tConfigId.CID_SENSORSTAND_2_0),
+                    new GPIOOutputClass(3, tConfigId.CID_SENSORSTAND_3, tConfigId.CID_GPIO3_SELECT, tConfigId.CID_GPIO3_FUNCTION, tConfigId.CID_GPIO3_VALUE_TIME, tConfigId.CID_SENSORSTAND_3_0)
                 };
 
                 gpioInput.RemoveRange(GlobalReader.NumberOfGPIs, gpioInput.Count - GlobalReader.NumberOfGPIs);
@@ -1281,12 +1281,12 @@ namespace ReaderStartV3.ViewModels
                 for (byte selectFilter = 0; selectFilter < 32 && GlobalReader.IsConnected; selectFilter++)
                 {
                     var returnData = await ReaderFunctions.GetSelectFilterOnOffTask(selectFilter).ConfigureAwait(false);
-                    if (returnData.ReaderErrorCode != tReaderErrorCode.OK || returnData.Timeout || returnData.ResultData.ResultFlag != tResultFlag.OK)
+                    if (returnData.ReaderErrorCode != tReaderErrorCode.NOERROR || returnData.Timeout || returnData.ResultData.ResultFlag != tResultFlag.NOERROR)
                     {
                         break;
                     }
 
-                    if (returnData.ResultData.OnOffFlag == (byte)tOnOffFlag.ON)
+                    if (returnData.ResultData.OnOffFlag == (byte)tOnOffFlag.on)
                     {
                         taskResultGetAllAppsDataLength++;
                     }
@@ -1303,7 +1303,7 @@ namespace ReaderStartV3.ViewModels
             if (GlobalReader.IsConnected)
             {
                 var taskResultGetErrorStatus = await ReaderFunctions.GetErrorStatusTask().ConfigureAwait(false);
-                if (taskResultGetErrorStatus.ReaderErrorCode == tReaderErrorCode.OK && !taskResultGetErrorStatus.Timeout && taskResultGetErrorStatus.ResultData.ErrorStatus > 0)
+                if (taskResultGetErrorStatus.ReaderErrorCode == tReaderErrorCode.NOERROR && !taskResultGetErrorStatus.Timeout && taskResultGetErrorStatus.ResultData.ErrorStatus > 0)
                 {
                     for (var errorBit = 0; errorBit < 32; errorBit++)
                     {
@@ -1335,7 +1335,7 @@ namespace ReaderStartV3.ViewModels
             if (GlobalReader.IsConnected)
             {
                 var taskResultGetCommunicationStandard = await ReaderFunctions.GetCommunicationStandardTask();
-                if (taskResultGetCommunicationStandard.ReaderErrorCode == tReaderErrorCode.OK)
+                if (taskResultGetCommunicationStandard.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (!taskResultGetCommunicationStandard.Timeout)
                     {
@@ -1387,11 +1387,11 @@ namespace ReaderStartV3.ViewModels
             }
 
             var returnData = await ReaderFunctions.RRU4ConfiguratorTask(ReaderFunctions.EnumRRU4Configurator.GetConfig, getConfigBuffer).ConfigureAwait(false);
-            if (returnData.ReaderErrorCode == tReaderErrorCode.OK)
+            if (returnData.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (!returnData.Timeout)
                 {
-                    if (returnData.ResultFlag == tResultFlag.OK)
+                    if (returnData.ResultFlag == tResultFlag.NOERROR)
                     {
                         if (returnData.ResultData != null && returnData.ResultData.Length != 0)
                         {

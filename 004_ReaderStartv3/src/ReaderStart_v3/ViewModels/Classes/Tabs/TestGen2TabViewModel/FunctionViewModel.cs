@@ -18,7 +18,7 @@ namespace ReaderStartV3.ViewModels
             var writeDataSpecificSuccess = false;
             var resultOperationWriteTag = await ReaderFunctionsClass.ReaderFunctions.SyncWriteDataSpecificTask(epc, _password, _memoryBankWrite.Value, _memoryAddressWrite, _data.ToArray()).ConfigureAwait(true);
 
-            if (resultOperationWriteTag.ReaderErrorCode != tReaderErrorCode.RR_ERROR_NO_ERROR)
+            if (resultOperationWriteTag.ReaderErrorCode != tReaderErrorCode.NOERROR)
             {
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteDataSpecific: {TranslateReaderErrorCode.Translate(resultOperationWriteTag.ReaderErrorCode)}", EnumMessageType.Error)).ConfigureAwait(true);
             }
@@ -28,14 +28,14 @@ namespace ReaderStartV3.ViewModels
             }
             else
             {
-                if (resultOperationWriteTag.ResultData.ResultFlag == tResultFlag.RESULT)
+                if (resultOperationWriteTag.ResultData.ResultFlag == tResultFlag.NOERROR)
                 {
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteDataSpecific: {Resources.Successful}", EnumMessageType.Info)).ConfigureAwait(true);
                     writeDataSpecificSuccess = true;
 
                     foreach (var item in resultOperationWriteTag.ResultData.EPCList)
                     {
-                        if (item.enTagErrorCode == tTagErrorCode.OPERATION_OK)
+                        if (item.enTagErrorCode == tTagErrorCode.NOERROR)
                         {
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(item.pEPC)}: {TranslateTagErrorCode.Translate(item.enTagErrorCode)}", EnumMessageType.Info)).ConfigureAwait(true);
                         }
@@ -58,7 +58,7 @@ namespace ReaderStartV3.ViewModels
         {
             var resultOperationWriteTag = await ReaderFunctionsClass.ReaderFunctions.SyncWriteMaskedDataSpecificTask(epc, _password, _memoryBankWrite.Value, _memoryAddressWrite, _data.ToArray(), _dataMask.ToArray()).ConfigureAwait(true);
 
-            if (resultOperationWriteTag.ReaderErrorCode != tReaderErrorCode.RR_ERROR_NO_ERROR)
+            if (resultOperationWriteTag.ReaderErrorCode != tReaderErrorCode.NOERROR)
             {
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteMaskedDataSpecific: {TranslateReaderErrorCode.Translate(resultOperationWriteTag.ReaderErrorCode)}", EnumMessageType.Error)).ConfigureAwait(true);
             }
@@ -68,14 +68,14 @@ namespace ReaderStartV3.ViewModels
             }
             else
             {
-                if (resultOperationWriteTag.ResultData.ResultFlag == tResultFlag.RESULT)
+                if (resultOperationWriteTag.ResultData.ResultFlag == tResultFlag.NOERROR)
                 {
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteMaskedDataSpecific: {Resources.Successful}", EnumMessageType.Info)).ConfigureAwait(true);
                     var writeMaskedDataSpecificSuccess = false;
 
                     foreach (var item in resultOperationWriteTag.ResultData.EPCList)
                     {
-                        if (item.enTagErrorCode == tTagErrorCode.OPERATION_OK)
+                        if (item.enTagErrorCode == tTagErrorCode.NOERROR)
                         {
                             writeMaskedDataSpecificSuccess = true;
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(item.pEPC)}: {TranslateTagErrorCode.Translate(item.enTagErrorCode)}", EnumMessageType.Info)).ConfigureAwait(true);
@@ -103,7 +103,7 @@ namespace ReaderStartV3.ViewModels
             var lTags = new BindableCollection<TagWithDataAndTypeClass>();
             var resultOperationWriteTag = await ReaderFunctionsClass.ReaderFunctions.SyncWriteMaskedDataAnyTask(_password, _memoryBankWrite.Value, _memoryAddressWrite, _data.ToArray(), _dataMask.ToArray()).ConfigureAwait(true);
 
-            if (resultOperationWriteTag.ReaderErrorCode != tReaderErrorCode.RR_ERROR_NO_ERROR)
+            if (resultOperationWriteTag.ReaderErrorCode != tReaderErrorCode.NOERROR)
             {
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteMaskedDataAny: {TranslateReaderErrorCode.Translate(resultOperationWriteTag.ReaderErrorCode)}", EnumMessageType.Error)).ConfigureAwait(true);
             }
@@ -113,7 +113,7 @@ namespace ReaderStartV3.ViewModels
             }
             else
             {
-                if (resultOperationWriteTag.ResultData.ResultFlag == tResultFlag.RESULT)
+                if (resultOperationWriteTag.ResultData.ResultFlag == tResultFlag.NOERROR)
                 {
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteMaskedDataAny: {Resources.Successful}", EnumMessageType.Info)).ConfigureAwait(true);
                     writeMaskedDataAnySuccess = true;
@@ -128,7 +128,7 @@ namespace ReaderStartV3.ViewModels
                             newTag.MultipleTag = true;
                         }
 
-                        if (item.enTagErrorCode == tTagErrorCode.OPERATION_OK)
+                        if (item.enTagErrorCode == tTagErrorCode.NOERROR)
                         {
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(newTag.EPC)}: {TranslateTagErrorCode.Translate(item.enTagErrorCode)}", EnumMessageType.Info)).ConfigureAwait(true);
                         }

@@ -399,11 +399,11 @@ namespace ReaderStartV3.ViewModels.Apps.MoBiLEAxess
       AppResultClass result =
         await MoBiLEAxessTask(EnumMoBiLEAxess.GetConfig, null, -1, -1);
 
-      if (result.ReaderErrorCode == tReaderErrorCode.RCC_OK)
+      if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
       {
         if (!result.Timeout)
         {
-          if (result.ResultFlag == tResultFlag.MI_OK)
+          if (result.ResultFlag == tResultFlag.NOERROR)
           {
             try
             {
@@ -537,11 +537,11 @@ namespace ReaderStartV3.ViewModels.Apps.MoBiLEAxess
         byte[] data = stream.ToArray();
         AppResultClass result = await MoBiLEAxessTask(EnumMoBiLEAxess.SetConfig, data, -1, -1);
 
-        if (result.ReaderErrorCode == tReaderErrorCode.RCC_OK)
+        if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
         {
           if (!result.Timeout)
           {
-            if (result.ResultFlag == tResultFlag.MI_OK)
+            if (result.ResultFlag == tResultFlag.NOERROR)
             {
               await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
                 Name + ": SetConfig: " + Resources.Successful, EnumMessageType.Info));
