@@ -8,6 +8,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows;
 using System.Windows.Data;
+using System.Windows.Media;
 using Microsoft.Xaml.Behaviors;
 
 namespace Caliburn.Micro
@@ -83,7 +84,7 @@ namespace Caliburn.Micro
         {
             if (_observedTarget != null)
                 _observedTarget.PropertyChanged -= OnTargetPropertyChanged;
-            _observedTarget = AssociatedObject.DataContext as INotifyPropertyChanged;
+            _observedTarget = FindTarget() as INotifyPropertyChanged;
             if (_observedTarget != null)
                 _observedTarget.PropertyChanged += OnTargetPropertyChanged;
             UpdateAvailability();
@@ -111,7 +112,7 @@ namespace Caliburn.Micro
 
         private ActionExecutionContext CreateContext(object eventArgs)
         {
-            var target  = AssociatedObject.DataContext;
+            var target  = FindTarget();
             var methods = target?.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public).Where(m => m.Name == MethodName).ToList();
             var guard   = target?.GetType().GetProperty("Can" + MethodName, BindingFlags.Instance | BindingFlags.Public);
             return new ActionExecutionContext
@@ -123,6 +124,20 @@ namespace Caliburn.Micro
                 EventArgs  = eventArgs,
                 CanExecute = guard?.PropertyType == typeof(bool) ? () => (bool)guard.GetValue(target) : (Func<bool>)null
             };
+        }
+
+        /// <summary>
+        /// The nearest DataContext up the element tree that has the method (e.g. the view model for a button in an item template).
+        /// </summary>
+        private object FindTarget()
+        {
+            for (DependencyObject element = AssociatedObject; element != null;
+                 element = element is Visual ? VisualTreeHelper.GetParent(element) ?? LogicalTreeHelper.GetParent(element) : LogicalTreeHelper.GetParent(element))
+            {
+                if (element is FrameworkElement frameworkElement && frameworkElement.DataContext?.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public).Any(m => m.Name == MethodName) == true)
+                    return frameworkElement.DataContext;
+            }
+            return AssociatedObject.DataContext;
         }
 
         /// <summary>

@@ -1,23 +1,21 @@
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
+using Caliburn.Micro;
 using ReaderFunctionsClass;
+using ReaderStartV3.Globals;
 using RRU4DotNet;
 using RRU4DotNetEventHandlerClass;
 using Xunit;
 
 namespace ReaderStartV3.Tests
 {
-    /// <summary>ReaderFunctions joined to a simulated reader the way GlobalReader's constructor joins them.</summary>
+    /// <summary>The program's one GlobalReader, which creates the simulated reader and joins it to ReaderFunctions.</summary>
     public sealed class ReaderFixture
     {
-        public CRRU4 Reader { get; } = new CRRU4();
+        internal GlobalReader GlobalReader { get; } = new GlobalReader(new EventAggregator());
 
-        public ReaderFixture()
-        {
-            RRU4DotNetEventHandler.__InitializationOfResultHandler(Reader);
-            ReaderFunctions.SetReaderInstance(Reader);
-        }
+        public CRRU4 Reader => GlobalReader.Reader;
 
         /// <summary>A connected reader with an empty field and no stored values.</summary>
         public CRRU4 Fresh()
@@ -26,6 +24,9 @@ namespace ReaderStartV3.Tests
             Reader.Values.Clear();
             Reader.Apps.Clear();
             Reader.Unanswered.Clear();
+            Reader.InstallLicense("");
+            Reader.HardwareIni = "";
+            Reader.RestrictionData = new byte[0];
             var error = 0;
             Reader.ConnectReaderEx(new tCommunicationConfigData { enCommunicationType = tCommunicationType.USB }, ref error);
             return Reader;

@@ -19,5 +19,8 @@ namespace ReaderStartV3.Classes
             Outputs = outputs;
             Faulty = faulty;
         }
+
+        public AccessManagerGPIOCardClass(string description, int cardNumber, List<IKeyValue> inputs) : this(description, cardNumber, inputs, null)
+        { }
     }
 }

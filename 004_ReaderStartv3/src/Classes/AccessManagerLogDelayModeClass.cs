@@ -24,5 +24,11 @@ namespace ReaderStartV3.Classes
                 LogDelayModeEveryTime,
                 LogDelayModeAfterTime,
             };
+
+        public enum EnumLogDelayMode
+        {
+            LogDelayModeEveryTime = 0,
+            LogDelayModeAfterTime = 1
+        }
     }
 }

@@ -182,6 +182,7 @@ namespace ReaderStartV3.Classes
                     columns[0] == _columnNames[0] &&
                     columns[1] == _columnNames[1] &&
                     columns[2] == _columnNames[2] &&
+                    columns[3] == _columnNames[3] &&
                     columns[4] == _columnNames[4];
             }
         }

@@ -54,5 +54,13 @@ namespace ReaderStartV3.Classes
         }
 
         #endregion
+
+        public enum EnumDataBit
+        {
+            DataBits5 = 5,
+            DataBits6 = 6,
+            DataBits7 = 7,
+            DataBits8 = 8
+        }
     }
 }

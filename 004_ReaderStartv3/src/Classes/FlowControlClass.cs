@@ -54,5 +54,11 @@ namespace ReaderStartV3.Classes
         }
 
         #endregion
+
+        public enum EnumFlowControl
+        {
+            FlowControlNone = 0,
+            FlowControlHardware = 1
+        }
     }
 }

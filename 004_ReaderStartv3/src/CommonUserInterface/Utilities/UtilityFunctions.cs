@@ -75,6 +75,7 @@ namespace ReaderStartV3.Utilities
                 return default(T);
             }
 
+#pragma warning disable SYSLIB0011
             var serializer = new BinaryFormatter();
             using (var stream = new MemoryStream())
             {
@@ -83,6 +84,7 @@ namespace ReaderStartV3.Utilities
                     serializer.Serialize(stream, source);
                     stream.Seek(0, SeekOrigin.Begin);
                     return (T)serializer.Deserialize(stream);
+#pragma warning restore SYSLIB0011
                 }
                 catch
                 {

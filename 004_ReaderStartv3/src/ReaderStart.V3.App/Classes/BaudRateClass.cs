@@ -99,5 +99,21 @@ namespace ReaderStartV3.Classes
         public string Key { get; }
 
         public EnumBaudRates Value { get; }
+
+        public enum EnumBaudRates
+        {
+            BaudRate300Bps = 300,
+            BaudRate600Bps = 600,
+            BaudRate1200Bps = 1200,
+            BaudRate2400Bps = 2400,
+            BaudRate4800Bps = 4800,
+            BaudRate9600Bps = 9600,
+            BaudRate14400Bps = 14400,
+            BaudRate19200Bps = 19200,
+            BaudRate38400Bps = 38400,
+            BaudRate57600Bps = 57600,
+            BaudRate115200Bps = 115200,
+            BaudRate230400Bps = 230400
+        }
     }
 }

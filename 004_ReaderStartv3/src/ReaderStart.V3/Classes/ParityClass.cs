@@ -64,5 +64,14 @@ namespace ReaderStartV3.Classes
         {
             return !Equals(left, right);
         }
+
+        public enum EnumParity
+        {
+            ParityNone = 0,
+            ParityOdd = 1,
+            ParityEven = 2,
+            ParityMark = 3,
+            ParitySpace = 4
+        }
     }
 }

@@ -108,4 +108,33 @@ namespace ReaderStartV3.Classes
             return !Equals(left, right);
         }
     }
+
+    public enum EnumReaderMessage
+    {
+        ReaderMessageNoFreeChannel = 0,
+        ReaderMessageAntennaError1 = 1,
+        ReaderMessageAntennaError2 = 2,
+        ReaderMessageAntennaError3 = 3,
+        ReaderMessageAntennaError4 = 4,
+        ReaderMessageAntennaError5 = 5,
+        ReaderMessageAntennaError6 = 6,
+        ReaderMessageAntennaError7 = 7,
+        ReaderMessageAntennaError8 = 8,
+        ReaderMessageETSIPowerCheckAntenna1 = 9,
+        ReaderMessageETSIPowerCheckAntenna2 = 10,
+        ReaderMessageETSIPowerCheckAntenna3 = 11,
+        ReaderMessageETSIPowerCheckAntenna4 = 12,
+        ReaderMessageETSIPowerCheckAntenna5 = 13,
+        ReaderMessageETSIPowerCheckAntenna6 = 14,
+        ReaderMessageETSIPowerCheckAntenna7 = 15,
+        ReaderMessageETSIPowerCheckAntenna8 = 16,
+        ReaderMessageEVSANEXOverCurrent1 = 17,
+        ReaderMessageEVSANEXOverCurrent2 = 18,
+        ReaderMessageEVSANEXOverCurrent3 = 19,
+        ReaderMessageEVSANEXOverCurrent4 = 20,
+        ReaderMessageEVSANEXOverCurrent5 = 21,
+        ReaderMessageEVSANEXOverCurrent6 = 22,
+        ReaderMessageEVSANEXOverCurrent7 = 23,
+        ReaderMessageEVSANEXOverCurrent8 = 24
+    }
 }

@@ -2,7 +2,7 @@ using MahApps.Metro.IconPacks;
 using System.Collections.Generic;
 
 namespace ReaderStartV3.Classes {
-    public class UpdateClass : Caliburn.Micro.PropertyChangedBase {
+    public class UpdateClass : global::Caliburn.Micro.PropertyChangedBase {
         #region Constructor
         public UpdateClass(string name, VersionClass version, string file, long size, string sha256, EnumUpdateType updateType) {
             Name = name;
@@ -95,7 +95,7 @@ namespace ReaderStartV3.Classes {
     }
 
     [System.Diagnostics.DebuggerDisplay("{ID}, {Name}")]
-    public class UpdateEventClass : Caliburn.Micro.PropertyChangedBase {
+    public class UpdateEventClass : global::Caliburn.Micro.PropertyChangedBase {
         #region Constructor
         public UpdateEventClass(string id, string name, VersionClass version) {
             ID = id;

@@ -705,35 +705,35 @@ namespace ReaderStartV3.ViewModels
                     if (taskResult.ResultData.ResultFlag == tResultFlag.NOERROR)
                     {
                         this.UntraceableSpecificGlowState = GlowBehavior.GlowState.Okay;
-                        await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncUntraceableSpecific: " + Resources.Successful, EnumMessageType.Info));
+                        await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncUntraceableSpecific: " + Resources.Successful, Classes.EnumMessageType.Info));
                         foreach (tEPCListEntry epcListEntry in taskResult.ResultData.EPCList)
                         {
                             if (epcListEntry.enTagErrorCode == tTagErrorCode.NOERROR)
                             {
-                                await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Resources.Tag + ": " + EPCToString.FormatNullEPC(epcListEntry.pEPC, " ") + ": " + TranslateTagErrorCode.Translate(epcListEntry.enTagErrorCode), EnumMessageType.Info));
+                                await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Resources.Tag + ": " + EPCToString.FormatNullEPC(epcListEntry.pEPC, " ") + ": " + TranslateTagErrorCode.Translate(epcListEntry.enTagErrorCode), Classes.EnumMessageType.Info));
                             }
                             else
                             {
-                                await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Resources.Tag + ": " + EPCToString.FormatNullEPC(epcListEntry.pEPC, " ") + ": " + TranslateTagErrorCode.Translate(epcListEntry.enTagErrorCode), EnumMessageType.Error));
+                                await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Resources.Tag + ": " + EPCToString.FormatNullEPC(epcListEntry.pEPC, " ") + ": " + TranslateTagErrorCode.Translate(epcListEntry.enTagErrorCode), Classes.EnumMessageType.Error));
                             }
                         }
                     }
                     else
                     {
                         this.UntraceableSpecificGlowState = GlowBehavior.GlowState.Error;
-                        await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncUntraceableSpecific: " + TranslateResultFlag.Translate(taskResult.ResultData.ResultFlag), EnumMessageType.Error));
+                        await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncUntraceableSpecific: " + TranslateResultFlag.Translate(taskResult.ResultData.ResultFlag), Classes.EnumMessageType.Error));
                     }
                 }
                 else
                 {
                     this.UntraceableSpecificGlowState = GlowBehavior.GlowState.Error;
-                    await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncUntraceableSpecific: " + Resources.Timeout, EnumMessageType.Error));
+                    await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncUntraceableSpecific: " + Resources.Timeout, Classes.EnumMessageType.Error));
                 }
             }
             else
             {
                 this.UntraceableSpecificGlowState = GlowBehavior.GlowState.Error;
-                await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncUntraceableSpecific: " + TranslateReaderErrorCode.Translate(taskResult.ReaderErrorCode), EnumMessageType.Error));
+                await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncUntraceableSpecific: " + TranslateReaderErrorCode.Translate(taskResult.ReaderErrorCode), Classes.EnumMessageType.Error));
             }
         }
 
@@ -780,7 +780,7 @@ namespace ReaderStartV3.ViewModels
                 {
                     if (taskResult.ResultData.ResultFlag == tResultFlag.NOERROR)
                     {
-                        await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncAuthenticateSpecific: " + Resources.Successful, EnumMessageType.Info));
+                        await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncAuthenticateSpecific: " + Resources.Successful, Classes.EnumMessageType.Info));
                         foreach (tEPCListEntry epcListEntry in taskResult.ResultData.EPCList)
                         {
                             if (epcListEntry.enTagErrorCode == tTagErrorCode.NOERROR)
@@ -824,51 +824,51 @@ namespace ReaderStartV3.ViewModels
                                             if (tam1Constant.SequenceEqual(this._predefinedConstant) && tam1Challenge.SequenceEqual(tam1RandomChallenge))
                                             {
                                                 await this._dialogManager.ShowDialogAsync(new WindowMessageBoxViewModel(Resources.Authentication, Resources.Successful, PackIconMaterialKind.CheckBold, System.Windows.MessageBoxButton.OK));
-                                                await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Resources.Tag + ": " + EPCToString.FormatNullEPC(epcListEntry.pEPC, " ") + ": " + Resources.Authentication + ": " + Resources.Successful, EnumMessageType.Info));
+                                                await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Resources.Tag + ": " + EPCToString.FormatNullEPC(epcListEntry.pEPC, " ") + ": " + Resources.Authentication + ": " + Resources.Successful, Classes.EnumMessageType.Info));
                                                 this.AuthenticateSpecificTAM1GlowState = GlowBehavior.GlowState.Okay;
                                             }
                                             else
                                             {
                                                 await this._dialogManager.ShowDialogAsync(new WindowMessageBoxViewModel(Resources.Authentication, Resources.Failed, PackIconMaterialKind.WindowClose, System.Windows.MessageBoxButton.OK));
-                                                await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Resources.Tag + ": " + EPCToString.FormatNullEPC(epcListEntry.pEPC, " ") + ": " + Resources.Authentication + ": " + Resources.Failed, EnumMessageType.Error));
+                                                await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Resources.Tag + ": " + EPCToString.FormatNullEPC(epcListEntry.pEPC, " ") + ": " + Resources.Authentication + ": " + Resources.Failed, Classes.EnumMessageType.Error));
                                                 this.AuthenticateSpecificTAM1GlowState = GlowBehavior.GlowState.Error;
                                             }
                                         }
                                     }
                                     catch (Exception evt)
                                     {
-                                        await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncAuthenticateSpecific: " + evt.Message, EnumMessageType.Error));
+                                        await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncAuthenticateSpecific: " + evt.Message, Classes.EnumMessageType.Error));
                                         this.AuthenticateSpecificTAM1GlowState = GlowBehavior.GlowState.Error;
                                     }
                                 }
                                 else
                                 {
-                                    await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Resources.Tag + ": " + EPCToString.FormatNullEPC(epcListEntry.pEPC, " ") + ": " + Resources.NoData, EnumMessageType.Error));
+                                    await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Resources.Tag + ": " + EPCToString.FormatNullEPC(epcListEntry.pEPC, " ") + ": " + Resources.NoData, Classes.EnumMessageType.Error));
                                     this.AuthenticateSpecificTAM1GlowState = GlowBehavior.GlowState.Error;
                                 }
                             }
                             else
                             {
-                                await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Resources.Tag + ": " + EPCToString.FormatNullEPC(epcListEntry.pEPC, " ") + ": " + TranslateTagErrorCode.Translate(epcListEntry.enTagErrorCode), EnumMessageType.Error));
+                                await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Resources.Tag + ": " + EPCToString.FormatNullEPC(epcListEntry.pEPC, " ") + ": " + TranslateTagErrorCode.Translate(epcListEntry.enTagErrorCode), Classes.EnumMessageType.Error));
                                 this.AuthenticateSpecificTAM1GlowState = GlowBehavior.GlowState.Error;
                             }
                         }
                     }
                     else
                     {
-                        await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncAuthenticateSpecific: " + TranslateResultFlag.Translate(taskResult.ResultData.ResultFlag), EnumMessageType.Error));
+                        await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncAuthenticateSpecific: " + TranslateResultFlag.Translate(taskResult.ResultData.ResultFlag), Classes.EnumMessageType.Error));
                         this.AuthenticateSpecificTAM1GlowState = GlowBehavior.GlowState.Error;
                     }
                 }
                 else
                 {
-                    await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncAuthenticateSpecific: " + Resources.Timeout, EnumMessageType.Error));
+                    await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncAuthenticateSpecific: " + Resources.Timeout, Classes.EnumMessageType.Error));
                     this.AuthenticateSpecificTAM1GlowState = GlowBehavior.GlowState.Error;
                 }
             }
             else
             {
-                await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncAuthenticateSpecific: " + TranslateReaderErrorCode.Translate(taskResult.ReaderErrorCode), EnumMessageType.Error));
+                await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncAuthenticateSpecific: " + TranslateReaderErrorCode.Translate(taskResult.ReaderErrorCode), Classes.EnumMessageType.Error));
                 this.AuthenticateSpecificTAM1GlowState = GlowBehavior.GlowState.Error;
             }
         }
@@ -916,7 +916,7 @@ namespace ReaderStartV3.ViewModels
                 {
                     if (taskResult.ResultData.ResultFlag == tResultFlag.NOERROR)
                     {
-                        await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncAuthenticateSpecific: " + Resources.Successful, EnumMessageType.Info));
+                        await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncAuthenticateSpecific: " + Resources.Successful, Classes.EnumMessageType.Info));
                         foreach (tEPCListEntry epcListEntry in taskResult.ResultData.EPCList)
                         {
                             if (epcListEntry.enTagErrorCode == tTagErrorCode.NOERROR)
@@ -958,18 +958,18 @@ namespace ReaderStartV3.ViewModels
                                                         this._tag.DataTAM2.Add(new TagDataClass(blockIndex++, word));
                                                     }
 
-                                                    await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Resources.Tag + ": " + EPCToString.FormatNullEPC(epcListEntry.pEPC, " ") + ": " + Resources.Authentication + ": " + Resources.Successful, EnumMessageType.Info));
+                                                    await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Resources.Tag + ": " + EPCToString.FormatNullEPC(epcListEntry.pEPC, " ") + ": " + Resources.Authentication + ": " + Resources.Successful, Classes.EnumMessageType.Info));
                                                     this.AuthenticateSpecificTAM2GlowState = GlowBehavior.GlowState.Okay;
                                                 }
                                                 else
                                                 {
-                                                    await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Resources.Tag + ": " + EPCToString.FormatNullEPC(epcListEntry.pEPC, " ") + ": " + Resources.Authentication + ": " + Resources.Failed, EnumMessageType.Error));
+                                                    await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Resources.Tag + ": " + EPCToString.FormatNullEPC(epcListEntry.pEPC, " ") + ": " + Resources.Authentication + ": " + Resources.Failed, Classes.EnumMessageType.Error));
                                                     this.AuthenticateSpecificTAM2GlowState = GlowBehavior.GlowState.Error;
                                                 }
                                             }
                                             else
                                             {
-                                                await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Resources.Tag + ": " + EPCToString.FormatNullEPC(epcListEntry.pEPC, " ") + ": " + Resources.Authentication + ": " + Resources.Failed, EnumMessageType.Error));
+                                                await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Resources.Tag + ": " + EPCToString.FormatNullEPC(epcListEntry.pEPC, " ") + ": " + Resources.Authentication + ": " + Resources.Failed, Classes.EnumMessageType.Error));
                                                 this.AuthenticateSpecificTAM2GlowState = GlowBehavior.GlowState.Error;
                                             }
                                         }
@@ -978,38 +978,38 @@ namespace ReaderStartV3.ViewModels
                                     {
                                         WindowMessageBoxViewModel windowMessageBoxViewModel = new WindowMessageBoxViewModel(exception);
                                         await this._dialogManager.ShowDialogAsync(windowMessageBoxViewModel);
-                                        await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncAuthenticateSpecific: " + exception.Message, EnumMessageType.Error));
+                                        await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncAuthenticateSpecific: " + exception.Message, Classes.EnumMessageType.Error));
                                         this.AuthenticateSpecificTAM2GlowState = GlowBehavior.GlowState.Error;
                                     }
                                 }
                                 else
                                 {
-                                    await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Resources.Tag + ": " + EPCToString.FormatNullEPC(epcListEntry.pEPC, " ") + ": " + Resources.NoData, EnumMessageType.Error));
+                                    await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Resources.Tag + ": " + EPCToString.FormatNullEPC(epcListEntry.pEPC, " ") + ": " + Resources.NoData, Classes.EnumMessageType.Error));
                                     this.AuthenticateSpecificTAM2GlowState = GlowBehavior.GlowState.Error;
                                 }
                             }
                             else
                             {
-                                await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Resources.Tag + ": " + EPCToString.FormatNullEPC(epcListEntry.pEPC, " ") + ": " + TranslateTagErrorCode.Translate(epcListEntry.enTagErrorCode), EnumMessageType.Error));
+                                await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Resources.Tag + ": " + EPCToString.FormatNullEPC(epcListEntry.pEPC, " ") + ": " + TranslateTagErrorCode.Translate(epcListEntry.enTagErrorCode), Classes.EnumMessageType.Error));
                                 this.AuthenticateSpecificTAM2GlowState = GlowBehavior.GlowState.Error;
                             }
                         }
                     }
                     else
                     {
-                        await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncAuthenticateSpecific: " + TranslateResultFlag.Translate(taskResult.ResultData.ResultFlag), EnumMessageType.Error));
+                        await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncAuthenticateSpecific: " + TranslateResultFlag.Translate(taskResult.ResultData.ResultFlag), Classes.EnumMessageType.Error));
                         this.AuthenticateSpecificTAM2GlowState = GlowBehavior.GlowState.Error;
                     }
                 }
                 else
                 {
-                    await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncAuthenticateSpecific: " + Resources.Timeout, EnumMessageType.Error));
+                    await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncAuthenticateSpecific: " + Resources.Timeout, Classes.EnumMessageType.Error));
                     this.AuthenticateSpecificTAM2GlowState = GlowBehavior.GlowState.Error;
                 }
             }
             else
             {
-                await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncAuthenticateSpecific: " + TranslateReaderErrorCode.Translate(taskResult.ReaderErrorCode), EnumMessageType.Error));
+                await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncAuthenticateSpecific: " + TranslateReaderErrorCode.Translate(taskResult.ReaderErrorCode), Classes.EnumMessageType.Error));
                 this.AuthenticateSpecificTAM2GlowState = GlowBehavior.GlowState.Error;
             }
         }
@@ -1040,29 +1040,29 @@ namespace ReaderStartV3.ViewModels
                         }
 
                         this.ReadDataUntilEndOfBankGlowState = GlowBehavior.GlowState.Okay;
-                        await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncReadDataUntilEndOfBankAny: " + Resources.Successful, EnumMessageType.Info));
+                        await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncReadDataUntilEndOfBankAny: " + Resources.Successful, Classes.EnumMessageType.Info));
                     }
                     else
                     {
                         if (taskResult.ResultData.ResultFlag == tResultFlag.NOSTANDARD)
                         {
-                            await this._eventAggregator.PublishOnBackgroundThreadAsync(new CaliburnMessageClass(EnumMessageType.NoCommunicationStandard));
+                            await this._eventAggregator.PublishOnBackgroundThreadAsync(new CaliburnMessageClass(Caliburn.EnumMessageType.NoCommunicationStandard));
                         }
 
                         this.ReadDataUntilEndOfBankGlowState = taskResult.ResultData.ResultFlag == tResultFlag.NOTAG && this._applicationSettings.ShowNoTagAsWarning ? GlowBehavior.GlowState.Warning : GlowBehavior.GlowState.Error;
-                        await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncReadDataUntilEndOfBankAny: " + TranslateResultFlag.Translate(taskResult.ResultData.ResultFlag), EnumMessageType.Error));
+                        await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncReadDataUntilEndOfBankAny: " + TranslateResultFlag.Translate(taskResult.ResultData.ResultFlag), Classes.EnumMessageType.Error));
                     }
                 }
                 else
                 {
                     this.ReadDataUntilEndOfBankGlowState = GlowBehavior.GlowState.Error;
-                    await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncReadDataUntilEndOfBankAny: " + Resources.Timeout, EnumMessageType.Error));
+                    await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncReadDataUntilEndOfBankAny: " + Resources.Timeout, Classes.EnumMessageType.Error));
                 }
             }
             else
             {
                 this.ReadDataUntilEndOfBankGlowState = GlowBehavior.GlowState.Error;
-                await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncReadDataUntilEndOfBankAny: " + TranslateReaderErrorCode.Translate(taskResult.ReaderErrorCode), EnumMessageType.Error));
+                await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncReadDataUntilEndOfBankAny: " + TranslateReaderErrorCode.Translate(taskResult.ReaderErrorCode), Classes.EnumMessageType.Error));
             }
 
             this.Tags = tags;
@@ -1093,7 +1093,7 @@ namespace ReaderStartV3.ViewModels
                 {
                     if (taskResult.ResultData.ResultFlag == tResultFlag.NOERROR)
                     {
-                        await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncReadDataSpecific: " + Resources.Successful, EnumMessageType.Info));
+                        await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncReadDataSpecific: " + Resources.Successful, Classes.EnumMessageType.Info));
                         this.GetNXPUCODEAESKeyGlowState = GlowBehavior.GlowState.Okay;
 
                         foreach (tEPCListEntry epcListEntry in taskResult.ResultData.EPCList)
@@ -1103,34 +1103,34 @@ namespace ReaderStartV3.ViewModels
                                 if (epcListEntry.rguwData?.Length > 0)
                                 {
                                     aesKeyAsString = ReaderHelper.UshortListToHex(epcListEntry.rguwData.ToList());
-                                    await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Resources.Tag + ": " + EPCToString.FormatNullEPC(epcListEntry.pEPC, " ") + ": " + Resources.GetKey + ": " + Resources.Successful, EnumMessageType.Info));
+                                    await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Resources.Tag + ": " + EPCToString.FormatNullEPC(epcListEntry.pEPC, " ") + ": " + Resources.GetKey + ": " + Resources.Successful, Classes.EnumMessageType.Info));
                                 }
                                 else
                                 {
-                                    await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Resources.Tag + ": " + EPCToString.FormatNullEPC(epcListEntry.pEPC, " ") + ": " + Resources.NoData, EnumMessageType.Error));
+                                    await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Resources.Tag + ": " + EPCToString.FormatNullEPC(epcListEntry.pEPC, " ") + ": " + Resources.NoData, Classes.EnumMessageType.Error));
                                 }
                             }
                             else
                             {
-                                await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Resources.Tag + ": " + EPCToString.FormatNullEPC(epcListEntry.pEPC, " ") + ": " + TranslateTagErrorCode.Translate(epcListEntry.enTagErrorCode), EnumMessageType.Error));
+                                await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Resources.Tag + ": " + EPCToString.FormatNullEPC(epcListEntry.pEPC, " ") + ": " + TranslateTagErrorCode.Translate(epcListEntry.enTagErrorCode), Classes.EnumMessageType.Error));
                             }
                         }
                     }
                     else
                     {
-                        await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncReadDataSpecific: " + TranslateResultFlag.Translate(taskResult.ResultData.ResultFlag), EnumMessageType.Error));
+                        await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncReadDataSpecific: " + TranslateResultFlag.Translate(taskResult.ResultData.ResultFlag), Classes.EnumMessageType.Error));
                         this.GetNXPUCODEAESKeyGlowState = GlowBehavior.GlowState.Error;
                     }
                 }
                 else
                 {
-                    await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncReadDataSpecific: " + Resources.Timeout, EnumMessageType.Error));
+                    await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncReadDataSpecific: " + Resources.Timeout, Classes.EnumMessageType.Error));
                     this.GetNXPUCODEAESKeyGlowState = GlowBehavior.GlowState.Error;
                 }
             }
             else
             {
-                await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncReadDataSpecific: " + TranslateReaderErrorCode.Translate(taskResult.ReaderErrorCode), EnumMessageType.Error));
+                await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncReadDataSpecific: " + TranslateReaderErrorCode.Translate(taskResult.ReaderErrorCode), Classes.EnumMessageType.Error));
                 this.GetNXPUCODEAESKeyGlowState = GlowBehavior.GlowState.Error;
             }
 
@@ -1161,36 +1161,36 @@ namespace ReaderStartV3.ViewModels
                 {
                     if (taskResult.ResultData.ResultFlag == tResultFlag.NOERROR)
                     {
-                        await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncWriteDataSpecific: " + Resources.Successful, EnumMessageType.Info));
+                        await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncWriteDataSpecific: " + Resources.Successful, Classes.EnumMessageType.Info));
                         this.SetNXPUCODEAESKeyGlowState = GlowBehavior.GlowState.Okay;
 
                         foreach (tEPCListEntry epcListEntry in taskResult.ResultData.EPCList)
                         {
                             if (epcListEntry.enTagErrorCode == tTagErrorCode.NOERROR)
                             {
-                                await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Resources.Tag + ": " + EPCToString.FormatNullEPC(epcListEntry.pEPC, " ") + ": " + Resources.SetKey + ": " + Resources.Successful, EnumMessageType.Info));
+                                await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Resources.Tag + ": " + EPCToString.FormatNullEPC(epcListEntry.pEPC, " ") + ": " + Resources.SetKey + ": " + Resources.Successful, Classes.EnumMessageType.Info));
                             }
                             else
                             {
-                                await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Resources.Tag + ": " + EPCToString.FormatNullEPC(epcListEntry.pEPC, " ") + ": " + TranslateTagErrorCode.Translate(epcListEntry.enTagErrorCode), EnumMessageType.Error));
+                                await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Resources.Tag + ": " + EPCToString.FormatNullEPC(epcListEntry.pEPC, " ") + ": " + TranslateTagErrorCode.Translate(epcListEntry.enTagErrorCode), Classes.EnumMessageType.Error));
                             }
                         }
                     }
                     else
                     {
-                        await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncWriteDataSpecific: " + TranslateResultFlag.Translate(taskResult.ResultData.ResultFlag), EnumMessageType.Error));
+                        await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncWriteDataSpecific: " + TranslateResultFlag.Translate(taskResult.ResultData.ResultFlag), Classes.EnumMessageType.Error));
                         this.SetNXPUCODEAESKeyGlowState = GlowBehavior.GlowState.Error;
                     }
                 }
                 else
                 {
-                    await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncWriteDataSpecific: " + Resources.Timeout, EnumMessageType.Error));
+                    await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncWriteDataSpecific: " + Resources.Timeout, Classes.EnumMessageType.Error));
                     this.SetNXPUCODEAESKeyGlowState = GlowBehavior.GlowState.Error;
                 }
             }
             else
             {
-                await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncWriteDataSpecific: " + TranslateReaderErrorCode.Translate(taskResult.ReaderErrorCode), EnumMessageType.Error));
+                await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncWriteDataSpecific: " + TranslateReaderErrorCode.Translate(taskResult.ReaderErrorCode), Classes.EnumMessageType.Error));
                 this.SetNXPUCODEAESKeyGlowState = GlowBehavior.GlowState.Error;
             }
         }
@@ -1224,7 +1224,7 @@ namespace ReaderStartV3.ViewModels
                 {
                     if (taskResultSyncReadDataSpecific.ResultData.ResultFlag == tResultFlag.NOERROR)
                     {
-                        await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncReadDataSpecific: " + Resources.Successful, EnumMessageType.Info));
+                        await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncReadDataSpecific: " + Resources.Successful, Classes.EnumMessageType.Info));
 
                         foreach (tEPCListEntry epcListEntrySyncReadDataSpecific in taskResultSyncReadDataSpecific.ResultData.EPCList)
                         {
@@ -1244,7 +1244,7 @@ namespace ReaderStartV3.ViewModels
                                                     {
                                                         if (taskResultSyncWriteDataSpecific.ResultData.ResultFlag == tResultFlag.NOERROR)
                                                         {
-                                                            await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncWriteDataSpecific: " + Resources.Successful, EnumMessageType.Info));
+                                                            await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncWriteDataSpecific: " + Resources.Successful, Classes.EnumMessageType.Info));
                                                             this.ActivateNXPUCODEAESKeyGlowState = GlowBehavior.GlowState.Okay;
 
                                                             foreach (tEPCListEntry epcListEntrySyncWriteDataSpecific in taskResultSyncWriteDataSpecific.ResultData.EPCList)
@@ -1254,53 +1254,53 @@ namespace ReaderStartV3.ViewModels
                                                                     case tTagErrorCode.NOERROR:
                                                                     case tTagErrorCode.ERROR_MEMORY_LOCKED:
                                                                         await this._dialogManager.ShowDialogAsync(new WindowMessageBoxViewModel(Resources.ActivateKey + ": " + Resources.Successful, null, MessageBoxImage.Information, MessageBoxButton.OK, false));
-                                                                        await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Resources.Tag + ": " + EPCToString.FormatNullEPC(epcListEntrySyncWriteDataSpecific.pEPC, " ") + ": " + Resources.ActivateKey + ": " + Resources.Successful, EnumMessageType.Info));
+                                                                        await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Resources.Tag + ": " + EPCToString.FormatNullEPC(epcListEntrySyncWriteDataSpecific.pEPC, " ") + ": " + Resources.ActivateKey + ": " + Resources.Successful, Classes.EnumMessageType.Info));
                                                                         break;
                                                                     default:
-                                                                        await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Resources.Tag + ": " + EPCToString.FormatNullEPC(epcListEntrySyncWriteDataSpecific.pEPC, " ") + ": " + TranslateTagErrorCode.Translate(epcListEntrySyncWriteDataSpecific.enTagErrorCode), EnumMessageType.Error));
+                                                                        await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Resources.Tag + ": " + EPCToString.FormatNullEPC(epcListEntrySyncWriteDataSpecific.pEPC, " ") + ": " + TranslateTagErrorCode.Translate(epcListEntrySyncWriteDataSpecific.enTagErrorCode), Classes.EnumMessageType.Error));
                                                                         break;
                                                                 }
                                                             }
                                                         }
                                                         else
                                                         {
-                                                            await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncWriteDataSpecific: " + TranslateResultFlag.Translate(taskResultSyncWriteDataSpecific.ResultData.ResultFlag), EnumMessageType.Error));
+                                                            await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncWriteDataSpecific: " + TranslateResultFlag.Translate(taskResultSyncWriteDataSpecific.ResultData.ResultFlag), Classes.EnumMessageType.Error));
                                                             this.ActivateNXPUCODEAESKeyGlowState = GlowBehavior.GlowState.Error;
                                                         }
                                                     }
                                                     else
                                                     {
-                                                        await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncWriteDataSpecific: " + Resources.Timeout, EnumMessageType.Error));
+                                                        await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncWriteDataSpecific: " + Resources.Timeout, Classes.EnumMessageType.Error));
                                                         this.ActivateNXPUCODEAESKeyGlowState = GlowBehavior.GlowState.Error;
                                                     }
                                                 }
                                                 else
                                                 {
-                                                    await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncWriteDataSpecific: " + TranslateReaderErrorCode.Translate(taskResultSyncWriteDataSpecific.ReaderErrorCode), EnumMessageType.Error));
+                                                    await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncWriteDataSpecific: " + TranslateReaderErrorCode.Translate(taskResultSyncWriteDataSpecific.ReaderErrorCode), Classes.EnumMessageType.Error));
                                                     this.ActivateNXPUCODEAESKeyGlowState = GlowBehavior.GlowState.Error;
                                                 }
                                             }
                                             else
                                             {
                                                 await this._dialogManager.ShowDialogAsync(new WindowMessageBoxViewModel(Resources.CannotActivateDifferentKeys, null, MessageBoxImage.Hand, MessageBoxButton.OK, false));
-                                                await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Resources.Tag + ": " + EPCToString.FormatNullEPC(epcListEntrySyncReadDataSpecific.pEPC, " ") + ": " + Resources.CannotActivateDifferentKeys, EnumMessageType.Error));
+                                                await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Resources.Tag + ": " + EPCToString.FormatNullEPC(epcListEntrySyncReadDataSpecific.pEPC, " ") + ": " + Resources.CannotActivateDifferentKeys, Classes.EnumMessageType.Error));
                                                 this.ActivateNXPUCODEAESKeyGlowState = GlowBehavior.GlowState.Error;
                                             }
                                         }
                                         else
                                         {
-                                            await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Resources.Tag + ": " + EPCToString.FormatNullEPC(epcListEntrySyncReadDataSpecific.pEPC, " ") + ": " + Resources.NoData, EnumMessageType.Error));
+                                            await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Resources.Tag + ": " + EPCToString.FormatNullEPC(epcListEntrySyncReadDataSpecific.pEPC, " ") + ": " + Resources.NoData, Classes.EnumMessageType.Error));
                                             this.ActivateNXPUCODEAESKeyGlowState = GlowBehavior.GlowState.Error;
                                         }
                                         break;
                                     }
                                 case tTagErrorCode.ERROR_MEMORY_LOCKED:
                                     await this._dialogManager.ShowDialogAsync(new WindowMessageBoxViewModel(Resources.KeyAlreadyActivated, null, MessageBoxImage.Hand, MessageBoxButton.OK, false));
-                                    await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Resources.Tag + ": " + EPCToString.FormatNullEPC(epcListEntrySyncReadDataSpecific.pEPC, " ") + ": " + Resources.KeyAlreadyActivated, EnumMessageType.Error));
+                                    await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Resources.Tag + ": " + EPCToString.FormatNullEPC(epcListEntrySyncReadDataSpecific.pEPC, " ") + ": " + Resources.KeyAlreadyActivated, Classes.EnumMessageType.Error));
                                     this.ActivateNXPUCODEAESKeyGlowState = GlowBehavior.GlowState.Error;
                                     break;
                                 default:
-                                    await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Resources.Tag + ": " + EPCToString.FormatNullEPC(epcListEntrySyncReadDataSpecific.pEPC, " ") + ": " + TranslateTagErrorCode.Translate(epcListEntrySyncReadDataSpecific.enTagErrorCode), EnumMessageType.Error));
+                                    await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Resources.Tag + ": " + EPCToString.FormatNullEPC(epcListEntrySyncReadDataSpecific.pEPC, " ") + ": " + TranslateTagErrorCode.Translate(epcListEntrySyncReadDataSpecific.enTagErrorCode), Classes.EnumMessageType.Error));
                                     this.ActivateNXPUCODEAESKeyGlowState = GlowBehavior.GlowState.Error;
                                     break;
                             }
@@ -1308,19 +1308,19 @@ namespace ReaderStartV3.ViewModels
                     }
                     else
                     {
-                        await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncReadDataSpecific: " + TranslateResultFlag.Translate(taskResultSyncReadDataSpecific.ResultData.ResultFlag), EnumMessageType.Error));
+                        await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncReadDataSpecific: " + TranslateResultFlag.Translate(taskResultSyncReadDataSpecific.ResultData.ResultFlag), Classes.EnumMessageType.Error));
                         this.ActivateNXPUCODEAESKeyGlowState = GlowBehavior.GlowState.Error;
                     }
                 }
                 else
                 {
-                    await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncReadDataSpecific: " + Resources.Timeout, EnumMessageType.Error));
+                    await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncReadDataSpecific: " + Resources.Timeout, Classes.EnumMessageType.Error));
                     this.ActivateNXPUCODEAESKeyGlowState = GlowBehavior.GlowState.Error;
                 }
             }
             else
             {
-                await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncReadDataSpecific: " + TranslateReaderErrorCode.Translate(taskResultSyncReadDataSpecific.ReaderErrorCode), EnumMessageType.Error));
+                await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncReadDataSpecific: " + TranslateReaderErrorCode.Translate(taskResultSyncReadDataSpecific.ReaderErrorCode), Classes.EnumMessageType.Error));
                 this.ActivateNXPUCODEAESKeyGlowState = GlowBehavior.GlowState.Error;
             }
         }
@@ -1349,31 +1349,31 @@ namespace ReaderStartV3.ViewModels
                             }
                             else
                             {
-                                await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("" + result.ResultData.EPCList[0].pEPC.ToString(" ") + ": " + TranslateTagErrorCode.Translate(result.ResultData.EPCList[0].enTagErrorCode), EnumMessageType.Error));
+                                await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("" + result.ResultData.EPCList[0].pEPC.ToString(" ") + ": " + TranslateTagErrorCode.Translate(result.ResultData.EPCList[0].enTagErrorCode), Classes.EnumMessageType.Error));
                                 this.GetTIDAsDiversificationDataGlowState = GlowBehavior.GlowState.Error;
                             }
                         }
                         else
                         {
-                            await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("GetTIDAsDiversificationData: " + Resources.MoreThanOneTagInField, EnumMessageType.Error));
+                            await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("GetTIDAsDiversificationData: " + Resources.MoreThanOneTagInField, Classes.EnumMessageType.Error));
                             this.GetTIDAsDiversificationDataGlowState = GlowBehavior.GlowState.Error;
                         }
                     }
                     else
                     {
-                        await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("GetTIDAsDiversificationData: " + TranslateResultFlag.Translate(result.ResultData.ResultFlag), EnumMessageType.Error));
+                        await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("GetTIDAsDiversificationData: " + TranslateResultFlag.Translate(result.ResultData.ResultFlag), Classes.EnumMessageType.Error));
                         this.GetTIDAsDiversificationDataGlowState = GlowBehavior.GlowState.Error;
                     }
                 }
                 else
                 {
-                    await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("GetTIDAsDiversificationData: " + Resources.Timeout, EnumMessageType.Error));
+                    await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("GetTIDAsDiversificationData: " + Resources.Timeout, Classes.EnumMessageType.Error));
                     this.GetTIDAsDiversificationDataGlowState = GlowBehavior.GlowState.Error;
                 }
             }
             else
             {
-                await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("GetTIDAsDiversificationData: " + TranslateReaderErrorCode.Translate(result.ReaderErrorCode), EnumMessageType.Error));
+                await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("GetTIDAsDiversificationData: " + TranslateReaderErrorCode.Translate(result.ReaderErrorCode), Classes.EnumMessageType.Error));
                 this.GetTIDAsDiversificationDataGlowState = GlowBehavior.GlowState.Error;
             }
         }
@@ -1402,31 +1402,31 @@ namespace ReaderStartV3.ViewModels
                             }
                             else
                             {
-                                await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("" + result.ResultData.EPCList[0].pEPC.ToString(" ") + ": " + TranslateTagErrorCode.Translate(result.ResultData.EPCList[0].enTagErrorCode), EnumMessageType.Error));
+                                await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("" + result.ResultData.EPCList[0].pEPC.ToString(" ") + ": " + TranslateTagErrorCode.Translate(result.ResultData.EPCList[0].enTagErrorCode), Classes.EnumMessageType.Error));
                                 this.GetEPCAsDiversificationDataGlowState = GlowBehavior.GlowState.Error;
                             }
                         }
                         else
                         {
-                            await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("GetEPCAsDiversificationData: " + Resources.MoreThanOneTagInField, EnumMessageType.Error));
+                            await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("GetEPCAsDiversificationData: " + Resources.MoreThanOneTagInField, Classes.EnumMessageType.Error));
                             this.GetEPCAsDiversificationDataGlowState = GlowBehavior.GlowState.Error;
                         }
                     }
                     else
                     {
-                        await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("GetEPCAsDiversificationData: " + TranslateResultFlag.Translate(result.ResultData.ResultFlag), EnumMessageType.Error));
+                        await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("GetEPCAsDiversificationData: " + TranslateResultFlag.Translate(result.ResultData.ResultFlag), Classes.EnumMessageType.Error));
                         this.GetEPCAsDiversificationDataGlowState = GlowBehavior.GlowState.Error;
                     }
                 }
                 else
                 {
-                    await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("GetEPCAsDiversificationData: " + Resources.Timeout, EnumMessageType.Error));
+                    await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("GetEPCAsDiversificationData: " + Resources.Timeout, Classes.EnumMessageType.Error));
                     this.GetEPCAsDiversificationDataGlowState = GlowBehavior.GlowState.Error;
                 }
             }
             else
             {
-                await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("GetEPCAsDiversificationData: " + TranslateReaderErrorCode.Translate(result.ReaderErrorCode), EnumMessageType.Error));
+                await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("GetEPCAsDiversificationData: " + TranslateReaderErrorCode.Translate(result.ReaderErrorCode), Classes.EnumMessageType.Error));
                 this.GetEPCAsDiversificationDataGlowState = GlowBehavior.GlowState.Error;
             }
         }
@@ -1477,7 +1477,7 @@ namespace ReaderStartV3.ViewModels
             }
             else
             {
-                await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("CalculateDiversifiedKey: " + TranslateResultFlag.Translate(resultFlag), EnumMessageType.Error));
+                await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("CalculateDiversifiedKey: " + TranslateResultFlag.Translate(resultFlag), Classes.EnumMessageType.Error));
                 this.CalculateDiversifiedKeyGlowState = GlowBehavior.GlowState.Error;
             }
         }
@@ -1505,7 +1505,7 @@ namespace ReaderStartV3.ViewModels
 
         public Task HandleAsync(CaliburnMessageClass caliburnMessage, CancellationToken cancellationToken)
         {
-            if (caliburnMessage.MessageType == EnumMessageType.UnlockPasswordEntered)
+            if (caliburnMessage.MessageType == Caliburn.EnumMessageType.UnlockPasswordEntered)
             {
                 this.UpdateShowTab();
             }

@@ -255,11 +255,11 @@ namespace ReaderStartV3.ViewModels
                         if (taskResultSetMode.ResultData.ResultFlag == RRU4DotNet.tResultFlag.NOERROR)
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SetMode(Direct): {Resources.Successful}"));
                         else
-                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SetMode(Direct): {TranslateResultFlag.Translate(taskResultSetMode.ResultData.ResultFlag)}", EnumMessageType.Error));
+                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SetMode(Direct): {TranslateResultFlag.Translate(taskResultSetMode.ResultData.ResultFlag)}", Classes.EnumMessageType.Error));
                     else
-                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SetMode(Direct): {Resources.Timeout}", EnumMessageType.Error));
+                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SetMode(Direct): {Resources.Timeout}", Classes.EnumMessageType.Error));
                 else
-                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SetMode(Direct): {TranslateReaderErrorCode.Translate(taskResultSetMode.ReaderErrorCode)}", EnumMessageType.Error));
+                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SetMode(Direct): {TranslateReaderErrorCode.Translate(taskResultSetMode.ReaderErrorCode)}", Classes.EnumMessageType.Error));
 
                 // Do the Spectral Scan
                 await SpectralScanTask((byte)_antennaPort.Port, Values);
@@ -271,11 +271,11 @@ namespace ReaderStartV3.ViewModels
                         if (taskResultSetMode.ResultData.ResultFlag == RRU4DotNet.tResultFlag.NOERROR)
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SetMode(Normal): {Resources.Successful}"));
                         else
-                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SetMode(Normal): {TranslateResultFlag.Translate(taskResultSetMode.ResultData.ResultFlag)}", EnumMessageType.Error));
+                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SetMode(Normal): {TranslateResultFlag.Translate(taskResultSetMode.ResultData.ResultFlag)}", Classes.EnumMessageType.Error));
                     else
-                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SetMode(Normal): {Resources.Timeout}", EnumMessageType.Error));
+                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SetMode(Normal): {Resources.Timeout}", Classes.EnumMessageType.Error));
                 else
-                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SetMode(Normal): {TranslateReaderErrorCode.Translate(taskResultSetMode.ReaderErrorCode)}", EnumMessageType.Error));
+                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SetMode(Normal): {TranslateReaderErrorCode.Translate(taskResultSetMode.ReaderErrorCode)}", Classes.EnumMessageType.Error));
             }
 
             SpectralScanIsBusy = false;
@@ -350,45 +350,45 @@ namespace ReaderStartV3.ViewModels
                                                     else
                                                     {
                                                         _spectralScanCancel = true;
-                                                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"GetNoiseValue: {TranslateResultFlag.Translate(taskResultGetNoiseValue.ResultData.ResultFlag)}", EnumMessageType.Error));
+                                                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"GetNoiseValue: {TranslateResultFlag.Translate(taskResultGetNoiseValue.ResultData.ResultFlag)}", Classes.EnumMessageType.Error));
                                                     }
                                                 }
                                                 else
                                                 {
                                                     _spectralScanCancel = true;
-                                                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"GetNoiseValue: {Resources.Timeout}", EnumMessageType.Error));
+                                                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"GetNoiseValue: {Resources.Timeout}", Classes.EnumMessageType.Error));
                                                 }
                                             else
                                             {
                                                 _spectralScanCancel = true;
-                                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"GetNoiseValue: {TranslateReaderErrorCode.Translate(taskResultGetNoiseValue.ReaderErrorCode)}", EnumMessageType.Error));
+                                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"GetNoiseValue: {TranslateReaderErrorCode.Translate(taskResultGetNoiseValue.ReaderErrorCode)}", Classes.EnumMessageType.Error));
                                             }
                                         }
                                         else
                                         {
                                             _spectralScanCancel = true;
-                                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SetFrequency({(uint)dataPoint.X}): {TranslateResultFlag.Translate(taskResultSetFrequency.ResultData.ResultFlag)}", EnumMessageType.Error));
+                                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SetFrequency({(uint)dataPoint.X}): {TranslateResultFlag.Translate(taskResultSetFrequency.ResultData.ResultFlag)}", Classes.EnumMessageType.Error));
                                         }
                                     }
                                     else
                                     {
                                         _spectralScanCancel = true;
-                                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SetFrequency({(uint)dataPoint.X}): {Resources.Timeout}", EnumMessageType.Error));
+                                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SetFrequency({(uint)dataPoint.X}): {Resources.Timeout}", Classes.EnumMessageType.Error));
                                     }
                                 else
                                 {
                                     _spectralScanCancel = true;
-                                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SetFrequency({(uint)dataPoint.X}): {TranslateReaderErrorCode.Translate(taskResultSetFrequency.ReaderErrorCode)}", EnumMessageType.Error));
+                                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SetFrequency({(uint)dataPoint.X}): {TranslateReaderErrorCode.Translate(taskResultSetFrequency.ReaderErrorCode)}", Classes.EnumMessageType.Error));
                                 }
                             }
                     }
                     else
-                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SetAntenna({antennaPort}): {TranslateResultFlag.Translate(taskResultSetAntenna.ResultData.ResultFlag)}", EnumMessageType.Error));
+                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SetAntenna({antennaPort}): {TranslateResultFlag.Translate(taskResultSetAntenna.ResultData.ResultFlag)}", Classes.EnumMessageType.Error));
                 }
                 else
-                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SetAntenna({antennaPort}): {Resources.Timeout}", EnumMessageType.Error));
+                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SetAntenna({antennaPort}): {Resources.Timeout}", Classes.EnumMessageType.Error));
             else
-                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SetAntenna({antennaPort}): {TranslateReaderErrorCode.Translate(taskResultSetAntenna.ReaderErrorCode)}", EnumMessageType.Error));
+                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SetAntenna({antennaPort}): {TranslateReaderErrorCode.Translate(taskResultSetAntenna.ReaderErrorCode)}", Classes.EnumMessageType.Error));
             
             UIEnabled = true;
         }
@@ -424,9 +424,9 @@ namespace ReaderStartV3.ViewModels
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"GetAntennaList: {Resources.Successful}"));
                     }
                     else
-                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"GetAntennaList: {Resources.Timeout}", EnumMessageType.Error));
+                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"GetAntennaList: {Resources.Timeout}", Classes.EnumMessageType.Error));
                 else
-                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"GetAntennaList: {TranslateReaderErrorCode.Translate(taskResultGetAntennaList.ReaderErrorCode)}", EnumMessageType.Error));
+                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"GetAntennaList: {TranslateReaderErrorCode.Translate(taskResultGetAntennaList.ReaderErrorCode)}", Classes.EnumMessageType.Error));
 
                 // Get CommunicationStandard
                 var taskResultGetCommunicationStandard = await ReaderFunctions.GetCommunicationStandardTask();
@@ -437,9 +437,9 @@ namespace ReaderStartV3.ViewModels
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"GetCommunicationStandard: {Resources.Successful}"));
                     }
                     else
-                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"GetCommunicationStandard: {Resources.Timeout}", EnumMessageType.Error));
+                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"GetCommunicationStandard: {Resources.Timeout}", Classes.EnumMessageType.Error));
                 else
-                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"GetCommunicationStandard: {TranslateReaderErrorCode.Translate(taskResultGetCommunicationStandard.ReaderErrorCode)}", EnumMessageType.Error));
+                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"GetCommunicationStandard: {TranslateReaderErrorCode.Translate(taskResultGetCommunicationStandard.ReaderErrorCode)}", Classes.EnumMessageType.Error));
                 CommunicationStandard = communicationStandard ?? GlobalReader.CommunicationStandards?.FirstOrDefault();
                 AntennaPorts = antennaPorts;
                 AntennaPort = antennaPorts.FirstOrDefault();

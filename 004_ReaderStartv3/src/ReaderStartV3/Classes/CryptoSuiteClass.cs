@@ -74,5 +74,19 @@ namespace ReaderStartV3.Classes
         {
             AES128, PRESENT80, ECCDH, Grain128A, AESOFB, XOR, ECDSAECDH, CryptoGPS, Hummingbird2, RAMON
         };
+
+        public enum EnumCryptoSuite
+        {
+            AES128 = 0,
+            PRESENT80 = 1,
+            ECCDH = 2,
+            Grain128A = 3,
+            AESOFB = 4,
+            XOR = 5,
+            ECDSAECDH = 6,
+            CryptoGPS = 7,
+            Hummingbird2 = 8,
+            RAMON = 9
+        }
     }
 }

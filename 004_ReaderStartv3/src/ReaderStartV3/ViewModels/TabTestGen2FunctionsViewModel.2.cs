@@ -31,22 +31,22 @@ namespace ReaderStartV3.ViewModels
 			var successful = false;
 			var result = await ReaderFunctions.SyncWriteMaskedDataSpecificTask(epc, _password, _memoryBankWrite.Value, _memoryAddressWrite, _data.ToArray(), _dataMask.ToArray());
 			if (result.ReaderErrorCode != tReaderErrorCode.NOERROR)
-				await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteMaskedDataSpecific: {TranslateReaderErrorCode.Translate(result.ReaderErrorCode)}", EnumMessageType.Error));
+				await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteMaskedDataSpecific: {TranslateReaderErrorCode.Translate(result.ReaderErrorCode)}", Classes.EnumMessageType.Error));
 			else if (result.Timeout)
-				await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteMaskedDataSpecific: {Resources.Timeout}", EnumMessageType.Error));
+				await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteMaskedDataSpecific: {Resources.Timeout}", Classes.EnumMessageType.Error));
 			else if (result.ResultData.ResultFlag != tResultFlag.NOERROR)
-				await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteMaskedDataSpecific: {TranslateResultFlag.Translate(result.ResultData.ResultFlag)}", EnumMessageType.Error));
+				await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteMaskedDataSpecific: {TranslateResultFlag.Translate(result.ResultData.ResultFlag)}", Classes.EnumMessageType.Error));
 			else
 			{
-				await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteMaskedDataSpecific: {Resources.Successful}", EnumMessageType.Info));
+				await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteMaskedDataSpecific: {Resources.Successful}", Classes.EnumMessageType.Info));
 				successful = true;
 
 				foreach (var entry in result.ResultData.EPCList)
 				{
 					if (entry.enTagErrorCode == tTagErrorCode.NOERROR)
-						await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(entry.pEPC, " ")}: {TranslateTagErrorCode.Translate(entry.enTagErrorCode)}", EnumMessageType.Info));
+						await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(entry.pEPC, " ")}: {TranslateTagErrorCode.Translate(entry.enTagErrorCode)}", Classes.EnumMessageType.Info));
 					else
-						await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(entry.pEPC, " ")}: {TranslateTagErrorCode.Translate(entry.enTagErrorCode)}", EnumMessageType.Error));
+						await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(entry.pEPC, " ")}: {TranslateTagErrorCode.Translate(entry.enTagErrorCode)}", Classes.EnumMessageType.Error));
 				}
 			}
 

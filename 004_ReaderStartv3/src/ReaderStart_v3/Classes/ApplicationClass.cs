@@ -531,4 +531,16 @@ namespace ReaderStartV3.Classes
             ApplicationPeopleIdentificationOptimizedForReadingSpeed,
             ApplicationPeopleIdentificationOptimizedForReadingReliability };
     }
+
+    public enum EnumApplicationType
+    {
+        ApplicationConveyorGreaterThan2Mps,
+        ApplicationConveyorLessOrEqual2Mps,
+        ApplicationGate,
+        ApplicationVehicleBarrierIdentification,
+        ApplicationVehicleIdentification,
+        ApplicationShelfApplication,
+        ApplicationPlaceMonitoring,
+        ApplicationPeopleIdentification
+    }
 }

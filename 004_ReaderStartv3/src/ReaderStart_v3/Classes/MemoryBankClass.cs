@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Resources;
 using System.Windows;
-using AttributeClassifications;
 using ReaderStartV3.Properties;
 
 namespace ReaderStartV3.Classes
@@ -65,5 +64,13 @@ namespace ReaderStartV3.Classes
 		}
 
 		#endregion Operators
+	}
+
+	public enum EnumMemoryBank : byte
+	{
+		MemoryBankRFU = 0,
+		MemoryBankEPC = 1,
+		MemoryBankTID = 2,
+		MemoryBankUser = 3
 	}
 }

@@ -5,7 +5,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.Resources;
 using System.Windows;
 using ReaderStartV3.Properties;
-using Property = RRU4DotNet.IOPort.Property;
 
 namespace ReaderStartV3.Classes
 {
@@ -90,5 +89,20 @@ namespace ReaderStartV3.Classes
 
 		#endregion Operators
 
+
+		public enum EnumOutputFunction : byte
+		{
+			OutputFunctionOff = 0,
+			OutputFunctionOn = 1,
+			OutputFunctionFrequency1Hz = 2,
+			OutputFunctionFrequency2Hz = 3,
+			OutputFunctionFrequency4Hz = 4,
+			OutputFunctionFrequency8Hz = 5,
+			OutputFunctionRFOn = 6,
+			OutputFunctionAntennaError = 7,
+			OutputFunctionTagFound = 8,
+			OutputFunctionTagOperationSuccess = 9,
+			OutputFunctionProtocolAccess = 10
+		}
 	}
 }

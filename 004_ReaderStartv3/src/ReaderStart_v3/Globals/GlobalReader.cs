@@ -17,8 +17,8 @@ using static ReaderStartV3.Classes.FrequencyRangeClass;
 using static ReaderStartV3.Classes.INIParser;
 using static ReaderStartV3.Helper.TranslateReaderErrorCode;
 using static ReaderStartV3.Helper.TranslateResultFlag;
-using static ReaderStartV3.ReaderFunctionsClass.ReaderFunctions;
-using static ReaderStartV3.RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler;
+using static ReaderFunctionsClass.ReaderFunctions;
+using static RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler;
 using static System.String;
 
 namespace ReaderStartV3.Globals
@@ -482,6 +482,7 @@ namespace ReaderStartV3.Globals
                 using (var ini = new INIParser(customCommandResult.ResultData.Data))
                 {
                     ini.ReadString("global", "ReaderTypeNumber");
+                    revision = ini.ReadString("global", "Revision");
                     readerSerialNumber = ini.ReadString("global", "ReaderSerialNumber");
                     pcbTypeNumber = ini.ReadString("global", "PCBTypeNumber");
                     embeddedComputerPresent = (ini.ReadInteger("global", "EmbeddedComputerPresent") ?? 0) > 0;
@@ -598,8 +599,8 @@ namespace ReaderStartV3.Globals
                     if (chinaCempaStandard != null) { if (chinaCempaStandard == 0) communicationStandards.Remove(CommunicationStandardChina); }
                     else if (cempaStandard == 0) communicationStandards.Remove(CommunicationStandardChina);
                     var en302208CempaStandard = iniParserCustomCommand.ReadInteger(StringCommunicationStandards, StringEN302208);
-                    if (en302208CempaStandard != null) { if (en302208CempaStandard == 0) communicationStandards.Remove(CommunicationStandardETSI); }
-                    else if (cempaStandard == 0) communicationStandards.Remove(CommunicationStandardETSI);
+                    if (en302208CempaStandard != null) { if (en302208CempaStandard == 0) { communicationStandards.Remove(CommunicationStandardETSI); communicationStandards.Remove(CommunicationStandardETSIUB); } }
+                    else if (cempaStandard == 0) { communicationStandards.Remove(CommunicationStandardETSI); communicationStandards.Remove(CommunicationStandardETSIUB); }
                     var fccCempaStandard = iniParserCustomCommand.ReadInteger(StringCommunicationStandards, StringFCC);
                     if (fccCempaStandard != null) { if (fccCempaStandard == 0) communicationStandards.Remove(CommunicationStandardFCC); }
                     else if (cempaStandard == 0) communicationStandards.Remove(CommunicationStandardFCC);
@@ -751,7 +752,7 @@ namespace ReaderStartV3.Globals
                 else message = $@"{nameof(GetExtendedResultFlag)}: {Properties.Resources.Timeout}";
             }
             else
-                message = $@"{nameof(GetExtendedResultFlag)}: {Translate(resultInstance.ReaderErrorCode)}";
+                message = $@"{nameof(GetExtendedResultFlag)}: {resultInstance.ReaderErrorCode.Translate()}";
             return (ok, extendedResultFlag, message);
         }
 
@@ -769,12 +770,12 @@ namespace ReaderStartV3.Globals
                         ok = true;
                         message = $@"{nameof(SetExtendedResultFlag)}({extendedResultFlagMask}): {Properties.Resources.Successful}";
                     }
-                    else message = $@"{nameof(SetExtendedResultFlag)}({extendedResultFlagMask}): {Translate(customCommandResult.ResultData.ResultFlag)}";
+                    else message = $@"{nameof(SetExtendedResultFlag)}({extendedResultFlagMask}): {customCommandResult.ResultData.ResultFlag.Translate()}";
                 }
                 else message = $@"{nameof(SetExtendedResultFlag)}({extendedResultFlagMask}): {Properties.Resources.Timeout}";
             }
             else
-                message = $@"{nameof(SetExtendedResultFlag)}({extendedResultFlagMask}): {Translate(customCommandResult.ReaderErrorCode)}";
+                message = $@"{nameof(SetExtendedResultFlag)}({extendedResultFlagMask}): {customCommandResult.ReaderErrorCode.Translate()}";
             return (ok, message);
         }
 

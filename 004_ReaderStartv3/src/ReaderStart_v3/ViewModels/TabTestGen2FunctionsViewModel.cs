@@ -26,7 +26,7 @@ namespace ReaderStartV3.ViewModels
                 {
                     if (result.ResultData!.ResultFlag == tResultFlag.NOERROR)
                     {
-                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncReadDataSpecific: {Resources.Successful}", EnumMessageType.Info));
+                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncReadDataSpecific: {Resources.Successful}", Classes.EnumMessageType.Info));
                         var EPCList = result.ResultData.EPCList;
                         for (int i = 0; i < EPCList!.Length; i++)
                         {
@@ -57,11 +57,11 @@ namespace ReaderStartV3.ViewModels
                                 {
                                     newTag.Data!.Add(new TagDataClass(this._memoryAddressRead + loopCountRRUWordData, tEPCListEntry.rguwData[loopCountRRUWordData])!);
                                 }
-                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(newTag.EPC, " ")}: {TranslateTagErrorCode.Translate(tEPCListEntry.enTagErrorCode)}", EnumMessageType.Info));
+                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(newTag.EPC, " ")}: {TranslateTagErrorCode.Translate(tEPCListEntry.enTagErrorCode)}", Classes.EnumMessageType.Info));
                             }
                             else
                             {
-                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(newTag.EPC, " ")}: {TranslateTagErrorCode.Translate(tEPCListEntry.enTagErrorCode)}", EnumMessageType.Error));
+                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(newTag.EPC, " ")}: {TranslateTagErrorCode.Translate(tEPCListEntry.enTagErrorCode)}", Classes.EnumMessageType.Error));
                             }
                             this.Tags.Add(newTag);
                         }
@@ -75,19 +75,19 @@ namespace ReaderStartV3.ViewModels
                     }
                     else
                     {
-                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncReadDataSpecific: {TranslateResultFlag.Translate(result.ResultData.ResultFlag)}", EnumMessageType.Error));
+                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncReadDataSpecific: {TranslateResultFlag.Translate(result.ResultData.ResultFlag)}", Classes.EnumMessageType.Error));
                         this.ReadDataSpecificGlowState = GlowBehavior.GlowState.GlowRed;
                     }
                 }
                 else
                 {
-                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncReadDataSpecific: {Resources.Timeout}", EnumMessageType.Error));
+                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncReadDataSpecific: {Resources.Timeout}", Classes.EnumMessageType.Error));
                     this.ReadDataSpecificGlowState = GlowBehavior.GlowState.GlowRed;
                 }
             }
             else
             {
-                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncReadDataSpecific: {TranslateReaderErrorCode.Translate(result.ReaderErrorCode)}", EnumMessageType.Error));
+                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncReadDataSpecific: {TranslateReaderErrorCode.Translate(result.ReaderErrorCode)}", Classes.EnumMessageType.Error));
                 this.ReadDataSpecificGlowState = GlowBehavior.GlowState.GlowRed;
             }
         }
@@ -105,7 +105,7 @@ namespace ReaderStartV3.ViewModels
                 {
                     if (result.ResultData!.ResultFlag == tResultFlag.NOERROR)
                     {
-                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncReadDataAny: {Resources.Successful}", EnumMessageType.Info));
+                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncReadDataAny: {Resources.Successful}", Classes.EnumMessageType.Info));
                         _readDataAnyGlowState = GlowBehavior.GlowState.GlowGreen;
                         // Result handling is at the end of the method
                         var EPCList = result.ResultData.EPCList;
@@ -129,28 +129,28 @@ namespace ReaderStartV3.ViewModels
                                 {
                                     newTag.Data!.Add(new TagDataClass(this._memoryAddressRead + loopCountRRUWordData, tEPCListEntry.rguwData[loopCountRRUWordData])!);
                                 }
-                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(newTag.EPC, " ")}: {TranslateTagErrorCode.Translate(tEPCListEntry.enTagErrorCode)}", EnumMessageType.Info));
+                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(newTag.EPC, " ")}: {TranslateTagErrorCode.Translate(tEPCListEntry.enTagErrorCode)}", Classes.EnumMessageType.Info));
                             }
                             else
                             {
-                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(newTag.EPC, " ")}: {TranslateTagErrorCode.Translate(tEPCListEntry.enTagErrorCode)}", EnumMessageType.Error));
+                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(newTag.EPC, " ")}: {TranslateTagErrorCode.Translate(tEPCListEntry.enTagErrorCode)}", Classes.EnumMessageType.Error));
                             }
                             tags.Add(newTag); // Add epc to the tag list.
                         }
                     }
                     else
                     {
-                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncReadDataAny: {TranslateResultFlag.Translate(result.ResultData.ResultFlag)}", EnumMessageType.Error));
+                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncReadDataAny: {TranslateResultFlag.Translate(result.ResultData.ResultFlag)}", Classes.EnumMessageType.Error));
                     }
                 }
                 else
                 {
-                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncReadDataAny: {Resources.Timeout}", EnumMessageType.Error));
+                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncReadDataAny: {Resources.Timeout}", Classes.EnumMessageType.Error));
                 }
             }
             else
             {
-                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncReadDataAny: {TranslateReaderErrorCode.Translate(result.ReaderErrorCode)}", EnumMessageType.Error));
+                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncReadDataAny: {TranslateReaderErrorCode.Translate(result.ReaderErrorCode)}", Classes.EnumMessageType.Error));
             }
             this.Tags = tags;
             this.Tag = tags.FirstOrDefault(e => string.Equals(e.EPC, oldEPC, StringComparison.Ordinal))!;

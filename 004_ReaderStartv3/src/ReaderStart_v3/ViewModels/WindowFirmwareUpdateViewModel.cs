@@ -332,7 +332,7 @@ namespace ReaderStartV3.ViewModels
                     info = "RebootSystem: " + TranslateReaderErrorCode.Translate(result.ReaderErrorCode);
                 }
 
-                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(info, ok ? ReaderStartV3.Classes.EnumMessageType.Ok : ReaderStartV3.Classes.EnumMessageType.Error));
+                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(info, ok ? ReaderStartV3.Classes.EnumMessageType.Info : ReaderStartV3.Classes.EnumMessageType.Error));
                 RebootGlowState = ok ? GlowBehavior.GlowState.IsOk : GlowBehavior.GlowState.HasError;
                 UpdateStatus = info;
             }

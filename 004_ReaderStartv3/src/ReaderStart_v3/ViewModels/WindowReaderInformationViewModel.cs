@@ -477,7 +477,7 @@ namespace ReaderStartV3.ViewModels
                 }
 
             if (error != null && !done)
-                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(error, EnumMessageType.Error));
+                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(error, Classes.EnumMessageType.Error));
         }
 
         protected override Task OnActivateAsync(CancellationToken cancellationToken)

@@ -198,7 +198,7 @@ namespace ReaderStartV3.Classes
 
 
         #region GlowState
-        private Effects.GlowBehavior.GlowState _getGeneralConfigurationGlowState = Effects.GlowBehavior.GlowState.Undefined;
+        private Effects.GlowBehavior.GlowState _getGeneralConfigurationGlowState = Effects.GlowBehavior.GlowState.None;
         public Effects.GlowBehavior.GlowState GetGeneralConfigurationGlowState
         {
             get => _getGeneralConfigurationGlowState;
@@ -209,7 +209,7 @@ namespace ReaderStartV3.Classes
             }
         }
 
-        private Effects.GlowBehavior.GlowState _setGeneralConfigurationGlowState = Effects.GlowBehavior.GlowState.Undefined;
+        private Effects.GlowBehavior.GlowState _setGeneralConfigurationGlowState = Effects.GlowBehavior.GlowState.None;
         public Effects.GlowBehavior.GlowState SetGeneralConfigurationGlowState
         {
             get => _setGeneralConfigurationGlowState;
@@ -220,7 +220,7 @@ namespace ReaderStartV3.Classes
             }
         }
 
-        private Effects.GlowBehavior.GlowState _getIPv4ConfigurationGlowState = Effects.GlowBehavior.GlowState.Undefined;
+        private Effects.GlowBehavior.GlowState _getIPv4ConfigurationGlowState = Effects.GlowBehavior.GlowState.None;
         public Effects.GlowBehavior.GlowState GetIPv4ConfigurationGlowState
         {
             get => _getIPv4ConfigurationGlowState;
@@ -231,7 +231,7 @@ namespace ReaderStartV3.Classes
             }
         }
 
-        private Effects.GlowBehavior.GlowState _setIPv4ConfigurationGlowState = Effects.GlowBehavior.GlowState.Undefined;
+        private Effects.GlowBehavior.GlowState _setIPv4ConfigurationGlowState = Effects.GlowBehavior.GlowState.None;
         public Effects.GlowBehavior.GlowState SetIPv4ConfigurationGlowState
         {
             get => _setIPv4ConfigurationGlowState;
@@ -242,7 +242,7 @@ namespace ReaderStartV3.Classes
             }
         }
 
-        private Effects.GlowBehavior.GlowState _getIPv6ConfigurationGlowState = Effects.GlowBehavior.GlowState.Undefined;
+        private Effects.GlowBehavior.GlowState _getIPv6ConfigurationGlowState = Effects.GlowBehavior.GlowState.None;
         public Effects.GlowBehavior.GlowState GetIPv6ConfigurationGlowState
         {
             get => _getIPv6ConfigurationGlowState;
@@ -253,7 +253,7 @@ namespace ReaderStartV3.Classes
             }
         }
 
-        private Effects.GlowBehavior.GlowState _setIPv6ConfigurationGlowState = Effects.GlowBehavior.GlowState.Undefined;
+        private Effects.GlowBehavior.GlowState _setIPv6ConfigurationGlowState = Effects.GlowBehavior.GlowState.None;
         public Effects.GlowBehavior.GlowState SetIPv6ConfigurationGlowState
         {
             get => _setIPv6ConfigurationGlowState;
@@ -264,7 +264,7 @@ namespace ReaderStartV3.Classes
             }
         }
 
-        private Effects.GlowBehavior.GlowState _ethGetStatusGlowState = Effects.GlowBehavior.GlowState.Undefined;
+        private Effects.GlowBehavior.GlowState _ethGetStatusGlowState = Effects.GlowBehavior.GlowState.None;
         public Effects.GlowBehavior.GlowState ETHGetStatusGlowState
         {
             get => _ethGetStatusGlowState;
@@ -275,7 +275,7 @@ namespace ReaderStartV3.Classes
             }
         }
 
-        private Effects.GlowBehavior.GlowState _wlanGetStatusGlowState = Effects.GlowBehavior.GlowState.Undefined;
+        private Effects.GlowBehavior.GlowState _wlanGetStatusGlowState = Effects.GlowBehavior.GlowState.None;
         public Effects.GlowBehavior.GlowState WLANGetStatusGlowState
         {
             get => _wlanGetStatusGlowState;
@@ -286,7 +286,7 @@ namespace ReaderStartV3.Classes
             }
         }
 
-        private Effects.GlowBehavior.GlowState _wlanGetConfigurationGlowState = Effects.GlowBehavior.GlowState.Undefined;
+        private Effects.GlowBehavior.GlowState _wlanGetConfigurationGlowState = Effects.GlowBehavior.GlowState.None;
         public Effects.GlowBehavior.GlowState WLANGetConfigurationGlowState
         {
             get => _wlanGetConfigurationGlowState;
@@ -297,7 +297,7 @@ namespace ReaderStartV3.Classes
             }
         }
 
-        private Effects.GlowBehavior.GlowState _wlanSetConfigurationGlowState = Effects.GlowBehavior.GlowState.Undefined;
+        private Effects.GlowBehavior.GlowState _wlanSetConfigurationGlowState = Effects.GlowBehavior.GlowState.None;
         public Effects.GlowBehavior.GlowState WLANSetConfigurationGlowState
         {
             get => _wlanSetConfigurationGlowState;
@@ -308,7 +308,7 @@ namespace ReaderStartV3.Classes
             }
         }
 
-        private Effects.GlowBehavior.GlowState _wlanGoOnlineGlowState = Effects.GlowBehavior.GlowState.Undefined;
+        private Effects.GlowBehavior.GlowState _wlanGoOnlineGlowState = Effects.GlowBehavior.GlowState.None;
         public Effects.GlowBehavior.GlowState WLANGoOnlineGlowState
         {
             get => _wlanGoOnlineGlowState;
@@ -319,7 +319,7 @@ namespace ReaderStartV3.Classes
             }
         }
 
-        private Effects.GlowBehavior.GlowState _wlanGoOfflineGlowState = Effects.GlowBehavior.GlowState.Undefined;
+        private Effects.GlowBehavior.GlowState _wlanGoOfflineGlowState = Effects.GlowBehavior.GlowState.None;
         public Effects.GlowBehavior.GlowState WLANGoOfflineGlowState
         {
             get => _wlanGoOfflineGlowState;
@@ -330,7 +330,7 @@ namespace ReaderStartV3.Classes
             }
         }
 
-        private Effects.GlowBehavior.GlowState _bluetoothGetStatusGlowState = Effects.GlowBehavior.GlowState.Undefined;
+        private Effects.GlowBehavior.GlowState _bluetoothGetStatusGlowState = Effects.GlowBehavior.GlowState.None;
         public Effects.GlowBehavior.GlowState GetBluetoothStatusGlowState
         {
             get => _bluetoothGetStatusGlowState;
@@ -341,7 +341,7 @@ namespace ReaderStartV3.Classes
             }
         }
 
-        private Effects.GlowBehavior.GlowState _bluetoothGetConfigurationGlowState = Effects.GlowBehavior.GlowState.Undefined;
+        private Effects.GlowBehavior.GlowState _bluetoothGetConfigurationGlowState = Effects.GlowBehavior.GlowState.None;
         public Effects.GlowBehavior.GlowState BluetoothGetConfigurationGlowState
         {
             get => _bluetoothGetConfigurationGlowState;
@@ -352,7 +352,7 @@ namespace ReaderStartV3.Classes
             }
         }
 
-        private Effects.GlowBehavior.GlowState _bluetoothSetConfigurationGlowState = Effects.GlowBehavior.GlowState.Undefined;
+        private Effects.GlowBehavior.GlowState _bluetoothSetConfigurationGlowState = Effects.GlowBehavior.GlowState.None;
         public Effects.GlowBehavior.GlowState BluetoothSetConfigurationGlowState
         {
             get => _bluetoothSetConfigurationGlowState;
@@ -363,7 +363,7 @@ namespace ReaderStartV3.Classes
             }
         }
 
-        private Effects.GlowBehavior.GlowState _bluetoothSetOnGlowState = Effects.GlowBehavior.GlowState.Undefined;
+        private Effects.GlowBehavior.GlowState _bluetoothSetOnGlowState = Effects.GlowBehavior.GlowState.None;
         public Effects.GlowBehavior.GlowState SetBluetoothOnGlowState
         {
             get => _bluetoothSetOnGlowState;
@@ -374,7 +374,7 @@ namespace ReaderStartV3.Classes
             }
         }
 
-        private Effects.GlowBehavior.GlowState _bluetoothSetOffGlowState = Effects.GlowBehavior.GlowState.Undefined;
+        private Effects.GlowBehavior.GlowState _bluetoothSetOffGlowState = Effects.GlowBehavior.GlowState.None;
         public Effects.GlowBehavior.GlowState SetBluetoothOffGlowState
         {
             get => _bluetoothSetOffGlowState;
@@ -488,41 +488,41 @@ namespace ReaderStartV3.Classes
                                     if (ParseGeneralConfigurationFromXML(xmlDocument))
                                     {
                                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: GetConfig({Interface}): {Properties.Resources.Successful}", EnumMessageType.Info));
-                                        GetGeneralConfigurationGlowState = Effects.GlowBehavior.GlowState.Success;
+                                        GetGeneralConfigurationGlowState = Effects.GlowBehavior.GlowState.OK;
                                     }
                                     else
-                                        GetGeneralConfigurationGlowState = Effects.GlowBehavior.GlowState.Failed;
+                                        GetGeneralConfigurationGlowState = Effects.GlowBehavior.GlowState.Error;
                                 }
 
                                 catch (Exception ex)
                                 {
                                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: GetConfig({Interface}): {ex.Message}", EnumMessageType.Error));
-                                    GetGeneralConfigurationGlowState = Effects.GlowBehavior.GlowState.Failed;
+                                    GetGeneralConfigurationGlowState = Effects.GlowBehavior.GlowState.Error;
                                 }
                             }
                         }
                         else
                         {
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: GetConfig({Interface}): {Properties.Resources.NoData}", EnumMessageType.Error));
-                            GetGeneralConfigurationGlowState = Effects.GlowBehavior.GlowState.Failed;
+                            GetGeneralConfigurationGlowState = Effects.GlowBehavior.GlowState.Error;
                         }
                     }
                     else
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: GetConfig({Interface}): {Helper.TranslateResultFlag.Translate(appResult.ResultFlag)}", EnumMessageType.Error));
-                        GetGeneralConfigurationGlowState = Effects.GlowBehavior.GlowState.Failed;
+                        GetGeneralConfigurationGlowState = Effects.GlowBehavior.GlowState.Error;
                     }
                 }
                 else
                 {
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: GetConfig({Interface}): {Properties.Resources.Timeout}", EnumMessageType.Error));
-                    GetGeneralConfigurationGlowState = Effects.GlowBehavior.GlowState.Failed;
+                    GetGeneralConfigurationGlowState = Effects.GlowBehavior.GlowState.Error;
                 }
             }
             else
             {
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: GetConfig({Interface}): {Helper.TranslateReaderErrorCode.Translate(appResult.ReaderErrorCode)}", EnumMessageType.Error));
-                GetGeneralConfigurationGlowState = Effects.GlowBehavior.GlowState.Failed;
+                GetGeneralConfigurationGlowState = Effects.GlowBehavior.GlowState.Error;
             }
 
 
@@ -584,24 +584,24 @@ namespace ReaderStartV3.Classes
                     if (appResult.ResultFlag == tResultFlag.NOERROR)
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: SetConfig({Interface}): {Properties.Resources.Successful}", EnumMessageType.Info));
-                        SetGeneralConfigurationGlowState = Effects.GlowBehavior.GlowState.Success;
+                        SetGeneralConfigurationGlowState = Effects.GlowBehavior.GlowState.OK;
                     }
                     else
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: SetConfig({Interface}): {Helper.TranslateResultFlag.Translate(appResult.ResultFlag)}", EnumMessageType.Error));
-                        SetGeneralConfigurationGlowState = Effects.GlowBehavior.GlowState.Failed;
+                        SetGeneralConfigurationGlowState = Effects.GlowBehavior.GlowState.Error;
                     }
                 }
                 else
                 {
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: SetConfig({Interface}): {Properties.Resources.Timeout}", EnumMessageType.Error));
-                    SetGeneralConfigurationGlowState = Effects.GlowBehavior.GlowState.Failed;
+                    SetGeneralConfigurationGlowState = Effects.GlowBehavior.GlowState.Error;
                 }
             }
             else
             {
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: SetConfig({Interface}): {Helper.TranslateReaderErrorCode.Translate(appResult.ReaderErrorCode)}", EnumMessageType.Error));
-                SetGeneralConfigurationGlowState = Effects.GlowBehavior.GlowState.Failed;
+                SetGeneralConfigurationGlowState = Effects.GlowBehavior.GlowState.Error;
             }
         }
 
@@ -708,41 +708,41 @@ namespace ReaderStartV3.Classes
                                     if (ParseIPv4ConfigurationFromXML(xmlDocument))
                                     {
                                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: GetConfig({Interface}): {Properties.Resources.Successful}", EnumMessageType.Info));
-                                        GetIPv4ConfigurationGlowState = Effects.GlowBehavior.GlowState.Success;
+                                        GetIPv4ConfigurationGlowState = Effects.GlowBehavior.GlowState.OK;
                                     }
                                     else
-                                        GetIPv4ConfigurationGlowState = Effects.GlowBehavior.GlowState.Failed;
+                                        GetIPv4ConfigurationGlowState = Effects.GlowBehavior.GlowState.Error;
                                 }
 
                                 catch (Exception ex)
                                 {
                                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: GetConfig({Interface}): {ex.Message}", EnumMessageType.Error));
-                                    GetIPv4ConfigurationGlowState = Effects.GlowBehavior.GlowState.Failed;
+                                    GetIPv4ConfigurationGlowState = Effects.GlowBehavior.GlowState.Error;
                                 }
                             }
                         }
                         else
                         {
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: GetConfig({Interface}): {Properties.Resources.NoData}", EnumMessageType.Error));
-                            GetIPv4ConfigurationGlowState = Effects.GlowBehavior.GlowState.Failed;
+                            GetIPv4ConfigurationGlowState = Effects.GlowBehavior.GlowState.Error;
                         }
                     }
                     else
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: GetConfig({Interface}): {Helper.TranslateResultFlag.Translate(appResult.ResultFlag)}", EnumMessageType.Error));
-                        GetIPv4ConfigurationGlowState = Effects.GlowBehavior.GlowState.Failed;
+                        GetIPv4ConfigurationGlowState = Effects.GlowBehavior.GlowState.Error;
                     }
                 }
                 else
                 {
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: GetConfig({Interface}): {Properties.Resources.Timeout}", EnumMessageType.Error));
-                    GetIPv4ConfigurationGlowState = Effects.GlowBehavior.GlowState.Failed;
+                    GetIPv4ConfigurationGlowState = Effects.GlowBehavior.GlowState.Error;
                 }
             }
             else
             {
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: GetConfig({Interface}): {Helper.TranslateReaderErrorCode.Translate(appResult.ReaderErrorCode)}", EnumMessageType.Error));
-                GetIPv4ConfigurationGlowState = Effects.GlowBehavior.GlowState.Failed;
+                GetIPv4ConfigurationGlowState = Effects.GlowBehavior.GlowState.Error;
             }
         }
 
@@ -801,24 +801,24 @@ namespace ReaderStartV3.Classes
                     if (appResult.ResultFlag == tResultFlag.NOERROR)
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: SetConfig({Interface}): {Properties.Resources.Successful}", EnumMessageType.Info));
-                        SetIPv4ConfigurationGlowState = Effects.GlowBehavior.GlowState.Success;
+                        SetIPv4ConfigurationGlowState = Effects.GlowBehavior.GlowState.OK;
                     }
                     else
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: SetConfig({Interface}): {Helper.TranslateResultFlag.Translate(appResult.ResultFlag)}", EnumMessageType.Error));
-                        SetIPv4ConfigurationGlowState = Effects.GlowBehavior.GlowState.Failed;
+                        SetIPv4ConfigurationGlowState = Effects.GlowBehavior.GlowState.Error;
                     }
                 }
                 else
                 {
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: SetConfig({Interface}): {Properties.Resources.Timeout}", EnumMessageType.Error));
-                    SetIPv4ConfigurationGlowState = Effects.GlowBehavior.GlowState.Failed;
+                    SetIPv4ConfigurationGlowState = Effects.GlowBehavior.GlowState.Error;
                 }
             }
             else
             {
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: SetConfig({Interface}): {Helper.TranslateReaderErrorCode.Translate(appResult.ReaderErrorCode)}", EnumMessageType.Error));
-                SetIPv4ConfigurationGlowState = Effects.GlowBehavior.GlowState.Failed;
+                SetIPv4ConfigurationGlowState = Effects.GlowBehavior.GlowState.Error;
             }
         }
 
@@ -929,41 +929,41 @@ namespace ReaderStartV3.Classes
                                     if (ParseIPv6ConfigurationFromXML(xmlDocument))
                                     {
                                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: GetConfig({Interface}): {Properties.Resources.Successful}", EnumMessageType.Info));
-                                        GetIPv6ConfigurationGlowState = Effects.GlowBehavior.GlowState.Success;
+                                        GetIPv6ConfigurationGlowState = Effects.GlowBehavior.GlowState.OK;
                                     }
                                     else
-                                        GetIPv6ConfigurationGlowState = Effects.GlowBehavior.GlowState.Failed;
+                                        GetIPv6ConfigurationGlowState = Effects.GlowBehavior.GlowState.Error;
                                 }
 
                                 catch (Exception ex)
                                 {
                                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: GetConfig({Interface}): {ex.Message}", EnumMessageType.Error));
-                                    GetIPv6ConfigurationGlowState = Effects.GlowBehavior.GlowState.Failed;
+                                    GetIPv6ConfigurationGlowState = Effects.GlowBehavior.GlowState.Error;
                                 }
                             }
                         }
                         else
                         {
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: GetConfig({Interface}): {Properties.Resources.NoData}", EnumMessageType.Error));
-                            GetIPv6ConfigurationGlowState = Effects.GlowBehavior.GlowState.Failed;
+                            GetIPv6ConfigurationGlowState = Effects.GlowBehavior.GlowState.Error;
                         }
                     }
                     else
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: GetConfig({Interface}): {Helper.TranslateResultFlag.Translate(appResult.ResultFlag)}", EnumMessageType.Error));
-                        GetIPv6ConfigurationGlowState = Effects.GlowBehavior.GlowState.Failed;
+                        GetIPv6ConfigurationGlowState = Effects.GlowBehavior.GlowState.Error;
                     }
                 }
                 else
                 {
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: GetConfig({Interface}): {Properties.Resources.Timeout}", EnumMessageType.Error));
-                    GetIPv6ConfigurationGlowState = Effects.GlowBehavior.GlowState.Failed;
+                    GetIPv6ConfigurationGlowState = Effects.GlowBehavior.GlowState.Error;
                 }
             }
             else
             {
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: GetConfig({Interface}): {Helper.TranslateReaderErrorCode.Translate(appResult.ReaderErrorCode)}", EnumMessageType.Error));
-                GetIPv6ConfigurationGlowState = Effects.GlowBehavior.GlowState.Failed;
+                GetIPv6ConfigurationGlowState = Effects.GlowBehavior.GlowState.Error;
             }
         }
 
@@ -1014,24 +1014,24 @@ namespace ReaderStartV3.Classes
                     if (appResult.ResultFlag == tResultFlag.NOERROR)
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: SetConfig({Interface}): {Properties.Resources.Successful}", EnumMessageType.Info));
-                        SetIPv6ConfigurationGlowState = Effects.GlowBehavior.GlowState.Success;
+                        SetIPv6ConfigurationGlowState = Effects.GlowBehavior.GlowState.OK;
                     }
                     else
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: SetConfig({Interface}): {Helper.TranslateResultFlag.Translate(appResult.ResultFlag)}", EnumMessageType.Error));
-                        SetIPv6ConfigurationGlowState = Effects.GlowBehavior.GlowState.Failed;
+                        SetIPv6ConfigurationGlowState = Effects.GlowBehavior.GlowState.Error;
                     }
                 }
                 else
                 {
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: SetConfig({Interface}): {Properties.Resources.Timeout}", EnumMessageType.Error));
-                    SetIPv6ConfigurationGlowState = Effects.GlowBehavior.GlowState.Failed;
+                    SetIPv6ConfigurationGlowState = Effects.GlowBehavior.GlowState.Error;
                 }
             }
             else
             {
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: SetConfig({Interface}): {Helper.TranslateReaderErrorCode.Translate(appResult.ReaderErrorCode)}", EnumMessageType.Error));
-                SetIPv6ConfigurationGlowState = Effects.GlowBehavior.GlowState.Failed;
+                SetIPv6ConfigurationGlowState = Effects.GlowBehavior.GlowState.Error;
             }
         }
 
@@ -1125,38 +1125,38 @@ namespace ReaderStartV3.Classes
                                     }
 
                                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: GetInterfaceStatus({Interface}): {Properties.Resources.Successful}", EnumMessageType.Info));
-                                    WLANGetStatusGlowState = Effects.GlowBehavior.GlowState.Success;
+                                    WLANGetStatusGlowState = Effects.GlowBehavior.GlowState.OK;
                                 }
 
                                 catch (Exception ex)
                                 {
                                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: GetInterfaceStatus({Interface}): {ex.Message}", EnumMessageType.Error));
-                                    WLANGetStatusGlowState = Effects.GlowBehavior.GlowState.Failed;
+                                    WLANGetStatusGlowState = Effects.GlowBehavior.GlowState.Error;
                                 }
                             }
                         }
                         else
                         {
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: GetInterfaceStatus({Interface}): {Properties.Resources.NoData}", EnumMessageType.Error));
-                            WLANGetStatusGlowState = Effects.GlowBehavior.GlowState.Failed;
+                            WLANGetStatusGlowState = Effects.GlowBehavior.GlowState.Error;
                         }
                     }
                     else
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: GetInterfaceStatus({Interface}): {Helper.TranslateResultFlag.Translate(appResult.ResultFlag)}", EnumMessageType.Error));
-                        WLANGetStatusGlowState = Effects.GlowBehavior.GlowState.Failed;
+                        WLANGetStatusGlowState = Effects.GlowBehavior.GlowState.Error;
                     }
                 }
                 else
                 {
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: GetInterfaceStatus({Interface}): {Properties.Resources.Timeout}", EnumMessageType.Error));
-                    WLANGetStatusGlowState = Effects.GlowBehavior.GlowState.Failed;
+                    WLANGetStatusGlowState = Effects.GlowBehavior.GlowState.Error;
                 }
             }
             else
             {
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: GetInterfaceStatus({Interface}): {Helper.TranslateReaderErrorCode.Translate(appResult.ReaderErrorCode)}", EnumMessageType.Error));
-                WLANGetStatusGlowState = Effects.GlowBehavior.GlowState.Failed;
+                WLANGetStatusGlowState = Effects.GlowBehavior.GlowState.Error;
             }
 
             LinuxConfigurationWiFiStatus = linuxConfigurationWiFiStatus;
@@ -1357,41 +1357,41 @@ namespace ReaderStartV3.Classes
                                     if (ParseWLANConfigurationFromXML(xmlDocument))
                                     {
                                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: GetConfig({Interface}): {Properties.Resources.Successful}", EnumMessageType.Info));
-                                        WLANGetConfigurationGlowState = Effects.GlowBehavior.GlowState.Success;
+                                        WLANGetConfigurationGlowState = Effects.GlowBehavior.GlowState.OK;
                                     }
                                     else
-                                        WLANGetConfigurationGlowState = Effects.GlowBehavior.GlowState.Failed;
+                                        WLANGetConfigurationGlowState = Effects.GlowBehavior.GlowState.Error;
                                 }
 
                                 catch (Exception ex)
                                 {
                                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: GetConfig({Interface}): {ex.Message}", EnumMessageType.Error));
-                                    WLANGetConfigurationGlowState = Effects.GlowBehavior.GlowState.Failed;
+                                    WLANGetConfigurationGlowState = Effects.GlowBehavior.GlowState.Error;
                                 }
                             }
                         }
                         else
                         {
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: GetConfig({Interface}): {Properties.Resources.NoData}", EnumMessageType.Error));
-                            WLANGetConfigurationGlowState = Effects.GlowBehavior.GlowState.Failed;
+                            WLANGetConfigurationGlowState = Effects.GlowBehavior.GlowState.Error;
                         }
                     }
                     else
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: GetConfig({Interface}): {Helper.TranslateResultFlag.Translate(appResult.ResultFlag)}", EnumMessageType.Error));
-                        WLANGetConfigurationGlowState = Effects.GlowBehavior.GlowState.Failed;
+                        WLANGetConfigurationGlowState = Effects.GlowBehavior.GlowState.Error;
                     }
                 }
                 else
                 {
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: GetConfig({Interface}): {Properties.Resources.Timeout}", EnumMessageType.Error));
-                    WLANGetConfigurationGlowState = Effects.GlowBehavior.GlowState.Failed;
+                    WLANGetConfigurationGlowState = Effects.GlowBehavior.GlowState.Error;
                 }
             }
             else
             {
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: GetConfig({Interface}): {Helper.TranslateReaderErrorCode.Translate(appResult.ReaderErrorCode)}", EnumMessageType.Error));
-                WLANGetConfigurationGlowState = Effects.GlowBehavior.GlowState.Failed;
+                WLANGetConfigurationGlowState = Effects.GlowBehavior.GlowState.Error;
             }
         }
 
@@ -1454,24 +1454,24 @@ namespace ReaderStartV3.Classes
                     if (appResult.ResultFlag == tResultFlag.NOERROR)
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: SetConfig({Interface}): {Properties.Resources.Successful}", EnumMessageType.Info));
-                        WLANSetConfigurationGlowState = Effects.GlowBehavior.GlowState.Success;
+                        WLANSetConfigurationGlowState = Effects.GlowBehavior.GlowState.OK;
                     }
                     else
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: SetConfig({Interface}): {Helper.TranslateResultFlag.Translate(appResult.ResultFlag)}", EnumMessageType.Error));
-                        WLANSetConfigurationGlowState = Effects.GlowBehavior.GlowState.Failed;
+                        WLANSetConfigurationGlowState = Effects.GlowBehavior.GlowState.Error;
                     }
                 }
                 else
                 {
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: SetConfig({Interface}): {Properties.Resources.Timeout}", EnumMessageType.Error));
-                    WLANSetConfigurationGlowState = Effects.GlowBehavior.GlowState.Failed;
+                    WLANSetConfigurationGlowState = Effects.GlowBehavior.GlowState.Error;
                 }
             }
             else
             {
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: SetConfig({Interface}): {Helper.TranslateReaderErrorCode.Translate(appResult.ReaderErrorCode)}", EnumMessageType.Error));
-                WLANSetConfigurationGlowState = Effects.GlowBehavior.GlowState.Failed;
+                WLANSetConfigurationGlowState = Effects.GlowBehavior.GlowState.Error;
             }
         }
 
@@ -1615,31 +1615,31 @@ namespace ReaderStartV3.Classes
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: SetInterfaceStatus({Interface}): {Properties.Resources.Successful}", EnumMessageType.Info));
                         if (on)
-                            WLANGoOnlineGlowState = Effects.GlowBehavior.GlowState.Success;
-                        else WLANGoOfflineGlowState = Effects.GlowBehavior.GlowState.Success;
+                            WLANGoOnlineGlowState = Effects.GlowBehavior.GlowState.OK;
+                        else WLANGoOfflineGlowState = Effects.GlowBehavior.GlowState.OK;
                     }
                     else
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: SetInterfaceStatus({Interface}): {Helper.TranslateResultFlag.Translate(appResult.ResultFlag)}", EnumMessageType.Error));
                         if (on)
-                            WLANGoOnlineGlowState = Effects.GlowBehavior.GlowState.Failed;
-                        else WLANGoOfflineGlowState = Effects.GlowBehavior.GlowState.Failed;
+                            WLANGoOnlineGlowState = Effects.GlowBehavior.GlowState.Error;
+                        else WLANGoOfflineGlowState = Effects.GlowBehavior.GlowState.Error;
                     }
                 }
                 else
                 {
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: SetInterfaceStatus({Interface}): {Properties.Resources.Timeout}", EnumMessageType.Error));
                     if (on)
-                        WLANGoOnlineGlowState = Effects.GlowBehavior.GlowState.Failed;
-                    else WLANGoOfflineGlowState = Effects.GlowBehavior.GlowState.Failed;
+                        WLANGoOnlineGlowState = Effects.GlowBehavior.GlowState.Error;
+                    else WLANGoOfflineGlowState = Effects.GlowBehavior.GlowState.Error;
                 }
             }
             else
             {
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: SetInterfaceStatus({Interface}): {Helper.TranslateReaderErrorCode.Translate(appResult.ReaderErrorCode)}", EnumMessageType.Error));
                 if (on)
-                    WLANGoOnlineGlowState = Effects.GlowBehavior.GlowState.Failed;
-                else WLANGoOfflineGlowState = Effects.GlowBehavior.GlowState.Failed;
+                    WLANGoOnlineGlowState = Effects.GlowBehavior.GlowState.Error;
+                else WLANGoOfflineGlowState = Effects.GlowBehavior.GlowState.Error;
             }
         }
 
@@ -1720,38 +1720,38 @@ namespace ReaderStartV3.Classes
                                     }
 
                                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: GetInterfaceStatus({Interface}): {Properties.Resources.Successful}", EnumMessageType.Info));
-                                    GetBluetoothStatusGlowState = Effects.GlowBehavior.GlowState.Success;
+                                    GetBluetoothStatusGlowState = Effects.GlowBehavior.GlowState.OK;
                                 }
 
                                 catch (Exception ex)
                                 {
                                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: GetInterfaceStatus({Interface}): {ex.Message}", EnumMessageType.Error));
-                                    GetBluetoothStatusGlowState = Effects.GlowBehavior.GlowState.Failed;
+                                    GetBluetoothStatusGlowState = Effects.GlowBehavior.GlowState.Error;
                                 }
                             }
                         }
                         else
                         {
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: GetInterfaceStatus({Interface}): {Properties.Resources.NoData}", EnumMessageType.Error));
-                            GetBluetoothStatusGlowState = Effects.GlowBehavior.GlowState.Failed;
+                            GetBluetoothStatusGlowState = Effects.GlowBehavior.GlowState.Error;
                         }
                     }
                     else
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: GetInterfaceStatus({Interface}): {Helper.TranslateResultFlag.Translate(appResult.ResultFlag)}", EnumMessageType.Error));
-                        GetBluetoothStatusGlowState = Effects.GlowBehavior.GlowState.Failed;
+                        GetBluetoothStatusGlowState = Effects.GlowBehavior.GlowState.Error;
                     }
                 }
                 else
                 {
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: GetInterfaceStatus({Interface}): {Properties.Resources.Timeout}", EnumMessageType.Error));
-                    GetBluetoothStatusGlowState = Effects.GlowBehavior.GlowState.Failed;
+                    GetBluetoothStatusGlowState = Effects.GlowBehavior.GlowState.Error;
                 }
             }
             else
             {
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: GetInterfaceStatus({Interface}): {Helper.TranslateReaderErrorCode.Translate(appResult.ReaderErrorCode)}", EnumMessageType.Error));
-                GetBluetoothStatusGlowState = Effects.GlowBehavior.GlowState.Failed;
+                GetBluetoothStatusGlowState = Effects.GlowBehavior.GlowState.Error;
             }
 
             LinuxConfigurationBluetoothStatus = linuxConfigurationBluetoothStatus;
@@ -1856,41 +1856,41 @@ namespace ReaderStartV3.Classes
                                     if (ParseBluetoothConfigurationFromXML(xmlDocument))
                                     {
                                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: GetConfig({Interface}): {Properties.Resources.Successful}", EnumMessageType.Info));
-                                        BluetoothGetConfigurationGlowState = Effects.GlowBehavior.GlowState.Success;
+                                        BluetoothGetConfigurationGlowState = Effects.GlowBehavior.GlowState.OK;
                                     }
                                     else
-                                        BluetoothGetConfigurationGlowState = Effects.GlowBehavior.GlowState.Failed;
+                                        BluetoothGetConfigurationGlowState = Effects.GlowBehavior.GlowState.Error;
                                 }
 
                                 catch (Exception ex)
                                 {
                                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: GetConfig({Interface}): {ex.Message}", EnumMessageType.Error));
-                                    BluetoothGetConfigurationGlowState = Effects.GlowBehavior.GlowState.Failed;
+                                    BluetoothGetConfigurationGlowState = Effects.GlowBehavior.GlowState.Error;
                                 }
                             }
                         }
                         else
                         {
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: GetConfig({Interface}): {Properties.Resources.NoData}", EnumMessageType.Error));
-                            BluetoothGetConfigurationGlowState = Effects.GlowBehavior.GlowState.Failed;
+                            BluetoothGetConfigurationGlowState = Effects.GlowBehavior.GlowState.Error;
                         }
                     }
                     else
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: GetConfig({Interface}): {Helper.TranslateResultFlag.Translate(appResult.ResultFlag)}", EnumMessageType.Error));
-                        BluetoothGetConfigurationGlowState = Effects.GlowBehavior.GlowState.Failed;
+                        BluetoothGetConfigurationGlowState = Effects.GlowBehavior.GlowState.Error;
                     }
                 }
                 else
                 {
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: GetConfig({Interface}): {Properties.Resources.Timeout}", EnumMessageType.Error));
-                    BluetoothGetConfigurationGlowState = Effects.GlowBehavior.GlowState.Failed;
+                    BluetoothGetConfigurationGlowState = Effects.GlowBehavior.GlowState.Error;
                 }
             }
             else
             {
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: GetConfig({Interface}): {Helper.TranslateReaderErrorCode.Translate(appResult.ReaderErrorCode)}", EnumMessageType.Error));
-                BluetoothGetConfigurationGlowState = Effects.GlowBehavior.GlowState.Failed;
+                BluetoothGetConfigurationGlowState = Effects.GlowBehavior.GlowState.Error;
             }
         }
 
@@ -1943,24 +1943,24 @@ namespace ReaderStartV3.Classes
                     if (appResult.ResultFlag == tResultFlag.NOERROR)
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: SetConfig({Interface}): {Properties.Resources.Successful}", EnumMessageType.Info));
-                        BluetoothSetConfigurationGlowState = Effects.GlowBehavior.GlowState.Success;
+                        BluetoothSetConfigurationGlowState = Effects.GlowBehavior.GlowState.OK;
                     }
                     else
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: SetConfig({Interface}): {Helper.TranslateResultFlag.Translate(appResult.ResultFlag)}", EnumMessageType.Error));
-                        BluetoothSetConfigurationGlowState = Effects.GlowBehavior.GlowState.Failed;
+                        BluetoothSetConfigurationGlowState = Effects.GlowBehavior.GlowState.Error;
                     }
                 }
                 else
                 {
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: SetConfig({Interface}): {Properties.Resources.Timeout}", EnumMessageType.Error));
-                    BluetoothSetConfigurationGlowState = Effects.GlowBehavior.GlowState.Failed;
+                    BluetoothSetConfigurationGlowState = Effects.GlowBehavior.GlowState.Error;
                 }
             }
             else
             {
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: SetConfig({Interface}): {Helper.TranslateReaderErrorCode.Translate(appResult.ReaderErrorCode)}", EnumMessageType.Error));
-                BluetoothSetConfigurationGlowState = Effects.GlowBehavior.GlowState.Failed;
+                BluetoothSetConfigurationGlowState = Effects.GlowBehavior.GlowState.Error;
             }
         }
 
@@ -2006,31 +2006,31 @@ namespace ReaderStartV3.Classes
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: SetInterfaceStatus({Interface}): {Properties.Resources.Successful}", EnumMessageType.Info));
                         if (on)
-                            SetBluetoothOnGlowState = Effects.GlowBehavior.GlowState.Success;
-                        else SetBluetoothOffGlowState = Effects.GlowBehavior.GlowState.Success;
+                            SetBluetoothOnGlowState = Effects.GlowBehavior.GlowState.OK;
+                        else SetBluetoothOffGlowState = Effects.GlowBehavior.GlowState.OK;
                     }
                     else
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: SetInterfaceStatus({Interface}): {Helper.TranslateResultFlag.Translate(appResult.ResultFlag)}", EnumMessageType.Error));
                         if (on)
-                            SetBluetoothOnGlowState = Effects.GlowBehavior.GlowState.Failed;
-                        else SetBluetoothOffGlowState = Effects.GlowBehavior.GlowState.Failed;
+                            SetBluetoothOnGlowState = Effects.GlowBehavior.GlowState.Error;
+                        else SetBluetoothOffGlowState = Effects.GlowBehavior.GlowState.Error;
                     }
                 }
                 else
                 {
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: SetInterfaceStatus({Interface}): {Properties.Resources.Timeout}", EnumMessageType.Error));
                     if (on)
-                        SetBluetoothOnGlowState = Effects.GlowBehavior.GlowState.Failed;
-                    else SetBluetoothOffGlowState = Effects.GlowBehavior.GlowState.Failed;
+                        SetBluetoothOnGlowState = Effects.GlowBehavior.GlowState.Error;
+                    else SetBluetoothOffGlowState = Effects.GlowBehavior.GlowState.Error;
                 }
             }
             else
             {
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: SetInterfaceStatus({Interface}): {Helper.TranslateReaderErrorCode.Translate(appResult.ReaderErrorCode)}", EnumMessageType.Error));
                 if (on)
-                    SetBluetoothOnGlowState = Effects.GlowBehavior.GlowState.Failed;
-                else SetBluetoothOffGlowState = Effects.GlowBehavior.GlowState.Failed;
+                    SetBluetoothOnGlowState = Effects.GlowBehavior.GlowState.Error;
+                else SetBluetoothOffGlowState = Effects.GlowBehavior.GlowState.Error;
             }
         }
 
@@ -2080,7 +2080,7 @@ namespace ReaderStartV3.Classes
             }
         }
 
-        private Effects.GlowBehavior.GlowState _gsmGetStatusGlowState = Effects.GlowBehavior.GlowState.Undefined;
+        private Effects.GlowBehavior.GlowState _gsmGetStatusGlowState = Effects.GlowBehavior.GlowState.None;
         public Effects.GlowBehavior.GlowState GSMGetStatusGlowState
         {
             get => _gsmGetStatusGlowState;
@@ -2091,7 +2091,7 @@ namespace ReaderStartV3.Classes
             }
         }
 
-        private Effects.GlowBehavior.GlowState _gsmGetConfigurationGlowState = Effects.GlowBehavior.GlowState.Undefined;
+        private Effects.GlowBehavior.GlowState _gsmGetConfigurationGlowState = Effects.GlowBehavior.GlowState.None;
         public Effects.GlowBehavior.GlowState GSMGetConfigurationGlowState
         {
             get => _gsmGetConfigurationGlowState;
@@ -2102,7 +2102,7 @@ namespace ReaderStartV3.Classes
             }
         }
 
-        private Effects.GlowBehavior.GlowState _gsmSetConfigurationGlowState = Effects.GlowBehavior.GlowState.Undefined;
+        private Effects.GlowBehavior.GlowState _gsmSetConfigurationGlowState = Effects.GlowBehavior.GlowState.None;
         public Effects.GlowBehavior.GlowState GSMSetConfigurationGlowState
         {
             get => _gsmSetConfigurationGlowState;
@@ -2113,7 +2113,7 @@ namespace ReaderStartV3.Classes
             }
         }
 
-        private Effects.GlowBehavior.GlowState _gsmGoOnlineGlowState = Effects.GlowBehavior.GlowState.Undefined;
+        private Effects.GlowBehavior.GlowState _gsmGoOnlineGlowState = Effects.GlowBehavior.GlowState.None;
         public Effects.GlowBehavior.GlowState GSMGoOnlineGlowState
         {
             get => _gsmGoOnlineGlowState;
@@ -2124,7 +2124,7 @@ namespace ReaderStartV3.Classes
             }
         }
 
-        private Effects.GlowBehavior.GlowState _gsmGoOfflineGlowState = Effects.GlowBehavior.GlowState.Undefined;
+        private Effects.GlowBehavior.GlowState _gsmGoOfflineGlowState = Effects.GlowBehavior.GlowState.None;
         public Effects.GlowBehavior.GlowState GSMGoOfflineGlowState
         {
             get => _gsmGoOfflineGlowState;
@@ -2229,38 +2229,38 @@ namespace ReaderStartV3.Classes
                                     linuxConfigurationGSMStatus.ID = cell?.SelectSingleNode(@"ID")?.InnerText;
 
                                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: GetInterfaceStatus({Interface}): {Properties.Resources.Successful}", EnumMessageType.Info));
-                                    GSMGetStatusGlowState = Effects.GlowBehavior.GlowState.Success;
+                                    GSMGetStatusGlowState = Effects.GlowBehavior.GlowState.OK;
                                 }
 
                                 catch (Exception ex)
                                 {
                                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: GetInterfaceStatus({Interface}): {ex.Message}", EnumMessageType.Error));
-                                    GSMGetStatusGlowState = Effects.GlowBehavior.GlowState.Failed;
+                                    GSMGetStatusGlowState = Effects.GlowBehavior.GlowState.Error;
                                 }
                             }
                         }
                         else
                         {
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: GetInterfaceStatus({Interface}): {Properties.Resources.NoData}", EnumMessageType.Error));
-                            GSMGetStatusGlowState = Effects.GlowBehavior.GlowState.Failed;
+                            GSMGetStatusGlowState = Effects.GlowBehavior.GlowState.Error;
                         }
                     }
                     else
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: GetInterfaceStatus({Interface}): {Helper.TranslateResultFlag.Translate(appResult.ResultFlag)}", EnumMessageType.Error));
-                        GSMGetStatusGlowState = Effects.GlowBehavior.GlowState.Failed;
+                        GSMGetStatusGlowState = Effects.GlowBehavior.GlowState.Error;
                     }
                 }
                 else
                 {
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: GetInterfaceStatus({Interface}): {Properties.Resources.Timeout}", EnumMessageType.Error));
-                    GSMGetStatusGlowState = Effects.GlowBehavior.GlowState.Failed;
+                    GSMGetStatusGlowState = Effects.GlowBehavior.GlowState.Error;
                 }
             }
             else
             {
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: GetInterfaceStatus({Interface}): {Helper.TranslateReaderErrorCode.Translate(appResult.ReaderErrorCode)}", EnumMessageType.Error));
-                GSMGetStatusGlowState = Effects.GlowBehavior.GlowState.Failed;
+                GSMGetStatusGlowState = Effects.GlowBehavior.GlowState.Error;
             }
 
             LinuxConfigurationGSMStatus = linuxConfigurationGSMStatus;
@@ -2372,41 +2372,41 @@ namespace ReaderStartV3.Classes
                                     if (ParseGSMConfigurationFromXML(xmlDocument))
                                     {
                                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: GetConfig({Interface}): {Properties.Resources.Successful}", EnumMessageType.Info));
-                                        GSMGetConfigurationGlowState = Effects.GlowBehavior.GlowState.Success;
+                                        GSMGetConfigurationGlowState = Effects.GlowBehavior.GlowState.OK;
                                     }
                                     else
-                                        GSMGetConfigurationGlowState = Effects.GlowBehavior.GlowState.Failed;
+                                        GSMGetConfigurationGlowState = Effects.GlowBehavior.GlowState.Error;
                                 }
 
                                 catch (Exception ex)
                                 {
                                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: GetConfig({Interface}): {ex.Message}", EnumMessageType.Error));
-                                    GSMGetConfigurationGlowState = Effects.GlowBehavior.GlowState.Failed;
+                                    GSMGetConfigurationGlowState = Effects.GlowBehavior.GlowState.Error;
                                 }
                             }
                         }
                         else
                         {
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: GetConfig({Interface}): {Properties.Resources.NoData}", EnumMessageType.Error));
-                            GSMGetConfigurationGlowState = Effects.GlowBehavior.GlowState.Failed;
+                            GSMGetConfigurationGlowState = Effects.GlowBehavior.GlowState.Error;
                         }
                     }
                     else
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: GetConfig({Interface}): {Helper.TranslateResultFlag.Translate(appResult.ResultFlag)}", EnumMessageType.Error));
-                        GSMGetConfigurationGlowState = Effects.GlowBehavior.GlowState.Failed;
+                        GSMGetConfigurationGlowState = Effects.GlowBehavior.GlowState.Error;
                     }
                 }
                 else
                 {
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: GetConfig({Interface}): {Properties.Resources.Timeout}", EnumMessageType.Error));
-                    GSMGetConfigurationGlowState = Effects.GlowBehavior.GlowState.Failed;
+                    GSMGetConfigurationGlowState = Effects.GlowBehavior.GlowState.Error;
                 }
             }
             else
             {
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: GetConfig({Interface}): {Helper.TranslateReaderErrorCode.Translate(appResult.ReaderErrorCode)}", EnumMessageType.Error));
-                GSMGetConfigurationGlowState = Effects.GlowBehavior.GlowState.Failed;
+                GSMGetConfigurationGlowState = Effects.GlowBehavior.GlowState.Error;
             }
         }
 
@@ -2469,24 +2469,24 @@ namespace ReaderStartV3.Classes
                     if (appResult.ResultFlag == tResultFlag.NOERROR)
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: SetConfig({Interface}): {Properties.Resources.Successful}", EnumMessageType.Info));
-                        GSMSetConfigurationGlowState = Effects.GlowBehavior.GlowState.Success;
+                        GSMSetConfigurationGlowState = Effects.GlowBehavior.GlowState.OK;
                     }
                     else
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: SetConfig({Interface}): {Helper.TranslateResultFlag.Translate(appResult.ResultFlag)}", EnumMessageType.Error));
-                        GSMSetConfigurationGlowState = Effects.GlowBehavior.GlowState.Failed;
+                        GSMSetConfigurationGlowState = Effects.GlowBehavior.GlowState.Error;
                     }
                 }
                 else
                 {
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: SetConfig({Interface}): {Properties.Resources.Timeout}", EnumMessageType.Error));
-                    GSMSetConfigurationGlowState = Effects.GlowBehavior.GlowState.Failed;
+                    GSMSetConfigurationGlowState = Effects.GlowBehavior.GlowState.Error;
                 }
             }
             else
             {
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: SetConfig({Interface}): {Helper.TranslateReaderErrorCode.Translate(appResult.ReaderErrorCode)}", EnumMessageType.Error));
-                GSMSetConfigurationGlowState = Effects.GlowBehavior.GlowState.Failed;
+                GSMSetConfigurationGlowState = Effects.GlowBehavior.GlowState.Error;
             }
         }
 
@@ -2533,31 +2533,31 @@ namespace ReaderStartV3.Classes
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: SetInterfaceStatus({Interface}): {Properties.Resources.Successful}", EnumMessageType.Info));
                         if (on)
-                            GSMGoOnlineGlowState = Effects.GlowBehavior.GlowState.Success;
-                        else GSMGoOfflineGlowState = Effects.GlowBehavior.GlowState.Success;
+                            GSMGoOnlineGlowState = Effects.GlowBehavior.GlowState.OK;
+                        else GSMGoOfflineGlowState = Effects.GlowBehavior.GlowState.OK;
                     }
                     else
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: SetInterfaceStatus({Interface}): {Helper.TranslateResultFlag.Translate(appResult.ResultFlag)}", EnumMessageType.Error));
                         if (on)
-                            GSMGoOnlineGlowState = Effects.GlowBehavior.GlowState.Failed;
-                        else GSMGoOfflineGlowState = Effects.GlowBehavior.GlowState.Failed;
+                            GSMGoOnlineGlowState = Effects.GlowBehavior.GlowState.Error;
+                        else GSMGoOfflineGlowState = Effects.GlowBehavior.GlowState.Error;
                     }
                 }
                 else
                 {
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: SetInterfaceStatus({Interface}): {Properties.Resources.Timeout}", EnumMessageType.Error));
                     if (on)
-                        GSMGoOnlineGlowState = Effects.GlowBehavior.GlowState.Failed;
-                    else GSMGoOfflineGlowState = Effects.GlowBehavior.GlowState.Failed;
+                        GSMGoOnlineGlowState = Effects.GlowBehavior.GlowState.Error;
+                    else GSMGoOfflineGlowState = Effects.GlowBehavior.GlowState.Error;
                 }
             }
             else
             {
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: SetInterfaceStatus({Interface}): {Helper.TranslateReaderErrorCode.Translate(appResult.ReaderErrorCode)}", EnumMessageType.Error));
                 if (on)
-                    GSMGoOnlineGlowState = Effects.GlowBehavior.GlowState.Failed;
-                else GSMGoOfflineGlowState = Effects.GlowBehavior.GlowState.Failed;
+                    GSMGoOnlineGlowState = Effects.GlowBehavior.GlowState.Error;
+                else GSMGoOfflineGlowState = Effects.GlowBehavior.GlowState.Error;
             }
         }
 
@@ -2707,38 +2707,38 @@ namespace ReaderStartV3.Classes
                                     }
 
                                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: GetInterfaceStatus({Interface}): {Properties.Resources.Successful}", EnumMessageType.Info));
-                                    ETHGetStatusGlowState = Effects.GlowBehavior.GlowState.Success;
+                                    ETHGetStatusGlowState = Effects.GlowBehavior.GlowState.OK;
                                 }
 
                                 catch (Exception ex)
                                 {
                                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: GetInterfaceStatus({Interface}): {ex.Message}", EnumMessageType.Error));
-                                    ETHGetStatusGlowState = Effects.GlowBehavior.GlowState.Failed;
+                                    ETHGetStatusGlowState = Effects.GlowBehavior.GlowState.Error;
                                 }
                             }
                         }
                         else
                         {
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: GetInterfaceStatus({Interface}): {Properties.Resources.NoData}", EnumMessageType.Error));
-                            ETHGetStatusGlowState = Effects.GlowBehavior.GlowState.Failed;
+                            ETHGetStatusGlowState = Effects.GlowBehavior.GlowState.Error;
                         }
                     }
                     else
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: GetInterfaceStatus({Interface}): {Helper.TranslateResultFlag.Translate(appResult.ResultFlag)}", EnumMessageType.Error));
-                        ETHGetStatusGlowState = Effects.GlowBehavior.GlowState.Failed;
+                        ETHGetStatusGlowState = Effects.GlowBehavior.GlowState.Error;
                     }
                 }
                 else
                 {
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: GetInterfaceStatus({Interface}): {Properties.Resources.Timeout}", EnumMessageType.Error));
-                    ETHGetStatusGlowState = Effects.GlowBehavior.GlowState.Failed;
+                    ETHGetStatusGlowState = Effects.GlowBehavior.GlowState.Error;
                 }
             }
             else
             {
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: GetInterfaceStatus({Interface}): {Helper.TranslateReaderErrorCode.Translate(appResult.ReaderErrorCode)}", EnumMessageType.Error));
-                ETHGetStatusGlowState = Effects.GlowBehavior.GlowState.Failed;
+                ETHGetStatusGlowState = Effects.GlowBehavior.GlowState.Error;
             }
 
             LinuxConfigurationIPv4Status = linuxConfigurationIPv4Status;

@@ -3,7 +3,7 @@ using System.Linq;
 
 namespace ReaderStartV3.Classes
 {
-    public class AccessManagerInputClass : Caliburn.Micro.PropertyChangedBase
+    public class AccessManagerInputClass : global::Caliburn.Micro.PropertyChangedBase
     {
         public int Id { get; }
 
@@ -93,7 +93,7 @@ namespace ReaderStartV3.Classes
         }
     }
 
-    public class AccessManagerReadPointClass : Caliburn.Micro.PropertyChangedBase
+    public class AccessManagerReadPointClass : global::Caliburn.Micro.PropertyChangedBase
     {
         public int Id { get; }
 
@@ -169,7 +169,7 @@ namespace ReaderStartV3.Classes
         }
     }
 
-    public class AccessManagerReadPointAntennaClass : Caliburn.Micro.PropertyChangedBase
+    public class AccessManagerReadPointAntennaClass : global::Caliburn.Micro.PropertyChangedBase
     {
         public int Id { get; }
         private AccessManagerReadPointClass _readPoint;
@@ -282,7 +282,7 @@ namespace ReaderStartV3.Classes
     }
 
     [System.Xml.Serialization.XmlType("LogEntry")]
-    public class AccessManagerLogClass : Caliburn.Micro.PropertyChangedBase
+    public class AccessManagerLogClass : global::Caliburn.Micro.PropertyChangedBase
     {
         public int Id { get; }
 
@@ -393,7 +393,7 @@ namespace ReaderStartV3.Classes
         }
     }
 
-    public class LinuxConfigurationBluetoothClass : Caliburn.Micro.PropertyChangedBase
+    public class LinuxConfigurationBluetoothClass : global::Caliburn.Micro.PropertyChangedBase
     {
         private bool _autoStart;
         public bool AutoStart
@@ -439,7 +439,7 @@ namespace ReaderStartV3.Classes
         }
     }
 
-    public class LinuxConfigurationIPv4StatusClass : Caliburn.Micro.PropertyChangedBase
+    public class LinuxConfigurationIPv4StatusClass : global::Caliburn.Micro.PropertyChangedBase
     {
         private string _ipAddress;
         public string IPAddress
@@ -456,7 +456,7 @@ namespace ReaderStartV3.Classes
         }
     }
 
-    public class LinuxConfigurationIPv4Class : Caliburn.Micro.PropertyChangedBase
+    public class LinuxConfigurationIPv4Class : global::Caliburn.Micro.PropertyChangedBase
     {
         internal static class Default
         {
@@ -600,7 +600,7 @@ namespace ReaderStartV3.Classes
         }
     }
 
-    public class LinuxConfigurationGeneralClass : Caliburn.Micro.PropertyChangedBase
+    public class LinuxConfigurationGeneralClass : global::Caliburn.Micro.PropertyChangedBase
     {
         internal static class Default
         {
@@ -659,7 +659,7 @@ namespace ReaderStartV3.Classes
     }
 
     [System.Runtime.Serialization.DataContract]
-    public class LinuxConfigurationWiFiAccessPointClass : Caliburn.Micro.PropertyChangedBase
+    public class LinuxConfigurationWiFiAccessPointClass : global::Caliburn.Micro.PropertyChangedBase
     {
         private string _ssid;
         [System.Runtime.Serialization.DataMember]
@@ -796,10 +796,25 @@ namespace ReaderStartV3.Classes
                 }
             }
         }
+
+        public LinuxConfigurationWiFiAccessPointClass Copy()
+        {
+            return new LinuxConfigurationWiFiAccessPointClass
+            {
+                SSID = _ssid,
+                MAC = _mac,
+                Password = _password,
+                ClearTextPassword = _clearTextPassword,
+                Encrypted = _encrypted,
+                Quality = _quality,
+                Channel = _channel,
+                Frequency = _frequency
+            };
+        }
     }
 
     [System.Serializable()]
-    public class LinuxConfigurationWiFiStatusClass : Caliburn.Micro.PropertyChangedBase
+    public class LinuxConfigurationWiFiStatusClass : global::Caliburn.Micro.PropertyChangedBase
     {
         private string _status;
         public string Status
@@ -901,7 +916,7 @@ namespace ReaderStartV3.Classes
     }
 
     [System.Serializable()]
-    public class LinuxConfigurationWiFiClass : Caliburn.Micro.PropertyChangedBase
+    public class LinuxConfigurationWiFiClass : global::Caliburn.Micro.PropertyChangedBase
     {
         private bool _autoStart;
         public bool AutoStart
@@ -918,9 +933,9 @@ namespace ReaderStartV3.Classes
         }
 
         [System.NonSerialized()]
-        Caliburn.Micro.BindableCollection<LinuxConfigurationWiFiAccessPointClass> _accessPoints;
+        global::Caliburn.Micro.BindableCollection<LinuxConfigurationWiFiAccessPointClass> _accessPoints;
         [System.Xml.Serialization.XmlIgnore()]
-        public Caliburn.Micro.BindableCollection<LinuxConfigurationWiFiAccessPointClass> AccessPoints
+        public global::Caliburn.Micro.BindableCollection<LinuxConfigurationWiFiAccessPointClass> AccessPoints
         {
             get => _accessPoints;
             set
@@ -944,7 +959,7 @@ namespace ReaderStartV3.Classes
         }
     }
 
-    public class ActionListActionClass : Caliburn.Micro.PropertyChangedBase
+    public class ActionListActionClass : global::Caliburn.Micro.PropertyChangedBase
     {
         public string Command { get; }
         public byte[] CommandData { get; }

@@ -33,13 +33,13 @@ namespace ReaderStartV3.ViewModels
 			    {
 			        await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
 			                $"SyncReadDataSpecific: {ReaderStartV3.Properties.Resources.Timeout}",
-			                EnumMessageType.Error));
+			                Classes.EnumMessageType.Error));
 			    }
 			    else if (resultSyncReadDataAny.ResultData.ResultFlag == RRU4Dot.tResultFlag.NOERROR)
 				{
 					await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
 						$"SyncReadDataSpecific: {ReaderStartV3.Properties.Resources.Successful}",
-						EnumMessageType.Info));
+						Classes.EnumMessageType.Info));
 
 					RRU4Dot.tEPCListEntry[] epcListEntries = resultSyncReadDataAny.ResultData.EPCList;
 
@@ -49,7 +49,7 @@ namespace ReaderStartV3.ViewModels
 						{
 							await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
 								$@"{ReaderStartV3.Properties.Resources.Tag}: {EPCToString.FormatNullEPC(epclistentry.pEPC, " ")}: {epclistentry.rguwData[0]:X4} {epclistentry.rguwData[1]:X4}: {TranslateTagErrorCode.Translate(epclistentry.enTagErrorCode)}",
-								EnumMessageType.Info));
+								Classes.EnumMessageType.Info));
 
 							// If a Gen2 tag ( class identifier 0xE2 )
 							uint TagHeaderValue = ((uint)epclistentry.rguwData[0] << 16) | (uint)(epclistentry.rguwData[1]);
@@ -70,14 +70,14 @@ namespace ReaderStartV3.ViewModels
 							{
 								await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
 									$"{ReaderStartV3.Properties.Resources.NotAGen2Tag}",
-									EnumMessageType.Error));
+									Classes.EnumMessageType.Error));
 							}
 						}
 						else
 						{
 							await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
 								$"{ReaderStartV3.Properties.Resources.Tag}: {EPCToString.FormatNullEPC(epclistentry.pEPC, " ")}: {TranslateTagErrorCode.Translate(epclistentry.enTagErrorCode)}",
-								EnumMessageType.Error));
+								Classes.EnumMessageType.Error));
 						}
 					}
 				}
@@ -85,14 +85,14 @@ namespace ReaderStartV3.ViewModels
 				{
 					await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
 						$"SyncReadDataSpecific: {TranslateResultFlag.Translate(resultSyncReadDataAny.ResultData.ResultFlag)}",
-						EnumMessageType.Error));
+						Classes.EnumMessageType.Error));
 				}
 			}
 			else
 			{
 				await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
 					$"SyncReadDataSpecific: {TranslateReaderErrorCode.Translate(resultSyncReadDataAny.ReaderErrorCode)}",
-					EnumMessageType.Error));
+					Classes.EnumMessageType.Error));
 			}
         }
 		#endregion
@@ -116,13 +116,13 @@ namespace ReaderStartV3.ViewModels
 			    {
 			        await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
 			            $"SyncWriteDataAny: {ReaderStartV3.Properties.Resources.Timeout}",
-			            EnumMessageType.Error));
+			            Classes.EnumMessageType.Error));
 			    }
 			    else if (resultSyncReadDataSpecific.ResultData.ResultFlag == RRU4Dot.tResultFlag.NOERROR)
 				{
 					await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
 						$"SyncWriteDataAny: {ReaderStartV3.Properties.Resources.Successful}",
-						EnumMessageType.Info));
+						Classes.EnumMessageType.Info));
 
                     paintTooltipSimple = true;
 
@@ -142,13 +142,13 @@ namespace ReaderStartV3.ViewModels
 						{
 							await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
 								$"{ReaderStartV3.Properties.Resources.Tag}: {EPCToString.FormatNullEPC(newTag.EPC, " ")}: {TranslateTagErrorCode.Translate(epclistentry.enTagErrorCode)}",
-								EnumMessageType.Info));
+								Classes.EnumMessageType.Info));
 						}
 						else
 						{
 							await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
 								$"{ReaderStartV3.Properties.Resources.Tag}: {EPCToString.FormatNullEPC(newTag.EPC, " ")}: {TranslateTagErrorCode.Translate(epclistentry.enTagErrorCode)}",
-								EnumMessageType.Error));
+								Classes.EnumMessageType.Error));
 						}
 
                         tags.Add(newTag);
@@ -158,14 +158,14 @@ namespace ReaderStartV3.ViewModels
 				{
 					await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
 						$"SyncWriteDataAny: {TranslateResultFlag.Translate(resultSyncReadDataSpecific.ResultData.ResultFlag)}",
-						EnumMessageType.Error));
+						Classes.EnumMessageType.Error));
 				}
 			}
 			else
 			{
 				await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
 					$"SyncWriteDataAny: {TranslateReaderErrorCode.Translate(resultSyncReadDataSpecific.ReaderErrorCode)}",
-					EnumMessageType.Error));
+					Classes.EnumMessageType.Error));
 			}
 
 		    this.Tags = tags;

@@ -333,7 +333,7 @@ namespace ReaderStartV3.ViewModels
                                     await GetLicenseTask();
                                 }
 
-                                await _eventAggregator.PublishOnCurrentThreadAsync(new CaliburnMessageClass(ReaderStartV3.Caliburn.EnumMessageType.LicenseKeyChanged, null));
+                                await _eventAggregator.PublishOnCurrentThreadAsync(new CaliburnMessageClass(ReaderStartV3.Caliburn.EnumMessageType.LicenseKeyChangedInternal, null));
                             }
                             else
                             {

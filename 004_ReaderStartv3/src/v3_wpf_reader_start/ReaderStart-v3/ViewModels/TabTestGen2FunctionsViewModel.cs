@@ -35,7 +35,7 @@ namespace ReaderStartV3.ViewModels
                     if (result.ResultData.ResultFlag == RRU4DotNet.tResultFlag.NOERROR)
                     {
                         //Publish status: Successful
-                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(nameof(SyncReadDataSpecificTaskAsync) + ": " + Properties.Resources.Successful, EnumMessageType.Info));
+                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(nameof(SyncReadDataSpecificTaskAsync) + ": " + Properties.Resources.Successful, Classes.EnumMessageType.Info));
 
                         //Glow this tab and its submenu entry
                         ReadDataSpecificGlowState = GlowBehavior.GlowState.Glow;
@@ -114,13 +114,13 @@ namespace ReaderStartV3.ViewModels
 
                                     //Update status bar
                                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Properties.Resources.Tag + ": " + Helper.EPCToString.FormatNullEPC(newTag.EPC, " ")
-                                                                                                                + ": " + Helper.TranslateTagErrorCode.Translate(tagFromResult.enTagErrorCode), EnumMessageType.Info));
+                                                                                                                + ": " + Helper.TranslateTagErrorCode.Translate(tagFromResult.enTagErrorCode), Classes.EnumMessageType.Info));
                                 }
                                 else
                                 {
                                     //Update status bar
                                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Properties.Resources.Tag + ": " + Helper.EPCToString.FormatNullEPC(newTag.EPC, " ")
-                                                                                                                + ": " + Helper.TranslateTagErrorCode.Translate(tagFromResult.enTagErrorCode), EnumMessageType.Error));
+                                                                                                                + ": " + Helper.TranslateTagErrorCode.Translate(tagFromResult.enTagErrorCode), Classes.EnumMessageType.Error));
                                 }
 
                                 Tags?.Add(newTag);
@@ -133,19 +133,19 @@ namespace ReaderStartV3.ViewModels
                     else
                     {
                         //Update status bar
-                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(nameof(SyncReadDataSpecificTaskAsync) + ": " + Helper.TranslateResultFlag.Translate(result.ResultData.ResultFlag), EnumMessageType.Error));
+                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(nameof(SyncReadDataSpecificTaskAsync) + ": " + Helper.TranslateResultFlag.Translate(result.ResultData.ResultFlag), Classes.EnumMessageType.Error));
                     }
                 }
                 else
                 {
                     //Update status bar
-                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(nameof(SyncReadDataSpecificTaskAsync) + ": " + Properties.Resources.Timeout, EnumMessageType.Error));
+                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(nameof(SyncReadDataSpecificTaskAsync) + ": " + Properties.Resources.Timeout, Classes.EnumMessageType.Error));
                 }
             }
             else
             {
                 //Update status bar
-                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(nameof(SyncReadDataSpecificTaskAsync) + ": " + Helper.TranslateReaderErrorCode.Translate(result.ReaderErrorCode), EnumMessageType.Error));
+                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(nameof(SyncReadDataSpecificTaskAsync) + ": " + Helper.TranslateReaderErrorCode.Translate(result.ReaderErrorCode), Classes.EnumMessageType.Error));
             }
         }
 
@@ -171,7 +171,7 @@ namespace ReaderStartV3.ViewModels
                     if (result.ResultData.ResultFlag == RRU4DotNet.tResultFlag.NOERROR)
                     {
                         //Publish status: Successful
-                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(nameof(SyncReadDataUntilEndOfBankSpecific) + ": " + Properties.Resources.Successful, EnumMessageType.Info));
+                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(nameof(SyncReadDataUntilEndOfBankSpecific) + ": " + Properties.Resources.Successful, Classes.EnumMessageType.Info));
 
                         //Glow this tab and its submenu entry
                         glow = true;
@@ -212,13 +212,13 @@ namespace ReaderStartV3.ViewModels
 
                                 //Update status bar
                                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Properties.Resources.Tag + ": " + Helper.EPCToString.FormatNullEPC(newTag.EPC, " ")
-                                                                                                            + ": " + Helper.TranslateTagErrorCode.Translate(tagFromResult.enTagErrorCode), EnumMessageType.Info));
+                                                                                                            + ": " + Helper.TranslateTagErrorCode.Translate(tagFromResult.enTagErrorCode), Classes.EnumMessageType.Info));
                             }
                             else
                             {
                                 //Update status bar
                                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Properties.Resources.Tag + ": " + Helper.EPCToString.FormatNullEPC(newTag.EPC, " ")
-                                                                                                            + ": " + Helper.TranslateTagErrorCode.Translate(tagFromResult.enTagErrorCode), EnumMessageType.Error));
+                                                                                                            + ": " + Helper.TranslateTagErrorCode.Translate(tagFromResult.enTagErrorCode), Classes.EnumMessageType.Error));
                             }
 
                             Tags.Add(newTag);
@@ -235,19 +235,19 @@ namespace ReaderStartV3.ViewModels
                     else
                     {
                         //Update status bar
-                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(nameof(SyncReadDataUntilEndOfBankSpecific) + ": " + Helper.TranslateResultFlag.Translate(result.ResultData.ResultFlag), EnumMessageType.Error));
+                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(nameof(SyncReadDataUntilEndOfBankSpecific) + ": " + Helper.TranslateResultFlag.Translate(result.ResultData.ResultFlag), Classes.EnumMessageType.Error));
                     }
                 }
                 else
                 {
                     //Update status bar
-                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(nameof(SyncReadDataUntilEndOfBankSpecific) + ": " + Properties.Resources.Timeout, EnumMessageType.Error));
+                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(nameof(SyncReadDataUntilEndOfBankSpecific) + ": " + Properties.Resources.Timeout, Classes.EnumMessageType.Error));
                 }
             }
             else
             {
                 //Update status bar
-                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(nameof(SyncReadDataUntilEndOfBankSpecific) + ": " + Helper.TranslateReaderErrorCode.Translate(result.ReaderErrorCode), EnumMessageType.Error));
+                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(nameof(SyncReadDataUntilEndOfBankSpecific) + ": " + Helper.TranslateReaderErrorCode.Translate(result.ReaderErrorCode), Classes.EnumMessageType.Error));
             }
 
             //Glow this tab and its submenu entry, or clear the glow effect
@@ -275,7 +275,7 @@ namespace ReaderStartV3.ViewModels
                     if (result.ResultData.ResultFlag == RRU4DotNet.tResultFlag.NOERROR)
                     {
                         //Publish status: Successful
-                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(nameof(SyncReadDataUntilEndOfBankAny) + ": " + Properties.Resources.Successful, EnumMessageType.Info));
+                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(nameof(SyncReadDataUntilEndOfBankAny) + ": " + Properties.Resources.Successful, Classes.EnumMessageType.Info));
 
                         //Glow this tab and its submenu entry
                         glow = true;
@@ -308,13 +308,13 @@ namespace ReaderStartV3.ViewModels
 
                                 //Update status bar
                                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Properties.Resources.Tag + ": " + Helper.EPCToString.FormatNullEPC(newTag.EPC, " ")
-                                                                                                            + ": " + Helper.TranslateTagErrorCode.Translate(tagFromResult.enTagErrorCode), EnumMessageType.Info));
+                                                                                                            + ": " + Helper.TranslateTagErrorCode.Translate(tagFromResult.enTagErrorCode), Classes.EnumMessageType.Info));
                             }
                             else
                             {
                                 //Update status bar
                                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Properties.Resources.Tag + ": " + Helper.EPCToString.FormatNullEPC(newTag.EPC, " ")
-                                                                                                            + ": " + Helper.TranslateTagErrorCode.Translate(tagFromResult.enTagErrorCode), EnumMessageType.Error));
+                                                                                                            + ": " + Helper.TranslateTagErrorCode.Translate(tagFromResult.enTagErrorCode), Classes.EnumMessageType.Error));
                             }
 
                             tags.Add(newTag);
@@ -323,19 +323,19 @@ namespace ReaderStartV3.ViewModels
                     else
                     {
                         //Update status bar
-                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(nameof(SyncReadDataUntilEndOfBankAny) + ": " + Helper.TranslateResultFlag.Translate(result.ResultData.ResultFlag), EnumMessageType.Error));
+                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(nameof(SyncReadDataUntilEndOfBankAny) + ": " + Helper.TranslateResultFlag.Translate(result.ResultData.ResultFlag), Classes.EnumMessageType.Error));
                     }
                 }
                 else
                 {
                     //Update status bar
-                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(nameof(SyncReadDataUntilEndOfBankAny) + ": " + Properties.Resources.Timeout, EnumMessageType.Error));
+                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(nameof(SyncReadDataUntilEndOfBankAny) + ": " + Properties.Resources.Timeout, Classes.EnumMessageType.Error));
                 }
             }
             else
             {
                 //Update status bar
-                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(nameof(SyncReadDataUntilEndOfBankAny) + ": " + Helper.TranslateReaderErrorCode.Translate(result.ReaderErrorCode), EnumMessageType.Error));
+                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(nameof(SyncReadDataUntilEndOfBankAny) + ": " + Helper.TranslateReaderErrorCode.Translate(result.ReaderErrorCode), Classes.EnumMessageType.Error));
             }
 
             Tags = tags;

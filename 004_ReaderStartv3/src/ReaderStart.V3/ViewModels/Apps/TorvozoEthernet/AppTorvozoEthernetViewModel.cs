@@ -385,22 +385,22 @@ namespace ReaderStartV3.ViewModels.Apps.TorvozoEthernet
 
             if (getConfigurationResult.ReaderErrorCode != (tReaderErrorCode)0)
             {
-                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($@"{Name}: GetConfiguration: {TranslateReaderErrorCode.Translate(getConfigurationResult.ReaderErrorCode)}", EnumMessageType.Error));
+                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($@"{Name}: GetConfiguration: {TranslateReaderErrorCode.Translate(getConfigurationResult.ReaderErrorCode)}", Classes.EnumMessageType.Error));
                 GetConfigurationGlowState = GlowBehavior.GlowState.Error;
             }
             else if (getConfigurationResult.Timeout == true)
             {
-                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($@"{Name}: GetConfiguration: {Resources.Timeout}", EnumMessageType.Error));
+                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($@"{Name}: GetConfiguration: {Resources.Timeout}", Classes.EnumMessageType.Error));
                 GetConfigurationGlowState = GlowBehavior.GlowState.Error;
             }
             else if (getConfigurationResult.ResultFlag != (tResultFlag)0)
             {
-                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($@"{Name}: GetConfiguration: {TranslateResultFlag.Translate(getConfigurationResult.ResultFlag)}", EnumMessageType.Error));
+                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($@"{Name}: GetConfiguration: {TranslateResultFlag.Translate(getConfigurationResult.ResultFlag)}", Classes.EnumMessageType.Error));
                 GetConfigurationGlowState = GlowBehavior.GlowState.Error;
             }
             else if (getConfigurationResult.ResultData == null)
             {
-                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($@"{Name}: GetConfiguration: {Resources.NoData}", EnumMessageType.Error));
+                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($@"{Name}: GetConfiguration: {Resources.NoData}", Classes.EnumMessageType.Error));
                 GetConfigurationGlowState = GlowBehavior.GlowState.Error;
             }
             else
@@ -469,12 +469,12 @@ namespace ReaderStartV3.ViewModels.Apps.TorvozoEthernet
                         }
                     }
 
-                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($@"{Name}: GetConfiguration: {Resources.Successful}", EnumMessageType.Info));
+                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($@"{Name}: GetConfiguration: {Resources.Successful}", Classes.EnumMessageType.Info));
                     GetConfigurationGlowState = GlowBehavior.GlowState.Success;
                 }
                 catch (Exception e)
                 {
-                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($@"{Name}: GetConfiguration: {e.Message}", EnumMessageType.Error));
+                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($@"{Name}: GetConfiguration: {e.Message}", Classes.EnumMessageType.Error));
                     GetConfigurationGlowState = GlowBehavior.GlowState.Error;
                 }
             }
@@ -534,12 +534,12 @@ namespace ReaderStartV3.ViewModels.Apps.TorvozoEthernet
 
             if (setConfigurationResult.ReaderErrorCode != (tReaderErrorCode)0)
             {
-                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($@"{Name}: SetConfiguration: {TranslateReaderErrorCode.Translate(setConfigurationResult.ReaderErrorCode)}", EnumMessageType.Error));
+                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($@"{Name}: SetConfiguration: {TranslateReaderErrorCode.Translate(setConfigurationResult.ReaderErrorCode)}", Classes.EnumMessageType.Error));
                 SetConfigurationGlowState = GlowBehavior.GlowState.Error;
             }
             else if (setConfigurationResult.Timeout == true)
             {
-                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($@"{Name}: SetConfiguration: {Resources.Timeout}", EnumMessageType.Error));
+                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($@"{Name}: SetConfiguration: {Resources.Timeout}", Classes.EnumMessageType.Error));
                 SetConfigurationGlowState = GlowBehavior.GlowState.Error;
             }
             else if (setConfigurationResult.ResultFlag != (tResultFlag)0)
@@ -551,12 +551,12 @@ namespace ReaderStartV3.ViewModels.Apps.TorvozoEthernet
                     addInfo = $@": {Encoding.UTF8.GetString(setConfigurationResult.ResultData).TrimEnd('\0')}";
                 }
 
-                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($@"{Name}: SetConfiguration: {TranslateResultFlag.Translate(setConfigurationResult.ResultFlag)}{addInfo}", EnumMessageType.Error));
+                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($@"{Name}: SetConfiguration: {TranslateResultFlag.Translate(setConfigurationResult.ResultFlag)}{addInfo}", Classes.EnumMessageType.Error));
                 SetConfigurationGlowState = GlowBehavior.GlowState.Error;
             }
             else
             {
-                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($@"{Name}: SetConfiguration: {Resources.Successful}", EnumMessageType.Info));
+                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($@"{Name}: SetConfiguration: {Resources.Successful}", Classes.EnumMessageType.Info));
                 SetConfigurationGlowState = GlowBehavior.GlowState.Success;
             }
         }
@@ -779,12 +779,12 @@ namespace ReaderStartV3.ViewModels.Apps.TorvozoEthernet
 
             if (getHardwareKeyResult.ReaderErrorCode != (tReaderErrorCode)0)
             {
-                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: GetHardwareKey: {TranslateReaderErrorCode.Translate(getHardwareKeyResult.ReaderErrorCode)}", EnumMessageType.Error));
+                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: GetHardwareKey: {TranslateReaderErrorCode.Translate(getHardwareKeyResult.ReaderErrorCode)}", Classes.EnumMessageType.Error));
                 GetHardwareKeyGlowState = GlowBehavior.GlowState.Error;
             }
             else if (getHardwareKeyResult.Timeout == true)
             {
-                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($@"{Name}: GetHardwareKey: {Resources.Timeout}", EnumMessageType.Error));
+                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($@"{Name}: GetHardwareKey: {Resources.Timeout}", Classes.EnumMessageType.Error));
                 GetHardwareKeyGlowState = GlowBehavior.GlowState.Error;
             }
             else if (getHardwareKeyResult.ResultFlag != (tResultFlag)0)
@@ -796,7 +796,7 @@ namespace ReaderStartV3.ViewModels.Apps.TorvozoEthernet
                     addInfo = $@": {Encoding.ASCII.GetString(getHardwareKeyResult.ResultData).TrimEnd('\0')}";
                 }
 
-                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($@"{Name}: GetHardwareKey: {TranslateResultFlag.Translate(getHardwareKeyResult.ResultFlag)}{addInfo}", EnumMessageType.Error));
+                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($@"{Name}: GetHardwareKey: {TranslateResultFlag.Translate(getHardwareKeyResult.ResultFlag)}{addInfo}", Classes.EnumMessageType.Error));
                 GetHardwareKeyGlowState = GlowBehavior.GlowState.Error;
             }
             else
@@ -804,12 +804,12 @@ namespace ReaderStartV3.ViewModels.Apps.TorvozoEthernet
                 if (getHardwareKeyResult.ResultData?.Length > 0)
                 {
                     hardwareKey = Encoding.ASCII.GetString(getHardwareKeyResult.ResultData).TrimEnd('\0');
-                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($@"{Name}: GetHardwareKey: {Resources.Successful}", EnumMessageType.Info));
+                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($@"{Name}: GetHardwareKey: {Resources.Successful}", Classes.EnumMessageType.Info));
                     GetHardwareKeyGlowState = GlowBehavior.GlowState.Success;
                 }
                 else
                 {
-                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($@"{Name}: GetHardwareKey: {Resources.NoData}", EnumMessageType.Error));
+                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($@"{Name}: GetHardwareKey: {Resources.NoData}", Classes.EnumMessageType.Error));
                     GetHardwareKeyGlowState = GlowBehavior.GlowState.Error;
                 }
             }
@@ -829,12 +829,12 @@ namespace ReaderStartV3.ViewModels.Apps.TorvozoEthernet
 
             if (getHardwareKeyResult.ReaderErrorCode != (tReaderErrorCode)0)
             {
-                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: GetLicenseKey: {TranslateReaderErrorCode.Translate(getHardwareKeyResult.ReaderErrorCode)}", EnumMessageType.Error));
+                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: GetLicenseKey: {TranslateReaderErrorCode.Translate(getHardwareKeyResult.ReaderErrorCode)}", Classes.EnumMessageType.Error));
                 GetLicenseKeyGlowState = GlowBehavior.GlowState.Error;
             }
             else if (getHardwareKeyResult.Timeout == true)
             {
-                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($@"{Name}: GetLicenseKey: {Resources.Timeout}", EnumMessageType.Error));
+                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($@"{Name}: GetLicenseKey: {Resources.Timeout}", Classes.EnumMessageType.Error));
                 GetLicenseKeyGlowState = GlowBehavior.GlowState.Error;
             }
             else if (getHardwareKeyResult.ResultFlag != (tResultFlag)0)
@@ -846,7 +846,7 @@ namespace ReaderStartV3.ViewModels.Apps.TorvozoEthernet
                     addInfo = $@": {Encoding.ASCII.GetString(getHardwareKeyResult.ResultData).TrimEnd('\0')}";
                 }
 
-                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($@"{Name}: GetLicenseKey: {TranslateResultFlag.Translate(getHardwareKeyResult.ResultFlag)}{addInfo}", EnumMessageType.Error));
+                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($@"{Name}: GetLicenseKey: {TranslateResultFlag.Translate(getHardwareKeyResult.ResultFlag)}{addInfo}", Classes.EnumMessageType.Error));
                 GetLicenseKeyGlowState = GlowBehavior.GlowState.Error;
             }
             else
@@ -910,12 +910,12 @@ namespace ReaderStartV3.ViewModels.Apps.TorvozoEthernet
                         licenseType = (LicenseType)getHardwareKeyResult.ResultData[offset];
                     }
 
-                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($@"{Name}: GetLicenseKey: {Resources.Successful}", EnumMessageType.Info));
+                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($@"{Name}: GetLicenseKey: {Resources.Successful}", Classes.EnumMessageType.Info));
                     GetLicenseKeyGlowState = GlowBehavior.GlowState.Success;
                 }
                 else
                 {
-                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($@"{Name}: GetLicenseKey: {Resources.NoData}", EnumMessageType.Error));
+                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($@"{Name}: GetLicenseKey: {Resources.NoData}", Classes.EnumMessageType.Error));
                     GetLicenseKeyGlowState = GlowBehavior.GlowState.Error;
                 }
             }
@@ -933,12 +933,12 @@ namespace ReaderStartV3.ViewModels.Apps.TorvozoEthernet
 
             if (setLicenseKeyResult.ReaderErrorCode != (tReaderErrorCode)0)
             {
-                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: SetLicenseKey: {TranslateReaderErrorCode.Translate(setLicenseKeyResult.ReaderErrorCode)}", EnumMessageType.Error));
+                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: SetLicenseKey: {TranslateReaderErrorCode.Translate(setLicenseKeyResult.ReaderErrorCode)}", Classes.EnumMessageType.Error));
                 SetLicenseKeyGlowState = GlowBehavior.GlowState.Error;
             }
             else if (setLicenseKeyResult.Timeout == true)
             {
-                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($@"{Name}: SetLicenseKey: {Resources.Timeout}", EnumMessageType.Error));
+                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($@"{Name}: SetLicenseKey: {Resources.Timeout}", Classes.EnumMessageType.Error));
                 SetLicenseKeyGlowState = GlowBehavior.GlowState.Error;
             }
             else if (setLicenseKeyResult.ResultFlag != (tResultFlag)0)
@@ -950,12 +950,12 @@ namespace ReaderStartV3.ViewModels.Apps.TorvozoEthernet
                     addInfo = $@": {Encoding.ASCII.GetString(setLicenseKeyResult.ResultData).TrimEnd('\0')}";
                 }
 
-                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($@"{Name}: SetLicenseKey: {TranslateResultFlag.Translate(setLicenseKeyResult.ResultFlag)}{addInfo}", EnumMessageType.Error));
+                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($@"{Name}: SetLicenseKey: {TranslateResultFlag.Translate(setLicenseKeyResult.ResultFlag)}{addInfo}", Classes.EnumMessageType.Error));
                 SetLicenseKeyGlowState = GlowBehavior.GlowState.Error;
             }
             else
             {
-                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($@"{Name}: SetLicenseKey: {Resources.Successful}", EnumMessageType.Info));
+                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($@"{Name}: SetLicenseKey: {Resources.Successful}", Classes.EnumMessageType.Info));
                 SetLicenseKeyGlowState = GlowBehavior.GlowState.Success;
             }
         }
@@ -968,12 +968,12 @@ namespace ReaderStartV3.ViewModels.Apps.TorvozoEthernet
 
             if (getReleaseKeyResult.ReaderErrorCode != (tReaderErrorCode)0)
             {
-                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: GetReleaseKey: {TranslateReaderErrorCode.Translate(getReleaseKeyResult.ReaderErrorCode)}", EnumMessageType.Error));
+                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: GetReleaseKey: {TranslateReaderErrorCode.Translate(getReleaseKeyResult.ReaderErrorCode)}", Classes.EnumMessageType.Error));
                 GetReleaseKeyGlowState = GlowBehavior.GlowState.Error;
             }
             else if (getReleaseKeyResult.Timeout == true)
             {
-                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($@"{Name}: GetReleaseKey: {Resources.Timeout}", EnumMessageType.Error));
+                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($@"{Name}: GetReleaseKey: {Resources.Timeout}", Classes.EnumMessageType.Error));
                 GetReleaseKeyGlowState = GlowBehavior.GlowState.Error;
             }
             else if (getReleaseKeyResult.ResultFlag != (tResultFlag)0)
@@ -985,7 +985,7 @@ namespace ReaderStartV3.ViewModels.Apps.TorvozoEthernet
                     addInfo = $@": {Encoding.ASCII.GetString(getReleaseKeyResult.ResultData).TrimEnd('\0')}";
                 }
 
-                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($@"{Name}: GetReleaseKey: {TranslateResultFlag.Translate(getReleaseKeyResult.ResultFlag)}{addInfo}", EnumMessageType.Error));
+                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($@"{Name}: GetReleaseKey: {TranslateResultFlag.Translate(getReleaseKeyResult.ResultFlag)}{addInfo}", Classes.EnumMessageType.Error));
                 GetReleaseKeyGlowState = GlowBehavior.GlowState.Error;
             }
             else
@@ -995,12 +995,12 @@ namespace ReaderStartV3.ViewModels.Apps.TorvozoEthernet
                     releaseKey = Encoding.ASCII.GetString(getReleaseKeyResult.ResultData).TrimEnd('\0');
                     await GetHardwareKeyTask();
                     await GetLicenseKeyTask();
-                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($@"{Name}: GetReleaseKey: {Resources.Successful}", EnumMessageType.Info));
+                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($@"{Name}: GetReleaseKey: {Resources.Successful}", Classes.EnumMessageType.Info));
                     GetReleaseKeyGlowState = GlowBehavior.GlowState.Success;
                 }
                 else
                 {
-                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($@"{Name}: GetReleaseKey: {Resources.NoData}", EnumMessageType.Error));
+                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($@"{Name}: GetReleaseKey: {Resources.NoData}", Classes.EnumMessageType.Error));
                     GetReleaseKeyGlowState = GlowBehavior.GlowState.Error;
                 }
             }

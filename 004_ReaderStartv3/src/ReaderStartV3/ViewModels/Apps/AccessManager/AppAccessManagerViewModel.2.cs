@@ -396,37 +396,37 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
                             {
                                 File.WriteAllBytes(fileName, appResult.ResultData);
                                 BackupDBGlowState = Effects.GlowBehavior.GlowState.Success;
-                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {nameof(BackupDB)}: {Resources.Successful}", EnumMessageType.Info));
+                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {nameof(BackupDB)}: {Resources.Successful}", Classes.EnumMessageType.Info));
                             }
                             catch (Exception e)
                             {
                                 await _dialogManager.ShowDialogAsync(new WindowMessageBoxViewModel(e));
                                 BackupDBGlowState = Effects.GlowBehavior.GlowState.Error;
-                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {nameof(BackupDB)}: {e.Message}", EnumMessageType.Info));
+                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {nameof(BackupDB)}: {e.Message}", Classes.EnumMessageType.Info));
                             }
                         }
                         else
                         {
                             BackupDBGlowState = Effects.GlowBehavior.GlowState.Error;
-                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {nameof(BackupDB)}: {Resources.NoData}", EnumMessageType.Info));
+                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {nameof(BackupDB)}: {Resources.NoData}", Classes.EnumMessageType.Info));
                         }
                     }
                     else
                     {
                         BackupDBGlowState = Effects.GlowBehavior.GlowState.Error;
-                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {nameof(BackupDB)}: {TranslateResultFlag.Translate(appResult.ResultFlag)}", EnumMessageType.Info));
+                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {nameof(BackupDB)}: {TranslateResultFlag.Translate(appResult.ResultFlag)}", Classes.EnumMessageType.Info));
                     }
                 }
                 else
                 {
                     BackupDBGlowState = Effects.GlowBehavior.GlowState.Error;
-                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {nameof(BackupDB)}: {Resources.Timeout}", EnumMessageType.Info));
+                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {nameof(BackupDB)}: {Resources.Timeout}", Classes.EnumMessageType.Info));
                 }
             }
             else
             {
                 BackupDBGlowState = Effects.GlowBehavior.GlowState.Error;
-                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {nameof(BackupDB)}: {TranslateReaderErrorCode.Translate(appResult.ReaderErrorCode)}", EnumMessageType.Info));
+                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {nameof(BackupDB)}: {TranslateReaderErrorCode.Translate(appResult.ReaderErrorCode)}", Classes.EnumMessageType.Info));
             }
         }
         private async Task RestoreDBTask(string fileName)
@@ -442,31 +442,31 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
                         if (appResult.ResultFlag == tResultFlag.NOERROR)
                         {
                             RestoreDBGlowState = Effects.GlowBehavior.GlowState.Success;
-                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {nameof(RestoreDB)}: {Resources.Successful}", EnumMessageType.Info));
+                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {nameof(RestoreDB)}: {Resources.Successful}", Classes.EnumMessageType.Info));
                         }
                         else
                         {
                             RestoreDBGlowState = Effects.GlowBehavior.GlowState.Error;
-                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {nameof(RestoreDB)}: {TranslateResultFlag.Translate(appResult.ResultFlag)}", EnumMessageType.Error));
+                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {nameof(RestoreDB)}: {TranslateResultFlag.Translate(appResult.ResultFlag)}", Classes.EnumMessageType.Error));
                         }
                     }
                     else
                     {
                         RestoreDBGlowState = Effects.GlowBehavior.GlowState.Error;
-                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {nameof(RestoreDB)}: {Resources.Timeout}", EnumMessageType.Error));
+                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {nameof(RestoreDB)}: {Resources.Timeout}", Classes.EnumMessageType.Error));
                     }
                 }
                 else
                 {
                     RestoreDBGlowState = Effects.GlowBehavior.GlowState.Error;
-                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {nameof(RestoreDB)}: {TranslateReaderErrorCode.Translate(appResult.ReaderErrorCode)}", EnumMessageType.Error));
+                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {nameof(RestoreDB)}: {TranslateReaderErrorCode.Translate(appResult.ReaderErrorCode)}", Classes.EnumMessageType.Error));
                 }
             }
             catch (Exception e)
             {
                 await _dialogManager.ShowDialogAsync(new WindowMessageBoxViewModel(e));
                 RestoreDBGlowState = Effects.GlowBehavior.GlowState.Error;
-                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {nameof(RestoreDB)}: {e.Message}", EnumMessageType.Error));
+                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {nameof(RestoreDB)}: {e.Message}", Classes.EnumMessageType.Error));
             }
         }
 
@@ -481,24 +481,24 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
                     if (appResult.ResultFlag == tResultFlag.NOERROR)
                     {
                         AddTagUserGroupGlowState = Effects.GlowBehavior.GlowState.Success;
-                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {nameof(AddTagUserGroup)}: {Resources.Successful}", EnumMessageType.Info));
+                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {nameof(AddTagUserGroup)}: {Resources.Successful}", Classes.EnumMessageType.Info));
                     }
                     else
                     {
                         AddTagUserGroupGlowState = Effects.GlowBehavior.GlowState.Error;
-                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {nameof(AddTagUserGroup)}: {TranslateResultFlag.Translate(appResult.ResultFlag)}{(appResult.ResultData != null ? $": {System.Text.Encoding.UTF8.GetString(appResult.ResultData).TrimEnd('\0')}" : null)}", EnumMessageType.Error));
+                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {nameof(AddTagUserGroup)}: {TranslateResultFlag.Translate(appResult.ResultFlag)}{(appResult.ResultData != null ? $": {System.Text.Encoding.UTF8.GetString(appResult.ResultData).TrimEnd('\0')}" : null)}", Classes.EnumMessageType.Error));
                     }
                 }
                 else
                 {
                     AddTagUserGroupGlowState = Effects.GlowBehavior.GlowState.Error;
-                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {nameof(AddTagUserGroup)}: {Resources.Timeout}", EnumMessageType.Error));
+                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {nameof(AddTagUserGroup)}: {Resources.Timeout}", Classes.EnumMessageType.Error));
                 }
             }
             else
             {
                 AddTagUserGroupGlowState = Effects.GlowBehavior.GlowState.Error;
-                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {nameof(AddTagUserGroup)}: {TranslateReaderErrorCode.Translate(appResult.ReaderErrorCode)}", EnumMessageType.Error));
+                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {nameof(AddTagUserGroup)}: {TranslateReaderErrorCode.Translate(appResult.ReaderErrorCode)}", Classes.EnumMessageType.Error));
             }
         }
 
@@ -512,24 +512,24 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
                     if (appResult.ResultFlag == tResultFlag.NOERROR)
                     {
                         DeleteTagUserGroupGlowState = Effects.GlowBehavior.GlowState.Success;
-                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {nameof(DeleteTagUserGroup)}: {Resources.Successful}", EnumMessageType.Info));
+                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {nameof(DeleteTagUserGroup)}: {Resources.Successful}", Classes.EnumMessageType.Info));
                     }
                     else
                     {
                         DeleteTagUserGroupGlowState = Effects.GlowBehavior.GlowState.Error;
-                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {nameof(DeleteTagUserGroup)}: {TranslateResultFlag.Translate(appResult.ResultFlag)}{(appResult.ResultData != null ? $": {System.Text.Encoding.UTF8.GetString(appResult.ResultData).TrimEnd('\0')}" : null)}", EnumMessageType.Error));
+                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {nameof(DeleteTagUserGroup)}: {TranslateResultFlag.Translate(appResult.ResultFlag)}{(appResult.ResultData != null ? $": {System.Text.Encoding.UTF8.GetString(appResult.ResultData).TrimEnd('\0')}" : null)}", Classes.EnumMessageType.Error));
                     }
                 }
                 else
                 {
                     DeleteTagUserGroupGlowState = Effects.GlowBehavior.GlowState.Error;
-                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {nameof(DeleteTagUserGroup)}: {Resources.Timeout}", EnumMessageType.Error));
+                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {nameof(DeleteTagUserGroup)}: {Resources.Timeout}", Classes.EnumMessageType.Error));
                 }
             }
             else
             {
                 DeleteTagUserGroupGlowState = Effects.GlowBehavior.GlowState.Error;
-                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {nameof(DeleteTagUserGroup)}: {TranslateReaderErrorCode.Translate(appResult.ReaderErrorCode)}", EnumMessageType.Error));
+                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {nameof(DeleteTagUserGroup)}: {TranslateReaderErrorCode.Translate(appResult.ReaderErrorCode)}", Classes.EnumMessageType.Error));
             }
         }
 
@@ -568,36 +568,36 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
                                     }
                                 }
                                 RefreshTagUserGroupGlowState = Effects.GlowBehavior.GlowState.Success;
-                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {nameof(RefreshTagUserGroups)}: {Resources.Successful}", EnumMessageType.Info));
+                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {nameof(RefreshTagUserGroups)}: {Resources.Successful}", Classes.EnumMessageType.Info));
                             }
                             else
                             {
                                 RefreshTagUserGroupGlowState = Effects.GlowBehavior.GlowState.Error;
-                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {nameof(RefreshTagUserGroups)}: {Resources.NoData}", EnumMessageType.Error));
+                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {nameof(RefreshTagUserGroups)}: {Resources.NoData}", Classes.EnumMessageType.Error));
                             }
                         }
                         else
                         {
                             RefreshTagUserGroupGlowState = Effects.GlowBehavior.GlowState.Error;
-                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {nameof(RefreshTagUserGroups)}: {Resources.NoData}", EnumMessageType.Error));
+                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {nameof(RefreshTagUserGroups)}: {Resources.NoData}", Classes.EnumMessageType.Error));
                         }
                     }
                     else
                     {
                         RefreshTagUserGroupGlowState = Effects.GlowBehavior.GlowState.Error;
-                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {nameof(RefreshTagUserGroups)}: {TranslateResultFlag.Translate(appResult.ResultFlag)}{(appResult.ResultData != null ? $": {System.Text.Encoding.UTF8.GetString(appResult.ResultData).TrimEnd('\0')}" : null)}", EnumMessageType.Error));
+                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {nameof(RefreshTagUserGroups)}: {TranslateResultFlag.Translate(appResult.ResultFlag)}{(appResult.ResultData != null ? $": {System.Text.Encoding.UTF8.GetString(appResult.ResultData).TrimEnd('\0')}" : null)}", Classes.EnumMessageType.Error));
                     }
                 }
                 else
                 {
                     RefreshTagUserGroupGlowState = Effects.GlowBehavior.GlowState.Error;
-                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {nameof(RefreshTagUserGroups)}: {Resources.Timeout}", EnumMessageType.Error));
+                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {nameof(RefreshTagUserGroups)}: {Resources.Timeout}", Classes.EnumMessageType.Error));
                 }
             }
             else
             {
                 RefreshTagUserGroupGlowState = Effects.GlowBehavior.GlowState.Error;
-                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {nameof(RefreshTagUserGroups)}: {TranslateReaderErrorCode.Translate(appResult.ReaderErrorCode)}", EnumMessageType.Error));
+                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {nameof(RefreshTagUserGroups)}: {TranslateReaderErrorCode.Translate(appResult.ReaderErrorCode)}", Classes.EnumMessageType.Error));
             }
             return tagUserGroups;
         }

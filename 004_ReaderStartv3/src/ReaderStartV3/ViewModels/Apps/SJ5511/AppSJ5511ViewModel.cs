@@ -124,7 +124,7 @@ namespace ReaderStartV3.ViewModels.Apps.SJ5511
                             //publish an event
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
                                 Name + ": " + nameof(GetHardwareKey) + ": " + Properties.Resources.Successful,
-                                EnumMessageType.Info));
+                                Classes.EnumMessageType.Info));
                         }
                         else
                         {
@@ -133,7 +133,7 @@ namespace ReaderStartV3.ViewModels.Apps.SJ5511
                             //publish an event
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
                                 Name + ": " + nameof(GetHardwareKey) + ": " + Properties.Resources.NoData,
-                                EnumMessageType.Error));
+                                Classes.EnumMessageType.Error));
                         }
                     }
                     else
@@ -148,7 +148,7 @@ namespace ReaderStartV3.ViewModels.Apps.SJ5511
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
                             Name + ": " + nameof(GetHardwareKey) + ": "
                             + TranslateResultFlag.Translate(result.ResultFlag) + debug,
-                            EnumMessageType.Error));
+                            Classes.EnumMessageType.Error));
 
                         GetHardwareKeyGlowState = GlowBehavior.GlowState.Blink;
                     }
@@ -159,7 +159,7 @@ namespace ReaderStartV3.ViewModels.Apps.SJ5511
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
                         Name + ": " + nameof(GetHardwareKey) + ": "
                         + Properties.Resources.Timeout,
-                        EnumMessageType.Error));
+                        Classes.EnumMessageType.Error));
 
 
                     GetHardwareKeyGlowState = GlowBehavior.GlowState.Blink;
@@ -171,7 +171,7 @@ namespace ReaderStartV3.ViewModels.Apps.SJ5511
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
                     Name + ": " + nameof(GetHardwareKey) + ": "
                     + TranslateReaderErrorCode.Translate(result.ReaderErrorCode),
-                    EnumMessageType.Error));
+                    Classes.EnumMessageType.Error));
 
                 GetHardwareKeyGlowState = GlowBehavior.GlowState.Blink;
             }
@@ -270,14 +270,14 @@ namespace ReaderStartV3.ViewModels.Apps.SJ5511
                             //publish an event
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
                                 Name + ": " + nameof(GetLicenseKey) + ": " + Properties.Resources.Successful,
-                                EnumMessageType.Info));
+                                Classes.EnumMessageType.Info));
                         }
                         else
                         {
                             //publish an event
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
                                 Name + ": " + nameof(GetLicenseKey) + ": " + Properties.Resources.NoData,
-                                EnumMessageType.Error));
+                                Classes.EnumMessageType.Error));
                             GetLicenseKeyGlowState = GlowBehavior.GlowState.Blink;
                         }
                     }
@@ -293,7 +293,7 @@ namespace ReaderStartV3.ViewModels.Apps.SJ5511
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
                             Name + ": " + nameof(GetLicenseKey) + ": "
                             + TranslateResultFlag.Translate(result.ResultFlag) + debug,
-                            EnumMessageType.Error));
+                            Classes.EnumMessageType.Error));
 
                         GetLicenseKeyGlowState = GlowBehavior.GlowState.Blink;
                     }
@@ -304,7 +304,7 @@ namespace ReaderStartV3.ViewModels.Apps.SJ5511
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
                         Name + ": " + nameof(GetLicenseKey) + ": "
                         + Properties.Resources.Timeout,
-                        EnumMessageType.Error));
+                        Classes.EnumMessageType.Error));
 
                     GetLicenseKeyGlowState = GlowBehavior.GlowState.Blink;
                 }
@@ -315,7 +315,7 @@ namespace ReaderStartV3.ViewModels.Apps.SJ5511
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
                     Name + ": " + nameof(GetLicenseKey) + ": "
                     + TranslateReaderErrorCode.Translate(result.ReaderErrorCode),
-                    EnumMessageType.Error));
+                    Classes.EnumMessageType.Error));
 
                 GetLicenseKeyGlowState = GlowBehavior.GlowState.Blink;
             }
@@ -341,7 +341,7 @@ namespace ReaderStartV3.ViewModels.Apps.SJ5511
                         //publish an event
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
                             Name + ": " + nameof(SetLicenseKey) + ": " + Properties.Resources.Successful,
-                            EnumMessageType.Info));
+                            Classes.EnumMessageType.Info));
                         SetLicenseKeyGlowState = GlowBehavior.GlowState.On;
                     }
                     else
@@ -356,7 +356,7 @@ namespace ReaderStartV3.ViewModels.Apps.SJ5511
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
                             Name + ": " + nameof(SetLicenseKey) + ": "
                             + TranslateResultFlag.Translate(result.ResultFlag) + debug,
-                            EnumMessageType.Error));
+                            Classes.EnumMessageType.Error));
 
                         SetLicenseKeyGlowState = GlowBehavior.GlowState.Blink;
                     }
@@ -367,7 +367,7 @@ namespace ReaderStartV3.ViewModels.Apps.SJ5511
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
                         Name + ": " + nameof(SetLicenseKey) + ": "
                         + Properties.Resources.Timeout,
-                        EnumMessageType.Error));
+                        Classes.EnumMessageType.Error));
 
                     SetLicenseKeyGlowState = GlowBehavior.GlowState.Blink;
                 }
@@ -378,7 +378,7 @@ namespace ReaderStartV3.ViewModels.Apps.SJ5511
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
                     Name + ": " + nameof(SetLicenseKey) + ": "
                     + TranslateReaderErrorCode.Translate(result.ReaderErrorCode),
-                    EnumMessageType.Error));
+                    Classes.EnumMessageType.Error));
 
                 SetLicenseKeyGlowState = GlowBehavior.GlowState.Blink;
             }
@@ -407,14 +407,14 @@ namespace ReaderStartV3.ViewModels.Apps.SJ5511
                             //publish an event
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
                                 Name + ": " + nameof(GetReleaseKey) + ": " + Properties.Resources.Successful,
-                                EnumMessageType.Info));
+                                Classes.EnumMessageType.Info));
                         }
                         else
                         {
                             //publish an event
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
                                 Name + ": " + nameof(GetReleaseKey) + ": " + Properties.Resources.NoData,
-                                EnumMessageType.Error));
+                                Classes.EnumMessageType.Error));
 
                             GetReleaseKeyGlowState = GlowBehavior.GlowState.Blink;
                         }
@@ -431,7 +431,7 @@ namespace ReaderStartV3.ViewModels.Apps.SJ5511
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
                             Name + ": " + nameof(GetReleaseKey) + ": "
                             + TranslateResultFlag.Translate(result.ResultFlag) + debug,
-                            EnumMessageType.Error));
+                            Classes.EnumMessageType.Error));
 
                         GetReleaseKeyGlowState = GlowBehavior.GlowState.Blink;
                     }
@@ -442,7 +442,7 @@ namespace ReaderStartV3.ViewModels.Apps.SJ5511
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
                         Name + ": " + nameof(GetReleaseKey) + ": "
                         + Properties.Resources.Timeout,
-                        EnumMessageType.Error));
+                        Classes.EnumMessageType.Error));
 
                     GetReleaseKeyGlowState = GlowBehavior.GlowState.Blink;
                 }
@@ -453,7 +453,7 @@ namespace ReaderStartV3.ViewModels.Apps.SJ5511
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
                     Name + ": " + nameof(GetReleaseKey) + ": "
                     + TranslateReaderErrorCode.Translate(result.ReaderErrorCode),
-                    EnumMessageType.Error));
+                    Classes.EnumMessageType.Error));
 
                 GetReleaseKeyGlowState = GlowBehavior.GlowState.Blink;
             }

@@ -238,7 +238,7 @@ namespace ReaderStartV3.ViewModels
 
             if (lastException != null && !success)
             {
-                _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(lastException, EnumMessageType.Error));
+                _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(lastException, Classes.EnumMessageType.Error));
             }
         }
 

@@ -128,30 +128,30 @@ namespace ReaderStartV3.ViewModels.Apps.ProfinetIO
                         {
                             hardwareKey = System.Text.Encoding.ASCII.GetString(result.ResultData).TrimEnd('\0');
                             GetHardwareKeyGlowState = GlowBehavior.GlowState.Success;
-                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetHardwareKey: " + Resources.Successful, EnumMessageType.Info));
+                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetHardwareKey: " + Resources.Successful, Classes.EnumMessageType.Info));
                         }
                         else
                         {
                             GetHardwareKeyGlowState = GlowBehavior.GlowState.On;
-                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetHardwareKey: " + Resources.NoData, EnumMessageType.Error));
+                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetHardwareKey: " + Resources.NoData, Classes.EnumMessageType.Error));
                         }
                     }
                     else
                     {
                         GetHardwareKeyGlowState = GlowBehavior.GlowState.On;
-                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetHardwareKey: " + (result.ResultData?.Length > 0 ? System.Text.Encoding.ASCII.GetString(result.ResultData).TrimEnd('\0') : TranslateResultFlag.Translate(result.ResultFlag)), EnumMessageType.Error));
+                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetHardwareKey: " + (result.ResultData?.Length > 0 ? System.Text.Encoding.ASCII.GetString(result.ResultData).TrimEnd('\0') : TranslateResultFlag.Translate(result.ResultFlag)), Classes.EnumMessageType.Error));
                     }
                 }
                 else
                 {
                     GetHardwareKeyGlowState = GlowBehavior.GlowState.On;
-                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetHardwareKey: " + Resources.Timeout, EnumMessageType.Error));
+                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetHardwareKey: " + Resources.Timeout, Classes.EnumMessageType.Error));
                 }
             }
             else
             {
                 GetHardwareKeyGlowState = GlowBehavior.GlowState.On;
-                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetHardwareKey: " + TranslateReaderErrorCode.Translate(result.ReaderErrorCode), EnumMessageType.Error));
+                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetHardwareKey: " + TranslateReaderErrorCode.Translate(result.ReaderErrorCode), Classes.EnumMessageType.Error));
             }
             HardwareKey = hardwareKey;
         }
@@ -228,30 +228,30 @@ namespace ReaderStartV3.ViewModels.Apps.ProfinetIO
                             }
 
                             GetLicenseKeyGlowState = GlowBehavior.GlowState.Success;
-                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetLicenseKey: " + Resources.Successful, EnumMessageType.Info));
+                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetLicenseKey: " + Resources.Successful, Classes.EnumMessageType.Info));
                         }
                         else
                         {
                             GetLicenseKeyGlowState = GlowBehavior.GlowState.On;
-                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetLicenseKey: " + Resources.NoData, EnumMessageType.Error));
+                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetLicenseKey: " + Resources.NoData, Classes.EnumMessageType.Error));
                         }
                     }
                     else
                     {
                         GetLicenseKeyGlowState = GlowBehavior.GlowState.On;
-                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetLicenseKey: " + (result.ResultData?.Length > 0 ? System.Text.Encoding.ASCII.GetString(result.ResultData).TrimEnd('\0') : TranslateResultFlag.Translate(result.ResultFlag)), EnumMessageType.Error));
+                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetLicenseKey: " + (result.ResultData?.Length > 0 ? System.Text.Encoding.ASCII.GetString(result.ResultData).TrimEnd('\0') : TranslateResultFlag.Translate(result.ResultFlag)), Classes.EnumMessageType.Error));
                     }
                 }
                 else
                 {
                     GetLicenseKeyGlowState = GlowBehavior.GlowState.On;
-                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetLicenseKey: " + Resources.Timeout, EnumMessageType.Error));
+                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetLicenseKey: " + Resources.Timeout, Classes.EnumMessageType.Error));
                 }
             }
             else
             {
                 GetLicenseKeyGlowState = GlowBehavior.GlowState.On;
-                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetLicenseKey: " + TranslateReaderErrorCode.Translate(result.ReaderErrorCode), EnumMessageType.Error));
+                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetLicenseKey: " + TranslateReaderErrorCode.Translate(result.ReaderErrorCode), Classes.EnumMessageType.Error));
             }
 
             LicenseKey = licenseKey;
@@ -271,24 +271,24 @@ namespace ReaderStartV3.ViewModels.Apps.ProfinetIO
                     if (result.ResultFlag == RRU4DotNet.tResultFlag.NOERROR)
                     {
                         SetLicenseKeyGlowState = GlowBehavior.GlowState.Success;
-                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": SetLicenseKey: " + Resources.Successful, EnumMessageType.Info));
+                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": SetLicenseKey: " + Resources.Successful, Classes.EnumMessageType.Info));
                     }
                     else
                     {
                         SetLicenseKeyGlowState = GlowBehavior.GlowState.On;
-                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": SetLicenseKey: " + (result.ResultData?.Length > 0 ? System.Text.Encoding.ASCII.GetString(result.ResultData).TrimEnd('\0') : TranslateResultFlag.Translate(result.ResultFlag)), EnumMessageType.Error));
+                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": SetLicenseKey: " + (result.ResultData?.Length > 0 ? System.Text.Encoding.ASCII.GetString(result.ResultData).TrimEnd('\0') : TranslateResultFlag.Translate(result.ResultFlag)), Classes.EnumMessageType.Error));
                     }
                 }
                 else
                 {
                     SetLicenseKeyGlowState = GlowBehavior.GlowState.On;
-                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": SetLicenseKey: " + Resources.Timeout, EnumMessageType.Error));
+                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": SetLicenseKey: " + Resources.Timeout, Classes.EnumMessageType.Error));
                 }
             }
             else
             {
                 SetLicenseKeyGlowState = GlowBehavior.GlowState.On;
-                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": SetLicenseKey: " + TranslateReaderErrorCode.Translate(result.ReaderErrorCode), EnumMessageType.Error));
+                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": SetLicenseKey: " + TranslateReaderErrorCode.Translate(result.ReaderErrorCode), Classes.EnumMessageType.Error));
             }
         }
 
@@ -306,32 +306,32 @@ namespace ReaderStartV3.ViewModels.Apps.ProfinetIO
                         {
                             releaseKey = System.Text.Encoding.ASCII.GetString(result.ResultData).TrimEnd('\0');
                             GetReleaseKeyGlowState = GlowBehavior.GlowState.Success;
-                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetReleaseKey: " + Resources.Successful, EnumMessageType.Info));
+                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetReleaseKey: " + Resources.Successful, Classes.EnumMessageType.Info));
                             await GetHardwareKeyTask();
                             await GetLicenseKeyTask();
                         }
                         else
                         {
                             GetReleaseKeyGlowState = GlowBehavior.GlowState.On;
-                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetReleaseKey: " + Resources.NoData, EnumMessageType.Error));
+                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetReleaseKey: " + Resources.NoData, Classes.EnumMessageType.Error));
                         }
                     }
                     else
                     {
                         GetReleaseKeyGlowState = GlowBehavior.GlowState.On;
-                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetReleaseKey: " + (result.ResultData?.Length > 0 ? System.Text.Encoding.ASCII.GetString(result.ResultData).TrimEnd('\0') : TranslateResultFlag.Translate(result.ResultFlag)), EnumMessageType.Error));
+                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetReleaseKey: " + (result.ResultData?.Length > 0 ? System.Text.Encoding.ASCII.GetString(result.ResultData).TrimEnd('\0') : TranslateResultFlag.Translate(result.ResultFlag)), Classes.EnumMessageType.Error));
                     }
                 }
                 else
                 {
                     GetReleaseKeyGlowState = GlowBehavior.GlowState.On;
-                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetReleaseKey: " + Resources.Timeout, EnumMessageType.Error));
+                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetReleaseKey: " + Resources.Timeout, Classes.EnumMessageType.Error));
                 }
             }
             else
             {
                 GetReleaseKeyGlowState = GlowBehavior.GlowState.On;
-                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetReleaseKey: " + TranslateReaderErrorCode.Translate(result.ReaderErrorCode), EnumMessageType.Error));
+                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetReleaseKey: " + TranslateReaderErrorCode.Translate(result.ReaderErrorCode), Classes.EnumMessageType.Error));
             }
             ReleaseKey = releaseKey;
         }

@@ -20,34 +20,34 @@ namespace ReaderStartV3.ViewModels
 
             if (resultOperationWriteTag.ReaderErrorCode != tReaderErrorCode.NOERROR)
             {
-                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteDataSpecific: {TranslateReaderErrorCode.Translate(resultOperationWriteTag.ReaderErrorCode)}", EnumMessageType.Error)).ConfigureAwait(true);
+                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteDataSpecific: {TranslateReaderErrorCode.Translate(resultOperationWriteTag.ReaderErrorCode)}", Classes.EnumMessageType.Error)).ConfigureAwait(true);
             }
             else if (resultOperationWriteTag.Timeout)
             {
-                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteDataSpecific: {Resources.Timeout}", EnumMessageType.Error)).ConfigureAwait(true);
+                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteDataSpecific: {Resources.Timeout}", Classes.EnumMessageType.Error)).ConfigureAwait(true);
             }
             else
             {
                 if (resultOperationWriteTag.ResultData.ResultFlag == tResultFlag.NOERROR)
                 {
-                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteDataSpecific: {Resources.Successful}", EnumMessageType.Info)).ConfigureAwait(true);
+                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteDataSpecific: {Resources.Successful}", Classes.EnumMessageType.Info)).ConfigureAwait(true);
                     writeDataSpecificSuccess = true;
 
                     foreach (var item in resultOperationWriteTag.ResultData.EPCList)
                     {
                         if (item.enTagErrorCode == tTagErrorCode.NOERROR)
                         {
-                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(item.pEPC)}: {TranslateTagErrorCode.Translate(item.enTagErrorCode)}", EnumMessageType.Info)).ConfigureAwait(true);
+                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(item.pEPC)}: {TranslateTagErrorCode.Translate(item.enTagErrorCode)}", Classes.EnumMessageType.Info)).ConfigureAwait(true);
                         }
                         else
                         {
-                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(item.pEPC)}: {TranslateTagErrorCode.Translate(item.enTagErrorCode)}", EnumMessageType.Error)).ConfigureAwait(true);
+                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(item.pEPC)}: {TranslateTagErrorCode.Translate(item.enTagErrorCode)}", Classes.EnumMessageType.Error)).ConfigureAwait(true);
                         }
                     }
                 }
                 else
                 {
-                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteDataSpecific: {TranslateResultFlag.Translate(resultOperationWriteTag.ResultData.ResultFlag)}", EnumMessageType.Error)).ConfigureAwait(true);
+                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteDataSpecific: {TranslateResultFlag.Translate(resultOperationWriteTag.ResultData.ResultFlag)}", Classes.EnumMessageType.Error)).ConfigureAwait(true);
                 }
             }
 
@@ -60,17 +60,17 @@ namespace ReaderStartV3.ViewModels
 
             if (resultOperationWriteTag.ReaderErrorCode != tReaderErrorCode.NOERROR)
             {
-                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteMaskedDataSpecific: {TranslateReaderErrorCode.Translate(resultOperationWriteTag.ReaderErrorCode)}", EnumMessageType.Error)).ConfigureAwait(true);
+                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteMaskedDataSpecific: {TranslateReaderErrorCode.Translate(resultOperationWriteTag.ReaderErrorCode)}", Classes.EnumMessageType.Error)).ConfigureAwait(true);
             }
             else if (resultOperationWriteTag.Timeout)
             {
-                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteMaskedDataSpecific: {Resources.Timeout}", EnumMessageType.Error)).ConfigureAwait(true);
+                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteMaskedDataSpecific: {Resources.Timeout}", Classes.EnumMessageType.Error)).ConfigureAwait(true);
             }
             else
             {
                 if (resultOperationWriteTag.ResultData.ResultFlag == tResultFlag.NOERROR)
                 {
-                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteMaskedDataSpecific: {Resources.Successful}", EnumMessageType.Info)).ConfigureAwait(true);
+                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteMaskedDataSpecific: {Resources.Successful}", Classes.EnumMessageType.Info)).ConfigureAwait(true);
                     var writeMaskedDataSpecificSuccess = false;
 
                     foreach (var item in resultOperationWriteTag.ResultData.EPCList)
@@ -78,11 +78,11 @@ namespace ReaderStartV3.ViewModels
                         if (item.enTagErrorCode == tTagErrorCode.NOERROR)
                         {
                             writeMaskedDataSpecificSuccess = true;
-                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(item.pEPC)}: {TranslateTagErrorCode.Translate(item.enTagErrorCode)}", EnumMessageType.Info)).ConfigureAwait(true);
+                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(item.pEPC)}: {TranslateTagErrorCode.Translate(item.enTagErrorCode)}", Classes.EnumMessageType.Info)).ConfigureAwait(true);
                         }
                         else
                         {
-                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(item.pEPC)}: {TranslateTagErrorCode.Translate(item.enTagErrorCode)}", EnumMessageType.Error)).ConfigureAwait(true);
+                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(item.pEPC)}: {TranslateTagErrorCode.Translate(item.enTagErrorCode)}", Classes.EnumMessageType.Error)).ConfigureAwait(true);
                         }
                     }
 
@@ -90,7 +90,7 @@ namespace ReaderStartV3.ViewModels
                 }
                 else
                 {
-                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteMaskedDataSpecific: {TranslateResultFlag.Translate(resultOperationWriteTag.ResultData.ResultFlag)}", EnumMessageType.Error)).ConfigureAwait(true);
+                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteMaskedDataSpecific: {TranslateResultFlag.Translate(resultOperationWriteTag.ResultData.ResultFlag)}", Classes.EnumMessageType.Error)).ConfigureAwait(true);
                     WriteMaskedDataSpecificGlowState = GlowBehavior.GlowState.Off;
                 }
             }
@@ -105,17 +105,17 @@ namespace ReaderStartV3.ViewModels
 
             if (resultOperationWriteTag.ReaderErrorCode != tReaderErrorCode.NOERROR)
             {
-                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteMaskedDataAny: {TranslateReaderErrorCode.Translate(resultOperationWriteTag.ReaderErrorCode)}", EnumMessageType.Error)).ConfigureAwait(true);
+                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteMaskedDataAny: {TranslateReaderErrorCode.Translate(resultOperationWriteTag.ReaderErrorCode)}", Classes.EnumMessageType.Error)).ConfigureAwait(true);
             }
             else if (resultOperationWriteTag.Timeout)
             {
-                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteMaskedDataAny: {Resources.Timeout}", EnumMessageType.Error)).ConfigureAwait(true);
+                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteMaskedDataAny: {Resources.Timeout}", Classes.EnumMessageType.Error)).ConfigureAwait(true);
             }
             else
             {
                 if (resultOperationWriteTag.ResultData.ResultFlag == tResultFlag.NOERROR)
                 {
-                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteMaskedDataAny: {Resources.Successful}", EnumMessageType.Info)).ConfigureAwait(true);
+                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteMaskedDataAny: {Resources.Successful}", Classes.EnumMessageType.Info)).ConfigureAwait(true);
                     writeMaskedDataAnySuccess = true;
 
                     foreach (var item in resultOperationWriteTag.ResultData.EPCList)
@@ -130,11 +130,11 @@ namespace ReaderStartV3.ViewModels
 
                         if (item.enTagErrorCode == tTagErrorCode.NOERROR)
                         {
-                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(newTag.EPC)}: {TranslateTagErrorCode.Translate(item.enTagErrorCode)}", EnumMessageType.Info)).ConfigureAwait(true);
+                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(newTag.EPC)}: {TranslateTagErrorCode.Translate(item.enTagErrorCode)}", Classes.EnumMessageType.Info)).ConfigureAwait(true);
                         }
                         else
                         {
-                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(newTag.EPC)}: {TranslateTagErrorCode.Translate(item.enTagErrorCode)}", EnumMessageType.Error)).ConfigureAwait(true);
+                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(newTag.EPC)}: {TranslateTagErrorCode.Translate(item.enTagErrorCode)}", Classes.EnumMessageType.Error)).ConfigureAwait(true);
                         }
 
                         lTags.Add(newTag);
@@ -142,7 +142,7 @@ namespace ReaderStartV3.ViewModels
                 }
                 else
                 {
-                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteMaskedDataAny: {TranslateResultFlag.Translate(resultOperationWriteTag.ResultData.ResultFlag)}", EnumMessageType.Error)).ConfigureAwait(true);
+                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteMaskedDataAny: {TranslateResultFlag.Translate(resultOperationWriteTag.ResultData.ResultFlag)}", Classes.EnumMessageType.Error)).ConfigureAwait(true);
                 }
             }
 

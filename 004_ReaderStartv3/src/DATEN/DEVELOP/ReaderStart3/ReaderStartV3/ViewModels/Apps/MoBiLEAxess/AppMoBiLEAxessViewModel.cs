@@ -321,11 +321,11 @@ namespace ReaderStartV3.ViewModels.Apps.MoBiLEAxess
       {
         StartListenerGlowState = GlowState.Off;
         _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": " + Resources.Listener + ": " + Resources.Start,
-          EnumMessageType.Info));
+          Classes.EnumMessageType.Info));
         StartListenerTask();
         StopListenerGlowState = GlowState.Off;
         _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": " + Resources.Listener + ": " + Resources.Stop,
-          EnumMessageType.Info));
+          Classes.EnumMessageType.Info));
       });
 
       TaskBusy = false;
@@ -365,7 +365,7 @@ namespace ReaderStartV3.ViewModels.Apps.MoBiLEAxess
 
         if (ex != null && !done)
         {
-          await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(ex, EnumMessageType.Error));
+          await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(ex, Classes.EnumMessageType.Error));
         }
       }
     }
@@ -456,13 +456,13 @@ namespace ReaderStartV3.ViewModels.Apps.MoBiLEAxess
               }
 
               await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
-                Name + ": GetConfig: " + Resources.Successful, EnumMessageType.Info));
+                Name + ": GetConfig: " + Resources.Successful, Classes.EnumMessageType.Info));
               GetConfigGlowState = GlowState.Off;
             }
             catch (Exception ex)
             {
               await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
-                Name + ": GetConfig: " + ex.Message, EnumMessageType.Error));
+                Name + ": GetConfig: " + ex.Message, Classes.EnumMessageType.Error));
               GetConfigGlowState = GlowState.Error;
             }
           }
@@ -477,21 +477,21 @@ namespace ReaderStartV3.ViewModels.Apps.MoBiLEAxess
 
             await _eventAggregator.PublishOnCurrentThreadAsync(
               new StatusDataClass(Name + ": GetConfig: " + TranslateResultFlag.Translate(result.ResultFlag) + error,
-                EnumMessageType.Error));
+                Classes.EnumMessageType.Error));
             GetConfigGlowState = GlowState.Error;
           }
         }
         else
         {
           await _eventAggregator.PublishOnCurrentThreadAsync(
-            new StatusDataClass(Name + ": GetConfig: " + Resources.Timeout, EnumMessageType.Error));
+            new StatusDataClass(Name + ": GetConfig: " + Resources.Timeout, Classes.EnumMessageType.Error));
           GetConfigGlowState = GlowState.Error;
         }
       }
       else
       {
         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetConfig: " +
-          TranslateReaderErrorCode.Translate(result.ReaderErrorCode), EnumMessageType.Error));
+          TranslateReaderErrorCode.Translate(result.ReaderErrorCode), Classes.EnumMessageType.Error));
         GetConfigGlowState = GlowState.Error;
       }
 
@@ -544,7 +544,7 @@ namespace ReaderStartV3.ViewModels.Apps.MoBiLEAxess
             if (result.ResultFlag == tResultFlag.NOERROR)
             {
               await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
-                Name + ": SetConfig: " + Resources.Successful, EnumMessageType.Info));
+                Name + ": SetConfig: " + Resources.Successful, Classes.EnumMessageType.Info));
               SetConfigGlowState = GlowState.Off;
             }
             else
@@ -558,21 +558,21 @@ namespace ReaderStartV3.ViewModels.Apps.MoBiLEAxess
               
               await _eventAggregator.PublishOnCurrentThreadAsync(
                 new StatusDataClass(Name + ": SetConfig: " + TranslateResultFlag.Translate(result.ResultFlag) + error,
-                  EnumMessageType.Error));
+                  Classes.EnumMessageType.Error));
               SetConfigGlowState = GlowState.Error;
             }
           }
           else
           {
             await _eventAggregator.PublishOnCurrentThreadAsync(
-              new StatusDataClass(Name + ": SetConfig: " + Resources.Timeout, EnumMessageType.Error));
+              new StatusDataClass(Name + ": SetConfig: " + Resources.Timeout, Classes.EnumMessageType.Error));
             SetConfigGlowState = GlowState.Error;
           }
         }
         else
         {
           await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": SetConfig: " +
-            TranslateReaderErrorCode.Translate(result.ReaderErrorCode), EnumMessageType.Error));
+            TranslateReaderErrorCode.Translate(result.ReaderErrorCode), Classes.EnumMessageType.Error));
           SetConfigGlowState = GlowState.Error;
         }
         
@@ -646,7 +646,7 @@ namespace ReaderStartV3.ViewModels.Apps.MoBiLEAxess
           SetConfigGlowState = GlowState.Pulse;
           await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
             Name + ": " + Resources.ImportFromXML + ": " + Resources.Successful,
-            EnumMessageType.Info));
+            Classes.EnumMessageType.Info));
         }
         catch (Exception ex)
         {
@@ -655,7 +655,7 @@ namespace ReaderStartV3.ViewModels.Apps.MoBiLEAxess
           ImportConfigGlowState = GlowState.Error;
           await _eventAggregator.PublishOnCurrentThreadAsync(
             new StatusDataClass(Name + ": " + Resources.ImportFromXML + ": " + ex.Message,
-              EnumMessageType.Error));
+              Classes.EnumMessageType.Error));
         }
 
         Devices = devices;
@@ -709,7 +709,7 @@ namespace ReaderStartV3.ViewModels.Apps.MoBiLEAxess
           ExportConfigGlowState = GlowState.Off;
           await _eventAggregator.PublishOnCurrentThreadAsync(
             new StatusDataClass(Name + ": " + Resources.ExportToXML + ": " + Resources.Successful,
-              EnumMessageType.Info));
+              Classes.EnumMessageType.Info));
         }
         catch (Exception ex)
         {
@@ -718,7 +718,7 @@ namespace ReaderStartV3.ViewModels.Apps.MoBiLEAxess
           ExportConfigGlowState = GlowState.Error;
           await _eventAggregator.PublishOnCurrentThreadAsync(
             new StatusDataClass(Name + ": " + Resources.ExportToXML + ": " + ex.Message,
-              EnumMessageType.Error));
+              Classes.EnumMessageType.Error));
         }
       }
     }
@@ -756,7 +756,7 @@ namespace ReaderStartV3.ViewModels.Apps.MoBiLEAxess
       }
       catch (Exception ex)
       {
-        _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": TcpClient: " + ex.Message, EnumMessageType.Error));
+        _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": TcpClient: " + ex.Message, Classes.EnumMessageType.Error));
       }
     }    
 

@@ -1,0 +1,9 @@
+namespace ReaderStartV3.Enums
+{
+    public enum EnumAddEditDelete
+    {
+        Add,
+        Edit,
+        Delete
+    }
+}

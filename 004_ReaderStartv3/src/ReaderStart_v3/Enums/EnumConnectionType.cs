@@ -1,0 +1,10 @@
+namespace ReaderStartV3.Enums
+{
+    public enum EnumConnectionType
+    {
+        None,
+        COM,
+        USB,
+        ETH
+    }
+}

@@ -1,0 +1,215 @@
+using System.Collections.Generic;
+using System.ComponentModel.Composition;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows;
+using Caliburn.Micro;
+using ClassLibrary;
+using ReaderStartV3.Caliburn;
+using ReaderStartV3.Classes;
+using ReaderStartV3.Globals;
+
+namespace ReaderStartV3.ViewModels
+{
+    /// <summary>
+    /// The main window: shows the exported tabs in their order and activates the selected one, the status messages,
+    /// the flyouts and the language menu; keeps the window's position and size in the application settings
+    /// </summary>
+    [Export(typeof(WindowMainViewModel))]
+    [PartCreationPolicy(CreationPolicy.Shared)]
+    internal class WindowMainViewModel : Screen, IHandle<StatusDataClass>, IHandle<FlyoutBaseViewModel>, IHandle<CaliburnMessageClass>
+    {
+        private static readonly string Title = Assembly.GetExecutingAssembly().GetName().Name;
+
+        private readonly IEventAggregator _eventAggregator;
+        private readonly ApplicationSettings _applicationSettings;
+
+        #region Constructor
+
+        [ImportingConstructor]
+        public WindowMainViewModel(IEventAggregator eventAggregator, ApplicationSettings applicationSettings, [ImportMany] IEnumerable<TabViewModelClass> tabs)
+        {
+            _eventAggregator = eventAggregator;
+            _applicationSettings = applicationSettings;
+
+            DisplayName = Title;
+            // the tabs come in the order of TabViewModelComparer once it is built (it names every tab view model, and no tab is built yet):
+            // tabs.OrderBy(t => t.GetType(), new TabViewModelComparer())
+            Tabs = new BindableCollection<TabViewModelClass>(tabs);
+            Languages = GetLanguages().Select(c => new MenuItemLanguageClass(c) { IsChecked = c.LCID == Properties.Resources.Culture?.LCID }).ToList();
+            SelectLanguageCommand = new RelayCommand(SelectLanguage);
+
+            _eventAggregator.SubscribeOnUIThread(this);
+        }
+
+        #endregion
+
+        #region Tabs
+
+        public BindableCollection<TabViewModelClass> Tabs { get; }
+
+        private TabViewModelClass _selectedTab;
+        public TabViewModelClass SelectedTab
+        {
+            get => _selectedTab;
+            set
+            {
+                if (_selectedTab == value)
+                    return;
+
+                var previousTab = _selectedTab;
+                _selectedTab = value;
+                NotifyOfPropertyChange();
+
+                if (IsActive)
+                    ChangeActiveTab(previousTab, value);
+            }
+        }
+
+        private static async void ChangeActiveTab(TabViewModelClass previousTab, TabViewModelClass tab)
+        {
+            if (previousTab != null)
+                await ((IDeactivate)previousTab).DeactivateAsync(false);
+            if (tab != null)
+                await ((IActivate)tab).ActivateAsync();
+        }
+
+        #endregion
+
+        #region Status messages and flyouts
+
+        /// <summary>
+        /// The status messages the screens published, the newest first
+        /// </summary>
+        public BindableCollection<StatusDataClass> StatusMessages { get; } = new BindableCollection<StatusDataClass>();
+
+        public BindableCollection<FlyoutBaseViewModel> Flyouts { get; } = new BindableCollection<FlyoutBaseViewModel>();
+
+        public Task HandleAsync(StatusDataClass message, CancellationToken cancellationToken)
+        {
+            StatusMessages.Insert(0, message);
+            return Task.CompletedTask;
+        }
+
+        public Task HandleAsync(FlyoutBaseViewModel message, CancellationToken cancellationToken)
+        {
+            if (!Flyouts.Contains(message))
+                Flyouts.Add(message);
+            message.IsOpen = true;
+            return Task.CompletedTask;
+        }
+
+        public Task HandleAsync(CaliburnMessageClass message, CancellationToken cancellationToken)
+        {
+            if (message.MessageType == Caliburn.EnumMessageType.UpdateWindowTitle)
+                DisplayName = message.Data == null ? Title : $"{Title} - {message.Data}";
+            return Task.CompletedTask;
+        }
+
+        #endregion
+
+        #region Window position and size (bound to the window, stored in the application settings)
+
+        public double Left
+        {
+            get => _applicationSettings.Left;
+            set => _applicationSettings.Left = value;
+        }
+
+        public double Top
+        {
+            get => _applicationSettings.Top;
+            set => _applicationSettings.Top = value;
+        }
+
+        public double Width
+        {
+            get => _applicationSettings.Width;
+            set => _applicationSettings.Width = value;
+        }
+
+        public double Height
+        {
+            get => _applicationSettings.Height;
+            set => _applicationSettings.Height = value;
+        }
+
+        public WindowState WindowState
+        {
+            get => _applicationSettings.WindowState;
+            set => _applicationSettings.WindowState = value;
+        }
+
+        #endregion
+
+        #region Language menu
+
+        public List<MenuItemLanguageClass> Languages { get; }
+
+        public RelayCommand SelectLanguageCommand { get; }
+
+        /// <summary>
+        /// Stores the chosen language; the program starts in it next time (App reads it through UtilityFunctions.GetLCID)
+        /// </summary>
+        private void SelectLanguage(object parameter)
+        {
+            var language = (MenuItemLanguageClass)parameter;
+            Languages.Apply(l => l.IsChecked = l == language);
+            _applicationSettings.LCID = language.LCID;
+            _applicationSettings.Save();
+        }
+
+        /// <summary>
+        /// The languages the program offers, as UtilityFunctions.GetLCID accepts them: English and each culture with a folder of
+        /// translations beside the program
+        /// </summary>
+        private static IEnumerable<CultureInfo> GetLanguages()
+        {
+            var cultures = new List<CultureInfo> { new CultureInfo(1033) };
+            var folder = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+            if (folder != null)
+            {
+                var names = Directory.GetDirectories(folder).Select(d => new DirectoryInfo(d).Name).ToList();
+                cultures.AddRange(CultureInfo.GetCultures(CultureTypes.AllCultures).Where(c => c.Name.Length > 0 && names.Contains(c.Name)));
+            }
+            return cultures;
+        }
+
+        #endregion
+
+        #region Activation
+
+        protected override async Task OnActivateAsync(CancellationToken cancellationToken)
+        {
+            await base.OnActivateAsync(cancellationToken);
+
+            if (_selectedTab == null)
+            {
+                _selectedTab = Tabs.FirstOrDefault(t => t.ShowTab);
+                NotifyOfPropertyChange(nameof(SelectedTab));
+            }
+            if (_selectedTab != null)
+                await ((IActivate)_selectedTab).ActivateAsync(cancellationToken);
+        }
+
+        protected override async Task OnDeactivateAsync(bool close, CancellationToken cancellationToken)
+        {
+            if (_selectedTab != null)
+                await ((IDeactivate)_selectedTab).DeactivateAsync(close, cancellationToken);
+
+            if (close)
+            {
+                _eventAggregator.Unsubscribe(this);
+                _applicationSettings.Save();
+            }
+
+            await base.OnDeactivateAsync(close, cancellationToken);
+        }
+
+        #endregion
+    }
+}
