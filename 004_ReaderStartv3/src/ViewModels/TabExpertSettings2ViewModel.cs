@@ -674,12 +674,12 @@ namespace ReaderStartV3.ViewModels
                 {
                     DefaultParameterSet = Classes.ParameterSetClass.ParameterSets0To7.SingleOrDefault(c => c.Value == taskResultGetDefaultParameterSet.ResultData.ParameterSet);
                     await _eventAggregator.PublishOnCurrentThreadAsync(new Classes.StatusDataClass($"GetDefaultParameterSet: " + Properties.Resources.Successful, Classes.EnumMessageType.Info));
-                    DefaultParameterSetGlowState = GlowBehavior.GlowState.Green;
+                    DefaultParameterSetGlowState = GlowBehavior.GlowState.OK;
                 }
                 else
                 {
                     await _eventAggregator.PublishOnCurrentThreadAsync(new Classes.StatusDataClass($"GetDefaultParameterSet: " + Properties.Resources.Timeout, Classes.EnumMessageType.Error));
-                    DefaultParameterSetGlowState = GlowBehavior.GlowState.Red;
+                    DefaultParameterSetGlowState = GlowBehavior.GlowState.Error;
                 }
             }
             else
@@ -699,24 +699,24 @@ namespace ReaderStartV3.ViewModels
                     if (taskResultSetDefaultParameterSet.ResultData.ResultFlag == tResultFlag.NOERROR)
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new Classes.StatusDataClass($"SetDefaultParameterSet({parameterSet}): " + Properties.Resources.Successful, Classes.EnumMessageType.Info));
-                        SetDefaultParameterSetGlowState = GlowBehavior.GlowState.Green;
+                        SetDefaultParameterSetGlowState = GlowBehavior.GlowState.OK;
                     }
                     else
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new Classes.StatusDataClass($"SetDefaultParameterSet({parameterSet}): " + Helper.TranslateResultFlag.Translate(taskResultSetDefaultParameterSet.ResultData.ResultFlag), Classes.EnumMessageType.Error));
-                        SetDefaultParameterSetGlowState = GlowBehavior.GlowState.Red;
+                        SetDefaultParameterSetGlowState = GlowBehavior.GlowState.Error;
                     }
                 }
                 else
                 {
                     await _eventAggregator.PublishOnCurrentThreadAsync(new Classes.StatusDataClass($"SetDefaultParameterSet({parameterSet}): " + Properties.Resources.Timeout, Classes.EnumMessageType.Error));
-                    SetDefaultParameterSetGlowState = GlowBehavior.GlowState.Red;
+                    SetDefaultParameterSetGlowState = GlowBehavior.GlowState.Error;
                 }
             }
             else
             {
                 await _eventAggregator.PublishOnCurrentThreadAsync(new Classes.StatusDataClass($"SetDefaultParameterSet({parameterSet}): " + Helper.TranslateReaderErrorCode.Translate(taskResultSetDefaultParameterSet.ReaderErrorCode), Classes.EnumMessageType.Error));
-                SetDefaultParameterSetGlowState = GlowBehavior.GlowState.Red;
+                SetDefaultParameterSetGlowState = GlowBehavior.GlowState.Error;
             }
         }
 
@@ -967,19 +967,19 @@ namespace ReaderStartV3.ViewModels
             {
                 await _dialogManager.ShowDialogAsync(new WindowMessageBoxViewModel(Properties.Resources.CopyParameterSet + ": " + Properties.Resources.CanceledByUser, null, MessageBoxImage.Error, MessageBoxButton.OK, false));
                 await _eventAggregator.PublishOnCurrentThreadAsync(new Classes.StatusDataClass(Properties.Resources.CopyParameterSet + ": " + Properties.Resources.CanceledByUser, Classes.EnumMessageType.Info));
-                CopyParameterSetGlowState = GlowBehavior.GlowState.Red;
+                CopyParameterSetGlowState = GlowBehavior.GlowState.Error;
             }
             else if (error == true)
             {
                 await _dialogManager.ShowDialogAsync(new WindowMessageBoxViewModel(info, null, MessageBoxImage.Error, MessageBoxButton.OK, false));
                 await _eventAggregator.PublishOnCurrentThreadAsync(new Classes.StatusDataClass(Properties.Resources.CopyParameterSet + ": " + info, Classes.EnumMessageType.Error));
-                CopyParameterSetGlowState = GlowBehavior.GlowState.Red;
+                CopyParameterSetGlowState = GlowBehavior.GlowState.Error;
             }
             else
             {
                 await _dialogManager.ShowDialogAsync(new WindowMessageBoxViewModel(Properties.Resources.CopyParameterSet + ": " + Properties.Resources.Successful));
                 await _eventAggregator.PublishOnCurrentThreadAsync(new Classes.StatusDataClass(Properties.Resources.CopyParameterSet + ": " + Properties.Resources.Successful, Classes.EnumMessageType.Info));
-                CopyParameterSetGlowState = GlowBehavior.GlowState.Green;
+                CopyParameterSetGlowState = GlowBehavior.GlowState.OK;
             }
         }
 
@@ -1055,29 +1055,29 @@ namespace ReaderStartV3.ViewModels
                             _parameterByConfigIDValue = taskResultGetParameterByConfigID.ResultData.Value;
                             ParameterByConfigIDValueAsText = _parameterByConfigIDValue.ToString(_parameterByConfigIDValueAsHex ? "X" : "D");
                             await _eventAggregator.PublishOnCurrentThreadAsync(new Classes.StatusDataClass(statusText + ": " + Properties.Resources.Successful, Classes.EnumMessageType.Info));
-                            GetParameterByConfigIDGlowState = GlowBehavior.GlowState.Green;
+                            GetParameterByConfigIDGlowState = GlowBehavior.GlowState.OK;
                         }
                         else
                         {
                             await _eventAggregator.PublishOnCurrentThreadAsync(new Classes.StatusDataClass(statusText + ": " + Helper.TranslateResultFlag.Translate(taskResultGetParameterByConfigID.ResultData.ResultFlag), Classes.EnumMessageType.Error));
-                            GetParameterByConfigIDGlowState = GlowBehavior.GlowState.Red;
+                            GetParameterByConfigIDGlowState = GlowBehavior.GlowState.Error;
                         }
                     }
                     else
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new Classes.StatusDataClass(statusText + ": " + Properties.Resources.Timeout, Classes.EnumMessageType.Error));
-                        GetParameterByConfigIDGlowState = GlowBehavior.GlowState.Red;
+                        GetParameterByConfigIDGlowState = GlowBehavior.GlowState.Error;
                     }
                 }
                 else
                 {
                     await _eventAggregator.PublishOnCurrentThreadAsync(new Classes.StatusDataClass(statusText + ": " + Helper.TranslateReaderErrorCode.Translate(taskResultGetParameterByConfigID.ReaderErrorCode), Classes.EnumMessageType.Error));
-                    GetParameterByConfigIDGlowState = GlowBehavior.GlowState.Red;
+                    GetParameterByConfigIDGlowState = GlowBehavior.GlowState.Error;
                 }
             }
             else
             {
-                GetParameterByConfigIDGlowState = GlowBehavior.GlowState.Red;
+                GetParameterByConfigIDGlowState = GlowBehavior.GlowState.Error;
             }
         }
 
@@ -1148,7 +1148,7 @@ namespace ReaderStartV3.ViewModels
                         if (taskResultSetParameterByConfigID.ResultData.ResultFlag == tResultFlag.NOERROR)
                         {
                             await _eventAggregator.PublishOnCurrentThreadAsync(new Classes.StatusDataClass(statusText + ": " + Properties.Resources.Successful, Classes.EnumMessageType.Info));
-                            SetParameterByConfigIDGlowState = GlowBehavior.GlowState.Green;
+                            SetParameterByConfigIDGlowState = GlowBehavior.GlowState.OK;
 
                             var taskResultSaveActiveParameterSet = await ReaderFunctionsClass.ReaderFunctions.SaveActiveParameterSetTask();
 
@@ -1178,19 +1178,19 @@ namespace ReaderStartV3.ViewModels
                         else
                         {
                             await _eventAggregator.PublishOnCurrentThreadAsync(new Classes.StatusDataClass(statusText + ": " + Helper.TranslateResultFlag.Translate(taskResultSetParameterByConfigID.ResultData.ResultFlag), Classes.EnumMessageType.Error));
-                            SetParameterByConfigIDGlowState = GlowBehavior.GlowState.Red;
+                            SetParameterByConfigIDGlowState = GlowBehavior.GlowState.Error;
                         }
                     }
                     else
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new Classes.StatusDataClass(statusText + ": " + Properties.Resources.Timeout, Classes.EnumMessageType.Error));
-                        SetParameterByConfigIDGlowState = GlowBehavior.GlowState.Red;
+                        SetParameterByConfigIDGlowState = GlowBehavior.GlowState.Error;
                     }
                 }
                 else
                 {
                     await _eventAggregator.PublishOnCurrentThreadAsync(new Classes.StatusDataClass(statusText + ": " + Helper.TranslateReaderErrorCode.Translate(taskResultSetParameterByConfigID.ReaderErrorCode), Classes.EnumMessageType.Error));
-                    SetParameterByConfigIDGlowState = GlowBehavior.GlowState.Red;
+                    SetParameterByConfigIDGlowState = GlowBehavior.GlowState.Error;
                 }
             }
         }
@@ -1247,24 +1247,24 @@ namespace ReaderStartV3.ViewModels
                         SelectBitPointerAsString = data.BitPointer.ToString("X");
 
                         await _eventAggregator.PublishOnCurrentThreadAsync(new Classes.StatusDataClass($"GetSelectFilterData({selectFilter}): " + Properties.Resources.Successful, Classes.EnumMessageType.Info));
-                        GetSelectFilterDataGlowState = GlowBehavior.GlowState.Green;
+                        GetSelectFilterDataGlowState = GlowBehavior.GlowState.OK;
                     }
                     else
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new Classes.StatusDataClass($"GetSelectFilterData({selectFilter}): " + Helper.TranslateResultFlag.Translate((taskResultGetSelectFilterData.ResultData.ResultFlag)), Classes.EnumMessageType.Error));
-                        GetSelectFilterDataGlowState = GlowBehavior.GlowState.Red;
+                        GetSelectFilterDataGlowState = GlowBehavior.GlowState.Error;
                     }
                 }
                 else
                 {
                     await _eventAggregator.PublishOnCurrentThreadAsync(new Classes.StatusDataClass($"GetSelectFilterData({selectFilter}): " + Properties.Resources.Timeout, Classes.EnumMessageType.Error));
-                    GetSelectFilterDataGlowState = GlowBehavior.GlowState.Red;
+                    GetSelectFilterDataGlowState = GlowBehavior.GlowState.Error;
                 }
             }
             else
             {
                 await _eventAggregator.PublishOnCurrentThreadAsync(new Classes.StatusDataClass($"GetSelectFilterData({selectFilter}): " + Helper.TranslateReaderErrorCode.Translate(taskResultGetSelectFilterData.ReaderErrorCode), Classes.EnumMessageType.Error));
-                GetSelectFilterDataGlowState = GlowBehavior.GlowState.Red;
+                GetSelectFilterDataGlowState = GlowBehavior.GlowState.Error;
             }
         }
         public bool CanSetSelectFilterData => _selectFilter is not null && _selectTarget is not null && _selectAction is not null && _selectMemoryBank is not null && _selectMaskDataAsStringHasError == false;
@@ -1310,7 +1310,7 @@ namespace ReaderStartV3.ViewModels
                     if (taskResultSetSelectFilterData.ResultData.ResultFlag == tResultFlag.NOERROR)
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new Classes.StatusDataClass($"SetSelectFilterData({filter}): " + Properties.Resources.Successful, Classes.EnumMessageType.Info));
-                        SetSelectFilterDataGlowState = GlowBehavior.GlowState.Green;
+                        SetSelectFilterDataGlowState = GlowBehavior.GlowState.OK;
 
                         var taskResultSaveActiveParameterSet = await ReaderFunctionsClass.ReaderFunctions.SaveActiveParameterSetTask();
 
@@ -1340,19 +1340,19 @@ namespace ReaderStartV3.ViewModels
                     else
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new Classes.StatusDataClass($"SetSelectFilterData({filter}): " + Helper.TranslateResultFlag.Translate(taskResultSetSelectFilterData.ResultData.ResultFlag), Classes.EnumMessageType.Error));
-                        SetSelectFilterDataGlowState = GlowBehavior.GlowState.Red;
+                        SetSelectFilterDataGlowState = GlowBehavior.GlowState.Error;
                     }
                 }
                 else
                 {
                     await _eventAggregator.PublishOnCurrentThreadAsync(new Classes.StatusDataClass($"SetSelectFilterData({filter}): " + Properties.Resources.Timeout, Classes.EnumMessageType.Error));
-                    SetSelectFilterDataGlowState = GlowBehavior.GlowState.Red;
+                    SetSelectFilterDataGlowState = GlowBehavior.GlowState.Error;
                 }
             }
             else
             {
                 await _eventAggregator.PublishOnCurrentThreadAsync(new Classes.StatusDataClass($"SetSelectFilterData({filter}): " + Helper.TranslateReaderErrorCode.Translate(taskResultSetSelectFilterData.ReaderErrorCode), Classes.EnumMessageType.Error));
-                SetSelectFilterDataGlowState = GlowBehavior.GlowState.Red;
+                SetSelectFilterDataGlowState = GlowBehavior.GlowState.Error;
             }
         }
 
@@ -1418,14 +1418,14 @@ namespace ReaderStartV3.ViewModels
                                     }
 
                                     await _eventAggregator.PublishOnCurrentThreadAsync(new Classes.StatusDataClass(Properties.Resources.SaveSelectFilterDataToFile + ": " + Properties.Resources.Successful, Classes.EnumMessageType.Info));
-                                    SaveSelectFilterDataGlowState = GlowBehavior.GlowState.Green;
+                                    SaveSelectFilterDataGlowState = GlowBehavior.GlowState.OK;
                                 }
                                 catch (Exception ex)
                                 {
                                     IsBusy = false;
                                     await _dialogManager.ShowDialogAsync(new WindowMessageBoxViewModel(ex));
                                     await _eventAggregator.PublishOnCurrentThreadAsync(new Classes.StatusDataClass(ex.Message, Classes.EnumMessageType.Error));
-                                    SaveSelectFilterDataGlowState = GlowBehavior.GlowState.Red;
+                                    SaveSelectFilterDataGlowState = GlowBehavior.GlowState.Error;
                                 }
 
                                 IsBusy = false;
@@ -1645,7 +1645,7 @@ namespace ReaderStartV3.ViewModels
                         #endregion SelectMask
 
                         await _eventAggregator.PublishOnCurrentThreadAsync(new Classes.StatusDataClass(Properties.Resources.LoadSelectFilterDataFromFile + ": " + Properties.Resources.Successful, Classes.EnumMessageType.Info));
-                        LoadSelectFilterDataGlowState = GlowBehavior.GlowState.Green;
+                        LoadSelectFilterDataGlowState = GlowBehavior.GlowState.OK;
                     }
                     else
                     {
@@ -1657,7 +1657,7 @@ namespace ReaderStartV3.ViewModels
                     IsBusy = false;
                     await _dialogManager.ShowDialogAsync(new WindowMessageBoxViewModel(ex));
                     await _eventAggregator.PublishOnCurrentThreadAsync(new Classes.StatusDataClass(ex.Message, Classes.EnumMessageType.Error));
-                    LoadSelectFilterDataGlowState = GlowBehavior.GlowState.Red;
+                    LoadSelectFilterDataGlowState = GlowBehavior.GlowState.Error;
                 }
 
                 IsBusy = false;
@@ -1687,24 +1687,24 @@ namespace ReaderStartV3.ViewModels
                 {
                     if (taskResultEnterConfigPassword.ResultData.ResultFlag == tResultFlag.NOERROR)
                     {
-                        EnterConfigPasswordGlowState = GlowBehavior.GlowState.Green;
+                        EnterConfigPasswordGlowState = GlowBehavior.GlowState.OK;
                         await _eventAggregator.PublishOnCurrentThreadAsync(new Classes.StatusDataClass("EnterConfigPassword: " + Properties.Resources.Successful, Classes.EnumMessageType.Info));
                     }
                     else
                     {
-                        EnterConfigPasswordGlowState = GlowBehavior.GlowState.Red;
+                        EnterConfigPasswordGlowState = GlowBehavior.GlowState.Error;
                         await _eventAggregator.PublishOnCurrentThreadAsync(new Classes.StatusDataClass("EnterConfigPassword: " + Helper.TranslateResultFlag.Translate(taskResultEnterConfigPassword.ResultData.ResultFlag), Classes.EnumMessageType.Error));
                     }
                 }
                 else
                 {
-                    EnterConfigPasswordGlowState = GlowBehavior.GlowState.Red;
+                    EnterConfigPasswordGlowState = GlowBehavior.GlowState.Error;
                     await _eventAggregator.PublishOnCurrentThreadAsync(new Classes.StatusDataClass("EnterConfigPassword: " + Properties.Resources.Timeout, Classes.EnumMessageType.Error));
                 }
             }
             else
             {
-                EnterConfigPasswordGlowState = GlowBehavior.GlowState.Red;
+                EnterConfigPasswordGlowState = GlowBehavior.GlowState.Error;
                 await _eventAggregator.PublishOnCurrentThreadAsync(new Classes.StatusDataClass("EnterConfigPassword: " + Helper.TranslateReaderErrorCode.Translate(taskResultEnterConfigPassword.ReaderErrorCode), Classes.EnumMessageType.Error));
             }
         }
@@ -1728,24 +1728,24 @@ namespace ReaderStartV3.ViewModels
                 {
                     if (taskResultSetConfigPassword.ResultData.ResultFlag == tResultFlag.NOERROR)
                     {
-                        SetConfigPasswordGlowState = GlowBehavior.GlowState.Green;
+                        SetConfigPasswordGlowState = GlowBehavior.GlowState.OK;
                         await _eventAggregator.PublishOnCurrentThreadAsync(new Classes.StatusDataClass("SetConfigPassword: " + Properties.Resources.Successful, Classes.EnumMessageType.Info));
                     }
                     else
                     {
-                        SetConfigPasswordGlowState = GlowBehavior.GlowState.Red;
+                        SetConfigPasswordGlowState = GlowBehavior.GlowState.Error;
                         await _eventAggregator.PublishOnCurrentThreadAsync(new Classes.StatusDataClass("SetConfigPassword: " + Helper.TranslateResultFlag.Translate(taskResultSetConfigPassword.ResultData.ResultFlag), Classes.EnumMessageType.Error));
                     }
                 }
                 else
                 {
-                    SetConfigPasswordGlowState = GlowBehavior.GlowState.Red;
+                    SetConfigPasswordGlowState = GlowBehavior.GlowState.Error;
                     await _eventAggregator.PublishOnCurrentThreadAsync(new Classes.StatusDataClass("SetConfigPassword: " + Properties.Resources.Timeout, Classes.EnumMessageType.Error));
                 }
             }
             else
             {
-                SetConfigPasswordGlowState = GlowBehavior.GlowState.Red;
+                SetConfigPasswordGlowState = GlowBehavior.GlowState.Error;
                 await _eventAggregator.PublishOnCurrentThreadAsync(new Classes.StatusDataClass("SetConfigPassword: " + Helper.TranslateReaderErrorCode.Translate(taskResultSetConfigPassword.ReaderErrorCode), Classes.EnumMessageType.Error));
             }
         }

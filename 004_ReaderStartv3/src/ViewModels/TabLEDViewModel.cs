@@ -659,7 +659,7 @@ namespace ReaderStartV3.ViewModels
 
 			SelectedLED = LEDs.FirstOrDefault(c => c.Value == oldSelectedLED) ?? LEDs.FirstOrDefault();
 
-			GetLEDConfigurationGlowState = ok ? GlowBehavior.GlowState.GlowOK : GlowBehavior.GlowState.GlowError;
+			GetLEDConfigurationGlowState = ok ? GlowBehavior.GlowState.OK : GlowBehavior.GlowState.Error;
 		}
 
 		private async Task SetLEDConfigurationTask()
@@ -985,7 +985,7 @@ namespace ReaderStartV3.ViewModels
 				));
 			}
 
-			SetLEDConfigurationGlowState = ok ? GlowBehavior.GlowState.GlowOK : GlowBehavior.GlowState.GlowError;
+			SetLEDConfigurationGlowState = ok ? GlowBehavior.GlowState.OK : GlowBehavior.GlowState.Error;
 		}
 
 		private async Task SetLEDTestOnTask(byte ledNumber, ushort duration)
@@ -997,7 +997,7 @@ namespace ReaderStartV3.ViewModels
 				{
 					if (taskResult.ResultData.ResultFlag == tResultFlag.NOERROR)
 					{
-						SetLEDTestOnGlowState = GlowBehavior.GlowState.GlowOK;
+						SetLEDTestOnGlowState = GlowBehavior.GlowState.OK;
 						await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
 							$"SetLED({ledNumber}, {duration}): {Resources.Successful}",
 							EnumMessageType.Info
@@ -1005,7 +1005,7 @@ namespace ReaderStartV3.ViewModels
 					}
 					else if (taskResult.ResultData.ResultFlag == tResultFlag.ACCESS_DENIED)
 					{
-						SetLEDTestOnGlowState = GlowBehavior.GlowState.GlowError;
+						SetLEDTestOnGlowState = GlowBehavior.GlowState.Error;
 						await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
 							$"SetLED({ledNumber}, {duration}): {Helper.TranslateResultFlag.Translate(taskResult.ResultData.ResultFlag)} ({Resources.IsTheFunctionSetToProtocolAccess})",
 							EnumMessageType.Error
@@ -1013,7 +1013,7 @@ namespace ReaderStartV3.ViewModels
 					}
 					else
 					{
-						SetLEDTestOnGlowState = GlowBehavior.GlowState.GlowError;
+						SetLEDTestOnGlowState = GlowBehavior.GlowState.Error;
 						await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
 							$"SetLED({ledNumber}, {duration}): {Helper.TranslateResultFlag.Translate(taskResult.ResultData.ResultFlag)}",
 							EnumMessageType.Error
@@ -1022,7 +1022,7 @@ namespace ReaderStartV3.ViewModels
 				}
 				else
 				{
-					SetLEDTestOnGlowState = GlowBehavior.GlowState.GlowError;
+					SetLEDTestOnGlowState = GlowBehavior.GlowState.Error;
 					await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
 						$"SetLED({ledNumber}, {duration}): {Resources.Timeout}",
 						EnumMessageType.Error
@@ -1031,7 +1031,7 @@ namespace ReaderStartV3.ViewModels
 			}
 			else
 			{
-				SetLEDTestOnGlowState = GlowBehavior.GlowState.GlowError;
+				SetLEDTestOnGlowState = GlowBehavior.GlowState.Error;
 				await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
 					$"SetLED({ledNumber}, {duration}): {Helper.TranslateReaderErrorCode.Translate(taskResult.ReaderErrorCode)}",
 					EnumMessageType.Error
@@ -1048,7 +1048,7 @@ namespace ReaderStartV3.ViewModels
 				{
 					if (taskResult.ResultData.ResultFlag == tResultFlag.NOERROR)
 					{
-						SetLEDTestOffGlowState = GlowBehavior.GlowState.GlowOK;
+						SetLEDTestOffGlowState = GlowBehavior.GlowState.OK;
 						await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
 							$"SetLED({ledNumber}, {duration}): {Resources.Successful}",
 							EnumMessageType.Info
@@ -1056,7 +1056,7 @@ namespace ReaderStartV3.ViewModels
 					}
 					else
 					{
-						SetLEDTestOffGlowState = GlowBehavior.GlowState.GlowError;
+						SetLEDTestOffGlowState = GlowBehavior.GlowState.Error;
 						await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
 							$"SetLED({ledNumber}, {duration}): {Helper.TranslateResultFlag.Translate(taskResult.ResultData.ResultFlag)}",
 							EnumMessageType.Error
@@ -1065,7 +1065,7 @@ namespace ReaderStartV3.ViewModels
 				}
 				else
 				{
-					SetLEDTestOffGlowState = GlowBehavior.GlowState.GlowError;
+					SetLEDTestOffGlowState = GlowBehavior.GlowState.Error;
 					await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
 						$"SetLED({ledNumber}, {duration}): {Resources.Timeout}",
 						EnumMessageType.Error
@@ -1074,7 +1074,7 @@ namespace ReaderStartV3.ViewModels
 			}
 			else
 			{
-				SetLEDTestOffGlowState = GlowBehavior.GlowState.GlowError;
+				SetLEDTestOffGlowState = GlowBehavior.GlowState.Error;
 				await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
 					$"SetLED({ledNumber}, {duration}): {Helper.TranslateReaderErrorCode.Translate(taskResult.ReaderErrorCode)}",
 					EnumMessageType.Error

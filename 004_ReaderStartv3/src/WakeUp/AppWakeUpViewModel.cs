@@ -230,12 +230,12 @@ namespace ReaderStartV3.ViewModels.Apps.TagBlower
 						if (readerResult.ResultData?.Length > 0)
 						{
 							hardwareKey = Encoding.ASCII.GetString(readerResult.ResultData).TrimEnd('\0');
-							GetHardwareKeyGlowState = GlowBehavior.GlowState.IsConnected;
+							GetHardwareKeyGlowState = GlowBehavior.GlowState.OK;
 							await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: GetHardwareKey: {Successful}", EnumMessageType.Info));
 						}
 						else
 						{
-							GetHardwareKeyGlowState = GlowBehavior.GlowState.IsError;
+							GetHardwareKeyGlowState = GlowBehavior.GlowState.Error;
 							await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: GetHardwareKey: {NoData}", EnumMessageType.Error));
 						}
 					}
@@ -244,19 +244,19 @@ namespace ReaderStartV3.ViewModels.Apps.TagBlower
 						var resultData = string.Empty;
 						if (readerResult.ResultData?.Length > 0) resultData = ": " + Encoding.ASCII.GetString(readerResult.ResultData).TrimEnd('\0');
 						await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: GetHardwareKey: {Translate(readerResult.ResultFlag)}{resultData}", EnumMessageType.Error));
-						GetHardwareKeyGlowState = GlowBehavior.GlowState.IsError;
+						GetHardwareKeyGlowState = GlowBehavior.GlowState.Error;
 					}
 				}
 				else
 				{
 					await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: GetHardwareKey: {Timeout}", EnumMessageType.Error));
-					GetHardwareKeyGlowState = GlowBehavior.GlowState.IsError;
+					GetHardwareKeyGlowState = GlowBehavior.GlowState.Error;
 				}
 			}
 			else
 			{
 				await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: GetHardwareKey: {Translate(readerResult.ReaderErrorCode)}", EnumMessageType.Error));
-				GetHardwareKeyGlowState = GlowBehavior.GlowState.IsError;
+				GetHardwareKeyGlowState = GlowBehavior.GlowState.Error;
 			}
 
 			HardwareKey = hardwareKey;
@@ -348,12 +348,12 @@ namespace ReaderStartV3.ViewModels.Apps.TagBlower
 							}
 
 							await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: GetLicenseKey: {Successful}", EnumMessageType.Info));
-							GetLicenseKeyGlowState = GlowBehavior.GlowState.IsConnected;
+							GetLicenseKeyGlowState = GlowBehavior.GlowState.OK;
 						}
 						else
 						{
 							await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: GetLicenseKey: {NoData}", EnumMessageType.Error));
-							GetLicenseKeyGlowState = GlowBehavior.GlowState.IsError;
+							GetLicenseKeyGlowState = GlowBehavior.GlowState.Error;
 						}
 					}
 					else
@@ -361,19 +361,19 @@ namespace ReaderStartV3.ViewModels.Apps.TagBlower
 						var resultData = string.Empty;
 						if (readerResult.ResultData?.Length > 0) resultData = ": " + Encoding.ASCII.GetString(readerResult.ResultData).TrimEnd('\0');
 						await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: GetLicenseKey: {Translate(readerResult.ResultFlag)}{resultData}", EnumMessageType.Error));
-						GetLicenseKeyGlowState = GlowBehavior.GlowState.IsError;
+						GetLicenseKeyGlowState = GlowBehavior.GlowState.Error;
 					}
 				}
 				else
 				{
 					await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: GetLicenseKey: {Timeout}", EnumMessageType.Error));
-					GetLicenseKeyGlowState = GlowBehavior.GlowState.IsError;
+					GetLicenseKeyGlowState = GlowBehavior.GlowState.Error;
 				}
 			}
 			else
 			{
 				await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: GetLicenseKey: {Translate(readerResult.ReaderErrorCode)}", EnumMessageType.Error));
-				GetLicenseKeyGlowState = GlowBehavior.GlowState.IsError;
+				GetLicenseKeyGlowState = GlowBehavior.GlowState.Error;
 			}
 
 			LicenseKey = licenseKey;
@@ -401,26 +401,26 @@ namespace ReaderStartV3.ViewModels.Apps.TagBlower
 					if (readerResult.ResultFlag == tResultFlag.NOERROR)
 					{
 						await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: SetLicenseKey: {Successful}", EnumMessageType.Info));
-						SetLicenseKeyGlowState = GlowBehavior.GlowState.IsConnected;
+						SetLicenseKeyGlowState = GlowBehavior.GlowState.OK;
 					}
 					else
 					{
 						var resultData = string.Empty;
 						if (readerResult.ResultData?.Length > 0) resultData = ": " + Encoding.ASCII.GetString(readerResult.ResultData).TrimEnd('\0');
 						await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: SetLicenseKey: {Translate(readerResult.ResultFlag)}{resultData}", EnumMessageType.Error));
-						SetLicenseKeyGlowState = GlowBehavior.GlowState.IsError;
+						SetLicenseKeyGlowState = GlowBehavior.GlowState.Error;
 					}
 				}
 				else
 				{
 					await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: SetLicenseKey: {Timeout}", EnumMessageType.Error));
-					SetLicenseKeyGlowState = GlowBehavior.GlowState.IsError;
+					SetLicenseKeyGlowState = GlowBehavior.GlowState.Error;
 				}
 			}
 			else
 			{
 				await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: SetLicenseKey: {Translate(readerResult.ReaderErrorCode)}", EnumMessageType.Error));
-				SetLicenseKeyGlowState = GlowBehavior.GlowState.IsError;
+				SetLicenseKeyGlowState = GlowBehavior.GlowState.Error;
 			}
 		}
 
@@ -446,13 +446,13 @@ namespace ReaderStartV3.ViewModels.Apps.TagBlower
 							releaseKey = Encoding.ASCII.GetString(readerResult.ResultData).TrimEnd('\0');
 							await GetHardwareKeyTask();
 							await GetLicenseKeyTask();
-							GetReleaseKeyGlowState = GlowBehavior.GlowState.IsConnected;
+							GetReleaseKeyGlowState = GlowBehavior.GlowState.OK;
 							await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: GetReleaseKey: {Successful}", EnumMessageType.Info));
 						}
 						else
 						{
 							await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: GetReleaseKey: {NoData}", EnumMessageType.Error));
-							GetReleaseKeyGlowState = GlowBehavior.GlowState.IsError;
+							GetReleaseKeyGlowState = GlowBehavior.GlowState.Error;
 						}
 					}
 					else
@@ -460,19 +460,19 @@ namespace ReaderStartV3.ViewModels.Apps.TagBlower
 						var resultData = string.Empty;
 						if (readerResult.ResultData?.Length > 0) resultData = ": " + Encoding.ASCII.GetString(readerResult.ResultData).TrimEnd('\0');
 						await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: GetReleaseKey: {Translate(readerResult.ResultFlag)}{resultData}", EnumMessageType.Error));
-						GetReleaseKeyGlowState = GlowBehavior.GlowState.IsError;
+						GetReleaseKeyGlowState = GlowBehavior.GlowState.Error;
 					}
 				}
 				else
 				{
 					await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: GetReleaseKey: {Timeout}", EnumMessageType.Error));
-					GetReleaseKeyGlowState = GlowBehavior.GlowState.IsError;
+					GetReleaseKeyGlowState = GlowBehavior.GlowState.Error;
 				}
 			}
 			else
 			{
 				await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: GetReleaseKey: {Translate(readerResult.ReaderErrorCode)}", EnumMessageType.Error));
-				GetReleaseKeyGlowState = GlowBehavior.GlowState.IsError;
+				GetReleaseKeyGlowState = GlowBehavior.GlowState.Error;
 			}
 
 			ReleaseKey = releaseKey;
@@ -538,12 +538,12 @@ namespace ReaderStartV3.ViewModels.Apps.TagBlower
 										{
 											Port = value;
 											await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: GetPort: {Successful}", EnumMessageType.Info));
-											GetPortGlowState = GlowBehavior.GlowState.IsConnected;
+											GetPortGlowState = GlowBehavior.GlowState.OK;
 										}
 										else
 										{
 											await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: GetPort: {WrongParameters}", EnumMessageType.Error));
-											GetPortGlowState = GlowBehavior.GlowState.IsError;
+											GetPortGlowState = GlowBehavior.GlowState.Error;
 										}
 									}
 								}
@@ -551,13 +551,13 @@ namespace ReaderStartV3.ViewModels.Apps.TagBlower
 							catch (Exception exception)
 							{
 								await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: GetPort: {exception.Message}", EnumMessageType.Error));
-								GetPortGlowState = GlowBehavior.GlowState.IsError;
+								GetPortGlowState = GlowBehavior.GlowState.Error;
 							}
 						}
 						else
 						{
 							await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: GetPort: {NoData}", EnumMessageType.Error));
-							GetPortGlowState = GlowBehavior.GlowState.IsError;
+							GetPortGlowState = GlowBehavior.GlowState.Error;
 						}
 					}
 					else
@@ -565,19 +565,19 @@ namespace ReaderStartV3.ViewModels.Apps.TagBlower
 						var resultData = string.Empty;
 						if (readerResult.ResultData?.Length > 0) resultData = ": " + Encoding.ASCII.GetString(readerResult.ResultData).TrimEnd('\0');
 						await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: GetPort: {Translate(readerResult.ResultFlag)}{resultData}", EnumMessageType.Error));
-						GetPortGlowState = GlowBehavior.GlowState.IsError;
+						GetPortGlowState = GlowBehavior.GlowState.Error;
 					}
 				}
 				else
 				{
 					await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: GetPort: {Timeout}", EnumMessageType.Error));
-					GetPortGlowState = GlowBehavior.GlowState.IsError;
+					GetPortGlowState = GlowBehavior.GlowState.Error;
 				}
 			}
 			else
 			{
 				await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: GetPort: {Translate(readerResult.ReaderErrorCode)}", EnumMessageType.Error));
-				GetPortGlowState = GlowBehavior.GlowState.IsError;
+				GetPortGlowState = GlowBehavior.GlowState.Error;
 			}
 		}
 
@@ -605,26 +605,26 @@ namespace ReaderStartV3.ViewModels.Apps.TagBlower
 					if (readerResult.ResultFlag == tResultFlag.NOERROR)
 					{
 						await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: SetPort: {Successful}", EnumMessageType.Info));
-						SetPortGlowState = GlowBehavior.GlowState.IsConnected;
+						SetPortGlowState = GlowBehavior.GlowState.OK;
 					}
 					else
 					{
 						var resultData = string.Empty;
 						if (readerResult.ResultData?.Length > 0) resultData = ": " + Encoding.ASCII.GetString(readerResult.ResultData).TrimEnd('\0');
 						await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: SetPort: {Translate(readerResult.ResultFlag)}{resultData}", EnumMessageType.Error));
-						SetPortGlowState = GlowBehavior.GlowState.IsError;
+						SetPortGlowState = GlowBehavior.GlowState.Error;
 					}
 				}
 				else
 				{
 					await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: SetPort: {Timeout}", EnumMessageType.Error));
-					SetPortGlowState = GlowBehavior.GlowState.IsError;
+					SetPortGlowState = GlowBehavior.GlowState.Error;
 				}
 			}
 			else
 			{
 				await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: SetPort: {Translate(readerResult.ReaderErrorCode)}", EnumMessageType.Error));
-				SetPortGlowState = GlowBehavior.GlowState.IsError;
+				SetPortGlowState = GlowBehavior.GlowState.Error;
 			}
 		}
 
@@ -726,18 +726,18 @@ namespace ReaderStartV3.ViewModels.Apps.TagBlower
 								}
 
 								await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: GetMagicWords: {Successful}", EnumMessageType.Info));
-								GetMagicWordsGlowState = GlowBehavior.GlowState.IsConnected;
+								GetMagicWordsGlowState = GlowBehavior.GlowState.OK;
 							}
 							catch (Exception exception)
 							{
 								await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: GetMagicWords: {exception.Message}", EnumMessageType.Error));
-								GetMagicWordsGlowState = GlowBehavior.GlowState.IsError;
+								GetMagicWordsGlowState = GlowBehavior.GlowState.Error;
 							}
 						}
 						else
 						{
 							await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: GetMagicWords: {NoData}", EnumMessageType.Error));
-							GetMagicWordsGlowState = GlowBehavior.GlowState.IsError;
+							GetMagicWordsGlowState = GlowBehavior.GlowState.Error;
 						}
 					}
 					else
@@ -745,19 +745,19 @@ namespace ReaderStartV3.ViewModels.Apps.TagBlower
 						var resultData = string.Empty;
 						if (readerResult.ResultData?.Length > 0) resultData = ": " + Encoding.ASCII.GetString(readerResult.ResultData).TrimEnd('\0');
 						await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: GetMagicWords: {Translate(readerResult.ResultFlag)}{resultData}", EnumMessageType.Error));
-						GetMagicWordsGlowState = GlowBehavior.GlowState.IsError;
+						GetMagicWordsGlowState = GlowBehavior.GlowState.Error;
 					}
 				}
 				else
 				{
 					await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: GetMagicWords: {Timeout}", EnumMessageType.Error));
-					GetMagicWordsGlowState = GlowBehavior.GlowState.IsError;
+					GetMagicWordsGlowState = GlowBehavior.GlowState.Error;
 				}
 			}
 			else
 			{
 				await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: GetMagicWords: {Translate(readerResult.ReaderErrorCode)}", EnumMessageType.Error));
-				GetMagicWordsGlowState = GlowBehavior.GlowState.IsError;
+				GetMagicWordsGlowState = GlowBehavior.GlowState.Error;
 			}
 
 			MagicWords = magicWords;
@@ -863,12 +863,12 @@ namespace ReaderStartV3.ViewModels.Apps.TagBlower
 								}
 
 								await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: GetDatagrams: {Successful}", EnumMessageType.Info));
-								GetDatagramsGlowState = GlowBehavior.GlowState.IsConnected;
+								GetDatagramsGlowState = GlowBehavior.GlowState.OK;
 							}
 							catch (Exception exception)
 							{
 								await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: GetDatagrams: {exception.Message}", EnumMessageType.Error));
-								GetDatagramsGlowState = GlowBehavior.GlowState.IsError;
+								GetDatagramsGlowState = GlowBehavior.GlowState.Error;
 							}
 						}
 					}
@@ -877,19 +877,19 @@ namespace ReaderStartV3.ViewModels.Apps.TagBlower
 						var resultData = string.Empty;
 						if (readerResult.ResultData?.Length > 0) resultData = ": " + Encoding.ASCII.GetString(readerResult.ResultData).TrimEnd('\0');
 						await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: GetDatagrams: {Translate(readerResult.ResultFlag)}{resultData}", EnumMessageType.Error));
-						GetDatagramsGlowState = GlowBehavior.GlowState.IsError;
+						GetDatagramsGlowState = GlowBehavior.GlowState.Error;
 					}
 				}
 				else
 				{
 					await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: GetDatagrams: {Timeout}", EnumMessageType.Error));
-					GetDatagramsGlowState = GlowBehavior.GlowState.IsError;
+					GetDatagramsGlowState = GlowBehavior.GlowState.Error;
 				}
 			}
 			else
 			{
 				await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: GetDatagrams: {Translate(readerResult.ReaderErrorCode)}", EnumMessageType.Error));
-				GetDatagramsGlowState = GlowBehavior.GlowState.IsError;
+				GetDatagramsGlowState = GlowBehavior.GlowState.Error;
 			}
 
 			Backup.ComingText = comingText;
@@ -975,7 +975,7 @@ namespace ReaderStartV3.ViewModels.Apps.TagBlower
 					if (readerResult.ResultFlag == tResultFlag.NOERROR)
 					{
 						await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: SetDatagrams: {Successful}", EnumMessageType.Info));
-						SetDatagramsGlowState = GlowBehavior.GlowState.IsConnected;
+						SetDatagramsGlowState = GlowBehavior.GlowState.OK;
 						Backup.ComingText = _comingText;
 						Backup.ComingTextChecked = _comingTextChecked;
 						Backup.GoingText = _goingText;
@@ -992,19 +992,19 @@ namespace ReaderStartV3.ViewModels.Apps.TagBlower
 						var resultData = string.Empty;
 						if (readerResult.ResultData?.Length > 0) resultData = ": " + Encoding.ASCII.GetString(readerResult.ResultData).TrimEnd('\0');
 						await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: SetDatagrams: {Translate(readerResult.ResultFlag)}{resultData}", EnumMessageType.Error));
-						SetDatagramsGlowState = GlowBehavior.GlowState.IsError;
+						SetDatagramsGlowState = GlowBehavior.GlowState.Error;
 					}
 				}
 				else
 				{
 					await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: SetDatagrams: {Timeout}", EnumMessageType.Error));
-					SetDatagramsGlowState = GlowBehavior.GlowState.IsError;
+					SetDatagramsGlowState = GlowBehavior.GlowState.Error;
 				}
 			}
 			else
 			{
 				await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: SetDatagrams: {Translate(readerResult.ReaderErrorCode)}", EnumMessageType.Error));
-				SetDatagramsGlowState = GlowBehavior.GlowState.IsError;
+				SetDatagramsGlowState = GlowBehavior.GlowState.Error;
 			}
 		}
 
@@ -1196,10 +1196,10 @@ namespace ReaderStartV3.ViewModels.Apps.TagBlower
 			TaskCancelled = false;
 			await Task.Run(() =>
 			{
-				StartListenerGlowState = GlowBehavior.GlowState.IsConnected;
+				StartListenerGlowState = GlowBehavior.GlowState.OK;
 				_eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {Listener}: {Start}", EnumMessageType.Info));
 				Do();
-				StopListenerGlowState = GlowBehavior.GlowState.IsConnected;
+				StopListenerGlowState = GlowBehavior.GlowState.OK;
 				_eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {Listener}: {Stop}", EnumMessageType.Info));
 			});
 			TaskBusy = false;
@@ -1280,7 +1280,7 @@ namespace ReaderStartV3.ViewModels.Apps.TagBlower
 		public void ClearListener()
 		{
 			ListenerData.Clear();
-			ClearListenerGlowState = GlowBehavior.GlowState.IsConnected;
+			ClearListenerGlowState = GlowBehavior.GlowState.OK;
 		}
 		#endregion
 

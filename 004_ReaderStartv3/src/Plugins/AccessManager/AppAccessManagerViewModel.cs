@@ -43,34 +43,34 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
                             Heartbeat = heartbeat;
                             // Erfolgreich
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetHeartbeat: " + Resources.Successful, EnumMessageType.Info));
-                            GetHeartbeatGlowState = GlowBehavior.GlowState.On;
+                            GetHeartbeatGlowState = GlowBehavior.GlowState.OK;
                         }
                         else
                         {
                             // Keine Daten zurückgekommen
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetHeartbeat: " + Resources.NoData, EnumMessageType.Error));
-                            GetHeartbeatGlowState = GlowBehavior.GlowState.Off;
+                            GetHeartbeatGlowState = GlowBehavior.GlowState.None;
                         }
                     }
                     else
                     {
                         // Fehler bei GetHeartbeat
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetHeartbeat: " + Helper.TranslateResultFlag.Translate(dataRead.ResultFlag), EnumMessageType.Error));
-                        GetHeartbeatGlowState = GlowBehavior.GlowState.Off;
+                        GetHeartbeatGlowState = GlowBehavior.GlowState.None;
                     }
                 }
                 else
                 {
                     // Keine Daten zurückgekommen GetHeartbeat
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetHeartbeat: " + Resources.Timeout, EnumMessageType.Error));
-                    GetHeartbeatGlowState = GlowBehavior.GlowState.Off;
+                    GetHeartbeatGlowState = GlowBehavior.GlowState.None;
                 }
             }
             else
             {
                 // Fehler bei ReaderErrorCode GetHeartbeat
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetHeartbeat: " + Helper.TranslateReaderErrorCode.Translate(dataRead.ReaderErrorCode), EnumMessageType.Error));
-                GetHeartbeatGlowState = GlowBehavior.GlowState.Off;
+                GetHeartbeatGlowState = GlowBehavior.GlowState.None;
             }
         }
 
@@ -90,27 +90,27 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
                     {
                         // Erfolgreich
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": SetHeartbeat: " + Resources.Successful, EnumMessageType.Info));
-                        SetHeartbeatGlowState = GlowBehavior.GlowState.On;
+                        SetHeartbeatGlowState = GlowBehavior.GlowState.OK;
                     }
                     else
                     {
                         // Fehler bei SetHeartbeat
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": SetHeartbeat: " + Helper.TranslateResultFlag.Translate(dataRead.ResultFlag), EnumMessageType.Error));
-                        SetHeartbeatGlowState = GlowBehavior.GlowState.Off;
+                        SetHeartbeatGlowState = GlowBehavior.GlowState.None;
                     }
                 }
                 else
                 {
                     // Keine Daten zurückgekommen SetHeartbeat
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": SetHeartbeat: " + Resources.Timeout, EnumMessageType.Error));
-                    SetHeartbeatGlowState = GlowBehavior.GlowState.Off;
+                    SetHeartbeatGlowState = GlowBehavior.GlowState.None;
                 }
             }
             else
             {
                 // Fehler bei ReaderErrorCode SetHeartbeat
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": SetHeartbeat: " + Helper.TranslateReaderErrorCode.Translate(dataRead.ReaderErrorCode), EnumMessageType.Error));
-                SetHeartbeatGlowState = GlowBehavior.GlowState.Off;
+                SetHeartbeatGlowState = GlowBehavior.GlowState.None;
             }
         }
 
@@ -176,13 +176,13 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
                         if (dataRead.ResultData?.Length > 0)
                         {
                             hardwareKey = Encoding.ASCII.GetString(dataRead.ResultData).TrimEnd('\0');
-                            GetHardwareKeyGlowState = GlowBehavior.GlowState.On;
+                            GetHardwareKeyGlowState = GlowBehavior.GlowState.OK;
                             // Erfolgreich
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetHardwareKey: " + Resources.Successful, EnumMessageType.Info));
                         }
                         else
                         {
-                            GetHardwareKeyGlowState = GlowBehavior.GlowState.Off;
+                            GetHardwareKeyGlowState = GlowBehavior.GlowState.None;
                             // Keine Daten zurückgekommen
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetHardwareKey: " + Resources.NoData, EnumMessageType.Error));
                         }
@@ -194,21 +194,21 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
                         if (dataRead.ResultData?.Length > 0)
                             errorMessage = ": " + Encoding.ASCII.GetString(dataRead.ResultData).TrimEnd('\0');
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetHardwareKey: " + Helper.TranslateResultFlag.Translate(dataRead.ResultFlag) + errorMessage, EnumMessageType.Error));
-                        GetHardwareKeyGlowState = GlowBehavior.GlowState.Off;
+                        GetHardwareKeyGlowState = GlowBehavior.GlowState.None;
                     }
                 }
                 else
                 {
                     // Keine Daten zurückgekommen
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetHardwareKey: " + Resources.Timeout, EnumMessageType.Error));
-                    GetHardwareKeyGlowState = GlowBehavior.GlowState.Off;
+                    GetHardwareKeyGlowState = GlowBehavior.GlowState.None;
                 }
             }
             else
             {
                 // Fehler bei ReaderErrorCode
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetHardwareKey: " + Helper.TranslateReaderErrorCode.Translate(dataRead.ReaderErrorCode), EnumMessageType.Error));
-                GetHardwareKeyGlowState = GlowBehavior.GlowState.Off;
+                GetHardwareKeyGlowState = GlowBehavior.GlowState.None;
             }
             HardwareKey = hardwareKey;
         }
@@ -353,12 +353,12 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
                                                     case 0:
                                                         // das Datum von 0 wird als "nach unendlich" interpretiert
                                                         LicenseDataCreationValidUntil = Resources.InfinityWithoutUnit;
-                                                        LicenseDataCreationValidUntilGlowState = GlowBehavior.GlowState.On;
+                                                        LicenseDataCreationValidUntilGlowState = GlowBehavior.GlowState.OK;
                                                         break;
                                                     case 1:
                                                         // das Datum von 1 wird als "bis Deutschland Fußballeuropameister ist" interpretiert
                                                         LicenseDataCreationValidUntil = Resources.GermanyEURO2024Champion;
-                                                        LicenseDataCreationValidUntilGlowState = GlowBehavior.GlowState.On;
+                                                        LicenseDataCreationValidUntilGlowState = GlowBehavior.GlowState.OK;
                                                         break;
                                                     default:
                                                         LicenseDataCreationValidUntil = Encoding.ASCII.GetString(dataRead.ResultData).GetMedData("[Config<Infos]", "[Config>Infos]", "kLicenseValidUntilUtc");
@@ -368,16 +368,16 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
                                                                 LicenseDataCreationValidUntil = validUntilDate.ToLocalTime().ToString("G");
                                                                 if (DateTime.Now > validUntilDate)
                                                                 {
-                                                                    LicenseDataCreationValidUntilGlowState = GlowBehavior.GlowState.Off;
+                                                                    LicenseDataCreationValidUntilGlowState = GlowBehavior.GlowState.None;
                                                                 }
                                                                 else
                                                                 {
-                                                                    LicenseDataCreationValidUntilGlowState = GlowBehavior.GlowState.On;
+                                                                    LicenseDataCreationValidUntilGlowState = GlowBehavior.GlowState.OK;
                                                                 }
                                                                 break;
                                                             case false:
                                                                 LicenseDataCreationValidUntil = $"noch {LicenseDataCreationValidUntil} Tage gültig!";
-                                                                LicenseDataCreationValidUntilGlowState = GlowBehavior.GlowState.Off;
+                                                                LicenseDataCreationValidUntilGlowState = GlowBehavior.GlowState.None;
                                                                 break;
                                                         }
                                                         break;
@@ -386,7 +386,7 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
                                             break;
                                         case false:
                                             LicenseDataCreationValidUntil = Resources.InformationMissing;
-                                            LicenseDataCreationValidUntilGlowState = GlowBehavior.GlowState.Off;
+                                            LicenseDataCreationValidUntilGlowState = GlowBehavior.GlowState.None;
                                             break;
                                     }
                                 }
@@ -394,7 +394,7 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
                                 {
                                     LicenseDataCreationDate = Resources.InformationMissing;
                                     LicenseDataCreationValidUntil = Resources.InformationMissing;
-                                    LicenseDataCreationValidUntilGlowState = GlowBehavior.GlowState.Off;
+                                    LicenseDataCreationValidUntilGlowState = GlowBehavior.GlowState.None;
                                 }
 
                                 if (licenseKeyType == LicenseKeyType.LicenseFile)
@@ -411,12 +411,12 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
                                                     case 0:
                                                         // das Datum von 0 wird als "nach unendlich" interpretiert
                                                         LicenseDataKeyCreationValidUntil = Resources.InfinityWithoutUnit;
-                                                        LicenseDataKeyCreationValidUntilGlowState = GlowBehavior.GlowState.On;
+                                                        LicenseDataKeyCreationValidUntilGlowState = GlowBehavior.GlowState.OK;
                                                         break;
                                                     case 1:
                                                         // das Datum von 1 wird als "bis Deutschland Fußballeuropameister ist" interpretiert
                                                         LicenseDataKeyCreationValidUntil = Resources.GermanyEURO2024Champion;
-                                                        LicenseDataKeyCreationValidUntilGlowState = GlowBehavior.GlowState.On;
+                                                        LicenseDataKeyCreationValidUntilGlowState = GlowBehavior.GlowState.OK;
                                                         break;
                                                     default:
                                                         LicenseDataKeyCreationValidUntil = Encoding.ASCII.GetString(dataRead.ResultData).GetMedData("[Config<License/Reader/Key]", "[Config>License/Reader/Key]", "kLicenseKeyValidUntilUtc");
@@ -426,16 +426,16 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
                                                                 LicenseDataKeyCreationValidUntil = validUntilDate.ToLocalTime().ToString("G");
                                                                 if (DateTime.Now > validUntilDate)
                                                                 {
-                                                                    LicenseDataKeyCreationValidUntilGlowState = GlowBehavior.GlowState.Off;
+                                                                    LicenseDataKeyCreationValidUntilGlowState = GlowBehavior.GlowState.None;
                                                                 }
                                                                 else
                                                                 {
-                                                                    LicenseDataKeyCreationValidUntilGlowState = GlowBehavior.GlowState.On;
+                                                                    LicenseDataKeyCreationValidUntilGlowState = GlowBehavior.GlowState.OK;
                                                                 }
                                                                 break;
                                                             case false:
                                                                 LicenseDataKeyCreationValidUntil = $"noch {LicenseDataKeyCreationValidUntil} Tage gültig!";
-                                                                LicenseDataKeyCreationValidUntilGlowState = GlowBehavior.GlowState.Off;
+                                                                LicenseDataKeyCreationValidUntilGlowState = GlowBehavior.GlowState.None;
                                                                 break;
                                                         }
                                                         break;
@@ -444,7 +444,7 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
                                             break;
                                         case false:
                                             LicenseDataKeyCreationValidUntil = Resources.InformationMissing;
-                                            LicenseDataKeyCreationValidUntilGlowState = GlowBehavior.GlowState.Off;
+                                            LicenseDataKeyCreationValidUntilGlowState = GlowBehavior.GlowState.None;
                                             break;
                                     }
                                 }
@@ -452,7 +452,7 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
                                 {
                                     LicenseDataKeyCreationDate = Resources.InformationMissing;
                                     LicenseDataKeyCreationValidUntil = Resources.InformationMissing;
-                                    LicenseDataKeyCreationValidUntilGlowState = GlowBehavior.GlowState.Off;
+                                    LicenseDataKeyCreationValidUntilGlowState = GlowBehavior.GlowState.None;
                                 }
 
                                 if (licenseKeyType == LicenseKeyType.LicenseFile && OldLicenseKeyTagCnt == 0)
@@ -491,10 +491,10 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
                             {
                                 LicenseDataCreationDate = Resources.InformationMissing;
                                 LicenseDataCreationValidUntil = Resources.InformationMissing;
-                                LicenseDataCreationValidUntilGlowState = GlowBehavior.GlowState.Off;
+                                LicenseDataCreationValidUntilGlowState = GlowBehavior.GlowState.None;
                                 LicenseDataKeyCreationDate = Resources.InformationMissing;
                                 LicenseDataKeyCreationValidUntil = Resources.InformationMissing;
-                                LicenseDataKeyCreationValidUntilGlowState = GlowBehavior.GlowState.Off;
+                                LicenseDataKeyCreationValidUntilGlowState = GlowBehavior.GlowState.None;
                             }
 
 
@@ -508,13 +508,13 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
                                         switch (licenseKeyString)
                                         {
                                             case LicenseKeyChecker.LicenseKeyString.Ok:
-                                                GetLicenseKeyGlowState = GlowBehavior.GlowState.On;
+                                                GetLicenseKeyGlowState = GlowBehavior.GlowState.OK;
                                                 break;
                                             case LicenseKeyChecker.LicenseKeyString.LicenseExpiredOrInvalid:
-                                                GetLicenseKeyGlowState = GlowBehavior.GlowState.Off;
+                                                GetLicenseKeyGlowState = GlowBehavior.GlowState.None;
                                                 break;
                                             default:
-                                                GetLicenseKeyGlowState = GlowBehavior.GlowState.Off;
+                                                GetLicenseKeyGlowState = GlowBehavior.GlowState.None;
                                                 break;
                                         }
                                         LicenseKeyText = licenseKeyString.Translate();
@@ -525,7 +525,7 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
                                     }
                                     break;
                                 case LicenseKeyType.LicenseKey:
-                                    GetLicenseKeyGlowState = GlowBehavior.GlowState.Off;
+                                    GetLicenseKeyGlowState = GlowBehavior.GlowState.None;
                                     LicenseKeyStringIsVisible = true;
                                     // LicenseKey-Tags werden hier über den Verwendungszweck gesetzt, d.h. die Anzahl der zur Verwendung gekommenen Tags
                                     licenseKeyTagCnt = licenseKeyTagCnt > 0 ? licenseKeyTagCnt : (uint)LicenseKeyChecker.UsedCountTags;
@@ -535,7 +535,7 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
                                     break;
                                 default:
                                     // unbekanntes Format
-                                    GetLicenseKeyGlowState = GlowBehavior.GlowState.Off;
+                                    GetLicenseKeyGlowState = GlowBehavior.GlowState.None;
                                     LicenseKeyText = licenseKeyType + " (" + Resources.NumberOfTags + ": " + licenseKeyTagCnt + ")";
                                     LicenseKeyTypeDescription = Resources.UnknownLicenseKeyUsed;
                                     break;
@@ -545,7 +545,7 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
                         {
                             // Keine Daten zurückgekommen
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetLicenseKey: " + Resources.NoData, EnumMessageType.Warn));
-                            GetLicenseKeyGlowState = GlowBehavior.GlowState.Off;
+                            GetLicenseKeyGlowState = GlowBehavior.GlowState.None;
                             LicenseKeyText = Resources.NotAConfigurationFile;
                         }
                     }
@@ -556,7 +556,7 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
                         if (dataRead.ResultData?.Length > 0)
                             errorMessage = ": " + Encoding.ASCII.GetString(dataRead.ResultData).TrimEnd('\0');
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetLicenseKey: " + Helper.TranslateResultFlag.Translate(dataRead.ResultFlag) + errorMessage, EnumMessageType.Error));
-                        GetLicenseKeyGlowState = GlowBehavior.GlowState.Off;
+                        GetLicenseKeyGlowState = GlowBehavior.GlowState.None;
                         LicenseKeyText = Resources.NotAConfigurationFile;
                     }
                 }
@@ -564,7 +564,7 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
                 {
                     // Keine Daten zurückgekommen
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetLicenseKey: " + Resources.Timeout, EnumMessageType.Error));
-                    GetLicenseKeyGlowState = GlowBehavior.GlowState.Off;
+                    GetLicenseKeyGlowState = GlowBehavior.GlowState.None;
                     LicenseKeyText = Resources.NotAConfigurationFile;
                 }
             }
@@ -572,7 +572,7 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
             {
                 // Fehler bei ReaderErrorCode
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetLicenseKey: " + Helper.TranslateReaderErrorCode.Translate(dataRead.ReaderErrorCode), EnumMessageType.Error));
-                GetLicenseKeyGlowState = GlowBehavior.GlowState.Off;
+                GetLicenseKeyGlowState = GlowBehavior.GlowState.None;
                 LicenseKeyText = Resources.NotAConfigurationFile;
             }
         }
@@ -588,7 +588,7 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
                     {
                         // Erfolgreich
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": SetLicenseKey: " + Resources.Successful, EnumMessageType.Info));
-                        SetLicenseKeyGlowState = GlowBehavior.GlowState.On;
+                        SetLicenseKeyGlowState = GlowBehavior.GlowState.OK;
                     }
                     else
                     {
@@ -597,21 +597,21 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
                         if (dataRead.ResultData?.Length > 0)
                             errorMessage = ": " + Encoding.ASCII.GetString(dataRead.ResultData).TrimEnd('\0');
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": SetLicenseKey: " + Helper.TranslateResultFlag.Translate(dataRead.ResultFlag) + errorMessage, EnumMessageType.Error));
-                        SetLicenseKeyGlowState = GlowBehavior.GlowState.Off;
+                        SetLicenseKeyGlowState = GlowBehavior.GlowState.None;
                     }
                 }
                 else
                 {
                     // Keine Daten zurückgekommen
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": SetLicenseKey: " + Resources.Timeout, EnumMessageType.Error));
-                    SetLicenseKeyGlowState = GlowBehavior.GlowState.Off;
+                    SetLicenseKeyGlowState = GlowBehavior.GlowState.None;
                 }
             }
             else
             {
                 // Fehler bei ReaderErrorCode
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": SetLicenseKey: " + Helper.TranslateReaderErrorCode.Translate(dataRead.ReaderErrorCode), EnumMessageType.Error));
-                SetLicenseKeyGlowState = GlowBehavior.GlowState.Off;
+                SetLicenseKeyGlowState = GlowBehavior.GlowState.None;
             }
         }
 
@@ -634,13 +634,13 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
                             await GetLicenseKeyTask();
                             // Erfolgreich
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetReleaseKey: " + Resources.Successful, EnumMessageType.Info));
-                            GetReleaseKeyGlowState = GlowBehavior.GlowState.On;
+                            GetReleaseKeyGlowState = GlowBehavior.GlowState.OK;
                         }
                         else
                         {
                             // Keine Daten zurückgekommen
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetReleaseKey: " + Resources.NoData, EnumMessageType.Error));
-                            GetReleaseKeyGlowState = GlowBehavior.GlowState.Off;
+                            GetReleaseKeyGlowState = GlowBehavior.GlowState.None;
                         }
                     }
                     else
@@ -650,21 +650,21 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
                         if (dataRead.ResultData?.Length > 0)
                             errorMessage = ": " + Encoding.ASCII.GetString(dataRead.ResultData).TrimEnd('\0');
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetReleaseKey: " + Helper.TranslateResultFlag.Translate(dataRead.ResultFlag) + errorMessage, EnumMessageType.Error));
-                        GetReleaseKeyGlowState = GlowBehavior.GlowState.Off;
+                        GetReleaseKeyGlowState = GlowBehavior.GlowState.None;
                     }
                 }
                 else
                 {
                     // Keine Daten zurückgekommen GetReleaseKey
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetReleaseKey: " + Resources.Timeout, EnumMessageType.Error));
-                    GetReleaseKeyGlowState = GlowBehavior.GlowState.Off;
+                    GetReleaseKeyGlowState = GlowBehavior.GlowState.None;
                 }
             }
             else
             {
                 // Fehler bei ReaderErrorCode GetReleaseKey
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetReleaseKey: " + Helper.TranslateReaderErrorCode.Translate(dataRead.ReaderErrorCode), EnumMessageType.Error));
-                GetReleaseKeyGlowState = GlowBehavior.GlowState.Off;
+                GetReleaseKeyGlowState = GlowBehavior.GlowState.None;
             }
             ReleaseKey = releaseKey;
         }

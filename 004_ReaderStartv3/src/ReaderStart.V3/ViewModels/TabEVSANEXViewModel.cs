@@ -654,7 +654,7 @@ namespace ReaderStartV3.ViewModels
                                 portAndEVSANEXAntenna.EVSANEXAntenna = await GetEVSANEXAntennaTask(portAndEVSANEXAntenna.AntennaPort.Value).ConfigureAwait(false);
                             }
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(EVSANEXInitializePort)}({portAndEVSANEXAntenna.AntennaPort.Port}): {Resources.Successful}", EnumMessageType.Info)).ConfigureAwait(false);
-                            InitializePortGlowState = GlowBehavior.GlowState.Success;
+                            InitializePortGlowState = GlowBehavior.GlowState.OK;
                             result = true;
                         }
                         else
@@ -662,7 +662,7 @@ namespace ReaderStartV3.ViewModels
                             portAndEVSANEXAntenna.EVSANEXAntenna = null;
 
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(EVSANEXInitializePort)}({portAndEVSANEXAntenna.AntennaPort.Port}): {TranslateResultFlag.Translate(taskResult.ResultData.ResultFlag)}", EnumMessageType.Error)).ConfigureAwait(false);
-                            InitializePortGlowState = GlowBehavior.GlowState.Fault;
+                            InitializePortGlowState = GlowBehavior.GlowState.Error;
                         }
                     }
                     else
@@ -670,7 +670,7 @@ namespace ReaderStartV3.ViewModels
                         portAndEVSANEXAntenna.EVSANEXAntenna = null;
 
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(EVSANEXInitializePort)}({portAndEVSANEXAntenna.AntennaPort.Port}): {Resources.Timeout}", EnumMessageType.Error)).ConfigureAwait(false);
-                        InitializePortGlowState = GlowBehavior.GlowState.Fault;
+                        InitializePortGlowState = GlowBehavior.GlowState.Error;
                     }
                 }
                 else
@@ -678,7 +678,7 @@ namespace ReaderStartV3.ViewModels
                     portAndEVSANEXAntenna.EVSANEXAntenna = null;
 
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(EVSANEXInitializePort)}({portAndEVSANEXAntenna.AntennaPort.Port}): {TranslateReaderErrorCode.Translate(taskResult.ReaderErrorCode)}", EnumMessageType.Error)).ConfigureAwait(false);
-                    InitializePortGlowState = GlowBehavior.GlowState.Fault;
+                    InitializePortGlowState = GlowBehavior.GlowState.Error;
                 }
             }
             return result;
@@ -737,7 +737,7 @@ namespace ReaderStartV3.ViewModels
                 {
                     await GetEVSANEXAntennaJumperCableLossTask(portAndEVSANEXAntenna).ConfigureAwait(false);
                 }
-                GetPortInfoGlowState = GlowBehavior.GlowState.Success;
+                GetPortInfoGlowState = GlowBehavior.GlowState.OK;
             }
         }
 
@@ -763,24 +763,24 @@ namespace ReaderStartV3.ViewModels
                             hp = evsanexPolarization.HasFlag(EVSANEXAntennaClass.EnumEVSANEXPolarization.Horizontal);
                             vp = evsanexPolarization.HasFlag(EVSANEXAntennaClass.EnumEVSANEXPolarization.Vertical);
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(GetParameterByConfigID)}({configID}): {Resources.Successful}", EnumMessageType.Info)).ConfigureAwait(false);
-                            GetEVSANEXAntennaPolarizationGlowState = GlowBehavior.GlowState.Success;
+                            GetEVSANEXAntennaPolarizationGlowState = GlowBehavior.GlowState.OK;
                         }
                         else
                         {
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(GetParameterByConfigID)}({configID}): {TranslateResultFlag.Translate(taskResult.ResultData.ResultFlag)}", EnumMessageType.Error)).ConfigureAwait(false);
-                            GetEVSANEXAntennaPolarizationGlowState = GlowBehavior.GlowState.Fault;
+                            GetEVSANEXAntennaPolarizationGlowState = GlowBehavior.GlowState.Error;
                         }
                     }
                     else
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(GetParameterByConfigID)}({configID}): {Resources.Timeout}", EnumMessageType.Error)).ConfigureAwait(false);
-                        GetEVSANEXAntennaPolarizationGlowState = GlowBehavior.GlowState.Fault;
+                        GetEVSANEXAntennaPolarizationGlowState = GlowBehavior.GlowState.Error;
                     }
                 }
                 else
                 {
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(GetParameterByConfigID)}({configID}): {TranslateReaderErrorCode.Translate(taskResult.ReaderErrorCode)}", EnumMessageType.Error)).ConfigureAwait(false);
-                    GetEVSANEXAntennaPolarizationGlowState = GlowBehavior.GlowState.Fault;
+                    GetEVSANEXAntennaPolarizationGlowState = GlowBehavior.GlowState.Error;
                 }
 
                 portAndEVSANEXAntenna.EVSANEXAntenna.Polarization.RHCP = rhcp;
@@ -820,25 +820,25 @@ namespace ReaderStartV3.ViewModels
                         if (taskResult.ResultData.ResultFlag == tResultFlag.NOERROR)
                         {
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(SetParameterByConfigID)}({configID}, {value}): {Resources.Successful}", EnumMessageType.Info)).ConfigureAwait(false);
-                            SetEVSANEXAntennaPolarizationGlowState = GlowBehavior.GlowState.Success;
+                            SetEVSANEXAntennaPolarizationGlowState = GlowBehavior.GlowState.OK;
                             await SaveActiveParameterSetTask().ConfigureAwait(false);
                         }
                         else
                         {
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(SetParameterByConfigID)}({configID}, {value}): {TranslateResultFlag.Translate(taskResult.ResultData.ResultFlag)}", EnumMessageType.Error)).ConfigureAwait(false);
-                            SetEVSANEXAntennaPolarizationGlowState = GlowBehavior.GlowState.Fault;
+                            SetEVSANEXAntennaPolarizationGlowState = GlowBehavior.GlowState.Error;
                         }
                     }
                     else
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(SetParameterByConfigID)}({configID}, {value}): {Resources.Timeout}", EnumMessageType.Error)).ConfigureAwait(false);
-                        SetEVSANEXAntennaPolarizationGlowState = GlowBehavior.GlowState.Fault;
+                        SetEVSANEXAntennaPolarizationGlowState = GlowBehavior.GlowState.Error;
                     }
                 }
                 else
                 {
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(SetParameterByConfigID)}({configID}, {value}): {TranslateReaderErrorCode.Translate(taskResult.ReaderErrorCode)}", EnumMessageType.Error)).ConfigureAwait(false);
-                    SetEVSANEXAntennaPolarizationGlowState = GlowBehavior.GlowState.Fault;
+                    SetEVSANEXAntennaPolarizationGlowState = GlowBehavior.GlowState.Error;
                 }
             }
         }
@@ -920,7 +920,7 @@ namespace ReaderStartV3.ViewModels
             ProtocolAccessLEDs = protocolAccessLEDs;
             ProtocolAccessLED = ProtocolAccessLEDs.FirstOrDefault();
 
-            GetEVSANEXAntennaLEDConfigGlowState = ok ? GlowBehavior.GlowState.Success : GlowBehavior.GlowState.Fault;
+            GetEVSANEXAntennaLEDConfigGlowState = ok ? GlowBehavior.GlowState.OK : GlowBehavior.GlowState.Error;
         }
 
         private async Task SetEVSANEXAntennaLEDConfigTask(PortAndEVSANEXAntennaClass portAndEVSANEXAntenna)
@@ -992,7 +992,7 @@ namespace ReaderStartV3.ViewModels
                         }
                     }
                 }
-                SetEVSANEXAntennaLEDConfigGlowState = ok ? GlowBehavior.GlowState.Success : GlowBehavior.GlowState.Fault;
+                SetEVSANEXAntennaLEDConfigGlowState = ok ? GlowBehavior.GlowState.OK : GlowBehavior.GlowState.Error;
                 if (ok)
                 {
                     await SaveActiveParameterSetTask().ConfigureAwait(false);
@@ -1020,24 +1020,24 @@ namespace ReaderStartV3.ViewModels
                             center = evsanexDirection.HasFlag(EVSANEXAntennaClass.EnumEVSANEXDirection.Center);
                             right = evsanexDirection.HasFlag(EVSANEXAntennaClass.EnumEVSANEXDirection.Right);
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(GetParameterByConfigID)}({configID}): {Resources.Successful}", EnumMessageType.Info)).ConfigureAwait(false);
-                            GetEVSANEXAntennaDirectionGlowState = GlowBehavior.GlowState.Success;
+                            GetEVSANEXAntennaDirectionGlowState = GlowBehavior.GlowState.OK;
                         }
                         else
                         {
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(GetParameterByConfigID)}({configID}): {TranslateResultFlag.Translate(taskResult.ResultData.ResultFlag)}", EnumMessageType.Error)).ConfigureAwait(false);
-                            GetEVSANEXAntennaDirectionGlowState = GlowBehavior.GlowState.Fault;
+                            GetEVSANEXAntennaDirectionGlowState = GlowBehavior.GlowState.Error;
                         }
                     }
                     else
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(GetParameterByConfigID)}({configID}): {Resources.Timeout}", EnumMessageType.Error)).ConfigureAwait(false);
-                        GetEVSANEXAntennaDirectionGlowState = GlowBehavior.GlowState.Fault;
+                        GetEVSANEXAntennaDirectionGlowState = GlowBehavior.GlowState.Error;
                     }
                 }
                 else
                 {
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(GetParameterByConfigID)}({configID}): {TranslateReaderErrorCode.Translate(taskResult.ReaderErrorCode)}", EnumMessageType.Error)).ConfigureAwait(false);
-                    GetEVSANEXAntennaDirectionGlowState = GlowBehavior.GlowState.Fault;
+                    GetEVSANEXAntennaDirectionGlowState = GlowBehavior.GlowState.Error;
                 }
 
                 portAndEVSANEXAntenna.EVSANEXAntenna.Direction.Left = left;
@@ -1072,25 +1072,25 @@ namespace ReaderStartV3.ViewModels
                         if (taskResult.ResultData.ResultFlag == tResultFlag.NOERROR)
                         {
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(SetParameterByConfigID)}({configID}, {value}): {Resources.Successful}", EnumMessageType.Info)).ConfigureAwait(false);
-                            SetEVSANEXAntennaDirectionGlowState = GlowBehavior.GlowState.Success;
+                            SetEVSANEXAntennaDirectionGlowState = GlowBehavior.GlowState.OK;
                             await SaveActiveParameterSetTask().ConfigureAwait(false);
                         }
                         else
                         {
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(SetParameterByConfigID)}({configID}, {value}): {TranslateResultFlag.Translate(taskResult.ResultData.ResultFlag)}", EnumMessageType.Error)).ConfigureAwait(false);
-                            SetEVSANEXAntennaDirectionGlowState = GlowBehavior.GlowState.Fault;
+                            SetEVSANEXAntennaDirectionGlowState = GlowBehavior.GlowState.Error;
                         }
                     }
                     else
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(SetParameterByConfigID)}({configID}, {value}): {Resources.Timeout}", EnumMessageType.Error)).ConfigureAwait(false);
-                        SetEVSANEXAntennaDirectionGlowState = GlowBehavior.GlowState.Fault;
+                        SetEVSANEXAntennaDirectionGlowState = GlowBehavior.GlowState.Error;
                     }
                 }
                 else
                 {
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(SetParameterByConfigID)}({configID}, {value}): {TranslateReaderErrorCode.Translate(taskResult.ReaderErrorCode)}", EnumMessageType.Error)).ConfigureAwait(false);
-                    SetEVSANEXAntennaDirectionGlowState = GlowBehavior.GlowState.Fault;
+                    SetEVSANEXAntennaDirectionGlowState = GlowBehavior.GlowState.Error;
                 }
             }
         }
@@ -1110,24 +1110,24 @@ namespace ReaderStartV3.ViewModels
                         {
                             jumperCableLoss = Math.Min(taskResult.ResultData.Value, 255) / 4.0;
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(GetParameterByConfigID)}({configID}): {Resources.Successful}", EnumMessageType.Info)).ConfigureAwait(false);
-                            GetJumperCableAttenuationGlowState = GlowBehavior.GlowState.Success;
+                            GetJumperCableAttenuationGlowState = GlowBehavior.GlowState.OK;
                         }
                         else
                         {
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(GetParameterByConfigID)}({configID}): {TranslateResultFlag.Translate(taskResult.ResultData.ResultFlag)}", EnumMessageType.Error)).ConfigureAwait(false);
-                            GetJumperCableAttenuationGlowState = GlowBehavior.GlowState.Fault;
+                            GetJumperCableAttenuationGlowState = GlowBehavior.GlowState.Error;
                         }
                     }
                     else
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(GetParameterByConfigID)}({configID}): {Resources.Timeout}", EnumMessageType.Error)).ConfigureAwait(false);
-                        GetJumperCableAttenuationGlowState = GlowBehavior.GlowState.Fault;
+                        GetJumperCableAttenuationGlowState = GlowBehavior.GlowState.Error;
                     }
                 }
                 else
                 {
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(GetParameterByConfigID)}({configID}): {TranslateReaderErrorCode.Translate(taskResult.ReaderErrorCode)}", EnumMessageType.Error)).ConfigureAwait(false);
-                    GetJumperCableAttenuationGlowState = GlowBehavior.GlowState.Fault;
+                    GetJumperCableAttenuationGlowState = GlowBehavior.GlowState.Error;
                 }
 
                 portAndEVSANEXAntenna.EVSANEXAntenna.JumperCableLoss = jumperCableLoss;
@@ -1149,25 +1149,25 @@ namespace ReaderStartV3.ViewModels
                         if (taskResult.ResultData.ResultFlag == tResultFlag.NOERROR)
                         {
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(SetParameterByConfigID)}({configID}, {value}): {Resources.Successful}", EnumMessageType.Info)).ConfigureAwait(false);
-                            SetJumperCableAttenuationGlowState = GlowBehavior.GlowState.Success;
+                            SetJumperCableAttenuationGlowState = GlowBehavior.GlowState.OK;
                             await SaveActiveParameterSetTask().ConfigureAwait(false);
                         }
                         else
                         {
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(SetParameterByConfigID)}({configID}, {value}): {TranslateResultFlag.Translate(taskResult.ResultData.ResultFlag)}", EnumMessageType.Error)).ConfigureAwait(false);
-                            SetJumperCableAttenuationGlowState = GlowBehavior.GlowState.Fault;
+                            SetJumperCableAttenuationGlowState = GlowBehavior.GlowState.Error;
                         }
                     }
                     else
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(SetParameterByConfigID)}({configID}, {value}): {Resources.Timeout}", EnumMessageType.Error)).ConfigureAwait(false);
-                        SetJumperCableAttenuationGlowState = GlowBehavior.GlowState.Fault;
+                        SetJumperCableAttenuationGlowState = GlowBehavior.GlowState.Error;
                     }
                 }
                 else
                 {
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(SetParameterByConfigID)}({configID}, {value}): {TranslateReaderErrorCode.Translate(taskResult.ReaderErrorCode)}", EnumMessageType.Error)).ConfigureAwait(false);
-                    SetJumperCableAttenuationGlowState = GlowBehavior.GlowState.Fault;
+                    SetJumperCableAttenuationGlowState = GlowBehavior.GlowState.Error;
                 }
             }
         }
@@ -1212,24 +1212,24 @@ namespace ReaderStartV3.ViewModels
                         if (taskResult.ResultData.ResultFlag == tResultFlag.NOERROR)
                         {
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(EVSANEXSetLED)}({portAndEVSANEXAntenna.AntennaPort.Port}, {(byte)_protocolAccessLED.Value}, {time}): {Resources.Successful}", EnumMessageType.Info)).ConfigureAwait(false);
-                            SetLEDOnGlowState = GlowBehavior.GlowState.Success;
+                            SetLEDOnGlowState = GlowBehavior.GlowState.OK;
                         }
                         else
                         {
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(EVSANEXSetLED)}({portAndEVSANEXAntenna.AntennaPort.Port}, {(byte)_protocolAccessLED.Value}, {time}): {TranslateResultFlag.Translate(taskResult.ResultData.ResultFlag)}", EnumMessageType.Error)).ConfigureAwait(false);
-                            SetLEDOnGlowState = GlowBehavior.GlowState.Fault;
+                            SetLEDOnGlowState = GlowBehavior.GlowState.Error;
                         }
                     }
                     else
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(EVSANEXSetLED)}({portAndEVSANEXAntenna.AntennaPort.Port}, {(byte)_protocolAccessLED.Value}, {time}): {Resources.Timeout}", EnumMessageType.Error)).ConfigureAwait(false);
-                        SetLEDOnGlowState = GlowBehavior.GlowState.Fault;
+                        SetLEDOnGlowState = GlowBehavior.GlowState.Error;
                     }
                 }
                 else
                 {
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(EVSANEXSetLED)}({portAndEVSANEXAntenna.AntennaPort.Port}, {(byte)_protocolAccessLED.Value}, {time}): {TranslateReaderErrorCode.Translate(taskResult.ReaderErrorCode)}", EnumMessageType.Error)).ConfigureAwait(false);
-                    SetLEDOnGlowState = GlowBehavior.GlowState.Fault;
+                    SetLEDOnGlowState = GlowBehavior.GlowState.Error;
                 }
             }
         }

@@ -704,7 +704,7 @@ namespace ReaderStartV3.ViewModels
                 {
                     if (taskResult.ResultData.ResultFlag == tResultFlag.NOERROR)
                     {
-                        this.UntraceableSpecificGlowState = GlowBehavior.GlowState.Okay;
+                        this.UntraceableSpecificGlowState = GlowBehavior.GlowState.OK;
                         await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncUntraceableSpecific: " + Resources.Successful, Classes.EnumMessageType.Info));
                         foreach (tEPCListEntry epcListEntry in taskResult.ResultData.EPCList)
                         {
@@ -825,7 +825,7 @@ namespace ReaderStartV3.ViewModels
                                             {
                                                 await this._dialogManager.ShowDialogAsync(new WindowMessageBoxViewModel(Resources.Authentication, Resources.Successful, PackIconMaterialKind.CheckBold, System.Windows.MessageBoxButton.OK));
                                                 await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Resources.Tag + ": " + EPCToString.FormatNullEPC(epcListEntry.pEPC, " ") + ": " + Resources.Authentication + ": " + Resources.Successful, Classes.EnumMessageType.Info));
-                                                this.AuthenticateSpecificTAM1GlowState = GlowBehavior.GlowState.Okay;
+                                                this.AuthenticateSpecificTAM1GlowState = GlowBehavior.GlowState.OK;
                                             }
                                             else
                                             {
@@ -959,7 +959,7 @@ namespace ReaderStartV3.ViewModels
                                                     }
 
                                                     await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Resources.Tag + ": " + EPCToString.FormatNullEPC(epcListEntry.pEPC, " ") + ": " + Resources.Authentication + ": " + Resources.Successful, Classes.EnumMessageType.Info));
-                                                    this.AuthenticateSpecificTAM2GlowState = GlowBehavior.GlowState.Okay;
+                                                    this.AuthenticateSpecificTAM2GlowState = GlowBehavior.GlowState.OK;
                                                 }
                                                 else
                                                 {
@@ -1039,7 +1039,7 @@ namespace ReaderStartV3.ViewModels
                             tags.Add(newTag);
                         }
 
-                        this.ReadDataUntilEndOfBankGlowState = GlowBehavior.GlowState.Okay;
+                        this.ReadDataUntilEndOfBankGlowState = GlowBehavior.GlowState.OK;
                         await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncReadDataUntilEndOfBankAny: " + Resources.Successful, Classes.EnumMessageType.Info));
                     }
                     else
@@ -1094,7 +1094,7 @@ namespace ReaderStartV3.ViewModels
                     if (taskResult.ResultData.ResultFlag == tResultFlag.NOERROR)
                     {
                         await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncReadDataSpecific: " + Resources.Successful, Classes.EnumMessageType.Info));
-                        this.GetNXPUCODEAESKeyGlowState = GlowBehavior.GlowState.Okay;
+                        this.GetNXPUCODEAESKeyGlowState = GlowBehavior.GlowState.OK;
 
                         foreach (tEPCListEntry epcListEntry in taskResult.ResultData.EPCList)
                         {
@@ -1162,7 +1162,7 @@ namespace ReaderStartV3.ViewModels
                     if (taskResult.ResultData.ResultFlag == tResultFlag.NOERROR)
                     {
                         await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncWriteDataSpecific: " + Resources.Successful, Classes.EnumMessageType.Info));
-                        this.SetNXPUCODEAESKeyGlowState = GlowBehavior.GlowState.Okay;
+                        this.SetNXPUCODEAESKeyGlowState = GlowBehavior.GlowState.OK;
 
                         foreach (tEPCListEntry epcListEntry in taskResult.ResultData.EPCList)
                         {
@@ -1245,7 +1245,7 @@ namespace ReaderStartV3.ViewModels
                                                         if (taskResultSyncWriteDataSpecific.ResultData.ResultFlag == tResultFlag.NOERROR)
                                                         {
                                                             await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncWriteDataSpecific: " + Resources.Successful, Classes.EnumMessageType.Info));
-                                                            this.ActivateNXPUCODEAESKeyGlowState = GlowBehavior.GlowState.Okay;
+                                                            this.ActivateNXPUCODEAESKeyGlowState = GlowBehavior.GlowState.OK;
 
                                                             foreach (tEPCListEntry epcListEntrySyncWriteDataSpecific in taskResultSyncWriteDataSpecific.ResultData.EPCList)
                                                             {
@@ -1345,7 +1345,7 @@ namespace ReaderStartV3.ViewModels
                             if (result.ResultData.EPCList[0].enTagErrorCode == tTagErrorCode.NOERROR)
                             {
                                 this.DiversificationDataAsString = string.Join(null, result.ResultData.EPCList[0].rguwData.Select(c => c.ToString("X4")));
-                                this.GetTIDAsDiversificationDataGlowState = GlowBehavior.GlowState.Okay;
+                                this.GetTIDAsDiversificationDataGlowState = GlowBehavior.GlowState.OK;
                             }
                             else
                             {
@@ -1398,7 +1398,7 @@ namespace ReaderStartV3.ViewModels
                             if (result.ResultData.EPCList[0].enTagErrorCode == tTagErrorCode.NOERROR)
                             {
                                 this.DiversificationDataAsString = string.Join(null, result.ResultData.EPCList[0].rguwData.Select(c => c.ToString("X4")));
-                                this.GetEPCAsDiversificationDataGlowState = GlowBehavior.GlowState.Okay;
+                                this.GetEPCAsDiversificationDataGlowState = GlowBehavior.GlowState.OK;
                             }
                             else
                             {
@@ -1434,7 +1434,7 @@ namespace ReaderStartV3.ViewModels
         public void MasterKeyStatic()
         {
             this.MasterKeyAsString = this._applicationSettings.MasterKey;
-            this.MasterKeyStaticGlowState = GlowBehavior.GlowState.Okay;
+            this.MasterKeyStaticGlowState = GlowBehavior.GlowState.OK;
         }
 
         public void SaveMasterKey()
@@ -1460,7 +1460,7 @@ namespace ReaderStartV3.ViewModels
             }
 
             this.MasterKeyAsString = string.Join(null, randomData.Select(c => c.ToString("X2")));
-            this.MasterKeyRandomGlowState = GlowBehavior.GlowState.Okay;
+            this.MasterKeyRandomGlowState = GlowBehavior.GlowState.OK;
         }
 
         public async void CalculateDiversifiedKey()
@@ -1473,7 +1473,7 @@ namespace ReaderStartV3.ViewModels
             if (resultFlag == tResultFlag.NOERROR)
             {
                 this.DiversifiedKeyAsString = string.Join(null, diversifiedKey.Select(c => c.ToString("X2")));
-                this.CalculateDiversifiedKeyGlowState = GlowBehavior.GlowState.Okay;
+                this.CalculateDiversifiedKeyGlowState = GlowBehavior.GlowState.OK;
             }
             else
             {
@@ -1485,7 +1485,7 @@ namespace ReaderStartV3.ViewModels
         public void CopyDiversifiedKey()
         {
             this.AESKeyAsString = this.DiversifiedKeyAsString;
-            this.CopyDiversifiedKeyGlowState = GlowBehavior.GlowState.Okay;
+            this.CopyDiversifiedKeyGlowState = GlowBehavior.GlowState.OK;
         }
 
         protected override async Task OnActivateAsync(CancellationToken cancellationToken)

@@ -286,7 +286,7 @@ namespace ReaderStartV3.ViewModels
         public void Stop()
         {
             SpectralScanCancel = true;
-            StopGlowState = GlowState.On;
+            StopGlowState = GlowState.OK;
         }
 
         #endregion
@@ -319,7 +319,7 @@ namespace ReaderStartV3.ViewModels
         private async Task SpectralScanTask(byte antennaPort, BindableCollection<DataPoint> values)
         {
             UIEnabled = false;
-            StartGlowState = GlowState.On;
+            StartGlowState = GlowState.OK;
 
             // SetAntenna
             var taskResultSetAntenna = await ReaderFunctions.SetAntennaTask(antennaPort);
@@ -397,7 +397,7 @@ namespace ReaderStartV3.ViewModels
         {
             MaxY = Gen3MaxY;
             Values.Apply(c => c.MaxY = c.Y);
-            ResetMaximaGlowState = GlowState.On;
+            ResetMaximaGlowState = GlowState.OK;
         }
 
         #endregion

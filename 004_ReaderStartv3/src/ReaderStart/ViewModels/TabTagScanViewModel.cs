@@ -188,7 +188,7 @@ namespace ReaderStartV3.ViewModels
             if (_tag != null) {
                 TagScanIsBusy = true;
                 TagScanCancel = false;
-                StartGlowState = GlowBehavior.GlowState.GreenLonely;
+                StartGlowState = GlowBehavior.GlowState.OK;
                 await TagScanTask(_tag);
                 TagScanIsBusy = false;
             }
@@ -200,7 +200,7 @@ namespace ReaderStartV3.ViewModels
         public void Stop()
         {
             TagScanCancel = true;
-            StopGlowState = GlowBehavior.GlowState.GreenLonely;
+            StopGlowState = GlowBehavior.GlowState.OK;
         }
         #endregion
         #endregion
@@ -279,7 +279,7 @@ namespace ReaderStartV3.ViewModels
                 if (!taskResult.Timeout) {
                     if (taskResult.ResultData.ResultFlag == tResultFlag.NOERROR) {                        
                         tags.AddRange(taskResult.ResultData.EPCList.Select(c => new TagClass(c.pEPC, c.ubPort)));
-                        RefreshTagsGlowState = GlowBehavior.GlowState.GreenLonely;                        
+                        RefreshTagsGlowState = GlowBehavior.GlowState.OK;                        
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncGetEPCs: " + Properties.Resources.Successful, Classes.EnumMessageType.Info));
                     }
                     else {
@@ -287,17 +287,17 @@ namespace ReaderStartV3.ViewModels
                         {
                             await _eventAggregator.PublishOnBackgroundThreadAsync(new CaliburnMessageClass(Caliburn.EnumMessageType.NoCommunicationStandard));
                         }
-                        RefreshTagsGlowState = taskResult.ResultData.ResultFlag == tResultFlag.NOTAG && _applicationSettings.ShowNoTagAsWarning ? GlowBehavior.GlowState.GoldenLonely : GlowBehavior.GlowState.RedLonely;
+                        RefreshTagsGlowState = taskResult.ResultData.ResultFlag == tResultFlag.NOTAG && _applicationSettings.ShowNoTagAsWarning ? GlowBehavior.GlowState.Warning : GlowBehavior.GlowState.Error;
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncGetEPCs: " + TranslateResultFlag.Translate(taskResult.ResultData.ResultFlag), Classes.EnumMessageType.Error));
                     }
                 }
                 else {
-                    RefreshTagsGlowState = GlowBehavior.GlowState.RedLonely;
+                    RefreshTagsGlowState = GlowBehavior.GlowState.Error;
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncGetEPCs: " + Properties.Resources.Timeout, Classes.EnumMessageType.Error));
                 }
             }
             else {
-                RefreshTagsGlowState = GlowBehavior.GlowState.RedLonely;
+                RefreshTagsGlowState = GlowBehavior.GlowState.Error;
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("SyncGetEPCs: " + TranslateReaderErrorCode.Translate(taskResult.ReaderErrorCode), Classes.EnumMessageType.Error));
             }
 

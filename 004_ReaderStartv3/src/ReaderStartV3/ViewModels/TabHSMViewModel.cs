@@ -508,7 +508,7 @@ namespace ReaderStartV3.ViewModels
             }
         }
 
-        private Effects.GlowBehavior.GlowState _hsmDecryptGlowState = Effects.GlowBehavior.GlowState.Off;
+        private Effects.GlowBehavior.GlowState _hsmDecryptGlowState = Effects.GlowBehavior.GlowState.None;
         public Effects.GlowBehavior.GlowState HSMDecryptGlowState
         {
             get => _hsmDecryptGlowState;
@@ -519,7 +519,7 @@ namespace ReaderStartV3.ViewModels
             }
         }
 
-        private Effects.GlowBehavior.GlowState _hsmEncryptGlowState = Effects.GlowBehavior.GlowState.Off;
+        private Effects.GlowBehavior.GlowState _hsmEncryptGlowState = Effects.GlowBehavior.GlowState.None;
         public Effects.GlowBehavior.GlowState HSMEncryptGlowState
         {
             get => _hsmEncryptGlowState;
@@ -530,7 +530,7 @@ namespace ReaderStartV3.ViewModels
             }
         }
 
-        private Effects.GlowBehavior.GlowState _hsmGetRandomDataGlowState = Effects.GlowBehavior.GlowState.Off;
+        private Effects.GlowBehavior.GlowState _hsmGetRandomDataGlowState = Effects.GlowBehavior.GlowState.None;
         public Effects.GlowBehavior.GlowState HSMGetRandomDataGlowState
         {
             get => _hsmGetRandomDataGlowState;
@@ -541,7 +541,7 @@ namespace ReaderStartV3.ViewModels
             }
         }
 
-        private Effects.GlowBehavior.GlowState _hsmSetAESKeyGlowState = Effects.GlowBehavior.GlowState.Off;
+        private Effects.GlowBehavior.GlowState _hsmSetAESKeyGlowState = Effects.GlowBehavior.GlowState.None;
         public Effects.GlowBehavior.GlowState HSMSetAESKeyGlowState
         {
             get => _hsmSetAESKeyGlowState;
@@ -552,7 +552,7 @@ namespace ReaderStartV3.ViewModels
             }
         }
 
-        private Effects.GlowBehavior.GlowState _hsmSetWrappingKeyGlowState = Effects.GlowBehavior.GlowState.Off;
+        private Effects.GlowBehavior.GlowState _hsmSetWrappingKeyGlowState = Effects.GlowBehavior.GlowState.None;
         public Effects.GlowBehavior.GlowState HSMSetWrappingKeyGlowState
         {
             get => _hsmSetWrappingKeyGlowState;
@@ -563,7 +563,7 @@ namespace ReaderStartV3.ViewModels
             }
         }
 
-        private Effects.GlowBehavior.GlowState _hsmSetPublicCertificateGlowState = Effects.GlowBehavior.GlowState.Off;
+        private Effects.GlowBehavior.GlowState _hsmSetPublicCertificateGlowState = Effects.GlowBehavior.GlowState.None;
         public Effects.GlowBehavior.GlowState HSMSetPublicCertificateGlowState
         {
             get => _hsmSetPublicCertificateGlowState;
@@ -626,7 +626,7 @@ namespace ReaderStartV3.ViewModels
                     {
                         plaintext = string.Join(" ", result.ResultData.Plaintext.Select(c => c.ToString("X2")));
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"HSMDecrypt: {TranslateResultFlag.Translate(result.ResultData.ResultFlag)}", EnumMessageType.Info));
-                        HSMDecryptGlowState = Effects.GlowBehavior.GlowState.On;
+                        HSMDecryptGlowState = Effects.GlowBehavior.GlowState.OK;
                     }
                     else
                     {
@@ -675,7 +675,7 @@ namespace ReaderStartV3.ViewModels
                     {
                         ciphertext = string.Join(" ", result.ResultData.Ciphertext.Select(c => c.ToString("X2")));
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"HSMEncrypt: {TranslateResultFlag.Translate(result.ResultData.ResultFlag)}", EnumMessageType.Info));
-                        HSMEncryptGlowState = Effects.GlowBehavior.GlowState.On;
+                        HSMEncryptGlowState = Effects.GlowBehavior.GlowState.OK;
                     }
                     else
                     {
@@ -718,7 +718,7 @@ namespace ReaderStartV3.ViewModels
                     {
                         randomData = string.Join(" ", result.ResultData.RandomData.Select(c => c.ToString("X2")));
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"HSMGetRandomData: {TranslateResultFlag.Translate(result.ResultData.ResultFlag)}", EnumMessageType.Info));
-                        HSMGetRandomDataGlowState = Effects.GlowBehavior.GlowState.On;
+                        HSMGetRandomDataGlowState = Effects.GlowBehavior.GlowState.OK;
                     }
                     else
                     {
@@ -768,7 +768,7 @@ namespace ReaderStartV3.ViewModels
                         if (result.ResultData.ResultFlag == tResultFlag.NOERROR)
                         {
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"HSMSetAESKey: {TranslateResultFlag.Translate(result.ResultData.ResultFlag)}", EnumMessageType.Info));
-                            HSMSetAESKeyGlowState = Effects.GlowBehavior.GlowState.On;
+                            HSMSetAESKeyGlowState = Effects.GlowBehavior.GlowState.OK;
                         }
                         else
                         {
@@ -840,7 +840,7 @@ namespace ReaderStartV3.ViewModels
                             if (result.ResultData.ResultFlag == tResultFlag.NOERROR)
                             {
                                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"HSMSetWrappingKey: {TranslateResultFlag.Translate(result.ResultData.ResultFlag)}", EnumMessageType.Info));
-                                HSMSetWrappingKeyGlowState = Effects.GlowBehavior.GlowState.On;
+                                HSMSetWrappingKeyGlowState = Effects.GlowBehavior.GlowState.OK;
                             }
                             else
                             {
@@ -900,7 +900,7 @@ namespace ReaderStartV3.ViewModels
                                                             if (result.ResultData.ResultFlag == tResultFlag.NOERROR)
                                                             {
                                                                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"HSMSetWrappingKey: {TranslateResultFlag.Translate(result.ResultData.ResultFlag)}", EnumMessageType.Info));
-                                                                HSMSetWrappingKeyGlowState = Effects.GlowBehavior.GlowState.On;
+                                                                HSMSetWrappingKeyGlowState = Effects.GlowBehavior.GlowState.OK;
                                                             }
                                                             else
                                                             {
@@ -1042,7 +1042,7 @@ namespace ReaderStartV3.ViewModels
                                                     if (result.ResultData.ResultFlag == tResultFlag.NOERROR)
                                                     {
                                                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"HSMSetPublicCertificate: {TranslateResultFlag.Translate(result.ResultData.ResultFlag)}", EnumMessageType.Info));
-                                                        HSMSetPublicCertificateGlowState = Effects.GlowBehavior.GlowState.On;
+                                                        HSMSetPublicCertificateGlowState = Effects.GlowBehavior.GlowState.OK;
                                                     }
                                                     else
                                                     {

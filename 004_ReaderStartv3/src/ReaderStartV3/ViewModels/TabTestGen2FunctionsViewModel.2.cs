@@ -50,7 +50,7 @@ namespace ReaderStartV3.ViewModels
 				}
 			}
 
-			WriteMaskedDataSpecificGlowState = successful ? GlowBehavior.GlowState.Successful : GlowBehavior.GlowState.Warning;
+			WriteMaskedDataSpecificGlowState = successful ? GlowBehavior.GlowState.OK : GlowBehavior.GlowState.Warning;
 		}
 		#endregion
 	}

@@ -702,7 +702,7 @@ namespace ReaderStartV3.ViewModels
             if (_tag != null)
             {
                 NewEPCAsString = _tag.EPCAsString;
-                ApplySelectedEPCGlowState = GlowBehavior.GlowState.Success;
+                ApplySelectedEPCGlowState = GlowBehavior.GlowState.OK;
             }
         }
 

@@ -54,24 +54,24 @@ namespace ReaderStartV3.ViewModels
         private bool _syncGetEPCsIsBusy = false;
         private bool _syncGetEPCsCancel = false;
         private bool _bulkReadingRunning = false;
-        private Effects.GlowBehavior.GlowState _setFrequencyGlowState = Effects.GlowBehavior.GlowState.Off;
-        private Effects.GlowBehavior.GlowState _setAntennaGlowState = Effects.GlowBehavior.GlowState.Off;
-        private Effects.GlowBehavior.GlowState _carrierOnGlowState = Effects.GlowBehavior.GlowState.Off;
-        private Effects.GlowBehavior.GlowState _carrierOffGlowState = Effects.GlowBehavior.GlowState.Off;
-        private Effects.GlowBehavior.GlowState _measureRxPowerGlowState = Effects.GlowBehavior.GlowState.Off;
-        private Effects.GlowBehavior.GlowState _measureTxPowerGlowState = Effects.GlowBehavior.GlowState.Off;
-        private Effects.GlowBehavior.GlowState _measureTemperatureGlowState = Effects.GlowBehavior.GlowState.Off;
-        private Effects.GlowBehavior.GlowState _measureNoiseValueGlowState = Effects.GlowBehavior.GlowState.Off;
-        private Effects.GlowBehavior.GlowState _measureETSILBTReferenceNoiseValueGlowState = Effects.GlowBehavior.GlowState.Off;
-        private Effects.GlowBehavior.GlowState _measureVSWRGlowState = Effects.GlowBehavior.GlowState.Off;
-        private Effects.GlowBehavior.GlowState _measureIsolationGlowState = Effects.GlowBehavior.GlowState.Off;
-        private Effects.GlowBehavior.GlowState _measureIsolation2GlowState = Effects.GlowBehavior.GlowState.Off;
-        private Effects.GlowBehavior.GlowState _powerAntennaPortGlowState = Effects.GlowBehavior.GlowState.Off;
-        private Effects.GlowBehavior.GlowState _measurementValueGlowState = Effects.GlowBehavior.GlowState.Off;
-        private Effects.GlowBehavior.GlowState _startTagReadingGlowState = Effects.GlowBehavior.GlowState.Off;
-        private Effects.GlowBehavior.GlowState _stopTagReadingGlowState = Effects.GlowBehavior.GlowState.Off;
-        private Effects.GlowBehavior.GlowState _clearTagReadingGlowState = Effects.GlowBehavior.GlowState.Off;
-        private Effects.GlowBehavior.GlowState _startBulkTagReadingGlowState = Effects.GlowBehavior.GlowState.Off;
+        private Effects.GlowBehavior.GlowState _setFrequencyGlowState = Effects.GlowBehavior.GlowState.None;
+        private Effects.GlowBehavior.GlowState _setAntennaGlowState = Effects.GlowBehavior.GlowState.None;
+        private Effects.GlowBehavior.GlowState _carrierOnGlowState = Effects.GlowBehavior.GlowState.None;
+        private Effects.GlowBehavior.GlowState _carrierOffGlowState = Effects.GlowBehavior.GlowState.None;
+        private Effects.GlowBehavior.GlowState _measureRxPowerGlowState = Effects.GlowBehavior.GlowState.None;
+        private Effects.GlowBehavior.GlowState _measureTxPowerGlowState = Effects.GlowBehavior.GlowState.None;
+        private Effects.GlowBehavior.GlowState _measureTemperatureGlowState = Effects.GlowBehavior.GlowState.None;
+        private Effects.GlowBehavior.GlowState _measureNoiseValueGlowState = Effects.GlowBehavior.GlowState.None;
+        private Effects.GlowBehavior.GlowState _measureETSILBTReferenceNoiseValueGlowState = Effects.GlowBehavior.GlowState.None;
+        private Effects.GlowBehavior.GlowState _measureVSWRGlowState = Effects.GlowBehavior.GlowState.None;
+        private Effects.GlowBehavior.GlowState _measureIsolationGlowState = Effects.GlowBehavior.GlowState.None;
+        private Effects.GlowBehavior.GlowState _measureIsolation2GlowState = Effects.GlowBehavior.GlowState.None;
+        private Effects.GlowBehavior.GlowState _powerAntennaPortGlowState = Effects.GlowBehavior.GlowState.None;
+        private Effects.GlowBehavior.GlowState _measurementValueGlowState = Effects.GlowBehavior.GlowState.None;
+        private Effects.GlowBehavior.GlowState _startTagReadingGlowState = Effects.GlowBehavior.GlowState.None;
+        private Effects.GlowBehavior.GlowState _stopTagReadingGlowState = Effects.GlowBehavior.GlowState.None;
+        private Effects.GlowBehavior.GlowState _clearTagReadingGlowState = Effects.GlowBehavior.GlowState.None;
+        private Effects.GlowBehavior.GlowState _startBulkTagReadingGlowState = Effects.GlowBehavior.GlowState.None;
 
 
         #endregion
@@ -243,7 +243,7 @@ namespace ReaderStartV3.ViewModels
             set
             {
                 _measurementValue = value;
-                MeasurementValueGlowState = Effects.GlowBehavior.GlowState.On;
+                MeasurementValueGlowState = Effects.GlowBehavior.GlowState.OK;
                 NotifyOfPropertyChange(nameof(MeasurementValue));
             }
         }
@@ -284,7 +284,7 @@ namespace ReaderStartV3.ViewModels
             {
 
                 _powerAntennaPort = value;
-                PowerAntennaPortGlowState = Effects.GlowBehavior.GlowState.On;
+                PowerAntennaPortGlowState = Effects.GlowBehavior.GlowState.OK;
                 NotifyOfPropertyChange(nameof(PowerAntennaPort));
             }
         }
@@ -617,13 +617,13 @@ namespace ReaderStartV3.ViewModels
         public void StopTagReading()
         {
             SyncGetEPCsCancel = true;
-            StopTagReadingGlowState = Effects.GlowBehavior.GlowState.On;
+            StopTagReadingGlowState = Effects.GlowBehavior.GlowState.OK;
         }
 
         public void ClearTagReading()
         {
             _readTags.Clear();
-            ClearTagReadingGlowState = Effects.GlowBehavior.GlowState.On;
+            ClearTagReadingGlowState = Effects.GlowBehavior.GlowState.OK;
         }
 
         public bool CanStartBulkTagReading => !_syncGetEPCsIsBusy;
@@ -706,7 +706,7 @@ namespace ReaderStartV3.ViewModels
                         MeasurementValue = string.Format("{0}", result.ResultData.NoiseValue);
 #pragma warning restore GCop305 // Possible SC_STRING_FORMAT_ERROR error. Some of the format specifiers do not have matched argument (they are empty or out of range), formatting will fail.
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("GetNoiseValue: " + _measurementValue, EnumMessageType.Info));
-                        MeasureNoiseValueGlowState = Effects.GlowBehavior.GlowState.On;
+                        MeasureNoiseValueGlowState = Effects.GlowBehavior.GlowState.OK;
 
                     }
                     else
@@ -741,7 +741,7 @@ namespace ReaderStartV3.ViewModels
                     MeasurementValue = string.Format("{0}", result.ResultData.ETSILBTReferenceNoiseValue);
 #pragma warning restore GCop305 // Possible SC_STRING_FORMAT_ERROR error. Some of the format specifiers do not have matched argument (they are empty or out of range), formatting will fail.
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("GetETSILBTReferenceNoiseValue: " + _measurementValue, EnumMessageType.Info));
-                    MeasureETSILBTReferenceNoiseValueGlowState = Effects.GlowBehavior.GlowState.On;
+                    MeasureETSILBTReferenceNoiseValueGlowState = Effects.GlowBehavior.GlowState.OK;
                 }
                 else
                 {
@@ -770,7 +770,7 @@ namespace ReaderStartV3.ViewModels
                     PowerAntennaPort = MeasurementValue;
 #pragma warning restore GCop305 // Possible SC_STRING_FORMAT_ERROR error. Some of the format specifiers do not have matched argument (they are empty or out of range), formatting will fail.
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("MeasureTxPower: " + _measurementValue, EnumMessageType.Info));
-                    MeasureTxPowerGlowState = Effects.GlowBehavior.GlowState.On;
+                    MeasureTxPowerGlowState = Effects.GlowBehavior.GlowState.OK;
 
                 }
                 else
@@ -799,7 +799,7 @@ namespace ReaderStartV3.ViewModels
                     MeasurementValue = string.Format("{0:0.00} dBm", result.ResultData.Value);
 #pragma warning restore GCop305 // Possible SC_STRING_FORMAT_ERROR error. Some of the format specifiers do not have matched argument (they are empty or out of range), formatting will fail.
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("MeasureRxPower: " + _measurementValue, EnumMessageType.Info));
-                    MeasureRxPowerGlowState = Effects.GlowBehavior.GlowState.On;
+                    MeasureRxPowerGlowState = Effects.GlowBehavior.GlowState.OK;
                 }
                 else
                 {
@@ -827,7 +827,7 @@ namespace ReaderStartV3.ViewModels
                     MeasurementValue = string.Format("{0}", result.ResultData.Value);
 #pragma warning restore GCop305 // Possible SC_STRING_FORMAT_ERROR error. Some of the format specifiers do not have matched argument (they are empty or out of range), formatting will fail.
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("MeasureVSWR: " + _measurementValue, EnumMessageType.Info));
-                    MeasureVSWRGlowState = Effects.GlowBehavior.GlowState.On;
+                    MeasureVSWRGlowState = Effects.GlowBehavior.GlowState.OK;
 
                 }
                 else
@@ -861,7 +861,7 @@ namespace ReaderStartV3.ViewModels
                             MeasurementValue = string.Format("{0}", taskResultTx.ResultData.Value - taskResultRx.ResultData.Value);
 #pragma warning restore GCop305 // Possible SC_STRING_FORMAT_ERROR error. Some of the format specifiers do not have matched argument (they are empty or out of range), formatting will fail.
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("MeasureIsolation: " + _measurementValue, EnumMessageType.Info));
-                            MeasureIsolationGlowState = Effects.GlowBehavior.GlowState.On;
+                            MeasureIsolationGlowState = Effects.GlowBehavior.GlowState.OK;
 
                         }
                         else
@@ -918,7 +918,7 @@ namespace ReaderStartV3.ViewModels
                                 MeasurementValue = string.Format("{0}", taskResultMeasureTxPower.ResultData.Value - NoisePowerLeakage);
 #pragma warning restore GCop305 // Possible SC_STRING_FORMAT_ERROR error. Some of the format specifiers do not have matched argument (they are empty or out of range), formatting will fail.
                                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("MeasureIsolation2: " + _measurementValue, EnumMessageType.Info));
-                                MeasureIsolation2GlowState = Effects.GlowBehavior.GlowState.On;
+                                MeasureIsolation2GlowState = Effects.GlowBehavior.GlowState.OK;
                             }
                         }
                         else
@@ -959,7 +959,7 @@ namespace ReaderStartV3.ViewModels
                     MeasurementValue = string.Format("{0} °C", result.ResultData.Temperature / 100.0);
 #pragma warning restore GCop305 // Possible SC_STRING_FORMAT_ERROR error. Some of the format specifiers do not have matched argument (they are empty or out of range), formatting will fail.
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("GetTemperature: " + _measurementValue, EnumMessageType.Info));
-                    MeasureTemperatureGlowState = Effects.GlowBehavior.GlowState.On;
+                    MeasureTemperatureGlowState = Effects.GlowBehavior.GlowState.OK;
 
                 }
                 else
@@ -1000,7 +1000,7 @@ namespace ReaderStartV3.ViewModels
 #pragma warning disable GCop305 // Possible SC_STRING_FORMAT_ERROR error. Some of the format specifiers do not have matched argument (they are empty or out of range), formatting will fail.
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("SetFrequency({0}): {1}", frequency, Resources.Successful), EnumMessageType.Info));
 #pragma warning restore GCop305 // Possible SC_STRING_FORMAT_ERROR error. Some of the format specifiers do not have matched argument (they are empty or out of range), formatting will fail.
-                        SetFrequencyGlowState = Effects.GlowBehavior.GlowState.On;
+                        SetFrequencyGlowState = Effects.GlowBehavior.GlowState.OK;
 
                     }
                     else
@@ -1045,7 +1045,7 @@ namespace ReaderStartV3.ViewModels
 #pragma warning disable GCop305 // Possible SC_STRING_FORMAT_ERROR error. Some of the format specifiers do not have matched argument (they are empty or out of range), formatting will fail.
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("SetAntenna({0}): {1}", antennaPort, Resources.Successful), EnumMessageType.Info));
 #pragma warning restore GCop305 // Possible SC_STRING_FORMAT_ERROR error. Some of the format specifiers do not have matched argument (they are empty or out of range), formatting will fail.
-                        SetAntennaGlowState = Effects.GlowBehavior.GlowState.On;
+                        SetAntennaGlowState = Effects.GlowBehavior.GlowState.OK;
 
 
                     }
@@ -1093,7 +1093,7 @@ namespace ReaderStartV3.ViewModels
 #pragma warning disable GCop305 // Possible SC_STRING_FORMAT_ERROR error. Some of the format specifiers do not have matched argument (they are empty or out of range), formatting will fail.
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("CarrierOnOff({0}): {1}", tOnOffFlag.on, Resources.Successful), EnumMessageType.Info));
 #pragma warning restore GCop305 // Possible SC_STRING_FORMAT_ERROR error. Some of the format specifiers do not have matched argument (they are empty or out of range), formatting will fail.
-                        CarrierOnGlowState = Effects.GlowBehavior.GlowState.On;
+                        CarrierOnGlowState = Effects.GlowBehavior.GlowState.OK;
 
                         ReaderFunctions.ResultClass<RRU4DotNetEventHandler.StructMeasureTxPower> resultMeasureTx = await ReaderFunctions.MeasureTxPowerTask();
                         if (resultMeasureTx.ReaderErrorCode == tReaderErrorCode.NOERROR)
@@ -1151,7 +1151,7 @@ namespace ReaderStartV3.ViewModels
 #pragma warning disable GCop305 // Possible SC_STRING_FORMAT_ERROR error. Some of the format specifiers do not have matched argument (they are empty or out of range), formatting will fail.
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("CarrierOnOff({0}): {1}", tOnOffFlag.off, Resources.Successful), EnumMessageType.Info));
 #pragma warning restore GCop305 // Possible SC_STRING_FORMAT_ERROR error. Some of the format specifiers do not have matched argument (they are empty or out of range), formatting will fail.
-                        CarrierOffGlowState = Effects.GlowBehavior.GlowState.On;
+                        CarrierOffGlowState = Effects.GlowBehavior.GlowState.OK;
                     }
                     else
                     {
@@ -1181,7 +1181,7 @@ namespace ReaderStartV3.ViewModels
 
         private async Task SyncGetEPCsTask()
         {
-            StartTagReadingGlowState = Effects.GlowBehavior.GlowState.On;
+            StartTagReadingGlowState = Effects.GlowBehavior.GlowState.OK;
 
             ReaderFunctions.ResultClass<RRU4DotNetEventHandler.StructGetExtendedResultFlag> taskResultGetExtendedResultFlag = await ReaderFunctions.GetExtendedResultFlagTask();
             if (taskResultGetExtendedResultFlag.ReaderErrorCode == tReaderErrorCode.NOERROR &&
@@ -1335,7 +1335,7 @@ namespace ReaderStartV3.ViewModels
         private async Task SyncBulkGetEPCsTask()
         {
             BulkReadingRunning = true;
-            StartBulkTagReadingGlowState = Effects.GlowBehavior.GlowState.On;
+            StartBulkTagReadingGlowState = Effects.GlowBehavior.GlowState.OK;
 
             ReaderFunctions.ResultClass<RRU4DotNetEventHandler.StructGetExtendedResultFlag> taskResultGetExtendedResultFlag = await ReaderFunctions.GetExtendedResultFlagTask();
             if (taskResultGetExtendedResultFlag.ReaderErrorCode == tReaderErrorCode.NOERROR &&

@@ -178,7 +178,7 @@ namespace ReaderStartV3.ViewModels
         {
             LEDBarIsBusy = true;
             LEDBarCancel = false;
-            StartLEDBarGlowState = GlowBehavior.GlowState.Idle;
+            StartLEDBarGlowState = GlowBehavior.GlowState.None;
             await DoLEDBarAsync();
             LEDBarIsBusy = false;
         }
@@ -192,7 +192,7 @@ namespace ReaderStartV3.ViewModels
         public void StopLEDBar()
         {
             LEDBarCancel = true;
-            StopLEDBarGlowState = GlowBehavior.GlowState.Idle;
+            StopLEDBarGlowState = GlowBehavior.GlowState.None;
         }
         
         public GlowBehavior.GlowState RefreshTagsGlowState
@@ -271,7 +271,7 @@ namespace ReaderStartV3.ViewModels
                         }
 
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("SyncGetEPCs: {0}", Resources.Successful), EnumMessageType.Info));
-                        RefreshTagsGlowState = GlowBehavior.GlowState.Idle;
+                        RefreshTagsGlowState = GlowBehavior.GlowState.None;
                     }
                     else
                     {

@@ -71,31 +71,31 @@ namespace ReaderStartV3.ViewModels
                         {
                             this._tag.IsSelected = true;
                         }
-                        this.ReadDataSpecificGlowState = GlowBehavior.GlowState.GlowGreen;
+                        this.ReadDataSpecificGlowState = GlowBehavior.GlowState.OK;
                     }
                     else
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncReadDataSpecific: {TranslateResultFlag.Translate(result.ResultData.ResultFlag)}", Classes.EnumMessageType.Error));
-                        this.ReadDataSpecificGlowState = GlowBehavior.GlowState.GlowRed;
+                        this.ReadDataSpecificGlowState = GlowBehavior.GlowState.Error;
                     }
                 }
                 else
                 {
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncReadDataSpecific: {Resources.Timeout}", Classes.EnumMessageType.Error));
-                    this.ReadDataSpecificGlowState = GlowBehavior.GlowState.GlowRed;
+                    this.ReadDataSpecificGlowState = GlowBehavior.GlowState.Error;
                 }
             }
             else
             {
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncReadDataSpecific: {TranslateReaderErrorCode.Translate(result.ReaderErrorCode)}", Classes.EnumMessageType.Error));
-                this.ReadDataSpecificGlowState = GlowBehavior.GlowState.GlowRed;
+                this.ReadDataSpecificGlowState = GlowBehavior.GlowState.Error;
             }
         }
 
         private async Task ReadDataAny()
         {
             var oldEPC = this._tag?.EPC;
-            var _readDataAnyGlowState = GlowBehavior.GlowState.GlowRed; // Initialize GlowState for data retrieval.
+            var _readDataAnyGlowState = GlowBehavior.GlowState.Error; // Initialize GlowState for data retrieval.
             BindableCollection<TagWithDataAndTypeClass> tags = new BindableCollection<TagWithDataAndTypeClass>();
 
             var result = await ReaderFunctions.SyncReadDataAnyTask(this._password, this._memoryBankRead!.Value, this._memoryAddressRead, this._wordCount, false);
@@ -106,7 +106,7 @@ namespace ReaderStartV3.ViewModels
                     if (result.ResultData!.ResultFlag == tResultFlag.NOERROR)
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncReadDataAny: {Resources.Successful}", Classes.EnumMessageType.Info));
-                        _readDataAnyGlowState = GlowBehavior.GlowState.GlowGreen;
+                        _readDataAnyGlowState = GlowBehavior.GlowState.OK;
                         // Result handling is at the end of the method
                         var EPCList = result.ResultData.EPCList;
                         for (int i = 0; i < EPCList!.Length; i++)

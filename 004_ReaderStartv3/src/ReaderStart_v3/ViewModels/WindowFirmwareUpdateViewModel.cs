@@ -289,7 +289,7 @@ namespace ReaderStartV3.ViewModels
 
             if (await _dialogManager.ShowDialogAsync(messageBoxViewModel) == MessageBoxResult.Yes)
             {
-                CancelGlowState = GlowBehavior.GlowState.IsOk;
+                CancelGlowState = GlowBehavior.GlowState.OK;
                 CancelUpdate = true;
             }
 
@@ -333,7 +333,7 @@ namespace ReaderStartV3.ViewModels
                 }
 
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(info, ok ? ReaderStartV3.Classes.EnumMessageType.Info : ReaderStartV3.Classes.EnumMessageType.Error));
-                RebootGlowState = ok ? GlowBehavior.GlowState.IsOk : GlowBehavior.GlowState.HasError;
+                RebootGlowState = ok ? GlowBehavior.GlowState.OK : GlowBehavior.GlowState.Error;
                 UpdateStatus = info;
             }
         }
@@ -642,7 +642,7 @@ namespace ReaderStartV3.ViewModels
                         await _dialogManager.ShowDialogAsync(messageBoxViewModel);
                     }
 
-                    UpdateGlowState = GlowBehavior.GlowState.HasError;
+                    UpdateGlowState = GlowBehavior.GlowState.Error;
                 }
                 else
                 {
@@ -654,7 +654,7 @@ namespace ReaderStartV3.ViewModels
                             await _dialogManager.ShowDialogAsync(messageBoxViewModel);
                         }
 
-                        UpdateGlowState = GlowBehavior.GlowState.HasError;
+                        UpdateGlowState = GlowBehavior.GlowState.Error;
                     }
                     else
                     {
@@ -665,8 +665,8 @@ namespace ReaderStartV3.ViewModels
                         }
 
                         UpdateStatus = Resources.PleaseRebootTheReaderToApplyChanges;
-                        UpdateGlowState = GlowBehavior.GlowState.IsOk;
-                        RebootGlowState = GlowBehavior.GlowState.BlinkSlow;
+                        UpdateGlowState = GlowBehavior.GlowState.OK;
+                        RebootGlowState = GlowBehavior.GlowState.Hint;
                     }
                 }
 

@@ -37,8 +37,7 @@ namespace ReaderStartV3.ViewModels
             _applicationSettings = applicationSettings;
 
             DisplayName = Title;
-            // the tabs come in the order of TabViewModelComparer once it is built (it names every tab view model, and no tab is built yet):
-            // tabs.OrderBy(t => t.GetType(), new TabViewModelComparer())
+            // to be ordered with TabViewModelComparer when it is built with the tab view models it names (none is built yet)
             Tabs = new BindableCollection<TabViewModelClass>(tabs);
             Languages = GetLanguages().Select(c => new MenuItemLanguageClass(c) { IsChecked = c.LCID == Properties.Resources.Culture?.LCID }).ToList();
             SelectLanguageCommand = new RelayCommand(SelectLanguage);

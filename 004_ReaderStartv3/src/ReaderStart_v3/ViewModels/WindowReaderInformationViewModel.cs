@@ -187,7 +187,7 @@ namespace ReaderStartV3.ViewModels
             ok &= await GetFirmwareUptimeTask();
             ok &= await GetLinuxUptimeTask();
             ok &= await GetLinuxInformationTask();
-            RefreshDetailsGlowState = ok ? GlowBehavior.GlowState.GlowGreen : GlowBehavior.GlowState.GlowRed;
+            RefreshDetailsGlowState = ok ? GlowBehavior.GlowState.OK : GlowBehavior.GlowState.Error;
         }
 
         public async void SaveDetails()
@@ -260,14 +260,14 @@ namespace ReaderStartV3.ViewModels
                         await xmlWriter.FlushAsync();
                     }
 
-                    SaveDetailsGlowState = GlowBehavior.GlowState.GlowGreen;
+                    SaveDetailsGlowState = GlowBehavior.GlowState.OK;
                 }
                 catch (Exception ex)
                 {
                     IsBusy = false;
                     var windowMessageBoxViewModel = new WindowMessageBoxViewModel(ex);
                     await _dialogManager.ShowDialogAsync(windowMessageBoxViewModel);
-                    SaveDetailsGlowState = GlowBehavior.GlowState.GlowRed;
+                    SaveDetailsGlowState = GlowBehavior.GlowState.Error;
                 }
 
                 IsBusy = false;
@@ -291,7 +291,7 @@ namespace ReaderStartV3.ViewModels
                     if (result.ResultData.ResultFlag == tResultFlag.NOERROR)
                     {
                         ReaderUptime = $"{TimeSpan.FromSeconds(result.ResultData.Seconds):dd'.'hh':'mm':'ss}";
-                        ReaderUptimeGlowState = GlowBehavior.GlowState.GlowGreen;
+                        ReaderUptimeGlowState = GlowBehavior.GlowState.OK;
                     }
                     else
                     {
@@ -301,19 +301,19 @@ namespace ReaderStartV3.ViewModels
                             if (!result1.Timeout)
                             {
                                 ReaderUptime = $"{TimeSpan.FromMilliseconds(result1.ResultData.MilliSeconds):dd'.'hh':'mm':'ss}";
-                                ReaderUptimeGlowState = GlowBehavior.GlowState.GlowGreen;
+                                ReaderUptimeGlowState = GlowBehavior.GlowState.OK;
                             }
                             else
                             {
                                 ReaderUptime = Res.Timeout;
-                                ReaderUptimeGlowState = GlowBehavior.GlowState.GlowRed;
+                                ReaderUptimeGlowState = GlowBehavior.GlowState.Error;
                                 ok = false;
                             }
                         }
                         else
                         {
                             ReaderUptime = TranslateReaderErrorCode.Translate(result1.ReaderErrorCode);
-                            ReaderUptimeGlowState = GlowBehavior.GlowState.GlowRed;
+                            ReaderUptimeGlowState = GlowBehavior.GlowState.Error;
                             ok = false;
                         }
                     }
@@ -321,14 +321,14 @@ namespace ReaderStartV3.ViewModels
                 else
                 {
                     ReaderUptime = Res.Timeout;
-                    ReaderUptimeGlowState = GlowBehavior.GlowState.GlowRed;
+                    ReaderUptimeGlowState = GlowBehavior.GlowState.Error;
                     ok = false;
                 }
             }
             else
             {
                 ReaderUptime = TranslateReaderErrorCode.Translate(result.ReaderErrorCode);
-                ReaderUptimeGlowState = GlowBehavior.GlowState.GlowRed;
+                ReaderUptimeGlowState = GlowBehavior.GlowState.Error;
                 ok = false;
             }
 
@@ -351,40 +351,40 @@ namespace ReaderStartV3.ViewModels
                             if (result.ResultData?.Length > 3)
                             {
                                 LinuxUptime = $"{TimeSpan.FromSeconds(result.ResultData[0] | result.ResultData[1] << 8 | result.ResultData[2] << 16 | result.ResultData[3] << 24):dd'.'hh':'mm':'ss}";
-                                LinuxUptimeGlowState = GlowBehavior.GlowState.GlowGreen;
+                                LinuxUptimeGlowState = GlowBehavior.GlowState.OK;
                             }
                             else
                             {
                                 LinuxUptime = Res.NoData;
-                                LinuxUptimeGlowState = GlowBehavior.GlowState.GlowRed;
+                                LinuxUptimeGlowState = GlowBehavior.GlowState.Error;
                                 ok = false;
                             }
                         }
                         else
                         {
                             LinuxUptime = TranslateResultFlag.Translate(result.ResultFlag);
-                            LinuxUptimeGlowState = GlowBehavior.GlowState.GlowRed;
+                            LinuxUptimeGlowState = GlowBehavior.GlowState.Error;
                             ok = false;
                         }
                     }
                     else
                     {
                         LinuxUptime = Res.Timeout;
-                        LinuxUptimeGlowState = GlowBehavior.GlowState.GlowRed;
+                        LinuxUptimeGlowState = GlowBehavior.GlowState.Error;
                         ok = false;
                     }
                 }
                 else
                 {
                     LinuxUptime = TranslateReaderErrorCode.Translate(result.ReaderErrorCode);
-                    LinuxUptimeGlowState = GlowBehavior.GlowState.GlowRed;
+                    LinuxUptimeGlowState = GlowBehavior.GlowState.Error;
                     ok = false;
                 }
             }
             else
             {
                 LinuxUptime = Res.NoLinuxModuleFound;
-                LinuxUptimeGlowState = GlowBehavior.GlowState.GlowRed;
+                LinuxUptimeGlowState = GlowBehavior.GlowState.Error;
                 ok = false;
             }
 
@@ -411,47 +411,47 @@ namespace ReaderStartV3.ViewModels
                                     using var memoryStream = new MemoryStream(result.ResultData);
                                     using var streamReader = new StreamReader(memoryStream, Encoding.UTF8);
                                     Details = await streamReader.ReadToEndAsync();
-                                    LinuxStatusGlowState = GlowBehavior.GlowState.GlowGreen;
+                                    LinuxStatusGlowState = GlowBehavior.GlowState.OK;
                                 }
                                 catch (Exception ex)
                                 {
                                     Details = ex.Message;
-                                    LinuxStatusGlowState = GlowBehavior.GlowState.GlowRed;
+                                    LinuxStatusGlowState = GlowBehavior.GlowState.Error;
                                     ok = false;
                                 }
                             }
                             else
                             {
                                 Details = Res.NoData;
-                                LinuxStatusGlowState = GlowBehavior.GlowState.GlowRed;
+                                LinuxStatusGlowState = GlowBehavior.GlowState.Error;
                                 ok = false;
                             }
                         }
                         else
                         {
                             Details = TranslateResultFlag.Translate(result.ResultFlag);
-                            LinuxStatusGlowState = GlowBehavior.GlowState.GlowRed;
+                            LinuxStatusGlowState = GlowBehavior.GlowState.Error;
                             ok = false;
                         }
                     }
                     else
                     {
                         Details = Res.Timeout;
-                        LinuxStatusGlowState = GlowBehavior.GlowState.GlowRed;
+                        LinuxStatusGlowState = GlowBehavior.GlowState.Error;
                         ok = false;
                     }
                 }
                 else
                 {
                     Details = TranslateReaderErrorCode.Translate(result.ReaderErrorCode);
-                    LinuxStatusGlowState = GlowBehavior.GlowState.GlowRed;
+                    LinuxStatusGlowState = GlowBehavior.GlowState.Error;
                     ok = false;
                 }
             }
             else
             {
                 Details = Res.NoLinuxModuleFound;
-                LinuxStatusGlowState = GlowBehavior.GlowState.GlowRed;
+                LinuxStatusGlowState = GlowBehavior.GlowState.Error;
                 ok = false;
             }
 

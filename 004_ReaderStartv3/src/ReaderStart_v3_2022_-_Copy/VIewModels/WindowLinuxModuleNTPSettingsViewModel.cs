@@ -245,7 +245,7 @@ namespace ReaderStartV3.ViewModels
             if ((result.ResultData?.Length ?? 0) > 3)
             {
               Status = "RRU4Configurator: GetTime: " + Resources.Successful;
-              GetTimeGlowState = GlowBehavior.GlowState.Successful;
+              GetTimeGlowState = GlowBehavior.GlowState.OK;
 
               uint u32 = (uint)result.ResultData[0];
               u32 |= (uint)result.ResultData[1] << 8;
@@ -296,7 +296,7 @@ namespace ReaderStartV3.ViewModels
           if (result.ResultFlag == RRU4DotNet.tResultFlag.NOERROR)
           {
             Status = "RRU4Configurator: SetTimeViaNTP: " + Resources.Successful;
-            SetTimeViaNTPGlowState = GlowBehavior.GlowState.Successful;
+            SetTimeViaNTPGlowState = GlowBehavior.GlowState.OK;
 
             await GetTimeAsync();
           }
@@ -362,7 +362,7 @@ namespace ReaderStartV3.ViewModels
                 }
 
                 Status = "RRU4Configurator: GetNTPServer: " + Resources.Successful;
-                GetNTPServerGlowState = GlowBehavior.GlowState.Successful;
+                GetNTPServerGlowState = GlowBehavior.GlowState.OK;
               }
               catch (Exception ex)
               {
@@ -426,7 +426,7 @@ namespace ReaderStartV3.ViewModels
           if (result.ResultFlag == RRU4DotNet.tResultFlag.NOERROR)
           {
             Status = "RRU4Configurator: SetNTPServer: " + Resources.Successful;
-            SetNTPServerGlowState = GlowBehavior.GlowState.Successful;
+            SetNTPServerGlowState = GlowBehavior.GlowState.OK;
 
             await GetNTPServerAsync();
           }
@@ -494,7 +494,7 @@ namespace ReaderStartV3.ViewModels
                     out _interval))
                   {
                     Status = "RRU4Configurator: GetNTPInterval: " + Resources.Successful;
-                    GetNTPIntervalGlowState = GlowBehavior.GlowState.Successful;
+                    GetNTPIntervalGlowState = GlowBehavior.GlowState.OK;
                   }
                   else
                   {
@@ -565,7 +565,7 @@ namespace ReaderStartV3.ViewModels
           if (result.ResultFlag == RRU4DotNet.tResultFlag.NOERROR)
           {
             Status = "RRU4Configurator: SetNTPInterval: " + Resources.Successful;
-            SetNTPIntervalGlowState = GlowBehavior.GlowState.Successful;
+            SetNTPIntervalGlowState = GlowBehavior.GlowState.OK;
 
             await GetNTPIntervalAsync();
           }

@@ -231,7 +231,7 @@ namespace ReaderStartV3.ViewModels
             if (await _dialogManager.ShowDialogAsync(new WindowMessageBoxViewModel(Resources.AreYouSureToCancelFirmwareUpdate, null, MessageBoxImage.Question, MessageBoxButton.YesNo)) == MessageBoxResult.Yes)
             {
                 _cancelUpdate = true;
-                CancelGlowState = Effects.GlowBehavior.GlowState.Enabled;
+                CancelGlowState = Effects.GlowBehavior.GlowState.OK;
             }
 
             PauseUpdate = false;
@@ -253,24 +253,24 @@ namespace ReaderStartV3.ViewModels
                     {
                         if (appResult.ResultFlag == tResultFlag.NOERROR)
                         {
-                            RebootGlowState = Effects.GlowBehavior.GlowState.Enabled;
+                            RebootGlowState = Effects.GlowBehavior.GlowState.OK;
                             AddStatus("RRU4Configurator: Reboot" + @": " + Resources.Successful);
                         }
                         else
                         {
-                            RebootGlowState = Effects.GlowBehavior.GlowState.Disabled;
+                            RebootGlowState = Effects.GlowBehavior.GlowState.None;
                             AddStatus("RRU4Configurator: Reboot" + @": " + Helper.TranslateResultFlag.Translate(appResult.ResultFlag));
                         }
                     }
                     else
                     {
-                        RebootGlowState = Effects.GlowBehavior.GlowState.Disabled;
+                        RebootGlowState = Effects.GlowBehavior.GlowState.None;
                         AddStatus("RRU4Configurator: Reboot" + @": " + Resources.Timeout);
                     }
                 }
                 else
                 {
-                    RebootGlowState = Effects.GlowBehavior.GlowState.Disabled;
+                    RebootGlowState = Effects.GlowBehavior.GlowState.None;
                     AddStatus("RRU4Configurator: Reboot" + @": " + Helper.TranslateReaderErrorCode.Translate(appResult.ReaderErrorCode));
                 }
             }
@@ -600,7 +600,7 @@ namespace ReaderStartV3.ViewModels
                 if (!_silentCancel)
                     await _dialogManager.ShowDialogAsync(new WindowMessageBoxViewModel(Resources.FirmwareUpdateLinuxModule, Resources.CanceledByUser, MessageBoxImage.Exclamation, MessageBoxButton.OK));
 
-                UpdateGlowState = Effects.GlowBehavior.GlowState.Disabled;
+                UpdateGlowState = Effects.GlowBehavior.GlowState.None;
             }
             else
             {
@@ -609,7 +609,7 @@ namespace ReaderStartV3.ViewModels
                     if (!_silentCancel)
                         await _dialogManager.ShowDialogAsync(new WindowMessageBoxViewModel(Resources.FirmwareUpdateLinuxModule, lastStatus, MessageBoxImage.Error, MessageBoxButton.OK));
 
-                    UpdateGlowState = Effects.GlowBehavior.GlowState.Disabled;
+                    UpdateGlowState = Effects.GlowBehavior.GlowState.None;
                 }
                 else
                 {
@@ -618,9 +618,9 @@ namespace ReaderStartV3.ViewModels
 
                     AddStatus(lastStatus = Resources.PleaseRebootTheReaderToApplyChanges);
 
-                    UpdateGlowState = Effects.GlowBehavior.GlowState.Enabled;
+                    UpdateGlowState = Effects.GlowBehavior.GlowState.OK;
 
-                    RebootGlowState = Effects.GlowBehavior.GlowState.Attention;
+                    RebootGlowState = Effects.GlowBehavior.GlowState.Warning;
                 }
             }
 

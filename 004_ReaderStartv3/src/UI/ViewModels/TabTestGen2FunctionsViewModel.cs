@@ -54,7 +54,7 @@ namespace ReaderStartV3.ViewModels
                             tags.Add(newTag);
                         }
 
-                        SyncGetEPCsGlowState = GlowBehavior.GlowState.Ok;
+                        SyncGetEPCsGlowState = GlowBehavior.GlowState.OK;
 
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncGetEPCs: {Resources.Successful}", EnumMessageType.Info));
                     }
@@ -173,7 +173,7 @@ namespace ReaderStartV3.ViewModels
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteEPCSpecific: {TranslateReaderErrorCode.Translate(taskResult.ReaderErrorCode)}", EnumMessageType.Error));
             }
 
-            WriteEPCSpecificGlowState = ok ? GlowBehavior.GlowState.Ok : GlowBehavior.GlowState.Error;
+            WriteEPCSpecificGlowState = ok ? GlowBehavior.GlowState.OK : GlowBehavior.GlowState.Error;
         }
 
         // #################################################################################################
@@ -243,7 +243,7 @@ namespace ReaderStartV3.ViewModels
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteEPCToSingleTag: {TranslateReaderErrorCode.Translate(taskResult.ReaderErrorCode)}", EnumMessageType.Error));
             }
 
-            WriteEPCGlowState = ok ? GlowBehavior.GlowState.Ok : GlowBehavior.GlowState.Error;
+            WriteEPCGlowState = ok ? GlowBehavior.GlowState.OK : GlowBehavior.GlowState.Error;
         }
 
         // #################################################################################################
@@ -323,7 +323,7 @@ namespace ReaderStartV3.ViewModels
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteDataSpecific: {TranslateReaderErrorCode.Translate(taskResult.ReaderErrorCode)}", EnumMessageType.Error));
             }
 
-            SetPasswordSpecificGlowState = ok ? GlowBehavior.GlowState.Ok : GlowBehavior.GlowState.Error;
+            SetPasswordSpecificGlowState = ok ? GlowBehavior.GlowState.OK : GlowBehavior.GlowState.Error;
         }
 
         // #################################################################################################
@@ -403,7 +403,7 @@ namespace ReaderStartV3.ViewModels
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteDataSpecific: {TranslateReaderErrorCode.Translate(taskResult.ReaderErrorCode)}", EnumMessageType.Error));
             }
 
-            SetKillPasswordSpecificGlowState = ok ? GlowBehavior.GlowState.Ok : GlowBehavior.GlowState.Error;
+            SetKillPasswordSpecificGlowState = ok ? GlowBehavior.GlowState.OK : GlowBehavior.GlowState.Error;
         }
 
         // #################################################################################################
@@ -655,7 +655,7 @@ namespace ReaderStartV3.ViewModels
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteDataSpecific: {TranslateReaderErrorCode.Translate(taskResult.ReaderErrorCode)}", EnumMessageType.Error));
             }
 
-            WriteEPCSpecificGlowState = ok ? GlowBehavior.GlowState.Ok : GlowBehavior.GlowState.Error;
+            WriteEPCSpecificGlowState = ok ? GlowBehavior.GlowState.OK : GlowBehavior.GlowState.Error;
         }
 
         // #################################################################################################
@@ -766,7 +766,7 @@ namespace ReaderStartV3.ViewModels
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteMaskedAsmPro88GeneralBits: {TranslateReaderErrorCode.Translate(taskResult.ReaderErrorCode)}", EnumMessageType.Error));
             }
 
-            WriteEPCSpecificGlowState = ok ? GlowBehavior.GlowState.Ok : GlowBehavior.GlowState.Error;
+            WriteEPCSpecificGlowState = ok ? GlowBehavior.GlowState.OK : GlowBehavior.GlowState.Error;
         }
 
         // #################################################################################################
@@ -1104,7 +1104,7 @@ namespace ReaderStartV3.ViewModels
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncLockSpecific: {TranslateReaderErrorCode.Translate(taskResult.ReaderErrorCode)}", EnumMessageType.Error));
             }
 
-            LockSpecificGlowState = ok ? GlowBehavior.GlowState.Ok : GlowBehavior.GlowState.Error;
+            LockSpecificGlowState = ok ? GlowBehavior.GlowState.OK : GlowBehavior.GlowState.Error;
         }
 
         #endregion

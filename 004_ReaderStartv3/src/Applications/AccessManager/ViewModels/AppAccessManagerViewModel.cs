@@ -42,7 +42,7 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
 
                 if (exception == null)
                 {
-                    LogSaveToCSVGlowState = Effects.GlowBehavior.GlowState.On;
+                    LogSaveToCSVGlowState = Effects.GlowBehavior.GlowState.OK;
 
                     await _eventAggregator.PublishOnCurrentThreadAsync(new ReaderStartV3.Classes.StatusDataClass(ReaderStartV3.Properties.Resources.SaveToFile + ": " + ReaderStartV3.Properties.Resources.Successful, ReaderStartV3.Classes.EnumMessageType.Info));
 
@@ -50,7 +50,7 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
                 }
                 else
                 {
-                    LogSaveToCSVGlowState = Effects.GlowBehavior.GlowState.Fail;
+                    LogSaveToCSVGlowState = Effects.GlowBehavior.GlowState.Error;
 
                     await _eventAggregator.PublishOnCurrentThreadAsync(new ReaderStartV3.Classes.StatusDataClass(exception.Message, ReaderStartV3.Classes.EnumMessageType.Error));
 
@@ -92,7 +92,7 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
                         }
                     }
 
-                    LogSaveToXMLGlowState = Effects.GlowBehavior.GlowState.On;
+                    LogSaveToXMLGlowState = Effects.GlowBehavior.GlowState.OK;
 
                     await _eventAggregator.PublishOnCurrentThreadAsync(new ReaderStartV3.Classes.StatusDataClass(ReaderStartV3.Properties.Resources.SaveToFile + ": " + ReaderStartV3.Properties.Resources.Successful, ReaderStartV3.Classes.EnumMessageType.Info));
 
@@ -100,7 +100,7 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
                 }
                 catch (Exception except)
                 {
-                    LogSaveToXMLGlowState = Effects.GlowBehavior.GlowState.Fail;
+                    LogSaveToXMLGlowState = Effects.GlowBehavior.GlowState.Error;
 
                     await _eventAggregator.PublishOnCurrentThreadAsync(new ReaderStartV3.Classes.StatusDataClass(except.Message, ReaderStartV3.Classes.EnumMessageType.Error));
 
@@ -131,34 +131,34 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
 
                             await _eventAggregator.PublishOnCurrentThreadAsync(new ReaderStartV3.Classes.StatusDataClass(Name + ": GetLogEnabled: " + ReaderStartV3.Properties.Resources.Successful, ReaderStartV3.Classes.EnumMessageType.Info));
 
-                            GetLogEnabledGlowState = Effects.GlowBehavior.GlowState.On;
+                            GetLogEnabledGlowState = Effects.GlowBehavior.GlowState.OK;
                         }
                         else
                         {
                             await _eventAggregator.PublishOnCurrentThreadAsync(new ReaderStartV3.Classes.StatusDataClass(Name + ": GetLogEnabled: " + ReaderStartV3.Properties.Resources.NoData, ReaderStartV3.Classes.EnumMessageType.Error));
 
-                            GetLogEnabledGlowState = Effects.GlowBehavior.GlowState.Fail;
+                            GetLogEnabledGlowState = Effects.GlowBehavior.GlowState.Error;
                         }
                     }
                     else
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new ReaderStartV3.Classes.StatusDataClass(Name + ": GetLogEnabled: " + ReaderStartV3.Helper.TranslateResultFlag.Translate(result.ResultFlag), ReaderStartV3.Classes.EnumMessageType.Error));
 
-                        GetLogEnabledGlowState = Effects.GlowBehavior.GlowState.Fail;
+                        GetLogEnabledGlowState = Effects.GlowBehavior.GlowState.Error;
                     }
                 }
                 else
                 {
                     await _eventAggregator.PublishOnCurrentThreadAsync(new ReaderStartV3.Classes.StatusDataClass(Name + ": GetLogEnabled: " + ReaderStartV3.Properties.Resources.Timeout, ReaderStartV3.Classes.EnumMessageType.Error));
 
-                    GetLogEnabledGlowState = Effects.GlowBehavior.GlowState.Fail;
+                    GetLogEnabledGlowState = Effects.GlowBehavior.GlowState.Error;
                 }
             }
             else
             {
                 await _eventAggregator.PublishOnCurrentThreadAsync(new ReaderStartV3.Classes.StatusDataClass(Name + ": GetLogEnabled: " + ReaderStartV3.Helper.TranslateReaderErrorCode.Translate(result.ReaderErrorCode), ReaderStartV3.Classes.EnumMessageType.Error));
 
-                GetLogEnabledGlowState = Effects.GlowBehavior.GlowState.Fail;
+                GetLogEnabledGlowState = Effects.GlowBehavior.GlowState.Error;
             }
 
             LogEnabled = logEnabled;
@@ -182,27 +182,27 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
                         {
                             await _eventAggregator.PublishOnCurrentThreadAsync(new ReaderStartV3.Classes.StatusDataClass(Name + ": SetLogEnabled: " + ReaderStartV3.Properties.Resources.Successful, ReaderStartV3.Classes.EnumMessageType.Info));
 
-                            SetLogEnabledGlowState = Effects.GlowBehavior.GlowState.On;
+                            SetLogEnabledGlowState = Effects.GlowBehavior.GlowState.OK;
                         }
                         else
                         {
                             await _eventAggregator.PublishOnCurrentThreadAsync(new ReaderStartV3.Classes.StatusDataClass(Name + ": SetLogEnabled: " + ReaderStartV3.Helper.TranslateResultFlag.Translate(result.ResultFlag), ReaderStartV3.Classes.EnumMessageType.Error));
 
-                            SetLogEnabledGlowState = Effects.GlowBehavior.GlowState.Fail;
+                            SetLogEnabledGlowState = Effects.GlowBehavior.GlowState.Error;
                         }
                     }
                     else
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new ReaderStartV3.Classes.StatusDataClass(Name + ": SetLogEnabled: " + ReaderStartV3.Properties.Resources.Timeout, ReaderStartV3.Classes.EnumMessageType.Error));
 
-                        SetLogEnabledGlowState = Effects.GlowBehavior.GlowState.Fail;
+                        SetLogEnabledGlowState = Effects.GlowBehavior.GlowState.Error;
                     }
                 }
                 else
                 {
                     await _eventAggregator.PublishOnCurrentThreadAsync(new ReaderStartV3.Classes.StatusDataClass(Name + ": SetLogEnabled: " + ReaderStartV3.Helper.TranslateReaderErrorCode.Translate(result.ReaderErrorCode), ReaderStartV3.Classes.EnumMessageType.Error));
 
-                    SetLogEnabledGlowState = Effects.GlowBehavior.GlowState.Fail;
+                    SetLogEnabledGlowState = Effects.GlowBehavior.GlowState.Error;
                 }
             }
         }
@@ -361,34 +361,34 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
 
                             await _eventAggregator.PublishOnCurrentThreadAsync(new ReaderStartV3.Classes.StatusDataClass(Name + ": GetLogDelay: " + ReaderStartV3.Properties.Resources.Successful, ReaderStartV3.Classes.EnumMessageType.Info));
 
-                            GetLogDelayGlowState = Effects.GlowBehavior.GlowState.On;
+                            GetLogDelayGlowState = Effects.GlowBehavior.GlowState.OK;
                         }
                         else
                         {
                             await _eventAggregator.PublishOnCurrentThreadAsync(new ReaderStartV3.Classes.StatusDataClass(Name + ": GetLogDelay: " + ReaderStartV3.Properties.Resources.NoData, ReaderStartV3.Classes.EnumMessageType.Error));
 
-                            GetLogDelayGlowState = Effects.GlowBehavior.GlowState.Fail;
+                            GetLogDelayGlowState = Effects.GlowBehavior.GlowState.Error;
                         }
                     }
                     else
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new ReaderStartV3.Classes.StatusDataClass(Name + ": GetLogDelay: " + ReaderStartV3.Helper.TranslateResultFlag.Translate(result.ResultFlag), ReaderStartV3.Classes.EnumMessageType.Error));
 
-                        GetLogDelayGlowState = Effects.GlowBehavior.GlowState.Fail;
+                        GetLogDelayGlowState = Effects.GlowBehavior.GlowState.Error;
                     }
                 }
                 else
                 {
                     await _eventAggregator.PublishOnCurrentThreadAsync(new ReaderStartV3.Classes.StatusDataClass(Name + ": GetLogDelay: " + ReaderStartV3.Properties.Resources.Timeout, ReaderStartV3.Classes.EnumMessageType.Error));
 
-                    GetLogDelayGlowState = Effects.GlowBehavior.GlowState.Fail;
+                    GetLogDelayGlowState = Effects.GlowBehavior.GlowState.Error;
                 }
             }
             else
             {
                 await _eventAggregator.PublishOnCurrentThreadAsync(new ReaderStartV3.Classes.StatusDataClass(Name + ": GetLogDelay: " + ReaderStartV3.Helper.TranslateReaderErrorCode.Translate(result.ReaderErrorCode), ReaderStartV3.Classes.EnumMessageType.Error));
 
-                GetLogDelayGlowState = Effects.GlowBehavior.GlowState.Fail;
+                GetLogDelayGlowState = Effects.GlowBehavior.GlowState.Error;
             }
         }
         #endregion Get LogDelay
@@ -408,27 +408,27 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new ReaderStartV3.Classes.StatusDataClass(Name + ": SetLogDelay: " + ReaderStartV3.Properties.Resources.Successful, ReaderStartV3.Classes.EnumMessageType.Info));
 
-                        SetLogDelayGlowState = Effects.GlowBehavior.GlowState.On;
+                        SetLogDelayGlowState = Effects.GlowBehavior.GlowState.OK;
                     }
                     else
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new ReaderStartV3.Classes.StatusDataClass(Name + ": SetLogDelay: " + ReaderStartV3.Helper.TranslateResultFlag.Translate(result.ResultFlag), ReaderStartV3.Classes.EnumMessageType.Error));
 
-                        SetLogDelayGlowState = Effects.GlowBehavior.GlowState.Fail;
+                        SetLogDelayGlowState = Effects.GlowBehavior.GlowState.Error;
                     }
                 }
                 else
                 {
                     await _eventAggregator.PublishOnCurrentThreadAsync(new ReaderStartV3.Classes.StatusDataClass(Name + ": SetLogDelay: " + ReaderStartV3.Properties.Resources.Timeout, ReaderStartV3.Classes.EnumMessageType.Error));
 
-                    SetLogDelayGlowState = Effects.GlowBehavior.GlowState.Fail;
+                    SetLogDelayGlowState = Effects.GlowBehavior.GlowState.Error;
                 }
             }
             else
             {
                 await _eventAggregator.PublishOnCurrentThreadAsync(new ReaderStartV3.Classes.StatusDataClass(Name + ": SetLogDelay: " + ReaderStartV3.Helper.TranslateReaderErrorCode.Translate(result.ReaderErrorCode), ReaderStartV3.Classes.EnumMessageType.Error));
 
-                SetLogDelayGlowState = Effects.GlowBehavior.GlowState.Fail;
+                SetLogDelayGlowState = Effects.GlowBehavior.GlowState.Error;
             }
         }
         #endregion SetLogDelay
@@ -456,34 +456,34 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
 
                             await _eventAggregator.PublishOnCurrentThreadAsync(new ReaderStartV3.Classes.StatusDataClass(Name + ": GetLogDelayMode: " + ReaderStartV3.Properties.Resources.Successful, ReaderStartV3.Classes.EnumMessageType.Info));
 
-                            GetLogDelayModeGlowState = Effects.GlowBehavior.GlowState.On;
+                            GetLogDelayModeGlowState = Effects.GlowBehavior.GlowState.OK;
                         }
                         else
                         {
                             await _eventAggregator.PublishOnCurrentThreadAsync(new ReaderStartV3.Classes.StatusDataClass(Name + ": GetLogDelayMode: " + ReaderStartV3.Properties.Resources.NoData, ReaderStartV3.Classes.EnumMessageType.Error));
 
-                            GetLogDelayModeGlowState = Effects.GlowBehavior.GlowState.Fail;
+                            GetLogDelayModeGlowState = Effects.GlowBehavior.GlowState.Error;
                         }
                     }
                     else
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new ReaderStartV3.Classes.StatusDataClass(Name + ": GetLogDelayMode: " + ReaderStartV3.Helper.TranslateResultFlag.Translate(result.ResultFlag), ReaderStartV3.Classes.EnumMessageType.Error));
 
-                        GetLogDelayModeGlowState = Effects.GlowBehavior.GlowState.Fail;
+                        GetLogDelayModeGlowState = Effects.GlowBehavior.GlowState.Error;
                     }
                 }
                 else
                 {
                     await _eventAggregator.PublishOnCurrentThreadAsync(new ReaderStartV3.Classes.StatusDataClass(Name + ": GetLogDelayMode: " + ReaderStartV3.Properties.Resources.Timeout, ReaderStartV3.Classes.EnumMessageType.Error));
 
-                    GetLogDelayModeGlowState = Effects.GlowBehavior.GlowState.Fail;
+                    GetLogDelayModeGlowState = Effects.GlowBehavior.GlowState.Error;
                 }
             }
             else
             {
                 await _eventAggregator.PublishOnCurrentThreadAsync(new ReaderStartV3.Classes.StatusDataClass(Name + ": GetLogDelayMode: " + ReaderStartV3.Helper.TranslateReaderErrorCode.Translate(result.ReaderErrorCode), ReaderStartV3.Classes.EnumMessageType.Error));
 
-                GetLogDelayModeGlowState = Effects.GlowBehavior.GlowState.Fail;
+                GetLogDelayModeGlowState = Effects.GlowBehavior.GlowState.Error;
             }
         }
         #endregion Get LogDelayMode
@@ -503,27 +503,27 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new ReaderStartV3.Classes.StatusDataClass(Name + ": SetLogDelayMode: " + ReaderStartV3.Properties.Resources.Successful, ReaderStartV3.Classes.EnumMessageType.Info));
 
-                        SetLogDelayModeGlowState = Effects.GlowBehavior.GlowState.On;
+                        SetLogDelayModeGlowState = Effects.GlowBehavior.GlowState.OK;
                     }
                     else
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new ReaderStartV3.Classes.StatusDataClass(Name + ": SetLogDelayMode: " + ReaderStartV3.Helper.TranslateResultFlag.Translate(result.ResultFlag), ReaderStartV3.Classes.EnumMessageType.Error));
 
-                        SetLogDelayModeGlowState = Effects.GlowBehavior.GlowState.Fail;
+                        SetLogDelayModeGlowState = Effects.GlowBehavior.GlowState.Error;
                     }
                 }
                 else
                 {
                     await _eventAggregator.PublishOnCurrentThreadAsync(new ReaderStartV3.Classes.StatusDataClass(Name + ": SetLogDelayMode: " + ReaderStartV3.Properties.Resources.Timeout, ReaderStartV3.Classes.EnumMessageType.Error));
 
-                    SetLogDelayModeGlowState = Effects.GlowBehavior.GlowState.Fail;
+                    SetLogDelayModeGlowState = Effects.GlowBehavior.GlowState.Error;
                 }
             }
             else
             {
                 await _eventAggregator.PublishOnCurrentThreadAsync(new ReaderStartV3.Classes.StatusDataClass(Name + ": SetLogDelayMode: " + ReaderStartV3.Helper.TranslateReaderErrorCode.Translate(result.ReaderErrorCode), ReaderStartV3.Classes.EnumMessageType.Error));
 
-                SetLogDelayModeGlowState = Effects.GlowBehavior.GlowState.Fail;
+                SetLogDelayModeGlowState = Effects.GlowBehavior.GlowState.Error;
             }
         }
         #endregion SetLogDelayMode

@@ -273,41 +273,41 @@ namespace ReaderStartV3.ViewModels
                             {
                                 AddStatus(Resources.ReaderDefaultsShouldBeSet);
 
-                                StartGlowState = GlowBehavior.GlowState.Highlight;
+                                StartGlowState = GlowBehavior.GlowState.Hint;
                             }
                             else
                             {
                                 AddStatus(Resources.SomethingWentWrongReaderIsntStarting);
 
-                                StartGlowState = GlowBehavior.GlowState.On;
+                                StartGlowState = GlowBehavior.GlowState.OK;
                             }
                         }
                         else
                         {
                             AddStatus(Resources.ReaderIsntRebooting);
 
-                            StartGlowState = GlowBehavior.GlowState.On;
+                            StartGlowState = GlowBehavior.GlowState.OK;
                         }
                     }
                     else
                     {
                         AddStatus($"{Resources.ReaderCommandAnswer}: {_result}: {_info}");
 
-                        StartGlowState = GlowBehavior.GlowState.On;
+                        StartGlowState = GlowBehavior.GlowState.OK;
                     }
                 }
                 else
                 {
                     AddStatus(Resources.ReaderDoesntRecognizeCommand);
 
-                    StartGlowState = GlowBehavior.GlowState.On;
+                    StartGlowState = GlowBehavior.GlowState.OK;
                 }
             }
             else
             {
                 AddStatus(Resources.NoReaderFound);
 
-                StartGlowState = GlowBehavior.GlowState.On;
+                StartGlowState = GlowBehavior.GlowState.OK;
             }
 
             IsIndeterminate = false;

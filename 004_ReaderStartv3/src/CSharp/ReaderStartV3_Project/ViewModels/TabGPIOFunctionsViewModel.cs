@@ -583,7 +583,7 @@ namespace ReaderStartV3.ViewModels
         {
             IsBusy = true;
             bool result = await GPIOGetIODataTask().ConfigureAwait(false);
-            ReadInputsOnceGlowState = result ? Effects.GlowBehavior.GlowState.Glowing : Effects.GlowBehavior.GlowState.Error;
+            ReadInputsOnceGlowState = result ? Effects.GlowBehavior.GlowState.OK : Effects.GlowBehavior.GlowState.Error;
             IsBusy = false;
         }
 
@@ -598,7 +598,7 @@ namespace ReaderStartV3.ViewModels
             while (!_gpioGetIODataCyclicCancel)
             {
                 bool result = await GPIOGetIODataTask().ConfigureAwait(false);
-                ReadInputsCyclicGlowState = result ? Effects.GlowBehavior.GlowState.Glowing : Effects.GlowBehavior.GlowState.Error;
+                ReadInputsCyclicGlowState = result ? Effects.GlowBehavior.GlowState.OK : Effects.GlowBehavior.GlowState.Error;
                 if (!_gpioGetIODataCyclicCancel)
                 {
                     await Task.Delay(500).ConfigureAwait(false);
@@ -902,7 +902,7 @@ namespace ReaderStartV3.ViewModels
                 }
             }
 
-            GetIOConfigurationGlowState = ok ? Effects.GlowBehavior.GlowState.Glowing : Effects.GlowBehavior.GlowState.Error;
+            GetIOConfigurationGlowState = ok ? Effects.GlowBehavior.GlowState.OK : Effects.GlowBehavior.GlowState.Error;
         }
 
         private async Task SetIOConfigurationTask()
@@ -1179,7 +1179,7 @@ namespace ReaderStartV3.ViewModels
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("SaveActiveParameterSet: {0}", TranslateReaderErrorCode.Translate(taskResultSaveActiveParameterSet.ReaderErrorCode)), EnumMessageType.Error));
             }
 
-            SetIOConfigurationGlowState = ok ? Effects.GlowBehavior.GlowState.Glowing : Effects.GlowBehavior.GlowState.Error;
+            SetIOConfigurationGlowState = ok ? Effects.GlowBehavior.GlowState.OK : Effects.GlowBehavior.GlowState.Error;
         }
 
         private static Exception CreateFileActionListActionsXML()
@@ -1307,7 +1307,7 @@ namespace ReaderStartV3.ViewModels
                         if (taskResult.ResultData.ResultFlag == 0)
                         {
                             actions.AddRange(taskResult.ResultData.Actions.Select(c => new ActionListActionClass(c)));
-                            GetActionListGlowState = Effects.GlowBehavior.GlowState.Glowing;
+                            GetActionListGlowState = Effects.GlowBehavior.GlowState.OK;
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("GPIOGetActionList({0}): {1}", (byte)actionList.Value, Properties.Resources.Successful), EnumMessageType.Info));
                         }
                         else
@@ -1352,7 +1352,7 @@ namespace ReaderStartV3.ViewModels
                     {
                         if (taskResult.ResultData.ResultFlag == 0)
                         {
-                            SetActionListGlowState = Effects.GlowBehavior.GlowState.Glowing;
+                            SetActionListGlowState = Effects.GlowBehavior.GlowState.OK;
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("GPIOSetActionList({0}): {1}", (byte)actionList.Value, Properties.Resources.Successful), EnumMessageType.Info));
                         }
                         else
@@ -1387,11 +1387,11 @@ namespace ReaderStartV3.ViewModels
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("GPIOSetOutput({0}, {1}, {2}): {3}", ioCard, output, duration, Properties.Resources.Successful), EnumMessageType.Info));
                         if (on)
                         {
-                            SetOutputOnGlowState = Effects.GlowBehavior.GlowState.Glowing;
+                            SetOutputOnGlowState = Effects.GlowBehavior.GlowState.OK;
                         }
                         else
                         {
-                            SetOutputOffGlowState = Effects.GlowBehavior.GlowState.Glowing;
+                            SetOutputOffGlowState = Effects.GlowBehavior.GlowState.OK;
                         }
                     }
                     else
@@ -1453,11 +1453,11 @@ namespace ReaderStartV3.ViewModels
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("GPIOAssignInputToActionList({0}, {1}, {2}, {3}): {4}", ioCard, input, edge, actionList, Properties.Resources.Successful), EnumMessageType.Info));
                         if (edge == 0)
                         {
-                            AssignToFallingEdgeGlowState = Effects.GlowBehavior.GlowState.Glowing;
+                            AssignToFallingEdgeGlowState = Effects.GlowBehavior.GlowState.OK;
                         }
                         else
                         {
-                            AssignToRisingEdgeGlowState = Effects.GlowBehavior.GlowState.Glowing;
+                            AssignToRisingEdgeGlowState = Effects.GlowBehavior.GlowState.OK;
                         }
                     }
                     else

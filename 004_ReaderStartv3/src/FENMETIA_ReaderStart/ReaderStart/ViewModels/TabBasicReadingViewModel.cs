@@ -568,7 +568,7 @@ namespace ReaderStartV3.ViewModels
             UIEnabled = false;
             TaskRunning = true;
             TaskCancelled = false;
-            StartReadingGlowState = Effects.GlowBehavior.GlowState.Info;
+            StartReadingGlowState = Effects.GlowBehavior.GlowState.Hint;
 
             if (_readAsynchronous)
             {
@@ -601,7 +601,7 @@ namespace ReaderStartV3.ViewModels
                 if (_listenForEvent)
                 {
                     TaskCancelled = true;
-                    StopReadingGlowState = Effects.GlowBehavior.GlowState.Info;
+                    StopReadingGlowState = Effects.GlowBehavior.GlowState.Hint;
                 }
                 else
                 {
@@ -613,7 +613,7 @@ namespace ReaderStartV3.ViewModels
                             if (result.ResultData.ResultFlag == tResultFlag.NOERROR)
                             {
                                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"ASyncStopCommand: {Resources.Successful}", EnumMessageType.Info));
-                                StopReadingGlowState = Effects.GlowBehavior.GlowState.Info;
+                                StopReadingGlowState = Effects.GlowBehavior.GlowState.Hint;
                             }
                             else
                             {
@@ -637,7 +637,7 @@ namespace ReaderStartV3.ViewModels
             else
             {
                 TaskCancelled = true;
-                StopReadingGlowState = Effects.GlowBehavior.GlowState.Info;
+                StopReadingGlowState = Effects.GlowBehavior.GlowState.Hint;
             }
         }
 
@@ -660,7 +660,7 @@ namespace ReaderStartV3.ViewModels
 
             TagRate = 0;
             UniqueTags = 0;
-            ClearGlowState = Effects.GlowBehavior.GlowState.Info;
+            ClearGlowState = Effects.GlowBehavior.GlowState.Hint;
         }
 
         public async void OpenFile()

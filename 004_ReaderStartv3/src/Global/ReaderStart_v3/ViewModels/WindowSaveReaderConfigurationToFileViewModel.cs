@@ -174,7 +174,7 @@ namespace ReaderStartV3.ViewModels
                 ParameterSets[i].Selected = true;
             }
 
-            SelectAllGlowState = GlowBehavior.GlowState.VerySuccessful;
+            SelectAllGlowState = GlowBehavior.GlowState.OK;
         }
 
         public bool CanSelectNone => !_isBusy;
@@ -186,7 +186,7 @@ namespace ReaderStartV3.ViewModels
                 ParameterSets[i].Selected = false;
             }
 
-            SelectNoneGlowState = GlowBehavior.GlowState.VerySuccessful;
+            SelectNoneGlowState = GlowBehavior.GlowState.OK;
         }
 
         public bool CanSave => !_isBusy && ParameterSets.Any(c => c.Selected);
@@ -219,7 +219,7 @@ namespace ReaderStartV3.ViewModels
             if (result == MessageBoxResult.Yes)
             {
                 Cancel = true;
-                CancelGlowState = GlowBehavior.GlowState.VerySuccessful;
+                CancelGlowState = GlowBehavior.GlowState.OK;
             }
             Pause = false;
         }
@@ -446,21 +446,21 @@ namespace ReaderStartV3.ViewModels
                 Status = ReaderStartV3.Properties.Resources.CanceledByUser;
                 var dialog = new WindowMessageBoxViewModel(ReaderStartV3.Properties.Resources.SaveReaderConfigurationToFile, ReaderStartV3.Properties.Resources.CanceledByUser, MessageBoxImage.Error, MessageBoxButton.OK, false);
                 await _dialogManager.ShowDialogAsync(dialog);
-                SaveGlowState = GlowBehavior.GlowState.Unsuccessful;
+                SaveGlowState = GlowBehavior.GlowState.Error;
             }
             else if (error)
             {
                 Status = ReaderStartV3.Properties.Resources.ACriticalErrorOccurredTheSavingIsCanceled;
                 var dialog = new WindowMessageBoxViewModel(ReaderStartV3.Properties.Resources.SaveReaderConfigurationToFile, _status, MessageBoxImage.Error, MessageBoxButton.OK, false);
                 await _dialogManager.ShowDialogAsync(dialog);
-                SaveGlowState = GlowBehavior.GlowState.Unsuccessful;
+                SaveGlowState = GlowBehavior.GlowState.Error;
             }
             else
             {
                 Status = ReaderStartV3.Properties.Resources.SavingDone;
                 var dialog = new WindowMessageBoxViewModel(ReaderStartV3.Properties.Resources.SaveReaderConfigurationToFile, ReaderStartV3.Properties.Resources.SavingDone);
                 await _dialogManager.ShowDialogAsync(dialog);
-                SaveGlowState = GlowBehavior.GlowState.VerySuccessful;
+                SaveGlowState = GlowBehavior.GlowState.OK;
             }
 
             EnableGUI = true;

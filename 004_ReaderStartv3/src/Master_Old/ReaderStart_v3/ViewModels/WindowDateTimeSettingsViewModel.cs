@@ -33,9 +33,9 @@ namespace ReaderStartV3.ViewModels
     private readonly CollectionViewSource _timeZonesCollectionViewSource;
     private TimeZoneClass _timeZone;
     private string _timeZoneValue;
-    private GlowBehavior.GlowState _setPCDateTimeGlowState = GlowBehavior.GlowState.Standard,
-      _getReaderDateTimeGlowState = GlowBehavior.GlowState.Standard, _setAdjustedDateTimeGlowState = GlowBehavior.GlowState.Standard,
-      _getTimeZoneGlowState = GlowBehavior.GlowState.Standard, _setTimeZoneGlowState = GlowBehavior.GlowState.Standard;
+    private GlowBehavior.GlowState _setPCDateTimeGlowState = GlowBehavior.GlowState.None,
+      _getReaderDateTimeGlowState = GlowBehavior.GlowState.None, _setAdjustedDateTimeGlowState = GlowBehavior.GlowState.None,
+      _getTimeZoneGlowState = GlowBehavior.GlowState.None, _setTimeZoneGlowState = GlowBehavior.GlowState.None;
     private DateTime _systemDate;
     private TimeSpan _systemTime;
 
@@ -195,7 +195,7 @@ namespace ReaderStartV3.ViewModels
         var dateTime = HelperClass.GetDateTimeSince1970(time).ToLocalTime();
         ReaderDate = dateTime.Date;
         ReaderTime = dateTime.TimeOfDay;
-        GetReaderDateTimeGlowState = GlowBehavior.GlowState.Success;
+        GetReaderDateTimeGlowState = GlowBehavior.GlowState.OK;
       }
       else
         GetReaderDateTimeGlowState = GlowBehavior.GlowState.Error;
@@ -319,7 +319,7 @@ namespace ReaderStartV3.ViewModels
                   timeZoneValue = xmlDocument.SelectSingleNode("RRU4Configuration/TimeZone")?.InnerText;
                 }
                 Status = $"RRU4Configurator: GetTimeZone: {Resources.Successful}";
-                GetTimeZoneGlowState = GlowBehavior.GlowState.Success;
+                GetTimeZoneGlowState = GlowBehavior.GlowState.OK;
               }
               catch (Exception ex)
               {
@@ -379,7 +379,7 @@ namespace ReaderStartV3.ViewModels
           if (result.ResultFlag == tResultFlag.NOERROR)
           {
             Status = $"RRU4Configurator: SetTimeZone: {Resources.Successful}";
-            SetTimeZoneGlowState = GlowBehavior.GlowState.Success;
+            SetTimeZoneGlowState = GlowBehavior.GlowState.OK;
           }
           else
           {
@@ -419,9 +419,9 @@ namespace ReaderStartV3.ViewModels
             {
               Status = $"RRU4Configurator: SetTime: {Resources.Successful}";
               if (systemTime)
-                SetPCDateTimeGlowState = GlowBehavior.GlowState.Success;
+                SetPCDateTimeGlowState = GlowBehavior.GlowState.OK;
               else
-                SetAdjustedDateTimeGlowState = GlowBehavior.GlowState.Success;
+                SetAdjustedDateTimeGlowState = GlowBehavior.GlowState.OK;
               await GetReaderDateTimeTask();
             }
             else
@@ -464,9 +464,9 @@ namespace ReaderStartV3.ViewModels
             {
               Status = $"SetTime: {Resources.Successful}";
               if (systemTime)
-                SetPCDateTimeGlowState = GlowBehavior.GlowState.Success;
+                SetPCDateTimeGlowState = GlowBehavior.GlowState.OK;
               else
-                SetAdjustedDateTimeGlowState = GlowBehavior.GlowState.Success;
+                SetAdjustedDateTimeGlowState = GlowBehavior.GlowState.OK;
             }
             else
             {

@@ -269,7 +269,7 @@ namespace ReaderStartV3.ViewModels
                                         search = dns.SelectSingleNode("Search")?.InnerText;
 
                                         Status = $"RRU4Configurator: GetDNSServer: {ReaderStartV3.Properties.Resources.Successful}";
-                                        GetDNSServerGlowState = GlowBehavior.GlowState.Success;
+                                        GetDNSServerGlowState = GlowBehavior.GlowState.OK;
                                     }
                                 }
                             }
@@ -349,7 +349,7 @@ namespace ReaderStartV3.ViewModels
                     if (result.ResultFlag == tResultFlag.NOERROR)
                     {
                         Status = $"RRU4Configurator: SetDNSServer: {ReaderStartV3.Properties.Resources.Successful}";
-                        SetDNSServerGlowState = GlowBehavior.GlowState.Success;
+                        SetDNSServerGlowState = GlowBehavior.GlowState.OK;
                     }
                     else
                     {

@@ -615,21 +615,21 @@ namespace ReaderStartV3.ViewModels
             if (this._cancel)
             {
                 this.Status = Properties.Resources.CanceledByUser;
-                this.LoadGlowState = GlowBehavior.GlowState.Red;
+                this.LoadGlowState = GlowBehavior.GlowState.Error;
                 WindowMessageBoxViewModel messageBoxViewModel = new WindowMessageBoxViewModel(Properties.Resources.LoadReaderConfigurationFromFile, Properties.Resources.CanceledByUser, MessageBoxImage.Hand);
                 await this._dialogManager.ShowDialogAsync(messageBoxViewModel);
             }
             else if (error)
             {
                 this.Status = Properties.Resources.ACriticalErrorOccurredTheLoadingIsCanceled;
-                this.LoadGlowState = GlowBehavior.GlowState.Red;
+                this.LoadGlowState = GlowBehavior.GlowState.Error;
                 WindowMessageBoxViewModel messageBoxViewModel = new WindowMessageBoxViewModel(Properties.Resources.LoadReaderConfigurationFromFile, Properties.Resources.ACriticalErrorOccurredTheLoadingIsCanceled, MessageBoxImage.Hand);
                 await this._dialogManager.ShowDialogAsync(messageBoxViewModel);
             }
             else
             {
                 this.Status = Properties.Resources.LoadingDone;
-                this.LoadGlowState = GlowBehavior.GlowState.Green;
+                this.LoadGlowState = GlowBehavior.GlowState.OK;
                 var messageBoxViewModel = new WindowMessageBoxViewModel(Properties.Resources.LoadReaderConfigurationFromFile, Properties.Resources.LoadingDone);
                 await this._dialogManager.ShowDialogAsync(messageBoxViewModel);
             }
@@ -701,7 +701,7 @@ namespace ReaderStartV3.ViewModels
             if (await this._dialogManager.ShowDialogAsync(messageBoxViewModel) == MessageBoxResult.Yes)
             {
                 this.Cancel = true;
-                this.CancelLoadGlowState = GlowBehavior.GlowState.Green;
+                this.CancelLoadGlowState = GlowBehavior.GlowState.OK;
             }
 
             this.Pause = false;
@@ -715,7 +715,7 @@ namespace ReaderStartV3.ViewModels
                 .Where(c => c.Available)
                 .Apply(c => c.Selected = true);
 
-            this.SelectAllGlowState = GlowBehavior.GlowState.Green;
+            this.SelectAllGlowState = GlowBehavior.GlowState.OK;
         }
 
         public bool CanSelectNone => !this._isBusy && this.ParameterSets.Any(c => c.Available);
@@ -726,7 +726,7 @@ namespace ReaderStartV3.ViewModels
                 .Where(c => c.Available)
                 .Apply(c => c.Selected = false);
 
-            this.SelectNoneGlowState = GlowBehavior.GlowState.Green;
+            this.SelectNoneGlowState = GlowBehavior.GlowState.OK;
         }
 
         public bool CanCloseDialog => !this._isBusy || !this._cancel;

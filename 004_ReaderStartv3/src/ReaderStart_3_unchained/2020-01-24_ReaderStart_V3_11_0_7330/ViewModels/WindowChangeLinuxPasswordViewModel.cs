@@ -133,7 +133,7 @@ namespace ReaderStartV3.ViewModels
         MessageBoxButton.OK,
         false),
         null, true);
-      OKGlowState = ok ? GlowBehavior.GlowState.Ok : GlowBehavior.GlowState.Nok;
+      OKGlowState = ok ? GlowBehavior.GlowState.OK : GlowBehavior.GlowState.Error;
     }
 
     #endregion OK

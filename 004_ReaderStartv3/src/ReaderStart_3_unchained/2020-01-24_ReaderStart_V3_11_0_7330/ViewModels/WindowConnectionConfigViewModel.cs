@@ -219,31 +219,31 @@ namespace ReaderStartV3.ViewModels
                   }
                 }
 
-                GetConfigurationGlowState = GlowBehavior.GlowState.Ok;
+                GetConfigurationGlowState = GlowBehavior.GlowState.OK;
               }
               catch (Exception)
               {
-                GetConfigurationGlowState = GlowBehavior.GlowState.Nok;
+                GetConfigurationGlowState = GlowBehavior.GlowState.Error;
               }
             }
             else
             {
-              GetConfigurationGlowState = GlowBehavior.GlowState.Nok;
+              GetConfigurationGlowState = GlowBehavior.GlowState.Error;
             }
           }
           else
           {
-            GetConfigurationGlowState = GlowBehavior.GlowState.Nok;
+            GetConfigurationGlowState = GlowBehavior.GlowState.Error;
           }
         }
         else
         {
-          GetConfigurationGlowState = GlowBehavior.GlowState.Nok;
+          GetConfigurationGlowState = GlowBehavior.GlowState.Error;
         }
       }
       else
       {
-        GetConfigurationGlowState = GlowBehavior.GlowState.Nok;
+        GetConfigurationGlowState = GlowBehavior.GlowState.Error;
       }
 
       SecureConnectionOn = secureConnectionOn;
@@ -292,21 +292,21 @@ namespace ReaderStartV3.ViewModels
         {
           if (rc.ResultFlag == (RRU4DotNet.tResultFlag)RRU4DotNet.tResultFlag.NOERROR)
           {
-            SetConfigurationGlowState = GlowBehavior.GlowState.Ok;
+            SetConfigurationGlowState = GlowBehavior.GlowState.OK;
           }
           else
           {
-            SetConfigurationGlowState = GlowBehavior.GlowState.Nok;
+            SetConfigurationGlowState = GlowBehavior.GlowState.Error;
           }
         }
         else
         {
-          SetConfigurationGlowState = GlowBehavior.GlowState.Nok;
+          SetConfigurationGlowState = GlowBehavior.GlowState.Error;
         }
       }
       else
       {
-        SetConfigurationGlowState = GlowBehavior.GlowState.Nok;
+        SetConfigurationGlowState = GlowBehavior.GlowState.Error;
       }
     }
 

@@ -170,7 +170,7 @@ namespace ReaderStartV3.ViewModels
 
 		    this.Tags = tags;
 		    this.Tag = this.Tags.FirstOrDefault(c => c.EPC.Equals(tag));
-		    this.WriteDataAnyGlowState = paintTooltipSimple ? Effects.GlowBehavior.GlowState.On : Effects.GlowBehavior.GlowState.Off;
+		    this.WriteDataAnyGlowState = paintTooltipSimple ? Effects.GlowBehavior.GlowState.OK : Effects.GlowBehavior.GlowState.None;
 		}
 		#endregion
         #endregion

@@ -252,14 +252,14 @@ namespace ReaderStartV3.ViewModels
                             }
 
                             Status = Resources.SaveLicenseToFile + ": " + Resources.Successful;
-                            SaveLicenseToFileGlowState = GlowState.Green;
+                            SaveLicenseToFileGlowState = GlowState.OK;
 
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Status, EnumMessageType.Info));
                         }
                         catch (Exception exception)
                         {
                             Status = Resources.SaveLicenseToFile + ": " + exception.Message;
-                            SaveLicenseToFileGlowState = GlowState.Red;
+                            SaveLicenseToFileGlowState = GlowState.Error;
 
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Status, EnumMessageType.Error));
                         }
@@ -267,7 +267,7 @@ namespace ReaderStartV3.ViewModels
                     else
                     {
                         Status = Resources.SaveLicenseToFile + ": " + Resources.Timeout;
-                        SaveLicenseToFileGlowState = GlowState.Red;
+                        SaveLicenseToFileGlowState = GlowState.Error;
 
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Status, EnumMessageType.Error));
                     }
@@ -275,7 +275,7 @@ namespace ReaderStartV3.ViewModels
                 else
                 {
                     Status = Resources.SaveLicenseToFile + ": " + TranslateReaderErrorCode.Translate(resultClass.ReaderErrorCode);
-                    SaveLicenseToFileGlowState = GlowState.Red;
+                    SaveLicenseToFileGlowState = GlowState.Error;
 
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Status, EnumMessageType.Error));
                 }
@@ -306,7 +306,7 @@ namespace ReaderStartV3.ViewModels
                 catch (Exception exception)
                 {
                     Status = Resources.LoadLicenseFromFile + ": " + exception.Message;
-                    LoadLicenseFromFileGlowState = GlowState.Red;
+                    LoadLicenseFromFileGlowState = GlowState.Error;
 
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Status, EnumMessageType.Error));
                 }
@@ -324,7 +324,7 @@ namespace ReaderStartV3.ViewModels
                             if (resultClass.ResultData.ResultFlag == 0)
                             {
                                 Status = Resources.LoadLicenseFromFile + ": " + Resources.Successful;
-                                LoadLicenseFromFileGlowState = GlowState.Green;
+                                LoadLicenseFromFileGlowState = GlowState.OK;
 
                                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Status, EnumMessageType.Info));
 
@@ -338,7 +338,7 @@ namespace ReaderStartV3.ViewModels
                             else
                             {
                                 Status = Resources.LoadLicenseFromFile + ": " + TranslateResultFlag.Translate(resultClass.ResultData.ResultFlag);
-                                LoadLicenseFromFileGlowState = GlowState.Red;
+                                LoadLicenseFromFileGlowState = GlowState.Error;
 
                                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Status, EnumMessageType.Error));
                             }
@@ -347,7 +347,7 @@ namespace ReaderStartV3.ViewModels
                         else
                         {
                             Status = Resources.LoadLicenseFromFile + ": " + Resources.Timeout;
-                            LoadLicenseFromFileGlowState = GlowState.Red;
+                            LoadLicenseFromFileGlowState = GlowState.Error;
 
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Status, EnumMessageType.Error));
                         }
@@ -355,7 +355,7 @@ namespace ReaderStartV3.ViewModels
                     else
                     {
                         Status = Resources.LoadLicenseFromFile + ": " + TranslateReaderErrorCode.Translate(resultClass.ReaderErrorCode);
-                        LoadLicenseFromFileGlowState = GlowState.Red;
+                        LoadLicenseFromFileGlowState = GlowState.Error;
 
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Status, EnumMessageType.Error));
                     }
@@ -387,14 +387,14 @@ namespace ReaderStartV3.ViewModels
                     }
 
                     Status = "GetLicense: " + Resources.Successful;
-                    GetLicenseGlowState = GlowState.Green;
+                    GetLicenseGlowState = GlowState.OK;
 
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Status, EnumMessageType.Info));
                 }
                 else
                 {
                     Status = "GetLicense: " + Resources.Timeout;
-                    GetLicenseGlowState = GlowState.Red;
+                    GetLicenseGlowState = GlowState.Error;
 
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Status, EnumMessageType.Error));
                 }
@@ -402,7 +402,7 @@ namespace ReaderStartV3.ViewModels
             else
             {
                 Status = "GetLicense: " + TranslateReaderErrorCode.Translate(resultClass.ReaderErrorCode);
-                GetLicenseGlowState = GlowState.Red;
+                GetLicenseGlowState = GlowState.Error;
 
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Status, EnumMessageType.Error));
             }

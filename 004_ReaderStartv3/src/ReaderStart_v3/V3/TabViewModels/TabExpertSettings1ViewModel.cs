@@ -1089,7 +1089,7 @@ namespace ReaderStartV3.ViewModels
             Session = session;
             Target = target;
 
-            GetConfigurationGlowState = ok ? GlowBehavior.GlowState.Ok : GlowBehavior.GlowState.Failed;
+            GetConfigurationGlowState = ok ? GlowBehavior.GlowState.OK : GlowBehavior.GlowState.Error;
         }
 
         protected override async Task OnActivateAsync(CancellationToken cancellationToken)
@@ -1964,7 +1964,7 @@ namespace ReaderStartV3.ViewModels
                 {
                     if (taskResultSetActiveParameterSet.ResultData.ResultFlag == tResultFlag.NOERROR)
                     {
-                        CurrentParameterSetGlowState = GlowBehavior.GlowState.Ok;
+                        CurrentParameterSetGlowState = GlowBehavior.GlowState.OK;
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
                             $@"SetActiveParameterSet({_currentParameterSet.Value}): {Properties.Resources.Successful}",
                             EnumMessageType.Info));
@@ -1975,7 +1975,7 @@ namespace ReaderStartV3.ViewModels
                     {
                         ok = false;
 
-                        CurrentParameterSetGlowState = GlowBehavior.GlowState.Failed;
+                        CurrentParameterSetGlowState = GlowBehavior.GlowState.Error;
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
                             $@"SetActiveParameterSet({_currentParameterSet.Value}): {Helper.TranslateResultFlag.Translate(taskResultSetActiveParameterSet.ResultData.ResultFlag)}",
                             EnumMessageType.Error));
@@ -1985,7 +1985,7 @@ namespace ReaderStartV3.ViewModels
                 {
                     ok = false;
 
-                    CurrentParameterSetGlowState = GlowBehavior.GlowState.Failed;
+                    CurrentParameterSetGlowState = GlowBehavior.GlowState.Error;
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
                         $@"SetActiveParameterSet({_currentParameterSet.Value}): {(taskResultSetActiveParameterSet.ReaderErrorCode != tReaderErrorCode.NOERROR ? Helper.TranslateReaderErrorCode.Translate(taskResultSetActiveParameterSet.ReaderErrorCode) : Properties.Resources.Timeout)}",
                         EnumMessageType.Error));

@@ -1003,13 +1003,13 @@ namespace ReaderStartV3.ViewModels
 
             if ( !error )
             {
-                ApplyGlowState = GlowBehavior.GlowState.Green;
+                ApplyGlowState = GlowBehavior.GlowState.OK;
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
                     Resources.SettingsForSelectedApplicationHasBeenSuccessfullyApplied,
                     EnumMessageType.Info));
             }
             else
-                ApplyGlowState = GlowBehavior.GlowState.Red;
+                ApplyGlowState = GlowBehavior.GlowState.Error;
         }
 
         protected override async Task OnActivateAsync(CancellationToken cancellationToken)

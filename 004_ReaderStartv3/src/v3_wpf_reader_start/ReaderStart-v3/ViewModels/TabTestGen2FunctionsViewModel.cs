@@ -21,7 +21,7 @@ namespace ReaderStartV3.ViewModels
 
             TagWithDataAndTypeClass newTag;
             //Clear glow effect
-            ReadDataSpecificGlowState = GlowBehavior.GlowState.NoGlow;
+            ReadDataSpecificGlowState = GlowBehavior.GlowState.None;
 
             var readDataTask = SyncReadDataSpecificTask(tag.EPC, _password, _memoryBankRead.Value, 0, 255);
 
@@ -38,7 +38,7 @@ namespace ReaderStartV3.ViewModels
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(nameof(SyncReadDataSpecificTaskAsync) + ": " + Properties.Resources.Successful, Classes.EnumMessageType.Info));
 
                         //Glow this tab and its submenu entry
-                        ReadDataSpecificGlowState = GlowBehavior.GlowState.Glow;
+                        ReadDataSpecificGlowState = GlowBehavior.GlowState.OK;
 
                         //Remember the tag(s) with data
                         if(result.ResultData.EPCList.Length == 1)
@@ -251,7 +251,7 @@ namespace ReaderStartV3.ViewModels
             }
 
             //Glow this tab and its submenu entry, or clear the glow effect
-            ReadDataUntilEndOfBankSpecificGlowState = glow ? GlowBehavior.GlowState.Glow : GlowBehavior.GlowState.NoGlow;
+            ReadDataUntilEndOfBankSpecificGlowState = glow ? GlowBehavior.GlowState.OK : GlowBehavior.GlowState.None;
         }
 
         /// <summary>
@@ -344,7 +344,7 @@ namespace ReaderStartV3.ViewModels
             Tag = tags.FirstOrDefault(i => i.EPC == tag);
 
             //Glow this tab and its submenu entry, or clear the glow effect
-            ReadDataUntilEndOfBankAnyGlowState = glow ? GlowBehavior.GlowState.Glow : GlowBehavior.GlowState.NoGlow;
+            ReadDataUntilEndOfBankAnyGlowState = glow ? GlowBehavior.GlowState.OK : GlowBehavior.GlowState.None;
         }
     }
 }

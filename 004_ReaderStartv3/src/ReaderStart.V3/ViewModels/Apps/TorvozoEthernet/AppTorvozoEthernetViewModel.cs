@@ -470,7 +470,7 @@ namespace ReaderStartV3.ViewModels.Apps.TorvozoEthernet
                     }
 
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($@"{Name}: GetConfiguration: {Resources.Successful}", Classes.EnumMessageType.Info));
-                    GetConfigurationGlowState = GlowBehavior.GlowState.Success;
+                    GetConfigurationGlowState = GlowBehavior.GlowState.OK;
                 }
                 catch (Exception e)
                 {
@@ -557,7 +557,7 @@ namespace ReaderStartV3.ViewModels.Apps.TorvozoEthernet
             else
             {
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($@"{Name}: SetConfiguration: {Resources.Successful}", Classes.EnumMessageType.Info));
-                SetConfigurationGlowState = GlowBehavior.GlowState.Success;
+                SetConfigurationGlowState = GlowBehavior.GlowState.OK;
             }
         }
 
@@ -580,7 +580,7 @@ namespace ReaderStartV3.ViewModels.Apps.TorvozoEthernet
             if (result is true)
             {
                 PrioTags.Add(prioTag);
-                SetConfigurationGlowState = GlowBehavior.GlowState.Warn;
+                SetConfigurationGlowState = GlowBehavior.GlowState.Warning;
             }
         }
 
@@ -596,7 +596,7 @@ namespace ReaderStartV3.ViewModels.Apps.TorvozoEthernet
                 PrioTags[PrioTags.IndexOf(_prioTag)] = prioTag;
                 PrioTag = prioTag;
 
-                SetConfigurationGlowState = GlowBehavior.GlowState.Warn;
+                SetConfigurationGlowState = GlowBehavior.GlowState.Warning;
             }
         }
 
@@ -611,7 +611,7 @@ namespace ReaderStartV3.ViewModels.Apps.TorvozoEthernet
                 PrioTags.Remove(_prioTag);
                 PrioTag = null;
 
-                SetConfigurationGlowState = GlowBehavior.GlowState.Warn;
+                SetConfigurationGlowState = GlowBehavior.GlowState.Warning;
             }
         }
 
@@ -805,7 +805,7 @@ namespace ReaderStartV3.ViewModels.Apps.TorvozoEthernet
                 {
                     hardwareKey = Encoding.ASCII.GetString(getHardwareKeyResult.ResultData).TrimEnd('\0');
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($@"{Name}: GetHardwareKey: {Resources.Successful}", Classes.EnumMessageType.Info));
-                    GetHardwareKeyGlowState = GlowBehavior.GlowState.Success;
+                    GetHardwareKeyGlowState = GlowBehavior.GlowState.OK;
                 }
                 else
                 {
@@ -911,7 +911,7 @@ namespace ReaderStartV3.ViewModels.Apps.TorvozoEthernet
                     }
 
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($@"{Name}: GetLicenseKey: {Resources.Successful}", Classes.EnumMessageType.Info));
-                    GetLicenseKeyGlowState = GlowBehavior.GlowState.Success;
+                    GetLicenseKeyGlowState = GlowBehavior.GlowState.OK;
                 }
                 else
                 {
@@ -956,7 +956,7 @@ namespace ReaderStartV3.ViewModels.Apps.TorvozoEthernet
             else
             {
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($@"{Name}: SetLicenseKey: {Resources.Successful}", Classes.EnumMessageType.Info));
-                SetLicenseKeyGlowState = GlowBehavior.GlowState.Success;
+                SetLicenseKeyGlowState = GlowBehavior.GlowState.OK;
             }
         }
 
@@ -996,7 +996,7 @@ namespace ReaderStartV3.ViewModels.Apps.TorvozoEthernet
                     await GetHardwareKeyTask();
                     await GetLicenseKeyTask();
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($@"{Name}: GetReleaseKey: {Resources.Successful}", Classes.EnumMessageType.Info));
-                    GetReleaseKeyGlowState = GlowBehavior.GlowState.Success;
+                    GetReleaseKeyGlowState = GlowBehavior.GlowState.OK;
                 }
                 else
                 {
@@ -1020,7 +1020,7 @@ namespace ReaderStartV3.ViewModels.Apps.TorvozoEthernet
                 PrioTags[PrioTags.IndexOf(prioTag)] = editPrioTag;
                 PrioTag = editPrioTag;
 
-                SetConfigurationGlowState = GlowBehavior.GlowState.Warn;
+                SetConfigurationGlowState = GlowBehavior.GlowState.Warning;
             }
         }
     }

@@ -395,7 +395,7 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
                             try
                             {
                                 File.WriteAllBytes(fileName, appResult.ResultData);
-                                BackupDBGlowState = Effects.GlowBehavior.GlowState.Success;
+                                BackupDBGlowState = Effects.GlowBehavior.GlowState.OK;
                                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {nameof(BackupDB)}: {Resources.Successful}", Classes.EnumMessageType.Info));
                             }
                             catch (Exception e)
@@ -441,7 +441,7 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
                     {
                         if (appResult.ResultFlag == tResultFlag.NOERROR)
                         {
-                            RestoreDBGlowState = Effects.GlowBehavior.GlowState.Success;
+                            RestoreDBGlowState = Effects.GlowBehavior.GlowState.OK;
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {nameof(RestoreDB)}: {Resources.Successful}", Classes.EnumMessageType.Info));
                         }
                         else
@@ -480,7 +480,7 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
                 {
                     if (appResult.ResultFlag == tResultFlag.NOERROR)
                     {
-                        AddTagUserGroupGlowState = Effects.GlowBehavior.GlowState.Success;
+                        AddTagUserGroupGlowState = Effects.GlowBehavior.GlowState.OK;
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {nameof(AddTagUserGroup)}: {Resources.Successful}", Classes.EnumMessageType.Info));
                     }
                     else
@@ -511,7 +511,7 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
                 {
                     if (appResult.ResultFlag == tResultFlag.NOERROR)
                     {
-                        DeleteTagUserGroupGlowState = Effects.GlowBehavior.GlowState.Success;
+                        DeleteTagUserGroupGlowState = Effects.GlowBehavior.GlowState.OK;
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {nameof(DeleteTagUserGroup)}: {Resources.Successful}", Classes.EnumMessageType.Info));
                     }
                     else
@@ -567,7 +567,7 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
                                         }
                                     }
                                 }
-                                RefreshTagUserGroupGlowState = Effects.GlowBehavior.GlowState.Success;
+                                RefreshTagUserGroupGlowState = Effects.GlowBehavior.GlowState.OK;
                                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {nameof(RefreshTagUserGroups)}: {Resources.Successful}", Classes.EnumMessageType.Info));
                             }
                             else

@@ -119,7 +119,7 @@ namespace ReaderStartV3.ViewModels.Apps.SJ5511
                         {
                             hardwareKey = Encoding.ASCII.GetString(result.ResultData).TrimEnd('\0');
 
-                            GetHardwareKeyGlowState = GlowBehavior.GlowState.On;
+                            GetHardwareKeyGlowState = GlowBehavior.GlowState.OK;
 
                             //publish an event
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
@@ -128,7 +128,7 @@ namespace ReaderStartV3.ViewModels.Apps.SJ5511
                         }
                         else
                         {
-                            GetHardwareKeyGlowState = GlowBehavior.GlowState.Blink;
+                            GetHardwareKeyGlowState = GlowBehavior.GlowState.Warning;
 
                             //publish an event
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
@@ -150,7 +150,7 @@ namespace ReaderStartV3.ViewModels.Apps.SJ5511
                             + TranslateResultFlag.Translate(result.ResultFlag) + debug,
                             Classes.EnumMessageType.Error));
 
-                        GetHardwareKeyGlowState = GlowBehavior.GlowState.Blink;
+                        GetHardwareKeyGlowState = GlowBehavior.GlowState.Warning;
                     }
                 }
                 else
@@ -162,7 +162,7 @@ namespace ReaderStartV3.ViewModels.Apps.SJ5511
                         Classes.EnumMessageType.Error));
 
 
-                    GetHardwareKeyGlowState = GlowBehavior.GlowState.Blink;
+                    GetHardwareKeyGlowState = GlowBehavior.GlowState.Warning;
                 }
             }
             else
@@ -173,7 +173,7 @@ namespace ReaderStartV3.ViewModels.Apps.SJ5511
                     + TranslateReaderErrorCode.Translate(result.ReaderErrorCode),
                     Classes.EnumMessageType.Error));
 
-                GetHardwareKeyGlowState = GlowBehavior.GlowState.Blink;
+                GetHardwareKeyGlowState = GlowBehavior.GlowState.Warning;
             }
 
             HardwareKey = hardwareKey;
@@ -265,7 +265,7 @@ namespace ReaderStartV3.ViewModels.Apps.SJ5511
                                 licenseType = (LicenseType)result.ResultData[offset];
                             }
 
-                            GetLicenseKeyGlowState = GlowBehavior.GlowState.On;
+                            GetLicenseKeyGlowState = GlowBehavior.GlowState.OK;
 
                             //publish an event
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
@@ -278,7 +278,7 @@ namespace ReaderStartV3.ViewModels.Apps.SJ5511
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
                                 Name + ": " + nameof(GetLicenseKey) + ": " + Properties.Resources.NoData,
                                 Classes.EnumMessageType.Error));
-                            GetLicenseKeyGlowState = GlowBehavior.GlowState.Blink;
+                            GetLicenseKeyGlowState = GlowBehavior.GlowState.Warning;
                         }
                     }
                     else
@@ -295,7 +295,7 @@ namespace ReaderStartV3.ViewModels.Apps.SJ5511
                             + TranslateResultFlag.Translate(result.ResultFlag) + debug,
                             Classes.EnumMessageType.Error));
 
-                        GetLicenseKeyGlowState = GlowBehavior.GlowState.Blink;
+                        GetLicenseKeyGlowState = GlowBehavior.GlowState.Warning;
                     }
                 }
                 else
@@ -306,7 +306,7 @@ namespace ReaderStartV3.ViewModels.Apps.SJ5511
                         + Properties.Resources.Timeout,
                         Classes.EnumMessageType.Error));
 
-                    GetLicenseKeyGlowState = GlowBehavior.GlowState.Blink;
+                    GetLicenseKeyGlowState = GlowBehavior.GlowState.Warning;
                 }
             }
             else
@@ -317,7 +317,7 @@ namespace ReaderStartV3.ViewModels.Apps.SJ5511
                     + TranslateReaderErrorCode.Translate(result.ReaderErrorCode),
                     Classes.EnumMessageType.Error));
 
-                GetLicenseKeyGlowState = GlowBehavior.GlowState.Blink;
+                GetLicenseKeyGlowState = GlowBehavior.GlowState.Warning;
             }
 
             LicenseKey = licenseKey;
@@ -342,7 +342,7 @@ namespace ReaderStartV3.ViewModels.Apps.SJ5511
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
                             Name + ": " + nameof(SetLicenseKey) + ": " + Properties.Resources.Successful,
                             Classes.EnumMessageType.Info));
-                        SetLicenseKeyGlowState = GlowBehavior.GlowState.On;
+                        SetLicenseKeyGlowState = GlowBehavior.GlowState.OK;
                     }
                     else
                     {
@@ -358,7 +358,7 @@ namespace ReaderStartV3.ViewModels.Apps.SJ5511
                             + TranslateResultFlag.Translate(result.ResultFlag) + debug,
                             Classes.EnumMessageType.Error));
 
-                        SetLicenseKeyGlowState = GlowBehavior.GlowState.Blink;
+                        SetLicenseKeyGlowState = GlowBehavior.GlowState.Warning;
                     }
                 }
                 else
@@ -369,7 +369,7 @@ namespace ReaderStartV3.ViewModels.Apps.SJ5511
                         + Properties.Resources.Timeout,
                         Classes.EnumMessageType.Error));
 
-                    SetLicenseKeyGlowState = GlowBehavior.GlowState.Blink;
+                    SetLicenseKeyGlowState = GlowBehavior.GlowState.Warning;
                 }
             }
             else
@@ -380,7 +380,7 @@ namespace ReaderStartV3.ViewModels.Apps.SJ5511
                     + TranslateReaderErrorCode.Translate(result.ReaderErrorCode),
                     Classes.EnumMessageType.Error));
 
-                SetLicenseKeyGlowState = GlowBehavior.GlowState.Blink;
+                SetLicenseKeyGlowState = GlowBehavior.GlowState.Warning;
             }
         }
 
@@ -402,7 +402,7 @@ namespace ReaderStartV3.ViewModels.Apps.SJ5511
 
                             await GetHardwareKeyTask();
                             await GetLicenseKeyTask();
-                            GetReleaseKeyGlowState = GlowBehavior.GlowState.On;
+                            GetReleaseKeyGlowState = GlowBehavior.GlowState.OK;
 
                             //publish an event
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
@@ -416,7 +416,7 @@ namespace ReaderStartV3.ViewModels.Apps.SJ5511
                                 Name + ": " + nameof(GetReleaseKey) + ": " + Properties.Resources.NoData,
                                 Classes.EnumMessageType.Error));
 
-                            GetReleaseKeyGlowState = GlowBehavior.GlowState.Blink;
+                            GetReleaseKeyGlowState = GlowBehavior.GlowState.Warning;
                         }
                     }
                     else
@@ -433,7 +433,7 @@ namespace ReaderStartV3.ViewModels.Apps.SJ5511
                             + TranslateResultFlag.Translate(result.ResultFlag) + debug,
                             Classes.EnumMessageType.Error));
 
-                        GetReleaseKeyGlowState = GlowBehavior.GlowState.Blink;
+                        GetReleaseKeyGlowState = GlowBehavior.GlowState.Warning;
                     }
                 }
                 else
@@ -444,7 +444,7 @@ namespace ReaderStartV3.ViewModels.Apps.SJ5511
                         + Properties.Resources.Timeout,
                         Classes.EnumMessageType.Error));
 
-                    GetReleaseKeyGlowState = GlowBehavior.GlowState.Blink;
+                    GetReleaseKeyGlowState = GlowBehavior.GlowState.Warning;
                 }
             }
             else
@@ -455,7 +455,7 @@ namespace ReaderStartV3.ViewModels.Apps.SJ5511
                     + TranslateReaderErrorCode.Translate(result.ReaderErrorCode),
                     Classes.EnumMessageType.Error));
 
-                GetReleaseKeyGlowState = GlowBehavior.GlowState.Blink;
+                GetReleaseKeyGlowState = GlowBehavior.GlowState.Warning;
             }
 
             ReleaseKey = releaseKey;

@@ -424,7 +424,7 @@ namespace ReaderStartV3.ViewModels
             {
                 _readersWithoutIPAddress.Clear();
             }
-            SearchGlowState = CRRU4.StartSearchReaderIP() == tReaderErrorCode.NOERROR ? GlowBehavior.GlowState.Busy : GlowBehavior.GlowState.Error;
+            SearchGlowState = CRRU4.StartSearchReaderIP() == tReaderErrorCode.NOERROR ? GlowBehavior.GlowState.Hint : GlowBehavior.GlowState.Error;
         }
 
         void CloseViewModel(string ipAddress, string name, bool directConnect)

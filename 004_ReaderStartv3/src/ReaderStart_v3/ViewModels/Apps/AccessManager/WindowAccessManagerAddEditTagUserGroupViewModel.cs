@@ -270,7 +270,7 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
                     }
                 }
 
-                RefreshTagsGlowState = GlowBehavior.GlowState.On;
+                RefreshTagsGlowState = GlowBehavior.GlowState.OK;
             }
             else
             {

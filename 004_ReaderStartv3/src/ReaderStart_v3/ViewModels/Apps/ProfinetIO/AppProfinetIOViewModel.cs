@@ -127,30 +127,30 @@ namespace ReaderStartV3.ViewModels.Apps.ProfinetIO
                         if (result.ResultData?.Length > 0)
                         {
                             hardwareKey = System.Text.Encoding.ASCII.GetString(result.ResultData).TrimEnd('\0');
-                            GetHardwareKeyGlowState = GlowBehavior.GlowState.Success;
+                            GetHardwareKeyGlowState = GlowBehavior.GlowState.OK;
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetHardwareKey: " + Resources.Successful, Classes.EnumMessageType.Info));
                         }
                         else
                         {
-                            GetHardwareKeyGlowState = GlowBehavior.GlowState.On;
+                            GetHardwareKeyGlowState = GlowBehavior.GlowState.OK;
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetHardwareKey: " + Resources.NoData, Classes.EnumMessageType.Error));
                         }
                     }
                     else
                     {
-                        GetHardwareKeyGlowState = GlowBehavior.GlowState.On;
+                        GetHardwareKeyGlowState = GlowBehavior.GlowState.OK;
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetHardwareKey: " + (result.ResultData?.Length > 0 ? System.Text.Encoding.ASCII.GetString(result.ResultData).TrimEnd('\0') : TranslateResultFlag.Translate(result.ResultFlag)), Classes.EnumMessageType.Error));
                     }
                 }
                 else
                 {
-                    GetHardwareKeyGlowState = GlowBehavior.GlowState.On;
+                    GetHardwareKeyGlowState = GlowBehavior.GlowState.OK;
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetHardwareKey: " + Resources.Timeout, Classes.EnumMessageType.Error));
                 }
             }
             else
             {
-                GetHardwareKeyGlowState = GlowBehavior.GlowState.On;
+                GetHardwareKeyGlowState = GlowBehavior.GlowState.OK;
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetHardwareKey: " + TranslateReaderErrorCode.Translate(result.ReaderErrorCode), Classes.EnumMessageType.Error));
             }
             HardwareKey = hardwareKey;
@@ -227,30 +227,30 @@ namespace ReaderStartV3.ViewModels.Apps.ProfinetIO
                                 licenseType = (LicenseType)result.ResultData[startIndex];
                             }
 
-                            GetLicenseKeyGlowState = GlowBehavior.GlowState.Success;
+                            GetLicenseKeyGlowState = GlowBehavior.GlowState.OK;
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetLicenseKey: " + Resources.Successful, Classes.EnumMessageType.Info));
                         }
                         else
                         {
-                            GetLicenseKeyGlowState = GlowBehavior.GlowState.On;
+                            GetLicenseKeyGlowState = GlowBehavior.GlowState.OK;
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetLicenseKey: " + Resources.NoData, Classes.EnumMessageType.Error));
                         }
                     }
                     else
                     {
-                        GetLicenseKeyGlowState = GlowBehavior.GlowState.On;
+                        GetLicenseKeyGlowState = GlowBehavior.GlowState.OK;
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetLicenseKey: " + (result.ResultData?.Length > 0 ? System.Text.Encoding.ASCII.GetString(result.ResultData).TrimEnd('\0') : TranslateResultFlag.Translate(result.ResultFlag)), Classes.EnumMessageType.Error));
                     }
                 }
                 else
                 {
-                    GetLicenseKeyGlowState = GlowBehavior.GlowState.On;
+                    GetLicenseKeyGlowState = GlowBehavior.GlowState.OK;
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetLicenseKey: " + Resources.Timeout, Classes.EnumMessageType.Error));
                 }
             }
             else
             {
-                GetLicenseKeyGlowState = GlowBehavior.GlowState.On;
+                GetLicenseKeyGlowState = GlowBehavior.GlowState.OK;
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetLicenseKey: " + TranslateReaderErrorCode.Translate(result.ReaderErrorCode), Classes.EnumMessageType.Error));
             }
 
@@ -270,24 +270,24 @@ namespace ReaderStartV3.ViewModels.Apps.ProfinetIO
                 {
                     if (result.ResultFlag == RRU4DotNet.tResultFlag.NOERROR)
                     {
-                        SetLicenseKeyGlowState = GlowBehavior.GlowState.Success;
+                        SetLicenseKeyGlowState = GlowBehavior.GlowState.OK;
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": SetLicenseKey: " + Resources.Successful, Classes.EnumMessageType.Info));
                     }
                     else
                     {
-                        SetLicenseKeyGlowState = GlowBehavior.GlowState.On;
+                        SetLicenseKeyGlowState = GlowBehavior.GlowState.OK;
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": SetLicenseKey: " + (result.ResultData?.Length > 0 ? System.Text.Encoding.ASCII.GetString(result.ResultData).TrimEnd('\0') : TranslateResultFlag.Translate(result.ResultFlag)), Classes.EnumMessageType.Error));
                     }
                 }
                 else
                 {
-                    SetLicenseKeyGlowState = GlowBehavior.GlowState.On;
+                    SetLicenseKeyGlowState = GlowBehavior.GlowState.OK;
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": SetLicenseKey: " + Resources.Timeout, Classes.EnumMessageType.Error));
                 }
             }
             else
             {
-                SetLicenseKeyGlowState = GlowBehavior.GlowState.On;
+                SetLicenseKeyGlowState = GlowBehavior.GlowState.OK;
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": SetLicenseKey: " + TranslateReaderErrorCode.Translate(result.ReaderErrorCode), Classes.EnumMessageType.Error));
             }
         }
@@ -305,32 +305,32 @@ namespace ReaderStartV3.ViewModels.Apps.ProfinetIO
                         if (result.ResultData?.Length > 0)
                         {
                             releaseKey = System.Text.Encoding.ASCII.GetString(result.ResultData).TrimEnd('\0');
-                            GetReleaseKeyGlowState = GlowBehavior.GlowState.Success;
+                            GetReleaseKeyGlowState = GlowBehavior.GlowState.OK;
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetReleaseKey: " + Resources.Successful, Classes.EnumMessageType.Info));
                             await GetHardwareKeyTask();
                             await GetLicenseKeyTask();
                         }
                         else
                         {
-                            GetReleaseKeyGlowState = GlowBehavior.GlowState.On;
+                            GetReleaseKeyGlowState = GlowBehavior.GlowState.OK;
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetReleaseKey: " + Resources.NoData, Classes.EnumMessageType.Error));
                         }
                     }
                     else
                     {
-                        GetReleaseKeyGlowState = GlowBehavior.GlowState.On;
+                        GetReleaseKeyGlowState = GlowBehavior.GlowState.OK;
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetReleaseKey: " + (result.ResultData?.Length > 0 ? System.Text.Encoding.ASCII.GetString(result.ResultData).TrimEnd('\0') : TranslateResultFlag.Translate(result.ResultFlag)), Classes.EnumMessageType.Error));
                     }
                 }
                 else
                 {
-                    GetReleaseKeyGlowState = GlowBehavior.GlowState.On;
+                    GetReleaseKeyGlowState = GlowBehavior.GlowState.OK;
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetReleaseKey: " + Resources.Timeout, Classes.EnumMessageType.Error));
                 }
             }
             else
             {
-                GetReleaseKeyGlowState = GlowBehavior.GlowState.On;
+                GetReleaseKeyGlowState = GlowBehavior.GlowState.OK;
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetReleaseKey: " + TranslateReaderErrorCode.Translate(result.ReaderErrorCode), Classes.EnumMessageType.Error));
             }
             ReleaseKey = releaseKey;

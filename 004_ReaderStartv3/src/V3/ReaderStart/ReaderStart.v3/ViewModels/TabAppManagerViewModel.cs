@@ -496,7 +496,7 @@ namespace ReaderStartV3.ViewModels
                             }
 
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("RRU4Configurator: GetAllApps: " + Resources.Successful, EnumMessageType.Info));
-                            GetAllAppsGlowState = GlowBehavior.GlowState.On;
+                            GetAllAppsGlowState = GlowBehavior.GlowState.OK;
                         }
                         else
                         {
@@ -605,7 +605,7 @@ namespace ReaderStartV3.ViewModels
                     WindowMessageBoxViewModel q = new(Resources.InstallApp, info, error ? MessageBoxImage.Error : MessageBoxImage.Information, MessageBoxButton.OK, false);
                     await _dialogManager.ShowDialogAsync(q);
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(info, error ? EnumMessageType.Error : EnumMessageType.Info));
-                    InstallAppGlowState = error ? GlowBehavior.GlowState.Error : GlowBehavior.GlowState.On;
+                    InstallAppGlowState = error ? GlowBehavior.GlowState.Error : GlowBehavior.GlowState.OK;
                 }
                 else
                 {
@@ -647,7 +647,7 @@ namespace ReaderStartV3.ViewModels
                     WindowMessageBoxViewModel q = new(Resources.InstallApp, info, error ? MessageBoxImage.Error : MessageBoxImage.Information, MessageBoxButton.OK, false);
                     await _dialogManager.ShowDialogAsync(q);
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("RRU4Configurator: InstallApp: " + info, error ? EnumMessageType.Error : EnumMessageType.Info));
-                    InstallAppGlowState = error ? GlowBehavior.GlowState.Error : GlowBehavior.GlowState.On;
+                    InstallAppGlowState = error ? GlowBehavior.GlowState.Error : GlowBehavior.GlowState.OK;
                 }
             }
             catch (Exception exception)
@@ -674,7 +674,7 @@ namespace ReaderStartV3.ViewModels
                     {
                         ok = true;
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("RRU4Configurator: StartApp: " + appContract.Name + ": " + Resources.Successful, EnumMessageType.Info));
-                        StartAppGlowState = GlowBehavior.GlowState.On;
+                        StartAppGlowState = GlowBehavior.GlowState.OK;
                     }
                     else
                     {
@@ -719,7 +719,7 @@ namespace ReaderStartV3.ViewModels
                     {
                         ok = true;
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("RRU4Configurator: StopApp: " + appContract.Name + ": " + Resources.Successful, EnumMessageType.Info));
-                        StopAppGlowState = GlowBehavior.GlowState.On;
+                        StopAppGlowState = GlowBehavior.GlowState.OK;
                     }
                     else
                     {
@@ -786,7 +786,7 @@ namespace ReaderStartV3.ViewModels
             WindowMessageBoxViewModel q = new(Resources.UninstallApp, info, error ? MessageBoxImage.Error : MessageBoxImage.Information, MessageBoxButton.OK, false);
             await _dialogManager.ShowDialogAsync(q);
             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(info, error ? EnumMessageType.Error : EnumMessageType.Info));
-            UninstallAppGlowState = error ? GlowBehavior.GlowState.Error : GlowBehavior.GlowState.On;
+            UninstallAppGlowState = error ? GlowBehavior.GlowState.Error : GlowBehavior.GlowState.OK;
         }
         #endregion
 

@@ -668,7 +668,7 @@ namespace ReaderStartV3.ViewModels
                     await _eventAggregator.PublishOnBackgroundThreadAsync(new CaliburnMessageClass(CaliburnMessageType.UpdateWindowTitle, $"{Properties.Resources.COM} {ApplicationSettings.ComPort.Value}")).ConfigureAwait(false);
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Properties.Resources.Connected + " via " + Properties.Resources.COM, EnumMessageType.Info)).ConfigureAwait(false);
 
-                    ConnectCOMGlowState = GlowBehavior.GlowState.Success;
+                    ConnectCOMGlowState = GlowBehavior.GlowState.OK;
 
                     await DoAfterConnectTask().ConfigureAwait(false);
                 }
@@ -677,7 +677,7 @@ namespace ReaderStartV3.ViewModels
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Properties.Resources.Connect + " via " + Properties.Resources.COM + " (" + TranslateReaderErrorCode.Translate(connectResult) + ": " + new Win32Exception(error).Message + ")",
                        EnumMessageType.Error)).ConfigureAwait(false);
 
-                    ConnectCOMGlowState = GlowBehavior.GlowState.Failure;
+                    ConnectCOMGlowState = GlowBehavior.GlowState.Error;
 
                     GlobalReader.IsConnected = false;
                 }
@@ -687,7 +687,7 @@ namespace ReaderStartV3.ViewModels
         }
 
         public bool CanDisconnectCOM => GlobalReader.IsConnected && !_tryToDisconnect && ApplicationSettings.ConnectionType == EnumConnectionType.COM;
-        public async void DisconnectCOM() => DisconnectCOMGlowState = await Disconnect() ? GlowBehavior.GlowState.Success : GlowBehavior.GlowState.Failure;
+        public async void DisconnectCOM() => DisconnectCOMGlowState = await Disconnect() ? GlowBehavior.GlowState.OK : GlowBehavior.GlowState.Error;
 
         public bool CanConnectUSB => !GlobalReader.IsConnected && !_tryToConnect && _usbDevice.HasValue;
 
@@ -717,7 +717,7 @@ namespace ReaderStartV3.ViewModels
                     await _eventAggregator.PublishOnBackgroundThreadAsync(new CaliburnMessageClass(CaliburnMessageType.UpdateWindowTitle, $"{Properties.Resources.USB} {ApplicationSettings.ReaderUSBNumber.Value}")).ConfigureAwait(false);
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Properties.Resources.Connected + " via " + Properties.Resources.USB, EnumMessageType.Info)).ConfigureAwait(false);
 
-                    ConnectUSBGlowState = GlowBehavior.GlowState.Success;
+                    ConnectUSBGlowState = GlowBehavior.GlowState.OK;
 
                     await DoAfterConnectTask().ConfigureAwait(false);
                 }
@@ -726,7 +726,7 @@ namespace ReaderStartV3.ViewModels
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Properties.Resources.Connect + " via " + Properties.Resources.USB + " (" + TranslateReaderErrorCode.Translate(connectResult) + ": " + new Win32Exception(error).Message + ")",
                         EnumMessageType.Error)).ConfigureAwait(false);
 
-                    ConnectUSBGlowState = GlowBehavior.GlowState.Failure;
+                    ConnectUSBGlowState = GlowBehavior.GlowState.Error;
 
                     GlobalReader.IsConnected = false;
                 }
@@ -736,7 +736,7 @@ namespace ReaderStartV3.ViewModels
         }
 
         public bool CanDisconnectUSB => GlobalReader.IsConnected && !_tryToDisconnect && ApplicationSettings.ConnectionType == EnumConnectionType.USB;
-        public async void DisconnectUSB() => DisconnectUSBGlowState = await Disconnect() ? GlowBehavior.GlowState.Success : GlowBehavior.GlowState.Failure;
+        public async void DisconnectUSB() => DisconnectUSBGlowState = await Disconnect() ? GlowBehavior.GlowState.OK : GlowBehavior.GlowState.Error;
 
         public bool CanConnectETH => !GlobalReader.IsConnected && !_tryToConnect && ((_connectWithIPAddress && !_ipAddrAsStringHasError) || (_connectWithHostname && !_hostnameHasError));
 
@@ -834,7 +834,7 @@ namespace ReaderStartV3.ViewModels
                     GlobalReader.IsSecureConnected = doSecureConnection;
                     GlobalReader.SecureConnectedUsername = sshUser;
 
-                    ConnectETHGlowState = GlowBehavior.GlowState.Success;
+                    ConnectETHGlowState = GlowBehavior.GlowState.OK;
 
                     await _eventAggregator.PublishOnBackgroundThreadAsync(new CaliburnMessageClass(CaliburnMessageType.UpdateWindowTitle,
                                     $@"{Properties.Resources.Ethernet} {(_connectWithIPAddress ? ApplicationSettings.IPAddr : ApplicationSettings.Hostname)}{(_secureConnection ? " (" + Properties.Resources.SecureConnection + ")" : null)}")).ConfigureAwait(false);
@@ -844,7 +844,7 @@ namespace ReaderStartV3.ViewModels
                 }
                 else
                 {
-                    ConnectETHGlowState = GlowBehavior.GlowState.Failure;
+                    ConnectETHGlowState = GlowBehavior.GlowState.Error;
 
                     GlobalReader.IsConnected = false;
 
@@ -865,7 +865,7 @@ namespace ReaderStartV3.ViewModels
         }
 
         public bool CanDisconnectETH => GlobalReader.IsConnected && !_tryToDisconnect && ApplicationSettings.ConnectionType == EnumConnectionType.ETH;
-        public async void DisconnectETH() => DisconnectETHGlowState = await Disconnect() ? GlowBehavior.GlowState.Success : GlowBehavior.GlowState.Failure;
+        public async void DisconnectETH() => DisconnectETHGlowState = await Disconnect() ? GlowBehavior.GlowState.OK : GlowBehavior.GlowState.Error;
 
         public void CopyIPAddress() => SetClipboardText(IPAddrAsString);
         public void ClearIPAddresses() => ApplicationSettings.IPAddresses.Clear();
@@ -1452,41 +1452,41 @@ namespace ReaderStartV3.ViewModels
 
                                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("RRU4Configurator: GetConfig: " + Resources.Successful, EnumMessageType.Info)).ConfigureAwait(false);
 
-                                RefreshLinuxModuleCommunicationConfigurationGlowState = GlowBehavior.GlowState.Success;
+                                RefreshLinuxModuleCommunicationConfigurationGlowState = GlowBehavior.GlowState.OK;
                             }
                             catch (Exception ex)
                             {
                                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("RRU4Configurator: GetConfig: " + ex.Message, EnumMessageType.Error)).ConfigureAwait(false);
 
-                                RefreshLinuxModuleCommunicationConfigurationGlowState = GlowBehavior.GlowState.Failure;
+                                RefreshLinuxModuleCommunicationConfigurationGlowState = GlowBehavior.GlowState.Error;
                             }
                         }
                         else
                         {
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("RRU4Configurator: GetConfig: " + Resources.NoData, EnumMessageType.Error)).ConfigureAwait(false);
 
-                            RefreshLinuxModuleCommunicationConfigurationGlowState = GlowBehavior.GlowState.Failure;
+                            RefreshLinuxModuleCommunicationConfigurationGlowState = GlowBehavior.GlowState.Error;
                         }
                     }
                     else
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("RRU4Configurator: GetConfig: " + TranslateResultFlag.Translate(returnData.ResultFlag), EnumMessageType.Error)).ConfigureAwait(false);
 
-                        RefreshLinuxModuleCommunicationConfigurationGlowState = GlowBehavior.GlowState.Failure;
+                        RefreshLinuxModuleCommunicationConfigurationGlowState = GlowBehavior.GlowState.Error;
                     }
                 }
                 else
                 {
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("RRU4Configurator: GetConfig: " + Resources.Timeout, EnumMessageType.Error)).ConfigureAwait(false);
 
-                    RefreshLinuxModuleCommunicationConfigurationGlowState = GlowBehavior.GlowState.Failure;
+                    RefreshLinuxModuleCommunicationConfigurationGlowState = GlowBehavior.GlowState.Error;
                 }
             }
             else
             {
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("RRU4Configurator: GetConfig: " + TranslateReaderErrorCode.Translate(returnData.ReaderErrorCode), EnumMessageType.Error)).ConfigureAwait(false);
 
-                RefreshLinuxModuleCommunicationConfigurationGlowState = GlowBehavior.GlowState.Failure;
+                RefreshLinuxModuleCommunicationConfigurationGlowState = GlowBehavior.GlowState.Error;
             }
 
             GlobalReader.LinuxModuleConfigurations = new BindableCollection<LinuxConfigurationClass>(linuxModuleConfigurations);
@@ -1609,7 +1609,7 @@ namespace ReaderStartV3.ViewModels
             IPAddrAsString = searchForReaderResult.IPAddress;
             Hostname = searchForReaderResult.Name;
 
-            SearchForReaderGlowState = GlowBehavior.GlowState.Success;
+            SearchForReaderGlowState = GlowBehavior.GlowState.OK;
 
             if (searchForReaderResult.DirectConnect && !GlobalReader.IsConnected && !_tryToConnect && !_ipAddrAsStringHasError)
             {

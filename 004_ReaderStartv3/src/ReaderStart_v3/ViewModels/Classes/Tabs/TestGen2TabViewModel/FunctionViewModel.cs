@@ -51,7 +51,7 @@ namespace ReaderStartV3.ViewModels
                 }
             }
 
-            WriteDataSpecificGlowState = writeDataSpecificSuccess == true ? GlowBehavior.GlowState.On : GlowBehavior.GlowState.Off;
+            WriteDataSpecificGlowState = writeDataSpecificSuccess == true ? GlowBehavior.GlowState.OK : GlowBehavior.GlowState.None;
         }
 
         private async Task WriteMaskedDataSpecificAsync(CEPC epc)
@@ -86,12 +86,12 @@ namespace ReaderStartV3.ViewModels
                         }
                     }
 
-                    WriteMaskedDataSpecificGlowState = writeMaskedDataSpecificSuccess == true ? GlowBehavior.GlowState.On : GlowBehavior.GlowState.Off;
+                    WriteMaskedDataSpecificGlowState = writeMaskedDataSpecificSuccess == true ? GlowBehavior.GlowState.OK : GlowBehavior.GlowState.None;
                 }
                 else
                 {
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteMaskedDataSpecific: {TranslateResultFlag.Translate(resultOperationWriteTag.ResultData.ResultFlag)}", Classes.EnumMessageType.Error)).ConfigureAwait(true);
-                    WriteMaskedDataSpecificGlowState = GlowBehavior.GlowState.Off;
+                    WriteMaskedDataSpecificGlowState = GlowBehavior.GlowState.None;
                 }
             }
         }
@@ -148,7 +148,7 @@ namespace ReaderStartV3.ViewModels
 
             Tags = lTags;
             Tag = lTags.FirstOrDefault(t => t.EPC == tag);
-            WriteMaskedDataAnyGlowState = writeMaskedDataAnySuccess == true ? GlowBehavior.GlowState.On : GlowBehavior.GlowState.Off;
+            WriteMaskedDataAnyGlowState = writeMaskedDataAnySuccess == true ? GlowBehavior.GlowState.OK : GlowBehavior.GlowState.None;
         }
     }
 }

@@ -256,8 +256,8 @@ namespace ReaderStartV3.ViewModels.Apps.MoBiLEAxess
       if (result)
       {
         Devices.Add(device);
-        AddDeviceGlowState = GlowState.Off;
-        SetConfigGlowState = GlowState.Pulse;
+        AddDeviceGlowState = GlowState.None;
+        SetConfigGlowState = GlowState.Hint;
       }
     }
 
@@ -278,8 +278,8 @@ namespace ReaderStartV3.ViewModels.Apps.MoBiLEAxess
 
         _device.Time = device.Time;
         _device.ColorValue = device.ColorValue;
-        EditDeviceGlowState = GlowState.Off;
-        SetConfigGlowState = GlowState.Pulse;
+        EditDeviceGlowState = GlowState.None;
+        SetConfigGlowState = GlowState.Hint;
       }
     }
 
@@ -293,8 +293,8 @@ namespace ReaderStartV3.ViewModels.Apps.MoBiLEAxess
       if (result)
       {
         Devices.Remove(_device);
-        DeleteDeviceGlowState = GlowState.Off;
-        SetConfigGlowState = GlowState.Pulse;
+        DeleteDeviceGlowState = GlowState.None;
+        SetConfigGlowState = GlowState.Hint;
       }
     }
 
@@ -319,11 +319,11 @@ namespace ReaderStartV3.ViewModels.Apps.MoBiLEAxess
 
       await Task.Run(() =>
       {
-        StartListenerGlowState = GlowState.Off;
+        StartListenerGlowState = GlowState.None;
         _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": " + Resources.Listener + ": " + Resources.Start,
           Classes.EnumMessageType.Info));
         StartListenerTask();
-        StopListenerGlowState = GlowState.Off;
+        StopListenerGlowState = GlowState.None;
         _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": " + Resources.Listener + ": " + Resources.Stop,
           Classes.EnumMessageType.Info));
       });
@@ -339,7 +339,7 @@ namespace ReaderStartV3.ViewModels.Apps.MoBiLEAxess
     public void ClearListener()
     {
       ListenerData.Clear();
-      ClearListenerGlowState = GlowState.Off;
+      ClearListenerGlowState = GlowState.None;
     }
     
     public async void CopySelectedData(ListenerDataClass listenerData)
@@ -457,7 +457,7 @@ namespace ReaderStartV3.ViewModels.Apps.MoBiLEAxess
 
               await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
                 Name + ": GetConfig: " + Resources.Successful, Classes.EnumMessageType.Info));
-              GetConfigGlowState = GlowState.Off;
+              GetConfigGlowState = GlowState.None;
             }
             catch (Exception ex)
             {
@@ -545,7 +545,7 @@ namespace ReaderStartV3.ViewModels.Apps.MoBiLEAxess
             {
               await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
                 Name + ": SetConfig: " + Resources.Successful, Classes.EnumMessageType.Info));
-              SetConfigGlowState = GlowState.Off;
+              SetConfigGlowState = GlowState.None;
             }
             else
             {
@@ -576,7 +576,7 @@ namespace ReaderStartV3.ViewModels.Apps.MoBiLEAxess
           SetConfigGlowState = GlowState.Error;
         }
         
-        SetConfigGlowState = GlowState.Off;
+        SetConfigGlowState = GlowState.None;
       }
     }
     
@@ -642,8 +642,8 @@ namespace ReaderStartV3.ViewModels.Apps.MoBiLEAxess
             }
           }
 
-          ImportConfigGlowState = GlowState.Off;
-          SetConfigGlowState = GlowState.Pulse;
+          ImportConfigGlowState = GlowState.None;
+          SetConfigGlowState = GlowState.Hint;
           await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
             Name + ": " + Resources.ImportFromXML + ": " + Resources.Successful,
             Classes.EnumMessageType.Info));
@@ -706,7 +706,7 @@ namespace ReaderStartV3.ViewModels.Apps.MoBiLEAxess
 
           await stream.FlushAsync();
 
-          ExportConfigGlowState = GlowState.Off;
+          ExportConfigGlowState = GlowState.None;
           await _eventAggregator.PublishOnCurrentThreadAsync(
             new StatusDataClass(Name + ": " + Resources.ExportToXML + ": " + Resources.Successful,
               Classes.EnumMessageType.Info));
