@@ -14,11 +14,11 @@ namespace ReaderStartV3.Caliburn
         private bool _isAutoCloseEnabled;
 
         public virtual string Header { get; }
-        public virtual Position Position { get; } = Position.Left;
+        public virtual Position Position => Position.Left;
         public virtual bool IsModal { get; }
         public virtual bool IsPinned { get; } = true;
         public virtual long AutoCloseInterval { get; } = 5000;
-        public virtual HorizontalAlignment HorizontalAlignment { get; } = HorizontalAlignment.Stretch;
+        public virtual HorizontalAlignment HorizontalAlignment => HorizontalAlignment.Stretch;
 
         public virtual bool IsOpen
         {
