@@ -1,6 +1,7 @@
 // Stands in for Caliburn.Micro.IWindowManager, WindowManager and ViewLocator (Caliburn.Micro 4, not served here):
 // shows a view model in the view its name gives, activating it while its window is open.
 using System;
+using System.Reflection;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
@@ -57,7 +58,7 @@ namespace Caliburn.Micro
     {
         /// <summary>
         /// Creates the view of a model by name: <c>N.ViewModels.[Sub.]XxxViewModel</c> gives <c>N.Views.[Sub.]XxxView</c>
-        /// in the model's assembly.
+        /// in the model's assembly, with its XAML loaded.
         /// </summary>
         public static UIElement LocateForModel(object model, DependencyObject displayLocation, object context)
         {
@@ -69,7 +70,10 @@ namespace Caliburn.Micro
             var viewName = Regex.Replace(modelName, @"(^|\.)ViewModels\.(.*)ViewModel$", "$1Views.$2View");
             var viewType = model.GetType().Assembly.GetType(viewName)
                            ?? throw new InvalidOperationException($"Cannot find view {viewName} for {modelName}.");
-            return (UIElement)Activator.CreateInstance(viewType);
+            var view = (UIElement)Activator.CreateInstance(viewType);
+            // like Caliburn, load the XAML of a view whose constructor does not
+            viewType.GetMethod("InitializeComponent", BindingFlags.Instance | BindingFlags.Public)?.Invoke(view, null);
+            return view;
         }
     }
 }

@@ -23,7 +23,7 @@ namespace ReaderStartV3.Tests
             var first = new Tab();
             var second = new Tab();
             var eventAggregator = new EventAggregator();
-            var shell = new WindowMainViewModel(eventAggregator, new ApplicationSettings(eventAggregator), new[] { hidden, first, second });
+            var shell = new WindowMainViewModel(eventAggregator, new ApplicationSettings(eventAggregator), new[] { hidden, first, second }, null);
 
             await ((IActivate)shell).ActivateAsync();
             Assert.Same(first, shell.SelectedTab);
@@ -40,7 +40,7 @@ namespace ReaderStartV3.Tests
         public async Task MainWindow_ShowsPublishedStatusMessagesNewestFirstAndTheTitle()
         {
             var eventAggregator = new EventAggregator();
-            var shell = new WindowMainViewModel(eventAggregator, new ApplicationSettings(eventAggregator), new Tab[0]);
+            var shell = new WindowMainViewModel(eventAggregator, new ApplicationSettings(eventAggregator), new Tab[0], null);
 
             await eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("first"));
             await eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("second", Classes.EnumMessageType.Error));

@@ -15,7 +15,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
-using static ReaderStartV3.ReaderFunctionsClass.ReaderFunctions;
+using static ReaderFunctionsClass.ReaderFunctions;
 using static RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler;
 using EnumMessageType = ReaderStartV3.Classes.EnumMessageType;
 
@@ -653,7 +653,7 @@ namespace ReaderStartV3.ViewModels
                             {
                                 portAndEVSANEXAntenna.EVSANEXAntenna = await GetEVSANEXAntennaTask(portAndEVSANEXAntenna.AntennaPort.Value).ConfigureAwait(false);
                             }
-                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(EVSANEXInitializePort)}({portAndEVSANEXAntenna.AntennaPort.Port}): {Resources.Successful}", EnumMessageType.Info)).ConfigureAwait(false);
+                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(CRRU4.EVSANEXInitializePort)}({portAndEVSANEXAntenna.AntennaPort.Port}): {Resources.Successful}", EnumMessageType.Info)).ConfigureAwait(false);
                             InitializePortGlowState = GlowBehavior.GlowState.OK;
                             result = true;
                         }
@@ -661,7 +661,7 @@ namespace ReaderStartV3.ViewModels
                         {
                             portAndEVSANEXAntenna.EVSANEXAntenna = null;
 
-                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(EVSANEXInitializePort)}({portAndEVSANEXAntenna.AntennaPort.Port}): {TranslateResultFlag.Translate(taskResult.ResultData.ResultFlag)}", EnumMessageType.Error)).ConfigureAwait(false);
+                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(CRRU4.EVSANEXInitializePort)}({portAndEVSANEXAntenna.AntennaPort.Port}): {TranslateResultFlag.Translate(taskResult.ResultData.ResultFlag)}", EnumMessageType.Error)).ConfigureAwait(false);
                             InitializePortGlowState = GlowBehavior.GlowState.Error;
                         }
                     }
@@ -669,7 +669,7 @@ namespace ReaderStartV3.ViewModels
                     {
                         portAndEVSANEXAntenna.EVSANEXAntenna = null;
 
-                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(EVSANEXInitializePort)}({portAndEVSANEXAntenna.AntennaPort.Port}): {Resources.Timeout}", EnumMessageType.Error)).ConfigureAwait(false);
+                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(CRRU4.EVSANEXInitializePort)}({portAndEVSANEXAntenna.AntennaPort.Port}): {Resources.Timeout}", EnumMessageType.Error)).ConfigureAwait(false);
                         InitializePortGlowState = GlowBehavior.GlowState.Error;
                     }
                 }
@@ -677,7 +677,7 @@ namespace ReaderStartV3.ViewModels
                 {
                     portAndEVSANEXAntenna.EVSANEXAntenna = null;
 
-                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(EVSANEXInitializePort)}({portAndEVSANEXAntenna.AntennaPort.Port}): {TranslateReaderErrorCode.Translate(taskResult.ReaderErrorCode)}", EnumMessageType.Error)).ConfigureAwait(false);
+                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(CRRU4.EVSANEXInitializePort)}({portAndEVSANEXAntenna.AntennaPort.Port}): {TranslateReaderErrorCode.Translate(taskResult.ReaderErrorCode)}", EnumMessageType.Error)).ConfigureAwait(false);
                     InitializePortGlowState = GlowBehavior.GlowState.Error;
                 }
             }
@@ -695,7 +695,7 @@ namespace ReaderStartV3.ViewModels
                     taskResult.Timeout == false &&
                     taskResult.ResultData.ResultFlag == tResultFlag.NOERROR)
                 {
-                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(EVSANEXGetPortInfo)}({antennaPort}): {Resources.Successful}", EnumMessageType.Info)).ConfigureAwait(false);
+                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(CRRU4.EVSANEXGetPortInfo)}({antennaPort}): {Resources.Successful}", EnumMessageType.Info)).ConfigureAwait(false);
                     evsanexAntenna = new(taskResult.ResultData.AntennaId, taskResult.ResultData.AntennaCount);
                 }
             }
@@ -762,24 +762,24 @@ namespace ReaderStartV3.ViewModels
                             lhcp = evsanexPolarization.HasFlag(EVSANEXAntennaClass.EnumEVSANEXPolarization.LeftHandCircular);
                             hp = evsanexPolarization.HasFlag(EVSANEXAntennaClass.EnumEVSANEXPolarization.Horizontal);
                             vp = evsanexPolarization.HasFlag(EVSANEXAntennaClass.EnumEVSANEXPolarization.Vertical);
-                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(GetParameterByConfigID)}({configID}): {Resources.Successful}", EnumMessageType.Info)).ConfigureAwait(false);
+                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(CRRU4.GetParameterByConfigId)}({configID}): {Resources.Successful}", EnumMessageType.Info)).ConfigureAwait(false);
                             GetEVSANEXAntennaPolarizationGlowState = GlowBehavior.GlowState.OK;
                         }
                         else
                         {
-                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(GetParameterByConfigID)}({configID}): {TranslateResultFlag.Translate(taskResult.ResultData.ResultFlag)}", EnumMessageType.Error)).ConfigureAwait(false);
+                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(CRRU4.GetParameterByConfigId)}({configID}): {TranslateResultFlag.Translate(taskResult.ResultData.ResultFlag)}", EnumMessageType.Error)).ConfigureAwait(false);
                             GetEVSANEXAntennaPolarizationGlowState = GlowBehavior.GlowState.Error;
                         }
                     }
                     else
                     {
-                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(GetParameterByConfigID)}({configID}): {Resources.Timeout}", EnumMessageType.Error)).ConfigureAwait(false);
+                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(CRRU4.GetParameterByConfigId)}({configID}): {Resources.Timeout}", EnumMessageType.Error)).ConfigureAwait(false);
                         GetEVSANEXAntennaPolarizationGlowState = GlowBehavior.GlowState.Error;
                     }
                 }
                 else
                 {
-                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(GetParameterByConfigID)}({configID}): {TranslateReaderErrorCode.Translate(taskResult.ReaderErrorCode)}", EnumMessageType.Error)).ConfigureAwait(false);
+                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(CRRU4.GetParameterByConfigId)}({configID}): {TranslateReaderErrorCode.Translate(taskResult.ReaderErrorCode)}", EnumMessageType.Error)).ConfigureAwait(false);
                     GetEVSANEXAntennaPolarizationGlowState = GlowBehavior.GlowState.Error;
                 }
 
@@ -819,25 +819,25 @@ namespace ReaderStartV3.ViewModels
                     {
                         if (taskResult.ResultData.ResultFlag == tResultFlag.NOERROR)
                         {
-                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(SetParameterByConfigID)}({configID}, {value}): {Resources.Successful}", EnumMessageType.Info)).ConfigureAwait(false);
+                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(CRRU4.SetParameterByConfigId)}({configID}, {value}): {Resources.Successful}", EnumMessageType.Info)).ConfigureAwait(false);
                             SetEVSANEXAntennaPolarizationGlowState = GlowBehavior.GlowState.OK;
                             await SaveActiveParameterSetTask().ConfigureAwait(false);
                         }
                         else
                         {
-                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(SetParameterByConfigID)}({configID}, {value}): {TranslateResultFlag.Translate(taskResult.ResultData.ResultFlag)}", EnumMessageType.Error)).ConfigureAwait(false);
+                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(CRRU4.SetParameterByConfigId)}({configID}, {value}): {TranslateResultFlag.Translate(taskResult.ResultData.ResultFlag)}", EnumMessageType.Error)).ConfigureAwait(false);
                             SetEVSANEXAntennaPolarizationGlowState = GlowBehavior.GlowState.Error;
                         }
                     }
                     else
                     {
-                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(SetParameterByConfigID)}({configID}, {value}): {Resources.Timeout}", EnumMessageType.Error)).ConfigureAwait(false);
+                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(CRRU4.SetParameterByConfigId)}({configID}, {value}): {Resources.Timeout}", EnumMessageType.Error)).ConfigureAwait(false);
                         SetEVSANEXAntennaPolarizationGlowState = GlowBehavior.GlowState.Error;
                     }
                 }
                 else
                 {
-                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(SetParameterByConfigID)}({configID}, {value}): {TranslateReaderErrorCode.Translate(taskResult.ReaderErrorCode)}", EnumMessageType.Error)).ConfigureAwait(false);
+                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(CRRU4.SetParameterByConfigId)}({configID}, {value}): {TranslateReaderErrorCode.Translate(taskResult.ReaderErrorCode)}", EnumMessageType.Error)).ConfigureAwait(false);
                     SetEVSANEXAntennaPolarizationGlowState = GlowBehavior.GlowState.Error;
                 }
             }
@@ -866,24 +866,24 @@ namespace ReaderStartV3.ViewModels
                                 {
                                     protocolAccessLEDs.Add(new($"{Resources.LED} {index + 1}", index, false));
                                 }
-                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(GetParameterByConfigID)}({configID}): {Resources.Successful}", EnumMessageType.Info)).ConfigureAwait(false);
+                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(CRRU4.GetParameterByConfigId)}({configID}): {Resources.Successful}", EnumMessageType.Info)).ConfigureAwait(false);
                             }
                             else
                             {
                                 ok = false;
-                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(GetParameterByConfigID)}({configID}): {TranslateResultFlag.Translate(taskResult.ResultData.ResultFlag)}", EnumMessageType.Error)).ConfigureAwait(false);
+                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(CRRU4.GetParameterByConfigId)}({configID}): {TranslateResultFlag.Translate(taskResult.ResultData.ResultFlag)}", EnumMessageType.Error)).ConfigureAwait(false);
                             }
                         }
                         else
                         {
                             ok = false;
-                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(GetParameterByConfigID)}({configID}): {Resources.Timeout}", EnumMessageType.Error)).ConfigureAwait(false);
+                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(CRRU4.GetParameterByConfigId)}({configID}): {Resources.Timeout}", EnumMessageType.Error)).ConfigureAwait(false);
                         }
                     }
                     else
                     {
                         ok = false;
-                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(GetParameterByConfigID)}({configID}): {TranslateReaderErrorCode.Translate(taskResult.ReaderErrorCode)}", EnumMessageType.Error)).ConfigureAwait(false);
+                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(CRRU4.GetParameterByConfigId)}({configID}): {TranslateReaderErrorCode.Translate(taskResult.ReaderErrorCode)}", EnumMessageType.Error)).ConfigureAwait(false);
                     }
                     configID = _configIDsKRAILEDTimeToSwitchOff[portAndEVSANEXAntenna.AntennaPort.Port - 1][index];
                     taskResult = await GetParameterByConfigIDTask(configID).ConfigureAwait(false);
@@ -894,24 +894,24 @@ namespace ReaderStartV3.ViewModels
                             if (taskResult.ResultData.ResultFlag == tResultFlag.NOERROR)
                             {
                                 evsanexLEDConfig.TimeToSwitchOff = (ushort)Math.Min(taskResult.ResultData.Value, ushort.MaxValue);
-                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(GetParameterByConfigID)}({configID}): {Resources.Successful}", EnumMessageType.Info)).ConfigureAwait(false);
+                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(CRRU4.GetParameterByConfigId)}({configID}): {Resources.Successful}", EnumMessageType.Info)).ConfigureAwait(false);
                             }
                             else
                             {
                                 ok = false;
-                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(GetParameterByConfigID)}({configID}): {TranslateResultFlag.Translate(taskResult.ResultData.ResultFlag)}", EnumMessageType.Error)).ConfigureAwait(false);
+                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(CRRU4.GetParameterByConfigId)}({configID}): {TranslateResultFlag.Translate(taskResult.ResultData.ResultFlag)}", EnumMessageType.Error)).ConfigureAwait(false);
                             }
                         }
                         else
                         {
                             ok = false;
-                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(GetParameterByConfigID)}({configID}): {Resources.Timeout}", EnumMessageType.Error)).ConfigureAwait(false);
+                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(CRRU4.GetParameterByConfigId)}({configID}): {Resources.Timeout}", EnumMessageType.Error)).ConfigureAwait(false);
                         }
                     }
                     else
                     {
                         ok = false;
-                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(GetParameterByConfigID)}({configID}): {TranslateReaderErrorCode.Translate(taskResult.ReaderErrorCode)}", EnumMessageType.Error)).ConfigureAwait(false);
+                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(CRRU4.GetParameterByConfigId)}({configID}): {TranslateReaderErrorCode.Translate(taskResult.ReaderErrorCode)}", EnumMessageType.Error)).ConfigureAwait(false);
                     }
                     portAndEVSANEXAntenna.EVSANEXAntenna.LEDConfig[index] = evsanexLEDConfig;
                 }
@@ -940,24 +940,24 @@ namespace ReaderStartV3.ViewModels
                             {
                                 if (taskResult.ResultData.ResultFlag == tResultFlag.NOERROR)
                                 {
-                                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(SetParameterByConfigID)}({configID}, {value}): {Resources.Successful}", EnumMessageType.Info)).ConfigureAwait(false);
+                                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(CRRU4.SetParameterByConfigId)}({configID}, {value}): {Resources.Successful}", EnumMessageType.Info)).ConfigureAwait(false);
                                 }
                                 else
                                 {
                                     ok = false;
-                                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(SetParameterByConfigID)}({configID}, {value}): {TranslateResultFlag.Translate(taskResult.ResultData.ResultFlag)}", EnumMessageType.Error)).ConfigureAwait(false);
+                                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(CRRU4.SetParameterByConfigId)}({configID}, {value}): {TranslateResultFlag.Translate(taskResult.ResultData.ResultFlag)}", EnumMessageType.Error)).ConfigureAwait(false);
                                 }
                             }
                             else
                             {
                                 ok = false;
-                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(SetParameterByConfigID)}({configID}, {value}): {Resources.Timeout}", EnumMessageType.Error)).ConfigureAwait(false);
+                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(CRRU4.SetParameterByConfigId)}({configID}, {value}): {Resources.Timeout}", EnumMessageType.Error)).ConfigureAwait(false);
                             }
                         }
                         else
                         {
                             ok = false;
-                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(SetParameterByConfigID)}({configID}, {value}): {TranslateReaderErrorCode.Translate(taskResult.ReaderErrorCode)}", EnumMessageType.Error)).ConfigureAwait(false);
+                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(CRRU4.SetParameterByConfigId)}({configID}, {value}): {TranslateReaderErrorCode.Translate(taskResult.ReaderErrorCode)}", EnumMessageType.Error)).ConfigureAwait(false);
                         }
                     }
 
@@ -971,24 +971,24 @@ namespace ReaderStartV3.ViewModels
                             {
                                 if (taskResult.ResultData.ResultFlag == tResultFlag.NOERROR)
                                 {
-                                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(SetParameterByConfigID)}({configID}, {time}): {Resources.Successful}", EnumMessageType.Info)).ConfigureAwait(false);
+                                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(CRRU4.SetParameterByConfigId)}({configID}, {time}): {Resources.Successful}", EnumMessageType.Info)).ConfigureAwait(false);
                                 }
                                 else
                                 {
                                     ok = false;
-                                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(SetParameterByConfigID)}({configID}, {time}): {TranslateResultFlag.Translate(taskResult.ResultData.ResultFlag)}", EnumMessageType.Error)).ConfigureAwait(false);
+                                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(CRRU4.SetParameterByConfigId)}({configID}, {time}): {TranslateResultFlag.Translate(taskResult.ResultData.ResultFlag)}", EnumMessageType.Error)).ConfigureAwait(false);
                                 }
                             }
                             else
                             {
                                 ok = false;
-                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(SetParameterByConfigID)}({configID}, {time}): {Resources.Timeout}", EnumMessageType.Error)).ConfigureAwait(false);
+                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(CRRU4.SetParameterByConfigId)}({configID}, {time}): {Resources.Timeout}", EnumMessageType.Error)).ConfigureAwait(false);
                             }
                         }
                         else
                         {
                             ok = false;
-                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(SetParameterByConfigID)}({configID}, {time}): {TranslateReaderErrorCode.Translate(taskResult.ReaderErrorCode)}", EnumMessageType.Error)).ConfigureAwait(false);
+                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(CRRU4.SetParameterByConfigId)}({configID}, {time}): {TranslateReaderErrorCode.Translate(taskResult.ReaderErrorCode)}", EnumMessageType.Error)).ConfigureAwait(false);
                         }
                     }
                 }
@@ -1019,24 +1019,24 @@ namespace ReaderStartV3.ViewModels
                             left = evsanexDirection.HasFlag(EVSANEXAntennaClass.EnumEVSANEXDirection.Left);
                             center = evsanexDirection.HasFlag(EVSANEXAntennaClass.EnumEVSANEXDirection.Center);
                             right = evsanexDirection.HasFlag(EVSANEXAntennaClass.EnumEVSANEXDirection.Right);
-                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(GetParameterByConfigID)}({configID}): {Resources.Successful}", EnumMessageType.Info)).ConfigureAwait(false);
+                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(CRRU4.GetParameterByConfigId)}({configID}): {Resources.Successful}", EnumMessageType.Info)).ConfigureAwait(false);
                             GetEVSANEXAntennaDirectionGlowState = GlowBehavior.GlowState.OK;
                         }
                         else
                         {
-                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(GetParameterByConfigID)}({configID}): {TranslateResultFlag.Translate(taskResult.ResultData.ResultFlag)}", EnumMessageType.Error)).ConfigureAwait(false);
+                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(CRRU4.GetParameterByConfigId)}({configID}): {TranslateResultFlag.Translate(taskResult.ResultData.ResultFlag)}", EnumMessageType.Error)).ConfigureAwait(false);
                             GetEVSANEXAntennaDirectionGlowState = GlowBehavior.GlowState.Error;
                         }
                     }
                     else
                     {
-                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(GetParameterByConfigID)}({configID}): {Resources.Timeout}", EnumMessageType.Error)).ConfigureAwait(false);
+                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(CRRU4.GetParameterByConfigId)}({configID}): {Resources.Timeout}", EnumMessageType.Error)).ConfigureAwait(false);
                         GetEVSANEXAntennaDirectionGlowState = GlowBehavior.GlowState.Error;
                     }
                 }
                 else
                 {
-                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(GetParameterByConfigID)}({configID}): {TranslateReaderErrorCode.Translate(taskResult.ReaderErrorCode)}", EnumMessageType.Error)).ConfigureAwait(false);
+                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(CRRU4.GetParameterByConfigId)}({configID}): {TranslateReaderErrorCode.Translate(taskResult.ReaderErrorCode)}", EnumMessageType.Error)).ConfigureAwait(false);
                     GetEVSANEXAntennaDirectionGlowState = GlowBehavior.GlowState.Error;
                 }
 
@@ -1071,25 +1071,25 @@ namespace ReaderStartV3.ViewModels
                     {
                         if (taskResult.ResultData.ResultFlag == tResultFlag.NOERROR)
                         {
-                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(SetParameterByConfigID)}({configID}, {value}): {Resources.Successful}", EnumMessageType.Info)).ConfigureAwait(false);
+                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(CRRU4.SetParameterByConfigId)}({configID}, {value}): {Resources.Successful}", EnumMessageType.Info)).ConfigureAwait(false);
                             SetEVSANEXAntennaDirectionGlowState = GlowBehavior.GlowState.OK;
                             await SaveActiveParameterSetTask().ConfigureAwait(false);
                         }
                         else
                         {
-                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(SetParameterByConfigID)}({configID}, {value}): {TranslateResultFlag.Translate(taskResult.ResultData.ResultFlag)}", EnumMessageType.Error)).ConfigureAwait(false);
+                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(CRRU4.SetParameterByConfigId)}({configID}, {value}): {TranslateResultFlag.Translate(taskResult.ResultData.ResultFlag)}", EnumMessageType.Error)).ConfigureAwait(false);
                             SetEVSANEXAntennaDirectionGlowState = GlowBehavior.GlowState.Error;
                         }
                     }
                     else
                     {
-                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(SetParameterByConfigID)}({configID}, {value}): {Resources.Timeout}", EnumMessageType.Error)).ConfigureAwait(false);
+                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(CRRU4.SetParameterByConfigId)}({configID}, {value}): {Resources.Timeout}", EnumMessageType.Error)).ConfigureAwait(false);
                         SetEVSANEXAntennaDirectionGlowState = GlowBehavior.GlowState.Error;
                     }
                 }
                 else
                 {
-                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(SetParameterByConfigID)}({configID}, {value}): {TranslateReaderErrorCode.Translate(taskResult.ReaderErrorCode)}", EnumMessageType.Error)).ConfigureAwait(false);
+                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(CRRU4.SetParameterByConfigId)}({configID}, {value}): {TranslateReaderErrorCode.Translate(taskResult.ReaderErrorCode)}", EnumMessageType.Error)).ConfigureAwait(false);
                     SetEVSANEXAntennaDirectionGlowState = GlowBehavior.GlowState.Error;
                 }
             }
@@ -1109,24 +1109,24 @@ namespace ReaderStartV3.ViewModels
                         if (taskResult.ResultData.ResultFlag == tResultFlag.NOERROR)
                         {
                             jumperCableLoss = Math.Min(taskResult.ResultData.Value, 255) / 4.0;
-                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(GetParameterByConfigID)}({configID}): {Resources.Successful}", EnumMessageType.Info)).ConfigureAwait(false);
+                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(CRRU4.GetParameterByConfigId)}({configID}): {Resources.Successful}", EnumMessageType.Info)).ConfigureAwait(false);
                             GetJumperCableAttenuationGlowState = GlowBehavior.GlowState.OK;
                         }
                         else
                         {
-                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(GetParameterByConfigID)}({configID}): {TranslateResultFlag.Translate(taskResult.ResultData.ResultFlag)}", EnumMessageType.Error)).ConfigureAwait(false);
+                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(CRRU4.GetParameterByConfigId)}({configID}): {TranslateResultFlag.Translate(taskResult.ResultData.ResultFlag)}", EnumMessageType.Error)).ConfigureAwait(false);
                             GetJumperCableAttenuationGlowState = GlowBehavior.GlowState.Error;
                         }
                     }
                     else
                     {
-                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(GetParameterByConfigID)}({configID}): {Resources.Timeout}", EnumMessageType.Error)).ConfigureAwait(false);
+                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(CRRU4.GetParameterByConfigId)}({configID}): {Resources.Timeout}", EnumMessageType.Error)).ConfigureAwait(false);
                         GetJumperCableAttenuationGlowState = GlowBehavior.GlowState.Error;
                     }
                 }
                 else
                 {
-                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(GetParameterByConfigID)}({configID}): {TranslateReaderErrorCode.Translate(taskResult.ReaderErrorCode)}", EnumMessageType.Error)).ConfigureAwait(false);
+                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(CRRU4.GetParameterByConfigId)}({configID}): {TranslateReaderErrorCode.Translate(taskResult.ReaderErrorCode)}", EnumMessageType.Error)).ConfigureAwait(false);
                     GetJumperCableAttenuationGlowState = GlowBehavior.GlowState.Error;
                 }
 
@@ -1148,25 +1148,25 @@ namespace ReaderStartV3.ViewModels
                     {
                         if (taskResult.ResultData.ResultFlag == tResultFlag.NOERROR)
                         {
-                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(SetParameterByConfigID)}({configID}, {value}): {Resources.Successful}", EnumMessageType.Info)).ConfigureAwait(false);
+                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(CRRU4.SetParameterByConfigId)}({configID}, {value}): {Resources.Successful}", EnumMessageType.Info)).ConfigureAwait(false);
                             SetJumperCableAttenuationGlowState = GlowBehavior.GlowState.OK;
                             await SaveActiveParameterSetTask().ConfigureAwait(false);
                         }
                         else
                         {
-                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(SetParameterByConfigID)}({configID}, {value}): {TranslateResultFlag.Translate(taskResult.ResultData.ResultFlag)}", EnumMessageType.Error)).ConfigureAwait(false);
+                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(CRRU4.SetParameterByConfigId)}({configID}, {value}): {TranslateResultFlag.Translate(taskResult.ResultData.ResultFlag)}", EnumMessageType.Error)).ConfigureAwait(false);
                             SetJumperCableAttenuationGlowState = GlowBehavior.GlowState.Error;
                         }
                     }
                     else
                     {
-                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(SetParameterByConfigID)}({configID}, {value}): {Resources.Timeout}", EnumMessageType.Error)).ConfigureAwait(false);
+                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(CRRU4.SetParameterByConfigId)}({configID}, {value}): {Resources.Timeout}", EnumMessageType.Error)).ConfigureAwait(false);
                         SetJumperCableAttenuationGlowState = GlowBehavior.GlowState.Error;
                     }
                 }
                 else
                 {
-                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(SetParameterByConfigID)}({configID}, {value}): {TranslateReaderErrorCode.Translate(taskResult.ReaderErrorCode)}", EnumMessageType.Error)).ConfigureAwait(false);
+                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(CRRU4.SetParameterByConfigId)}({configID}, {value}): {TranslateReaderErrorCode.Translate(taskResult.ReaderErrorCode)}", EnumMessageType.Error)).ConfigureAwait(false);
                     SetJumperCableAttenuationGlowState = GlowBehavior.GlowState.Error;
                 }
             }
@@ -1181,21 +1181,21 @@ namespace ReaderStartV3.ViewModels
                 {
                     if (taskResult.ResultData.ResultFlag == tResultFlag.NOERROR)
                     {
-                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(SaveActiveParameterSet)}: {Resources.Successful}", EnumMessageType.Info)).ConfigureAwait(false);
+                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(CRRU4.SaveActiveParameterSet)}: {Resources.Successful}", EnumMessageType.Info)).ConfigureAwait(false);
                     }
                     else
                     {
-                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(SaveActiveParameterSet)}: {TranslateResultFlag.Translate(taskResult.ResultData.ResultFlag)}", EnumMessageType.Error)).ConfigureAwait(false);
+                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(CRRU4.SaveActiveParameterSet)}: {TranslateResultFlag.Translate(taskResult.ResultData.ResultFlag)}", EnumMessageType.Error)).ConfigureAwait(false);
                     }
                 }
                 else
                 {
-                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(SaveActiveParameterSet)}: {Resources.Timeout}", EnumMessageType.Error)).ConfigureAwait(false);
+                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(CRRU4.SaveActiveParameterSet)}: {Resources.Timeout}", EnumMessageType.Error)).ConfigureAwait(false);
                 }
             }
             else
             {
-                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(SaveActiveParameterSet)}: {TranslateReaderErrorCode.Translate(taskResult.ReaderErrorCode)}", EnumMessageType.Error)).ConfigureAwait(false);
+                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(CRRU4.SaveActiveParameterSet)}: {TranslateReaderErrorCode.Translate(taskResult.ReaderErrorCode)}", EnumMessageType.Error)).ConfigureAwait(false);
             }
         }
 
@@ -1211,24 +1211,24 @@ namespace ReaderStartV3.ViewModels
                     {
                         if (taskResult.ResultData.ResultFlag == tResultFlag.NOERROR)
                         {
-                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(EVSANEXSetLED)}({portAndEVSANEXAntenna.AntennaPort.Port}, {(byte)_protocolAccessLED.Value}, {time}): {Resources.Successful}", EnumMessageType.Info)).ConfigureAwait(false);
+                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(CRRU4.EVSANEXSetLED)}({portAndEVSANEXAntenna.AntennaPort.Port}, {(byte)_protocolAccessLED.Value}, {time}): {Resources.Successful}", EnumMessageType.Info)).ConfigureAwait(false);
                             SetLEDOnGlowState = GlowBehavior.GlowState.OK;
                         }
                         else
                         {
-                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(EVSANEXSetLED)}({portAndEVSANEXAntenna.AntennaPort.Port}, {(byte)_protocolAccessLED.Value}, {time}): {TranslateResultFlag.Translate(taskResult.ResultData.ResultFlag)}", EnumMessageType.Error)).ConfigureAwait(false);
+                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(CRRU4.EVSANEXSetLED)}({portAndEVSANEXAntenna.AntennaPort.Port}, {(byte)_protocolAccessLED.Value}, {time}): {TranslateResultFlag.Translate(taskResult.ResultData.ResultFlag)}", EnumMessageType.Error)).ConfigureAwait(false);
                             SetLEDOnGlowState = GlowBehavior.GlowState.Error;
                         }
                     }
                     else
                     {
-                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(EVSANEXSetLED)}({portAndEVSANEXAntenna.AntennaPort.Port}, {(byte)_protocolAccessLED.Value}, {time}): {Resources.Timeout}", EnumMessageType.Error)).ConfigureAwait(false);
+                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(CRRU4.EVSANEXSetLED)}({portAndEVSANEXAntenna.AntennaPort.Port}, {(byte)_protocolAccessLED.Value}, {time}): {Resources.Timeout}", EnumMessageType.Error)).ConfigureAwait(false);
                         SetLEDOnGlowState = GlowBehavior.GlowState.Error;
                     }
                 }
                 else
                 {
-                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(EVSANEXSetLED)}({portAndEVSANEXAntenna.AntennaPort.Port}, {(byte)_protocolAccessLED.Value}, {time}): {TranslateReaderErrorCode.Translate(taskResult.ReaderErrorCode)}", EnumMessageType.Error)).ConfigureAwait(false);
+                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{nameof(CRRU4.EVSANEXSetLED)}({portAndEVSANEXAntenna.AntennaPort.Port}, {(byte)_protocolAccessLED.Value}, {time}): {TranslateReaderErrorCode.Translate(taskResult.ReaderErrorCode)}", EnumMessageType.Error)).ConfigureAwait(false);
                     SetLEDOnGlowState = GlowBehavior.GlowState.Error;
                 }
             }

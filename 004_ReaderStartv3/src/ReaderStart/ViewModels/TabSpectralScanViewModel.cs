@@ -5,13 +5,13 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Caliburn.Micro;
-using Effects.GlowBehavior;
+using static Effects.GlowBehavior;
 using ReaderStartV3.Caliburn;
 using ReaderStartV3.Classes;
 using ReaderStartV3.Globals;
 using ReaderStartV3.Helper;
 using ReaderStartV3.Properties;
-using ReaderStartV3.ReaderFunctionsClass;
+using ReaderFunctionsClass;
 using WPFCustomControlLibrary.BarChart;
 
 namespace ReaderStartV3.ViewModels
@@ -433,7 +433,7 @@ namespace ReaderStartV3.ViewModels
                 if (taskResultGetCommunicationStandard.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                     if (!taskResultGetCommunicationStandard.Timeout)
                     {
-                        communicationStandard = GlobalReader.CommunicationStandards?.FirstOrDefault(c => (byte)c.Value == taskResultGetCommunicationStandard.ResultData.CommunicationStandard);
+                        communicationStandard = GlobalReader.CommunicationStandards?.FirstOrDefault(c => (byte)c.Value == (byte)taskResultGetCommunicationStandard.ResultData.CommunicationStandard);
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"GetCommunicationStandard: {Resources.Successful}"));
                     }
                     else

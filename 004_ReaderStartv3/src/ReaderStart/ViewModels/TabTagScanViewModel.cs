@@ -9,7 +9,6 @@ using Effects;
 using ReaderFunctionsClass;
 using ReaderStartV3.Caliburn;
 using ReaderStartV3.Classes;
-using ReaderStartV3.Dialogs;
 using ReaderStartV3.Globals;
 using ReaderStartV3.Helper;
 using RRU4DotNet;

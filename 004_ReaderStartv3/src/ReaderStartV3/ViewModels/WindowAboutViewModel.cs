@@ -31,9 +31,13 @@ namespace ReaderStartV3.ViewModels
 			get
 			{
 				var version = _assembly.GetName().Version;
+#if NETFRAMEWORK // System.Deployment (ClickOnce) is absent on .NET, where the application is never network deployed
 				return System.Deployment.Application.ApplicationDeployment.IsNetworkDeployed
 					? $"{version.Major}.{version.Minor:D2}.{version.Build:D2}.{version.Revision} (ClickOnce {System.Deployment.Application.ApplicationDeployment.CurrentDeployment.CurrentVersion.Major}.{System.Deployment.Application.ApplicationDeployment.CurrentDeployment.CurrentVersion.Minor:D2}.{System.Deployment.Application.ApplicationDeployment.CurrentDeployment.CurrentVersion.Build:D2}.{System.Deployment.Application.ApplicationDeployment.CurrentDeployment.CurrentVersion.Revision})"
 					: $"{version.Major}.{version.Minor:D2}.{version.Build:D2}.{version.Revision}";
+#else
+				return $"{version.Major}.{version.Minor:D2}.{version.Build:D2}.{version.Revision}";
+#endif
 			}
 		}
 

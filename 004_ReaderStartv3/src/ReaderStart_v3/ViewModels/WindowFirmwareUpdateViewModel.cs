@@ -305,7 +305,7 @@ namespace ReaderStartV3.ViewModels
             if (await _dialogManager.ShowDialogAsync(messageBoxViewModel) == MessageBoxResult.Yes)
             {
                 bool ok = false;
-                ReaderFunctions.ResultClass<RRU4DotNetEventHandler.StructRebootSystem> result = await ReaderFunctions.RebootSystemTask();
+                ReaderFunctions.ResultClass<RRU4DotNetEventHandler.StructRebootSystem> result = await ReaderFunctions.RebootSystemTask(0);
                 string info;
 
                 if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)

@@ -12,6 +12,7 @@ using ClassLibrary;
 using ReaderStartV3.Caliburn;
 using ReaderStartV3.Classes;
 using ReaderStartV3.Globals;
+using ReaderStartV3.Interfaces;
 
 namespace ReaderStartV3.ViewModels
 {
@@ -27,14 +28,17 @@ namespace ReaderStartV3.ViewModels
 
         private readonly IEventAggregator _eventAggregator;
         private readonly ApplicationSettings _applicationSettings;
+        private readonly IDialogManager _dialogManager;
 
         #region Constructor
 
         [ImportingConstructor]
-        public WindowMainViewModel(IEventAggregator eventAggregator, ApplicationSettings applicationSettings, [ImportMany] IEnumerable<TabViewModelClass> tabs)
+        public WindowMainViewModel(IEventAggregator eventAggregator, ApplicationSettings applicationSettings, [ImportMany] IEnumerable<TabViewModelClass> tabs,
+            IDialogManager dialogManager)
         {
             _eventAggregator = eventAggregator;
             _applicationSettings = applicationSettings;
+            _dialogManager = dialogManager;
 
             DisplayName = Title;
             // to be ordered with TabViewModelComparer when it is built with the tab view models it names (none is built yet)
@@ -177,6 +181,25 @@ namespace ReaderStartV3.ViewModels
             }
             return cultures;
         }
+
+        #endregion
+
+        #region Windows menu (the windows nothing else opens)
+
+        public Task ShowWindowAbout() => ShowWindow<WindowAboutViewModel>();
+        public Task ShowWindowReaderInformation() => ShowWindow<WindowReaderInformationViewModel>();
+        public Task ShowWindowLicense() => ShowWindow<WindowLicenseViewModel>();
+        public Task ShowWindowFirmwareUpdate() => ShowWindow<WindowFirmwareUpdateViewModel>();
+        public Task ShowWindowFirmwareUpdateLinuxModule() => ShowWindow<WindowFirmwareUpdateLinuxModuleViewModel>();
+        public Task ShowWindowLoadReaderConfigurationFromFile() => ShowWindow<WindowLoadReaderConfigurationFromFileViewModel>();
+        public Task ShowWindowSaveReaderConfigurationToFile() => ShowWindow<WindowSaveReaderConfigurationToFileViewModel>();
+        public Task ShowWindowDateTimeSettings() => ShowWindow<WindowDateTimeSettingsViewModel>();
+        public Task ShowWindowLinuxModuleDNSServerSettings() => ShowWindow<WindowLinuxModuleDNSServerSettingsViewModel>();
+        public Task ShowWindowLinuxModuleNTPSettings() => ShowWindow<WindowLinuxModuleNTPSettingsViewModel>();
+        public Task ShowWindowChangeLinuxPassword() => ShowWindow<WindowChangeLinuxPasswordViewModel>();
+        public Task ShowWindowConnectionConfig() => ShowWindow<WindowConnectionConfigViewModel>();
+
+        private Task ShowWindow<T>() where T : DialogViewModel => _dialogManager.ShowDialogAsync(IoC.Get<T>());
 
         #endregion
 

@@ -133,7 +133,7 @@ namespace ReaderStartV3.ViewModels
 
         public async void Start()
         {
-            WindowMessageBoxViewModel vm = new(Resources.LoadFactoryDefaultsBroadcast2, null, MessageBoxImage.Question, MessageBoxButton.YesNo, showCancelButton: false);
+            WindowMessageBoxViewModel vm = new(Resources.LoadFactoryDefaultsBroadcast2, null, MessageBoxImage.Question, MessageBoxButton.YesNo, showSaveToFile: false);
 
             if (await _dialogManager.ShowDialogAsync(vm, showMaximizeButton: true) == MessageBoxResult.Yes)
             {

@@ -729,13 +729,13 @@ namespace ReaderStartV3.ViewModels
                 {
                     if (_memoryBankCheckedReadExactly)
                     {
-                        var e = await Task.Run(() => reader.SyncReadDataAny(0, _memoryBank.Value, _memoryAddressRead, _wordCount));
+                        var e = await Task.Run(() => reader.SyncReadDataAny(0, (tTagMemoryBank)_memoryBank.Value, _memoryAddressRead, _wordCount));
                         readerErrorCode = e;
                         info = $"SyncReadDataAny: {TranslateReaderErrorCode.Translate(readerErrorCode)}";
                     }
                     else
                     {
-                        var e = await Task.Run(() => reader.SyncReadDataUntilEndOfBankAny(0, _memoryBank.Value, _memoryAddressRead, _wordCount));
+                        var e = await Task.Run(() => reader.SyncReadDataUntilEndOfBankAny(0, (tTagMemoryBank)_memoryBank.Value, _memoryAddressRead, _wordCount));
                         readerErrorCode = e;
                         info = $"SyncReadDataUntilEndOfBankAny: {TranslateReaderErrorCode.Translate(readerErrorCode)}";
 
@@ -1107,12 +1107,12 @@ namespace ReaderStartV3.ViewModels
             {
                 if (_memoryBankCheckedReadExactly)
                 {
-                    readerErrorCode = await Task.Run(() => reader.ASyncReadDataAny(0, _memoryBank.Value, _memoryAddressRead, _wordCount));
+                    readerErrorCode = await Task.Run(() => reader.ASyncReadDataAny(0, (tTagMemoryBank)_memoryBank.Value, _memoryAddressRead, _wordCount));
                     info = $"ASyncReadDataAny: {TranslateReaderErrorCode.Translate(readerErrorCode)}";
                 }
                 else
                 {
-                    readerErrorCode = await Task.Run(() => reader.ASyncReadDataUntilEndOfBankAny(0, _memoryBank.Value, _memoryAddressRead, _wordCount));
+                    readerErrorCode = await Task.Run(() => reader.ASyncReadDataUntilEndOfBankAny(0, (tTagMemoryBank)_memoryBank.Value, _memoryAddressRead, _wordCount));
                     info = $"ASyncReadDataUntilEndOfBankAny: {TranslateReaderErrorCode.Translate(readerErrorCode)}";
                 }
             }
@@ -1510,7 +1510,7 @@ namespace ReaderStartV3.ViewModels
 
             var tagList = new ConcurrentQueue<(tComingGoingFlag, tEPCListEntry[])>();
             var reader = GlobalReader.Reader;
-            reader.SetResultHandlerASyncGetEPCs((_, resultFlag, startStopHeartbeatFlag) =>
+            reader.SetResultHandlerASyncGetEPCs((sender, resultFlag, startStopHeartbeatFlag) =>
             {
                 _ = _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"ASyncGetEPCs: {TranslateResultFlag.Translate(resultFlag)}: {TranslateStarStopHeartbeatFlag.Translate(startStopHeartbeatFlag)}", EnumMessageType.Info));
             }

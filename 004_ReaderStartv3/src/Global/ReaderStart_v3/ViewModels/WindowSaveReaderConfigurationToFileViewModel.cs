@@ -269,7 +269,7 @@ namespace ReaderStartV3.ViewModels
                 if (!readerFunctionsResultDataGetActiveParameterSet.Timeout)
                 {
                     var currentParameterSet = readerFunctionsResultDataGetActiveParameterSet.ResultData.ParameterSet;
-                    Status = $"{nameof(RRU4DotNet.RRU4DotNet.GetActiveParameterSet)}: {ReaderStartV3.Properties.Resources.Successful}";
+                    Status = $"{nameof(RRU4DotNet.CRRU4.GetActiveParameterSet)}: {ReaderStartV3.Properties.Resources.Successful}";
 
                     ReaderFunctionsClass.ReaderFunctions.ResultClass<RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.StructSetActiveParameterSet> readerFunctionsResultDataParameterSet;
                     try
@@ -314,7 +314,7 @@ namespace ReaderStartV3.ViewModels
                                     {
                                         if (readerFunctionsResultDataParameterSet.ResultData.ResultFlag == tResultFlag.NOERROR)
                                         {
-                                            Status = $"{nameof(RRU4DotNet.RRU4DotNet.SetActiveParameterSet)}({parameterSet}): {ReaderStartV3.Properties.Resources.Successful}";
+                                            Status = $"{nameof(RRU4DotNet.CRRU4.SetActiveParameterSet)}({parameterSet}): {ReaderStartV3.Properties.Resources.Successful}";
                                             await xmlWriter.WriteStartElementAsync(null, $"ParameterSet{parameterSet}", null);
                                             await xmlWriter.WriteAttributeStringAsync(null, "Comment", null, ParameterSets[parameterSet].Comment ?? string.Empty);
                                             // For all parameter types...
@@ -366,19 +366,19 @@ namespace ReaderStartV3.ViewModels
                                         else
                                         {
                                             error = true;
-                                            Status = $"{nameof(RRU4DotNet.RRU4DotNet.SetActiveParameterSet)}({parameterSet}): {TranslateResultFlag.Translate(readerFunctionsResultDataParameterSet.ResultData.ResultFlag)}";
+                                            Status = $"{nameof(RRU4DotNet.CRRU4.SetActiveParameterSet)}({parameterSet}): {TranslateResultFlag.Translate(readerFunctionsResultDataParameterSet.ResultData.ResultFlag)}";
                                         }
                                     }
                                     else
                                     {
                                         error = true;
-                                        Status = $"{nameof(RRU4DotNet.RRU4DotNet.SetActiveParameterSet)}({parameterSet}): {ReaderStartV3.Properties.Resources.Timeout}";
+                                        Status = $"{nameof(RRU4DotNet.CRRU4.SetActiveParameterSet)}({parameterSet}): {ReaderStartV3.Properties.Resources.Timeout}";
                                     }
                                 }
                                 else
                                 {
                                     error = true;
-                                    Status = $"{nameof(RRU4DotNet.RRU4DotNet.SetActiveParameterSet)}({parameterSet}): {TranslateReaderErrorCode.Translate(readerFunctionsResultDataParameterSet.ReaderErrorCode)}";
+                                    Status = $"{nameof(RRU4DotNet.CRRU4.SetActiveParameterSet)}({parameterSet}): {TranslateReaderErrorCode.Translate(readerFunctionsResultDataParameterSet.ReaderErrorCode)}";
                                 }
                                 ParameterSets[parameterSet].IsBusy = false;
                                 ParameterSets[parameterSet].Done = true;
@@ -402,36 +402,36 @@ namespace ReaderStartV3.ViewModels
                         {
                             if (readerFunctionsResultDataParameterSet.ResultData.ResultFlag == tResultFlag.NOERROR)
                             {
-                                Status = $"{nameof(RRU4DotNet.RRU4DotNet.SetActiveParameterSet)}({currentParameterSet}): {ReaderStartV3.Properties.Resources.Successful}";
+                                Status = $"{nameof(RRU4DotNet.CRRU4.SetActiveParameterSet)}({currentParameterSet}): {ReaderStartV3.Properties.Resources.Successful}";
                             }
                             else
                             {
                                 error = true;
-                                Status = $"{nameof(RRU4DotNet.RRU4DotNet.SetActiveParameterSet)}({currentParameterSet}): {TranslateResultFlag.Translate(readerFunctionsResultDataParameterSet.ResultData.ResultFlag)}";
+                                Status = $"{nameof(RRU4DotNet.CRRU4.SetActiveParameterSet)}({currentParameterSet}): {TranslateResultFlag.Translate(readerFunctionsResultDataParameterSet.ResultData.ResultFlag)}";
                             }
                         }
                         else
                         {
                             error = true;
-                            Status = $"{nameof(RRU4DotNet.RRU4DotNet.SetActiveParameterSet)}({currentParameterSet}): {ReaderStartV3.Properties.Resources.Timeout}";
+                            Status = $"{nameof(RRU4DotNet.CRRU4.SetActiveParameterSet)}({currentParameterSet}): {ReaderStartV3.Properties.Resources.Timeout}";
                         }
                     }
                     else
                     {
                         error = true;
-                        Status = $"{nameof(RRU4DotNet.RRU4DotNet.SetActiveParameterSet)}({currentParameterSet}): {TranslateReaderErrorCode.Translate(readerFunctionsResultDataParameterSet.ReaderErrorCode)}";
+                        Status = $"{nameof(RRU4DotNet.CRRU4.SetActiveParameterSet)}({currentParameterSet}): {TranslateReaderErrorCode.Translate(readerFunctionsResultDataParameterSet.ReaderErrorCode)}";
                     }
                 }
                 else
                 {
                     error = true;
-                    Status = $"{nameof(RRU4DotNet.RRU4DotNet.GetActiveParameterSet)}: {ReaderStartV3.Properties.Resources.Timeout}";
+                    Status = $"{nameof(RRU4DotNet.CRRU4.GetActiveParameterSet)}: {ReaderStartV3.Properties.Resources.Timeout}";
                 }
             }
             else
             {
                 error = true;
-                Status = $"{nameof(RRU4DotNet.RRU4DotNet.GetActiveParameterSet)}: {TranslateReaderErrorCode.Translate(readerFunctionsResultDataGetActiveParameterSet.ReaderErrorCode)}";
+                Status = $"{nameof(RRU4DotNet.CRRU4.GetActiveParameterSet)}: {TranslateReaderErrorCode.Translate(readerFunctionsResultDataGetActiveParameterSet.ReaderErrorCode)}";
             }
 
             SavingProgress = 0;

@@ -12,8 +12,6 @@ using Caliburn.Micro;
 using Microsoft.Win32;
 using ReaderStartV3.Classes;
 using ReaderStartV3.Interfaces;
-using ReaderStartV3.LocalData;
-using ReaderStartV3.Messages;
 using ReaderStartV3.Properties;
 using Application = System.Windows.Application;
 using DataFormats = System.Windows.DataFormats;

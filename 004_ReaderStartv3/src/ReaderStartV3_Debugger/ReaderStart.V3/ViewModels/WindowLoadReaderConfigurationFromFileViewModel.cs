@@ -2,7 +2,6 @@ using Caliburn.Micro;
 using Effects;
 using MahApps.Metro.Controls;
 using ReaderFunctionsClass;
-using ReaderStart.V3.Contracts;
 using ReaderStartV3.Caliburn;
 using ReaderStartV3.Properties;
 using RRU4DotNet;
@@ -317,7 +316,7 @@ namespace ReaderStartV3.ViewModels
             if ((task_GetActiveParameterSetTask.ReaderErrorCode == tReaderErrorCode.NOERROR) && !task_GetActiveParameterSetTask.Timeout)
             {
                 byte currentParameterSet = task_GetActiveParameterSetTask.ResultData.ParameterSet;
-                this.Status = $"{nameof(RRU4DotNetEventHandler.ReaderEventStartingClass.GetActiveParameterSet)}: {Properties.Resources.Successful}";
+                this.Status = $"{nameof(CRRU4.GetActiveParameterSet)}: {Properties.Resources.Successful}";
 
                 try
                 {
@@ -374,7 +373,7 @@ namespace ReaderStartV3.ViewModels
                                             {
                                                 if (task_SetActiveParameterSetTask.ResultData.ResultFlag == tResultFlag.NOERROR)
                                                 {
-                                                    this.Status = $"{nameof(RRU4DotNetEventHandler.ReaderEventStartingClass.SetActiveParameterSet)}({parameterSet}): {Properties.Resources.Successful}";
+                                                    this.Status = $"{nameof(CRRU4.SetActiveParameterSet)}({parameterSet}): {Properties.Resources.Successful}";
 
                                                     // write the Parameter from the parameter set to the reader
                                                     foreach (XmlNode xmlNodeParameter in xmlNodeParameterSet.ChildNodes.Cast<XmlNode>().TakeWhile(_ => !error && !this._cancel))
@@ -504,42 +503,42 @@ namespace ReaderStartV3.ViewModels
                                                         {
                                                             if (task_SaveActiveParameterSetTask.ResultData.ResultFlag == tResultFlag.NOERROR)
                                                             {
-                                                                this.Status = $"{nameof(RRU4DotNetEventHandler.ReaderEventStartingClass.SaveActiveParameterSet)}({parameterSet}): {Properties.Resources.Successful}";
+                                                                this.Status = $"{nameof(CRRU4.SaveActiveParameterSet)}({parameterSet}): {Properties.Resources.Successful}";
                                                             }
                                                             else
                                                             {
                                                                 error = true;
-                                                                this.Status = $"{nameof(RRU4DotNetEventHandler.ReaderEventStartingClass.SaveActiveParameterSet)}({parameterSet}): {ReaderStartV3.Helper.TranslateResultFlag.Translate(task_SaveActiveParameterSetTask.ResultData.ResultFlag)}";
+                                                                this.Status = $"{nameof(CRRU4.SaveActiveParameterSet)}({parameterSet}): {ReaderStartV3.Helper.TranslateResultFlag.Translate(task_SaveActiveParameterSetTask.ResultData.ResultFlag)}";
                                                             }
                                                         }
                                                         else
                                                         {
                                                             error = true;
-                                                            this.Status = $"{nameof(RRU4DotNetEventHandler.ReaderEventStartingClass.SaveActiveParameterSet)}({parameterSet}): {Properties.Resources.Timeout}";
+                                                            this.Status = $"{nameof(CRRU4.SaveActiveParameterSet)}({parameterSet}): {Properties.Resources.Timeout}";
                                                         }
                                                     }
                                                     else
                                                     {
                                                         error = true;
-                                                        this.Status = $"{nameof(RRU4DotNetEventHandler.ReaderEventStartingClass.SaveActiveParameterSet)}({parameterSet}): {ReaderStartV3.Helper.TranslateReaderErrorCode.Translate(task_SaveActiveParameterSetTask.ReaderErrorCode)}";
+                                                        this.Status = $"{nameof(CRRU4.SaveActiveParameterSet)}({parameterSet}): {ReaderStartV3.Helper.TranslateReaderErrorCode.Translate(task_SaveActiveParameterSetTask.ReaderErrorCode)}";
                                                     }
                                                 }
                                                 else
                                                 {
                                                     error = true;
-                                                    this.Status = $"{nameof(RRU4DotNetEventHandler.ReaderEventStartingClass.SetActiveParameterSet)}({parameterSet}): {ReaderStartV3.Helper.TranslateResultFlag.Translate(task_SetActiveParameterSetTask.ResultData.ResultFlag)}";
+                                                    this.Status = $"{nameof(CRRU4.SetActiveParameterSet)}({parameterSet}): {ReaderStartV3.Helper.TranslateResultFlag.Translate(task_SetActiveParameterSetTask.ResultData.ResultFlag)}";
                                                 }
                                             }
                                             else
                                             {
                                                 error = true;
-                                                this.Status = $"{nameof(RRU4DotNetEventHandler.ReaderEventStartingClass.SetActiveParameterSet)}({parameterSet}): {Properties.Resources.Timeout}";
+                                                this.Status = $"{nameof(CRRU4.SetActiveParameterSet)}({parameterSet}): {Properties.Resources.Timeout}";
                                             }
                                         }
                                         else
                                         {
                                             error = true;
-                                            this.Status = $"{nameof(RRU4DotNetEventHandler.ReaderEventStartingClass.SetActiveParameterSet)}({parameterSet}): {ReaderStartV3.Helper.TranslateReaderErrorCode.Translate(task_SetActiveParameterSetTask.ReaderErrorCode)}";
+                                            this.Status = $"{nameof(CRRU4.SetActiveParameterSet)}({parameterSet}): {ReaderStartV3.Helper.TranslateReaderErrorCode.Translate(task_SetActiveParameterSetTask.ReaderErrorCode)}";
                                         }
                                     }
                                     else
@@ -561,24 +560,24 @@ namespace ReaderStartV3.ViewModels
                             {
                                 if (task_SetActiveParameterSetTask_OriginalSet.ResultData.ResultFlag == tResultFlag.NOERROR)
                                 {
-                                    this.Status = $"{nameof(RRU4DotNetEventHandler.ReaderEventStartingClass.SetActiveParameterSet)}({currentParameterSet}): {Properties.Resources.Successful}";
+                                    this.Status = $"{nameof(CRRU4.SetActiveParameterSet)}({currentParameterSet}): {Properties.Resources.Successful}";
                                 }
                                 else
                                 {
                                     error = true;
-                                    this.Status = $"{nameof(RRU4DotNetEventHandler.ReaderEventStartingClass.SetActiveParameterSet)}({currentParameterSet}): {ReaderStartV3.Helper.TranslateResultFlag.Translate(task_SetActiveParameterSetTask_OriginalSet.ResultData.ResultFlag)}";
+                                    this.Status = $"{nameof(CRRU4.SetActiveParameterSet)}({currentParameterSet}): {ReaderStartV3.Helper.TranslateResultFlag.Translate(task_SetActiveParameterSetTask_OriginalSet.ResultData.ResultFlag)}";
                                 }
                             }
                             else
                             {
                                 error = true;
-                                this.Status = $"{nameof(RRU4DotNetEventHandler.ReaderEventStartingClass.SetActiveParameterSet)}({currentParameterSet}): {Properties.Resources.Timeout}";
+                                this.Status = $"{nameof(CRRU4.SetActiveParameterSet)}({currentParameterSet}): {Properties.Resources.Timeout}";
                             }
                         }
                         else
                         {
                             error = true;
-                            this.Status = $"{nameof(RRU4DotNetEventHandler.ReaderEventStartingClass.SetActiveParameterSet)}({currentParameterSet}): {ReaderStartV3.Helper.TranslateReaderErrorCode.Translate(task_SetActiveParameterSetTask_OriginalSet.ReaderErrorCode)}";
+                            this.Status = $"{nameof(CRRU4.SetActiveParameterSet)}({currentParameterSet}): {ReaderStartV3.Helper.TranslateReaderErrorCode.Translate(task_SetActiveParameterSetTask_OriginalSet.ReaderErrorCode)}";
                         }
                     }
                     else
@@ -598,11 +597,11 @@ namespace ReaderStartV3.ViewModels
                 error = true;
                 if (task_GetActiveParameterSetTask.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
-                    this.Status = $"{nameof(RRU4DotNetEventHandler.ReaderEventStartingClass.GetActiveParameterSet)}: {Properties.Resources.Timeout}";
+                    this.Status = $"{nameof(CRRU4.GetActiveParameterSet)}: {Properties.Resources.Timeout}";
                 }
                 else
                 {
-                    this.Status = $"{nameof(RRU4DotNetEventHandler.ReaderEventStartingClass.GetActiveParameterSet)}: {ReaderStartV3.Helper.TranslateReaderErrorCode.Translate(task_GetActiveParameterSetTask.ReaderErrorCode)}";
+                    this.Status = $"{nameof(CRRU4.GetActiveParameterSet)}: {ReaderStartV3.Helper.TranslateReaderErrorCode.Translate(task_GetActiveParameterSetTask.ReaderErrorCode)}";
                 }
             }
 

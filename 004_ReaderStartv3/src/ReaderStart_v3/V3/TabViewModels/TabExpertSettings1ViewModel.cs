@@ -10,7 +10,6 @@ using System.Windows.Data;
 using ReaderStartV3.Caliburn;
 using Caliburn.Micro;
 using System.Runtime.CompilerServices;
-using System.Runtime.Remoting.Messaging;
 using ReaderFunctionsClass;
 using RRU4DotNet;
 using RRU4DotNetEventHandlerClass;
@@ -884,11 +883,11 @@ namespace ReaderStartV3.ViewModels
             if (taskResultGetCommunicationStandard.ReaderErrorCode == tReaderErrorCode.NOERROR && !taskResultGetCommunicationStandard.Timeout)
             {
                 communicationStandard = CommunicationStandards.FirstOrDefault(c =>
-                    (byte)c.Value == taskResultGetCommunicationStandard.ResultData.CommunicationStandard);
+                    (byte)c.Value == (byte)taskResultGetCommunicationStandard.ResultData.CommunicationStandard);
 
                 if (communicationStandard == null)
                 {
-                    communicationStandard = new CommunicationStandardClass(taskResultGetCommunicationStandard.ResultData.CommunicationStandard,
+                    communicationStandard = new CommunicationStandardClass((CommunicationStandardClass.EnumCommunicationStandard)taskResultGetCommunicationStandard.ResultData.CommunicationStandard,
                         $@"{Properties.Resources.Unknown} ({(byte)taskResultGetCommunicationStandard.ResultData.CommunicationStandard})", null, null);
 
                     CommunicationStandards.Add(communicationStandard);
@@ -1090,6 +1089,99 @@ namespace ReaderStartV3.ViewModels
             Target = target;
 
             GetConfigurationGlowState = ok ? GlowBehavior.GlowState.OK : GlowBehavior.GlowState.Error;
+        }
+
+        private async Task SetConfigurationTask()
+        {
+            var ok = true;
+
+            var tConfigIds = new[]
+            {
+                tConfigId.CID_PORT_CONFIG_ANTENNA_JUMPER_CABLE_ATTENUATION0, tConfigId.CID_PORT_CONFIG_ANTENNA_JUMPER_CABLE_ATTENUATION1,
+                tConfigId.CID_PORT_CONFIG_ANTENNA_JUMPER_CABLE_ATTENUATION2, tConfigId.CID_PORT_CONFIG_ANTENNA_JUMPER_CABLE_ATTENUATION3,
+            };
+
+            foreach (var port in _ports?.Where(c => c != null) ?? Enumerable.Empty<TabExpertSettings1PortClass>())
+            {
+                var portOk = true;
+
+                var taskResultSetCableLossAndAntennaGain = await ReaderFunctions.SetCableLossAndAntennaGainTask(port.PortNumber,
+                    (byte)((port.CableLossUI ?? 0) * 4), (sbyte)((port.AntennaGainUI ?? 0) * 4));
+                portOk &= await PublishSetResultTask($@"SetCableLossAndAntennaGain({port.PortNumber})", taskResultSetCableLossAndAntennaGain.ReaderErrorCode,
+                    taskResultSetCableLossAndAntennaGain.Timeout, taskResultSetCableLossAndAntennaGain.ResultData.ResultFlag);
+
+                var taskResultSetPortPower = await ReaderFunctions.SetPortPowerTask(port.PortNumber, port.PortSelected ? (byte)(port.ERPPowerUI * 4) : (byte)0);
+                portOk &= await PublishSetResultTask($@"SetPortPower({port.PortNumber})", taskResultSetPortPower.ReaderErrorCode,
+                    taskResultSetPortPower.Timeout, taskResultSetPortPower.ResultData.ResultFlag);
+
+                if (port.EVSANEXAntenna?.AttenuationInternal != null && port.EVSANEXAntenna.Cascadable)
+                {
+                    var taskResultSetParameterByConfigID = await ReaderFunctions.SetParameterByConfigIDTask(tConfigIds[port.PortNumber - 1], port.EVSANEXJumperCableAttenuationInternal);
+                    portOk &= await PublishSetResultTask($@"SetParameterByConfigId({tConfigIds[port.PortNumber - 1]})", taskResultSetParameterByConfigID.ReaderErrorCode,
+                        taskResultSetParameterByConfigID.Timeout, taskResultSetParameterByConfigID.ResultData.ResultFlag);
+                }
+
+                port.PortGlowState = portOk ? GlowBehavior.GlowState.OK : GlowBehavior.GlowState.Error;
+                ok &= portOk;
+            }
+
+            var portMultiplexSequenceAndExposureTimeList = new[]
+                {
+                    (_portMultiplex0, _portMultiplexExposureTime0), (_portMultiplex1, _portMultiplexExposureTime1),
+                    (_portMultiplex2, _portMultiplexExposureTime2), (_portMultiplex3, _portMultiplexExposureTime3),
+                    (_portMultiplex4, _portMultiplexExposureTime4), (_portMultiplex5, _portMultiplexExposureTime5),
+                    (_portMultiplex6, _portMultiplexExposureTime6), (_portMultiplex7, _portMultiplexExposureTime7)
+                }
+                .TakeWhile(c => c.Item1.Value != AntennaPortClass.EnumAntennaPort.AntennaPortOff)
+                .Select(c => new tPortMultiplexAndExposureTimeListEntry { ubPort = (byte)c.Item1.Port, uwExposureTime = c.Item2 })
+                .ToArray();
+
+            var taskResultSetPortMultiplexSequenceAndExposureTime = await ReaderFunctions.SetPortMultiplexSequenceAndExposureTimeTask(portMultiplexSequenceAndExposureTimeList);
+            ok &= await PublishSetResultTask(@"SetPortMultiplexSequenceAndExposureTime", taskResultSetPortMultiplexSequenceAndExposureTime.ReaderErrorCode,
+                taskResultSetPortMultiplexSequenceAndExposureTime.Timeout, taskResultSetPortMultiplexSequenceAndExposureTime.ResultData.ResultFlag);
+
+            var taskResultSetCommunicationStandard = await ReaderFunctions.SetCommunicationStandardTask((tCommunicationStandard)_communicationStandard.Value);
+            ok &= await PublishSetResultTask(@"SetCommunicationStandard", taskResultSetCommunicationStandard.ReaderErrorCode,
+                taskResultSetCommunicationStandard.Timeout, taskResultSetCommunicationStandard.ResultData.ResultFlag);
+
+            var taskResultSetProfile = await ReaderFunctions.SetProfileTask(_communicationProfile.Value);
+            ok &= await PublishSetResultTask(@"SetProfile", taskResultSetProfile.ReaderErrorCode,
+                taskResultSetProfile.Timeout, taskResultSetProfile.ResultData.ResultFlag);
+
+            if (_showETSIChannels)
+            {
+                var channels = (_channel4Selected == true ? 8u : 0u) | (_channel7Selected == true ? 64u : 0u) |
+                               (_channel10Selected == true ? 512u : 0u) | (_channel13Selected == true ? 4096u : 0u);
+
+                var taskResultSetParameterByConfigIDChannels = await ReaderFunctions.SetParameterByConfigIDTask(tConfigId.CID_PORT_CONFIG_ETSI_CHANNELS, channels);
+                ok &= await PublishSetResultTask($@"SetParameterByConfigId({tConfigId.CID_PORT_CONFIG_ETSI_CHANNELS})", taskResultSetParameterByConfigIDChannels.ReaderErrorCode,
+                    taskResultSetParameterByConfigIDChannels.Timeout, taskResultSetParameterByConfigIDChannels.ResultData.ResultFlag);
+            }
+
+            var taskResultSetInitialQ = await ReaderFunctions.SetInitialQTask((byte)_initialQ.Value);
+            ok &= await PublishSetResultTask(@"SetInitialQ", taskResultSetInitialQ.ReaderErrorCode,
+                taskResultSetInitialQ.Timeout, taskResultSetInitialQ.ResultData.ResultFlag);
+
+            var taskResultSetSelSessionAndTarget = await ReaderFunctions.SetSelSessionAndTargetTask((byte)_sel.Value, (byte)_session.Value, (byte)_target.Value);
+            ok &= await PublishSetResultTask(@"SetSelSessionAndTarget", taskResultSetSelSessionAndTarget.ReaderErrorCode,
+                taskResultSetSelSessionAndTarget.Timeout, taskResultSetSelSessionAndTarget.ResultData.ResultFlag);
+
+            var taskResultSaveActiveParameterSet = await ReaderFunctions.SaveActiveParameterSetTask();
+            ok &= await PublishSetResultTask(@"SaveActiveParameterSet", taskResultSaveActiveParameterSet.ReaderErrorCode,
+                taskResultSaveActiveParameterSet.Timeout, taskResultSaveActiveParameterSet.ResultData.ResultFlag);
+
+            SetConfigurationGlowState = ok ? GlowBehavior.GlowState.OK : GlowBehavior.GlowState.Error;
+        }
+
+        private async Task<bool> PublishSetResultTask(string command, tReaderErrorCode readerErrorCode, bool timeout, tResultFlag resultFlag)
+        {
+            var ok = readerErrorCode == tReaderErrorCode.NOERROR && !timeout && resultFlag == tResultFlag.NOERROR;
+
+            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
+                $@"{command}: {(readerErrorCode != tReaderErrorCode.NOERROR ? Helper.TranslateReaderErrorCode.Translate(readerErrorCode) : timeout ? Properties.Resources.Timeout : resultFlag != tResultFlag.NOERROR ? Helper.TranslateResultFlag.Translate(resultFlag) : Properties.Resources.Successful)}",
+                ok ? EnumMessageType.Info : EnumMessageType.Error));
+
+            return ok;
         }
 
         protected override async Task OnActivateAsync(CancellationToken cancellationToken)

@@ -656,7 +656,7 @@ namespace ReaderStartV3.ViewModels
                         enUartStopBits     = tUartStopBits.Default,
                         enUartParity       = tUartParity.Default,
                         ubPort             = ApplicationSettings.ComPort.Value,
-                        enUartFlowControl  = ApplicationSettings.FlowControl.Value,
+                        enUartFlowControl  = (tUartFlowControl)ApplicationSettings.FlowControl.Value,
                         udwBaudRate        = (uint)ApplicationSettings.BaudRate.Value
                     }
                 };
@@ -945,7 +945,7 @@ namespace ReaderStartV3.ViewModels
 
             GlobalReader.IsConnected = true;
 
-            await ReaderFunctions.SetModeTask().ConfigureAwait(false);
+            await ReaderFunctions.SetModeTask(tCommandFunctionMode.normal).ConfigureAwait(false);
 
             if (GlobalReader.IsConnected)
             {
@@ -1286,7 +1286,7 @@ namespace ReaderStartV3.ViewModels
                         break;
                     }
 
-                    if (returnData.ResultData.OnOffFlag == (byte)tOnOffFlag.on)
+                    if (returnData.ResultData.OnOffFlag == tOnOffFlag.on)
                     {
                         taskResultGetAllAppsDataLength++;
                     }
@@ -1294,7 +1294,7 @@ namespace ReaderStartV3.ViewModels
 
                 if (GlobalReader.IsConnected)
                 {
-                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($@"{Properties.Resources.ActiveSelectFilter}: {taskResultGetAllAppsDataLength}", taskResultGetAllAppsDataLength == 0 ? EnumMessageType.Success : EnumMessageType.Warning)).ConfigureAwait(false);
+                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($@"{Properties.Resources.ActiveSelectFilter}: {taskResultGetAllAppsDataLength}", taskResultGetAllAppsDataLength == 0 ? EnumMessageType.Info : EnumMessageType.Warning)).ConfigureAwait(false);
                 }
             }
 

@@ -1,0 +1,114 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using Caliburn.Micro;
+using ReaderStartV3.Classes;
+using ReaderStartV3.Globals;
+using ReaderStartV3.ViewModels;
+using RRU4DotNet;
+using Xunit;
+
+namespace ReaderStartV3.Tests
+{
+    /// <summary>The tag scan and spectral scan tabs against the simulated reader (the other reading tabs hold WPF types).</summary>
+    [Collection("Reader")]
+    public class ReadingTabsTests
+    {
+        private static readonly ushort[] EPC1 = { 0x3034, 0x0001 };
+        private static readonly ushort[] EPC2 = { 0x3034, 0x0002 };
+        private readonly ReaderFixture _fixture;
+
+        public ReadingTabsTests(ReaderFixture fixture) => _fixture = fixture;
+
+        private static async Task WaitUntil(Func<bool> condition)
+        {
+            for (var i = 0; i < 500 && !condition(); i++)
+                await Task.Delay(10);
+            Assert.True(condition());
+        }
+
+        private async Task<T> Activated<T>(T tab) where T : IActivate
+        {
+            _fixture.GlobalReader.IsConnected = true;
+            try
+            {
+                await tab.ActivateAsync();
+            }
+            finally
+            {
+                _fixture.GlobalReader.IsConnected = false;
+            }
+            return tab;
+        }
+
+        private TabTagScanViewModel TagScan()
+        {
+            var eventAggregator = new EventAggregator();
+            return new TabTagScanViewModel(eventAggregator, new ApplicationSettings(eventAggregator), _fixture.GlobalReader);
+        }
+
+        [Fact]
+        public async Task TagScan_ActivationListsTheTagsInTheFieldAndScansTheFirstInASlidingWindow()
+        {
+            var reader = _fixture.Fresh();
+            reader.Field.AddRange(new[] { new SimulatedTag(EPC1, rssi: 180), new SimulatedTag(EPC2) });
+            reader.Values["ExtendedResultFlag"] = tExtendedResultFlagMask.EXTENDED_RESULT_FLAG_RSSI;
+
+            var tab = await Activated(TagScan());
+            tab.NumberOfDatapoints = 3;
+            tab.Start();
+            await WaitUntil(() => tab.TagScanValuesRSSI.LastOrDefault()?.X >= 6);
+            tab.Stop();
+            await WaitUntil(() => !tab.TagScanIsBusy);
+
+            Assert.Equal(new[] { "3034 0001", "3034 0002" }, tab.Tags.Select(c => c.EPCAsFormattedString));
+            Assert.Same(tab.Tags[0], tab.Tag);
+            Assert.Equal(3, tab.TagScanValuesRSSI.Count);
+            Assert.All(tab.TagScanValuesRSSI, c => Assert.Equal(180, c.Y));
+            Assert.Equal(new[] { 1d, 1d }, tab.TagScanValuesRSSI.Zip(tab.TagScanValuesRSSI.Skip(1), (a, b) => b.X - a.X));
+            Assert.Equal(tExtendedResultFlagMask.EXTENDED_RESULT_FLAG_RSSI, reader.Values["ExtendedResultFlag"]);
+        }
+
+        [Fact]
+        public async Task TagScan_ATagThatLeftTheFieldIsPlottedAsNoRead()
+        {
+            var reader = _fixture.Fresh();
+            reader.Field.Add(new SimulatedTag(EPC1));
+            var tab = await Activated(TagScan());
+            reader.Field.Clear();
+
+            tab.Start();
+            await WaitUntil(() => tab.TagScanValuesPhase.Count >= 2);
+            tab.Stop();
+            await WaitUntil(() => !tab.TagScanIsBusy);
+
+            Assert.All(tab.TagScanValuesRSSI, c => Assert.Equal(30, c.Y));
+            Assert.All(tab.TagScanValuesPhase, c => Assert.Equal(-90, c.Y));
+        }
+
+        [Fact]
+        public async Task SpectralScan_SweepsTheStandardsFrequenciesOnTheChosenPortAndReturnsToNormalMode()
+        {
+            var reader = _fixture.Fresh();
+            reader.Values["AntennaList"] = (byte)0x05;
+            reader.Values["NoiseValue"] = (short)-4512;
+            var standards = _fixture.GlobalReader.CommunicationStandards;
+            _fixture.GlobalReader.CommunicationStandards = new BindableCollection<CommunicationStandardClass> { CommunicationStandardClass.CommunicationStandardETSI };
+            var eventAggregator = new EventAggregator();
+
+            var tab = await Activated(new TabSpectralScanViewModel(eventAggregator, new ApplicationSettings(eventAggregator), _fixture.GlobalReader));
+            _fixture.GlobalReader.CommunicationStandards = standards;
+            tab.AntennaPort = tab.AntennaPorts[1];
+            tab.Start();
+            await WaitUntil(() => tab.Values.All(c => !double.IsNaN(c.Y)));
+            tab.Stop();
+            await WaitUntil(() => !tab.SpectralScanIsBusy);
+
+            Assert.Equal(new[] { 1, 3 }, tab.AntennaPorts.Select(c => c.Port));
+            Assert.Equal(CommunicationStandardClass.CommunicationStandardETSI.Frequencies.Select(c => (double)c.Frequency), tab.Values.Select(c => c.X));
+            Assert.All(tab.Values, c => Assert.Equal(-45.12, c.Y, 6));
+            Assert.Equal((byte)3, reader.Values["Antenna"]);
+            Assert.Equal(tCommandFunctionMode.normal, reader.Values["Mode"]);
+        }
+    }
+}

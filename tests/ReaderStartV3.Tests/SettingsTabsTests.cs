@@ -1,0 +1,78 @@
+using System;
+using System.Threading.Tasks;
+using Caliburn.Micro;
+using Effects;
+using ReaderStartV3.Classes;
+using ReaderStartV3.Globals;
+using ReaderStartV3.ViewModels;
+using RRU4DotNet;
+using Xunit;
+
+namespace ReaderStartV3.Tests
+{
+    /// <summary>The settings tabs that load without WPF (the GPIO functions tab) against the simulated reader.</summary>
+    [Collection("Reader")]
+    public class SettingsTabsTests
+    {
+        private static readonly byte[] Action = { 0x10, 0x00, 0x01 };
+        private readonly ReaderFixture _fixture;
+
+        public SettingsTabsTests(ReaderFixture fixture) => _fixture = fixture;
+
+        private TabGPIOFunctionsViewModel NewGPIOTab()
+        {
+            var eventAggregator = new EventAggregator();
+            return new TabGPIOFunctionsViewModel(eventAggregator, null, new ApplicationSettings(eventAggregator), _fixture.GlobalReader);
+        }
+
+        /// <summary>The tab's actions are async void: wait until the action's glow state is set and the tab is no longer busy.</summary>
+        private static async Task Until(Func<bool> done)
+        {
+            for (var i = 0; i < 200 && !done(); i++)
+                await Task.Delay(25);
+            Assert.True(done());
+        }
+
+        [Fact]
+        public async Task GPIOTab_SetActionListStoresTheActionsOnTheReaderAndReadsThemBack()
+        {
+            var reader = _fixture.Fresh();
+            var tab = NewGPIOTab();
+            tab.ActionsDetail.Add(new ActionListActionClass(Action));
+
+            tab.SetActionList();
+            await Until(() => tab.GetActionListGlowState == GlowBehavior.GlowState.OK && !tab.IsBusy);
+
+            Assert.Equal(new[] { Action }, (byte[][])reader.Values["GPIOActionlist0"]);
+            Assert.Equal(Action, Assert.Single(tab.ActionsDetail).CommandData);
+        }
+
+        [Fact]
+        public async Task GPIOTab_AssignToRisingEdgeAssignsTheInputsRisingEdgeToTheChosenActionList()
+        {
+            var reader = _fixture.Fresh();
+            var tab = NewGPIOTab();
+            tab.Input = new GPIOInputClass(1, tConfigId.CID_SENSORSTAND_VALUE_1, tConfigId.CID_SENSORSTAND_VALUE_1_0);
+            tab.ActionListAssign = GPIOActionListClass.GPIOActionList2;
+
+            tab.AssignToRisingEdge();
+            await Until(() => tab.AssignToRisingEdgeGlowState == GlowBehavior.GlowState.OK && !tab.IsBusy);
+
+            Assert.Equal((byte)2, reader.Values["GPIOInput0.1.255"]);
+        }
+
+        [Fact]
+        public async Task GPIOTab_SetActionListOnADisconnectedReaderShowsTheError()
+        {
+            var reader = _fixture.Fresh();
+            reader.DisconnectReader();
+            var tab = NewGPIOTab();
+            tab.ActionsDetail.Add(new ActionListActionClass(Action));
+
+            tab.SetActionList();
+            await Until(() => tab.SetActionListGlowState == GlowBehavior.GlowState.Error && !tab.IsBusy);
+
+            Assert.False(reader.Values.ContainsKey("GPIOActionlist0"));
+        }
+    }
+}
