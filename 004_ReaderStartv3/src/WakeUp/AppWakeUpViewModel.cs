@@ -10,6 +10,8 @@ using System.Threading.Tasks;
 using System.Xml;
 using Caliburn.Micro;
 using ReaderStartV3.Classes;
+using ReaderStartV3.Helper;
+using RRU4DotNet;
 using ReaderStartV3.Interfaces;
 using ReaderStartV3.ViewModels.Apps.LicenseManagement;
 using static ReaderFunctionsClass.ReaderFunctions;
@@ -243,7 +245,7 @@ namespace ReaderStartV3.ViewModels.Apps.TagBlower
 					{
 						var resultData = string.Empty;
 						if (readerResult.ResultData?.Length > 0) resultData = ": " + Encoding.ASCII.GetString(readerResult.ResultData).TrimEnd('\0');
-						await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: GetHardwareKey: {Translate(readerResult.ResultFlag)}{resultData}", EnumMessageType.Error));
+						await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: GetHardwareKey: {TranslateResultFlag.Translate(readerResult.ResultFlag)}{resultData}", EnumMessageType.Error));
 						GetHardwareKeyGlowState = GlowBehavior.GlowState.Error;
 					}
 				}
@@ -255,7 +257,7 @@ namespace ReaderStartV3.ViewModels.Apps.TagBlower
 			}
 			else
 			{
-				await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: GetHardwareKey: {Translate(readerResult.ReaderErrorCode)}", EnumMessageType.Error));
+				await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: GetHardwareKey: {TranslateReaderErrorCode.Translate(readerResult.ReaderErrorCode)}", EnumMessageType.Error));
 				GetHardwareKeyGlowState = GlowBehavior.GlowState.Error;
 			}
 
@@ -360,7 +362,7 @@ namespace ReaderStartV3.ViewModels.Apps.TagBlower
 					{
 						var resultData = string.Empty;
 						if (readerResult.ResultData?.Length > 0) resultData = ": " + Encoding.ASCII.GetString(readerResult.ResultData).TrimEnd('\0');
-						await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: GetLicenseKey: {Translate(readerResult.ResultFlag)}{resultData}", EnumMessageType.Error));
+						await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: GetLicenseKey: {TranslateResultFlag.Translate(readerResult.ResultFlag)}{resultData}", EnumMessageType.Error));
 						GetLicenseKeyGlowState = GlowBehavior.GlowState.Error;
 					}
 				}
@@ -372,7 +374,7 @@ namespace ReaderStartV3.ViewModels.Apps.TagBlower
 			}
 			else
 			{
-				await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: GetLicenseKey: {Translate(readerResult.ReaderErrorCode)}", EnumMessageType.Error));
+				await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: GetLicenseKey: {TranslateReaderErrorCode.Translate(readerResult.ReaderErrorCode)}", EnumMessageType.Error));
 				GetLicenseKeyGlowState = GlowBehavior.GlowState.Error;
 			}
 
@@ -407,7 +409,7 @@ namespace ReaderStartV3.ViewModels.Apps.TagBlower
 					{
 						var resultData = string.Empty;
 						if (readerResult.ResultData?.Length > 0) resultData = ": " + Encoding.ASCII.GetString(readerResult.ResultData).TrimEnd('\0');
-						await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: SetLicenseKey: {Translate(readerResult.ResultFlag)}{resultData}", EnumMessageType.Error));
+						await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: SetLicenseKey: {TranslateResultFlag.Translate(readerResult.ResultFlag)}{resultData}", EnumMessageType.Error));
 						SetLicenseKeyGlowState = GlowBehavior.GlowState.Error;
 					}
 				}
@@ -419,7 +421,7 @@ namespace ReaderStartV3.ViewModels.Apps.TagBlower
 			}
 			else
 			{
-				await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: SetLicenseKey: {Translate(readerResult.ReaderErrorCode)}", EnumMessageType.Error));
+				await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: SetLicenseKey: {TranslateReaderErrorCode.Translate(readerResult.ReaderErrorCode)}", EnumMessageType.Error));
 				SetLicenseKeyGlowState = GlowBehavior.GlowState.Error;
 			}
 		}
@@ -459,7 +461,7 @@ namespace ReaderStartV3.ViewModels.Apps.TagBlower
 					{
 						var resultData = string.Empty;
 						if (readerResult.ResultData?.Length > 0) resultData = ": " + Encoding.ASCII.GetString(readerResult.ResultData).TrimEnd('\0');
-						await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: GetReleaseKey: {Translate(readerResult.ResultFlag)}{resultData}", EnumMessageType.Error));
+						await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: GetReleaseKey: {TranslateResultFlag.Translate(readerResult.ResultFlag)}{resultData}", EnumMessageType.Error));
 						GetReleaseKeyGlowState = GlowBehavior.GlowState.Error;
 					}
 				}
@@ -471,7 +473,7 @@ namespace ReaderStartV3.ViewModels.Apps.TagBlower
 			}
 			else
 			{
-				await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: GetReleaseKey: {Translate(readerResult.ReaderErrorCode)}", EnumMessageType.Error));
+				await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: GetReleaseKey: {TranslateReaderErrorCode.Translate(readerResult.ReaderErrorCode)}", EnumMessageType.Error));
 				GetReleaseKeyGlowState = GlowBehavior.GlowState.Error;
 			}
 
@@ -564,7 +566,7 @@ namespace ReaderStartV3.ViewModels.Apps.TagBlower
 					{
 						var resultData = string.Empty;
 						if (readerResult.ResultData?.Length > 0) resultData = ": " + Encoding.ASCII.GetString(readerResult.ResultData).TrimEnd('\0');
-						await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: GetPort: {Translate(readerResult.ResultFlag)}{resultData}", EnumMessageType.Error));
+						await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: GetPort: {TranslateResultFlag.Translate(readerResult.ResultFlag)}{resultData}", EnumMessageType.Error));
 						GetPortGlowState = GlowBehavior.GlowState.Error;
 					}
 				}
@@ -576,7 +578,7 @@ namespace ReaderStartV3.ViewModels.Apps.TagBlower
 			}
 			else
 			{
-				await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: GetPort: {Translate(readerResult.ReaderErrorCode)}", EnumMessageType.Error));
+				await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: GetPort: {TranslateReaderErrorCode.Translate(readerResult.ReaderErrorCode)}", EnumMessageType.Error));
 				GetPortGlowState = GlowBehavior.GlowState.Error;
 			}
 		}
@@ -611,7 +613,7 @@ namespace ReaderStartV3.ViewModels.Apps.TagBlower
 					{
 						var resultData = string.Empty;
 						if (readerResult.ResultData?.Length > 0) resultData = ": " + Encoding.ASCII.GetString(readerResult.ResultData).TrimEnd('\0');
-						await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: SetPort: {Translate(readerResult.ResultFlag)}{resultData}", EnumMessageType.Error));
+						await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: SetPort: {TranslateResultFlag.Translate(readerResult.ResultFlag)}{resultData}", EnumMessageType.Error));
 						SetPortGlowState = GlowBehavior.GlowState.Error;
 					}
 				}
@@ -623,7 +625,7 @@ namespace ReaderStartV3.ViewModels.Apps.TagBlower
 			}
 			else
 			{
-				await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: SetPort: {Translate(readerResult.ReaderErrorCode)}", EnumMessageType.Error));
+				await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: SetPort: {TranslateReaderErrorCode.Translate(readerResult.ReaderErrorCode)}", EnumMessageType.Error));
 				SetPortGlowState = GlowBehavior.GlowState.Error;
 			}
 		}
@@ -744,7 +746,7 @@ namespace ReaderStartV3.ViewModels.Apps.TagBlower
 					{
 						var resultData = string.Empty;
 						if (readerResult.ResultData?.Length > 0) resultData = ": " + Encoding.ASCII.GetString(readerResult.ResultData).TrimEnd('\0');
-						await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: GetMagicWords: {Translate(readerResult.ResultFlag)}{resultData}", EnumMessageType.Error));
+						await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: GetMagicWords: {TranslateResultFlag.Translate(readerResult.ResultFlag)}{resultData}", EnumMessageType.Error));
 						GetMagicWordsGlowState = GlowBehavior.GlowState.Error;
 					}
 				}
@@ -756,7 +758,7 @@ namespace ReaderStartV3.ViewModels.Apps.TagBlower
 			}
 			else
 			{
-				await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: GetMagicWords: {Translate(readerResult.ReaderErrorCode)}", EnumMessageType.Error));
+				await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: GetMagicWords: {TranslateReaderErrorCode.Translate(readerResult.ReaderErrorCode)}", EnumMessageType.Error));
 				GetMagicWordsGlowState = GlowBehavior.GlowState.Error;
 			}
 
@@ -876,7 +878,7 @@ namespace ReaderStartV3.ViewModels.Apps.TagBlower
 					{
 						var resultData = string.Empty;
 						if (readerResult.ResultData?.Length > 0) resultData = ": " + Encoding.ASCII.GetString(readerResult.ResultData).TrimEnd('\0');
-						await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: GetDatagrams: {Translate(readerResult.ResultFlag)}{resultData}", EnumMessageType.Error));
+						await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: GetDatagrams: {TranslateResultFlag.Translate(readerResult.ResultFlag)}{resultData}", EnumMessageType.Error));
 						GetDatagramsGlowState = GlowBehavior.GlowState.Error;
 					}
 				}
@@ -888,7 +890,7 @@ namespace ReaderStartV3.ViewModels.Apps.TagBlower
 			}
 			else
 			{
-				await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: GetDatagrams: {Translate(readerResult.ReaderErrorCode)}", EnumMessageType.Error));
+				await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: GetDatagrams: {TranslateReaderErrorCode.Translate(readerResult.ReaderErrorCode)}", EnumMessageType.Error));
 				GetDatagramsGlowState = GlowBehavior.GlowState.Error;
 			}
 
@@ -991,7 +993,7 @@ namespace ReaderStartV3.ViewModels.Apps.TagBlower
 					{
 						var resultData = string.Empty;
 						if (readerResult.ResultData?.Length > 0) resultData = ": " + Encoding.ASCII.GetString(readerResult.ResultData).TrimEnd('\0');
-						await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: SetDatagrams: {Translate(readerResult.ResultFlag)}{resultData}", EnumMessageType.Error));
+						await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: SetDatagrams: {TranslateResultFlag.Translate(readerResult.ResultFlag)}{resultData}", EnumMessageType.Error));
 						SetDatagramsGlowState = GlowBehavior.GlowState.Error;
 					}
 				}
@@ -1003,7 +1005,7 @@ namespace ReaderStartV3.ViewModels.Apps.TagBlower
 			}
 			else
 			{
-				await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: SetDatagrams: {Translate(readerResult.ReaderErrorCode)}", EnumMessageType.Error));
+				await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: SetDatagrams: {TranslateReaderErrorCode.Translate(readerResult.ReaderErrorCode)}", EnumMessageType.Error));
 				SetDatagramsGlowState = GlowBehavior.GlowState.Error;
 			}
 		}

@@ -3,7 +3,6 @@ using Effects;
 using MahApps.Metro.Controls;
 using ReaderFunctionsClass;
 using ReaderStartV3.Caliburn;
-using ReaderStartV3.Caliburn.Messages;
 using ReaderStartV3.Classes;
 using ReaderStartV3.Helper;
 using ReaderStartV3.Interfaces;
@@ -544,7 +543,7 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
                         else
                         {
                             // Keine Daten zurückgekommen
-                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetLicenseKey: " + Resources.NoData, EnumMessageType.Warn));
+                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetLicenseKey: " + Resources.NoData, EnumMessageType.Warning));
                             GetLicenseKeyGlowState = GlowBehavior.GlowState.None;
                             LicenseKeyText = Resources.NotAConfigurationFile;
                         }

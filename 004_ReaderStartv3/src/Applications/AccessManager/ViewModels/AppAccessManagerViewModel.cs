@@ -46,7 +46,7 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
 
                     await _eventAggregator.PublishOnCurrentThreadAsync(new ReaderStartV3.Classes.StatusDataClass(ReaderStartV3.Properties.Resources.SaveToFile + ": " + ReaderStartV3.Properties.Resources.Successful, ReaderStartV3.Classes.EnumMessageType.Info));
 
-                    messageBoxViewModel = new ReaderStartV3.Caliburn.WindowMessageBoxViewModel(ReaderStartV3.Properties.Resources.SaveToFile + ": " + ReaderStartV3.Properties.Resources.Successful);
+                    messageBoxViewModel = new ReaderStartV3.ViewModels.WindowMessageBoxViewModel(ReaderStartV3.Properties.Resources.SaveToFile + ": " + ReaderStartV3.Properties.Resources.Successful);
                 }
                 else
                 {
@@ -54,7 +54,7 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
 
                     await _eventAggregator.PublishOnCurrentThreadAsync(new ReaderStartV3.Classes.StatusDataClass(exception.Message, ReaderStartV3.Classes.EnumMessageType.Error));
 
-                    messageBoxViewModel = new ReaderStartV3.Caliburn.WindowMessageBoxViewModel(exception);
+                    messageBoxViewModel = new ReaderStartV3.ViewModels.WindowMessageBoxViewModel(exception);
                 }
 
                 await _dialogManager.ShowDialogAsync(messageBoxViewModel);
@@ -96,7 +96,7 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
 
                     await _eventAggregator.PublishOnCurrentThreadAsync(new ReaderStartV3.Classes.StatusDataClass(ReaderStartV3.Properties.Resources.SaveToFile + ": " + ReaderStartV3.Properties.Resources.Successful, ReaderStartV3.Classes.EnumMessageType.Info));
 
-                    messageBoxViewModel = new ReaderStartV3.Caliburn.WindowMessageBoxViewModel(ReaderStartV3.Properties.Resources.SaveToFile + ": " + ReaderStartV3.Properties.Resources.Successful);
+                    messageBoxViewModel = new ReaderStartV3.ViewModels.WindowMessageBoxViewModel(ReaderStartV3.Properties.Resources.SaveToFile + ": " + ReaderStartV3.Properties.Resources.Successful);
                 }
                 catch (Exception except)
                 {
@@ -104,7 +104,7 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
 
                     await _eventAggregator.PublishOnCurrentThreadAsync(new ReaderStartV3.Classes.StatusDataClass(except.Message, ReaderStartV3.Classes.EnumMessageType.Error));
 
-                    messageBoxViewModel = new ReaderStartV3.Caliburn.WindowMessageBoxViewModel(except);
+                    messageBoxViewModel = new ReaderStartV3.ViewModels.WindowMessageBoxViewModel(except);
                 }
 
                 await _dialogManager.ShowDialogAsync(messageBoxViewModel);

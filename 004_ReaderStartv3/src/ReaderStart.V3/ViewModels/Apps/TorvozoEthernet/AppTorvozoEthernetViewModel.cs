@@ -1,7 +1,6 @@
 using Caliburn.Micro;
 using Effects;
 using ReaderFunctionsClass;
-using ReaderStartV3.Apps;
 using ReaderStartV3.Caliburn;
 using ReaderStartV3.Classes;
 using ReaderStartV3.Enums;
@@ -10,6 +9,7 @@ using ReaderStartV3.Interfaces;
 using ReaderStartV3.Properties;
 using ReaderStartV3.ViewModels.Apps.LicenseManagement;
 using ReaderStartV3LicenseManagement;
+using RRU4DotNet;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;

@@ -11,7 +11,6 @@ using ReaderStartV3.Classes;
 using ReaderStartV3.Globals;
 using ReaderStartV3.Helper;
 using ReaderStartV3.Properties;
-using ReaderStartV3.ViewModels.Dialogs;
 using RRU4DotNet;
 using static ReaderFunctionsClass.ReaderFunctions;
 
@@ -568,36 +567,36 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
                                     }
                                 }
                                 RefreshTagUserGroupGlowState = Effects.GlowBehavior.GlowState.OK;
-                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {nameof(RefreshTagUserGroups)}: {Resources.Successful}", Classes.EnumMessageType.Info));
+                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {nameof(RefreshTagUserGroup)}: {Resources.Successful}", Classes.EnumMessageType.Info));
                             }
                             else
                             {
                                 RefreshTagUserGroupGlowState = Effects.GlowBehavior.GlowState.Error;
-                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {nameof(RefreshTagUserGroups)}: {Resources.NoData}", Classes.EnumMessageType.Error));
+                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {nameof(RefreshTagUserGroup)}: {Resources.NoData}", Classes.EnumMessageType.Error));
                             }
                         }
                         else
                         {
                             RefreshTagUserGroupGlowState = Effects.GlowBehavior.GlowState.Error;
-                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {nameof(RefreshTagUserGroups)}: {Resources.NoData}", Classes.EnumMessageType.Error));
+                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {nameof(RefreshTagUserGroup)}: {Resources.NoData}", Classes.EnumMessageType.Error));
                         }
                     }
                     else
                     {
                         RefreshTagUserGroupGlowState = Effects.GlowBehavior.GlowState.Error;
-                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {nameof(RefreshTagUserGroups)}: {TranslateResultFlag.Translate(appResult.ResultFlag)}{(appResult.ResultData != null ? $": {System.Text.Encoding.UTF8.GetString(appResult.ResultData).TrimEnd('\0')}" : null)}", Classes.EnumMessageType.Error));
+                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {nameof(RefreshTagUserGroup)}: {TranslateResultFlag.Translate(appResult.ResultFlag)}{(appResult.ResultData != null ? $": {System.Text.Encoding.UTF8.GetString(appResult.ResultData).TrimEnd('\0')}" : null)}", Classes.EnumMessageType.Error));
                     }
                 }
                 else
                 {
                     RefreshTagUserGroupGlowState = Effects.GlowBehavior.GlowState.Error;
-                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {nameof(RefreshTagUserGroups)}: {Resources.Timeout}", Classes.EnumMessageType.Error));
+                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {nameof(RefreshTagUserGroup)}: {Resources.Timeout}", Classes.EnumMessageType.Error));
                 }
             }
             else
             {
                 RefreshTagUserGroupGlowState = Effects.GlowBehavior.GlowState.Error;
-                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {nameof(RefreshTagUserGroups)}: {TranslateReaderErrorCode.Translate(appResult.ReaderErrorCode)}", Classes.EnumMessageType.Error));
+                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: {nameof(RefreshTagUserGroup)}: {TranslateReaderErrorCode.Translate(appResult.ReaderErrorCode)}", Classes.EnumMessageType.Error));
             }
             return tagUserGroups;
         }

@@ -1,8 +1,8 @@
 using Caliburn.Micro;
-using Effects.GlowBehavior;
+using static Effects.GlowBehavior;
 using Microsoft.Win32;
 using MahApps.Metro.Controls;
-using ReaderFunctionsClass.ReaderFunctions;
+using ReaderFunctionsClass;
 using ReaderStartV3.Caliburn;
 using ReaderStartV3.Classes;
 using ReaderStartV3.Enums;
@@ -17,7 +17,6 @@ using System.Threading.Tasks;
 using System.Windows.Data;
 using System.Windows.Threading;
 using System.Windows;
-using static ReaderStartV3.Globals.NLogLogger;
 
 namespace ReaderStartV3.ViewModels.Apps.AccessManager
 {

@@ -5,7 +5,6 @@ using ReaderFunctionsClass;
 using ReaderStartV3.Caliburn;
 using ReaderStartV3.Classes;
 using ReaderStartV3.Enums;
-using ReaderStartV3.Helpers;
 using ReaderStartV3.Properties;
 using RRU4DotNet;
 using System;
