@@ -18,7 +18,6 @@ using ReaderStartV3.Properties;
 namespace ReaderStartV3.ViewModels
 {
     #region Interface
-    [Export(typeof(TabViewModelClass))]
     #endregion
     internal sealed partial class TabTestGen2FunctionsViewModel : TabViewModelClass, IHandle<CaliburnMessageClass>
 	{
@@ -29,7 +28,7 @@ namespace ReaderStartV3.ViewModels
 		public async Task SyncWriteMaskedDataSpecificTask(CEPC epc)
 		{
 			var successful = false;
-			var result = await ReaderFunctions.SyncWriteMaskedDataSpecificTask(epc, _password, _memoryBankWrite.Value, _memoryAddressWrite, _data.ToArray(), _dataMask.ToArray());
+			var result = await ReaderFunctions.SyncWriteMaskedDataSpecificTask(epc, _password, (tTagMemoryBank)_memoryBankWrite.Value, _memoryAddressWrite, _data.ToArray(), _dataMask.ToArray());
 			if (result.ReaderErrorCode != tReaderErrorCode.NOERROR)
 				await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteMaskedDataSpecific: {TranslateReaderErrorCode.Translate(result.ReaderErrorCode)}", Classes.EnumMessageType.Error));
 			else if (result.Timeout)

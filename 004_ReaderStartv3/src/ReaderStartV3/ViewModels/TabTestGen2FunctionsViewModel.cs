@@ -716,7 +716,7 @@ namespace ReaderStartV3.ViewModels
         public async void ReadDataUntilEndOfBankAny()
         {
             IsBusy = true;
-            await ReadDataUntilEndOfBankAnyTask();
+            await SyncReadDataUntilEndOfBankAny();
             IsBusy = false;
         }
 
@@ -729,7 +729,7 @@ namespace ReaderStartV3.ViewModels
             if (await _dialogManager.ShowDialogAsync<MessageBoxResult>(messageBox, (MetroWindow)null, true) == MessageBoxResult.Yes)
             {
                 IsBusy = true;
-                await WriteDataAnyTask();
+                await WriteDataAsync();
                 IsBusy = false;
             }
         }
@@ -743,7 +743,7 @@ namespace ReaderStartV3.ViewModels
             if (await _dialogManager.ShowDialogAsync<MessageBoxResult>(messageBox, (MetroWindow)null, true) == MessageBoxResult.Yes)
             {
                 IsBusy = true;
-                await WriteMaskedDataAnyTask();
+                await WriteMaskedDataAnyAsync();
                 IsBusy = false;
             }
         }
@@ -779,7 +779,7 @@ namespace ReaderStartV3.ViewModels
             if (_tag != null)
             {
                 IsBusy = true;
-                await TagInfoTask(_tag);
+                await FillTagListAsync(_tag);
                 IsBusy = false;
             }
         }

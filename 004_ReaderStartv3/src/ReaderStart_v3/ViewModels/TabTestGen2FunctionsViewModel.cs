@@ -17,9 +17,9 @@ namespace ReaderStartV3.ViewModels
     {
         private async Task ReadDataSpecific(TagClass tag)
         {
-            var oldEPC = tag.EPC;
+            var oldEPC = tag.EPCAsString;
             var oldPortAndProperty = tag.PortAndProperty;
-            ReaderFunctions.ResultClass<RRU4DotNetEventHandler.StructSyncReadDataSpecific> result = await ReaderFunctions.SyncReadDataSpecificTask(tag.EPC, this._password, this._memoryBankRead!.Value, this._memoryAddressRead, this._wordCount, false);
+            ReaderFunctions.ResultClass<RRU4DotNetEventHandler.StructSyncReadDataSpecific> result = await ReaderFunctions.SyncReadDataSpecificTask(tag.EPC, this._password, (tTagMemoryBank)this._memoryBankRead!.Value, this._memoryAddressRead, this._wordCount, false);
             if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (result.Timeout == false)
@@ -34,7 +34,7 @@ namespace ReaderStartV3.ViewModels
                             TagWithDataAndTypeClass newTag = new TagWithDataAndTypeClass(tEPCListEntry.pEPC, tEPCListEntry.ubPort)!;
 
                             TagWithDataAndTypeClass? existingTag;
-                            while ((existingTag = this.Tags?.FirstOrDefault(e => string.Equals(e.EPC, newTag.EPC, StringComparison.Ordinal) && e.PortAndProperty?.AntiCollisionResultEntry == newTag.PortAndProperty?.AntiCollisionResultEntry)) != null)
+                            while ((existingTag = this.Tags?.FirstOrDefault(e => string.Equals(e.EPCAsString, newTag.EPCAsString, StringComparison.Ordinal) && e.PortAndProperty == newTag.PortAndProperty)) != null)
                             {
                                 this.Tags!.Remove(existingTag);
                             }
@@ -44,7 +44,7 @@ namespace ReaderStartV3.ViewModels
                                 continue;
                             }
 
-                            foreach (var multipleTag in this.Tags.Where(e => string.Equals(e.EPC, newTag.EPC, StringComparison.Ordinal)))
+                            foreach (var multipleTag in this.Tags.Where(e => string.Equals(e.EPCAsString, newTag.EPCAsString, StringComparison.Ordinal)))
                             {
                                 multipleTag.MultipleTag = true;
                                 newTag.MultipleTag = true;
@@ -66,7 +66,7 @@ namespace ReaderStartV3.ViewModels
                             this.Tags.Add(newTag);
                         }
 
-                        this.Tag = this.Tags?.FirstOrDefault(e => string.Equals(e.EPC, oldEPC, StringComparison.Ordinal) && e.PortAndProperty?.AntiCollisionResultEntry == oldPortAndProperty?.AntiCollisionResultEntry)!;
+                        this.Tag = this.Tags?.FirstOrDefault(e => string.Equals(e.EPCAsString, oldEPC, StringComparison.Ordinal) && e.PortAndProperty == oldPortAndProperty)!;
                         if (this._tag != null)
                         {
                             this._tag.IsSelected = true;
@@ -92,13 +92,13 @@ namespace ReaderStartV3.ViewModels
             }
         }
 
-        private async Task ReadDataAny()
+        private async Task ReadDataAnyTask()
         {
-            var oldEPC = this._tag?.EPC;
+            var oldEPC = this._tag?.EPCAsString;
             var _readDataAnyGlowState = GlowBehavior.GlowState.Error; // Initialize GlowState for data retrieval.
             BindableCollection<TagWithDataAndTypeClass> tags = new BindableCollection<TagWithDataAndTypeClass>();
 
-            var result = await ReaderFunctions.SyncReadDataAnyTask(this._password, this._memoryBankRead!.Value, this._memoryAddressRead, this._wordCount, false);
+            var result = await ReaderFunctions.SyncReadDataAnyTask(this._password, (tTagMemoryBank)this._memoryBankRead!.Value, this._memoryAddressRead, this._wordCount, false);
             if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
                 if (result.Timeout == false)
@@ -115,7 +115,7 @@ namespace ReaderStartV3.ViewModels
                             TagWithDataAndTypeClass newTag = new TagWithDataAndTypeClass(tEPCListEntry.pEPC, tEPCListEntry.ubPort)!;
 
                             foreach (var tag in from tag in tags
-                                                where string.Equals(tag.EPC, newTag.EPC, StringComparison.Ordinal)
+                                                where string.Equals(tag.EPCAsString, newTag.EPCAsString, StringComparison.Ordinal)
                                                 select tag)
                             {
                                 tag.MultipleTag = true;
@@ -153,7 +153,7 @@ namespace ReaderStartV3.ViewModels
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncReadDataAny: {TranslateReaderErrorCode.Translate(result.ReaderErrorCode)}", Classes.EnumMessageType.Error));
             }
             this.Tags = tags;
-            this.Tag = tags.FirstOrDefault(e => string.Equals(e.EPC, oldEPC, StringComparison.Ordinal))!;
+            this.Tag = tags.FirstOrDefault(e => string.Equals(e.EPCAsString, oldEPC, StringComparison.Ordinal))!;
             this.ReadDataAnyGlowState = _readDataAnyGlowState;
         }
     }

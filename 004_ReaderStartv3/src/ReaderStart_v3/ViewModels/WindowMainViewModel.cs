@@ -41,8 +41,7 @@ namespace ReaderStartV3.ViewModels
             _dialogManager = dialogManager;
 
             DisplayName = Title;
-            // to be ordered with TabViewModelComparer when it is built with the tab view models it names (none is built yet)
-            Tabs = new BindableCollection<TabViewModelClass>(tabs);
+            Tabs = new BindableCollection<TabViewModelClass>(tabs.OrderBy(t => t.GetType(), new TabViewModelComparer()));
             Languages = GetLanguages().Select(c => new MenuItemLanguageClass(c) { IsChecked = c.LCID == Properties.Resources.Culture?.LCID }).ToList();
             SelectLanguageCommand = new RelayCommand(SelectLanguage);
 

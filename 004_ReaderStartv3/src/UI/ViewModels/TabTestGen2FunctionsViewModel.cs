@@ -5,8 +5,8 @@ using ReaderStartV3.Classes;
 using ReaderStartV3.Globals;
 using ReaderStartV3.Helper;
 using ReaderStartV3.Properties;
-using ReaderStartV3.ReaderFunctionsClass;
-using ReaderStartV3.RRU4DotNetEventHandlerClass;
+using ReaderFunctionsClass;
+using RRU4DotNetEventHandlerClass;
 using RRU4DotNet;
 using System;
 using System.Linq;
@@ -150,11 +150,11 @@ namespace ReaderStartV3.ViewModels
                                     IncrementEPC();
                                 }
 
-                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(e.pEPC)}: {TranslateTagErrorCode.Translate(e.enTagErrorCode)}", EnumMessageType.Info));
+                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(e.pEPC, " ")}: {TranslateTagErrorCode.Translate(e.enTagErrorCode)}", EnumMessageType.Info));
                             }
                             else
                             {
-                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(e.pEPC)}: {TranslateTagErrorCode.Translate(e.enTagErrorCode)}", EnumMessageType.Error));
+                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(e.pEPC, " ")}: {TranslateTagErrorCode.Translate(e.enTagErrorCode)}", EnumMessageType.Error));
                             }
                         }
                     }
@@ -220,11 +220,11 @@ namespace ReaderStartV3.ViewModels
                                     IncrementEPC();
                                 }
 
-                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(e.pEPC)}: {TranslateTagErrorCode.Translate(e.enTagErrorCode)}", EnumMessageType.Info));
+                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(e.pEPC, " ")}: {TranslateTagErrorCode.Translate(e.enTagErrorCode)}", EnumMessageType.Info));
                             }
                             else
                             {
-                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(e.pEPC)}: {TranslateTagErrorCode.Translate(e.enTagErrorCode)}", EnumMessageType.Error));
+                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(e.pEPC, " ")}: {TranslateTagErrorCode.Translate(e.enTagErrorCode)}", EnumMessageType.Error));
                             }
                         }
                     }
@@ -300,11 +300,11 @@ namespace ReaderStartV3.ViewModels
                         {
                             if (e.enTagErrorCode == RRU4DotNet.tTagErrorCode.NOERROR)
                             {
-                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(e.pEPC)}: {TranslateTagErrorCode.Translate(e.enTagErrorCode)}", EnumMessageType.Info));
+                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(e.pEPC, " ")}: {TranslateTagErrorCode.Translate(e.enTagErrorCode)}", EnumMessageType.Info));
                             }
                             else
                             {
-                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(e.pEPC)}: {TranslateTagErrorCode.Translate(e.enTagErrorCode)}", EnumMessageType.Error));
+                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(e.pEPC, " ")}: {TranslateTagErrorCode.Translate(e.enTagErrorCode)}", EnumMessageType.Error));
                             }
                         }
                     }
@@ -380,11 +380,11 @@ namespace ReaderStartV3.ViewModels
                         {
                             if (e.enTagErrorCode == RRU4DotNet.tTagErrorCode.NOERROR)
                             {
-                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(e.pEPC)}: {TranslateTagErrorCode.Translate(e.enTagErrorCode)}", EnumMessageType.Info));
+                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(e.pEPC, " ")}: {TranslateTagErrorCode.Translate(e.enTagErrorCode)}", EnumMessageType.Info));
                             }
                             else
                             {
-                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(e.pEPC)}: {TranslateTagErrorCode.Translate(e.enTagErrorCode)}", EnumMessageType.Error));
+                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(e.pEPC, " ")}: {TranslateTagErrorCode.Translate(e.enTagErrorCode)}", EnumMessageType.Error));
                             }
                         }
                     }
@@ -430,7 +430,7 @@ namespace ReaderStartV3.ViewModels
             {
                 IsBusy = true;
 
-                await ReadDataSpecificTask(_tag);
+                await ReadDataSpecific(_tag);
 
                 IsBusy = false;
             }
@@ -460,11 +460,11 @@ namespace ReaderStartV3.ViewModels
                         {
                             if (e.enTagErrorCode == RRU4DotNet.tTagErrorCode.NOERROR)
                             {
-                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(e.pEPC)}: {Resources.Data}HEX: {DataToString.Format(e.uiDataSize, e.pData,BlockFormat.HEX)}; TXT: {DataToString.Format(e.uiDataSize, e.pData,BlockFormat.ASCII)}; DEC: {DataToString.Format(e.uiDataSize, e.pData,BlockFormat.DEC)}; BINÄR: {DataToString.Format(e.uiDataSize, e.pData,BlockFormat.BIN)}; OCT: {DataToString.Format(e.uiDataSize, e.pData,BlockFormat.OCT)}"));
+                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(e.pEPC, " ")}: {Resources.Data}HEX: {DataToString.Format(e.uiDataSize, e.pData,BlockFormat.HEX)}; TXT: {DataToString.Format(e.uiDataSize, e.pData,BlockFormat.ASCII)}; DEC: {DataToString.Format(e.uiDataSize, e.pData,BlockFormat.DEC)}; BINÄR: {DataToString.Format(e.uiDataSize, e.pData,BlockFormat.BIN)}; OCT: {DataToString.Format(e.uiDataSize, e.pData,BlockFormat.OCT)}"));
                             }
                             else
                             {
-                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(e.pEPC)}: {TranslateTagErrorCode.Translate(e.enTagErrorCode)}", EnumMessageType.Error));
+                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(e.pEPC, " ")}: {TranslateTagErrorCode.Translate(e.enTagErrorCode)}", EnumMessageType.Error));
                             }
                         }
                     }
@@ -508,7 +508,7 @@ namespace ReaderStartV3.ViewModels
             {
                 IsBusy = true;
 
-                await ReadDataUntilEndOfBankSpecificTask(_tag);
+                await SyncReadDataUntilEndOfBankSpecific(_tag);
 
                 IsBusy = false;
             }
@@ -538,11 +538,11 @@ namespace ReaderStartV3.ViewModels
                         {
                             if (e.enTagErrorCode == RRU4DotNet.tTagErrorCode.NOERROR)
                             {
-                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(e.pEPC)}: {Resources.Data}HEX: {DataToString.Format(e.uiDataSize, e.pData,BlockFormat.HEX)}; TXT: {DataToString.Format(e.uiDataSize, e.pData,BlockFormat.ASCII)}; DEC: {DataToString.Format(e.uiDataSize, e.pData,BlockFormat.DEC)}; BINÄR: {DataToString.Format(e.uiDataSize, e.pData,BlockFormat.BIN)}; OCT: {DataToString.Format(e.uiDataSize, e.pData,BlockFormat.OCT)}"));
+                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(e.pEPC, " ")}: {Resources.Data}HEX: {DataToString.Format(e.uiDataSize, e.pData,BlockFormat.HEX)}; TXT: {DataToString.Format(e.uiDataSize, e.pData,BlockFormat.ASCII)}; DEC: {DataToString.Format(e.uiDataSize, e.pData,BlockFormat.DEC)}; BINÄR: {DataToString.Format(e.uiDataSize, e.pData,BlockFormat.BIN)}; OCT: {DataToString.Format(e.uiDataSize, e.pData,BlockFormat.OCT)}"));
                             }
                             else
                             {
-                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(e.pEPC)}: {TranslateTagErrorCode.Translate(e.enTagErrorCode)}", EnumMessageType.Error));
+                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(e.pEPC, " ")}: {TranslateTagErrorCode.Translate(e.enTagErrorCode)}", EnumMessageType.Error));
                             }
                         }
                     }
@@ -586,7 +586,7 @@ namespace ReaderStartV3.ViewModels
             {
                 IsBusy = true;
 
-                await WriteDataSpecificTask(_tag.EPC);
+                await WriteDataSpecificAsync(_tag.EPC);
 
                 IsBusy = false;
             }
@@ -632,11 +632,11 @@ namespace ReaderStartV3.ViewModels
                         {
                             if (e.enTagErrorCode == RRU4DotNet.tTagErrorCode.NOERROR)
                             {
-                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(e.pEPC)}: {TranslateTagErrorCode.Translate(e.enTagErrorCode)}", EnumMessageType.Info));
+                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(e.pEPC, " ")}: {TranslateTagErrorCode.Translate(e.enTagErrorCode)}", EnumMessageType.Info));
                             }
                             else
                             {
-                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(e.pEPC)}: {TranslateTagErrorCode.Translate(e.enTagErrorCode)}", EnumMessageType.Error));
+                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(e.pEPC, " ")}: {TranslateTagErrorCode.Translate(e.enTagErrorCode)}", EnumMessageType.Error));
                             }
                         }
                     }
@@ -682,7 +682,7 @@ namespace ReaderStartV3.ViewModels
             {
                 IsBusy = true;
 
-                await WriteMaskedDataSpecificTask(_tag.EPC);
+                await SyncWriteMaskedDataSpecificTask(_tag.EPC);
 
                 IsBusy = false;
             }
@@ -743,11 +743,11 @@ namespace ReaderStartV3.ViewModels
                         {
                             if (e.enTagErrorCode == RRU4DotNet.tTagErrorCode.NOERROR)
                             {
-                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(e.pEPC)}: {TranslateTagErrorCode.Translate(e.enTagErrorCode)}", EnumMessageType.Info));
+                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(e.pEPC, " ")}: {TranslateTagErrorCode.Translate(e.enTagErrorCode)}", EnumMessageType.Info));
                             }
                             else
                             {
-                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(e.pEPC)}: {TranslateTagErrorCode.Translate(e.enTagErrorCode)}", EnumMessageType.Error));
+                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(e.pEPC, " ")}: {TranslateTagErrorCode.Translate(e.enTagErrorCode)}", EnumMessageType.Error));
                             }
                         }
                     }
@@ -776,7 +776,7 @@ namespace ReaderStartV3.ViewModels
         /// <summary>
         /// Read data, any
         /// </summary>
-        private async Task ReadDataAnyTask()
+        private async Task GetDataAnyTask()
         {
             var ok = false;
 
@@ -796,11 +796,11 @@ namespace ReaderStartV3.ViewModels
                         {
                             if (e.enTagErrorCode == RRU4DotNet.tTagErrorCode.NOERROR)
                             {
-                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(e.pEPC)}: {Resources.Data}HEX: {DataToString.Format(e.uiDataSize, e.pData,BlockFormat.HEX)}; TXT: {DataToString.Format(e.uiDataSize, e.pData,BlockFormat.ASCII)}; DEC: {DataToString.Format(e.uiDataSize, e.pData,BlockFormat.DEC)}; BINÄR: {DataToString.Format(e.uiDataSize, e.pData,BlockFormat.BIN)}; OCT: {DataToString.Format(e.uiDataSize, e.pData,BlockFormat.OCT)}"));
+                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(e.pEPC, " ")}: {Resources.Data}HEX: {DataToString.Format(e.uiDataSize, e.pData,BlockFormat.HEX)}; TXT: {DataToString.Format(e.uiDataSize, e.pData,BlockFormat.ASCII)}; DEC: {DataToString.Format(e.uiDataSize, e.pData,BlockFormat.DEC)}; BINÄR: {DataToString.Format(e.uiDataSize, e.pData,BlockFormat.BIN)}; OCT: {DataToString.Format(e.uiDataSize, e.pData,BlockFormat.OCT)}"));
                             }
                             else
                             {
-                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(e.pEPC)}: {TranslateTagErrorCode.Translate(e.enTagErrorCode)}", EnumMessageType.Error));
+                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(e.pEPC, " ")}: {TranslateTagErrorCode.Translate(e.enTagErrorCode)}", EnumMessageType.Error));
                             }
                         }
                     }
@@ -847,11 +847,11 @@ namespace ReaderStartV3.ViewModels
                         {
                             if (e.enTagErrorCode == RRU4DotNet.tTagErrorCode.NOERROR)
                             {
-                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(e.pEPC)}: {Resources.Data}HEX: {DataToString.Format(e.uiDataSize, e.pData,BlockFormat.HEX)}; TXT: {DataToString.Format(e.uiDataSize, e.pData,BlockFormat.ASCII)}; DEC: {DataToString.Format(e.uiDataSize, e.pData,BlockFormat.DEC)}; BINÄR: {DataToString.Format(e.uiDataSize, e.pData,BlockFormat.BIN)}; OCT: {DataToString.Format(e.uiDataSize, e.pData,BlockFormat.OCT)}"));
+                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(e.pEPC, " ")}: {Resources.Data}HEX: {DataToString.Format(e.uiDataSize, e.pData,BlockFormat.HEX)}; TXT: {DataToString.Format(e.uiDataSize, e.pData,BlockFormat.ASCII)}; DEC: {DataToString.Format(e.uiDataSize, e.pData,BlockFormat.DEC)}; BINÄR: {DataToString.Format(e.uiDataSize, e.pData,BlockFormat.BIN)}; OCT: {DataToString.Format(e.uiDataSize, e.pData,BlockFormat.OCT)}"));
                             }
                             else
                             {
-                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(e.pEPC)}: {TranslateTagErrorCode.Translate(e.enTagErrorCode)}", EnumMessageType.Error));
+                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(e.pEPC, " ")}: {TranslateTagErrorCode.Translate(e.enTagErrorCode)}", EnumMessageType.Error));
                             }
                         }
                     }
@@ -914,11 +914,11 @@ namespace ReaderStartV3.ViewModels
                         {
                             if (e.enTagErrorCode == RRU4DotNet.tTagErrorCode.NOERROR)
                             {
-                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(e.pEPC)}: {TranslateTagErrorCode.Translate(e.enTagErrorCode)}", EnumMessageType.Info));
+                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(e.pEPC, " ")}: {TranslateTagErrorCode.Translate(e.enTagErrorCode)}", EnumMessageType.Info));
                             }
                             else
                             {
-                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(e.pEPC)}: {TranslateTagErrorCode.Translate(e.enTagErrorCode)}", EnumMessageType.Error));
+                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(e.pEPC, " ")}: {TranslateTagErrorCode.Translate(e.enTagErrorCode)}", EnumMessageType.Error));
                             }
                         }
                     }
@@ -997,11 +997,11 @@ namespace ReaderStartV3.ViewModels
                         {
                             if (e.enTagErrorCode == RRU4DotNet.tTagErrorCode.NOERROR)
                             {
-                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(e.pEPC)}: {TranslateTagErrorCode.Translate(e.enTagErrorCode)}", EnumMessageType.Info));
+                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(e.pEPC, " ")}: {TranslateTagErrorCode.Translate(e.enTagErrorCode)}", EnumMessageType.Info));
                             }
                             else
                             {
-                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(e.pEPC)}: {TranslateTagErrorCode.Translate(e.enTagErrorCode)}", EnumMessageType.Error));
+                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(e.pEPC, " ")}: {TranslateTagErrorCode.Translate(e.enTagErrorCode)}", EnumMessageType.Error));
                             }
                         }
                     }
@@ -1081,11 +1081,11 @@ namespace ReaderStartV3.ViewModels
                         {
                             if (e.enTagErrorCode == RRU4DotNet.tTagErrorCode.NOERROR)
                             {
-                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(e.pEPC)}: {TranslateTagErrorCode.Translate(e.enTagErrorCode)}", EnumMessageType.Info));
+                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(e.pEPC, " ")}: {TranslateTagErrorCode.Translate(e.enTagErrorCode)}", EnumMessageType.Info));
                             }
                             else
                             {
-                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(e.pEPC)}: {TranslateTagErrorCode.Translate(e.enTagErrorCode)}", EnumMessageType.Error));
+                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(e.pEPC, " ")}: {TranslateTagErrorCode.Translate(e.enTagErrorCode)}", EnumMessageType.Error));
                             }
                         }
                     }

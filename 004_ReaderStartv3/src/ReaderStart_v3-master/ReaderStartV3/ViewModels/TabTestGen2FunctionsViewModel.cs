@@ -106,7 +106,7 @@ namespace ReaderStartV3.ViewModels
 
             var resultSyncReadDataSpecific = await ReaderFunctions.SyncWriteDataAnyTask(
 					this._password,
-					this._memoryBankWrite.Value,
+					(RRU4Dot.tTagMemoryBank)this._memoryBankWrite.Value,
 					this._memoryAddressWrite,
 					this._data.ToArray());
 
@@ -132,7 +132,7 @@ namespace ReaderStartV3.ViewModels
 					{
 						TagWithDataAndTypeClass newTag = new TagWithDataAndTypeClass(epclistentry.pEPC, epclistentry.ubPort);
 
-                        foreach (var c in tags.Where(c => c.EPC.Equals(newTag.EPC)))
+                        foreach (var c in tags.Where(c => c.EPC.Compare(newTag.EPC)))
                         {
                             c.MultipleTag = true;
                             newTag.MultipleTag = true;
@@ -169,7 +169,7 @@ namespace ReaderStartV3.ViewModels
 			}
 
 		    this.Tags = tags;
-		    this.Tag = this.Tags.FirstOrDefault(c => c.EPC.Equals(tag));
+		    this.Tag = this.Tags.FirstOrDefault(c => c.EPC.Compare(tag));
 		    this.WriteDataAnyGlowState = paintTooltipSimple ? Effects.GlowBehavior.GlowState.OK : Effects.GlowBehavior.GlowState.None;
 		}
 		#endregion

@@ -23,7 +23,7 @@ namespace ReaderStartV3.ViewModels
             //Clear glow effect
             ReadDataSpecificGlowState = GlowBehavior.GlowState.None;
 
-            var readDataTask = SyncReadDataSpecificTask(tag.EPC, _password, _memoryBankRead.Value, 0, 255);
+            var readDataTask = SyncReadDataSpecificTask(tag.EPC, _password, (RRU4DotNet.tTagMemoryBank)_memoryBankRead.Value, 0, 255);
 
             //Wait for result
             var result = await readDataTask;
@@ -77,7 +77,7 @@ namespace ReaderStartV3.ViewModels
                             {
                                 TagWithDataAndTypeClass? i;
 
-                                while ((i = Tags?.FirstOrDefault(i => i.EPC == tag.EPC)) != null)
+                                while ((i = Tags?.FirstOrDefault(i => i.EPC.Compare(tag.EPC))) != null)
                                 {
                                     Tags?.Remove(i);
                                 }
@@ -90,9 +90,9 @@ namespace ReaderStartV3.ViewModels
                                 newTag = new TagWithDataAndTypeClass(tagFromResult.pEPC, tagFromResult.ubPort);
 
                                 //Mark tags with the same EPC as multiple tags
-                                if (Tags?.Where(i => i.EPC == tagFromResult.pEPC) is not null)
+                                if (Tags?.Where(i => i.EPC.Compare(tagFromResult.pEPC)) is not null)
                                 {
-                                    foreach (var item in Tags.Where(i => i.EPC == tagFromResult.pEPC))
+                                    foreach (var item in Tags.Where(i => i.EPC.Compare(tagFromResult.pEPC)))
                                     {
                                         item.MultipleTag = true;
                                         newTag.MultipleTag = true;
@@ -159,7 +159,7 @@ namespace ReaderStartV3.ViewModels
 
             var oldEPC = tag.EPC;
             var oldPortAndProperty = tag.PortAndProperty;
-            var readDataTask = SyncReadDataUntilEndOfBankSpecificTask(tag.EPC, _password, _memoryBankRead.Value, 0, 255);
+            var readDataTask = SyncReadDataUntilEndOfBankSpecificTask(tag.EPC, _password, (RRU4DotNet.tTagMemoryBank)_memoryBankRead.Value, 0, 255);
 
             //Wait for result
             var result = await readDataTask;
@@ -183,7 +183,7 @@ namespace ReaderStartV3.ViewModels
                             var newTag = new TagWithDataAndTypeClass(tagFromResult.pEPC, tagFromResult.ubPort);
 
                             //Remove existing catched tags with data
-                            while ((sameTag = Tags?.FirstOrDefault(i => i.EPC == newTag.EPC)) != null)
+                            while ((sameTag = Tags?.FirstOrDefault(i => i.EPC.Compare(newTag.EPC))) != null)
                             {
                                 Tags?.Remove(sameTag);
                             }
@@ -191,7 +191,7 @@ namespace ReaderStartV3.ViewModels
                             if (Tags is null) continue;
 
                             //Mark tags with the same EPC as multiple tags
-                            foreach (var item in Tags.Where(i => i.EPC == newTag.EPC))
+                            foreach (var item in Tags.Where(i => i.EPC.Compare(newTag.EPC)))
                             {
                                 item.MultipleTag = true;
                                 newTag.MultipleTag = true;
@@ -225,7 +225,7 @@ namespace ReaderStartV3.ViewModels
                         }
 
                         //Reselect the previously selected tag
-                        Tag = Tags?.FirstOrDefault(i => i.EPC == oldEPC && i.PortAndProperty == oldPortAndProperty);
+                        Tag = Tags?.FirstOrDefault(i => i.EPC.Compare(oldEPC) && i.PortAndProperty == oldPortAndProperty);
 
                         if (_tag is not null)
                         {
@@ -263,7 +263,7 @@ namespace ReaderStartV3.ViewModels
             var tag = _tag?.EPC;
             var tags = new BindableCollection<TagWithDataAndTypeClass>();
 
-            var readDataUntilEndOfBankAnyTask = SyncReadDataUntilEndOfBankAnyTask(_password, _memoryBankRead.Value, 0, 255);
+            var readDataUntilEndOfBankAnyTask = SyncReadDataUntilEndOfBankAnyTask(_password, (RRU4DotNet.tTagMemoryBank)_memoryBankRead.Value, 0, 255);
 
             //Wait for result
             var result = await readDataUntilEndOfBankAnyTask;
@@ -287,7 +287,7 @@ namespace ReaderStartV3.ViewModels
                             var newTag = new TagWithDataAndTypeClass(tagFromResult.pEPC, tagFromResult.ubPort);
 
                             //Mark tags with the same EPC as multiple tags
-                            foreach (var item in tags.Where(i => i.EPC == newTag.EPC))
+                            foreach (var item in tags.Where(i => i.EPC.Compare(newTag.EPC)))
                             {
                                 item.MultipleTag = true;
                                 newTag.MultipleTag = true;
@@ -341,7 +341,7 @@ namespace ReaderStartV3.ViewModels
             Tags = tags;
 
             //Reselect the previously selected tag
-            Tag = tags.FirstOrDefault(i => i.EPC == tag);
+            Tag = tags.FirstOrDefault(i => i.EPC.Compare(tag));
 
             //Glow this tab and its submenu entry, or clear the glow effect
             ReadDataUntilEndOfBankAnyGlowState = glow ? GlowBehavior.GlowState.OK : GlowBehavior.GlowState.None;

@@ -16,7 +16,7 @@ namespace ReaderStartV3.ViewModels
         private async Task WriteDataSpecificAsync(CEPC epc)
         {
             var writeDataSpecificSuccess = false;
-            var resultOperationWriteTag = await ReaderFunctionsClass.ReaderFunctions.SyncWriteDataSpecificTask(epc, _password, _memoryBankWrite.Value, _memoryAddressWrite, _data.ToArray()).ConfigureAwait(true);
+            var resultOperationWriteTag = await ReaderFunctionsClass.ReaderFunctions.SyncWriteDataSpecificTask(epc, _password, (tTagMemoryBank)_memoryBankWrite.Value, _memoryAddressWrite, _data.ToArray()).ConfigureAwait(true);
 
             if (resultOperationWriteTag.ReaderErrorCode != tReaderErrorCode.NOERROR)
             {
@@ -37,11 +37,11 @@ namespace ReaderStartV3.ViewModels
                     {
                         if (item.enTagErrorCode == tTagErrorCode.NOERROR)
                         {
-                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(item.pEPC)}: {TranslateTagErrorCode.Translate(item.enTagErrorCode)}", Classes.EnumMessageType.Info)).ConfigureAwait(true);
+                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(item.pEPC, " ")}: {TranslateTagErrorCode.Translate(item.enTagErrorCode)}", Classes.EnumMessageType.Info)).ConfigureAwait(true);
                         }
                         else
                         {
-                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(item.pEPC)}: {TranslateTagErrorCode.Translate(item.enTagErrorCode)}", Classes.EnumMessageType.Error)).ConfigureAwait(true);
+                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(item.pEPC, " ")}: {TranslateTagErrorCode.Translate(item.enTagErrorCode)}", Classes.EnumMessageType.Error)).ConfigureAwait(true);
                         }
                     }
                 }
@@ -56,7 +56,7 @@ namespace ReaderStartV3.ViewModels
 
         private async Task WriteMaskedDataSpecificAsync(CEPC epc)
         {
-            var resultOperationWriteTag = await ReaderFunctionsClass.ReaderFunctions.SyncWriteMaskedDataSpecificTask(epc, _password, _memoryBankWrite.Value, _memoryAddressWrite, _data.ToArray(), _dataMask.ToArray()).ConfigureAwait(true);
+            var resultOperationWriteTag = await ReaderFunctionsClass.ReaderFunctions.SyncWriteMaskedDataSpecificTask(epc, _password, (tTagMemoryBank)_memoryBankWrite.Value, _memoryAddressWrite, _data.ToArray(), _dataMask.ToArray()).ConfigureAwait(true);
 
             if (resultOperationWriteTag.ReaderErrorCode != tReaderErrorCode.NOERROR)
             {
@@ -78,11 +78,11 @@ namespace ReaderStartV3.ViewModels
                         if (item.enTagErrorCode == tTagErrorCode.NOERROR)
                         {
                             writeMaskedDataSpecificSuccess = true;
-                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(item.pEPC)}: {TranslateTagErrorCode.Translate(item.enTagErrorCode)}", Classes.EnumMessageType.Info)).ConfigureAwait(true);
+                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(item.pEPC, " ")}: {TranslateTagErrorCode.Translate(item.enTagErrorCode)}", Classes.EnumMessageType.Info)).ConfigureAwait(true);
                         }
                         else
                         {
-                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(item.pEPC)}: {TranslateTagErrorCode.Translate(item.enTagErrorCode)}", Classes.EnumMessageType.Error)).ConfigureAwait(true);
+                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(item.pEPC, " ")}: {TranslateTagErrorCode.Translate(item.enTagErrorCode)}", Classes.EnumMessageType.Error)).ConfigureAwait(true);
                         }
                     }
 
@@ -101,7 +101,7 @@ namespace ReaderStartV3.ViewModels
             var writeMaskedDataAnySuccess = false;
             var tag = _tag?.EPC;
             var lTags = new BindableCollection<TagWithDataAndTypeClass>();
-            var resultOperationWriteTag = await ReaderFunctionsClass.ReaderFunctions.SyncWriteMaskedDataAnyTask(_password, _memoryBankWrite.Value, _memoryAddressWrite, _data.ToArray(), _dataMask.ToArray()).ConfigureAwait(true);
+            var resultOperationWriteTag = await ReaderFunctionsClass.ReaderFunctions.SyncWriteMaskedDataAnyTask(_password, (tTagMemoryBank)_memoryBankWrite.Value, _memoryAddressWrite, _data.ToArray(), _dataMask.ToArray()).ConfigureAwait(true);
 
             if (resultOperationWriteTag.ReaderErrorCode != tReaderErrorCode.NOERROR)
             {
@@ -122,7 +122,7 @@ namespace ReaderStartV3.ViewModels
                     {
                         var newTag = new TagWithDataAndTypeClass(item.pEPC, item.ubPort);
 
-                        foreach (var itemInside in lTags.Where(t => t.EPC == newTag.EPC))
+                        foreach (var itemInside in lTags.Where(t => t.EPC.Compare(newTag.EPC)))
                         {
                             itemInside.MultipleTag = true;
                             newTag.MultipleTag = true;
@@ -130,11 +130,11 @@ namespace ReaderStartV3.ViewModels
 
                         if (item.enTagErrorCode == tTagErrorCode.NOERROR)
                         {
-                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(newTag.EPC)}: {TranslateTagErrorCode.Translate(item.enTagErrorCode)}", Classes.EnumMessageType.Info)).ConfigureAwait(true);
+                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(newTag.EPC, " ")}: {TranslateTagErrorCode.Translate(item.enTagErrorCode)}", Classes.EnumMessageType.Info)).ConfigureAwait(true);
                         }
                         else
                         {
-                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(newTag.EPC)}: {TranslateTagErrorCode.Translate(item.enTagErrorCode)}", Classes.EnumMessageType.Error)).ConfigureAwait(true);
+                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(newTag.EPC, " ")}: {TranslateTagErrorCode.Translate(item.enTagErrorCode)}", Classes.EnumMessageType.Error)).ConfigureAwait(true);
                         }
 
                         lTags.Add(newTag);
@@ -147,7 +147,7 @@ namespace ReaderStartV3.ViewModels
             }
 
             Tags = lTags;
-            Tag = lTags.FirstOrDefault(t => t.EPC == tag);
+            Tag = lTags.FirstOrDefault(t => t.EPC.Compare(tag));
             WriteMaskedDataAnyGlowState = writeMaskedDataAnySuccess == true ? GlowBehavior.GlowState.OK : GlowBehavior.GlowState.None;
         }
     }
