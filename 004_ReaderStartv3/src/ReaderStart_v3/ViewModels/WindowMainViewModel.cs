@@ -12,7 +12,10 @@ using ClassLibrary;
 using ReaderStartV3.Caliburn;
 using ReaderStartV3.Classes;
 using ReaderStartV3.Globals;
+using ReaderStartV3.Helper;
 using ReaderStartV3.Interfaces;
+using ReaderFunctionsClass;
+using RRU4DotNet;
 
 namespace ReaderStartV3.ViewModels
 {
@@ -29,16 +32,18 @@ namespace ReaderStartV3.ViewModels
         private readonly IEventAggregator _eventAggregator;
         private readonly ApplicationSettings _applicationSettings;
         private readonly IDialogManager _dialogManager;
+        private readonly IGlobalReader _globalReader;
 
         #region Constructor
 
         [ImportingConstructor]
         public WindowMainViewModel(IEventAggregator eventAggregator, ApplicationSettings applicationSettings, [ImportMany] IEnumerable<TabViewModelClass> tabs,
-            IDialogManager dialogManager)
+            IDialogManager dialogManager, IGlobalReader globalReader)
         {
             _eventAggregator = eventAggregator;
             _applicationSettings = applicationSettings;
             _dialogManager = dialogManager;
+            _globalReader = globalReader;
 
             DisplayName = Title;
             Tabs = new BindableCollection<TabViewModelClass>(tabs.OrderBy(t => t.GetType(), new TabViewModelComparer()));
@@ -105,11 +110,45 @@ namespace ReaderStartV3.ViewModels
             return Task.CompletedTask;
         }
 
-        public Task HandleAsync(CaliburnMessageClass message, CancellationToken cancellationToken)
+        public async Task HandleAsync(CaliburnMessageClass message, CancellationToken cancellationToken)
         {
-            if (message.MessageType == Caliburn.EnumMessageType.UpdateWindowTitle)
-                DisplayName = message.Data == null ? Title : $"{Title} - {message.Data}";
-            return Task.CompletedTask;
+            switch (message.MessageType)
+            {
+                case Caliburn.EnumMessageType.UpdateWindowTitle:
+                    DisplayName = message.Data == null ? Title : $"{Title} - {message.Data}";
+                    break;
+                case Caliburn.EnumMessageType.NoCommunicationStandard:
+                    await SelectCommunicationStandardTask();
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// The reader has no communication standard: the user picks one of those its licence grants and the reader is set to it
+        /// </summary>
+        private async Task SelectCommunicationStandardTask()
+        {
+            var dialogSelectCommunicationStandardViewModel = IoC.Get<DialogSelectCommunicationStandardViewModel>();
+            dialogSelectCommunicationStandardViewModel.CommunicationStandards = _globalReader.CommunicationStandards;
+            var communicationStandard = await _dialogManager.ShowDialogAsync(dialogSelectCommunicationStandardViewModel);
+            if (communicationStandard == null) return;
+
+            var result = await ReaderFunctions.SetCommunicationStandardTask((tCommunicationStandard)communicationStandard.Value);
+            var ok = false;
+            string message;
+            if (result.ReaderErrorCode != tReaderErrorCode.NOERROR)
+                message = result.ReaderErrorCode.Translate();
+            else if (result.Timeout)
+                message = Properties.Resources.Timeout;
+            else if (result.ResultData.ResultFlag != tResultFlag.NOERROR)
+                message = result.ResultData.ResultFlag.Translate();
+            else
+            {
+                ok = true;
+                message = Properties.Resources.Successful;
+            }
+            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SetCommunicationStandard({communicationStandard.Key}): {message}",
+                ok ? Classes.EnumMessageType.Info : Classes.EnumMessageType.Error));
         }
 
         #endregion
