@@ -115,13 +115,23 @@ namespace RRU4DotNet
         public tReaderErrorCode ReaderCustomCommand(ushort customCommand, byte[] data) => Command(nameof(ReaderCustomCommand), () =>
             A(customCommand, customCommand switch { 16161 => Encoding.ASCII.GetBytes(HardwareIni ?? ""), 16167 => RestrictionData?.ToArray() ?? NoBytes, _ => NoBytes }));
 
-        /// <summary>Passes the request to the app with the client id; its answer carries the command word with bit 15 set. No app: no answer.</summary>
+        /// <summary>Passes the request to the Linux module's configurator (client 1) or to the running app with the client id; its answer
+        /// carries the app's result flag and the command word with bit 15 set. No Linux module or no such app running: no answer.</summary>
         public tReaderErrorCode KBRPTInterProcComm(ushort clientId, byte[] data) => Command(nameof(KBRPTInterProcComm), () =>
         {
-            if (!Apps.TryGetValue(clientId, out var app) || data == null || data.Length < 2) return null;
+            if (LinuxModule == null || data == null || data.Length < 2) return null;
             var command = (ushort)(data[0] | data[1] << 8);
-            var answer = app(command, data.Skip(2).ToArray()) ?? NoBytes;
-            return A(OK, clientId, new[] { data[0], (byte)(data[1] | 0x80) }.Concat(answer).ToArray());
+            byte[] answer;
+            tResultFlag flag;
+            if (clientId == 1)
+                flag = LinuxModule.Answer(command, data.Skip(2).ToArray(), out answer);
+            else
+            {
+                var app = LinuxModule.Apps.FirstOrDefault(c => c.ClientId == clientId && c.IsRunning);
+                if (app == null) return null;
+                flag = app.Answer(command, data.Skip(2).ToArray(), out answer);
+            }
+            return A(flag, clientId, new[] { data[0], (byte)(data[1] | 0x80) }.Concat(answer ?? NoBytes).ToArray());
         });
 
         private readonly List<byte> _firmware = new List<byte>();

@@ -44,8 +44,8 @@ namespace RRU4DotNet
         public byte[] RestrictionData { get; set; } = Array.Empty<byte>();
         /// <summary>Configuration and device values by name (what Set commands store, Get commands answer).</summary>
         public Dictionary<string, object> Values { get; } = new Dictionary<string, object>();
-        /// <summary>Apps on the reader by IPC client id: request data (without the command word) to answer data.</summary>
-        public Dictionary<ushort, Func<ushort, byte[], byte[]>> Apps { get; } = new Dictionary<ushort, Func<ushort, byte[], byte[]>>();
+        /// <summary>The reader's Linux module with the apps installed on it; null: the reader has none.</summary>
+        public SimulatedLinuxModule LinuxModule { get; set; }
         /// <summary>Commands the reader accepts but never answers.</summary>
         public HashSet<string> Unanswered { get; } = new HashSet<string>();
         /// <summary>The reader's licence (an INI text); empty: no licence.</summary>

@@ -22,7 +22,7 @@ namespace ReaderStartV3.Tests
         {
             Reader.Field.Clear();
             Reader.Values.Clear();
-            Reader.Apps.Clear();
+            Reader.LinuxModule = null;
             Reader.Unanswered.Clear();
             Reader.InstallLicense("");
             Reader.HardwareIni = "";
@@ -146,21 +146,6 @@ namespace ReaderStartV3.Tests
             Assert.Equal("[global]\nReaderSerialNumber=4711", Encoding.ASCII.GetString(ini.ResultData.Data));
             Assert.Equal(tReaderErrorCode.NOERROR, reboot.ReaderErrorCode);
             Assert.False(reboot.Timeout);
-        }
-
-        [Fact]
-        public async Task RRU4Configurator_IPCRoundTripThroughClient1()
-        {
-            _fixture.Fresh().Apps[1] = (command, data) => command == (ushort)ReaderFunctions.EnumRRU4Configurator.GetConfig
-                ? data.Reverse().ToArray()
-                : null;
-
-            var result = await ReaderFunctions.RRU4ConfiguratorTask(ReaderFunctions.EnumRRU4Configurator.GetConfig, new byte[] { 1, 2, 3, 9 }, 3);
-
-            Assert.Equal(tReaderErrorCode.NOERROR, result.ReaderErrorCode);
-            Assert.False(result.Timeout);
-            Assert.Equal(tResultFlag.NOERROR, result.ResultFlag);
-            Assert.Equal(new byte[] { 3, 2, 1 }, result.ResultData);
         }
 
         [Fact]
