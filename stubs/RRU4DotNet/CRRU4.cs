@@ -26,6 +26,7 @@ namespace RRU4DotNet
         public Dictionary<tTagMemoryBank, ushort[]> Banks { get; } = new Dictionary<tTagMemoryBank, ushort[]>();
         public byte Port { get; set; }
         public byte RSSI { get; set; }
+        public ushort Phase { get; set; }
         public ushort PC => Banks[tTagMemoryBank.EPC][1];
         public ushort[] EPC => Banks[tTagMemoryBank.EPC].Skip(2).Take(PC >> 11).ToArray();
         public uint KillPassword => (uint)(Banks[tTagMemoryBank.reserved][0] << 16 | Banks[tTagMemoryBank.reserved][1]);

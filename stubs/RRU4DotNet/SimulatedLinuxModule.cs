@@ -8,6 +8,8 @@ namespace RRU4DotNet
     {
         /// <summary>The installed apps.</summary>
         public List<SimulatedApp> Apps { get; } = new List<SimulatedApp>();
+        /// <summary>Whether the module's FTP server runs.</summary>
+        public bool FtpServerRunning { get; set; }
 
         /// <summary>Answers a request to the configurator (its command word, then its data).</summary>
         public tResultFlag Answer(ushort command, byte[] data, out byte[] answer)
