@@ -254,8 +254,8 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
                                         let lenLeft = line.IndexOf(":", StringComparison.Ordinal) - startLeft
                                         let startRight = line.IndexOf(":", StringComparison.Ordinal) + 1
                                         let lenRight = line.Length - startRight
-                                        select new AccessManagerImportTagUserGroupClass { Import = line.Substring(startLeft, lenLeft).Trim(), UserGroup = line.Substring(startRight, lenRight).Trim() };
-                                    RefreshLicenseImportTagsUserGroups = LicenseImportTagsUserGroups.Select(c => $"{c.Import} : {c.UserGroup}").ToList();
+                                        select new AccessManagerImportTagUserGroupClass(line.Substring(startLeft, lenLeft).Trim()) { UserGroup = new AccessManagerUserGroupClass(-1, line.Substring(startRight, lenRight).Trim()) };
+                                    RefreshLicenseImportTagsUserGroups = LicenseImportTagsUserGroups.Select(c => $"{c.Name} : {c.UserGroup.Name}").ToList();
                                 }
                                 catch { }
 

@@ -13,15 +13,6 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
     internal partial class AppAccessManagerViewModel
     {
         /// <summary>
-        /// A licence file's tag import line "…=Import : UserGroup"
-        /// </summary>
-        internal class AccessManagerImportTagUserGroupClass
-        {
-            public string Import { get; set; }
-            public string UserGroup { get; set; }
-        }
-
-        /// <summary>
         /// A GPIO input or output the licence file names
         /// </summary>
         internal class LicenseGPIOClass

@@ -17,8 +17,26 @@ namespace ReaderStartV3.ViewModels.Apps.LicenseManagement
 
         public string Title => Properties.Resources.ActivateKey;
 
+        private string _licenseKey;
+        /// <summary>
+        /// The key the user enters; the app's licence key takes it only on SetLicenseKey
+        /// </summary>
+        public string LicenseKey
+        {
+            get => _licenseKey;
+            set
+            {
+                if (_licenseKey != value)
+                {
+                    _licenseKey = value;
+                    NotifyOfPropertyChange(nameof(LicenseKey));
+                }
+            }
+        }
+
         public async Task SetLicenseKey()
         {
+            LicenseManagementViewModel.LicenseKey = LicenseKey;
             await LicenseManagementViewModel.SetLicenseKey();
             TryClose();
         }
@@ -31,6 +49,7 @@ namespace ReaderStartV3.ViewModels.Apps.LicenseManagement
         protected override async Task OnActivateAsync(CancellationToken cancellationToken)
         {
             await base.OnActivateAsync(cancellationToken);
+            LicenseKey = LicenseManagementViewModel.LicenseKey;
             await LicenseManagementViewModel.GetHardwareKey();
         }
     }

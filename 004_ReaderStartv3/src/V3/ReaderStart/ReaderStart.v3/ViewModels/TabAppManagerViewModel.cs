@@ -27,6 +27,7 @@ using ReaderStartV3.ViewModels.Apps.AccessManager;
 using ReaderStartV3.ViewModels.Apps.TorvozoEthernet;
 using ReaderStartV3.ViewModels.Apps.TagBlower;
 using ReaderStartV3.ViewModels.Apps.ProfinetIO;
+using ReaderStartV3.ViewModels.Apps.CrossTalk;
 using ReaderStartV3.ViewModels.Apps.SJ5511;
 using ReaderStartV3.ViewModels.Apps.MoBiLEAxess;
 using ReaderStartV3.ViewModels.Apps.Unknown;
@@ -460,7 +461,7 @@ namespace ReaderStartV3.ViewModels
                                                         app = IoC.Get<AppProfinetIOViewModel>();
                                                         break;
                                                     case "E0D8AB77-1A0C-4605-AA46-22E538AE1451":
-                                                        app = IoC.Get<AppUnknownViewModel>();
+                                                        app = IoC.Get<AppCrossTalkViewModel>();
                                                         app.ForceEnableView = true;
                                                         break;
                                                     case "BB329CD6-B256-4C32-AD43-7484F2FBAE3D":

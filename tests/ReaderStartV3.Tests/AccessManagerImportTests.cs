@@ -1,0 +1,97 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading.Tasks;
+using Caliburn.Micro;
+using ReaderFunctionsClass;
+using ReaderStartV3.Globals;
+using ReaderStartV3.OEM;
+using ReaderStartV3.ViewModels;
+using ReaderStartV3.ViewModels.Apps.AccessManager;
+using ReaderStartV3.ViewModels.Apps.CrossTalk;
+using RRU4DotNet;
+using Xunit;
+
+namespace ReaderStartV3.Tests
+{
+    /// <summary>The AccessManager's tag user groups to and from a file, and the CrossTalk app in the app manager.</summary>
+    [Collection("Reader")]
+    public class AccessManagerImportTests
+    {
+        private readonly ReaderFixture _fixture;
+
+        public AccessManagerImportTests(ReaderFixture fixture) => _fixture = fixture;
+
+        /// <summary>A reader with the AccessManager app holding user group 1 and the given tag user groups.</summary>
+        private async Task<AppAccessManagerViewModel> AccessManager(params string[] tagUserGroups)
+        {
+            var reader = _fixture.Fresh();
+            reader.LinuxModule = new SimulatedLinuxModule();
+            reader.LinuxModule.Apps.Add(new SimulatedAccessManager());
+            var sql = "INSERT INTO UserGroup (Name) VALUES (\"Staff\");" + string.Concat(tagUserGroups.Select(c => $"INSERT INTO TagUserGroup (Name, EPC, TID, IdUserGroup) VALUES ({c}, 1);"));
+            await ReaderFunctions.AccessManagerTask(ReaderFunctions.EnumAccessManager.SQLTableCommand, Encoding.UTF8.GetBytes(sql + "\0"));
+            var eventAggregator = new EventAggregator();
+            return new AppAccessManagerViewModel(eventAggregator, null, new ApplicationSettings(eventAggregator), _fixture.GlobalReader);
+        }
+
+        [Fact(Skip = "needs the simulated AccessManager app (SQL on SQLite) and a licence with a tag count installed by the test")]
+        public async Task TagUserGroups_ExportThenImportAddsThemAgain()
+        {
+            var app = await AccessManager("\"Anna\", \"30340001\", \"E2001111\"", "\"Bob\", \"30340002\", \"E2002222\"");
+            var (csv, xml, again) = (Path.GetTempFileName(), Path.GetTempFileName(), Path.GetTempFileName());
+
+            Assert.Null(await app.ExportTagUserGroupTask(csv, false));
+            Assert.Null(await app.ExportTagUserGroupTask(xml, true));
+            await ReaderFunctions.AccessManagerTask(ReaderFunctions.EnumAccessManager.SQLTableCommand, Encoding.UTF8.GetBytes("DELETE FROM TagUserGroup\0"));
+            var (valid, invalid) = await app.CheckImportTagUserGroupTask(xml, true);
+            await app.ImportTagUserGroupTask(valid, true);
+            await app.ExportTagUserGroupTask(again, false);
+
+            Assert.Equal(new[] { "Anna;30340001;E2001111;1", "Bob;30340002;E2002222;1" }, File.ReadAllLines(csv));
+            Assert.Empty(invalid);
+            Assert.Equal(File.ReadAllLines(csv), File.ReadAllLines(again));
+        }
+
+        [Fact(Skip = "needs the simulated AccessManager app (SQL on SQLite) and a licence with a tag count installed by the test")]
+        public async Task TagUserGroups_ImportPutsBadRowsIntoTheInvalidList()
+        {
+            var app = await AccessManager("\"Anna\", \"30340001\", \"E2001111\"");
+            var file = Path.GetTempFileName();
+            File.WriteAllLines(file, new[] { "Anna;30340009;E2009999;1", "Bob;XYZ;E2002222;1", "Carl;30340003;E2003333;1", "Dora;30340004;E2004444;7" });
+
+            var (valid, invalid) = await app.CheckImportTagUserGroupTask(file, false);
+
+            Assert.Equal(new[] { "Carl" }, valid.Select(c => c.Name));
+            Assert.Equal(new[] { ("Anna", true, false, false), ("Bob", false, true, false), ("Dora", false, false, true) },
+                invalid.Select(c => (c.Name, c.NameNotUnique, c.EPCHasError, c.IdUserGroupHasError)));
+        }
+
+        [Fact(Skip = "needs the simulated Linux module answering GetAllApps")]
+        public async Task AppManager_ListsCrossTalkAsItsOwnViewModel()
+        {
+            var reader = _fixture.Fresh();
+            reader.LinuxModule = new SimulatedLinuxModule();
+            reader.LinuxModule.Apps.Add(new SimulatedCrossTalk());
+            var getInstance = IoC.GetInstance;
+            IoC.GetInstance = (type, key) => Activator.CreateInstance(type, true);
+            var eventAggregator = new EventAggregator();
+            _fixture.GlobalReader.IsConnected = true;
+            _fixture.GlobalReader.HasLinuxModule = true;
+            var tab = new TabAppManagerViewModel(eventAggregator, null, new ApplicationSettings(eventAggregator), _fixture.GlobalReader, new OEMSettings(eventAggregator));
+            try
+            {
+                await ((IActivate)tab).ActivateAsync();
+            }
+            finally
+            {
+                _fixture.GlobalReader.HasLinuxModule = false;
+                _fixture.GlobalReader.IsConnected = false;
+                IoC.GetInstance = getInstance;
+            }
+
+            var app = Assert.IsType<AppCrossTalkViewModel>(Assert.Single(tab.Apps));
+            Assert.Equal(("E0D8AB77-1A0C-4605-AA46-22E538AE1451", "CrossTalk", true), (app.UUID, app.Name, app.ForceEnableView));
+        }
+    }
+}
