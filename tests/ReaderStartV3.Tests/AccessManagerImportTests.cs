@@ -23,7 +23,7 @@ namespace ReaderStartV3.Tests
 
         public AccessManagerImportTests(ReaderFixture fixture) => _fixture = fixture;
 
-        /// <summary>A reader with the AccessManager app holding user group 1 and the given tag user groups.</summary>
+        /// <summary>A reader with the AccessManager app holding user group 1, the given tag user groups and a licence for 2 tags.</summary>
         private async Task<AppAccessManagerViewModel> AccessManager(params string[] tagUserGroups)
         {
             var reader = _fixture.Fresh();
@@ -58,13 +58,13 @@ namespace ReaderStartV3.Tests
         {
             var app = await AccessManager("\"Anna\", \"30340001\", \"E2001111\"");
             var file = Path.GetTempFileName();
-            File.WriteAllLines(file, new[] { "Anna;30340009;E2009999;1", "Bob;XYZ;E2002222;1", "Carl;30340003;E2003333;1", "Dora;30340004;E2004444;7" });
+            File.WriteAllLines(file, new[] { "Anna;30340009;E2009999;1", "Bob;XYZ;E2002222;1", "Dora;30340004;E2004444;7", "Carl;30340003;E2003333;1", "Eve;30340005;E2005555;1" });
 
             var (valid, invalid) = await app.CheckImportTagUserGroupTask(file, false);
 
             Assert.Equal(new[] { "Carl" }, valid.Select(c => c.Name));
-            Assert.Equal(new[] { ("Anna", true, false, false), ("Bob", false, true, false), ("Dora", false, false, true) },
-                invalid.Select(c => (c.Name, c.NameNotUnique, c.EPCHasError, c.IdUserGroupHasError)));
+            Assert.Equal(new[] { ("Anna", true, false, false, false), ("Bob", false, true, false, false), ("Dora", false, false, true, false), ("Eve", false, false, false, true) },
+                invalid.Select(c => (c.Name, c.NameNotUnique, c.EPCHasError, c.IdUserGroupHasError, c.MaxTagCountReached)));
         }
 
         [Fact(Skip = "needs the simulated Linux module answering GetAllApps")]
