@@ -111,7 +111,7 @@ namespace ReaderStartV3.Tests
             await Run(tab, tab.TagInfo);
 
             Assert.Equal("Impinj", known.TagManufacturer);
-            Assert.Equal($"{Properties.Resources.UnknownType} (0x100)", known.TagType);
+            Assert.Equal("Monza 4D", known.TagType);
             Assert.Equal($"{Properties.Resources.UnknownManufacturer} (0xFFF)", tab.Tag.TagManufacturer);
         }
 

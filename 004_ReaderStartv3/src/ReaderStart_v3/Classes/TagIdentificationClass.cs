@@ -29,6 +29,47 @@ namespace ReaderStartV3.Classes
         public TagIdentificationEntryClass TagManufacturer { get; }
         public List<TagIdentificationEntryClass> TagTypes { get; }
 
+        /// <summary>Tag model numbers (the 12 bits after the mask designer ID) of the manufacturers' public data sheets.</summary>
+        private static readonly Dictionary<uint, List<TagIdentificationEntryClass>> _tagTypes = new Dictionary<uint, List<TagIdentificationEntryClass>>
+        {
+            {
+                0x001, new List<TagIdentificationEntryClass>
+                {
+                    new TagIdentificationEntryClass(0x100, "Monza 4D"),
+                    new TagIdentificationEntryClass(0x105, "Monza 4QT"),
+                    new TagIdentificationEntryClass(0x10C, "Monza 4E"),
+                    new TagIdentificationEntryClass(0x114, "Monza 4i"),
+                    new TagIdentificationEntryClass(0x130, "Monza 5"),
+                    new TagIdentificationEntryClass(0x160, "Monza R6"),
+                    new TagIdentificationEntryClass(0x170, "Monza R6-P"),
+                    new TagIdentificationEntryClass(0x190, "M750"),
+                    new TagIdentificationEntryClass(0x191, "M730"),
+                }
+            },
+            {
+                0x003, new List<TagIdentificationEntryClass>
+                {
+                    new TagIdentificationEntryClass(0x411, "Higgs-2"),
+                    new TagIdentificationEntryClass(0x412, "Higgs-3"),
+                    new TagIdentificationEntryClass(0x414, "Higgs-4"),
+                }
+            },
+            {
+                0x006, new List<TagIdentificationEntryClass>
+                {
+                    new TagIdentificationEntryClass(0x003, "UCODE G2XM"),
+                    new TagIdentificationEntryClass(0x004, "UCODE G2XL"),
+                    new TagIdentificationEntryClass(0x806, "UCODE G2iL"),
+                    new TagIdentificationEntryClass(0x807, "UCODE G2iL+"),
+                    new TagIdentificationEntryClass(0x80A, "UCODE G2iM"),
+                    new TagIdentificationEntryClass(0x80B, "UCODE G2iM+"),
+                    new TagIdentificationEntryClass(0x810, "UCODE 7"),
+                    new TagIdentificationEntryClass(0x894, "UCODE 8"),
+                    new TagIdentificationEntryClass(0x915, "UCODE 9"),
+                }
+            },
+        };
+
         /// <summary>Mask designer IDs (GS1 EPC Tag Data Standard), each with and without the XTID flag (0x800).</summary>
         public static List<TagIdentificationClass> TagIdentifications { get; } = Build(new Dictionary<uint, string>
         {
@@ -50,8 +91,9 @@ namespace ReaderStartV3.Classes
             var list = new List<TagIdentificationClass>();
             foreach (var m in manufacturers)
             {
-                list.Add(new TagIdentificationClass(m.Key, m.Value));
-                list.Add(new TagIdentificationClass(m.Key | 0x800, m.Value));
+                _tagTypes.TryGetValue(m.Key, out var tagTypes);
+                list.Add(new TagIdentificationClass(m.Key, m.Value, tagTypes));
+                list.Add(new TagIdentificationClass(m.Key | 0x800, m.Value, tagTypes));
             }
             return list;
         }

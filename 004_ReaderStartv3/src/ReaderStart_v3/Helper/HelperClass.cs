@@ -30,6 +30,6 @@ namespace Helper
 
         public static int GetTimeInSecondsSince1970(DateTime dateTime) => (int)(dateTime.ToUniversalTime() - _epoch).TotalSeconds;
 
-        public static DateTime GetDateTimeSince1970(int seconds) => _epoch.AddSeconds(seconds);
+        public static DateTime GetDateTimeSince1970(long seconds) => _epoch.AddSeconds(seconds);
     }
 }

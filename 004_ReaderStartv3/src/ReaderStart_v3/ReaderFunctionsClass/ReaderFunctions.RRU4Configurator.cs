@@ -33,12 +33,432 @@ namespace ReaderFunctionsClass
                         Array.Copy(data, 0, rru4ConfiguratorData, 2, dataLength);
                     }
 
-                    RRU4ConfiguratorDelegate(command) = (reader, resultFlag, resultData) =>
+                    switch (command)
                     {
-                        result.ResultFlag = resultFlag;
-                        result.ResultData = CopyArray(resultData);
-                        semaphoreSlim.Release();
-                    };
+                        case EnumRRU4Configurator.GetLinuxVersion:
+                            RRU4ConfiguratorGetLinuxVersion = (reader, resultFlag, resultData) =>
+                            {
+                                result.ResultFlag = resultFlag;
+                                result.ResultData = CopyArray(resultData);
+                                semaphoreSlim.Release();
+                            };
+
+                            break;
+                        case EnumRRU4Configurator.GetKernelVersion:
+                            RRU4ConfiguratorGetKernelVersion = (reader, resultFlag, resultData) =>
+                            {
+                                result.ResultFlag = resultFlag;
+                                result.ResultData = CopyArray(resultData);
+                                semaphoreSlim.Release();
+                            };
+
+                            break;
+                        case EnumRRU4Configurator.GetConfig:
+                            RRU4ConfiguratorGetConfig = (reader, resultFlag, resultData) =>
+                            {
+                                result.ResultFlag = resultFlag;
+                                result.ResultData = CopyArray(resultData);
+                                semaphoreSlim.Release();
+                            };
+
+                            break;
+                        case EnumRRU4Configurator.SetConfig:
+                            RRU4ConfiguratorSetConfig = (reader, resultFlag, resultData) =>
+                            {
+                                result.ResultFlag = resultFlag;
+                                result.ResultData = CopyArray(resultData);
+                                semaphoreSlim.Release();
+                            };
+
+                            break;
+                        case EnumRRU4Configurator.GetPassword:
+                            RRU4ConfiguratorGetPassword = (reader, resultFlag, resultData) =>
+                            {
+                                result.ResultFlag = resultFlag;
+                                result.ResultData = CopyArray(resultData);
+                                semaphoreSlim.Release();
+                            };
+
+                            break;
+                        case EnumRRU4Configurator.SetPassword:
+                            RRU4ConfiguratorSetPassword = (reader, resultFlag, resultData) =>
+                            {
+                                result.ResultFlag = resultFlag;
+                                result.ResultData = CopyArray(resultData);
+                                semaphoreSlim.Release();
+                            };
+
+                            break;
+                        case EnumRRU4Configurator.StartFTPServer:
+                            RRU4ConfiguratorStartFTPServer = (reader, resultFlag, resultData) =>
+                            {
+                                result.ResultFlag = resultFlag;
+                                result.ResultData = CopyArray(resultData);
+                                semaphoreSlim.Release();
+                            };
+
+                            break;
+                        case EnumRRU4Configurator.StopFTPServer:
+                            RRU4ConfiguratorStopFTPServer = (reader, resultFlag, resultData) =>
+                            {
+                                result.ResultFlag = resultFlag;
+                                result.ResultData = CopyArray(resultData);
+                                semaphoreSlim.Release();
+                            };
+
+                            break;
+                        case EnumRRU4Configurator.GetVersion:
+                            RRU4ConfiguratorGetVersion = (reader, resultFlag, resultData) =>
+                            {
+                                result.ResultFlag = resultFlag;
+                                result.ResultData = CopyArray(resultData);
+                                semaphoreSlim.Release();
+                            };
+
+                            break;
+                        case EnumRRU4Configurator.GetAllApps:
+                            RRU4ConfiguratorGetAllApps = (reader, resultFlag, resultData) =>
+                            {
+                                result.ResultFlag = resultFlag;
+                                result.ResultData = CopyArray(resultData);
+                                semaphoreSlim.Release();
+                            };
+
+                            break;
+                        case EnumRRU4Configurator.InstallApp:
+                            RRU4ConfiguratorInstallApp = (reader, resultFlag, resultData) =>
+                            {
+                                result.ResultFlag = resultFlag;
+                                result.ResultData = CopyArray(resultData);
+                                semaphoreSlim.Release();
+                            };
+
+                            break;
+                        case EnumRRU4Configurator.UninstallApp:
+                            RRU4ConfiguratorUninstallApp = (reader, resultFlag, resultData) =>
+                            {
+                                result.ResultFlag = resultFlag;
+                                result.ResultData = CopyArray(resultData);
+                                semaphoreSlim.Release();
+                            };
+
+                            break;
+                        case EnumRRU4Configurator.StartApp:
+                            RRU4ConfiguratorStartApp = (reader, resultFlag, resultData) =>
+                            {
+                                result.ResultFlag = resultFlag;
+                                result.ResultData = CopyArray(resultData);
+                                semaphoreSlim.Release();
+                            };
+
+                            break;
+                        case EnumRRU4Configurator.StopApp:
+                            RRU4ConfiguratorStopApp = (reader, resultFlag, resultData) =>
+                            {
+                                result.ResultFlag = resultFlag;
+                                result.ResultData = CopyArray(resultData);
+                                semaphoreSlim.Release();
+                            };
+
+                            break;
+                        case EnumRRU4Configurator.GetAutoStartApp:
+                            RRU4ConfiguratorGetAutoStartApp = (reader, resultFlag, resultData) =>
+                            {
+                                result.ResultFlag = resultFlag;
+                                result.ResultData = CopyArray(resultData);
+                                semaphoreSlim.Release();
+                            };
+
+                            break;
+                        case EnumRRU4Configurator.SetAutoStartApp:
+                            RRU4ConfiguratorSetAutoStartApp = (reader, resultFlag, resultData) =>
+                            {
+                                result.ResultFlag = resultFlag;
+                                result.ResultData = CopyArray(resultData);
+                                semaphoreSlim.Release();
+                            };
+
+                            break;
+                        case EnumRRU4Configurator.IsAppAlive:
+                            RRU4ConfiguratorIsAppAlive = (reader, resultFlag, resultData) =>
+                            {
+                                result.ResultFlag = resultFlag;
+                                result.ResultData = CopyArray(resultData);
+                                semaphoreSlim.Release();
+                            };
+
+                            break;
+                        case EnumRRU4Configurator.FirmwareUpdatePrepare:
+                            RRU4ConfiguratorFirmwareUpdatePrepare = (reader, resultFlag, resultData) =>
+                            {
+                                result.ResultFlag = resultFlag;
+                                result.ResultData = CopyArray(resultData);
+                                semaphoreSlim.Release();
+                            };
+
+                            break;
+                        case EnumRRU4Configurator.FirmwareUpdateTransmitData:
+                            RRU4ConfiguratorFirmwareUpdateTransmitData = (reader, resultFlag, resultData) =>
+                            {
+                                result.ResultFlag = resultFlag;
+                                result.ResultData = CopyArray(resultData);
+                                semaphoreSlim.Release();
+                            };
+
+                            break;
+                        case EnumRRU4Configurator.FirmwareUpdateFlash:
+                            RRU4ConfiguratorFirmwareUpdateFlash = (reader, resultFlag, resultData) =>
+                            {
+                                result.ResultFlag = resultFlag;
+                                result.ResultData = CopyArray(resultData);
+                                semaphoreSlim.Release();
+                            };
+
+                            break;
+                        case EnumRRU4Configurator.Reboot:
+                            RRU4ConfiguratorReboot = (reader, resultFlag, resultData) =>
+                            {
+                                result.ResultFlag = resultFlag;
+                                result.ResultData = CopyArray(resultData);
+                                semaphoreSlim.Release();
+                            };
+
+                            break;
+                        case EnumRRU4Configurator.GetSecureConnectionStatus:
+                            RRU4ConfiguratorGetSecureConnectionStatus = (reader, resultFlag, resultData) =>
+                            {
+                                result.ResultFlag = resultFlag;
+                                result.ResultData = CopyArray(resultData);
+                                semaphoreSlim.Release();
+                            };
+
+                            break;
+                        case EnumRRU4Configurator.SetSecureConnectionStatus:
+                            RRU4ConfiguratorSetSecureConnectionStatus = (reader, resultFlag, resultData) =>
+                            {
+                                result.ResultFlag = resultFlag;
+                                result.ResultData = CopyArray(resultData);
+                                semaphoreSlim.Release();
+                            };
+
+                            break;
+                        case EnumRRU4Configurator.GetTime:
+                            RRU4ConfiguratorGetTime = (reader, resultFlag, resultData) =>
+                            {
+                                result.ResultFlag = resultFlag;
+                                result.ResultData = CopyArray(resultData);
+                                semaphoreSlim.Release();
+                            };
+
+                            break;
+                        case EnumRRU4Configurator.SetTime:
+                            RRU4ConfiguratorSetTime = (reader, resultFlag, resultData) =>
+                            {
+                                result.ResultFlag = resultFlag;
+                                result.ResultData = CopyArray(resultData);
+                                semaphoreSlim.Release();
+                            };
+
+                            break;
+                        case EnumRRU4Configurator.SetTimeViaNTP:
+                            RRU4ConfiguratorSetTimeViaNTP = (reader, resultFlag, resultData) =>
+                            {
+                                result.ResultFlag = resultFlag;
+                                result.ResultData = CopyArray(resultData);
+                                semaphoreSlim.Release();
+                            };
+
+                            break;
+                        case EnumRRU4Configurator.GetNTPServer:
+                            RRU4ConfiguratorGetNTPServer = (reader, resultFlag, resultData) =>
+                            {
+                                result.ResultFlag = resultFlag;
+                                result.ResultData = CopyArray(resultData);
+                                semaphoreSlim.Release();
+                            };
+
+                            break;
+                        case EnumRRU4Configurator.SetNTPServer:
+                            RRU4ConfiguratorSetNTPServer = (reader, resultFlag, resultData) =>
+                            {
+                                result.ResultFlag = resultFlag;
+                                result.ResultData = CopyArray(resultData);
+                                semaphoreSlim.Release();
+                            };
+
+                            break;
+                        case EnumRRU4Configurator.GetNTPInterval:
+                            RRU4ConfiguratorGetNTPInterval = (reader, resultFlag, resultData) =>
+                            {
+                                result.ResultFlag = resultFlag;
+                                result.ResultData = CopyArray(resultData);
+                                semaphoreSlim.Release();
+                            };
+
+                            break;
+                        case EnumRRU4Configurator.SetNTPInterval:
+                            RRU4ConfiguratorSetNTPInterval = (reader, resultFlag, resultData) =>
+                            {
+                                result.ResultFlag = resultFlag;
+                                result.ResultData = CopyArray(resultData);
+                                semaphoreSlim.Release();
+                            };
+
+                            break;
+                        case EnumRRU4Configurator.GetUptime:
+                            RRU4ConfiguratorGetUptime = (reader, resultFlag, resultData) =>
+                            {
+                                result.ResultFlag = resultFlag;
+                                result.ResultData = CopyArray(resultData);
+                                semaphoreSlim.Release();
+                            };
+
+                            break;
+                        case EnumRRU4Configurator.GetTemperature:
+                            RRU4ConfiguratorGetTemperature = (reader, resultFlag, resultData) =>
+                            {
+                                result.ResultFlag = resultFlag;
+                                result.ResultData = CopyArray(resultData);
+                                semaphoreSlim.Release();
+                            };
+
+                            break;
+                        case EnumRRU4Configurator.GetDNSServer:
+                            RRU4ConfiguratorGetDNSServer = (reader, resultFlag, resultData) =>
+                            {
+                                result.ResultFlag = resultFlag;
+                                result.ResultData = CopyArray(resultData);
+                                semaphoreSlim.Release();
+                            };
+
+                            break;
+                        case EnumRRU4Configurator.SetDNSServer:
+                            RRU4ConfiguratorSetDNSServer = (reader, resultFlag, resultData) =>
+                            {
+                                result.ResultFlag = resultFlag;
+                                result.ResultData = CopyArray(resultData);
+                                semaphoreSlim.Release();
+                            };
+
+                            break;
+                        case EnumRRU4Configurator.GetLinuxStatus:
+                            RRU4ConfiguratorGetLinuxStatus = (reader, resultFlag, resultData) =>
+                            {
+                                result.ResultFlag = resultFlag;
+                                result.ResultData = CopyArray(resultData);
+                                semaphoreSlim.Release();
+                            };
+
+                            break;
+                        case EnumRRU4Configurator.InstallAppPrepare:
+                            RRU4ConfiguratorInstallAppPrepare = (reader, resultFlag, resultData) =>
+                            {
+                                result.ResultFlag = resultFlag;
+                                result.ResultData = CopyArray(resultData);
+                                semaphoreSlim.Release();
+                            };
+
+                            break;
+                        case EnumRRU4Configurator.InstallAppTransmitData:
+                            RRU4ConfiguratorInstallAppTransmitData = (reader, resultFlag, resultData) =>
+                            {
+                                result.ResultFlag = resultFlag;
+                                result.ResultData = CopyArray(resultData);
+                                semaphoreSlim.Release();
+                            };
+
+                            break;
+                        case EnumRRU4Configurator.InstallAppFlash:
+                            RRU4ConfiguratorInstallAppFlash = (reader, resultFlag, resultData) =>
+                            {
+                                result.ResultFlag = resultFlag;
+                                result.ResultData = CopyArray(resultData);
+                                semaphoreSlim.Release();
+                            };
+
+                            break;
+                        case EnumRRU4Configurator.GetInterfaceStatus:
+                            RRU4ConfiguratorGetInterfaceStatus = (reader, resultFlag, resultData) =>
+                            {
+                                result.ResultFlag = resultFlag;
+                                result.ResultData = CopyArray(resultData);
+                                semaphoreSlim.Release();
+                            };
+
+                            break;
+                        case EnumRRU4Configurator.SetInterfaceStatus:
+                            RRU4ConfiguratorSetInterfaceStatus = (reader, resultFlag, resultData) =>
+                            {
+                                result.ResultFlag = resultFlag;
+                                result.ResultData = CopyArray(resultData);
+                                semaphoreSlim.Release();
+                            };
+
+                            break;
+                        case EnumRRU4Configurator.GSMFirmwareUpdatePrepare:
+                            RRU4ConfiguratorGSMFirmwareUpdatePrepare = (reader, resultFlag, resultData) =>
+                            {
+                                result.ResultFlag = resultFlag;
+                                result.ResultData = CopyArray(resultData);
+                                semaphoreSlim.Release();
+                            };
+
+                            break;
+                        case EnumRRU4Configurator.GSMFirmwareUpdateTransmitData:
+                            RRU4ConfiguratorGSMFirmwareUpdateTransmitData = (reader, resultFlag, resultData) =>
+                            {
+                                result.ResultFlag = resultFlag;
+                                result.ResultData = CopyArray(resultData);
+                                semaphoreSlim.Release();
+                            };
+
+                            break;
+                        case EnumRRU4Configurator.GSMFirmwareUpdateFlash:
+                            RRU4ConfiguratorGSMFirmwareUpdateFlash = (reader, resultFlag, resultData) =>
+                            {
+                                result.ResultFlag = resultFlag;
+                                result.ResultData = CopyArray(resultData);
+                                semaphoreSlim.Release();
+                            };
+
+                            break;
+                        case EnumRRU4Configurator.GSMGetRadioBands:
+                            RRU4ConfiguratorGSMGetRadioBands = (reader, resultFlag, resultData) =>
+                            {
+                                result.ResultFlag = resultFlag;
+                                result.ResultData = CopyArray(resultData);
+                                semaphoreSlim.Release();
+                            };
+
+                            break;
+                        case EnumRRU4Configurator.GSMSetRadioBands:
+                            RRU4ConfiguratorGSMSetRadioBands = (reader, resultFlag, resultData) =>
+                            {
+                                result.ResultFlag = resultFlag;
+                                result.ResultData = CopyArray(resultData);
+                                semaphoreSlim.Release();
+                            };
+
+                            break;
+                        case EnumRRU4Configurator.GetDisabledUARTPort:
+                            RRU4ConfiguratorGetDisabledUARTPort = (reader, resultFlag, resultData) =>
+                            {
+                                result.ResultFlag = resultFlag;
+                                result.ResultData = CopyArray(resultData);
+                                semaphoreSlim.Release();
+                            };
+
+                            break;
+                        case EnumRRU4Configurator.SetDisabledUARTPort:
+                            RRU4ConfiguratorSetDisabledUARTPort = (reader, resultFlag, resultData) =>
+                            {
+                                result.ResultFlag = resultFlag;
+                                result.ResultData = CopyArray(resultData);
+                                semaphoreSlim.Release();
+                            };
+
+                            break;
+                    }
 
                     result.ReaderErrorCode = await Task.Run(() =>
                     {
@@ -51,7 +471,197 @@ namespace ReaderFunctionsClass
                             result.Timeout = true;
                     }
 
-                    RRU4ConfiguratorDelegate(command) = null;
+                    switch (command)
+                    {
+                        case EnumRRU4Configurator.GetLinuxVersion:
+                            RRU4ConfiguratorGetLinuxVersion = null;
+
+                            break;
+                        case EnumRRU4Configurator.GetKernelVersion:
+                            RRU4ConfiguratorGetKernelVersion = null;
+
+                            break;
+                        case EnumRRU4Configurator.GetConfig:
+                            RRU4ConfiguratorGetConfig = null;
+
+                            break;
+                        case EnumRRU4Configurator.SetConfig:
+                            RRU4ConfiguratorSetConfig = null;
+
+                            break;
+                        case EnumRRU4Configurator.GetPassword:
+                            RRU4ConfiguratorGetPassword = null;
+
+                            break;
+                        case EnumRRU4Configurator.SetPassword:
+                            RRU4ConfiguratorSetPassword = null;
+
+                            break;
+                        case EnumRRU4Configurator.StartFTPServer:
+                            RRU4ConfiguratorStartFTPServer = null;
+
+                            break;
+                        case EnumRRU4Configurator.StopFTPServer:
+                            RRU4ConfiguratorStopFTPServer = null;
+
+                            break;
+                        case EnumRRU4Configurator.GetVersion:
+                            RRU4ConfiguratorGetVersion = null;
+
+                            break;
+                        case EnumRRU4Configurator.GetAllApps:
+                            RRU4ConfiguratorGetAllApps = null;
+
+                            break;
+                        case EnumRRU4Configurator.InstallApp:
+                            RRU4ConfiguratorInstallApp = null;
+
+                            break;
+                        case EnumRRU4Configurator.UninstallApp:
+                            RRU4ConfiguratorUninstallApp = null;
+
+                            break;
+                        case EnumRRU4Configurator.StartApp:
+                            RRU4ConfiguratorStartApp = null;
+
+                            break;
+                        case EnumRRU4Configurator.StopApp:
+                            RRU4ConfiguratorStopApp = null;
+
+                            break;
+                        case EnumRRU4Configurator.GetAutoStartApp:
+                            RRU4ConfiguratorGetAutoStartApp = null;
+
+                            break;
+                        case EnumRRU4Configurator.SetAutoStartApp:
+                            RRU4ConfiguratorSetAutoStartApp = null;
+
+                            break;
+                        case EnumRRU4Configurator.IsAppAlive:
+                            RRU4ConfiguratorIsAppAlive = null;
+
+                            break;
+                        case EnumRRU4Configurator.FirmwareUpdatePrepare:
+                            RRU4ConfiguratorFirmwareUpdatePrepare = null;
+
+                            break;
+                        case EnumRRU4Configurator.FirmwareUpdateTransmitData:
+                            RRU4ConfiguratorFirmwareUpdateTransmitData = null;
+
+                            break;
+                        case EnumRRU4Configurator.FirmwareUpdateFlash:
+                            RRU4ConfiguratorFirmwareUpdateFlash = null;
+
+                            break;
+                        case EnumRRU4Configurator.Reboot:
+                            RRU4ConfiguratorReboot = null;
+
+                            break;
+                        case EnumRRU4Configurator.GetSecureConnectionStatus:
+                            RRU4ConfiguratorGetSecureConnectionStatus = null;
+
+                            break;
+                        case EnumRRU4Configurator.SetSecureConnectionStatus:
+                            RRU4ConfiguratorSetSecureConnectionStatus = null;
+
+                            break;
+                        case EnumRRU4Configurator.GetTime:
+                            RRU4ConfiguratorGetTime = null;
+
+                            break;
+                        case EnumRRU4Configurator.SetTime:
+                            RRU4ConfiguratorSetTime = null;
+
+                            break;
+                        case EnumRRU4Configurator.SetTimeViaNTP:
+                            RRU4ConfiguratorSetTimeViaNTP = null;
+
+                            break;
+                        case EnumRRU4Configurator.GetNTPServer:
+                            RRU4ConfiguratorGetNTPServer = null;
+
+                            break;
+                        case EnumRRU4Configurator.SetNTPServer:
+                            RRU4ConfiguratorSetNTPServer = null;
+
+                            break;
+                        case EnumRRU4Configurator.GetNTPInterval:
+                            RRU4ConfiguratorGetNTPInterval = null;
+
+                            break;
+                        case EnumRRU4Configurator.SetNTPInterval:
+                            RRU4ConfiguratorSetNTPInterval = null;
+
+                            break;
+                        case EnumRRU4Configurator.GetUptime:
+                            RRU4ConfiguratorGetUptime = null;
+
+                            break;
+                        case EnumRRU4Configurator.GetTemperature:
+                            RRU4ConfiguratorGetTemperature = null;
+
+                            break;
+                        case EnumRRU4Configurator.GetDNSServer:
+                            RRU4ConfiguratorGetDNSServer = null;
+
+                            break;
+                        case EnumRRU4Configurator.SetDNSServer:
+                            RRU4ConfiguratorSetDNSServer = null;
+
+                            break;
+                        case EnumRRU4Configurator.GetLinuxStatus:
+                            RRU4ConfiguratorGetLinuxStatus = null;
+
+                            break;
+                        case EnumRRU4Configurator.InstallAppPrepare:
+                            RRU4ConfiguratorInstallAppPrepare = null;
+
+                            break;
+                        case EnumRRU4Configurator.InstallAppTransmitData:
+                            RRU4ConfiguratorInstallAppTransmitData = null;
+
+                            break;
+                        case EnumRRU4Configurator.InstallAppFlash:
+                            RRU4ConfiguratorInstallAppFlash = null;
+
+                            break;
+                        case EnumRRU4Configurator.GetInterfaceStatus:
+                            RRU4ConfiguratorGetInterfaceStatus = null;
+
+                            break;
+                        case EnumRRU4Configurator.SetInterfaceStatus:
+                            RRU4ConfiguratorSetInterfaceStatus = null;
+
+                            break;
+                        case EnumRRU4Configurator.GSMFirmwareUpdatePrepare:
+                            RRU4ConfiguratorGSMFirmwareUpdatePrepare = null;
+
+                            break;
+                        case EnumRRU4Configurator.GSMFirmwareUpdateTransmitData:
+                            RRU4ConfiguratorGSMFirmwareUpdateTransmitData = null;
+
+                            break;
+                        case EnumRRU4Configurator.GSMFirmwareUpdateFlash:
+                            RRU4ConfiguratorGSMFirmwareUpdateFlash = null;
+
+                            break;
+                        case EnumRRU4Configurator.GSMGetRadioBands:
+                            RRU4ConfiguratorGSMGetRadioBands = null;
+
+                            break;
+                        case EnumRRU4Configurator.GSMSetRadioBands:
+                            RRU4ConfiguratorGSMSetRadioBands = null;
+
+                            break;
+                        case EnumRRU4Configurator.GetDisabledUARTPort:
+                            RRU4ConfiguratorGetDisabledUARTPort = null;
+
+                            break;
+                        case EnumRRU4Configurator.SetDisabledUARTPort:
+                            RRU4ConfiguratorSetDisabledUARTPort = null;
+
+                            break;
+                    }
 
                     semaphoreSlim.Dispose();
                 }
@@ -64,66 +674,6 @@ namespace ReaderFunctionsClass
                 result.Timeout = true;
 
             return result;
-        }
-
-        private static AppDelegate _rru4ConfiguratorOther;
-
-        /// <summary>
-        /// The RRU4DotNetEventHandler delegate that receives the answer of a RRU4Configurator command
-        /// </summary>
-        private static ref AppDelegate RRU4ConfiguratorDelegate(EnumRRU4Configurator command)
-        {
-            switch (command)
-            {
-                case EnumRRU4Configurator.GetLinuxVersion: return ref RRU4ConfiguratorGetLinuxVersion;
-                case EnumRRU4Configurator.GetKernelVersion: return ref RRU4ConfiguratorGetKernelVersion;
-                case EnumRRU4Configurator.GetConfig: return ref RRU4ConfiguratorGetConfig;
-                case EnumRRU4Configurator.SetConfig: return ref RRU4ConfiguratorSetConfig;
-                case EnumRRU4Configurator.GetPassword: return ref RRU4ConfiguratorGetPassword;
-                case EnumRRU4Configurator.SetPassword: return ref RRU4ConfiguratorSetPassword;
-                case EnumRRU4Configurator.StartFTPServer: return ref RRU4ConfiguratorStartFTPServer;
-                case EnumRRU4Configurator.StopFTPServer: return ref RRU4ConfiguratorStopFTPServer;
-                case EnumRRU4Configurator.GetVersion: return ref RRU4ConfiguratorGetVersion;
-                case EnumRRU4Configurator.GetAllApps: return ref RRU4ConfiguratorGetAllApps;
-                case EnumRRU4Configurator.InstallApp: return ref RRU4ConfiguratorInstallApp;
-                case EnumRRU4Configurator.UninstallApp: return ref RRU4ConfiguratorUninstallApp;
-                case EnumRRU4Configurator.StartApp: return ref RRU4ConfiguratorStartApp;
-                case EnumRRU4Configurator.StopApp: return ref RRU4ConfiguratorStopApp;
-                case EnumRRU4Configurator.GetAutoStartApp: return ref RRU4ConfiguratorGetAutoStartApp;
-                case EnumRRU4Configurator.SetAutoStartApp: return ref RRU4ConfiguratorSetAutoStartApp;
-                case EnumRRU4Configurator.IsAppAlive: return ref RRU4ConfiguratorIsAppAlive;
-                case EnumRRU4Configurator.FirmwareUpdatePrepare: return ref RRU4ConfiguratorFirmwareUpdatePrepare;
-                case EnumRRU4Configurator.FirmwareUpdateTransmitData: return ref RRU4ConfiguratorFirmwareUpdateTransmitData;
-                case EnumRRU4Configurator.FirmwareUpdateFlash: return ref RRU4ConfiguratorFirmwareUpdateFlash;
-                case EnumRRU4Configurator.Reboot: return ref RRU4ConfiguratorReboot;
-                case EnumRRU4Configurator.GetSecureConnectionStatus: return ref RRU4ConfiguratorGetSecureConnectionStatus;
-                case EnumRRU4Configurator.SetSecureConnectionStatus: return ref RRU4ConfiguratorSetSecureConnectionStatus;
-                case EnumRRU4Configurator.GetTime: return ref RRU4ConfiguratorGetTime;
-                case EnumRRU4Configurator.SetTime: return ref RRU4ConfiguratorSetTime;
-                case EnumRRU4Configurator.SetTimeViaNTP: return ref RRU4ConfiguratorSetTimeViaNTP;
-                case EnumRRU4Configurator.GetNTPServer: return ref RRU4ConfiguratorGetNTPServer;
-                case EnumRRU4Configurator.SetNTPServer: return ref RRU4ConfiguratorSetNTPServer;
-                case EnumRRU4Configurator.GetNTPInterval: return ref RRU4ConfiguratorGetNTPInterval;
-                case EnumRRU4Configurator.SetNTPInterval: return ref RRU4ConfiguratorSetNTPInterval;
-                case EnumRRU4Configurator.GetUptime: return ref RRU4ConfiguratorGetUptime;
-                case EnumRRU4Configurator.GetTemperature: return ref RRU4ConfiguratorGetTemperature;
-                case EnumRRU4Configurator.GetDNSServer: return ref RRU4ConfiguratorGetDNSServer;
-                case EnumRRU4Configurator.SetDNSServer: return ref RRU4ConfiguratorSetDNSServer;
-                case EnumRRU4Configurator.GetLinuxStatus: return ref RRU4ConfiguratorGetLinuxStatus;
-                case EnumRRU4Configurator.InstallAppPrepare: return ref RRU4ConfiguratorInstallAppPrepare;
-                case EnumRRU4Configurator.InstallAppTransmitData: return ref RRU4ConfiguratorInstallAppTransmitData;
-                case EnumRRU4Configurator.InstallAppFlash: return ref RRU4ConfiguratorInstallAppFlash;
-                case EnumRRU4Configurator.GetInterfaceStatus: return ref RRU4ConfiguratorGetInterfaceStatus;
-                case EnumRRU4Configurator.SetInterfaceStatus: return ref RRU4ConfiguratorSetInterfaceStatus;
-                case EnumRRU4Configurator.GSMFirmwareUpdatePrepare: return ref RRU4ConfiguratorGSMFirmwareUpdatePrepare;
-                case EnumRRU4Configurator.GSMFirmwareUpdateTransmitData: return ref RRU4ConfiguratorGSMFirmwareUpdateTransmitData;
-                case EnumRRU4Configurator.GSMFirmwareUpdateFlash: return ref RRU4ConfiguratorGSMFirmwareUpdateFlash;
-                case EnumRRU4Configurator.GSMGetRadioBands: return ref RRU4ConfiguratorGSMGetRadioBands;
-                case EnumRRU4Configurator.GSMSetRadioBands: return ref RRU4ConfiguratorGSMSetRadioBands;
-                case EnumRRU4Configurator.GetDisabledUARTPort: return ref RRU4ConfiguratorGetDisabledUARTPort;
-                case EnumRRU4Configurator.SetDisabledUARTPort: return ref RRU4ConfiguratorSetDisabledUARTPort;
-                default: return ref _rru4ConfiguratorOther;
-            }
         }
     }
 }

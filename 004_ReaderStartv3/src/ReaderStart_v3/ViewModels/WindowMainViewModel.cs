@@ -258,14 +258,14 @@ namespace ReaderStartV3.ViewModels
 
         protected override async Task OnDeactivateAsync(bool close, CancellationToken cancellationToken)
         {
-            if (_selectedTab != null)
-                await ((IDeactivate)_selectedTab).DeactivateAsync(close, cancellationToken);
-
             if (close)
             {
                 _eventAggregator.Unsubscribe(this);
                 _applicationSettings.Save();
             }
+
+            if (_selectedTab != null)
+                await ((IDeactivate)_selectedTab).DeactivateAsync(close, cancellationToken);
 
             await base.OnDeactivateAsync(close, cancellationToken);
         }

@@ -279,35 +279,35 @@ namespace ReaderStartV3.ViewModels
                             {
                                 AddStatus(Resources.SomethingWentWrongReaderIsntStarting);
 
-                                StartGlowState = GlowBehavior.GlowState.OK;
+                                StartGlowState = GlowBehavior.GlowState.Error;
                             }
                         }
                         else
                         {
                             AddStatus(Resources.ReaderIsntRebooting);
 
-                            StartGlowState = GlowBehavior.GlowState.OK;
+                            StartGlowState = GlowBehavior.GlowState.Error;
                         }
                     }
                     else
                     {
                         AddStatus($"{Resources.ReaderCommandAnswer}: {_result}: {_info}");
 
-                        StartGlowState = GlowBehavior.GlowState.OK;
+                        StartGlowState = GlowBehavior.GlowState.Error;
                     }
                 }
                 else
                 {
                     AddStatus(Resources.ReaderDoesntRecognizeCommand);
 
-                    StartGlowState = GlowBehavior.GlowState.OK;
+                    StartGlowState = GlowBehavior.GlowState.Error;
                 }
             }
             else
             {
                 AddStatus(Resources.NoReaderFound);
 
-                StartGlowState = GlowBehavior.GlowState.OK;
+                StartGlowState = GlowBehavior.GlowState.Error;
             }
 
             IsIndeterminate = false;

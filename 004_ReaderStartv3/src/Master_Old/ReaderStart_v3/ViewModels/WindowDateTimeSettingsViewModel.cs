@@ -192,7 +192,7 @@ namespace ReaderStartV3.ViewModels
 
       if (success)
       {
-        var dateTime = HelperClass.GetDateTimeSince1970((int)time).ToLocalTime();
+        var dateTime = HelperClass.GetDateTimeSince1970(time).ToLocalTime();
         ReaderDate = dateTime.Date;
         ReaderTime = dateTime.TimeOfDay;
         GetReaderDateTimeGlowState = GlowBehavior.GlowState.OK;
