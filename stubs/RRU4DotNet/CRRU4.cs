@@ -1,7 +1,8 @@
 // Stands in for the RRU4DotNet driver (class CRRU4) and the reader device behind it, which cannot be had: an in-process
 // simulated reader, no network. Every command is refused before ConnectReaderEx; once connected it returns NOERROR and
 // answers on another thread through the result handler registered for it, with values from the state below. Tests set
-// up that state; the program never does. The reader holds no licence unless a test's own call gives it one.
+// up that state, or a file read at the first connection (CRRU4.State.cs); the program never does. The reader holds no
+// licence unless a test's own call gives it one.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -67,6 +68,7 @@ namespace RRU4DotNet
         public tReaderErrorCode ConnectReaderEx(tCommunicationConfigData communicationConfigData, ref int error)
         {
             error = 0;
+            if (!LoadStartingState(ref error)) return tReaderErrorCode.WRONGPARAMETERS;
             _connectedAt = DateTime.UtcNow;
             IsConnected = true;
             return tReaderErrorCode.NOERROR;

@@ -1,16 +1,15 @@
 using System;
 using System.Linq;
-using System.Text;
 using System.Threading.Tasks;
 using Caliburn.Micro;
-using ReaderFunctionsClass;
+using Effects;
 using ReaderStartV3.Globals;
 using ReaderStartV3.OEM;
 using ReaderStartV3.ViewModels;
 using ReaderStartV3.ViewModels.Apps.SJ5511;
-using ReaderStartV3.ViewModels.Apps.TorvozoEthernet;
 using ReaderStartV3.ViewModels.Apps.Unknown;
 using ReaderStartV3LicenseManagement;
+using RRU4DotNet;
 using Xunit;
 
 namespace ReaderStartV3.Tests
@@ -23,6 +22,43 @@ namespace ReaderStartV3.Tests
         private readonly ReaderFixture _fixture;
 
         public AppManagerTests(ReaderFixture fixture) => _fixture = fixture;
+
+        private static async Task Until(Func<bool> done)
+        {
+            for (var i = 0; i < 200 && !done(); i++)
+                await Task.Delay(25);
+            Assert.True(done());
+        }
+
+        [Fact]
+        public async Task AppManager_ListsTheConfiguratorsAppsAndStartStopChangesTheirAliveState()
+        {
+            var module = _fixture.Fresh().LinuxModule = new SimulatedLinuxModule();
+            module.Apps.Add(new SimulatedSJ5511 { Version = "1.2.3" });
+            module.Apps.Add(new SimulatedUnknownApp(Other, "Alpha", "0.1") { IsRunning = false });
+            var eventAggregator = new EventAggregator();
+            var getInstance = IoC.GetInstance;
+            IoC.GetInstance = (type, key) => type == typeof(AppSJ5511ViewModel) ? new AppSJ5511ViewModel(eventAggregator, null) : new AppUnknownViewModel();
+            _fixture.GlobalReader.IsConnected = true;
+            _fixture.GlobalReader.HasLinuxModule = true;
+            var tab = new TabAppManagerViewModel(eventAggregator, null, new ApplicationSettings(eventAggregator), _fixture.GlobalReader, new OEMSettings(eventAggregator));
+
+            await ((IActivate)tab).ActivateAsync();
+            await Until(() => tab.App?.AutoStart != null);
+            var listed = tab.Apps.Select(c => (c.GetType(), c.UUID, c.Name, c.Version, c.IsAlive)).ToList();
+            tab.StartApp();
+            await Until(() => tab.StartAppGlowState == GlowBehavior.GlowState.OK && !tab.IsBusy);
+            var aliveAfterStart = (tab.App.IsAlive, module.Apps[1].IsRunning);
+            tab.StopApp();
+            await Until(() => tab.StopAppGlowState == GlowBehavior.GlowState.OK && !tab.IsBusy);
+
+            Assert.Equal(new[] { (typeof(AppUnknownViewModel), Other, "Alpha", "0.1", (bool?)false), (typeof(AppSJ5511ViewModel), SJ5511, "SJ5511", "1.2.3", true) }, listed);
+            Assert.Equal(((bool?)true, true), aliveAfterStart);
+            Assert.Equal(((bool?)false, false), (tab.App.IsAlive, module.Apps[1].IsRunning));
+            _fixture.GlobalReader.HasLinuxModule = false;
+            _fixture.GlobalReader.IsConnected = false;
+            IoC.GetInstance = getInstance;
+        }
 
         [Fact]
         public void LicenceFile_GetMedDataReadsAKeyOfItsSectionOnly()

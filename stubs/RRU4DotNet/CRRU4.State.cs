@@ -1,0 +1,89 @@
+// Stands in for the reader device (cannot be had): the simulated reader's starting state, read from a plain text file
+// when the program first connects. The environment variable READERSTART_SIMULATED_READER names the file; unset, the reader
+// starts empty (the tests set its state in code). One "key=value" a line; blank lines and lines starting with '#' are
+// skipped; memory is hex, 4 digits a word:
+//   hardware=<text>                  one line of the hardware description (what custom command 16161 answers), in order
+//   tag=<EPC> [tid=<hex>] [user=<hex>] [kill=<8 hex>] [access=<8 hex>] [port=<n>] [rssi=<n>] [phase=<n>]
+//                                    a tag in the field
+//   linux=yes|no                     whether the reader has a Linux module (the lines below follow linux=yes)
+//   password=<user> <MD5 crypt>      a Linux user's password ("$1$salt$hash")
+//   app=<UUID> <name> <version> [autostart]
+//                                    an app installed on the Linux module; it runs when it starts automatically
+// The file gives no licence: nothing in it reaches the reader's or an app's licence. A file that cannot be read or a line
+// that cannot be understood makes ConnectReaderEx fail with WRONGPARAMETERS (error: the system error code, or 13).
+using System;
+using System.IO;
+using System.Linq;
+
+namespace RRU4DotNet
+{
+    public partial class CRRU4
+    {
+        /// <summary>The environment variable that names the file of the simulated reader's starting state.</summary>
+        public const string StateFileVariable = "READERSTART_SIMULATED_READER";
+
+        private bool _stateLoaded;
+
+        /// <summary>Reads the starting state once, at the first connection; false when the file is unreadable or wrong.</summary>
+        private bool LoadStartingState(ref int error)
+        {
+            var file = Environment.GetEnvironmentVariable(StateFileVariable);
+            if (_stateLoaded || string.IsNullOrEmpty(file)) return true;
+            try
+            {
+                foreach (var line in File.ReadAllLines(file).Select(c => c.Trim()).Where(c => c.Length > 0 && !c.StartsWith("#")))
+                    LoadStateLine(line.Split('=', 2) is { Length: 2 } keyValue ? keyValue : throw new FormatException(line));
+                _stateLoaded = true;
+                return true;
+            }
+            catch (Exception exception) when (exception is IOException or UnauthorizedAccessException)
+            {
+                error = exception.HResult & 0xFFFF;
+                return false;
+            }
+            catch (Exception exception) when (exception is FormatException or OverflowException)
+            {
+                error = 13;
+                return false;
+            }
+        }
+
+        private void LoadStateLine(string[] keyValue)
+        {
+            var value = keyValue[1].Trim();
+            var fields = value.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            switch (keyValue[0].Trim())
+            {
+                case "hardware":
+                    HardwareIni += value + "\n";
+                    break;
+                case "tag" when fields.Length > 0:
+                    var options = fields.Skip(1).Select(c => c.Split('=', 2)).ToList();
+                    string Option(string name) => options.FirstOrDefault(c => c[0] == name)?.ElementAtOrDefault(1);
+                    var tag = new SimulatedTag(Words(fields[0]), Words(Option("tid")), Words(Option("user")),
+                        byte.Parse(Option("port") ?? "1"), byte.Parse(Option("rssi") ?? "200")) { Phase = ushort.Parse(Option("phase") ?? "0") };
+                    tag.Banks[tTagMemoryBank.reserved] = Words((Option("kill") ?? "00000000") + (Option("access") ?? "00000000"));
+                    if (tag.Banks[tTagMemoryBank.reserved].Length != 4) throw new FormatException(value);
+                    Field.Add(tag);
+                    break;
+                case "linux":
+                    LinuxModule = value == "yes" ? LinuxModule ?? new SimulatedLinuxModule() : value == "no" ? null : throw new FormatException(value);
+                    break;
+                case "password" when LinuxModule != null && fields.Length == 2:
+                    LinuxModule.Passwords[fields[0]] = fields[1];
+                    break;
+                case "app" when LinuxModule != null && (fields.Length == 3 || fields.Length == 4 && fields[3] == "autostart"):
+                    var app = SimulatedLinuxModule.CreateApp(fields[0], fields[1], fields[2]);
+                    app.AutoStart = app.IsRunning = fields.Length == 4;
+                    LinuxModule.Apps.Add(app);
+                    break;
+                default:
+                    throw new FormatException(value);
+            }
+        }
+
+        /// <summary>Hex digits as 16-bit words (null stays null).</summary>
+        private static ushort[] Words(string hex) => hex == null ? null : hex.Length % 4 != 0 ? throw new FormatException(hex)
+            : Enumerable.Range(0, hex.Length / 4).Select(i => Convert.ToUInt16(hex.Substring(i * 4, 4), 16)).ToArray();
+    }
+}
