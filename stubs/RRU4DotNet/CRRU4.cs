@@ -10,13 +10,14 @@ using System.Threading.Tasks;
 
 namespace RRU4DotNet
 {
-    /// <summary>A tag in the simulated field: Gen2 memory banks of 16-bit words (EPC bank: CRC, PC, EPC).</summary>
+    /// <summary>A tag in the simulated field: Gen2 memory banks of 16-bit words (EPC bank: CRC, PC, EPC, room for an EPC of
+    /// <c>epcCapacity</c> words), its lock bits, the AES keys it holds by key id (ISO/IEC 29167-10) and its phase (1/10°).</summary>
     public class SimulatedTag
     {
-        public SimulatedTag(ushort[] epc, ushort[] tid = null, ushort[] user = null, byte port = 1, byte rssi = 200)
+        public SimulatedTag(ushort[] epc, ushort[] tid = null, ushort[] user = null, byte port = 1, byte rssi = 200, int epcCapacity = 8)
         {
             Banks[tTagMemoryBank.reserved] = new ushort[4];
-            Banks[tTagMemoryBank.EPC] = new ushort[] { 0, (ushort)(epc.Length << 11) }.Concat(epc).ToArray();
+            Banks[tTagMemoryBank.EPC] = new ushort[] { 0, (ushort)(epc.Length << 11) }.Concat(epc).Concat(new ushort[Math.Max(0, epcCapacity - epc.Length)]).ToArray();
             Banks[tTagMemoryBank.TID] = tid ?? new ushort[] { 0xE280, 0x1100 };
             Banks[tTagMemoryBank.USER] = user ?? new ushort[32];
             Port = port;
@@ -27,6 +28,10 @@ namespace RRU4DotNet
         public byte Port { get; set; }
         public byte RSSI { get; set; }
         public ushort Phase { get; set; }
+        /// <summary>The lock bits as a Gen2 Lock payload's action field: kill password, access password, EPC, TID, User, two bits each
+        /// (password-lock, permalock).</summary>
+        public ushort Lock { get; set; }
+        public Dictionary<byte, byte[]> AESKeys { get; } = new Dictionary<byte, byte[]>();
         public ushort PC => Banks[tTagMemoryBank.EPC][1];
         public ushort[] EPC => Banks[tTagMemoryBank.EPC].Skip(2).Take(PC >> 11).ToArray();
         public uint KillPassword => (uint)(Banks[tTagMemoryBank.reserved][0] << 16 | Banks[tTagMemoryBank.reserved][1]);
@@ -117,13 +122,15 @@ namespace RRU4DotNet
         private object[] Store(string key, object value, params object[] echo)
         {
             Values[key] = value;
-            _stored.Add(key);
             return new object[] { tResultFlag.NOERROR }.Concat(echo).ToArray();
         }
 
         #endregion
 
-        #region Static members (no network here: a search finds no reader)
+        #region Static members (no network here: a search finds the readers of FoundReaders)
+
+        /// <summary>The readers an IP search finds (set up by tests).</summary>
+        public static List<tFoundReaderIP> FoundReaders { get; } = new List<tFoundReaderIP>();
 
         private static Action<tFoundReaderIP> _foundReaderIP;
         private static Action<byte, byte[], string> _sendFactoryDefaultBroadcast;
@@ -135,7 +142,14 @@ namespace RRU4DotNet
             major = (ushort)version.Major; minor = (ushort)version.Minor; build = (ushort)version.Build; revision = (uint)version.Revision;
         }
 
-        public static tReaderErrorCode StartSearchReaderIP() => tReaderErrorCode.NOERROR;
+        /// <summary>Reports each found reader to the handler, on another thread.</summary>
+        public static tReaderErrorCode StartSearchReaderIP()
+        {
+            var handler = _foundReaderIP;
+            var found = FoundReaders.ToArray();
+            if (handler != null) Task.Run(() => { foreach (var reader in found) handler(reader); });
+            return tReaderErrorCode.NOERROR;
+        }
         public static tReaderErrorCode StopSearchReaderIP() => tReaderErrorCode.NOERROR;
         public static tReaderErrorCode SendFactoryDefaultBroadcast(ref byte[] scrambledMACAddress) => tReaderErrorCode.NOERROR;
         public static void SetResultHandlerFoundReaderIP(Action<tFoundReaderIP> handler) => _foundReaderIP = handler;
@@ -162,11 +176,36 @@ namespace RRU4DotNet
         public static tResultFlag HSMWrapKey(byte[] newWrappingKey, byte[] oldWrappingKey, ref byte[] wrappedNewKey, ref byte[] iv, tHSMWrappingAlgorithm algorithm)
             => Wrap(newWrappingKey, oldWrappingKey, ref wrappedNewKey, ref iv);
 
+        /// <summary>Signs the challenge with the key of a private certificate (PEM text, ECDSA P-256 with SHA-256).</summary>
         public static tResultFlag HSMSignChallenge(byte[] challenge, byte[] privateCertificate, ref byte[] signedChallenge)
         {
-            using var hmac = new HMACSHA256(privateCertificate);
-            signedChallenge = hmac.ComputeHash(challenge);
-            return tResultFlag.NOERROR;
+            using var key = KeyFromPem(System.Text.Encoding.UTF8.GetString(privateCertificate));
+            if (key == null) return tResultFlag.OUTOFRANGE;
+            try
+            {
+                signedChallenge = key.SignData(challenge, HashAlgorithmName.SHA256);
+                return tResultFlag.NOERROR;
+            }
+            catch (CryptographicException)
+            {
+                return tResultFlag.OUTOFRANGE;
+            }
+        }
+
+        /// <summary>The ECDSA key of a certificate in PEM text; null when the text holds none.</summary>
+        private static ECDsa KeyFromPem(string pem)
+        {
+            var key = ECDsa.Create();
+            try
+            {
+                key.ImportFromPem(pem);
+                return key;
+            }
+            catch (Exception e) when (e is ArgumentException || e is CryptographicException)
+            {
+                key.Dispose();
+                return null;
+            }
         }
 
         private static tResultFlag Wrap(byte[] key, byte[] wrappingKey, ref byte[] wrapped, ref byte[] iv)

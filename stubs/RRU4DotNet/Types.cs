@@ -41,7 +41,7 @@ namespace RRU4DotNet
     public enum tETSIPortChannelSwitchingMode : byte { }
     public enum tLEDMode : byte { }
     public enum tErrorMessageId : byte { }
-    public enum tAESMode : byte { }
+    public enum tAESMode : byte { ECB, CBC }
     public enum tHSMWrappingAlgorithm : byte { }
     public enum tCommandId : ushort { }
 
@@ -87,12 +87,13 @@ namespace RRU4DotNet
         CID_GENERAL_BRIGHTNESS_LED = 0x9000
     }
 
-    /// <summary>An EPC as the driver hands it over: a list of 16-bit words.</summary>
+    /// <summary>An EPC as the driver hands it over: a list of 16-bit words, the last word first (as the program's EPC builder
+    /// gives them); its text shows the first word first, as the tag's memory holds them.</summary>
     public class CEPC
     {
         private readonly ushort[] _epc;
-        public CEPC(ushort[] epc) { _epc = epc?.ToArray() ?? Array.Empty<ushort>(); }
-        public ushort[] GetEPC() => _epc.ToArray();
+        public CEPC(ushort[] epc) { _epc = epc?.Reverse().ToArray() ?? Array.Empty<ushort>(); }
+        public ushort[] GetEPC() => _epc.Reverse().ToArray();
         public int GetEPCWordLength() => _epc.Length;
         public bool Compare(CEPC other) => other != null && _epc.SequenceEqual(other._epc);
         public override string ToString() => ToString("");
@@ -127,7 +128,19 @@ namespace RRU4DotNet
     public struct tProfileListEntry { public byte ubProfile; public string sDescription; }
     public struct tPortMultiplexAndExposureTimeListEntry { public byte ubPort; public ushort uwExposureTime; }
     public struct tIOCardConfigData { public byte[] rgubData; }
-    public struct tFoundReaderIP { public byte[] rgubMACAddress; }
+    /// <summary>A reader found by the IP search: its name, the host interface it was found on, its addresses and whether each can be reached.</summary>
+    public struct tFoundReaderIP
+    {
+        public byte[] rgubMACAddress;
+        public string sHostname;
+        public string sInterface;
+        public byte[] rgubIPAddr;
+        public byte[] rgubIPv6Addr1;
+        public byte[] rgubIPv6Addr2;
+        public tConnectable enConnectable;
+        public tConnectable enIPv6Connectable1;
+        public tConnectable enIPv6Connectable2;
+    }
 
     public struct tRS232ConfigData { public tUartStopBits enUartStopBits; public tUartParity enUartParity; public byte ubPort; public tUartFlowControl enUartFlowControl; public uint udwBaudRate; }
     public struct tUSBConfigData { public uint udwDeviceNumber; }

@@ -1,8 +1,10 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Threading.Tasks;
 using Caliburn.Micro;
+using ReaderFunctionsClass;
 using ReaderStartV3.Classes;
 using ReaderStartV3.Globals;
 using ReaderStartV3.OEM;
@@ -17,7 +19,7 @@ namespace ReaderStartV3.Tests
     public class CryptoTabTests
     {
         private static readonly byte[] Key = Enumerable.Range(1, 16).Select(i => (byte)i).ToArray();
-        private const string Plaintext = "00112233445566778899AABBCCDDEEFF";
+        private const string Plaintext = "00112233445566778899AABBCCDDEEFF00112233445566778899AABBCCDDEEFF";
         private readonly ReaderFixture _fixture;
 
         public CryptoTabTests(ReaderFixture fixture) => _fixture = fixture;
@@ -55,6 +57,42 @@ namespace ReaderStartV3.Tests
         }
 
         [Fact]
+        public async Task HSMSetPublicCertificate_TakesTheNewCertificateOnlyWithThePrivateKeyOfTheStoredOne()
+        {
+            var reader = _fixture.Fresh();
+            using var newKey = ECDsa.Create(ECCurve.NamedCurves.nistP256);
+            var factoryPrivate = Path.GetTempFileName();
+            var newPrivate = Path.GetTempFileName();
+            var newPublic = Path.GetTempFileName();
+            File.WriteAllText(factoryPrivate, reader.HSMFactoryPrivateCertificate);
+            File.WriteAllText(newPrivate, newKey.ExportPkcs8PrivateKeyPem());
+            File.WriteAllText(newPublic, newKey.ExportSubjectPublicKeyInfoPem());
+            try
+            {
+                var tab = NewTab();
+                tab.NewPublicCertificate = newPublic;
+
+                tab.OldPrivateCertificate = newPrivate;
+                await Run(tab, tab.HSMSetPublicCertificate);
+                var withAnotherKey = tab.HSMSetPublicCertificateGlowState;
+                tab.OldPrivateCertificate = factoryPrivate;
+                await Run(tab, tab.HSMSetPublicCertificate);
+                var withTheFactoryKey = tab.HSMSetPublicCertificateGlowState;
+                await Run(tab, tab.HSMSetPublicCertificate);
+
+                Assert.Equal(Effects.GlowBehavior.GlowState.Error, withAnotherKey);
+                Assert.Equal(Effects.GlowBehavior.GlowState.OK, withTheFactoryKey);
+                Assert.Equal(Effects.GlowBehavior.GlowState.Error, tab.HSMSetPublicCertificateGlowState);
+            }
+            finally
+            {
+                File.Delete(factoryPrivate);
+                File.Delete(newPrivate);
+                File.Delete(newPublic);
+            }
+        }
+
+        [Fact]
         public async Task HSMEncrypt_WithoutAKeyAtTheIndexShowsNoCiphertext()
         {
             _fixture.Fresh();
@@ -83,6 +121,27 @@ namespace ReaderStartV3.Tests
                 await Task.Delay(10);
 
             Assert.Equal("E28011002233", tab.DiversificationDataAsString);
+        }
+
+        [Fact]
+        public async Task AuthenticateTAM1_ATagAnswersWithTheKeyOfTheKeyId_AndNotForAKeyItLacks()
+        {
+            var epc = new ushort[] { 0x3034, 0x0001 };
+            var tag = new SimulatedTag(epc);
+            tag.AESKeys[1] = Key;
+            _fixture.Fresh().Field.Add(tag);
+            var challenge = RandomNumberGenerator.GetBytes(10);
+
+            // TabAuthenticateViewModel.AuthenticateSpecificTAM1Task's message (0x00, key id, challenge); its reply is AES-ECB(key, 0x96C5 | 4 random bytes | challenge)
+            var withKey = await ReaderFunctions.SyncAuthenticateSpecificTask(new CEPC(epc.Reverse().ToArray()), 0, 0, 96, new byte[] { 0x00, 1 }.Concat(challenge).ToArray());
+            var withoutKey = await ReaderFunctions.SyncAuthenticateSpecificTask(new CEPC(epc.Reverse().ToArray()), 0, 0, 96, new byte[] { 0x00, 2 }.Concat(challenge).ToArray());
+
+            using var aes = Aes.Create();
+            aes.Key = Key;
+            var reply = aes.DecryptEcb(withKey.ResultData.EPCList.Single().stGen2V2Message.rgubMessage, PaddingMode.None);
+            Assert.Equal(new byte[] { 0x96, 0xC5 }, reply.Take(2));
+            Assert.Equal(challenge, reply.Skip(6));
+            Assert.Equal(tTagErrorCode.ERROR_NOT_SUPPORTED, withoutKey.ResultData.EPCList.Single().enTagErrorCode);
         }
     }
 }

@@ -39,7 +39,7 @@ namespace ReaderStartV3.Tests
         {
             var tab = NewTab();
             await Run(tab, tab.SyncGetEPCs);
-            tab.Tag = tab.Tags.Single(t => t.EPC.Compare(new CEPC(epc)));
+            tab.Tag = tab.Tags.Single(t => t.EPC.Compare(new CEPC(epc.Reverse().ToArray())));
             return tab;
         }
 
@@ -82,18 +82,21 @@ namespace ReaderStartV3.Tests
         }
 
         [Fact]
-        public async Task WriteEPCWithAutoIncrement_CountsTheNextEPCUp()
+        public async Task WriteEPCWithAutoIncrement_WritesTheEPCAsEnteredAndCountsTheNextEPCUp()
         {
             var tag = new SimulatedTag(EPC1);
             _fixture.Fresh().Field.Add(tag);
             var tab = await TabWithSelectedTag(EPC1);
-            tab.NewEPCAsString = "3034FFFF";
+            tab.NewEPCAsString = "E2001111FFFF";
             tab.AutoIncrement = true;
 
             await Run(tab, tab.WriteEPCSpecific);
+            await Run(tab, tab.SyncGetEPCs);
 
             Assert.Equal(Effects.GlowBehavior.GlowState.OK, tab.WriteEPCSpecificGlowState);
-            Assert.Equal("30350000", tab.NewEPCAsString);
+            Assert.Equal(new ushort[] { 0xE200, 0x1111, 0xFFFF }, tag.EPC);
+            Assert.Equal("E200 1111 FFFF", Assert.Single(tab.Tags).EPCAsFormattedString);
+            Assert.Equal("E20011120000", tab.NewEPCAsString);
         }
 
         [Fact]
@@ -107,7 +110,7 @@ namespace ReaderStartV3.Tests
             var tab = await TabWithSelectedTag(EPC1);
             await Run(tab, tab.TagInfo);
             var known = tab.Tag;
-            tab.Tag = tab.Tags.Single(t => t.EPC.Compare(new CEPC(EPC2)));
+            tab.Tag = tab.Tags.Single(t => t.EPC.Compare(new CEPC(EPC2.Reverse().ToArray())));
             await Run(tab, tab.TagInfo);
 
             Assert.Equal("Impinj", known.TagManufacturer);
@@ -130,6 +133,26 @@ namespace ReaderStartV3.Tests
             tab.PasswordAsString = "1234";
             await Run(tab, tab.KillSpecific);
             Assert.DoesNotContain(tag, reader.Field);
+        }
+
+        [Fact]
+        public async Task LockSpecific_APermalockedUserBankStaysUnwritableAndLocked()
+        {
+            var tag = new SimulatedTag(EPC1);
+            _fixture.Fresh().Field.Add(tag);
+            var tab = await TabWithSelectedTag(EPC1);
+            tab.MemoryBankWrite = MemoryBankClass.MemoryBankUser;
+            tab.MemoryAddressWriteAsString = "0";
+            tab.DataAsString = "CAFE";
+
+            tab.LockUserMemoryBank = LockUserMemoryBankClass.NotWriteablePermalock;
+            await Run(tab, tab.LockSpecific);
+            await Run(tab, tab.WriteDataSpecific);
+            tab.LockUserMemoryBank = LockUserMemoryBankClass.Writeable;
+            await Run(tab, tab.LockSpecific);
+            await Run(tab, tab.WriteDataSpecific);
+
+            Assert.Equal(0, tag.Banks[tTagMemoryBank.USER][0]);
         }
     }
 }

@@ -1,8 +1,11 @@
+using System;
 using System.Linq;
+using System.Net;
 using System.Text;
 using System.Threading.Tasks;
 using Caliburn.Micro;
 using ReaderFunctionsClass;
+using ReaderStartV3.Classes;
 using ReaderStartV3.Globals;
 using RRU4DotNet;
 using RRU4DotNetEventHandlerClass;
@@ -22,6 +25,8 @@ namespace ReaderStartV3.Tests
         {
             Reader.Field.Clear();
             Reader.Values.Clear();
+            Reader.ParameterSets.Apply(c => c.Clear());
+            Reader.Interferers.Clear();
             Reader.LinuxModule = null;
             Reader.Unanswered.Clear();
             Reader.InstallLicense("");
@@ -79,7 +84,7 @@ namespace ReaderStartV3.Tests
             var result = await ReaderFunctions.SyncGetEPCsTask();
 
             Assert.Equal(tResultFlag.NOERROR, result.ResultData.ResultFlag);
-            Assert.Equal(new[] { EPC1, EPC2 }, result.ResultData.EPCList.Select(c => c.pEPC.GetEPC()));
+            Assert.Equal(new[] { EPC1, EPC2 }, result.ResultData.EPCList.Select(c => c.pEPC.GetEPC().Reverse().ToArray()));
             Assert.Equal(3, result.ResultData.EPCList[1].ubPort);
         }
 
@@ -107,7 +112,7 @@ namespace ReaderStartV3.Tests
 
             Assert.Equal(tStartStopHeartbeatFlag.START, start.ResultData.StartStopHeartbeatFlag);
             Assert.Equal(tComingGoingFlag.EPC_COMING, tags.ComingGoingFlag);
-            Assert.Equal(EPC1, tags.EPCList.Single().pEPC.GetEPC());
+            Assert.Equal(EPC1, tags.EPCList.Single().pEPC.GetEPC().Reverse());
             Assert.Equal(tResultFlag.NOERROR, stop.ResultData.ResultFlag);
             Assert.Equal(tStartStopHeartbeatFlag.STOP, RRU4DotNetEventHandler.DataASyncGetEPCsSync.StartStopHeartbeatFlag);
         }
@@ -116,7 +121,7 @@ namespace ReaderStartV3.Tests
         public async Task TagMemory_ReadAfterWriteReturnsTheWrittenWords()
         {
             _fixture.Fresh().Field.AddRange(new[] { new SimulatedTag(EPC1), new SimulatedTag(EPC2) });
-            var epc = new CEPC(EPC2);
+            var epc = new CEPC(EPC2.Reverse().ToArray());
 
             var write = await ReaderFunctions.SyncWriteDataSpecificTask(epc, 0, tTagMemoryBank.USER, 4, new ushort[] { 0xCAFE, 0xBEEF });
             var read = await ReaderFunctions.SyncReadDataSpecificTask(epc, 0, tTagMemoryBank.USER, 3, 3);
@@ -130,7 +135,7 @@ namespace ReaderStartV3.Tests
         {
             _fixture.Fresh().Field.Add(new SimulatedTag(EPC1, user: new ushort[4]));
 
-            var read = await ReaderFunctions.SyncReadDataSpecificTask(new CEPC(EPC1), 0, tTagMemoryBank.USER, 2, 4);
+            var read = await ReaderFunctions.SyncReadDataSpecificTask(new CEPC(EPC1.Reverse().ToArray()), 0, tTagMemoryBank.USER, 2, 4);
 
             Assert.Equal(tTagErrorCode.ERROR_MEMORY_OVERRUN, read.ResultData.EPCList.Single().enTagErrorCode);
         }
@@ -174,6 +179,35 @@ namespace ReaderStartV3.Tests
             finally
             {
                 ReaderFunctions.SetTimeout(5000);
+            }
+        }
+
+        [Fact]
+        public async Task Search_AFoundReaderBringsItsNameInterfaceAddressesAndReachabilityToThePick()
+        {
+            CRRU4.FoundReaders.Add(new tFoundReaderIP
+            {
+                rgubMACAddress = new byte[] { 0x00, 0x17, 0x9E, 0x01, 0x02, 0x03 }, sHostname = "RRU4-4711", sInterface = "eth0",
+                rgubIPAddr = IPAddress.Loopback.GetAddressBytes(), rgubIPv6Addr1 = IPAddress.IPv6Loopback.GetAddressBytes(), enIPv6Connectable1 = tConnectable.CantReach,
+            });
+            var found = new TaskCompletionSource<SearchForReaderClass>();
+            // as FlyoutSearchForReaderViewModel.ResultHandlerFoundReaderIP: each found reader becomes a SearchForReaderClass, whose fields picking it hands on
+            CRRU4.SetResultHandlerFoundReaderIP(c => found.TrySetResult(new SearchForReaderClass(c, null, null, null)));
+            try
+            {
+                CRRU4.StartSearchReaderIP();
+                var reader = await found.Task.WaitAsync(TimeSpan.FromSeconds(5));
+
+                Assert.Equal(("RRU4-4711", "eth0", "00:17:9E:01:02:03"), (reader.Hostname, reader.Interface, reader.MACAddressAsString));
+                Assert.Equal(("127.0.0.1", "::1", null), (reader.IPAddrAsString, reader.IPv6Addr1AsString, reader.IPv6Addr2AsString));
+                Assert.Equal(tConnectable.CantReach, reader.IPv6Connectable_1);
+                Assert.NotEqual(tConnectable.CantReach, reader.Connectable);
+            }
+            finally
+            {
+                CRRU4.StopSearchReaderIP();
+                CRRU4.SetResultHandlerFoundReaderIP(null);
+                CRRU4.FoundReaders.Clear();
             }
         }
     }

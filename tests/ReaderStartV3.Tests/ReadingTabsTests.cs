@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Caliburn.Micro;
+using ReaderFunctionsClass;
 using ReaderStartV3.Classes;
 using ReaderStartV3.Globals;
 using ReaderStartV3.ViewModels;
@@ -10,7 +12,8 @@ using Xunit;
 
 namespace ReaderStartV3.Tests
 {
-    /// <summary>The tag scan and spectral scan tabs against the simulated reader (the other reading tabs hold WPF types).</summary>
+    /// <summary>The tag scan and spectral scan tabs against the simulated reader; the direct mode and RSSI LED bar tabs hold WPF types:
+    /// their reader calls.</summary>
     [Collection("Reader")]
     public class ReadingTabsTests
     {
@@ -91,7 +94,8 @@ namespace ReaderStartV3.Tests
         {
             var reader = _fixture.Fresh();
             reader.Values["AntennaList"] = (byte)0x05;
-            reader.Values["NoiseValue"] = (short)-4512;
+            reader.Interferers.Add(new SimulatedInterferer { Port = 3, Frequency = 866300, Power = -45.12f });
+            reader.Interferers.Add(new SimulatedInterferer { Port = 1, Frequency = 865700, Power = -30f });
             var standards = _fixture.GlobalReader.CommunicationStandards;
             _fixture.GlobalReader.CommunicationStandards = new BindableCollection<CommunicationStandardClass> { CommunicationStandardClass.CommunicationStandardETSI };
             var eventAggregator = new EventAggregator();
@@ -106,9 +110,43 @@ namespace ReaderStartV3.Tests
 
             Assert.Equal(new[] { 1, 3 }, tab.AntennaPorts.Select(c => c.Port));
             Assert.Equal(CommunicationStandardClass.CommunicationStandardETSI.Frequencies.Select(c => (double)c.Frequency), tab.Values.Select(c => c.X));
-            Assert.All(tab.Values, c => Assert.Equal(-45.12, c.Y, 6));
+            Assert.Equal(CommunicationStandardClass.CommunicationStandardETSI.Frequencies.Select(c => c.Frequency == 866300 ? -45.12 : -90), tab.Values.Select(c => c.Y));
             Assert.Equal((byte)3, reader.Values["Antenna"]);
             Assert.Equal(tCommandFunctionMode.normal, reader.Values["Mode"]);
+        }
+
+        [Fact]
+        public async Task DirectMode_TagReadingRoundEndsWithTheTagsOfTheField()
+        {
+            _fixture.Fresh().Field.AddRange(new[] { new SimulatedTag(EPC1), new SimulatedTag(EPC2) });
+            var tags = new List<tEPCListEntry>();
+
+            // as TabDirectModeViewModel reads tags: StartInventory, then OpenNoninventoriedTag until it answers no more tags
+            var start = await ReaderFunctions.StartInventoryTask();
+            var open = await ReaderFunctions.OpenNoninventoriedTagTask(0);
+            for (var i = 0; i < 10 && open.ResultData.ResultFlag == tResultFlag.NOERROR; i++)
+            {
+                tags.AddRange(open.ResultData.EPCList);
+                open = await ReaderFunctions.OpenNoninventoriedTagTask(0);
+            }
+
+            Assert.Equal(tResultFlag.NOERROR, start.ResultData.ResultFlag);
+            Assert.Equal(tResultFlag.NOTAG, open.ResultData.ResultFlag);
+            Assert.Equal(new[] { "3034 0001", "3034 0002" }, tags.Select(c => c.pEPC.ToString(" ")));
+        }
+
+        [Fact]
+        public async Task RSSILEDBar_AllPortsFindsTheTagOnAnyPort()
+        {
+            _fixture.Fresh().Field.Add(new SimulatedTag(EPC1, port: 2));
+
+            // the tab starts with "All": port and property 0
+            var all = await ReaderFunctions.SyncRSSILedBarSpecificTask(new CEPC(EPC1.Reverse().ToArray()), tRSSILedBarControlFlag.RSSI_LED_BAR_CONTROL_START, 0);
+            var port1 = await ReaderFunctions.SyncRSSILedBarSpecificTask(new CEPC(EPC1.Reverse().ToArray()), tRSSILedBarControlFlag.RSSI_LED_BAR_CONTROL_START, 1);
+
+            Assert.Equal(tResultFlag.NOERROR, all.ResultData.ResultFlag);
+            Assert.Equal(2, Assert.Single(all.ResultData.EPCList).ubPort);
+            Assert.Equal(tResultFlag.NOTAG, port1.ResultData.ResultFlag);
         }
     }
 }

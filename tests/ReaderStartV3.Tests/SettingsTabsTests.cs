@@ -2,6 +2,7 @@ using System;
 using System.Threading.Tasks;
 using Caliburn.Micro;
 using Effects;
+using ReaderFunctionsClass;
 using ReaderStartV3.Classes;
 using ReaderStartV3.Globals;
 using ReaderStartV3.ViewModels;
@@ -10,7 +11,8 @@ using Xunit;
 
 namespace ReaderStartV3.Tests
 {
-    /// <summary>The settings tabs that load without WPF (the GPIO functions tab) against the simulated reader.</summary>
+    /// <summary>The settings tabs that load without WPF (the GPIO functions tab) against the simulated reader; the parameter sets through
+    /// the reader calls of the settings tabs and configuration windows (which hold WPF types).</summary>
     [Collection("Reader")]
     public class SettingsTabsTests
     {
@@ -73,6 +75,73 @@ namespace ReaderStartV3.Tests
             await Until(() => tab.SetActionListGlowState == GlowBehavior.GlowState.Error && !tab.IsBusy);
 
             Assert.False(reader.Values.ContainsKey("GPIOActionlist0"));
+        }
+
+        [Fact]
+        public async Task GPIOTab_OutputOnSwitchesTheOutputOnForTheDuration_OffSwitchesItOff()
+        {
+            _fixture.Fresh();
+            var tab = NewGPIOTab();
+            tab.Output = new GPIOOutputClass(2, tConfigId.CID_SENSORSTAND_2, tConfigId.CID_GPIO2_SELECT, tConfigId.CID_GPIO2_FUNCTION, tConfigId.CID_GPIO2_VALUE_TIME, tConfigId.CID_SENSORSTAND_2_0);
+            tab.OutputDuration = 60000;
+
+            tab.SetOutputOn();
+            await Until(() => tab.SetOutputOnGlowState == GlowBehavior.GlowState.OK && !tab.IsBusy);
+            var on = await ReaderFunctions.GPIOGetIODataTask(0);
+            tab.SetOutputOff();
+            await Until(() => tab.SetOutputOffGlowState == GlowBehavior.GlowState.OK && !tab.IsBusy);
+            var off = await ReaderFunctions.GPIOGetIODataTask(0);
+
+            Assert.Equal(0b100, on.ResultData.LogicOutputs);
+            Assert.Equal(0, off.ResultData.LogicOutputs);
+        }
+
+        [Fact]
+        public async Task ParameterSets_AValueSetInOneSetIsNotReadInAnother()
+        {
+            _fixture.Fresh();
+
+            await ReaderFunctions.SetActiveParameterSetTask(0);
+            var set = await ReaderFunctions.SetParameterByConfigIDTask(tConfigId.CID_OBSERVED_THRESHOLD_COUNT, 7);
+            await ReaderFunctions.SetActiveParameterSetTask(2);
+            var other = await ReaderFunctions.GetParameterByConfigIDTask(tConfigId.CID_OBSERVED_THRESHOLD_COUNT);
+            await ReaderFunctions.SetActiveParameterSetTask(0);
+            var same = await ReaderFunctions.GetParameterByConfigIDTask(tConfigId.CID_OBSERVED_THRESHOLD_COUNT);
+
+            Assert.Equal(tResultFlag.NOERROR, set.ResultData.ResultFlag);
+            Assert.Equal(0u, other.ResultData.Value);
+            Assert.Equal(7u, same.ResultData.Value);
+        }
+
+        [Fact]
+        public async Task ParameterSets_FactoryDefaultsOfOneSetKeepTheOtherSetsAndTheConfigPassword()
+        {
+            var reader = _fixture.Fresh();
+            reader.ParameterSets[0]["PortPower1"] = (byte)100;
+            reader.ParameterSets[2]["PortPower1"] = (byte)80;
+            reader.Values["ConfigPassword"] = "secret";
+
+            await ReaderFunctions.SetActiveParameterSetTask(2);
+            var load = await ReaderFunctions.LoadFactoryDefaultsTask(false, 2);
+            var cleared = await ReaderFunctions.GetPortPowerTask(1);
+            await ReaderFunctions.SetActiveParameterSetTask(0);
+            var kept = await ReaderFunctions.GetPortPowerTask(1);
+            var password = await ReaderFunctions.EnterConfigPasswordTask("secret");
+
+            Assert.Equal(tResultFlag.NOERROR, load.ResultData.ResultFlag);
+            Assert.Equal(0, cleared.ResultData.PortPower);
+            Assert.Equal(100, kept.ResultData.PortPower);
+            Assert.Equal(tResultFlag.NOERROR, password.ResultData.ResultFlag);
+        }
+
+        [Fact]
+        public async Task ParameterByConfigId_AnUnknownIdIsRefused()
+        {
+            _fixture.Fresh();
+
+            var set = await ReaderFunctions.SetParameterByConfigIDTask((tConfigId)0xF0F0, 1);
+
+            Assert.NotEqual(tResultFlag.NOERROR, set.ResultData.ResultFlag);
         }
     }
 }

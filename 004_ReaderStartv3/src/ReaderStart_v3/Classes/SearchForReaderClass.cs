@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Net;
 using System.Threading.Tasks;
 using Caliburn.Micro;
 using RRU4DotNet;
@@ -23,9 +24,19 @@ namespace ReaderStartV3.Classes
             _unhighlightRRU = unhighlightRRU;
             _loadFactoryDefaultsOnReaderWithIPAddress = loadFactoryDefaultsOnReaderWithIPAddress;
 
-            // the driver's record of a found reader carries its MAC address
+            // the driver's record of a found reader: its MAC address, name, the interface it was found on, its addresses and their reachability
             MACAddress = foundReaderIP.rgubMACAddress;
+            Hostname = foundReaderIP.sHostname;
+            Interface = foundReaderIP.sInterface;
+            IPAddrAsString = IPAddressAsString(foundReaderIP.rgubIPAddr);
+            IPv6Addr1AsString = IPAddressAsString(foundReaderIP.rgubIPv6Addr1);
+            IPv6Addr2AsString = IPAddressAsString(foundReaderIP.rgubIPv6Addr2);
+            Connectable = foundReaderIP.enConnectable;
+            IPv6Connectable_1 = foundReaderIP.enIPv6Connectable1;
+            IPv6Connectable_2 = foundReaderIP.enIPv6Connectable2;
         }
+
+        private static string IPAddressAsString(byte[] address) => address == null || address.Length == 0 ? null : new IPAddress(address).ToString();
 
         public string Hostname { get; }
         public string Interface { get; }
