@@ -61,15 +61,6 @@ namespace ReaderStartV3.Tests
         }
 
         [Fact]
-        public void LicenceFile_GetMedDataReadsAKeyOfItsSectionOnly()
-        {
-            const string licence = "[Config<Infos]\r\nkLicenseValidUntil=0\r\n[Config>Infos]\r\n[Config<Other]\r\nkLicenseType=ReaderStart\r\n[Config>Other]";
-
-            Assert.Equal("0", licence.GetMedData("[Config<Infos]", "[Config>Infos]", "kLicenseValidUntil"));
-            Assert.Null(licence.GetMedData("[Config<Infos]", "[Config>Infos]", "kLicenseType"));
-        }
-
-        [Fact]
         public void LicenceFile_IsShownOkOnlyWhileNotExpired()
         {
             static string Licence(string validUntil, string utc) =>

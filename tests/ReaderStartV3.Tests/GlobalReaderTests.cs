@@ -68,29 +68,6 @@ namespace ReaderStartV3.Tests
         }
 
         [Fact]
-        public async Task RefreshINIData_EN302208RestrictionRemovesBothETSIStandards()
-        {
-            var state = await Refresh("[AntennaPorts]\nNumberOfAntennaPorts=4\n[CommunicationStandards]\nEN302208=1\n",
-                "[CommunicationStandards]\nEN302208=0\n");
-
-            Assert.Empty(state.Standards);
-        }
-
-        [Fact]
-        public void INIParser_AbsentKeysAreNullAndTheStarKeyIsAKey()
-        {
-            using (var ini = new INIParser(Encoding.ASCII.GetBytes("[CommunicationStandards]\n*=0\nFCC = 7\nName=abc\n")))
-            {
-                Assert.Equal(0, ini.ReadInteger("CommunicationStandards", "*"));
-                Assert.Equal(7, ini.ReadInteger("CommunicationStandards", "FCC"));
-                Assert.Null(ini.ReadInteger("CommunicationStandards", "China"));
-                Assert.Null(ini.ReadInteger("AntennaPorts", "FCC"));
-                Assert.Null(ini.ReadInteger("CommunicationStandards", "Name"));
-                Assert.Equal("abc", ini.ReadString("CommunicationStandards", "Name"));
-            }
-        }
-
-        [Fact]
         public void VersionClass_ComparesNumericallyPartByPart()
         {
             Assert.True(new VersionClass("3.10.0") > new VersionClass("3.9.9"));

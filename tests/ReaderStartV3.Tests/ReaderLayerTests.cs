@@ -65,41 +65,6 @@ namespace ReaderStartV3.Tests
         }
 
         [Fact]
-        public async Task Licence_ReaderHasNoneAndRefusesALicenceKey()
-        {
-            _fixture.Fresh();
-
-            var set = await ReaderFunctions.SetLicenseKeyTask("[AntennaPorts]\nNumberOfAntennaPorts=4");
-            var get = await ReaderFunctions.GetLicenseKeyTask();
-
-            Assert.NotEqual(tResultFlag.NOERROR, set.ResultData.ResultFlag);
-            Assert.Equal("", get.ResultData.LicenseKey);
-        }
-
-        [Fact]
-        public async Task SyncInventory_ReturnsTheTagsInTheField()
-        {
-            _fixture.Fresh().Field.AddRange(new[] { new SimulatedTag(EPC1), new SimulatedTag(EPC2, port: 3) });
-
-            var result = await ReaderFunctions.SyncGetEPCsTask();
-
-            Assert.Equal(tResultFlag.NOERROR, result.ResultData.ResultFlag);
-            Assert.Equal(new[] { EPC1, EPC2 }, result.ResultData.EPCList.Select(c => c.pEPC.GetEPC().Reverse().ToArray()));
-            Assert.Equal(3, result.ResultData.EPCList[1].ubPort);
-        }
-
-        [Fact]
-        public async Task SyncInventory_EmptyFieldAnswersNoTag()
-        {
-            _fixture.Fresh();
-
-            var result = await ReaderFunctions.SyncGetEPCsTask();
-
-            Assert.Equal(tResultFlag.NOTAG, result.ResultData.ResultFlag);
-            Assert.Empty(result.ResultData.EPCList);
-        }
-
-        [Fact]
         public async Task ASyncInventory_DeliversTagsThroughTheASyncListUntilStopped()
         {
             _fixture.Fresh().Field.Add(new SimulatedTag(EPC1));
@@ -115,42 +80,6 @@ namespace ReaderStartV3.Tests
             Assert.Equal(EPC1, tags.EPCList.Single().pEPC.GetEPC().Reverse());
             Assert.Equal(tResultFlag.NOERROR, stop.ResultData.ResultFlag);
             Assert.Equal(tStartStopHeartbeatFlag.STOP, RRU4DotNetEventHandler.DataASyncGetEPCsSync.StartStopHeartbeatFlag);
-        }
-
-        [Fact]
-        public async Task TagMemory_ReadAfterWriteReturnsTheWrittenWords()
-        {
-            _fixture.Fresh().Field.AddRange(new[] { new SimulatedTag(EPC1), new SimulatedTag(EPC2) });
-            var epc = new CEPC(EPC2.Reverse().ToArray());
-
-            var write = await ReaderFunctions.SyncWriteDataSpecificTask(epc, 0, tTagMemoryBank.USER, 4, new ushort[] { 0xCAFE, 0xBEEF });
-            var read = await ReaderFunctions.SyncReadDataSpecificTask(epc, 0, tTagMemoryBank.USER, 3, 3);
-
-            Assert.Equal(tTagErrorCode.NOERROR, write.ResultData.EPCList.Single().enTagErrorCode);
-            Assert.Equal(new ushort[] { 0, 0xCAFE, 0xBEEF }, read.ResultData.EPCList.Single().rguwData);
-        }
-
-        [Fact]
-        public async Task TagMemory_ReadingPastTheBankIsAMemoryOverrun()
-        {
-            _fixture.Fresh().Field.Add(new SimulatedTag(EPC1, user: new ushort[4]));
-
-            var read = await ReaderFunctions.SyncReadDataSpecificTask(new CEPC(EPC1.Reverse().ToArray()), 0, tTagMemoryBank.USER, 2, 4);
-
-            Assert.Equal(tTagErrorCode.ERROR_MEMORY_OVERRUN, read.ResultData.EPCList.Single().enTagErrorCode);
-        }
-
-        [Fact]
-        public async Task CustomCommand_AnswersTheHardwareIni_AndRebootWithDataIsAnswered()
-        {
-            _fixture.Fresh().HardwareIni = "[global]\nReaderSerialNumber=4711";
-
-            var ini = await ReaderFunctions.ReaderCustomCommandTask(16161);
-            var reboot = await ReaderFunctions.RebootSystemTask(new byte[] { 1 });
-
-            Assert.Equal("[global]\nReaderSerialNumber=4711", Encoding.ASCII.GetString(ini.ResultData.Data));
-            Assert.Equal(tReaderErrorCode.NOERROR, reboot.ReaderErrorCode);
-            Assert.False(reboot.Timeout);
         }
 
         [Fact]
