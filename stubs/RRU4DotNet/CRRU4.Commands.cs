@@ -56,9 +56,11 @@ namespace RRU4DotNet
         public tReaderErrorCode SetExtendedResultFlag(tExtendedResultFlagMask flag) => Command(nameof(SetExtendedResultFlag), () => Store("ExtendedResultFlag", flag));
         public tReaderErrorCode GetPortMultiplexSequenceAndExposureTime() => Command(nameof(GetPortMultiplexSequenceAndExposureTime), () => A(S("PortMultiplexSequenceAndExposureTime", Array.Empty<tPortMultiplexAndExposureTimeListEntry>())));
         public tReaderErrorCode SetPortMultiplexSequenceAndExposureTime(tPortMultiplexAndExposureTimeListEntry[] list) => Command(nameof(SetPortMultiplexSequenceAndExposureTime), () => StoreSetting("PortMultiplexSequenceAndExposureTime", list?.ToArray() ?? Array.Empty<tPortMultiplexAndExposureTimeListEntry>()));
-        /// <summary>Configuration IDs the reader does not know are refused.</summary>
-        public tReaderErrorCode GetParameterByConfigId(tConfigId configId) => Command(nameof(GetParameterByConfigId), () => A(Enum.IsDefined(configId) ? OK : tResultFlag.OUTOFRANGE, configId, S($"{configId}", 0u)));
-        public tReaderErrorCode SetParameterByConfigId(tConfigId configId, uint value) => Command(nameof(SetParameterByConfigId), () => Enum.IsDefined(configId) ? StoreSetting($"{configId}", value, configId) : A(tResultFlag.OUTOFRANGE, configId));
+        /// <summary>Configuration IDs the reader does not know are refused. It knows the named ones and, in its LED group, the
+        /// five settings of LED n from 0x9000 + 0x10 * n (colour, function, first and last port, time to switch off).</summary>
+        private static bool Known(tConfigId configId) => Enum.IsDefined(configId) || ((uint)configId & 0xF000) == (uint)tConfigIdGroup.LED && ((uint)configId & 0xF) < 5;
+        public tReaderErrorCode GetParameterByConfigId(tConfigId configId) => Command(nameof(GetParameterByConfigId), () => A(Known(configId) ? OK : tResultFlag.OUTOFRANGE, configId, S($"{configId}", 0u)));
+        public tReaderErrorCode SetParameterByConfigId(tConfigId configId, uint value) => Command(nameof(SetParameterByConfigId), () => Known(configId) ? StoreSetting($"{configId}", value, configId) : A(tResultFlag.OUTOFRANGE, configId));
         public tReaderErrorCode GetSelectFilterOnOff(byte filter) => Command(nameof(GetSelectFilterOnOff), () => A(OK, filter, S($"SelectFilterOnOff{filter}", tOnOffFlag.off)));
         public tReaderErrorCode SetSelectFilterOnOff(byte filter, tOnOffFlag onOff) => Command(nameof(SetSelectFilterOnOff), () => StoreSetting($"SelectFilterOnOff{filter}", onOff, filter));
         public tReaderErrorCode GetSelectFilterData(byte filter) => Command(nameof(GetSelectFilterData), () => new object[] { OK, filter, S($"SelectFilterOnOff{filter}", tOnOffFlag.off) }

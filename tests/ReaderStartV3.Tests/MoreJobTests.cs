@@ -150,5 +150,21 @@ namespace ReaderStartV3.Tests
 
             Assert.Equal((tResultFlag.NOERROR, tResultFlag.FIRMWARE_REJECTED), (flashed, changed));
         }
+
+        [Fact]
+        public async Task LED_TheColourAndFunctionOfEachLEDAreStoredUnderItsOwnConfigurationIDs()
+        {
+            // TabLEDViewModel and LEDClass hold WPF colours: the tab's Set calls, with LED n's IDs from 0x9000 + 0x10 * n.
+            _fixture.Fresh();
+
+            await SetParameterByConfigIDTask((tConfigId)0x9010, 0xFF0000);
+            await SetParameterByConfigIDTask((tConfigId)0x9011, (uint)tConfigLEDOutputFunction.ledOutputManual);
+            await SetParameterByConfigIDTask((tConfigId)0x9020, 0x00FF00);
+            var led1 = await GetParameterByConfigIDTask((tConfigId)0x9010);
+            var led2 = await GetParameterByConfigIDTask((tConfigId)0x9020);
+
+            Assert.Equal((tResultFlag.NOERROR, 0xFF0000u), (led1.ResultData.ResultFlag, led1.ResultData.Value));
+            Assert.Equal((tResultFlag.NOERROR, 0x00FF00u), (led2.ResultData.ResultFlag, led2.ResultData.Value));
+        }
     }
 }
