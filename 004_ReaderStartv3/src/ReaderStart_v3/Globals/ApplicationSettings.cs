@@ -49,6 +49,16 @@ namespace ReaderStartV3.Globals
         public bool AutoTagReadOnTabChange { get; set; }
         public bool ShowNoTagAsWarning { get; set; }
 
+        /// <summary>
+        /// Where the update index and the update files are (UpdateClass.RootURL): the folder Updates beside the settings file unless
+        /// the settings file names another
+        /// </summary>
+        public string UpdateRootURL
+        {
+            get => UpdateClass.RootURL;
+            set => UpdateClass.RootURL = value;
+        }
+
         private double _brSplitViewHeight = 200;
         public GridLength BRSplitViewHeight
         {
@@ -91,6 +101,7 @@ namespace ReaderStartV3.Globals
         public ApplicationSettings(IEventAggregator eventAggregator)
         {
             _eventAggregator = eventAggregator;
+            UpdateRootURL = new Uri(Path.Combine(GlobalStrings.Paths.Root, "Updates") + Path.DirectorySeparatorChar).AbsoluteUri;
             Load();
         }
 
@@ -139,6 +150,7 @@ namespace ReaderStartV3.Globals
             MasterKey = Text(nameof(MasterKey));
             AutoTagReadOnTabChange = Text(nameof(AutoTagReadOnTabChange)) == bool.TrueString;
             ShowNoTagAsWarning = Text(nameof(ShowNoTagAsWarning)) == bool.TrueString;
+            UpdateRootURL = Text(nameof(UpdateRootURL)) ?? UpdateRootURL;
             _brSplitViewHeight = Number(nameof(BRSplitViewHeight)) ?? _brSplitViewHeight;
             Left = Number(nameof(Left)) ?? Left;
             Top = Number(nameof(Top)) ?? Top;
@@ -175,6 +187,7 @@ namespace ReaderStartV3.Globals
                 new XElement(nameof(MasterKey), MasterKey),
                 new XElement(nameof(AutoTagReadOnTabChange), AutoTagReadOnTabChange),
                 new XElement(nameof(ShowNoTagAsWarning), ShowNoTagAsWarning),
+                new XElement(nameof(UpdateRootURL), UpdateRootURL),
                 new XElement(nameof(BRSplitViewHeight), _brSplitViewHeight.ToString(CultureInfo.InvariantCulture)),
                 new XElement(nameof(Left), Left.ToString(CultureInfo.InvariantCulture)),
                 new XElement(nameof(Top), Top.ToString(CultureInfo.InvariantCulture)),

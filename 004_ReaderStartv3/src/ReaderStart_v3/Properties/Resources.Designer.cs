@@ -1377,6 +1377,12 @@ namespace ReaderStartV3.Properties {
             }
         }
         
+        public static string NoNewUpdatesAvailable {
+            get {
+                return ResourceManager.GetString("NoNewUpdatesAvailable", resourceCulture);
+            }
+        }
+        
         public static string NonSpecific {
             get {
                 return ResourceManager.GetString("NonSpecific", resourceCulture);

@@ -14,6 +14,7 @@ using ReaderStartV3.Classes;
 using ReaderStartV3.Globals;
 using ReaderStartV3.Helper;
 using ReaderStartV3.Interfaces;
+using ReaderStartV3.OEM;
 using ReaderFunctionsClass;
 using RRU4DotNet;
 
@@ -21,11 +22,13 @@ namespace ReaderStartV3.ViewModels
 {
     /// <summary>
     /// The main window: shows the exported tabs in their order and activates the selected one, the status messages,
-    /// the flyouts and the language menu; keeps the window's position and size in the application settings
+    /// the flyouts and the language menu; keeps the window's position and size in the application settings; starts and stops the
+    /// Linux module's FTP server; checks for updates of the program and the reader and shows them in the update flyout
     /// </summary>
     [Export(typeof(WindowMainViewModel))]
     [PartCreationPolicy(CreationPolicy.Shared)]
-    internal class WindowMainViewModel : Screen, IHandle<StatusDataClass>, IHandle<FlyoutBaseViewModel>, IHandle<CaliburnMessageClass>
+    internal class WindowMainViewModel : Screen, IHandle<StatusDataClass>, IHandle<FlyoutBaseViewModel>, IHandle<CaliburnMessageClass>,
+        IHandle<UpdateEventClass>
     {
         private static readonly string Title = Assembly.GetExecutingAssembly().GetName().Name;
 
@@ -33,17 +36,19 @@ namespace ReaderStartV3.ViewModels
         private readonly ApplicationSettings _applicationSettings;
         private readonly IDialogManager _dialogManager;
         private readonly IGlobalReader _globalReader;
+        private readonly UpdateCheckClass _updateCheck = new UpdateCheckClass();
 
         #region Constructor
 
         [ImportingConstructor]
         public WindowMainViewModel(IEventAggregator eventAggregator, ApplicationSettings applicationSettings, [ImportMany] IEnumerable<TabViewModelClass> tabs,
-            IDialogManager dialogManager, IGlobalReader globalReader)
+            IDialogManager dialogManager, IGlobalReader globalReader, OEMSettings oemSettings)
         {
             _eventAggregator = eventAggregator;
             _applicationSettings = applicationSettings;
             _dialogManager = dialogManager;
             _globalReader = globalReader;
+            OEMSettings = oemSettings;
 
             DisplayName = Title;
             Tabs = new BindableCollection<TabViewModelClass>(tabs.OrderBy(t => t.GetType(), new TabViewModelComparer()));
@@ -52,6 +57,8 @@ namespace ReaderStartV3.ViewModels
 
             _eventAggregator.SubscribeOnUIThread(this);
         }
+
+        public OEMSettings OEMSettings { get; }
 
         #endregion
 
@@ -120,6 +127,14 @@ namespace ReaderStartV3.ViewModels
                 case Caliburn.EnumMessageType.NoCommunicationStandard:
                     await SelectCommunicationStandardTask();
                     break;
+                case Caliburn.EnumMessageType.LinuxModuleHasChanged:
+                    NotifyOfPropertyChange(nameof(ShowMenuItemFTP));
+                    break;
+                case Caliburn.EnumMessageType.ReaderDisconnected:
+                    NotifyOfPropertyChange(nameof(ShowMenuItemFTP));
+                    _updateCheck.RemoveReader();
+                    IoC.Get<FlyoutUpdateViewModel>().PerReader.Clear();
+                    break;
             }
         }
 
@@ -149,6 +164,72 @@ namespace ReaderStartV3.ViewModels
             }
             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SetCommunicationStandard({communicationStandard.Key}): {message}",
                 ok ? Classes.EnumMessageType.Info : Classes.EnumMessageType.Error));
+        }
+
+        #endregion
+
+        #region FTP menu (the Linux module's FTP server)
+
+        public bool ShowMenuItemFTP => OEMSettings.ShowMainWindow_MenuItemFTP && _globalReader.HasLinuxModule;
+
+        public Task StartFTPServer() => FTPServerTask(ReaderFunctions.EnumRRU4Configurator.StartFTPServer);
+        public Task StopFTPServer() => FTPServerTask(ReaderFunctions.EnumRRU4Configurator.StopFTPServer);
+
+        private async Task FTPServerTask(ReaderFunctions.EnumRRU4Configurator command)
+        {
+            var result = await ReaderFunctions.RRU4ConfiguratorTask(command);
+            var ok = false;
+            string message;
+            if (result.ReaderErrorCode != tReaderErrorCode.NOERROR)
+                message = result.ReaderErrorCode.Translate();
+            else if (result.Timeout)
+                message = Properties.Resources.Timeout;
+            else if (result.ResultFlag != tResultFlag.NOERROR)
+                message = result.ResultFlag.Translate();
+            else
+            {
+                ok = true;
+                message = Properties.Resources.Successful;
+            }
+            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: {command}: {message}",
+                ok ? Classes.EnumMessageType.Info : Classes.EnumMessageType.Error));
+        }
+
+        #endregion
+
+        #region Updates (the versions published as UpdateEventClass against the update index; the update flyout)
+
+        /// <summary>
+        /// Keeps the published version and checks it against the update index at once
+        /// </summary>
+        public async Task HandleAsync(UpdateEventClass message, CancellationToken cancellationToken)
+        {
+            _updateCheck.Add(message);
+            if (OEMSettings.ShowMainWindow_MenuItemCheckForUpdates)
+                await CheckForUpdatesTask(false);
+        }
+
+        public Task CheckForUpdates() => CheckForUpdatesTask(true);
+
+        /// <summary>
+        /// Fills the update flyout with the entries of the update index newer than the published versions and opens it; on demand says
+        /// so when nothing is newer or the index can't be read
+        /// </summary>
+        private async Task CheckForUpdatesTask(bool onDemand)
+        {
+            var flyoutUpdateViewModel = IoC.Get<FlyoutUpdateViewModel>();
+            try
+            {
+                if (await _updateCheck.CheckTask(flyoutUpdateViewModel.PerReaderStart, flyoutUpdateViewModel.PerReader))
+                    await _eventAggregator.PublishOnCurrentThreadAsync(flyoutUpdateViewModel);
+                else if (onDemand)
+                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("CheckForUpdates: " + Properties.Resources.NoNewUpdatesAvailable, Classes.EnumMessageType.Info));
+            }
+            catch (System.Exception exception)
+            {
+                if (onDemand)
+                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass("CheckForUpdates: " + exception.Message, Classes.EnumMessageType.Error));
+            }
         }
 
         #endregion
@@ -254,6 +335,8 @@ namespace ReaderStartV3.ViewModels
             }
             if (_selectedTab != null)
                 await ((IActivate)_selectedTab).ActivateAsync(cancellationToken);
+
+            await _eventAggregator.PublishOnCurrentThreadAsync(new UpdateEventClass(UpdateEventClass.ReaderStartUUID, "ReaderStart", new VersionClass(AssemblyInformationClass.Version)));
         }
 
         protected override async Task OnDeactivateAsync(bool close, CancellationToken cancellationToken)
