@@ -40,7 +40,7 @@ namespace ReaderStartV3.Tests
             Assert.Empty(perReaderStart);
         }
 
-        [Fact(Skip = "needs the simulated Linux module")]
+        [Fact]
         public async Task FTP_StartAndStopReachTheLinuxModule()
         {
             var reader = _fixture.Fresh();
