@@ -28,14 +28,16 @@ namespace ReaderStartV3.Tests
         {
             var reader = _fixture.Fresh();
             reader.LinuxModule = new SimulatedLinuxModule();
-            reader.LinuxModule.Apps.Add(new SimulatedAccessManager());
+            var app = new SimulatedAccessManager();
+            app.InstallLicense("[Config<License/Tags]\nkLicenseKeyCount=2\n[Config>License/Tags]");
+            reader.LinuxModule.Apps.Add(app);
             var sql = "INSERT INTO UserGroup (Name) VALUES (\"Staff\");" + string.Concat(tagUserGroups.Select(c => $"INSERT INTO TagUserGroup (Name, EPC, TID, IdUserGroup) VALUES ({c}, 1);"));
             await ReaderFunctions.AccessManagerTask(ReaderFunctions.EnumAccessManager.SQLTableCommand, Encoding.UTF8.GetBytes(sql + "\0"));
             var eventAggregator = new EventAggregator();
             return new AppAccessManagerViewModel(eventAggregator, null, new ApplicationSettings(eventAggregator), _fixture.GlobalReader);
         }
 
-        [Fact(Skip = "needs the simulated AccessManager app (SQL on SQLite) and a licence with a tag count installed by the test")]
+        [Fact]
         public async Task TagUserGroups_ExportThenImportAddsThemAgain()
         {
             var app = await AccessManager("\"Anna\", \"30340001\", \"E2001111\"", "\"Bob\", \"30340002\", \"E2002222\"");
@@ -53,7 +55,7 @@ namespace ReaderStartV3.Tests
             Assert.Equal(File.ReadAllLines(csv), File.ReadAllLines(again));
         }
 
-        [Fact(Skip = "needs the simulated AccessManager app (SQL on SQLite) and a licence with a tag count installed by the test")]
+        [Fact]
         public async Task TagUserGroups_ImportPutsBadRowsIntoTheInvalidList()
         {
             var app = await AccessManager("\"Anna\", \"30340001\", \"E2001111\"");
@@ -67,7 +69,7 @@ namespace ReaderStartV3.Tests
                 invalid.Select(c => (c.Name, c.NameNotUnique, c.EPCHasError, c.IdUserGroupHasError, c.MaxTagCountReached)));
         }
 
-        [Fact(Skip = "needs the simulated Linux module answering GetAllApps")]
+        [Fact]
         public async Task AppManager_ListsCrossTalkAsItsOwnViewModel()
         {
             var reader = _fixture.Fresh();

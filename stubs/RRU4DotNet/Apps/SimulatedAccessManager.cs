@@ -2,7 +2,7 @@
 // database (an in-memory one per app, through Microsoft.Data.Sqlite) runs the program's SQL table commands and answers
 // them as a table; while its log is enabled the app logs what changed its state into the database's Log table (ReadPoint:
 // the command, Name: the statement or value) and answers the log commands from it. It holds no licence (its licence key
-// and hardware key are empty) and refuses every licence key.
+// and hardware key are empty; only a test's own InstallLicense call gives it one) and refuses every licence key.
 using System;
 using System.Globalization;
 using System.IO;
@@ -43,6 +43,10 @@ namespace RRU4DotNet
         private uint _logDelayMode;
         private uint _heartbeat;
 
+        /// <summary>The app's licence file; only a test's own call gives the app one, SetLicenseKey is always refused.</summary>
+        public string LicenseKey { get; private set; } = "";
+        public void InstallLicense(string licenseFile) => LicenseKey = licenseFile ?? "";
+
         public SimulatedAccessManager() : base("EC5BD95F-1296-4F94-957F-897219748C9C", "AccessManager", "1.0.0", 0x0002)
         {
             _db.Open();
@@ -76,6 +80,8 @@ namespace RRU4DotNet
                         break;
                     case Command.GetLicenseKeyOld:
                     case Command.GetLicenseKey:
+                        if (LicenseKey.Length > 0)
+                            answer = Text(LicenseKey);
                         break;
                     case Command.SetLicenseKeyOld:
                     case Command.SetLicenseKey:
