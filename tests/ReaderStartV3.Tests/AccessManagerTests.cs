@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Threading.Tasks;
 using Caliburn.Micro;
@@ -10,12 +11,13 @@ using ReaderStartV3.ViewModels.Apps.AccessManager;
 using RRU4DotNet;
 using Xunit;
 using static ReaderFunctionsClass.ReaderFunctions;
+using static ReaderStartV3.Tests.ReaderFixture;
 
 namespace ReaderStartV3.Tests
 {
     /// <summary>
     /// The AccessManager app on the simulated reader, through AppAccessManagerViewModel. Its add actions open a dialog
-    /// (IDialogManager takes a MetroWindow, a WPF type), so the adding goes through the call its add task makes.
+    /// (IDialogManager takes a MetroWindow, a WPF type) and then call the view model's add tasks, which the tests call.
     /// </summary>
     [Collection("Reader")]
     public class AccessManagerTests
@@ -24,28 +26,28 @@ namespace ReaderStartV3.Tests
 
         public AccessManagerTests(ReaderFixture fixture) => _fixture = fixture;
 
-        private void AccessManagerOnReader()
+        private AppAccessManagerViewModel AccessManagerOnReader()
         {
             var reader = _fixture.Fresh();
             reader.LinuxModule = new SimulatedLinuxModule();
             reader.LinuxModule.Apps.Add(new SimulatedAccessManager());
+            var eventAggregator = new EventAggregator();
+            return new AppAccessManagerViewModel(eventAggregator, null, new ApplicationSettings(eventAggregator), _fixture.GlobalReader);
         }
 
-        private static Task<AppResultClass> SQLTableCommand(string command) =>
-            AccessManagerTask(EnumAccessManager.SQLTableCommand, Encoding.UTF8.GetBytes($"{command}\0"));
+        private static Task Call(AppAccessManagerViewModel viewModel, string task, object argument) =>
+            (Task)typeof(AppAccessManagerViewModel).GetMethod(task, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(viewModel, new[] { argument });
 
         [Fact]
         public async Task UserGroupAddedIsReadBackByTheViewModel()
         {
-            AccessManagerOnReader();
-            var eventAggregator = new EventAggregator();
-            var viewModel = new AppAccessManagerViewModel(eventAggregator, null, new ApplicationSettings(eventAggregator), _fixture.GlobalReader);
+            var viewModel = AccessManagerOnReader();
 
-            await SQLTableCommand(AccessManagerUserGroupClass.Add(new AccessManagerUserGroupClass(-1, "Staff \"B\"")));
+            await Call(viewModel, "AddUserGroupTask", new AccessManagerUserGroupClass(-1, "Staff \"B\""));
             viewModel.RefreshUserGroup();
-            for (var i = 0; i < 200 && viewModel.RefreshUserGroupGlowState == GlowBehavior.GlowState.None; i++)
-                await Task.Delay(25);
+            await Until(() => viewModel.RefreshUserGroupGlowState != GlowBehavior.GlowState.None);
 
+            Assert.Equal(GlowBehavior.GlowState.OK, viewModel.AddUserGroupGlowState);
             Assert.Equal(GlowBehavior.GlowState.OK, viewModel.RefreshUserGroupGlowState);
             Assert.Equal(new[] { (1, "Staff \"B\"") }, viewModel.UserGroups.Select(c => (c.Id, c.Name)));
         }
@@ -53,14 +55,13 @@ namespace ReaderStartV3.Tests
         [Fact]
         public async Task FailingStatement_ReachesTheProgramAsAnError()
         {
-            AccessManagerOnReader();
+            var viewModel = AccessManagerOnReader();
             var tagOfNoUserGroup = new AccessManagerTagUserGroupClass(-1, "Tag", "E200", "E280", new AccessManagerUserGroupClass(7, "none"));
 
-            var add = await SQLTableCommand(AccessManagerTagUserGroupClass.Add(tagOfNoUserGroup));
-            var select = await SQLTableCommand(AccessManagerTagUserGroupClass.Select);
+            await Call(viewModel, "AddTagUserGroupTask", tagOfNoUserGroup);
+            var select = await AccessManagerTask(EnumAccessManager.SQLTableCommand, Encoding.UTF8.GetBytes($"{AccessManagerTagUserGroupClass.Select}\0"));
 
-            Assert.Equal(tResultFlag.NONSPECIFIC, add.ResultFlag);
-            Assert.Contains("FOREIGN KEY", Encoding.UTF8.GetString(add.ResultData));
+            Assert.Equal(GlowBehavior.GlowState.Error, viewModel.AddTagUserGroupGlowState);
             Assert.Equal(0, BitConverter.ToInt32(select.ResultData, 0));
         }
     }

@@ -11,6 +11,7 @@ using ReaderStartV3.ViewModels.Apps.Unknown;
 using ReaderStartV3LicenseManagement;
 using RRU4DotNet;
 using Xunit;
+using static ReaderStartV3.Tests.ReaderFixture;
 
 namespace ReaderStartV3.Tests
 {
@@ -22,13 +23,6 @@ namespace ReaderStartV3.Tests
         private readonly ReaderFixture _fixture;
 
         public AppManagerTests(ReaderFixture fixture) => _fixture = fixture;
-
-        private static async Task Until(Func<bool> done)
-        {
-            for (var i = 0; i < 200 && !done(); i++)
-                await Task.Delay(25);
-            Assert.True(done());
-        }
 
         [Fact]
         public async Task AppManager_ListsTheConfiguratorsAppsAndStartStopChangesTheirAliveState()

@@ -17,6 +17,7 @@ using ReaderStartV3.ViewModels.Apps.TorvozoEthernet;
 using ReaderStartV3LicenseManagement;
 using RRU4DotNet;
 using Xunit;
+using static ReaderStartV3.Tests.ReaderFixture;
 
 namespace ReaderStartV3.Tests
 {
@@ -34,13 +35,6 @@ namespace ReaderStartV3.Tests
             var reader = _fixture.Fresh();
             reader.LinuxModule = new SimulatedLinuxModule();
             reader.LinuxModule.Apps.Add(app);
-        }
-
-        private static async Task Until(Func<bool> done)
-        {
-            for (var i = 0; i < 200 && !done(); i++)
-                await Task.Delay(25);
-            Assert.True(done());
         }
 
         private class StatusLines : List<StatusDataClass>, IHandle<StatusDataClass>

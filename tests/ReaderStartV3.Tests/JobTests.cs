@@ -21,6 +21,7 @@ using ReaderStartV3.ViewModels;
 using RRU4DotNet;
 using Xunit;
 using static ReaderStartV3.Classes.CommunicationStandardClass;
+using static ReaderStartV3.Tests.ReaderFixture;
 
 namespace ReaderStartV3.Tests
 {
@@ -40,13 +41,6 @@ namespace ReaderStartV3.Tests
         /// <summary>The windows' constructors are private (MEF creates them).</summary>
         private static T New<T>(params object[] args) =>
             (T)Activator.CreateInstance(typeof(T), BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public, null, args, null);
-
-        private static async Task Until(Func<bool> done)
-        {
-            for (var i = 0; i < 400 && !done(); i++)
-                await Task.Delay(25);
-            Assert.True(done());
-        }
 
         [Fact]
         public async Task MainWindow_NoCommunicationStandard_TheStandardPickedFromTheLicensedOnesIsSetOnTheReader()

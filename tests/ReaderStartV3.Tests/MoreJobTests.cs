@@ -15,6 +15,7 @@ using ReaderStartV3.ViewModels.Apps.Unknown;
 using RRU4DotNet;
 using Xunit;
 using static ReaderFunctionsClass.ReaderFunctions;
+using static ReaderStartV3.Tests.ReaderFixture;
 
 namespace ReaderStartV3.Tests
 {
@@ -29,13 +30,6 @@ namespace ReaderStartV3.Tests
         private readonly ReaderFixture _fixture;
 
         public MoreJobTests(ReaderFixture fixture) => _fixture = fixture;
-
-        private static async Task Until(Func<bool> done)
-        {
-            for (var i = 0; i < 200 && !done(); i++)
-                await Task.Delay(25);
-            Assert.True(done());
-        }
 
         /// <summary>The upload of the app install window and of the Linux firmware update window (both hold WPF DispatcherTimers):
         /// prepare with the length and the CRC-16, the data in blocks of 256 KiB, flash. Answers the flash's result flag.</summary>

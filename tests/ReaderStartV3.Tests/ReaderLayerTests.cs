@@ -36,6 +36,14 @@ namespace ReaderStartV3.Tests
             Reader.ConnectReaderEx(new tCommunicationConfigData { enCommunicationType = tCommunicationType.USB }, ref error);
             return Reader;
         }
+
+        /// <summary>The program's actions are async void: waits until what they set is there.</summary>
+        public static async Task Until(Func<bool> done)
+        {
+            for (var i = 0; i < 400 && !done(); i++)
+                await Task.Delay(25);
+            Assert.True(done());
+        }
     }
 
     [CollectionDefinition("Reader")]

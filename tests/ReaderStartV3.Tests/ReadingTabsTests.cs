@@ -9,6 +9,7 @@ using ReaderStartV3.Globals;
 using ReaderStartV3.ViewModels;
 using RRU4DotNet;
 using Xunit;
+using static ReaderStartV3.Tests.ReaderFixture;
 
 namespace ReaderStartV3.Tests
 {
@@ -22,13 +23,6 @@ namespace ReaderStartV3.Tests
         private readonly ReaderFixture _fixture;
 
         public ReadingTabsTests(ReaderFixture fixture) => _fixture = fixture;
-
-        private static async Task WaitUntil(Func<bool> condition)
-        {
-            for (var i = 0; i < 500 && !condition(); i++)
-                await Task.Delay(10);
-            Assert.True(condition());
-        }
 
         private async Task<T> Activated<T>(T tab) where T : IActivate
         {
@@ -60,9 +54,9 @@ namespace ReaderStartV3.Tests
             var tab = await Activated(TagScan());
             tab.NumberOfDatapoints = 3;
             tab.Start();
-            await WaitUntil(() => tab.TagScanValuesRSSI.LastOrDefault()?.X >= 6);
+            await Until(() => tab.TagScanValuesRSSI.LastOrDefault()?.X >= 6);
             tab.Stop();
-            await WaitUntil(() => !tab.TagScanIsBusy);
+            await Until(() => !tab.TagScanIsBusy);
 
             Assert.Equal(new[] { "3034 0001", "3034 0002" }, tab.Tags.Select(c => c.EPCAsFormattedString));
             Assert.Same(tab.Tags[0], tab.Tag);
@@ -81,9 +75,9 @@ namespace ReaderStartV3.Tests
             reader.Field.Clear();
 
             tab.Start();
-            await WaitUntil(() => tab.TagScanValuesPhase.Count >= 2);
+            await Until(() => tab.TagScanValuesPhase.Count >= 2);
             tab.Stop();
-            await WaitUntil(() => !tab.TagScanIsBusy);
+            await Until(() => !tab.TagScanIsBusy);
 
             Assert.All(tab.TagScanValuesRSSI, c => Assert.Equal(30, c.Y));
             Assert.All(tab.TagScanValuesPhase, c => Assert.Equal(-90, c.Y));
@@ -104,9 +98,9 @@ namespace ReaderStartV3.Tests
             _fixture.GlobalReader.CommunicationStandards = standards;
             tab.AntennaPort = tab.AntennaPorts[1];
             tab.Start();
-            await WaitUntil(() => tab.Values.All(c => !double.IsNaN(c.Y)));
+            await Until(() => tab.Values.All(c => !double.IsNaN(c.Y)));
             tab.Stop();
-            await WaitUntil(() => !tab.SpectralScanIsBusy);
+            await Until(() => !tab.SpectralScanIsBusy);
 
             Assert.Equal(new[] { 1, 3 }, tab.AntennaPorts.Select(c => c.Port));
             Assert.Equal(CommunicationStandardClass.CommunicationStandardETSI.Frequencies.Select(c => (double)c.Frequency), tab.Values.Select(c => c.X));

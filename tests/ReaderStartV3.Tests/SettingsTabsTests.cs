@@ -8,6 +8,7 @@ using ReaderStartV3.Globals;
 using ReaderStartV3.ViewModels;
 using RRU4DotNet;
 using Xunit;
+using static ReaderStartV3.Tests.ReaderFixture;
 
 namespace ReaderStartV3.Tests
 {
@@ -25,14 +26,6 @@ namespace ReaderStartV3.Tests
         {
             var eventAggregator = new EventAggregator();
             return new TabGPIOFunctionsViewModel(eventAggregator, null, new ApplicationSettings(eventAggregator), _fixture.GlobalReader);
-        }
-
-        /// <summary>The tab's actions are async void: wait until the action's glow state is set and the tab is no longer busy.</summary>
-        private static async Task Until(Func<bool> done)
-        {
-            for (var i = 0; i < 200 && !done(); i++)
-                await Task.Delay(25);
-            Assert.True(done());
         }
 
         [Fact]
