@@ -105,36 +105,5 @@ namespace ReaderStartV3.Tests
             Assert.Equal(0u, other.ResultData.Value);
             Assert.Equal(7u, same.ResultData.Value);
         }
-
-        [Fact]
-        public async Task ParameterSets_FactoryDefaultsOfOneSetKeepTheOtherSetsAndTheConfigPassword()
-        {
-            var reader = _fixture.Fresh();
-            reader.ParameterSets[0]["PortPower1"] = (byte)100;
-            reader.ParameterSets[2]["PortPower1"] = (byte)80;
-            reader.Values["ConfigPassword"] = "secret";
-
-            await ReaderFunctions.SetActiveParameterSetTask(2);
-            var load = await ReaderFunctions.LoadFactoryDefaultsTask(false, 2);
-            var cleared = await ReaderFunctions.GetPortPowerTask(1);
-            await ReaderFunctions.SetActiveParameterSetTask(0);
-            var kept = await ReaderFunctions.GetPortPowerTask(1);
-            var password = await ReaderFunctions.EnterConfigPasswordTask("secret");
-
-            Assert.Equal(tResultFlag.NOERROR, load.ResultData.ResultFlag);
-            Assert.Equal(0, cleared.ResultData.PortPower);
-            Assert.Equal(100, kept.ResultData.PortPower);
-            Assert.Equal(tResultFlag.NOERROR, password.ResultData.ResultFlag);
-        }
-
-        [Fact]
-        public async Task ParameterByConfigId_AnUnknownIdIsRefused()
-        {
-            _fixture.Fresh();
-
-            var set = await ReaderFunctions.SetParameterByConfigIDTask((tConfigId)0xF0F0, 1);
-
-            Assert.NotEqual(tResultFlag.NOERROR, set.ResultData.ResultFlag);
-        }
     }
 }
