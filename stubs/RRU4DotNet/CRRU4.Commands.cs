@@ -211,7 +211,8 @@ namespace RRU4DotNet
             return null;
         }
 
-        private static ushort CRC16(IEnumerable<byte> data)
+        /// <summary>CRC-16/CCITT (polynomial 0x1021, start 0xFFFF), as the program computes it for a file.</summary>
+        internal static ushort CRC16(IEnumerable<byte> data)
         {
             ushort crc = 0xFFFF;
             foreach (var b in data)

@@ -161,22 +161,9 @@ namespace RRU4DotNet
         private static (tResultFlag, byte[]) Flash(ref Upload upload, Func<byte[], (tResultFlag, byte[])> take)
         {
             var data = upload?.Data.ToArray();
-            var ok = upload != null && data.Length == upload.Length && Crc16(data) == upload.Crc;
+            var ok = upload != null && data.Length == upload.Length && CRRU4.CRC16(data) == upload.Crc;
             upload = null;
             return ok ? take(data) : Refused(tResultFlag.FIRMWARE_REJECTED, "length or CRC wrong");
-        }
-
-        /// <summary>CRC-16/CCITT (polynomial 0x1021, start 0xFFFF), as the program computes it for the file.</summary>
-        private static ushort Crc16(byte[] data)
-        {
-            ushort crc = 0xFFFF;
-            foreach (var b in data)
-            {
-                crc ^= (ushort)(b << 8);
-                for (var bit = 0; bit < 8; bit++)
-                    crc = (crc & 0x8000) != 0 ? (ushort)(crc << 1 ^ 0x1021) : (ushort)(crc << 1);
-            }
-            return crc;
         }
 
         #endregion

@@ -149,19 +149,7 @@ namespace ReaderStartV3.ViewModels
             if (communicationStandard == null) return;
 
             var result = await ReaderFunctions.SetCommunicationStandardTask((tCommunicationStandard)communicationStandard.Value);
-            var ok = false;
-            string message;
-            if (result.ReaderErrorCode != tReaderErrorCode.NOERROR)
-                message = result.ReaderErrorCode.Translate();
-            else if (result.Timeout)
-                message = Properties.Resources.Timeout;
-            else if (result.ResultData.ResultFlag != tResultFlag.NOERROR)
-                message = result.ResultData.ResultFlag.Translate();
-            else
-            {
-                ok = true;
-                message = Properties.Resources.Successful;
-            }
+            var (ok, message) = Outcome(result.ReaderErrorCode, result.Timeout, result.ResultData.ResultFlag);
             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SetCommunicationStandard({communicationStandard.Key}): {message}",
                 ok ? Classes.EnumMessageType.Info : Classes.EnumMessageType.Error));
         }
@@ -178,21 +166,23 @@ namespace ReaderStartV3.ViewModels
         private async Task FTPServerTask(ReaderFunctions.EnumRRU4Configurator command)
         {
             var result = await ReaderFunctions.RRU4ConfiguratorTask(command);
-            var ok = false;
-            string message;
-            if (result.ReaderErrorCode != tReaderErrorCode.NOERROR)
-                message = result.ReaderErrorCode.Translate();
-            else if (result.Timeout)
-                message = Properties.Resources.Timeout;
-            else if (result.ResultFlag != tResultFlag.NOERROR)
-                message = result.ResultFlag.Translate();
-            else
-            {
-                ok = true;
-                message = Properties.Resources.Successful;
-            }
+            var (ok, message) = Outcome(result.ReaderErrorCode, result.Timeout, result.ResultFlag);
             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"RRU4Configurator: {command}: {message}",
                 ok ? Classes.EnumMessageType.Info : Classes.EnumMessageType.Error));
+        }
+
+        /// <summary>
+        /// Whether a reader command succeeded, and the status text of its result
+        /// </summary>
+        private static (bool Ok, string Message) Outcome(tReaderErrorCode readerErrorCode, bool timeout, tResultFlag resultFlag)
+        {
+            if (readerErrorCode != tReaderErrorCode.NOERROR)
+                return (false, readerErrorCode.Translate());
+            if (timeout)
+                return (false, Properties.Resources.Timeout);
+            if (resultFlag != tResultFlag.NOERROR)
+                return (false, resultFlag.Translate());
+            return (true, Properties.Resources.Successful);
         }
 
         #endregion
