@@ -199,17 +199,23 @@ namespace RRU4DotNet
             return new byte[] { 0, port }.Concat(new[] { maxERP, maxEndOfCablePower, maxPortPower }.Select(c => (byte)Math.Clamp(c ?? 255, 0, 255))).ToArray();
         }
 
-        /// <summary>A number of the hardware description (INI text: [section], key=value); null when missing.</summary>
-        private int? HardwareValue(string section, string key)
+        /// <summary>A number of the hardware description; null when missing.</summary>
+        private int? HardwareValue(string section, string key) => int.TryParse(HardwareText(section, key), out var value) ? value : null;
+
+        /// <summary>A value of the hardware description (INI text: [section], key=value); null when missing.</summary>
+        private string HardwareText(string section, string key)
         {
             var inSection = false;
             foreach (var line in (HardwareIni ?? "").Split('\n').Select(c => c.Trim()))
             {
                 if (line.StartsWith("[")) inSection = line == $"[{section}]";
-                else if (inSection && line.StartsWith(key + "=") && int.TryParse(line.Substring(key.Length + 1), out var value)) return value;
+                else if (inSection && line.StartsWith(key + "=")) return line.Substring(key.Length + 1);
             }
             return null;
         }
+
+        /// <summary>The device's hardware key, which every app reports: "RRU4" and the reader's serial number in groups of four digits.</summary>
+        private string HardwareKey => string.Join("-", (HardwareText("global", "ReaderSerialNumber") ?? "").Chunk(4).Select(c => new string(c)).Prepend("RRU4"));
 
         /// <summary>CRC-16/CCITT (polynomial 0x1021, start 0xFFFF), as the program computes it for a file.</summary>
         internal static ushort CRC16(IEnumerable<byte> data)
@@ -237,6 +243,7 @@ namespace RRU4DotNet
             {
                 var app = LinuxModule.Apps.FirstOrDefault(c => c.ClientId == clientId && c.IsRunning);
                 if (app == null) return null;
+                app.HardwareKey = HardwareKey;
                 flag = app.Answer(command, data.Skip(2).ToArray(), out answer);
             }
             return A(flag, clientId, new[] { data[0], (byte)(data[1] | 0x80) }.Concat(answer ?? NoBytes).ToArray());

@@ -3,17 +3,28 @@
 // starts empty (the tests set its state in code). One "key=value" a line; blank lines and lines starting with '#' are
 // skipped; memory is hex, 4 digits a word:
 //   hardware=<text>                  one line of the hardware description (what custom command 16161 answers), in order
-//   tag=<EPC> [tid=<hex>] [user=<hex>] [kill=<8 hex>] [access=<8 hex>] [port=<n>] [rssi=<n>] [phase=<n>]
-//                                    a tag in the field
+//   type=<type number>               the device type number (GetDeviceTypeNumber)
+//   firmware=<high>.<low>.<sub>[.<build>]
+//                                    the firmware version (GetSwVersion)
+//   mac=<MAC>, hostname=<name>, ipv4=<address>, ipv6=<address> (at most two)
+//                                    the reader as an IP search finds it (its network interface; no network here)
+//   hsmkey=<PEM file>                the HSM's factory key pair (ECDSA P-256), a path relative to this file
+//   tag=<EPC> [tid=<hex>] [user=<hex>] [usersize=<words>] [kill=<8 hex>] [access=<8 hex>] [port=<n>] [rssi=<n>] [phase=<n>]
+//                                    a tag in the field (usersize: the USER bank's size, the data given padded with zeros)
 //   linux=yes|no                     whether the reader has a Linux module (the lines below follow linux=yes)
 //   password=<user> <MD5 crypt>      a Linux user's password ("$1$salt$hash")
 //   app=<UUID> <name> <version> [autostart]
 //                                    an app installed on the Linux module; it runs when it starts automatically
+//   accesspoint=<SSID> <MAC> <quality> <channel> [encrypted]
+//                                    a WLAN access point in range of the Linux module (its scan finds these)
 // The file gives no licence: nothing in it reaches the reader's or an app's licence. A file that cannot be read or a line
 // that cannot be understood makes ConnectReaderEx fail with WRONGPARAMETERS (error: the system error code, or 13).
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Security.Cryptography;
+using System.Xml.Linq;
 
 namespace RRU4DotNet
 {
@@ -32,7 +43,7 @@ namespace RRU4DotNet
             try
             {
                 foreach (var line in File.ReadAllLines(file).Select(c => c.Trim()).Where(c => c.Length > 0 && !c.StartsWith("#")))
-                    LoadStateLine(line.Split('=', 2) is { Length: 2 } keyValue ? keyValue : throw new FormatException(line));
+                    LoadStateLine(line.Split('=', 2) is { Length: 2 } keyValue ? keyValue : throw new FormatException(line), Path.GetDirectoryName(Path.GetFullPath(file)));
                 _stateLoaded = true;
                 return true;
             }
@@ -41,14 +52,14 @@ namespace RRU4DotNet
                 error = exception.HResult & 0xFFFF;
                 return false;
             }
-            catch (Exception exception) when (exception is FormatException or OverflowException)
+            catch (Exception exception) when (exception is FormatException or OverflowException or ArgumentException or CryptographicException)
             {
                 error = 13;
                 return false;
             }
         }
 
-        private void LoadStateLine(string[] keyValue)
+        private void LoadStateLine(string[] keyValue, string folder)
         {
             var value = keyValue[1].Trim();
             var fields = value.Split(' ', StringSplitOptions.RemoveEmptyEntries);
@@ -57,10 +68,35 @@ namespace RRU4DotNet
                 case "hardware":
                     HardwareIni += value + "\n";
                     break;
+                case "type":
+                    Values["TypeNumber"] = value;
+                    break;
+                case "firmware":
+                    var firmware = Version.Parse(value);
+                    Values["SwVersion"] = A((ushort)firmware.Major, (ushort)firmware.Minor, (ushort)Math.Max(firmware.Build, 0), (uint)Math.Max(firmware.Revision, 0));
+                    break;
+                case "mac":
+                    SearchIdentity.rgubMACAddress = value.Split(':', '-').Select(c => Convert.ToByte(c, 16)).ToArray();
+                    break;
+                case "hostname":
+                    SearchIdentity.sHostname = value;
+                    break;
+                case "ipv4":
+                    SearchIdentity.rgubIPAddr = IPAddress.Parse(value).GetAddressBytes();
+                    break;
+                case "ipv6" when SearchIdentity.rgubIPv6Addr1 == null || SearchIdentity.rgubIPv6Addr2 == null:
+                    if (SearchIdentity.rgubIPv6Addr1 == null) SearchIdentity.rgubIPv6Addr1 = IPAddress.Parse(value).GetAddressBytes();
+                    else SearchIdentity.rgubIPv6Addr2 = IPAddress.Parse(value).GetAddressBytes();
+                    break;
+                case "hsmkey":
+                    _hsmFactoryKey.ImportFromPem(File.ReadAllText(Path.Combine(folder, value)));
+                    break;
                 case "tag" when fields.Length > 0:
                     var options = fields.Skip(1).Select(c => c.Split('=', 2)).ToList();
                     string Option(string name) => options.FirstOrDefault(c => c[0] == name)?.ElementAtOrDefault(1);
-                    var tag = new SimulatedTag(Words(fields[0]), Words(Option("tid")), Words(Option("user")),
+                    var user = Words(Option("user"));
+                    if (Option("usersize") is { } userSize) user = (user ?? Array.Empty<ushort>()).Concat(new ushort[Math.Max(0, int.Parse(userSize) - (user?.Length ?? 0))]).ToArray();
+                    var tag = new SimulatedTag(Words(fields[0]), Words(Option("tid")), user,
                         byte.Parse(Option("port") ?? "1"), byte.Parse(Option("rssi") ?? "200")) { Phase = ushort.Parse(Option("phase") ?? "0") };
                     tag.Banks[tTagMemoryBank.reserved] = Words((Option("kill") ?? "00000000") + (Option("access") ?? "00000000"));
                     if (tag.Banks[tTagMemoryBank.reserved].Length != 4) throw new FormatException(value);
@@ -72,10 +108,16 @@ namespace RRU4DotNet
                 case "password" when LinuxModule != null && fields.Length == 2:
                     LinuxModule.Passwords[fields[0]] = fields[1];
                     break;
-                case "app" when LinuxModule != null && (fields.Length == 3 || fields.Length == 4 && fields[3] == "autostart"):
+                case "app" when LinuxModule != null && (fields.Length == 3 || fields.Length == 4 && fields[3] == "autostart") && Version.TryParse(fields[2], out _):
                     var app = SimulatedLinuxModule.CreateApp(fields[0], fields[1], fields[2]);
                     app.AutoStart = app.IsRunning = fields.Length == 4;
                     LinuxModule.Apps.Add(app);
+                    break;
+                case "accesspoint" when LinuxModule != null && (fields.Length == 4 || fields.Length == 5 && fields[4] == "encrypted"):
+                    var channel = int.Parse(fields[3]);
+                    LinuxModule.InterfaceStatus.Element("wlan0")?.Element("Scan")?.Add(new XElement("AccessPoint", new XElement("SSID", fields[0]),
+                        new XElement("MAC", fields[1]), new XElement("Encrypted", fields.Length == 5), new XElement("Quality", int.Parse(fields[2])),
+                        new XElement("Channel", channel), new XElement("Frequency", channel == 14 ? 2484 : channel < 14 ? 2407 + 5 * channel : 5000 + 5 * channel)));
                     break;
                 default:
                     throw new FormatException(value);

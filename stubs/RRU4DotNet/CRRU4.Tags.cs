@@ -238,7 +238,7 @@ namespace RRU4DotNet
             return Entry(tag, null, tTagErrorCode.NOERROR);
         }
 
-        /// <summary>ISO/IEC 29167-10 with the tag's AES key of the message's key id (a key it lacks: ERROR_NOT_SUPPORTED). TAM1 (message: 0x00,
+        /// <summary>ISO/IEC 29167-10 with the tag's AES key of the message's key id, held or activated in its USER memory (a key it lacks: ERROR_NOT_SUPPORTED). TAM1 (message: 0x00,
         /// key id, 10-byte challenge) answers AES-ECB(key, 0x96C5 | 4 random bytes | challenge). TAM2 (bit 5 of the first byte; then profile
         /// and block pointer, block count, protection mode) adds the profile's 64-bit blocks (profile 0: EPC, 1: TID, 2: User memory) and
         /// answers all of it in AES-CBC with a zero IV.</summary>
@@ -250,7 +250,7 @@ namespace RRU4DotNet
                 entry.enTagErrorCode = tTagErrorCode.OTHER;
                 return entry;
             }
-            if (!tag.AESKeys.TryGetValue(message[1], out var key))
+            if (!tag.AESKeys.TryGetValue(message[1], out var key) && !ActivatedKey(tag, message[1], out key))
             {
                 entry.enTagErrorCode = tTagErrorCode.ERROR_NOT_SUPPORTED;
                 return entry;
@@ -277,6 +277,15 @@ namespace RRU4DotNet
             }
             entry.stGen2V2Message = new tGen2V2Message { udwMessageLength = (uint)response.Length * 8, rgubMessage = response };
             return entry;
+        }
+
+        /// <summary>A key written into USER words 192 + 16 * key id (8 words) whose word 200 + 16 * key id holds the activation 0xE200.</summary>
+        private static bool ActivatedKey(SimulatedTag tag, byte keyId, out byte[] key)
+        {
+            var user = tag.Banks[tTagMemoryBank.USER];
+            var at = 192 + 16 * keyId;
+            key = user.Length > at + 8 && user[at + 8] == 0xE200 ? user.Skip(at).Take(8).SelectMany(c => new[] { (byte)(c >> 8), (byte)c }).ToArray() : null;
+            return key != null;
         }
 
         private tEPCListEntry ReadAndAuthenticate(SimulatedTag tag, tTagMemoryBank bank, uint pointer, byte wordCount, byte[] message)

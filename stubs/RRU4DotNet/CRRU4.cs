@@ -60,8 +60,21 @@ namespace RRU4DotNet
         /// <summary>Only a test's own call gives the simulated reader a licence; SetLicenseKey is always refused.</summary>
         public void InstallLicense(string licenseIni) => LicenseKey = licenseIni ?? "";
         public bool IsConnected { get; private set; }
+        /// <summary>The reader as an IP search finds it (its MAC address, host name and addresses); no MAC address: no search finds it.</summary>
+        public tFoundReaderIP SearchIdentity;
 
         #endregion
+
+        /// <summary>The simulated device: the reader the program's driver works with, which a search can find.</summary>
+        private static CRRU4 _device;
+
+        /// <summary>The driver's first use reads the reader's starting state; a wrong file fails the connection again.</summary>
+        public CRRU4()
+        {
+            _device = this;
+            var error = 0;
+            LoadStartingState(ref error);
+        }
 
         private readonly object _lock = new object();
         private readonly Dictionary<string, Delegate> _handlers = new Dictionary<string, Delegate>();
@@ -129,10 +142,17 @@ namespace RRU4DotNet
 
         #endregion
 
-        #region Static members (no network here: a search finds the readers of FoundReaders)
+        #region Static members (no network here: a search finds the simulated reader and the readers of FoundReaders)
 
-        /// <summary>The readers an IP search finds (set up by tests).</summary>
+        /// <summary>Other readers an IP search finds (set up by tests).</summary>
         public static List<tFoundReaderIP> FoundReaders { get; } = new List<tFoundReaderIP>();
+
+        /// <summary>How long the reader is away (rebooting) after it took a factory-defaults broadcast.</summary>
+        private static readonly TimeSpan RebootTime = TimeSpan.FromSeconds(5);
+        private DateTime _rebootingUntil;
+
+        /// <summary>The simulated reader when a search finds it: it has a MAC address and is not rebooting.</summary>
+        private static CRRU4 FoundDevice => _device is { } device && device.SearchIdentity.rgubMACAddress != null && DateTime.UtcNow >= device._rebootingUntil ? device : null;
 
         private static Action<tFoundReaderIP> _foundReaderIP;
         private static Action<byte, byte[], string> _sendFactoryDefaultBroadcast;
@@ -148,12 +168,26 @@ namespace RRU4DotNet
         public static tReaderErrorCode StartSearchReaderIP()
         {
             var handler = _foundReaderIP;
-            var found = FoundReaders.ToArray();
+            var found = FoundReaders.Concat(FoundDevice is { } device ? new[] { device.SearchIdentity } : Array.Empty<tFoundReaderIP>()).ToArray();
             if (handler != null) Task.Run(() => { foreach (var reader in found) handler(reader); });
             return tReaderErrorCode.NOERROR;
         }
         public static tReaderErrorCode StopSearchReaderIP() => tReaderErrorCode.NOERROR;
-        public static tReaderErrorCode SendFactoryDefaultBroadcast(ref byte[] scrambledMACAddress) => tReaderErrorCode.NOERROR;
+        /// <summary>The reader with this MAC address answers result 0 and the MAC as sent, sets every parameter set back to its defaults
+        /// and reboots; no other reader answers.</summary>
+        public static tReaderErrorCode SendFactoryDefaultBroadcast(ref byte[] scrambledMACAddress)
+        {
+            var mac = scrambledMACAddress?.ToArray();
+            if (FoundDevice is not { } device || mac == null || !mac.SequenceEqual(device.SearchIdentity.rgubMACAddress)) return tReaderErrorCode.NOERROR;
+            lock (device._lock)
+            {
+                foreach (var settings in device.ParameterSets) settings.Clear();
+                device._rebootingUntil = DateTime.UtcNow + RebootTime;
+            }
+            var handler = _sendFactoryDefaultBroadcast;
+            if (handler != null) Task.Run(() => handler(0, mac, ""));
+            return tReaderErrorCode.NOERROR;
+        }
         public static void SetResultHandlerFoundReaderIP(Action<tFoundReaderIP> handler) => _foundReaderIP = handler;
         public static void SetResultHandlerSendFactoryDefaultBroadcast(Action<byte, byte[], string> handler) => _sendFactoryDefaultBroadcast = handler;
         public static void SetEventHandlerUSBDevice(Action<uint[]> handler) => _usbDevice = handler;

@@ -19,6 +19,8 @@ namespace RRU4DotNet
         public ushort ClientId { get; }
         public bool IsRunning { get; set; } = true;
         public bool AutoStart { get; set; }
+        /// <summary>The device's hardware key, which the app reports (the reader hands it over with each request).</summary>
+        public string HardwareKey { get; set; } = "";
 
         /// <summary>Answers a request (its command word, then its data) with the app's own result flag and answer data.</summary>
         public abstract tResultFlag Answer(ushort command, byte[] data, out byte[] answer);

@@ -3,7 +3,7 @@
 // and an empty description, each NUL-terminated.
 //
 // An app package (the upload of InstallApp, or of InstallAppPrepare/TransmitData/Flash) is plain UTF-8 text, one
-// "key=value" a line; the lines UUID=, Name= and Version= are read, all others are ignored. A known UUID installs that
+// "key=value" a line; the lines UUID=, Name= and Version= (a version number) are read, all others are ignored. A known UUID installs that
 // app, any other an unknown app; an app of the same UUID is replaced. A package gives no licence.
 using System;
 using System.Linq;
@@ -46,7 +46,7 @@ namespace RRU4DotNet
             var lines = Encoding.UTF8.GetString(package).Split('\n').Select(c => c.Trim().Split('=', 2)).Where(c => c.Length == 2).ToList();
             string Value(string key) => lines.FirstOrDefault(c => c[0].Trim() == key)?[1].Trim();
             string uuid = Value("UUID"), name = Value("Name"), version = Value("Version");
-            if (string.IsNullOrEmpty(uuid) || string.IsNullOrEmpty(name) || string.IsNullOrEmpty(version))
+            if (string.IsNullOrEmpty(uuid) || string.IsNullOrEmpty(name) || !System.Version.TryParse(version, out _))
                 return Refused(tResultFlag.FIRMWARE_REJECTED, "not an app package");
             Apps.RemoveAll(c => string.Equals(c.Uuid, uuid, StringComparison.OrdinalIgnoreCase));
             Apps.Add(CreateApp(uuid, name, version));

@@ -25,13 +25,11 @@ namespace RRU4DotNet
             "<wlan0><General><AutoStart>false</AutoStart></General><IPv4><DHCP>false</DHCP><IPAddress>192.168.2.108</IPAddress>" +
             "<SubnetMask>255.255.255.0</SubnetMask><Gateway>192.168.2.1</Gateway></IPv4><AccessPoints /></wlan0></Network></RRU4Configuration>");
 
-        /// <summary>The status of each network interface, and in Scan the access points a WLAN interface has in range.</summary>
+        /// <summary>The status of each network interface, and in Scan the access points a WLAN interface has in range (none unless set up).</summary>
         public XElement InterfaceStatus { get; } = XElement.Parse(
             "<Network><eth0><Status>up</Status><HardwareAddress>00:11:22:33:44:55</HardwareAddress></eth0>" +
-            "<wlan0><Status>disconnected</Status><IsOnline>false</IsOnline><HardwareAddress>00:11:22:33:44:56</HardwareAddress><Scan>" +
-            "<AccessPoint><SSID>Workshop</SSID><MAC>00:AA:BB:CC:DD:01</MAC><Encrypted>true</Encrypted><Quality>70</Quality><Channel>6</Channel><Frequency>2437</Frequency></AccessPoint>" +
-            "<AccessPoint><SSID>Guest</SSID><MAC>00:AA:BB:CC:DD:02</MAC><Encrypted>false</Encrypted><Quality>40</Quality><Channel>11</Channel><Frequency>2462</Frequency></AccessPoint>" +
-            "</Scan></wlan0></Network>");
+            "<wlan0><Status>disconnected</Status><IsOnline>false</IsOnline><HardwareAddress>00:11:22:33:44:56</HardwareAddress><Scan />" +
+            "</wlan0></Network>");
 
         private static XElement Xml(byte[] data) => XDocument.Parse(Encoding.UTF8.GetString(data).TrimEnd('\0')).Root;
 

@@ -65,12 +65,13 @@ namespace ReaderStartV3.Tests
         [Fact]
         public async Task ProfinetIO_OpeningTheAppShowsTheDevicesHardwareKeyAndNoLicence()
         {
-            Install(new SimulatedProfinetIO { HardwareKey = "HW-0042" });
+            Install(new SimulatedProfinetIO());
+            _fixture.Reader.HardwareIni = "[global]\nReaderSerialNumber=20240042\n";
             var app = new AppProfinetIOViewModel(new EventAggregator(), null) { IsAlive = true };
 
             await app.DoOnActivate();
 
-            Assert.Equal(("HW-0042", "", LicenseType.NoLicense), (app.HardwareKey, app.LicenseKey, app.LicenseType));
+            Assert.Equal(("RRU4-2024-0042", "", LicenseType.NoLicense), (app.HardwareKey, app.LicenseKey, app.LicenseType));
         }
 
         [Fact]

@@ -143,5 +143,36 @@ namespace ReaderStartV3.Tests
             Assert.Equal(challenge, reply.Skip(6));
             Assert.Equal(tTagErrorCode.ERROR_NOT_SUPPORTED, withoutKey.ResultData.EPCList.Single().enTagErrorCode);
         }
+
+        [Fact]
+        public async Task AuthenticateTAM1_AKeyTheTabWroteIntoTheTagAnswersOnceActivated()
+        {
+            var words = new ushort[] { 0x3034, 0x0001 };
+            var epc = new CEPC(words.Reverse().ToArray());
+            _fixture.Fresh().Field.Add(new SimulatedTag(words, user: new ushort[256]));
+            var eventAggregator = new EventAggregator();
+            var tab = new TabAuthenticateViewModel(eventAggregator, null, new ApplicationSettings(eventAggregator), new OEMSettings(eventAggregator), _fixture.GlobalReader);
+            tab.ReadDataUntilEndOfBankAny();
+            await ReaderFixture.Until(() => !tab.IsBusy && tab.Tags.Count == 1);
+            tab.Tag = tab.Tags.Single();
+            tab.KeyID = 1;
+            tab.AESKeyAsString = Convert.ToHexString(Key);
+            // AuthenticateSpecificTAM1Task's message (0x00, key id, challenge); the task itself holds WPF types
+            var message = new byte[] { 0x00, 1 }.Concat(RandomNumberGenerator.GetBytes(10)).ToArray();
+
+            tab.SetNXPUCODEAESKey();
+            await ReaderFixture.Until(() => tab.SetNXPUCODEAESKeyGlowState == Effects.GlowBehavior.GlowState.OK);
+            var notActivated = await ReaderFunctions.SyncAuthenticateSpecificTask(epc, 0, 0, 96, message);
+            // ActivateNXPUCODEAESKeyTask (its dialogs hold WPF types): the key read back, then 0xE200 at 200 + 16 * key id
+            var readBack = await ReaderFunctions.SyncReadDataSpecificTask(epc, 0, tTagMemoryBank.USER, 192 + 16, 8, false);
+            Assert.Equal(Key, readBack.ResultData.EPCList.Single().rguwData.SelectMany(c => new[] { (byte)(c >> 8), (byte)c }));
+            await ReaderFunctions.SyncWriteDataSpecificTask(epc, 0, tTagMemoryBank.USER, 200 + 16, new ushort[] { 0xE200 });
+            var activated = await ReaderFunctions.SyncAuthenticateSpecificTask(epc, 0, 0, 96, message);
+
+            Assert.Equal(tTagErrorCode.ERROR_NOT_SUPPORTED, notActivated.ResultData.EPCList.Single().enTagErrorCode);
+            using var aes = Aes.Create();
+            aes.Key = Key;
+            Assert.Equal(message.Skip(2), aes.DecryptEcb(activated.ResultData.EPCList.Single().stGen2V2Message.rgubMessage, PaddingMode.None).Skip(6));
+        }
     }
 }

@@ -167,10 +167,11 @@ namespace ReaderStartV3.Tests
             await ReaderFunctions.LoadFactoryDefaultsTask(false, 2);
             await ReaderFunctions.SetProfileTask(profile);
             await ReaderFunctions.SetPortPowerTask(1, (byte)(application.PortPower * 4));
+            var session = await ReaderFunctions.SetParameterByConfigIDTask((tConfigId)272637954, (uint)application.TagCommSession);
             await ReaderFunctions.SaveActiveParameterSetTask();
             var setDefault = await ReaderFunctions.SetDefaultParameterSetTask(2);
 
-            Assert.Equal(tResultFlag.NOERROR, setDefault.ResultData.ResultFlag);
+            Assert.Equal((tResultFlag.NOERROR, tResultFlag.NOERROR), (session.ResultData.ResultFlag, setDefault.ResultData.ResultFlag));
             Assert.Equal((byte)10, (await ReaderFunctions.GetProfileTask()).ResultData.ProfileNumber);
             Assert.Equal(application.PortPower * 4, (await ReaderFunctions.GetPortPowerTask(1)).ResultData.PortPower);
             Assert.Equal((byte)2, (await ReaderFunctions.GetDefaultParameterSetTask()).ResultData.ParameterSet);

@@ -1,12 +1,17 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Net;
+using System.Reflection;
 using System.Text;
 using System.Threading.Tasks;
 using Caliburn.Micro;
 using ReaderFunctionsClass;
+using Effects;
 using ReaderStartV3.Classes;
 using ReaderStartV3.Globals;
+using ReaderStartV3.OEM;
+using ReaderStartV3.ViewModels;
 using RRU4DotNet;
 using RRU4DotNetEventHandlerClass;
 using Xunit;
@@ -32,6 +37,7 @@ namespace ReaderStartV3.Tests
             Reader.InstallLicense("");
             Reader.HardwareIni = "";
             Reader.RestrictionData = new byte[0];
+            Reader.SearchIdentity = default;
             var error = 0;
             Reader.ConnectReaderEx(new tCommunicationConfigData { enCommunicationType = tCommunicationType.USB }, ref error);
             return Reader;
@@ -117,6 +123,51 @@ namespace ReaderStartV3.Tests
             {
                 ReaderFunctions.SetTimeout(5000);
             }
+        }
+
+        /// <summary>The README's start: the example state file, read when the connection tab connects; then DoAfterConnectTask's first calls
+        /// (it names a WPF flyout and cannot run here).</summary>
+        [Fact]
+        public async Task ExampleStateFile_TheConnectedReaderHasItsTypeFirmwareAndTags()
+        {
+            _fixture.Fresh().DisconnectReader();
+            var eventAggregator = new EventAggregator();
+            var tab = new TabConnectionViewModel(eventAggregator, null, _fixture.GlobalReader, new ApplicationSettings(eventAggregator), new OEMSettings(eventAggregator));
+            Environment.SetEnvironmentVariable(CRRU4.StateFileVariable, Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/RRU4DotNet/SimulatedReader.txt"));
+            try
+            {
+                tab.IPAddrAsString = "127.0.0.1:10001";
+                tab.ConnectETH();
+                await ReaderFixture.Until(() => tab.ConnectETHGlowState == GlowBehavior.GlowState.OK);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable(CRRU4.StateFileVariable, null);
+            }
+            var type = await ReaderFunctions.GetDeviceTypeNumberTask();
+            var firmware = await ReaderFunctions.GetSwVersionTask();
+            var tags = await ReaderFunctions.SyncGetEPCsTask();
+
+            Assert.Equal("RRU 4500 ETSI", ReaderTypeClass.ReaderTypes.Single(c => c.TypeNumber == type.ResultData.TypeNumber).Description);
+            Assert.False(new VersionClass(firmware.ResultData.HVer, firmware.ResultData.LVer, firmware.ResultData.SubVer, firmware.ResultData.BuildNumber).LessV30000);
+            Assert.Equal(4, tags.ResultData.EPCList.Length);
+        }
+
+        [Fact]
+        public async Task FactoryDefaultsByMAC_TheReaderAnswersSetsItsDefaultsRebootsAndIsFoundAgain()
+        {
+            var mac = new byte[] { 0x00, 0x11, 0x22, 0x33, 0x44, 0x55 };
+            _fixture.Fresh().SearchIdentity = new tFoundReaderIP { rgubMACAddress = mac };
+            await ReaderFunctions.SetPortPowerTask(1, 80);
+            var window = (WindowSetReaderToFactoryDefaultsViewModel)Activator.CreateInstance(typeof(WindowSetReaderToFactoryDefaultsViewModel), BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { null }, null);
+            await ((IActivate)window).ActivateAsync();
+            window.SetMACAddress(mac);
+
+            // Start's Yes (its question box holds WPF types) runs Do
+            await (Task)typeof(WindowSetReaderToFactoryDefaultsViewModel).GetMethod("Do", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(window, null);
+
+            Assert.Equal(GlowBehavior.GlowState.Hint, window.StartGlowState);
+            Assert.Equal(0, (await ReaderFunctions.GetPortPowerTask(1)).ResultData.PortPower);
         }
 
         [Fact]

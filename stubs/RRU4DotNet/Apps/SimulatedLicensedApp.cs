@@ -17,9 +17,6 @@ namespace RRU4DotNet
 
         protected SimulatedLicensedApp(string uuid, string name, string version, ushort clientId) : base(uuid, name, version, clientId) { }
 
-        /// <summary>The device's hardware key, which the app reports.</summary>
-        public string HardwareKey { get; set; } = "RRU4-0000-0001";
-
         /// <summary>Answers a licence command: the hardware key; no licence (an empty key, key type None, no licence
         /// data and demo data, licence type NoLicense); every key refused; no licence to release.</summary>
         protected tResultFlag AnswerLicense(ushort command, out byte[] answer)
