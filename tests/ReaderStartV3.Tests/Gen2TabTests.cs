@@ -119,6 +119,16 @@ namespace ReaderStartV3.Tests
         }
 
         [Fact]
+        public async Task TagInfo_NamesTheManufacturerOfATIDWithTheXTIDSecurityAndFileFlags()
+        {
+            _fixture.Fresh().Field.Add(new SimulatedTag(EPC1, tid: new ushort[] { 0xE2E0, 0x6F92 }));
+            var tab = await TabWithSelectedTag(EPC1);
+            await Run(tab, tab.TagInfo);
+
+            Assert.Equal("NXP", tab.Tag.TagManufacturer);
+        }
+
+        [Fact]
         public async Task KillSpecific_RemovesTheTagOnlyWithItsKillPassword()
         {
             var tag = new SimulatedTag(EPC1);

@@ -139,6 +139,14 @@ namespace ReaderStartV3.Tests
         }
 
         [Fact]
+        public void BasicReading_ATagReadAgainAtAnotherRSSINotifiesItsDBmColumn()
+        {
+            var tag = new TagWithDataClass2(new CEPC(EPC1.Reverse().ToArray()), 1, null, false) { RSSIDBM = -280 };
+
+            Assert.PropertyChanged(tag, nameof(TagWithDataClass2.RSSIDBMDouble), () => tag.RSSIDBM = -380);
+        }
+
+        [Fact]
         public async Task ExpertSettings1_PortSequenceUpToTheFirstOffIsStoredAndReadBackAsTheTabsPorts()
         {
             _fixture.Fresh();

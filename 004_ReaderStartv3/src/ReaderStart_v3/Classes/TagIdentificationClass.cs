@@ -70,7 +70,7 @@ namespace ReaderStartV3.Classes
             },
         };
 
-        /// <summary>Mask designer IDs (GS1 EPC Tag Data Standard), each with and without the XTID flag (0x800).</summary>
+        /// <summary>Mask designer IDs (GS1 EPC Tag Data Standard), each with every combination of the XTID (0x800), S (0x400) and F (0x200) flags.</summary>
         public static List<TagIdentificationClass> TagIdentifications { get; } = Build(new Dictionary<uint, string>
         {
             { 0x001, "Impinj" },
@@ -92,8 +92,8 @@ namespace ReaderStartV3.Classes
             foreach (var m in manufacturers)
             {
                 _tagTypes.TryGetValue(m.Key, out var tagTypes);
-                list.Add(new TagIdentificationClass(m.Key, m.Value, tagTypes));
-                list.Add(new TagIdentificationClass(m.Key | 0x800, m.Value, tagTypes));
+                for (uint flags = 0; flags <= 0xE00; flags += 0x200) // XTID (0x800), S (0x400) and F (0x200) flags
+                    list.Add(new TagIdentificationClass(m.Key | flags, m.Value, tagTypes));
             }
             return list;
         }

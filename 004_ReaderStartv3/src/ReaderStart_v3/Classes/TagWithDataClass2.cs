@@ -15,6 +15,7 @@ namespace ReaderStartV3.Classes
             PropertyAsString = propertyAsString;
             PC_T = pc_t;
             FirstRead = DateTime.Now;
+            PropertyChanged += (_, e) => { if (e.PropertyName == nameof(RSSIDBM)) NotifyOfPropertyChange(nameof(RSSIDBMDouble)); };
         }
 
         public string PropertyAsString { get; }

@@ -132,25 +132,25 @@ namespace ReaderStartV3.ViewModels.Apps.ProfinetIO
                         }
                         else
                         {
-                            GetHardwareKeyGlowState = GlowBehavior.GlowState.OK;
+                            GetHardwareKeyGlowState = GlowBehavior.GlowState.Warning;
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetHardwareKey: " + Resources.NoData, Classes.EnumMessageType.Error));
                         }
                     }
                     else
                     {
-                        GetHardwareKeyGlowState = GlowBehavior.GlowState.OK;
+                        GetHardwareKeyGlowState = GlowBehavior.GlowState.Warning;
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetHardwareKey: " + (result.ResultData?.Length > 0 ? System.Text.Encoding.ASCII.GetString(result.ResultData).TrimEnd('\0') : TranslateResultFlag.Translate(result.ResultFlag)), Classes.EnumMessageType.Error));
                     }
                 }
                 else
                 {
-                    GetHardwareKeyGlowState = GlowBehavior.GlowState.OK;
+                    GetHardwareKeyGlowState = GlowBehavior.GlowState.Warning;
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetHardwareKey: " + Resources.Timeout, Classes.EnumMessageType.Error));
                 }
             }
             else
             {
-                GetHardwareKeyGlowState = GlowBehavior.GlowState.OK;
+                GetHardwareKeyGlowState = GlowBehavior.GlowState.Warning;
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetHardwareKey: " + TranslateReaderErrorCode.Translate(result.ReaderErrorCode), Classes.EnumMessageType.Error));
             }
             HardwareKey = hardwareKey;
@@ -232,25 +232,25 @@ namespace ReaderStartV3.ViewModels.Apps.ProfinetIO
                         }
                         else
                         {
-                            GetLicenseKeyGlowState = GlowBehavior.GlowState.OK;
+                            GetLicenseKeyGlowState = GlowBehavior.GlowState.Warning;
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetLicenseKey: " + Resources.NoData, Classes.EnumMessageType.Error));
                         }
                     }
                     else
                     {
-                        GetLicenseKeyGlowState = GlowBehavior.GlowState.OK;
+                        GetLicenseKeyGlowState = GlowBehavior.GlowState.Warning;
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetLicenseKey: " + (result.ResultData?.Length > 0 ? System.Text.Encoding.ASCII.GetString(result.ResultData).TrimEnd('\0') : TranslateResultFlag.Translate(result.ResultFlag)), Classes.EnumMessageType.Error));
                     }
                 }
                 else
                 {
-                    GetLicenseKeyGlowState = GlowBehavior.GlowState.OK;
+                    GetLicenseKeyGlowState = GlowBehavior.GlowState.Warning;
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetLicenseKey: " + Resources.Timeout, Classes.EnumMessageType.Error));
                 }
             }
             else
             {
-                GetLicenseKeyGlowState = GlowBehavior.GlowState.OK;
+                GetLicenseKeyGlowState = GlowBehavior.GlowState.Warning;
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetLicenseKey: " + TranslateReaderErrorCode.Translate(result.ReaderErrorCode), Classes.EnumMessageType.Error));
             }
 
@@ -275,19 +275,19 @@ namespace ReaderStartV3.ViewModels.Apps.ProfinetIO
                     }
                     else
                     {
-                        SetLicenseKeyGlowState = GlowBehavior.GlowState.OK;
+                        SetLicenseKeyGlowState = GlowBehavior.GlowState.Warning;
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": SetLicenseKey: " + (result.ResultData?.Length > 0 ? System.Text.Encoding.ASCII.GetString(result.ResultData).TrimEnd('\0') : TranslateResultFlag.Translate(result.ResultFlag)), Classes.EnumMessageType.Error));
                     }
                 }
                 else
                 {
-                    SetLicenseKeyGlowState = GlowBehavior.GlowState.OK;
+                    SetLicenseKeyGlowState = GlowBehavior.GlowState.Warning;
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": SetLicenseKey: " + Resources.Timeout, Classes.EnumMessageType.Error));
                 }
             }
             else
             {
-                SetLicenseKeyGlowState = GlowBehavior.GlowState.OK;
+                SetLicenseKeyGlowState = GlowBehavior.GlowState.Warning;
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": SetLicenseKey: " + TranslateReaderErrorCode.Translate(result.ReaderErrorCode), Classes.EnumMessageType.Error));
             }
         }
@@ -312,25 +312,25 @@ namespace ReaderStartV3.ViewModels.Apps.ProfinetIO
                         }
                         else
                         {
-                            GetReleaseKeyGlowState = GlowBehavior.GlowState.OK;
+                            GetReleaseKeyGlowState = GlowBehavior.GlowState.Warning;
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetReleaseKey: " + Resources.NoData, Classes.EnumMessageType.Error));
                         }
                     }
                     else
                     {
-                        GetReleaseKeyGlowState = GlowBehavior.GlowState.OK;
+                        GetReleaseKeyGlowState = GlowBehavior.GlowState.Warning;
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetReleaseKey: " + (result.ResultData?.Length > 0 ? System.Text.Encoding.ASCII.GetString(result.ResultData).TrimEnd('\0') : TranslateResultFlag.Translate(result.ResultFlag)), Classes.EnumMessageType.Error));
                     }
                 }
                 else
                 {
-                    GetReleaseKeyGlowState = GlowBehavior.GlowState.OK;
+                    GetReleaseKeyGlowState = GlowBehavior.GlowState.Warning;
                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetReleaseKey: " + Resources.Timeout, Classes.EnumMessageType.Error));
                 }
             }
             else
             {
-                GetReleaseKeyGlowState = GlowBehavior.GlowState.OK;
+                GetReleaseKeyGlowState = GlowBehavior.GlowState.Warning;
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(Name + ": GetReleaseKey: " + TranslateReaderErrorCode.Translate(result.ReaderErrorCode), Classes.EnumMessageType.Error));
             }
             ReleaseKey = releaseKey;
