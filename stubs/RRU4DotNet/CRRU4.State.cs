@@ -1,7 +1,7 @@
 // Stands in for the reader device (cannot be had): the simulated reader's starting state, read from a plain text file
-// when the program first connects. The environment variable READERSTART_SIMULATED_READER names the file; unset, the reader
-// starts empty (the tests set its state in code). One "key=value" a line; blank lines and lines starting with '#' are
-// skipped; memory is hex, 4 digits a word:
+// when the program first uses the driver. The environment variable READERSTART_SIMULATED_READER names the file; unset, the
+// reader starts empty (the tests set its state in code). One "key=value" a line; blank lines and lines starting with '#'
+// are skipped; memory is hex, 4 digits a word:
 //   hardware=<text>                  one line of the hardware description (what custom command 16161 answers), in order
 //   type=<type number>               the device type number (GetDeviceTypeNumber)
 //   firmware=<high>.<low>.<sub>[.<build>]
@@ -35,7 +35,7 @@ namespace RRU4DotNet
 
         private bool _stateLoaded;
 
-        /// <summary>Reads the starting state once, at the first connection; false when the file is unreadable or wrong.</summary>
+        /// <summary>Reads the starting state once, at the driver's first use (again at a connection after a failure); false when the file is unreadable or wrong.</summary>
         private bool LoadStartingState(ref int error)
         {
             var file = Environment.GetEnvironmentVariable(StateFileVariable);

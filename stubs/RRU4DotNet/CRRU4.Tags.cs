@@ -238,10 +238,10 @@ namespace RRU4DotNet
             return Entry(tag, null, tTagErrorCode.NOERROR);
         }
 
-        /// <summary>ISO/IEC 29167-10 with the tag's AES key of the message's key id, held or activated in its USER memory (a key it lacks: ERROR_NOT_SUPPORTED). TAM1 (message: 0x00,
-        /// key id, 10-byte challenge) answers AES-ECB(key, 0x96C5 | 4 random bytes | challenge). TAM2 (bit 5 of the first byte; then profile
-        /// and block pointer, block count, protection mode) adds the profile's 64-bit blocks (profile 0: EPC, 1: TID, 2: User memory) and
-        /// answers all of it in AES-CBC with a zero IV.</summary>
+        /// <summary>ISO/IEC 29167-10 with the tag's AES key of the message's key id, held or activated in its USER memory (a key it
+        /// lacks: ERROR_NOT_SUPPORTED). TAM1 (message: 0x00, key id, 10-byte challenge) answers AES-ECB(key, 0x96C5 | 4 random bytes |
+        /// challenge). TAM2 (bit 5 of the first byte; then profile and block pointer, block count, protection mode) adds the profile's
+        /// 64-bit blocks (profile 0: EPC, 1: TID, 2: User memory) and answers all of it in AES-CBC with a zero IV.</summary>
         private tEPCListEntry Authenticate(SimulatedTag tag, ushort[] data, byte[] message)
         {
             var entry = Entry(tag, data, tTagErrorCode.NOERROR);

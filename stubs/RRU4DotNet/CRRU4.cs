@@ -1,7 +1,7 @@
 // Stands in for the RRU4DotNet driver (class CRRU4) and the reader device behind it, which cannot be had: an in-process
 // simulated reader, no network. Every command is refused before ConnectReaderEx; once connected it returns NOERROR and
 // answers on another thread through the result handler registered for it, with values from the state below. Tests set
-// up that state, or a file read at the first connection (CRRU4.State.cs); the program never does. The reader holds no
+// up that state, or a file read at the driver's first use (CRRU4.State.cs); the program never does. The reader holds no
 // licence unless a test's own call gives it one.
 using System;
 using System.Collections.Generic;
