@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
+using System.Threading;
 using System.Threading.Tasks;
 using Caliburn.Micro;
 using Effects;
@@ -37,10 +39,6 @@ namespace ReaderStartV3.Tests
         private readonly ReaderFixture _fixture;
 
         public JobTests(ReaderFixture fixture) => _fixture = fixture;
-
-        /// <summary>The windows' constructors are private (MEF creates them).</summary>
-        private static T New<T>(params object[] args) =>
-            (T)Activator.CreateInstance(typeof(T), BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public, null, args, null);
 
         [Fact]
         public async Task MainWindow_NoCommunicationStandard_TheStandardPickedFromTheLicensedOnesIsSetOnTheReader()
@@ -89,32 +87,54 @@ namespace ReaderStartV3.Tests
             Assert.Equal(EnumConnectionType.None, settings.ConnectionType);
         }
 
+        /// <summary>FlyoutSearchForReaderViewModel holds WPF types: its DHCP provider, with the address assigned to a counted reader
+        /// as its AssignIPToDHCPReader does; the replies are received where the reader listens (port 68).</summary>
         [Fact]
-        public async Task SearchDHCP_TheDiscoversOfAReaderWithoutAddressAreCountedPerMAC()
+        public async Task SearchDHCP_AReaderWithoutAddressIsCountedPerMAC_TheAddressAssignedToItIsOfferedAndAcknowledged()
         {
             var counted = new ConcurrentQueue<ReaderWithoutIPAddressClass>();
+            var acknowledged = new ConcurrentQueue<ReaderWithoutIPAddressClass>();
             var provider = new DHCPProvider(null);
             provider.DiscoverCountChanged += (_, readerWithoutIPAddress) => counted.Enqueue(readerWithoutIPAddress);
-            var discover = new byte[240];
-            new byte[] { 1, 1, 6 }.CopyTo(discover, 0);
-            new byte[] { 0x00, 0x11, 0x22, 0x33, 0x44, 0x55 }.CopyTo(discover, 28);
-            new byte[] { 99, 130, 83, 99 }.CopyTo(discover, 236);
-            discover = discover.Concat(new byte[] { 53, 1, 1, 12, 4, (byte)'r', (byte)'d', (byte)'r', (byte)'1', 255 }).ToArray();
+            provider.ACKSent += (_, readerWithoutIPAddress) => acknowledged.Enqueue(readerWithoutIPAddress);
+            static byte[] Message(byte type)
+            {
+                var message = new byte[240];
+                new byte[] { 1, 1, 6 }.CopyTo(message, 0);
+                new byte[] { 0x00, 0x11, 0x22, 0x33, 0x44, 0x55 }.CopyTo(message, 28);
+                new byte[] { 99, 130, 83, 99 }.CopyTo(message, 236);
+                return message.Concat(new byte[] { 53, 1, type, 12, 4, (byte)'r', (byte)'d', (byte)'r', (byte)'1', 255 }).ToArray();
+            }
+            using var client = new UdpClient(new IPEndPoint(IPAddress.Any, 68));
+            async Task<ReaderWithoutIPAddressClass> Reply(byte type)
+            {
+                await client.SendAsync(Message(type), new IPEndPoint(IPAddress.Loopback, 67));
+                using var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(10));
+                return new ReaderWithoutIPAddressClass((await client.ReceiveAsync(timeout.Token)).Buffer, null);
+            }
+            ReaderWithoutIPAddressClass reader, offer, ack;
             provider.Start();
             try
             {
-                using var client = new UdpClient();
                 for (var i = 0; i < 2; i++)
-                    await client.SendAsync(discover, discover.Length, new IPEndPoint(IPAddress.Loopback, 67));
+                    await client.SendAsync(Message(1), new IPEndPoint(IPAddress.Loopback, 67));
                 await Until(() => counted.Count(c => c.MACAddressAsString == "00:11:22:33:44:55") == 2);
+                reader = counted.Last();
+                Assert.Equal((2, "rdr1", false), (reader.DiscoverCount, reader.Name, reader.OfferSent));
+
+                reader.IPAddressToAssign = new byte[] { 192, 0, 2, 50 };
+                offer = await Reply(1);
+                ack = await Reply(3);
+                await Until(() => acknowledged.Count == 1);
             }
             finally
             {
                 provider.Stop();
             }
 
-            var reader = counted.Last(c => c.MACAddressAsString == "00:11:22:33:44:55");
-            Assert.Equal((2, "rdr1", false), (reader.DiscoverCount, reader.Name, reader.OfferSent));
+            Assert.Equal(((byte)2, "192.0.2.50", (byte)2), (offer.Op, new IPAddress(offer.YIAddr).ToString(), offer.Options[EnumDHCPOption.MessageType][0]));
+            Assert.Equal(((byte)2, "192.0.2.50", (byte)5), (ack.Op, new IPAddress(ack.YIAddr).ToString(), ack.Options[EnumDHCPOption.MessageType][0]));
+            Assert.Same(reader, Assert.Single(acknowledged));
         }
 
         [Fact]
@@ -138,6 +158,8 @@ namespace ReaderStartV3.Tests
             Assert.Equal(old, (await globalReader.GetExtendedResultFlag()).extendedResultFlag);
         }
 
+        /// <summary>The tab's Get/SetConfigurationTask name its port class, which holds a WPF Visibility: SetConfigurationTask's port
+        /// sequence call, then GetConfigurationTask's.</summary>
         [Fact]
         public async Task ExpertSettings1_PortSequenceUpToTheFirstOffIsStoredAndReadBackAsTheTabsPorts()
         {
@@ -246,6 +268,7 @@ namespace ReaderStartV3.Tests
         [Fact]
         public async Task ReaderInformation_ShowsTheReadersUptimeAndThatItHasNoLinuxModule()
         {
+            var connected = Stopwatch.StartNew();
             _fixture.Fresh();
             _fixture.GlobalReader.HasLinuxModule = false;
             var window = New<WindowReaderInformationViewModel>(new EventAggregator(), null, _fixture.GlobalReader);
@@ -253,7 +276,7 @@ namespace ReaderStartV3.Tests
             window.RefreshDetails();
             await Until(() => !window.IsBusy);
 
-            Assert.Matches(@"^00\.00:00:0\d$", window.ReaderUptime);
+            Assert.InRange(TimeSpan.ParseExact(window.ReaderUptime, @"dd\.hh\:mm\:ss", CultureInfo.InvariantCulture), TimeSpan.Zero, connected.Elapsed);
             Assert.Equal(GlowBehavior.GlowState.OK, window.ReaderUptimeGlowState);
             Assert.Equal((Resources.NoLinuxModuleFound, GlowBehavior.GlowState.Error), (window.LinuxUptime, window.LinuxUptimeGlowState));
         }

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Net;
+using System.Reflection;
 using System.Text;
 using System.Threading.Tasks;
 using Caliburn.Micro;
@@ -36,6 +37,10 @@ namespace ReaderStartV3.Tests
             Reader.ConnectReaderEx(new tCommunicationConfigData { enCommunicationType = tCommunicationType.USB }, ref error);
             return Reader;
         }
+
+        /// <summary>The windows' constructors are private (MEF creates them).</summary>
+        public static T New<T>(params object[] args) =>
+            (T)Activator.CreateInstance(typeof(T), BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public, null, args, null);
 
         /// <summary>The program's actions are async void: waits until what they set is there.</summary>
         public static async Task Until(Func<bool> done)
