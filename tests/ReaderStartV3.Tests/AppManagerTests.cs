@@ -35,23 +35,28 @@ namespace ReaderStartV3.Tests
             IoC.GetInstance = (type, key) => type == typeof(AppSJ5511ViewModel) ? new AppSJ5511ViewModel(eventAggregator, null) : new AppUnknownViewModel();
             _fixture.GlobalReader.IsConnected = true;
             _fixture.GlobalReader.HasLinuxModule = true;
-            var tab = new TabAppManagerViewModel(eventAggregator, null, new ApplicationSettings(eventAggregator), _fixture.GlobalReader, new OEMSettings(eventAggregator));
+            try
+            {
+                var tab = new TabAppManagerViewModel(eventAggregator, null, new ApplicationSettings(eventAggregator), _fixture.GlobalReader, new OEMSettings(eventAggregator));
+                await ((IActivate)tab).ActivateAsync();
+                await Until(() => tab.App?.AutoStart != null);
+                var listed = tab.Apps.Select(c => (c.GetType(), c.UUID, c.Name, c.Version, c.IsAlive)).ToList();
+                tab.StartApp();
+                await Until(() => tab.StartAppGlowState == GlowBehavior.GlowState.OK && !tab.IsBusy);
+                var aliveAfterStart = (tab.App.IsAlive, module.Apps[1].IsRunning);
+                tab.StopApp();
+                await Until(() => tab.StopAppGlowState == GlowBehavior.GlowState.OK && !tab.IsBusy);
 
-            await ((IActivate)tab).ActivateAsync();
-            await Until(() => tab.App?.AutoStart != null);
-            var listed = tab.Apps.Select(c => (c.GetType(), c.UUID, c.Name, c.Version, c.IsAlive)).ToList();
-            tab.StartApp();
-            await Until(() => tab.StartAppGlowState == GlowBehavior.GlowState.OK && !tab.IsBusy);
-            var aliveAfterStart = (tab.App.IsAlive, module.Apps[1].IsRunning);
-            tab.StopApp();
-            await Until(() => tab.StopAppGlowState == GlowBehavior.GlowState.OK && !tab.IsBusy);
-
-            Assert.Equal(new[] { (typeof(AppUnknownViewModel), Other, "Alpha", "0.1", (bool?)false), (typeof(AppSJ5511ViewModel), SJ5511, "SJ5511", "1.2.3", true) }, listed);
-            Assert.Equal(((bool?)true, true), aliveAfterStart);
-            Assert.Equal(((bool?)false, false), (tab.App.IsAlive, module.Apps[1].IsRunning));
-            _fixture.GlobalReader.HasLinuxModule = false;
-            _fixture.GlobalReader.IsConnected = false;
-            IoC.GetInstance = getInstance;
+                Assert.Equal(new[] { (typeof(AppUnknownViewModel), Other, "Alpha", "0.1", (bool?)false), (typeof(AppSJ5511ViewModel), SJ5511, "SJ5511", "1.2.3", true) }, listed);
+                Assert.Equal(((bool?)true, true), aliveAfterStart);
+                Assert.Equal(((bool?)false, false), (tab.App.IsAlive, module.Apps[1].IsRunning));
+            }
+            finally
+            {
+                _fixture.GlobalReader.HasLinuxModule = false;
+                _fixture.GlobalReader.IsConnected = false;
+                IoC.GetInstance = getInstance;
+            }
         }
 
         [Fact]

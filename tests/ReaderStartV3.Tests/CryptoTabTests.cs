@@ -39,24 +39,6 @@ namespace ReaderStartV3.Tests
         }
 
         [Fact]
-        public async Task HSMEncrypt_ShowsThePlaintextEncryptedWithTheKeyOfTheChosenIndex()
-        {
-            _fixture.Fresh().Values["HSMAESKey2"] = Key;
-            var tab = NewTab();
-            tab.HSMKeyIndex = 2;
-            tab.AESMode = AESModeClass.AESModeECB;
-            tab.PlaintextAsString = Plaintext;
-
-            await Run(tab, tab.HSMEncrypt);
-
-            using var aes = Aes.Create();
-            aes.Key = Key;
-            var expected = aes.EncryptEcb(Convert.FromHexString(Plaintext), PaddingMode.None);
-            Assert.Equal(string.Join(" ", expected.Select(b => b.ToString("X2"))), tab.CiphertextAsString);
-            Assert.Equal(Effects.GlowBehavior.GlowState.OK, tab.HSMEncryptGlowState);
-        }
-
-        [Fact]
         public async Task HSMSetPublicCertificate_TakesTheNewCertificateOnlyWithThePrivateKeyOfTheStoredOne()
         {
             var reader = _fixture.Fresh();

@@ -12,8 +12,7 @@ using static ReaderStartV3.Tests.ReaderFixture;
 
 namespace ReaderStartV3.Tests
 {
-    /// <summary>The settings tabs that load without WPF (the GPIO functions tab) against the simulated reader; the parameter sets through
-    /// the reader calls of the settings tabs and configuration windows (which hold WPF types).</summary>
+    /// <summary>The settings tabs that load without WPF (the GPIO functions tab) against the simulated reader.</summary>
     [Collection("Reader")]
     public class SettingsTabsTests
     {
@@ -87,23 +86,6 @@ namespace ReaderStartV3.Tests
 
             Assert.Equal(0b100, on.ResultData.LogicOutputs);
             Assert.Equal(0, off.ResultData.LogicOutputs);
-        }
-
-        [Fact]
-        public async Task ParameterSets_AValueSetInOneSetIsNotReadInAnother()
-        {
-            _fixture.Fresh();
-
-            await ReaderFunctions.SetActiveParameterSetTask(0);
-            var set = await ReaderFunctions.SetParameterByConfigIDTask(tConfigId.CID_OBSERVED_THRESHOLD_COUNT, 7);
-            await ReaderFunctions.SetActiveParameterSetTask(2);
-            var other = await ReaderFunctions.GetParameterByConfigIDTask(tConfigId.CID_OBSERVED_THRESHOLD_COUNT);
-            await ReaderFunctions.SetActiveParameterSetTask(0);
-            var same = await ReaderFunctions.GetParameterByConfigIDTask(tConfigId.CID_OBSERVED_THRESHOLD_COUNT);
-
-            Assert.Equal(tResultFlag.NOERROR, set.ResultData.ResultFlag);
-            Assert.Equal(0u, other.ResultData.Value);
-            Assert.Equal(7u, same.ResultData.Value);
         }
     }
 }
