@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
@@ -10,9 +11,11 @@ using Helper;
 using ReaderStartV3.Classes;
 using ReaderStartV3.Globals;
 using ReaderStartV3.OEM;
+using ReaderStartV3.Properties;
 using ReaderStartV3.ViewModels;
 using ReaderStartV3.ViewModels.Apps.Unknown;
 using RRU4DotNet;
+using RRU4DotNetEventHandlerClass;
 using Xunit;
 using static ReaderFunctionsClass.ReaderFunctions;
 using static ReaderStartV3.Tests.ReaderFixture;
@@ -32,14 +35,13 @@ namespace ReaderStartV3.Tests
         public MoreJobTests(ReaderFixture fixture) => _fixture = fixture;
 
         /// <summary>The upload of the app install window and of the Linux firmware update window (both hold WPF DispatcherTimers):
-        /// prepare with the length and the CRC-16, the data in blocks of 256 KiB, flash. Answers the flash's result flag.</summary>
-        private static async Task<tResultFlag> Upload(EnumRRU4Configurator prepare, EnumRRU4Configurator transmit, EnumRRU4Configurator flash, byte[] data, ushort crc)
+        /// prepare with the length and the CRC-16, then the data in blocks of 256 KiB.</summary>
+        private static async Task Upload(EnumRRU4Configurator prepare, EnumRRU4Configurator transmit, byte[] data, ushort crc)
         {
             var prepared = await RRU4ConfiguratorTask(prepare, BitConverter.GetBytes(data.Length).Concat(BitConverter.GetBytes(crc)).ToArray());
             Assert.Equal(tResultFlag.NOERROR, prepared.ResultFlag);
             foreach (var block in data.Chunk(262144))
                 Assert.Equal(tResultFlag.NOERROR, (await RRU4ConfiguratorTask(transmit, block)).ResultFlag);
-            return (await RRU4ConfiguratorTask(flash, null, 0, 60000)).ResultFlag;
         }
 
         /// <summary>InstallApp opens a file dialog and InstallAppTask the install window, UninstallApp a message box (all WPF):
@@ -56,8 +58,8 @@ namespace ReaderStartV3.Tests
             var tab = new TabAppManagerViewModel(eventAggregator, null, new ApplicationSettings(eventAggregator), _fixture.GlobalReader, new OEMSettings(eventAggregator));
             try
             {
-                var install = await Upload(EnumRRU4Configurator.InstallAppPrepare, EnumRRU4Configurator.InstallAppTransmitData, EnumRRU4Configurator.InstallAppFlash,
-                    package, await HelperClass.CRC16(new MemoryStream(package)));
+                await Upload(EnumRRU4Configurator.InstallAppPrepare, EnumRRU4Configurator.InstallAppTransmitData, package, await HelperClass.CRC16(new MemoryStream(package)));
+                var install = await RRU4ConfiguratorTask(EnumRRU4Configurator.InstallAppFlash, null, 0, 60000);
                 tab.GetAllApps();
                 await Until(() => !tab.IsBusy && tab.Apps?.Count == 1);
                 var listed = tab.Apps.Select(c => (c.UUID, c.Name, c.Version)).Single();
@@ -65,7 +67,7 @@ namespace ReaderStartV3.Tests
                 tab.GetAllApps();
                 await Until(() => !tab.IsBusy && tab.Apps?.Count == 0);
 
-                Assert.Equal((tResultFlag.NOERROR, tResultFlag.NOERROR), (install, uninstall.ResultFlag));
+                Assert.Equal((tResultFlag.NOERROR, tResultFlag.NOERROR), (install.ResultFlag, uninstall.ResultFlag));
                 Assert.Equal(("00000000-0000-0000-0000-0000000000AB", "Beta", "2.0"), listed);
             }
             finally
@@ -114,22 +116,31 @@ namespace ReaderStartV3.Tests
         }
 
         /// <summary>WindowDateTimeSettingsViewModel holds a WPF CollectionViewSource: SetAdjustedDateTime's calls with a Linux module,
-        /// SetTimeTask's request, then GetReaderDateTimeTask's.</summary>
+        /// SetTimeTask's request, then GetReaderDateTimeTask's. The NTP window then sets the module's clock to this machine's.</summary>
         [Fact]
-        public async Task LinuxDateTime_TheAdjustedDateAndTimeAreSetOnTheLinuxModuleAndReadBack()
+        public async Task LinuxDateTime_TheAdjustedDateAndTimeAreSetOnTheLinuxModuleAndReadBack_NTPSetsThemToThisMachinesTime()
         {
             _fixture.Fresh().LinuxModule = new SimulatedLinuxModule();
             var adjusted = new DateTime(2031, 5, 17, 8, 30, 0, DateTimeKind.Local);
+            var ntp = New<WindowLinuxModuleNTPSettingsViewModel>(new ApplicationSettings(new EventAggregator()));
 
+            var measured = Stopwatch.StartNew();
             var set = await RRU4ConfiguratorTask(EnumRRU4Configurator.SetTime, BitConverter.GetBytes(HelperClass.GetTimeInSecondsSince1970(adjusted.ToUniversalTime())));
             var get = await RRU4ConfiguratorTask(EnumRRU4Configurator.GetTime);
             var read = HelperClass.GetDateTimeSince1970(BitConverter.ToUInt32(get.ResultData, 0)).ToLocalTime();
+            var elapsed = measured.Elapsed;
+            var before = DateTime.Now.AddSeconds(-1);
+            ntp.SetTimeViaNTP();
+            await Until(() => !ntp.IsBusy);
 
             Assert.Equal((tResultFlag.NOERROR, tResultFlag.NOERROR), (set.ResultFlag, get.ResultFlag));
-            Assert.InRange(read - adjusted, TimeSpan.Zero, TimeSpan.FromSeconds(2));
+            Assert.InRange(read - adjusted, TimeSpan.Zero, elapsed + TimeSpan.FromSeconds(1));
+            Assert.Equal((GlowBehavior.GlowState.OK, GlowBehavior.GlowState.OK), (ntp.SetTimeViaNTPGlowState, ntp.GetTimeGlowState));
+            Assert.InRange(DateTime.Parse(ntp.TimeAsString, Resources.Culture), before, DateTime.Now);
         }
 
-        /// <summary>WindowFirmwareUpdateLinuxModuleViewModel holds WPF DispatcherTimers: DoUpdate's calls, with its CRC-16 of the file.</summary>
+        /// <summary>WindowFirmwareUpdateLinuxModuleViewModel holds WPF DispatcherTimers: DoUpdate's calls, with its CRC-16 of the file;
+        /// it flashes through client 1 command 0x13 and waits for its RRU4ConfiguratorFirmwareUpdateFlash handler.</summary>
         [Fact]
         public async Task LinuxFirmwareUpdate_TheFileIsFlashedWithItsCRC_AChangedByteIsRejected()
         {
@@ -137,10 +148,29 @@ namespace ReaderStartV3.Tests
             var image = new byte[300 * 1024];
             new Random(2).NextBytes(image);
             var crc = await HelperClass.CRC16(new MemoryStream(image), 16384);
+            async Task<tResultFlag> Update()
+            {
+                await Upload(EnumRRU4Configurator.FirmwareUpdatePrepare, EnumRRU4Configurator.FirmwareUpdateTransmitData, image, crc);
+                var done = new TaskCompletionSource<tResultFlag>();
+                RRU4DotNetEventHandler.RRU4ConfiguratorFirmwareUpdateFlash = (_, resultFlag, data) =>
+                {
+                    if (resultFlag != tResultFlag.NOERROR || data.Length == 0)
+                        done.TrySetResult(resultFlag);
+                };
+                try
+                {
+                    Assert.Equal(tReaderErrorCode.NOERROR, await Task.Run(() => _fixture.GlobalReader.Reader.KBRPTInterProcComm(1, new byte[] { 0x13, 0x00 })));
+                    return await done.Task.WaitAsync(TimeSpan.FromSeconds(10));
+                }
+                finally
+                {
+                    RRU4DotNetEventHandler.RRU4ConfiguratorFirmwareUpdateFlash = null;
+                }
+            }
 
-            var flashed = await Upload(EnumRRU4Configurator.FirmwareUpdatePrepare, EnumRRU4Configurator.FirmwareUpdateTransmitData, EnumRRU4Configurator.FirmwareUpdateFlash, image, crc);
+            var flashed = await Update();
             image[1000] ^= 1;
-            var changed = await Upload(EnumRRU4Configurator.FirmwareUpdatePrepare, EnumRRU4Configurator.FirmwareUpdateTransmitData, EnumRRU4Configurator.FirmwareUpdateFlash, image, crc);
+            var changed = await Update();
 
             Assert.Equal((tResultFlag.NOERROR, tResultFlag.FIRMWARE_REJECTED), (flashed, changed));
         }
