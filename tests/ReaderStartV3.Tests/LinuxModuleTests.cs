@@ -63,6 +63,8 @@ namespace ReaderStartV3.Tests
             new XElement("RRU4Configuration", new XElement("Network", new XElement(name, new XElement("IPv4",
                 new XElement("DHCP", values[0]), new XElement("IPAddress", values[1]), new XElement("SubnetMask", values[2]), new XElement("Gateway", values[3])))));
 
+        /// <summary>The connection tab fills GlobalReader.LinuxModuleConfigurations, and the class writes its requests, with
+        /// App.XmlWriterSettingsReader: the interface's configuration with GetIPv4ConfigurationTask's and SetIPv4ConfigurationTask's requests.</summary>
         [Fact]
         public async Task LinuxConfiguration_ReadsAnInterfacesIPv4ConfigurationAndWritesAChangedOneBack()
         {
