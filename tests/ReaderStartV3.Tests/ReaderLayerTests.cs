@@ -43,6 +43,10 @@ namespace ReaderStartV3.Tests
             return Reader;
         }
 
+        /// <summary>The windows' constructors are private (MEF creates them).</summary>
+        public static T New<T>(params object[] args) =>
+            (T)Activator.CreateInstance(typeof(T), BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public, null, args, null);
+
         /// <summary>The program's actions are async void: waits until what they set is there.</summary>
         public static async Task Until(Func<bool> done)
         {
