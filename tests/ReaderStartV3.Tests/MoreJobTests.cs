@@ -2,6 +2,8 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading.Tasks;
@@ -115,26 +117,29 @@ namespace ReaderStartV3.Tests
             Assert.Equal(string.Join(" ", aes.EncryptEcb(Convert.FromHexString(plaintext), PaddingMode.None).Select(b => b.ToString("X2"))), tab.CiphertextAsString);
         }
 
-        /// <summary>WindowDateTimeSettingsViewModel holds a WPF CollectionViewSource: SetAdjustedDateTime's calls with a Linux module,
-        /// SetTimeTask's request, then GetReaderDateTimeTask's. The NTP window then sets the module's clock to this machine's.</summary>
+        /// <summary>WindowDateTimeSettingsViewModel's constructor makes a WPF CollectionViewSource: the window without it, with its reader.</summary>
         [Fact]
         public async Task LinuxDateTime_TheAdjustedDateAndTimeAreSetOnTheLinuxModuleAndReadBack_NTPSetsThemToThisMachinesTime()
         {
             _fixture.Fresh().LinuxModule = new SimulatedLinuxModule();
+            _fixture.GlobalReader.HasLinuxModule = true;
+            var window = (WindowDateTimeSettingsViewModel)RuntimeHelpers.GetUninitializedObject(typeof(WindowDateTimeSettingsViewModel));
+            typeof(WindowDateTimeSettingsViewModel).GetField("<GlobalReader>k__BackingField", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(window, _fixture.GlobalReader);
             var adjusted = new DateTime(2031, 5, 17, 8, 30, 0, DateTimeKind.Local);
             var ntp = New<WindowLinuxModuleNTPSettingsViewModel>(new ApplicationSettings(new EventAggregator()));
 
             var measured = Stopwatch.StartNew();
-            var set = await RRU4ConfiguratorTask(EnumRRU4Configurator.SetTime, BitConverter.GetBytes(HelperClass.GetTimeInSecondsSince1970(adjusted.ToUniversalTime())));
-            var get = await RRU4ConfiguratorTask(EnumRRU4Configurator.GetTime);
-            var read = HelperClass.GetDateTimeSince1970(BitConverter.ToUInt32(get.ResultData, 0)).ToLocalTime();
+            (window.ReaderDate, window.ReaderTime) = (adjusted.Date, adjusted.TimeOfDay);
+            window.SetAdjustedDateTime();
+            await Until(() => window.GetReaderDateTimeGlowState != GlowBehavior.GlowState.None);
+            _fixture.GlobalReader.HasLinuxModule = false;
             var elapsed = measured.Elapsed;
             var before = DateTime.Now.AddSeconds(-1);
             ntp.SetTimeViaNTP();
             await Until(() => !ntp.IsBusy);
 
-            Assert.Equal((tResultFlag.NOERROR, tResultFlag.NOERROR), (set.ResultFlag, get.ResultFlag));
-            Assert.InRange(read - adjusted, TimeSpan.Zero, elapsed + TimeSpan.FromSeconds(1));
+            Assert.Equal(GlowBehavior.GlowState.OK, window.GetReaderDateTimeGlowState);
+            Assert.InRange(window.ReaderDate.Value + window.ReaderTime.Value - adjusted, TimeSpan.Zero, elapsed + TimeSpan.FromSeconds(1));
             Assert.Equal((GlowBehavior.GlowState.OK, GlowBehavior.GlowState.OK), (ntp.SetTimeViaNTPGlowState, ntp.GetTimeGlowState));
             Assert.InRange(DateTime.Parse(ntp.TimeAsString, Resources.Culture), before, DateTime.Now);
         }
