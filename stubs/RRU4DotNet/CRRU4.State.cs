@@ -35,7 +35,8 @@ namespace RRU4DotNet
 
         private bool _stateLoaded;
 
-        /// <summary>Reads the starting state once, at the driver's first use (again at a connection after a failure); false when the file is unreadable or wrong.</summary>
+        /// <summary>Reads the starting state once, at the driver's first use (again at a connection after a failure); false when the
+        /// file is unreadable or wrong.</summary>
         private bool LoadStartingState(ref int error)
         {
             var file = Environment.GetEnvironmentVariable(StateFileVariable);
@@ -84,9 +85,10 @@ namespace RRU4DotNet
                 case "ipv4":
                     SearchIdentity.rgubIPAddr = IPAddress.Parse(value).GetAddressBytes();
                     break;
-                case "ipv6" when SearchIdentity.rgubIPv6Addr1 == null || SearchIdentity.rgubIPv6Addr2 == null:
-                    if (SearchIdentity.rgubIPv6Addr1 == null) SearchIdentity.rgubIPv6Addr1 = IPAddress.Parse(value).GetAddressBytes();
-                    else SearchIdentity.rgubIPv6Addr2 = IPAddress.Parse(value).GetAddressBytes();
+                case "ipv6" when SearchIdentity.rgubIPv6Addr2 == null:
+                    var ipv6 = IPAddress.Parse(value).GetAddressBytes();
+                    if (SearchIdentity.rgubIPv6Addr1 == null) SearchIdentity.rgubIPv6Addr1 = ipv6;
+                    else SearchIdentity.rgubIPv6Addr2 = ipv6;
                     break;
                 case "hsmkey":
                     _hsmFactoryKey.ImportFromPem(File.ReadAllText(Path.Combine(folder, value)));
