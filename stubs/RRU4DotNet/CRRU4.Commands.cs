@@ -214,8 +214,10 @@ namespace RRU4DotNet
             return null;
         }
 
-        /// <summary>The device's hardware key, which every app reports: "RRU4" and the reader's serial number in groups of four digits.</summary>
-        private string HardwareKey => string.Join("-", (HardwareText("global", "ReaderSerialNumber") ?? "").Chunk(4).Select(c => new string(c)).Prepend("RRU4"));
+        /// <summary>The device's hardware key, which every app reports: "RRU4" and the reader's serial number in groups of four digits
+        /// (no serial number: empty).</summary>
+        private string HardwareKey => HardwareText("global", "ReaderSerialNumber") is { Length: > 0 } serial
+            ? string.Join("-", serial.Chunk(4).Select(c => new string(c)).Prepend("RRU4")) : "";
 
         /// <summary>CRC-16/CCITT (polynomial 0x1021, start 0xFFFF), as the program computes it for a file.</summary>
         internal static ushort CRC16(IEnumerable<byte> data)

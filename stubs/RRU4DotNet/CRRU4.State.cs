@@ -7,7 +7,8 @@
 //   firmware=<high>.<low>.<sub>[.<build>]
 //                                    the firmware version (GetSwVersion)
 //   mac=<MAC>, hostname=<name>, ipv4=<address>, ipv6=<address> (at most two)
-//                                    the reader as an IP search finds it (its network interface; no network here)
+//                                    the reader as an IP search finds it (its network interface; no network here); with a
+//                                    Linux module, they set the module's host name and eth0, which a search then reports
 //   hsmkey=<PEM file>                the HSM's factory key pair (ECDSA P-256), a path relative to this file
 //   tag=<EPC> [tid=<hex>] [user=<hex>] [usersize=<words>] [kill=<8 hex>] [access=<8 hex>] [port=<n>] [rssi=<n>] [phase=<n>]
 //                                    a tag in the field (usersize: the USER bank's size, the data given padded with zeros)
@@ -18,7 +19,9 @@
 //   accesspoint=<SSID> <MAC> <quality> <channel> [encrypted]
 //                                    a WLAN access point in range of the Linux module (its scan finds these)
 // The file gives no licence: nothing in it reaches the reader's or an app's licence. A file that cannot be read or a line
-// that cannot be understood makes ConnectReaderEx fail with WRONGPARAMETERS (error: the system error code, or 13).
+// that cannot be understood makes ConnectReaderEx fail with WRONGPARAMETERS (error: the system error code, or 13), and
+// leaves nothing of the file on the reader; the next connection reads the file again, and once it is read the reader
+// keeps its state until the program ends.
 using System;
 using System.IO;
 using System.Linq;
@@ -45,19 +48,29 @@ namespace RRU4DotNet
             {
                 foreach (var line in File.ReadAllLines(file).Select(c => c.Trim()).Where(c => c.Length > 0 && !c.StartsWith("#")))
                     LoadStateLine(line.Split('=', 2) is { Length: 2 } keyValue ? keyValue : throw new FormatException(line), Path.GetDirectoryName(Path.GetFullPath(file)));
+                if (LinuxModule != null) LinuxModule.Identity = SearchIdentity;
                 _stateLoaded = true;
                 return true;
             }
-            catch (Exception exception) when (exception is IOException or UnauthorizedAccessException)
+            catch (Exception exception) when (exception is IOException or UnauthorizedAccessException or FormatException or OverflowException
+                or ArgumentException or CryptographicException)
             {
-                error = exception.HResult & 0xFFFF;
+                error = exception is IOException or UnauthorizedAccessException ? exception.HResult & 0xFFFF : 13;
+                ResetStartingState();
                 return false;
             }
-            catch (Exception exception) when (exception is FormatException or OverflowException or ArgumentException or CryptographicException)
-            {
-                error = 13;
-                return false;
-            }
+        }
+
+        /// <summary>Takes back all a read of the file sets, so a failed read leaves nothing of it and the next read starts clean.</summary>
+        private void ResetStartingState()
+        {
+            HardwareIni = "";
+            Values.Remove("TypeNumber");
+            Values.Remove("SwVersion");
+            SearchIdentity = default;
+            _hsmFactoryKey.GenerateKey(ECCurve.NamedCurves.nistP256);
+            Field.Clear();
+            LinuxModule = null;
         }
 
         private void LoadStateLine(string[] keyValue, string folder)

@@ -172,9 +172,15 @@ namespace RRU4DotNet
         {
             var memory = tag.Banks[bank];
             var count = wordCount == 0 ? memory.Length - (int)Math.Min(pointer, memory.Length) : wordCount;
-            data = pointer + count > memory.Length ? Array.Empty<ushort>() : memory.Skip((int)pointer).Take(count).ToArray();
-            return pointer + count > memory.Length ? tTagErrorCode.ERROR_MEMORY_OVERRUN : tTagErrorCode.NOERROR;
+            var error = pointer + count > memory.Length ? tTagErrorCode.ERROR_MEMORY_OVERRUN
+                : InActivatedKey(tag, bank, pointer, count) ? tTagErrorCode.ERROR_MEMORY_LOCKED : tTagErrorCode.NOERROR;
+            data = error == tTagErrorCode.NOERROR ? memory.Skip((int)pointer).Take(count).ToArray() : Array.Empty<ushort>();
+            return error;
         }
+
+        /// <summary>Whether words of the USER bank touch an activated key (its words 192 + 16 * key id to 200 + 16 * key id).</summary>
+        private static bool InActivatedKey(SimulatedTag tag, tTagMemoryBank bank, uint pointer, int count) => bank == tTagMemoryBank.USER
+            && Enumerable.Range(0, 256).Any(id => pointer <= 200 + 16 * id && pointer + count > 192 + 16 * id && ActivatedKey(tag, (byte)id, out _));
 
         /// <summary>Writes words into a bank, where its lock bits allow (the access password secures the tag); with a mask only the mask's bits change.</summary>
         private static tTagErrorCode Write(SimulatedTag tag, uint password, tTagMemoryBank bank, uint pointer, ushort[] data, ushort[] mask)
@@ -182,6 +188,7 @@ namespace RRU4DotNet
             var memory = tag.Banks[bank];
             data ??= Array.Empty<ushort>();
             if (pointer + data.Length > memory.Length) return tTagErrorCode.ERROR_MEMORY_OVERRUN;
+            if (InActivatedKey(tag, bank, pointer, data.Length)) return tTagErrorCode.ERROR_MEMORY_LOCKED;
             var fields = bank == tTagMemoryBank.reserved ? Enumerable.Range((int)pointer, data.Length).Select(c => c < 2 ? 4 : 3).Distinct() : new[] { 3 - (int)bank };
             foreach (var lockBits in fields.Select(c => tag.Lock >> 2 * c & 3))
                 if (lockBits == 3 || lockBits == 2 && password != tag.AccessPassword) return tTagErrorCode.ERROR_MEMORY_LOCKED;
@@ -238,7 +245,7 @@ namespace RRU4DotNet
             return Entry(tag, null, tTagErrorCode.NOERROR);
         }
 
-        /// <summary>ISO/IEC 29167-10 with the tag's AES key of the message's key id, held or activated in its USER memory (a key it
+        /// <summary>ISO/IEC 29167-10 with the tag's AES key of the message's key id, activated in its USER memory (a key it
         /// lacks: ERROR_NOT_SUPPORTED). TAM1 (message: 0x00, key id, 10-byte challenge) answers AES-ECB(key, 0x96C5 | 4 random bytes |
         /// challenge). TAM2 (bit 5 of the first byte; then profile and block pointer, block count, protection mode) adds the profile's
         /// 64-bit blocks (profile 0: EPC, 1: TID, 2: User memory) and answers all of it in AES-CBC with a zero IV.</summary>
@@ -250,7 +257,7 @@ namespace RRU4DotNet
                 entry.enTagErrorCode = tTagErrorCode.OTHER;
                 return entry;
             }
-            if (!tag.AESKeys.TryGetValue(message[1], out var key) && !ActivatedKey(tag, message[1], out key))
+            if (!ActivatedKey(tag, message[1], out var key))
             {
                 entry.enTagErrorCode = tTagErrorCode.ERROR_NOT_SUPPORTED;
                 return entry;

@@ -12,7 +12,7 @@ using System.Threading.Tasks;
 namespace RRU4DotNet
 {
     /// <summary>A tag in the simulated field: Gen2 memory banks of 16-bit words (EPC bank: CRC, PC, EPC, room for an EPC of
-    /// <c>epcCapacity</c> words), its lock bits, the AES keys it holds by key id (ISO/IEC 29167-10) and its phase (1/10°).</summary>
+    /// <c>epcCapacity</c> words), its lock bits and its phase (1/10°); its AES keys (ISO/IEC 29167-10) are in its USER memory.</summary>
     public class SimulatedTag
     {
         public SimulatedTag(ushort[] epc, ushort[] tid = null, ushort[] user = null, byte port = 1, byte rssi = 200, int epcCapacity = 8)
@@ -32,7 +32,6 @@ namespace RRU4DotNet
         /// <summary>The lock bits as a Gen2 Lock payload's action field: kill password, access password, EPC, TID, User, two bits each
         /// (password-lock, permalock).</summary>
         public ushort Lock { get; set; }
-        public Dictionary<byte, byte[]> AESKeys { get; } = new Dictionary<byte, byte[]>();
         public ushort PC => Banks[tTagMemoryBank.EPC][1];
         public ushort[] EPC => Banks[tTagMemoryBank.EPC].Skip(2).Take(PC >> 11).ToArray();
         public uint KillPassword => (uint)(Banks[tTagMemoryBank.reserved][0] << 16 | Banks[tTagMemoryBank.reserved][1]);
@@ -60,8 +59,12 @@ namespace RRU4DotNet
         /// <summary>Only a test's own call gives the simulated reader a licence; SetLicenseKey is always refused.</summary>
         public void InstallLicense(string licenseIni) => LicenseKey = licenseIni ?? "";
         public bool IsConnected { get; private set; }
-        /// <summary>The reader as an IP search finds it (its MAC address, host name and addresses); no MAC address: no search finds it.</summary>
+        /// <summary>The reader as an IP search finds it (its MAC address, host name and addresses) when it has no Linux module; no MAC
+        /// address: no search finds it.</summary>
         public tFoundReaderIP SearchIdentity;
+        /// <summary>The reader as an IP search finds it: with a Linux module, the module's host name and eth0 addresses (the state file's
+        /// lines set them there).</summary>
+        private tFoundReaderIP FoundIdentity => LinuxModule?.Identity ?? SearchIdentity;
 
         #endregion
 
@@ -142,17 +145,14 @@ namespace RRU4DotNet
 
         #endregion
 
-        #region Static members (no network here: a search finds the simulated reader and the readers of FoundReaders)
-
-        /// <summary>Other readers an IP search finds (set up by tests).</summary>
-        public static List<tFoundReaderIP> FoundReaders { get; } = new List<tFoundReaderIP>();
+        #region Static members (no network here: a search finds the simulated reader)
 
         /// <summary>How long the reader is away (rebooting) after it took a factory-defaults broadcast.</summary>
         private static readonly TimeSpan RebootTime = TimeSpan.FromSeconds(5);
         private DateTime _rebootingUntil;
 
         /// <summary>The simulated reader when a search finds it: it has a MAC address and is not rebooting.</summary>
-        private static CRRU4 FoundDevice => _device is { } device && device.SearchIdentity.rgubMACAddress != null && DateTime.UtcNow >= device._rebootingUntil ? device : null;
+        private static CRRU4 FoundDevice => _device is { } device && device.FoundIdentity.rgubMACAddress != null && DateTime.UtcNow >= device._rebootingUntil ? device : null;
 
         private static Action<tFoundReaderIP> _foundReaderIP;
         private static Action<byte, byte[], string> _sendFactoryDefaultBroadcast;
@@ -164,12 +164,11 @@ namespace RRU4DotNet
             major = (ushort)version.Major; minor = (ushort)version.Minor; build = (ushort)version.Build; revision = (uint)version.Revision;
         }
 
-        /// <summary>Reports each found reader to the handler, on another thread.</summary>
+        /// <summary>Reports the found reader to the handler, on another thread.</summary>
         public static tReaderErrorCode StartSearchReaderIP()
         {
             var handler = _foundReaderIP;
-            var found = FoundReaders.Concat(FoundDevice is { } device ? new[] { device.SearchIdentity } : Array.Empty<tFoundReaderIP>()).ToArray();
-            if (handler != null) Task.Run(() => { foreach (var reader in found) handler(reader); });
+            if (handler != null && FoundDevice?.FoundIdentity is { } found) Task.Run(() => handler(found));
             return tReaderErrorCode.NOERROR;
         }
         public static tReaderErrorCode StopSearchReaderIP() => tReaderErrorCode.NOERROR;
@@ -178,7 +177,7 @@ namespace RRU4DotNet
         public static tReaderErrorCode SendFactoryDefaultBroadcast(ref byte[] scrambledMACAddress)
         {
             var mac = scrambledMACAddress?.ToArray();
-            if (FoundDevice is not { } device || mac == null || !mac.SequenceEqual(device.SearchIdentity.rgubMACAddress)) return tReaderErrorCode.NOERROR;
+            if (FoundDevice is not { } device || mac == null || !mac.SequenceEqual(device.FoundIdentity.rgubMACAddress)) return tReaderErrorCode.NOERROR;
             lock (device._lock)
             {
                 foreach (var settings in device.ParameterSets) settings.Clear();

@@ -7,6 +7,7 @@
 // in range; SetInterfaceStatus On="True" connects a WLAN interface to the first configured access point in range.
 using System;
 using System.Linq;
+using System.Net;
 using System.Text;
 using System.Xml.Linq;
 
@@ -30,6 +31,32 @@ namespace RRU4DotNet
             "<Network><eth0><Status>up</Status><HardwareAddress>00:11:22:33:44:55</HardwareAddress></eth0>" +
             "<wlan0><Status>disconnected</Status><IsOnline>false</IsOnline><HardwareAddress>00:11:22:33:44:56</HardwareAddress><Scan />" +
             "</wlan0></Network>");
+
+        /// <summary>The reader as an IP search finds it through eth0: the module's host name, eth0's hardware address and addresses
+        /// (at most two IPv6 ones); setting it takes the fields given.</summary>
+        public tFoundReaderIP Identity
+        {
+            get
+            {
+                var ipv6 = Network("eth0")?.Element("IPv6")?.Elements("IPAddress").Select(c => IPAddress.TryParse(c.Value, out var a) ? a.GetAddressBytes() : null).ToList();
+                return new tFoundReaderIP
+                {
+                    sHostname = (string)Configuration.Element("Hostname"), sInterface = "eth0",
+                    rgubMACAddress = ((string)InterfaceStatus.Element("eth0")?.Element("HardwareAddress"))?.Split(':').Select(c => Convert.ToByte(c, 16)).ToArray(),
+                    rgubIPAddr = IPAddress.TryParse((string)Network("eth0")?.Element("IPv4")?.Element("IPAddress") ?? "", out var ipv4) ? ipv4.GetAddressBytes() : null,
+                    rgubIPv6Addr1 = ipv6?.ElementAtOrDefault(0), rgubIPv6Addr2 = ipv6?.ElementAtOrDefault(1),
+                };
+            }
+            set
+            {
+                if (value.sHostname != null) Configuration.SetElementValue("Hostname", value.sHostname);
+                if (value.rgubMACAddress != null) InterfaceStatus.Element("eth0")?.SetElementValue("HardwareAddress", string.Join(":", value.rgubMACAddress.Select(c => c.ToString("X2"))));
+                if (value.rgubIPAddr != null) Network("eth0")?.Element("IPv4")?.SetElementValue("IPAddress", new IPAddress(value.rgubIPAddr));
+                if (value.rgubIPv6Addr1 == null || Network("eth0")?.Element("IPv6") is not { } ipv6) return;
+                ipv6.Elements("IPAddress").Remove();
+                ipv6.AddFirst(new[] { value.rgubIPv6Addr1, value.rgubIPv6Addr2 }.Where(c => c != null).Select(c => new XElement("IPAddress", new IPAddress(c))));
+            }
+        }
 
         private static XElement Xml(byte[] data) => XDocument.Parse(Encoding.UTF8.GetString(data).TrimEnd('\0')).Root;
 

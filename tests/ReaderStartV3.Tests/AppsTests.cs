@@ -63,15 +63,21 @@ namespace ReaderStartV3.Tests
         }
 
         [Fact]
-        public async Task ProfinetIO_OpeningTheAppShowsTheDevicesHardwareKeyAndNoLicence()
+        public async Task ProfinetIO_OpeningTheAppShowsTheDevicesHardwareKeyAndNoLicence_AndAKeyItRefusesGlowsWarning()
         {
             Install(new SimulatedProfinetIO());
-            _fixture.Reader.HardwareIni = "[global]\nReaderSerialNumber=20240042\n";
             var app = new AppProfinetIOViewModel(new EventAggregator(), null) { IsAlive = true };
+            await app.DoOnActivate();
+            var withoutSerial = (app.HardwareKey, app.GetHardwareKeyGlowState);
+            _fixture.Reader.HardwareIni = "[global]\nReaderSerialNumber=20240042\n";
 
             await app.DoOnActivate();
+            app.LicenseKey = "ABCD-1234";
+            await app.SetLicenseKey();
 
+            Assert.Equal((null, GlowBehavior.GlowState.Warning), withoutSerial);
             Assert.Equal(("RRU4-2024-0042", "", LicenseType.NoLicense), (app.HardwareKey, app.LicenseKey, app.LicenseType));
+            Assert.Equal(GlowBehavior.GlowState.Warning, app.SetLicenseKeyGlowState);
         }
 
         [Fact]

@@ -106,28 +106,7 @@ namespace ReaderStartV3.Tests
         }
 
         [Fact]
-        public async Task AuthenticateTAM1_ATagAnswersWithTheKeyOfTheKeyId_AndNotForAKeyItLacks()
-        {
-            var epc = new ushort[] { 0x3034, 0x0001 };
-            var tag = new SimulatedTag(epc);
-            tag.AESKeys[1] = Key;
-            _fixture.Fresh().Field.Add(tag);
-            var challenge = RandomNumberGenerator.GetBytes(10);
-
-            // TabAuthenticateViewModel.AuthenticateSpecificTAM1Task's message (0x00, key id, challenge); its reply is AES-ECB(key, 0x96C5 | 4 random bytes | challenge)
-            var withKey = await ReaderFunctions.SyncAuthenticateSpecificTask(new CEPC(epc.Reverse().ToArray()), 0, 0, 96, new byte[] { 0x00, 1 }.Concat(challenge).ToArray());
-            var withoutKey = await ReaderFunctions.SyncAuthenticateSpecificTask(new CEPC(epc.Reverse().ToArray()), 0, 0, 96, new byte[] { 0x00, 2 }.Concat(challenge).ToArray());
-
-            using var aes = Aes.Create();
-            aes.Key = Key;
-            var reply = aes.DecryptEcb(withKey.ResultData.EPCList.Single().stGen2V2Message.rgubMessage, PaddingMode.None);
-            Assert.Equal(new byte[] { 0x96, 0xC5 }, reply.Take(2));
-            Assert.Equal(challenge, reply.Skip(6));
-            Assert.Equal(tTagErrorCode.ERROR_NOT_SUPPORTED, withoutKey.ResultData.EPCList.Single().enTagErrorCode);
-        }
-
-        [Fact]
-        public async Task AuthenticateTAM1_AKeyTheTabWroteIntoTheTagAnswersOnceActivated()
+        public async Task AuthenticateTAM1_AKeyTheTabWroteIntoTheTagAnswersOnceActivated_AndIsThenLocked()
         {
             var words = new ushort[] { 0x3034, 0x0001 };
             var epc = new CEPC(words.Reverse().ToArray());
@@ -149,9 +128,14 @@ namespace ReaderStartV3.Tests
             var readBack = await ReaderFunctions.SyncReadDataSpecificTask(epc, 0, tTagMemoryBank.USER, 192 + 16, 8, false);
             Assert.Equal(Key, readBack.ResultData.EPCList.Single().rguwData.SelectMany(c => new[] { (byte)(c >> 8), (byte)c }));
             await ReaderFunctions.SyncWriteDataSpecificTask(epc, 0, tTagMemoryBank.USER, 200 + 16, new ushort[] { 0xE200 });
+            // a second Activate's read ("Key already activated"), and Set key's write
+            var readAgain = await ReaderFunctions.SyncReadDataSpecificTask(epc, 0, tTagMemoryBank.USER, 192 + 16, 8, false);
+            var overwrite = await ReaderFunctions.SyncWriteDataSpecificTask(epc, 0, tTagMemoryBank.USER, 192 + 16, new ushort[8]);
             var activated = await ReaderFunctions.SyncAuthenticateSpecificTask(epc, 0, 0, 96, message);
 
             Assert.Equal(tTagErrorCode.ERROR_NOT_SUPPORTED, notActivated.ResultData.EPCList.Single().enTagErrorCode);
+            Assert.Equal(tTagErrorCode.ERROR_MEMORY_LOCKED, readAgain.ResultData.EPCList.Single().enTagErrorCode);
+            Assert.Equal(tTagErrorCode.ERROR_MEMORY_LOCKED, overwrite.ResultData.EPCList.Single().enTagErrorCode);
             using var aes = Aes.Create();
             aes.Key = Key;
             Assert.Equal(message.Skip(2), aes.DecryptEcb(activated.ResultData.EPCList.Single().stGen2V2Message.rgubMessage, PaddingMode.None).Skip(6));

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Reflection;
 using System.Text;
 using System.Threading.Tasks;
@@ -18,10 +17,16 @@ using Xunit;
 
 namespace ReaderStartV3.Tests
 {
-    /// <summary>The program's one GlobalReader, which creates the simulated reader and joins it to ReaderFunctions.</summary>
+    /// <summary>The program's one GlobalReader, which creates the simulated reader (with no state file) and joins it to ReaderFunctions.</summary>
     public sealed class ReaderFixture
     {
-        internal GlobalReader GlobalReader { get; } = new GlobalReader(new EventAggregator());
+        public ReaderFixture()
+        {
+            Environment.SetEnvironmentVariable(CRRU4.StateFileVariable, null);
+            GlobalReader = new GlobalReader(new EventAggregator());
+        }
+
+        internal GlobalReader GlobalReader { get; }
 
         public CRRU4 Reader => GlobalReader.Reader;
 
@@ -129,17 +134,24 @@ namespace ReaderStartV3.Tests
             }
         }
 
-        /// <summary>The README's start: the example state file, read when the connection tab connects; then DoAfterConnectTask's first calls
-        /// (it names a WPF flyout and cannot run here).</summary>
+        /// <summary>The README's start: the example state file, read when the connection tab connects (a malformed copy first, which
+        /// leaves nothing behind); then DoAfterConnectTask's first calls (it names a WPF flyout and cannot run here).</summary>
         [Fact]
         public async Task ExampleStateFile_TheConnectedReaderHasItsTypeFirmwareAndTags()
         {
             _fixture.Fresh().DisconnectReader();
             var eventAggregator = new EventAggregator();
             var tab = new TabConnectionViewModel(eventAggregator, null, _fixture.GlobalReader, new ApplicationSettings(eventAggregator), new OEMSettings(eventAggregator));
-            Environment.SetEnvironmentVariable(CRRU4.StateFileVariable, Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/RRU4DotNet/SimulatedReader.txt"));
+            var example = Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/RRU4DotNet/SimulatedReader.txt");
+            var malformed = Path.Combine(Path.GetDirectoryName(example), "Malformed.txt");
+            File.WriteAllText(malformed, File.ReadAllText(example).Replace("70 6 encrypted", "seventy 6 encrypted"));
+            var error = 0;
             try
             {
+                Environment.SetEnvironmentVariable(CRRU4.StateFileVariable, malformed);
+                Assert.Equal(tReaderErrorCode.WRONGPARAMETERS, _fixture.Reader.ConnectReaderEx(default, ref error));
+                Assert.Empty(_fixture.Reader.Field);
+                Environment.SetEnvironmentVariable(CRRU4.StateFileVariable, example);
                 tab.IPAddrAsString = "127.0.0.1:10001";
                 tab.ConnectETH();
                 await ReaderFixture.Until(() => tab.ConnectETHGlowState == GlowBehavior.GlowState.OK);
@@ -147,6 +159,7 @@ namespace ReaderStartV3.Tests
             finally
             {
                 Environment.SetEnvironmentVariable(CRRU4.StateFileVariable, null);
+                File.Delete(malformed);
             }
             var type = await ReaderFunctions.GetDeviceTypeNumberTask();
             var firmware = await ReaderFunctions.GetSwVersionTask();
@@ -175,13 +188,11 @@ namespace ReaderStartV3.Tests
         }
 
         [Fact]
-        public async Task Search_AFoundReaderBringsItsNameInterfaceAddressesAndReachabilityToThePick()
+        public async Task Search_TheReaderBringsItsLinuxModulesNameInterfaceAndAddressesToThePick()
         {
-            CRRU4.FoundReaders.Add(new tFoundReaderIP
-            {
-                rgubMACAddress = new byte[] { 0x00, 0x17, 0x9E, 0x01, 0x02, 0x03 }, sHostname = "RRU4-4711", sInterface = "eth0",
-                rgubIPAddr = IPAddress.Loopback.GetAddressBytes(), rgubIPv6Addr1 = IPAddress.IPv6Loopback.GetAddressBytes(), enIPv6Connectable1 = tConnectable.CantReach,
-            });
+            _fixture.Fresh().LinuxModule = new SimulatedLinuxModule();
+            // the host name as the Connection tab's Linux module settings set it (LinuxConfigurationClass's SetConfig)
+            await ReaderFunctions.RRU4ConfiguratorTask(ReaderFunctions.EnumRRU4Configurator.SetConfig, Encoding.UTF8.GetBytes("<RRU4Configuration><Hostname>gate-7</Hostname></RRU4Configuration>"));
             var found = new TaskCompletionSource<SearchForReaderClass>();
             // as FlyoutSearchForReaderViewModel.ResultHandlerFoundReaderIP: each found reader becomes a SearchForReaderClass, whose fields picking it hands on
             CRRU4.SetResultHandlerFoundReaderIP(c => found.TrySetResult(new SearchForReaderClass(c, null, null, null)));
@@ -190,16 +201,14 @@ namespace ReaderStartV3.Tests
                 CRRU4.StartSearchReaderIP();
                 var reader = await found.Task.WaitAsync(TimeSpan.FromSeconds(5));
 
-                Assert.Equal(("RRU4-4711", "eth0", "00:17:9E:01:02:03"), (reader.Hostname, reader.Interface, reader.MACAddressAsString));
-                Assert.Equal(("127.0.0.1", "::1", null), (reader.IPAddrAsString, reader.IPv6Addr1AsString, reader.IPv6Addr2AsString));
-                Assert.Equal(tConnectable.CantReach, reader.IPv6Connectable_1);
+                Assert.Equal(("gate-7", "eth0", "00:11:22:33:44:55"), (reader.Hostname, reader.Interface, reader.MACAddressAsString));
+                Assert.Equal(("192.168.1.108", "fe80::1", null), (reader.IPAddrAsString, reader.IPv6Addr1AsString, reader.IPv6Addr2AsString));
                 Assert.NotEqual(tConnectable.CantReach, reader.Connectable);
             }
             finally
             {
                 CRRU4.StopSearchReaderIP();
                 CRRU4.SetResultHandlerFoundReaderIP(null);
-                CRRU4.FoundReaders.Clear();
             }
         }
     }

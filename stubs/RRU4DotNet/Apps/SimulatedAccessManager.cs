@@ -91,7 +91,7 @@ namespace RRU4DotNet
                         answer = Text("No licence to release");
                         return tResultFlag.NOLICENSE;
                     case Command.GetHardwareKey:
-                        answer = Text(HardwareKey);
+                        if (HardwareKey.Length > 0) answer = Text(HardwareKey);
                         break;
                     case Command.GetVersion:
                         var version = System.Version.Parse(Version);

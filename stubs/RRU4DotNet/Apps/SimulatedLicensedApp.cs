@@ -25,7 +25,7 @@ namespace RRU4DotNet
             switch ((LicenseCommand)command)
             {
                 case LicenseCommand.GetHardwareKey:
-                    answer = Encoding.ASCII.GetBytes(HardwareKey + "\0");
+                    if (HardwareKey.Length > 0) answer = Encoding.ASCII.GetBytes(HardwareKey + "\0");
                     return tResultFlag.NOERROR;
                 case LicenseCommand.GetLicenseKey:
                     answer = new byte[] { 0, LicenseKeyTypeNone }.Concat(new byte[8]).Append(LicenseTypeNoLicense).ToArray();
