@@ -10,7 +10,7 @@ namespace ReaderStartV3.Globals
             /// <summary>
             /// Folder of the user's files (settings, logs, action lists)
             /// </summary>
-            public static string Root { get; } = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "ReaderStart v3");
+            public static string Root { get; } = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.Create), "ReaderStart v3");
 
             /// <summary>
             /// The user's settings file
