@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -6,16 +5,13 @@ using System.Threading.Tasks;
 using Caliburn.Micro;
 using ReaderFunctionsClass;
 using ReaderStartV3.Globals;
-using ReaderStartV3.OEM;
-using ReaderStartV3.ViewModels;
 using ReaderStartV3.ViewModels.Apps.AccessManager;
-using ReaderStartV3.ViewModels.Apps.CrossTalk;
 using RRU4DotNet;
 using Xunit;
 
 namespace ReaderStartV3.Tests
 {
-    /// <summary>The AccessManager's tag user groups to and from a file, and the CrossTalk app in the app manager.</summary>
+    /// <summary>The AccessManager's tag user groups to and from a file.</summary>
     [Collection("Reader")]
     public class AccessManagerImportTests
     {
@@ -84,33 +80,6 @@ namespace ReaderStartV3.Tests
             Assert.Empty(valid);
             Assert.Equal(new[] { ("Anna", false, false, true), ("Bob", false, false, true) }, invalid.Select(c => (c.Name, c.EPCHasError, c.IdUserGroupHasError, c.MaxTagCountReached)));
             Assert.Empty(File.ReadAllLines(file));
-        }
-
-        [Fact]
-        public async Task AppManager_ListsCrossTalkAsItsOwnViewModel()
-        {
-            var reader = _fixture.Fresh();
-            reader.LinuxModule = new SimulatedLinuxModule();
-            reader.LinuxModule.Apps.Add(new SimulatedCrossTalk());
-            var getInstance = IoC.GetInstance;
-            IoC.GetInstance = (type, key) => Activator.CreateInstance(type, true);
-            var eventAggregator = new EventAggregator();
-            _fixture.GlobalReader.IsConnected = true;
-            _fixture.GlobalReader.HasLinuxModule = true;
-            var tab = new TabAppManagerViewModel(eventAggregator, null, new ApplicationSettings(eventAggregator), _fixture.GlobalReader, new OEMSettings(eventAggregator));
-            try
-            {
-                await ((IActivate)tab).ActivateAsync();
-            }
-            finally
-            {
-                _fixture.GlobalReader.HasLinuxModule = false;
-                _fixture.GlobalReader.IsConnected = false;
-                IoC.GetInstance = getInstance;
-            }
-
-            var app = Assert.IsType<AppCrossTalkViewModel>(Assert.Single(tab.Apps));
-            Assert.Equal(("E0D8AB77-1A0C-4605-AA46-22E538AE1451", "CrossTalk", true), (app.UUID, app.Name, app.ForceEnableView));
         }
     }
 }

@@ -6,6 +6,7 @@ using Effects;
 using ReaderStartV3.Globals;
 using ReaderStartV3.OEM;
 using ReaderStartV3.ViewModels;
+using ReaderStartV3.ViewModels.Apps.CrossTalk;
 using ReaderStartV3.ViewModels.Apps.SJ5511;
 using ReaderStartV3.ViewModels.Apps.Unknown;
 using ReaderStartV3LicenseManagement;
@@ -19,6 +20,7 @@ namespace ReaderStartV3.Tests
     public class AppManagerTests
     {
         private const string SJ5511 = "BB329CD6-B256-4C32-AD43-7484F2FBAE3D";
+        private const string CrossTalk = "E0D8AB77-1A0C-4605-AA46-22E538AE1451";
         private const string Other = "00000000-0000-0000-0000-000000000001";
         private readonly ReaderFixture _fixture;
 
@@ -30,9 +32,10 @@ namespace ReaderStartV3.Tests
             var module = _fixture.Fresh().LinuxModule = new SimulatedLinuxModule();
             module.Apps.Add(new SimulatedSJ5511 { Version = "1.2.3" });
             module.Apps.Add(new SimulatedUnknownApp(Other, "Alpha", "0.1") { IsRunning = false });
+            module.Apps.Add(new SimulatedCrossTalk());
             var eventAggregator = new EventAggregator();
             var getInstance = IoC.GetInstance;
-            IoC.GetInstance = (type, key) => type == typeof(AppSJ5511ViewModel) ? new AppSJ5511ViewModel(eventAggregator, null) : new AppUnknownViewModel();
+            IoC.GetInstance = (type, key) => type == typeof(AppSJ5511ViewModel) ? new AppSJ5511ViewModel(eventAggregator, null) : Activator.CreateInstance(type);
             _fixture.GlobalReader.IsConnected = true;
             _fixture.GlobalReader.HasLinuxModule = true;
             try
@@ -40,14 +43,15 @@ namespace ReaderStartV3.Tests
                 var tab = new TabAppManagerViewModel(eventAggregator, null, new ApplicationSettings(eventAggregator), _fixture.GlobalReader, new OEMSettings(eventAggregator));
                 await ((IActivate)tab).ActivateAsync();
                 await Until(() => tab.App?.AutoStart != null);
-                var listed = tab.Apps.Select(c => (c.GetType(), c.UUID, c.Name, c.Version, c.IsAlive)).ToList();
+                var listed = tab.Apps.Select(c => (c.GetType(), c.UUID, c.Name, c.Version, c.IsAlive, c.ForceEnableView)).ToList();
                 tab.StartApp();
                 await Until(() => tab.StartAppGlowState == GlowBehavior.GlowState.OK && !tab.IsBusy);
                 var aliveAfterStart = (tab.App.IsAlive, module.Apps[1].IsRunning);
                 tab.StopApp();
                 await Until(() => tab.StopAppGlowState == GlowBehavior.GlowState.OK && !tab.IsBusy);
 
-                Assert.Equal(new[] { (typeof(AppUnknownViewModel), Other, "Alpha", "0.1", (bool?)false), (typeof(AppSJ5511ViewModel), SJ5511, "SJ5511", "1.2.3", true) }, listed);
+                Assert.Equal(new[] { (typeof(AppUnknownViewModel), Other, "Alpha", "0.1", (bool?)false, false), (typeof(AppCrossTalkViewModel), CrossTalk, "CrossTalk", "1.0.0", true, true),
+                    (typeof(AppSJ5511ViewModel), SJ5511, "SJ5511", "1.2.3", true, false) }, listed);
                 Assert.Equal(((bool?)true, true), aliveAfterStart);
                 Assert.Equal(((bool?)false, false), (tab.App.IsAlive, module.Apps[1].IsRunning));
             }

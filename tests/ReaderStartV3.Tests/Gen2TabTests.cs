@@ -100,32 +100,28 @@ namespace ReaderStartV3.Tests
         }
 
         [Fact]
-        public async Task TagInfo_NamesTheManufacturerFromTheTID_OrShowsItsCodeWhenUnknown()
+        public async Task TagInfo_NamesTheManufacturerFromTheTID_AlsoWithTheXTIDSecurityAndFileFlags_OrShowsItsCodeWhenUnknown()
         {
+            ushort[] epc3 = { 0x3034, 0x0003 };
             _fixture.Fresh().Field.AddRange(new[]
             {
                 new SimulatedTag(EPC1, tid: new ushort[] { 0xE280, 0x1100 }),
                 new SimulatedTag(EPC2, tid: new ushort[] { 0xE2FF, 0xF123 }),
+                new SimulatedTag(epc3, tid: new ushort[] { 0xE2E0, 0x6F92 }),
             });
             var tab = await TabWithSelectedTag(EPC1);
             await Run(tab, tab.TagInfo);
             var known = tab.Tag;
+            tab.Tag = tab.Tags.Single(t => t.EPC.Compare(new CEPC(epc3.Reverse().ToArray())));
+            await Run(tab, tab.TagInfo);
+            var flagged = tab.Tag;
             tab.Tag = tab.Tags.Single(t => t.EPC.Compare(new CEPC(EPC2.Reverse().ToArray())));
             await Run(tab, tab.TagInfo);
 
             Assert.Equal("Impinj", known.TagManufacturer);
             Assert.Equal("Monza 4D", known.TagType);
+            Assert.Equal("NXP", flagged.TagManufacturer);
             Assert.Equal($"{Properties.Resources.UnknownManufacturer} (0xFFF)", tab.Tag.TagManufacturer);
-        }
-
-        [Fact]
-        public async Task TagInfo_NamesTheManufacturerOfATIDWithTheXTIDSecurityAndFileFlags()
-        {
-            _fixture.Fresh().Field.Add(new SimulatedTag(EPC1, tid: new ushort[] { 0xE2E0, 0x6F92 }));
-            var tab = await TabWithSelectedTag(EPC1);
-            await Run(tab, tab.TagInfo);
-
-            Assert.Equal("NXP", tab.Tag.TagManufacturer);
         }
 
         [Fact]

@@ -158,8 +158,6 @@ namespace ReaderStartV3.Tests
             Assert.Equal(old, (await globalReader.GetExtendedResultFlag()).extendedResultFlag);
         }
 
-        /// <summary>The tab's Get/SetConfigurationTask name its port class, which holds a WPF Visibility: SetConfigurationTask's port
-        /// sequence call, then GetConfigurationTask's.</summary>
         [Fact]
         public void BasicReading_ATagReadAgainAtAnotherRSSINotifiesItsDBmColumn()
         {
@@ -168,6 +166,8 @@ namespace ReaderStartV3.Tests
             Assert.PropertyChanged(tag, nameof(TagWithDataClass2.RSSIDBMDouble), () => tag.RSSIDBM = -380);
         }
 
+        /// <summary>The tab's Get/SetConfigurationTask name its port class, which holds a WPF Visibility: SetConfigurationTask's port
+        /// sequence call, then GetConfigurationTask's.</summary>
         [Fact]
         public async Task ExpertSettings1_PortSequenceUpToTheFirstOffIsStoredAndReadBackAsTheTabsPorts()
         {

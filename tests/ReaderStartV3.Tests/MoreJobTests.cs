@@ -57,9 +57,9 @@ namespace ReaderStartV3.Tests
             var getInstance = IoC.GetInstance;
             IoC.GetInstance = (type, key) => new AppUnknownViewModel();
             _fixture.GlobalReader.HasLinuxModule = true;
-            var tab = new TabAppManagerViewModel(eventAggregator, null, new ApplicationSettings(eventAggregator), _fixture.GlobalReader, new OEMSettings(eventAggregator));
             try
             {
+                var tab = new TabAppManagerViewModel(eventAggregator, null, new ApplicationSettings(eventAggregator), _fixture.GlobalReader, new OEMSettings(eventAggregator));
                 await Upload(EnumRRU4Configurator.InstallAppPrepare, EnumRRU4Configurator.InstallAppTransmitData, package, await HelperClass.CRC16(new MemoryStream(package)));
                 var install = await RRU4ConfiguratorTask(EnumRRU4Configurator.InstallAppFlash, null, 0, 60000);
                 tab.GetAllApps();
@@ -122,17 +122,23 @@ namespace ReaderStartV3.Tests
         public async Task LinuxDateTime_TheAdjustedDateAndTimeAreSetOnTheLinuxModuleAndReadBack_NTPSetsThemToThisMachinesTime()
         {
             _fixture.Fresh().LinuxModule = new SimulatedLinuxModule();
-            _fixture.GlobalReader.HasLinuxModule = true;
             var window = (WindowDateTimeSettingsViewModel)RuntimeHelpers.GetUninitializedObject(typeof(WindowDateTimeSettingsViewModel));
             typeof(WindowDateTimeSettingsViewModel).GetField("<GlobalReader>k__BackingField", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(window, _fixture.GlobalReader);
             var adjusted = new DateTime(2031, 5, 17, 8, 30, 0, DateTimeKind.Local);
             var ntp = New<WindowLinuxModuleNTPSettingsViewModel>(new ApplicationSettings(new EventAggregator()));
 
+            _fixture.GlobalReader.HasLinuxModule = true;
             var measured = Stopwatch.StartNew();
-            (window.ReaderDate, window.ReaderTime) = (adjusted.Date, adjusted.TimeOfDay);
-            window.SetAdjustedDateTime();
-            await Until(() => window.GetReaderDateTimeGlowState != GlowBehavior.GlowState.None);
-            _fixture.GlobalReader.HasLinuxModule = false;
+            try
+            {
+                (window.ReaderDate, window.ReaderTime) = (adjusted.Date, adjusted.TimeOfDay);
+                window.SetAdjustedDateTime();
+                await Until(() => window.GetReaderDateTimeGlowState != GlowBehavior.GlowState.None);
+            }
+            finally
+            {
+                _fixture.GlobalReader.HasLinuxModule = false;
+            }
             var elapsed = measured.Elapsed;
             var before = DateTime.Now.AddSeconds(-1);
             ntp.SetTimeViaNTP();

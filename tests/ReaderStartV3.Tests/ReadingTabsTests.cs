@@ -94,8 +94,15 @@ namespace ReaderStartV3.Tests
             _fixture.GlobalReader.CommunicationStandards = new BindableCollection<CommunicationStandardClass> { CommunicationStandardClass.CommunicationStandardETSI };
             var eventAggregator = new EventAggregator();
 
-            var tab = await Activated(new TabSpectralScanViewModel(eventAggregator, new ApplicationSettings(eventAggregator), _fixture.GlobalReader));
-            _fixture.GlobalReader.CommunicationStandards = standards;
+            TabSpectralScanViewModel tab;
+            try
+            {
+                tab = await Activated(new TabSpectralScanViewModel(eventAggregator, new ApplicationSettings(eventAggregator), _fixture.GlobalReader));
+            }
+            finally
+            {
+                _fixture.GlobalReader.CommunicationStandards = standards;
+            }
             tab.AntennaPort = tab.AntennaPorts[1];
             tab.Start();
             await Until(() => tab.Values.All(c => !double.IsNaN(c.Y)));
