@@ -1,5 +1,8 @@
 // Stands in for the reader device's Linux module and the apps on it (programs of the device, which cannot be had): the
 // base of an app installed on the simulated reader. Each app answers the IPC requests of its client id from its own state.
+using System;
+using System.Linq;
+
 namespace RRU4DotNet
 {
     public abstract class SimulatedApp
@@ -21,6 +24,17 @@ namespace RRU4DotNet
         public bool AutoStart { get; set; }
         /// <summary>The device's hardware key, which the app reports (the reader hands it over with each request).</summary>
         public string HardwareKey { get; set; } = "";
+
+        /// <summary>The app's version as its GetVersion answers it: high, low and sub version (16 bits each) and build (32 bits).</summary>
+        protected byte[] VersionBytes
+        {
+            get
+            {
+                var version = System.Version.Parse(Version);
+                return new[] { version.Major, version.Minor, Math.Max(version.Build, 0) }.SelectMany(c => BitConverter.GetBytes((ushort)c))
+                    .Concat(BitConverter.GetBytes((uint)Math.Max(version.Revision, 0))).ToArray();
+            }
+        }
 
         /// <summary>Answers a request (its command word, then its data) with the app's own result flag and answer data.</summary>
         public abstract tResultFlag Answer(ushort command, byte[] data, out byte[] answer);

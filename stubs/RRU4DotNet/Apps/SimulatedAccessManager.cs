@@ -94,9 +94,7 @@ namespace RRU4DotNet
                         if (HardwareKey.Length > 0) answer = Text(HardwareKey);
                         break;
                     case Command.GetVersion:
-                        var version = System.Version.Parse(Version);
-                        answer = BitConverter.GetBytes((ushort)version.Major).Concat(BitConverter.GetBytes((ushort)version.Minor))
-                            .Concat(BitConverter.GetBytes((ushort)Math.Max(version.Build, 0))).Concat(BitConverter.GetBytes((uint)Math.Max(version.Revision, 0))).ToArray();
+                        answer = VersionBytes;
                         break;
                     case Command.GetLogByDateTime:
                         answer = Table("SELECT Id, ReadPoint, Name, DateTime FROM Log WHERE DateTime BETWEEN $from AND $to ORDER BY Id", BitConverter.ToUInt32(data, 0), BitConverter.ToUInt32(data, 4));

@@ -21,10 +21,7 @@ namespace RRU4DotNet
             switch ((Command)command)
             {
                 case Command.GetVersion:
-                    // high, low and sub version (16 bits each) and build (32 bits) of the app's version
-                    var version = System.Version.Parse(Version);
-                    answer = new[] { version.Major, version.Minor, Math.Max(version.Build, 0) }.SelectMany(c => BitConverter.GetBytes((ushort)c))
-                        .Concat(BitConverter.GetBytes((uint)Math.Max(version.Revision, 0))).ToArray();
+                    answer = VersionBytes;
                     return tResultFlag.NOERROR;
                 case Command.GetConfig:
                     answer = SimulatedAppXml.Bytes(Configuration);
