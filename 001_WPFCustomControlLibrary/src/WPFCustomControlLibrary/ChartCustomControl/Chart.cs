@@ -205,9 +205,19 @@ namespace WPFCustomControlLibrary
                     oldCollection.CollectionChanged -= chart.SeriesCollectionChanged;
                 }
 
+                if (dependencyPropertyChangedEventArgs.OldValue is IList oldList)
+                {
+                    chart.SeriesCollectionChanged(chart, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, oldList));
+                }
+
                 if (dependencyPropertyChangedEventArgs.NewValue is INotifyCollectionChanged newCollection)
                 {
                     newCollection.CollectionChanged += chart.SeriesCollectionChanged;
+                }
+
+                if (dependencyPropertyChangedEventArgs.NewValue is IList newList)
+                {
+                    chart.SeriesCollectionChanged(chart, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, newList));
                 }
             }
         }
