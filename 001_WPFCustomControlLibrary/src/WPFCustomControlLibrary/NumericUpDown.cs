@@ -25,6 +25,7 @@ namespace WPFCustomControlLibrary
         private RepeatButton _buttonUp;
         private RepeatButton _buttonDown;
         private TextBox _textBox;
+        private bool _isParsingDirect;
 
         public static readonly DependencyProperty ValueProperty;
         public static readonly DependencyProperty MinimumProperty;
@@ -89,7 +90,15 @@ namespace WPFCustomControlLibrary
         {
             if (SetValueDirect)
             {
-                ParseText();
+                _isParsingDirect = true;
+                try
+                {
+                    ParseText();
+                }
+                finally
+                {
+                    _isParsingDirect = false;
+                }
             }
         }
 
@@ -319,7 +328,10 @@ namespace WPFCustomControlLibrary
             {
                 _textBox.CharacterCasing = CharacterCasing;
                 _textBox.IsReadOnly = IsReadOnly;
-                _textBox.Text = (IsHex ? ((ulong)Value).ToString(StringFormat ?? "X", CultureInfo.CurrentCulture) : Value.ToString(StringFormat, CultureInfo.CurrentCulture));
+                if (!_isParsingDirect)
+                {
+                    _textBox.Text = (IsHex ? ((ulong)Value).ToString(StringFormat ?? "X", CultureInfo.CurrentCulture) : Value.ToString(StringFormat, CultureInfo.CurrentCulture));
+                }
             }
         }
     }
