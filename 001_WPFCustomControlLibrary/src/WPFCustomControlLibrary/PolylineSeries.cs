@@ -420,19 +420,24 @@ public class PolylineSeries : Control
         }
     }
 
+    private static double ParseFormatted(double value, string format)
+    {
+        return double.TryParse(value.ToString(format), out var parsed) ? parsed : value;
+    }
+
     public void Update()
     {
         foreach (var menuItem in _changeColorMenuItem.Items.Cast<MenuItem>()) 
             menuItem.IsChecked = Equals(menuItem.Tag, Brush);
 
+        PolylineCanvas.Children.Clear();
+        XAxisGrid.Children.Clear();
+        YAxisGrid.Children.Clear();
+        HorizontalLinesGrid.Children.Clear();
         if (DataPoints is { Count: > 0 })
         {
             var dataPoints = DataPoints.ToList().Select(chartDataPoint => new InternalChartDataPoint(chartDataPoint.X, chartDataPoint.Y)).ToList();
 
-            PolylineCanvas.Children.Clear();
-            XAxisGrid.Children.Clear();
-            YAxisGrid.Children.Clear();
-            HorizontalLinesGrid.Children.Clear();
             var minimumX = double.IsNaN(MinimumX) ? dataPoints.DefaultIfEmpty(_defaultChartDataPoint).Min(c => c.X) : MinimumX;
             var maximumX = double.IsNaN(MaximumX) ? dataPoints.DefaultIfEmpty(_defaultChartDataPoint).Max(c => c.X) : MaximumX;
             var minimumY = double.IsNaN(MinimumY) ? dataPoints.DefaultIfEmpty(_defaultChartDataPoint).Min(c => c.Y) : MinimumY;
@@ -460,7 +465,7 @@ public class PolylineSeries : Control
             {
                 _labelMin.Text = $"Min: {minYChartDataPoint.Y.ToString(YStringFormat)} ({minYChartDataPoint.X})";
                 _labelMax.Text = $"Max: {maxYChartDataPoint.Y.ToString(YStringFormat)} ({maxYChartDataPoint.X})";
-                _labelDelta.Text = "∆: " + (double.Parse(maxYChartDataPoint.Y.ToString(YStringFormat)) - double.Parse(minYChartDataPoint.Y.ToString(YStringFormat))).ToString(YStringFormat);
+                _labelDelta.Text = "∆: " + (ParseFormatted(maxYChartDataPoint.Y, YStringFormat) - ParseFormatted(minYChartDataPoint.Y, YStringFormat)).ToString(YStringFormat);
             }
 
             var points = new PointCollection();
@@ -509,8 +514,8 @@ public class PolylineSeries : Control
             }
             foreach (var dataPoint in dataPoints)
             {
-                var valueX = double.Parse(dataPoint.X.ToString(XStringFormat));
-                var valueY = double.Parse(dataPoint.Y.ToString(YStringFormat));
+                var valueX = ParseFormatted(dataPoint.X, XStringFormat);
+                var valueY = ParseFormatted(dataPoint.Y, YStringFormat);
                 _disableDataPointPropertyChanged = true;
                 dataPoint.XOffset = (ParentGridDraw?.ActualWidth ?? 0) * (valueX - minimumX) / (maximumX - minimumX);
                 dataPoint.YOffset = (ParentGridDraw?.ActualHeight ?? 0) - (ParentGridDraw?.ActualHeight ?? 0) * (valueY - minimumY) / (maximumY - minimumY);
