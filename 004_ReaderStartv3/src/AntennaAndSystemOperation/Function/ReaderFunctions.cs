@@ -13,7 +13,7 @@ namespace ReaderFunctionsClass
             var result = new ResultClass<RRU4DotNetEventHandler.StructGetSelectFilterOnOff>();
             if (await _getSelectFilterOnOffLock.WaitAsync(_timeout))
             {
-                Reset(RRU4DotNetEventHandler.EventGetSelectFilterOnOff);
+                try { Reset(RRU4DotNetEventHandler.EventGetSelectFilterOnOff);
                 result.ReaderErrorCode = await Task.Run(() => _reader.GetSelectFilterOnOff(selectFilter));
                 if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
@@ -27,7 +27,7 @@ namespace ReaderFunctionsClass
                     }
                 }
 
-                _getSelectFilterOnOffLock.Release();
+                } finally { _getSelectFilterOnOffLock.Release(); }
             }
             else
             {
@@ -41,7 +41,7 @@ namespace ReaderFunctionsClass
             var result = new ResultClass<RRU4DotNetEventHandler.StructSetSelectFilterOnOff>();
             if (await _setSelectFilterOnOffLock.WaitAsync(_timeout))
             {
-                Reset(RRU4DotNetEventHandler.EventSetSelectFilterOnOff);
+                try { Reset(RRU4DotNetEventHandler.EventSetSelectFilterOnOff);
                 result.ReaderErrorCode = await Task.Run(() => _reader.SetSelectFilterOnOff(selectFilter, onOffFlag));
                 if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
@@ -55,7 +55,7 @@ namespace ReaderFunctionsClass
                     }
                 }
 
-                _setSelectFilterOnOffLock.Release();
+                } finally { _setSelectFilterOnOffLock.Release(); }
             }
             else
             {
@@ -69,7 +69,7 @@ namespace ReaderFunctionsClass
             var result = new ResultClass<RRU4DotNetEventHandler.StructGPIOAddActionToActionlist>();
             if (await _gpioAddActionToActionlistLock.WaitAsync(_timeout))
             {
-                Reset(RRU4DotNetEventHandler.EventGPIOAddActionToActionlist);
+                try { Reset(RRU4DotNetEventHandler.EventGPIOAddActionToActionlist);
                 result.ReaderErrorCode = await Task.Run(() => _reader.GPIOAddActionToActionlist(actionlist, action));
                 if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
@@ -83,7 +83,7 @@ namespace ReaderFunctionsClass
                     }
                 }
 
-                _gpioAddActionToActionlistLock.Release();
+                } finally { _gpioAddActionToActionlistLock.Release(); }
             }
             else
             {
@@ -97,7 +97,7 @@ namespace ReaderFunctionsClass
             var result = new ResultClass<RRU4DotNetEventHandler.StructGPIOClearActionlist>();
             if (await _gpioClearActionlistLock.WaitAsync(_timeout))
             {
-                Reset(RRU4DotNetEventHandler.EventGPIOClearActionlist);
+                try { Reset(RRU4DotNetEventHandler.EventGPIOClearActionlist);
                 result.ReaderErrorCode = await Task.Run(() => _reader.GPIOClearActionlist(actionlist));
                 if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
@@ -111,7 +111,7 @@ namespace ReaderFunctionsClass
                     }
                 }
 
-                _gpioClearActionlistLock.Release();
+                } finally { _gpioClearActionlistLock.Release(); }
             }
             else
             {
@@ -125,7 +125,7 @@ namespace ReaderFunctionsClass
             var result = new ResultClass<RRU4DotNetEventHandler.StructGPIOAssignInputToActionlist>();
             if (await _gpioAssignInputToActionlistLock.WaitAsync(_timeout))
             {
-                Reset(RRU4DotNetEventHandler.EventGPIOAssignInputToActionlist);
+                try { Reset(RRU4DotNetEventHandler.EventGPIOAssignInputToActionlist);
                 result.ReaderErrorCode = await Task.Run(() => _reader.GPIOAssignInputToActionlist(ioCard, input, edge, actionlist));
                 if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
@@ -139,7 +139,7 @@ namespace ReaderFunctionsClass
                     }
                 }
 
-                _gpioAssignInputToActionlistLock.Release();
+                } finally { _gpioAssignInputToActionlistLock.Release(); }
             }
             else
             {
@@ -153,7 +153,7 @@ namespace ReaderFunctionsClass
             var result = new ResultClass<RRU4DotNetEventHandler.StructActivateBuzzer>();
             if (await _activateBuzzerLock.WaitAsync(_timeout))
             {
-                Reset(RRU4DotNetEventHandler.EventActivateBuzzer);
+                try { Reset(RRU4DotNetEventHandler.EventActivateBuzzer);
                 result.ReaderErrorCode = await Task.Run(() => _reader.ActivateBuzzer(duration));
                 if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
@@ -167,7 +167,7 @@ namespace ReaderFunctionsClass
                     }
                 }
 
-                _activateBuzzerLock.Release();
+                } finally { _activateBuzzerLock.Release(); }
             }
             else
             {
@@ -181,7 +181,7 @@ namespace ReaderFunctionsClass
             var result = new ResultClass<RRU4DotNetEventHandler.StructGPIOSetOutput>();
             if (await _gpioSetOutputLock.WaitAsync(_timeout))
             {
-                Reset(RRU4DotNetEventHandler.EventGPIOSetOutput);
+                try { Reset(RRU4DotNetEventHandler.EventGPIOSetOutput);
                 result.ReaderErrorCode = await Task.Run(() => _reader.GPIOSetOutput(ioCard, output, duration));
                 if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
@@ -195,7 +195,7 @@ namespace ReaderFunctionsClass
                     }
                 }
 
-                _gpioSetOutputLock.Release();
+                } finally { _gpioSetOutputLock.Release(); }
             }
             else
             {
@@ -209,7 +209,7 @@ namespace ReaderFunctionsClass
             var result = new ResultClass<RRU4DotNetEventHandler.StructGPIOGetIOData>();
             if (await _gpioGetIODataLock.WaitAsync(_timeout))
             {
-                Reset(RRU4DotNetEventHandler.EventGPIOGetIOData);
+                try { Reset(RRU4DotNetEventHandler.EventGPIOGetIOData);
                 result.ReaderErrorCode = await Task.Run(() => _reader.GPIOGetIOData(ioCard));
                 if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
@@ -223,7 +223,7 @@ namespace ReaderFunctionsClass
                     }
                 }
 
-                _gpioGetIODataLock.Release();
+                } finally { _gpioGetIODataLock.Release(); }
             }
             else
             {
@@ -237,7 +237,7 @@ namespace ReaderFunctionsClass
             var result = new ResultClass<RRU4DotNetEventHandler.StructGetAntennaMode>();
             if (await _getAntennaModeLock.WaitAsync(_timeout))
             {
-                Reset(RRU4DotNetEventHandler.EventGetAntennaMode);
+                try { Reset(RRU4DotNetEventHandler.EventGetAntennaMode);
                 result.ReaderErrorCode = await Task.Run(() => _reader.GetAntennaMode());
                 if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
@@ -251,7 +251,7 @@ namespace ReaderFunctionsClass
                     }
                 }
 
-                _getAntennaModeLock.Release();
+                } finally { _getAntennaModeLock.Release(); }
             }
             else
             {
@@ -265,7 +265,7 @@ namespace ReaderFunctionsClass
             var result = new ResultClass<RRU4DotNetEventHandler.StructSetAntennaMode>();
             if (await _setAntennaModeLock.WaitAsync(_timeout))
             {
-                Reset(RRU4DotNetEventHandler.EventSetAntennaMode);
+                try { Reset(RRU4DotNetEventHandler.EventSetAntennaMode);
                 result.ReaderErrorCode = await Task.Run(() => _reader.SetAntennaMode(antennaModeSync, antennaModeAsync));
                 if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
@@ -279,7 +279,7 @@ namespace ReaderFunctionsClass
                     }
                 }
 
-                _setAntennaModeLock.Release();
+                } finally { _setAntennaModeLock.Release(); }
             }
             else
             {
@@ -294,7 +294,7 @@ namespace ReaderFunctionsClass
             var result = new ResultClass<RRU4DotNetEventHandler.StructCarrierOnOff>();
             if (await _carrierOnOffLock.WaitAsync(_timeout))
             {
-                Reset(RRU4DotNetEventHandler.EventCarrierOnOff);
+                try { Reset(RRU4DotNetEventHandler.EventCarrierOnOff);
                 result.ReaderErrorCode = await Task.Run(() => _reader.CarrierOnOff(onOffFlag));
                 if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
@@ -308,7 +308,7 @@ namespace ReaderFunctionsClass
                     }
                 }
 
-                _carrierOnOffLock.Release();
+                } finally { _carrierOnOffLock.Release(); }
             }
             else
             {
@@ -323,7 +323,7 @@ namespace ReaderFunctionsClass
             var result = new ResultClass<RRU4DotNetEventHandler.StructSetFrequency>();
             if (await _setFrequencyLock.WaitAsync(_timeout))
             {
-                Reset(RRU4DotNetEventHandler.EventSetFrequency);
+                try { Reset(RRU4DotNetEventHandler.EventSetFrequency);
                 result.ReaderErrorCode = await Task.Run(() => _reader.SetFrequency(frequency));
                 if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
@@ -337,7 +337,7 @@ namespace ReaderFunctionsClass
                     }
                 }
 
-                _setFrequencyLock.Release();
+                } finally { _setFrequencyLock.Release(); }
             }
             else
             {
@@ -352,7 +352,7 @@ namespace ReaderFunctionsClass
             var result = new ResultClass<RRU4DotNetEventHandler.StructSetAntenna>();
             if (await _setAntennaLock.WaitAsync(_timeout))
             {
-                Reset(RRU4DotNetEventHandler.EventSetAntenna);
+                try { Reset(RRU4DotNetEventHandler.EventSetAntenna);
                 result.ReaderErrorCode = await Task.Run(() => _reader.SetAntenna(antenna));
                 if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
@@ -366,7 +366,7 @@ namespace ReaderFunctionsClass
                     }
                 }
 
-                _setAntennaLock.Release();
+                } finally { _setAntennaLock.Release(); }
             }
             else
             {
@@ -382,7 +382,7 @@ namespace ReaderFunctionsClass
             var result = new ResultClass<RRU4DotNetEventHandler.StructEN302208TestmodulationOnOff>();
             if (await _en302208TestmodulationOnOffLock.WaitAsync(_timeout))
             {
-                Reset(RRU4DotNetEventHandler.EventEN302208TestmodulationOnOff);
+                try { Reset(RRU4DotNetEventHandler.EventEN302208TestmodulationOnOff);
                 result.ReaderErrorCode = await Task.Run(() => _reader.EN302208TestmodulationOnOff(onOffFlag));
                 if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
@@ -396,7 +396,7 @@ namespace ReaderFunctionsClass
                     }
                 }
 
-                _en302208TestmodulationOnOffLock.Release();
+                } finally { _en302208TestmodulationOnOffLock.Release(); }
             }
             else
             {
@@ -411,7 +411,7 @@ namespace ReaderFunctionsClass
             var result = new ResultClass<RRU4DotNetEventHandler.StructRandomModulationOnOff>();
             if (await _randomModulationOnOffLock.WaitAsync(_timeout))
             {
-                Reset(RRU4DotNetEventHandler.EventRandomModulationOnOff);
+                try { Reset(RRU4DotNetEventHandler.EventRandomModulationOnOff);
                 result.ReaderErrorCode = await Task.Run(() => _reader.RandomModulationOnOff(onOffFlag));
                 if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
@@ -425,7 +425,7 @@ namespace ReaderFunctionsClass
                     }
                 }
 
-                _randomModulationOnOffLock.Release();
+                } finally { _randomModulationOnOffLock.Release(); }
             }
             else
             {
@@ -441,7 +441,7 @@ namespace ReaderFunctionsClass
             var result = new ResultClass<RRU4DotNetEventHandler.StructGetNoiseValue>();
             if (await _getNoiseValueLock.WaitAsync(_timeout))
             {
-                Reset(RRU4DotNetEventHandler.EventGetNoiseValue);
+                try { Reset(RRU4DotNetEventHandler.EventGetNoiseValue);
                 result.ReaderErrorCode = await Task.Run(() => _reader.GetNoiseValue());
                 if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
@@ -455,7 +455,7 @@ namespace ReaderFunctionsClass
                     }
                 }
 
-                _getNoiseValueLock.Release();
+                } finally { _getNoiseValueLock.Release(); }
             }
             else
             {
@@ -470,7 +470,7 @@ namespace ReaderFunctionsClass
             var result = new ResultClass<RRU4DotNetEventHandler.StructGetETSILBTReferenceNoiseValue>();
             if (await _getETSILBTReferenceNoiseValueLock.WaitAsync(_timeout))
             {
-                Reset(RRU4DotNetEventHandler.EventGetETSILBTReferenceNoiseValue);
+                try { Reset(RRU4DotNetEventHandler.EventGetETSILBTReferenceNoiseValue);
                 result.ReaderErrorCode = await Task.Run(() => _reader.GetETSILBTReferenceNoiseValue());
                 if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
@@ -484,7 +484,7 @@ namespace ReaderFunctionsClass
                     }
                 }
 
-                _getETSILBTReferenceNoiseValueLock.Release();
+                } finally { _getETSILBTReferenceNoiseValueLock.Release(); }
             }
             else
             {
