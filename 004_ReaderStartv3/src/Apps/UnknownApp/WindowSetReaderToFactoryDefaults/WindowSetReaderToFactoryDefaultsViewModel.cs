@@ -166,7 +166,7 @@ namespace ReaderStartV3.ViewModels
 
             if (_eventFoundReaderIP.CurrentCount > 0)
             {
-                _eventFoundReaderIP.Release(_eventFoundReaderIP.CurrentCount);
+                while (_eventFoundReaderIP.Wait(0)) { }
             }
 
             await Task.Run(CRRU4.StartSearchReaderIP);
@@ -181,12 +181,12 @@ namespace ReaderStartV3.ViewModels
 
                 if (_eventSendFactoryDefaultBroadcast.CurrentCount > 0)
                 {
-                    _ = _eventSendFactoryDefaultBroadcast.Release(_eventSendFactoryDefaultBroadcast.CurrentCount);
+                    while (_eventSendFactoryDefaultBroadcast.Wait(0)) { }
                 }
 
                 if (_eventSendFactoryDefaultBroadcastDone.CurrentCount > 0)
                 {
-                    _ = _eventSendFactoryDefaultBroadcastDone.Release(_eventSendFactoryDefaultBroadcastDone.CurrentCount);
+                    while (_eventSendFactoryDefaultBroadcastDone.Wait(0)) { }
                 }
 
                 CRRU4.SendFactoryDefaultBroadcast(ref _scrambledMACAddress);
@@ -210,7 +210,7 @@ namespace ReaderStartV3.ViewModels
                         {
                             if (_eventFoundReaderIP.CurrentCount > 0)
                             {
-                                _ = _eventFoundReaderIP.Release(_eventFoundReaderIP.CurrentCount);
+                                while (_eventFoundReaderIP.Wait(0)) { }
                             }
 
                             _ = CRRU4.StartSearchReaderIP();
@@ -247,7 +247,7 @@ namespace ReaderStartV3.ViewModels
                             {
                                 if (_eventFoundReaderIP.CurrentCount > 0)
                                 {
-                                    _ = _eventFoundReaderIP.Release(_eventFoundReaderIP.CurrentCount);
+                                    while (_eventFoundReaderIP.Wait(0)) { }
                                 }
 
                                 _ = CRRU4.StartSearchReaderIP();
