@@ -1215,6 +1215,8 @@ namespace ReaderStartV3.Classes
                     switch (addEditDelete)
                     {
                         case EnumAddEditDelete.Add:
+                            LinuxConfigurationWiFi ??= new LinuxConfigurationWiFiClass();
+                            _linuxConfigurationWiFi.AccessPoints ??= new BindableCollection<LinuxConfigurationWiFiAccessPointClass>();
                             _linuxConfigurationWiFi.AccessPoints.Add(linuxConfigurationWiFiAccessPoint);
                             break;
                         case EnumAddEditDelete.Edit:
