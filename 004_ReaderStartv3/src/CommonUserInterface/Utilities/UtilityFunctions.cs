@@ -130,6 +130,11 @@ namespace ReaderStartV3.Utilities
 
             while (true)
             {
+                if (VisualTreeHelper.GetChildrenCount(current) == 0)
+                {
+                    return null;
+                }
+
                 DependencyObject child = VisualTreeHelper.GetChild(current, 0);
                 if (child == null || child is T)
                 {
@@ -166,13 +171,9 @@ namespace ReaderStartV3.Utilities
             PngBitmapEncoder encoder = new PngBitmapEncoder();
             encoder.Frames.Add(BitmapFrame.Create(renderTarget));
 
-            JpegBitmapEncoder encoder2 = new JpegBitmapEncoder();
-            encoder2.Frames.Add(BitmapFrame.Create(renderTarget));
-
             using (MemoryStream memoryStream = new MemoryStream())
             {
                 encoder.Save(memoryStream);
-                encoder2.Save(memoryStream);
 
                 byte[] result = memoryStream.ToArray();
 
