@@ -1054,6 +1054,10 @@ namespace ReaderStartV3.ViewModels
                         }
                     }
                 }
+                else
+                {
+                    cancellationTokenSource.Cancel();
+                }
             }
 
             // Get firmware version of Linux module
