@@ -1964,7 +1964,7 @@ namespace ReaderStartV3.ViewModels
                         {
                             foreach (var tag in _tags)
                             {
-                                await file.WriteLineAsync($"{tag.EPCBitCount};{tag.EPCAsString};{tag.PortAndProperty};{tag.Reads};{tag.Cycles}{string.Join(";", tag.Data2.Select(c => $"{c.DataMemoryBank};{c.DataAsString}"))}");
+                                await file.WriteLineAsync($"{tag.EPCBitCount};{tag.EPCAsString};{tag.PortAndProperty};{tag.Reads};{tag.Cycles}{string.Concat(tag.Data2.Select(c => $";{c.DataMemoryBank};{c.DataAsString}"))}");
                             }
                         }
 
