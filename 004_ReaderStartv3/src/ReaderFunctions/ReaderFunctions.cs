@@ -15,7 +15,7 @@ namespace ReaderFunctionsClass
 
 			if (await _txGen2CommandCustomCommandLock.WaitAsync(_timeout))
 			{
-				Reset(RRU4DotNetEventHandler.EventTxGen2CommandCustomCommand);
+				try { Reset(RRU4DotNetEventHandler.EventTxGen2CommandCustomCommand);
 				operation.ReaderErrorCode = await Task.Run(() => _reader.TxGen2CommandCustomCommand(txBitCount, txData, rxBitCount, flagRegister));
 				if (operation.ReaderErrorCode == tReaderErrorCode.NOERROR)
 				{
@@ -30,7 +30,7 @@ namespace ReaderFunctionsClass
 						operation.Timeout = true;
 					}
 				}
-				_txGen2CommandCustomCommandLock.Release();
+				} finally { _txGen2CommandCustomCommandLock.Release(); }
 			}
 			else
 			{
@@ -44,7 +44,7 @@ namespace ReaderFunctionsClass
 
 			if (await _getPortPowerLock.WaitAsync(_timeout))
 			{
-				Reset(RRU4DotNetEventHandler.EventGetPortPower);
+				try { Reset(RRU4DotNetEventHandler.EventGetPortPower);
 				operation.ReaderErrorCode = await Task.Run(() => _reader.GetPortPower(port));
 				if (operation.ReaderErrorCode == tReaderErrorCode.NOERROR)
 				{
@@ -57,7 +57,7 @@ namespace ReaderFunctionsClass
 						operation.Timeout = true;
 					}
 				}
-				_getPortPowerLock.Release();
+				} finally { _getPortPowerLock.Release(); }
 			}
 			else
 			{
@@ -71,7 +71,7 @@ namespace ReaderFunctionsClass
 
 			if (await _setPortPowerLock.WaitAsync(_timeout))
 			{
-				Reset(RRU4DotNetEventHandler.EventSetPortPower);
+				try { Reset(RRU4DotNetEventHandler.EventSetPortPower);
 				operation.ReaderErrorCode = await Task.Run(() => _reader.SetPortPower(port, power));
 				if (operation.ReaderErrorCode == tReaderErrorCode.NOERROR)
 				{
@@ -84,7 +84,7 @@ namespace ReaderFunctionsClass
 						operation.Timeout = true;
 					}
 				}
-				_setPortPowerLock.Release();
+				} finally { _setPortPowerLock.Release(); }
 			}
 			else
 			{
@@ -98,7 +98,7 @@ namespace ReaderFunctionsClass
 
 			if (await _setIOCardHwConfigLock.WaitAsync(_timeout))
 			{
-				Reset(RRU4DotNetEventHandler.EventSetIOCardHwConfig);
+				try { Reset(RRU4DotNetEventHandler.EventSetIOCardHwConfig);
 				operation.ReaderErrorCode = await Task.Run(() => _reader.SetIOCardHwConfig(ioCard, ioCardConfigData));
 				if (operation.ReaderErrorCode == tReaderErrorCode.NOERROR)
 				{
@@ -111,7 +111,7 @@ namespace ReaderFunctionsClass
 						operation.Timeout = true;
 					}
 				}
-				_setIOCardHwConfigLock.Release();
+				} finally { _setIOCardHwConfigLock.Release(); }
 			}
 			else
 			{
@@ -125,7 +125,7 @@ namespace ReaderFunctionsClass
 
 			if (await _getHwVersionLock.WaitAsync(_timeout))
 			{
-				Reset(RRU4DotNetEventHandler.EventGetHwVersion);
+				try { Reset(RRU4DotNetEventHandler.EventGetHwVersion);
 				operation.ReaderErrorCode = await Task.Run(() => _reader.GetHwVersion());
 				if (operation.ReaderErrorCode == tReaderErrorCode.NOERROR)
 				{
@@ -138,7 +138,7 @@ namespace ReaderFunctionsClass
 						operation.Timeout = true;
 					}
 				}
-				_getHwVersionLock.Release();
+				} finally { _getHwVersionLock.Release(); }
 			}
 			else
 			{
@@ -152,7 +152,7 @@ namespace ReaderFunctionsClass
 
 			if (await _getProfileListLock.WaitAsync(_timeout))
 			{
-				Reset(RRU4DotNetEventHandler.EventGetProfileList);
+				try { Reset(RRU4DotNetEventHandler.EventGetProfileList);
 				operation.ReaderErrorCode = await Task.Run(() => _reader.GetProfileList());
 				if (operation.ReaderErrorCode == tReaderErrorCode.NOERROR)
 				{
@@ -167,7 +167,7 @@ namespace ReaderFunctionsClass
 						operation.Timeout = true;
 					}
 				}
-				_getProfileListLock.Release();
+				} finally { _getProfileListLock.Release(); }
 			}
 			else
 			{
@@ -181,7 +181,7 @@ namespace ReaderFunctionsClass
 
 			if (await _loadFactoryDefaultsLock.WaitAsync(_timeout))
 			{
-				Reset(RRU4DotNetEventHandler.EventLoadFactoryDefaults);
+				try { Reset(RRU4DotNetEventHandler.EventLoadFactoryDefaults);
 				operation.ReaderErrorCode = await Task.Run(() => _reader.LoadFactoryDefaults(allParameterSets, parameterSet));
 				if (operation.ReaderErrorCode == tReaderErrorCode.NOERROR)
 				{
@@ -194,7 +194,7 @@ namespace ReaderFunctionsClass
 						operation.Timeout = true;
 					}
 				}
-				_loadFactoryDefaultsLock.Release();
+				} finally { _loadFactoryDefaultsLock.Release(); }
 			}
 			else
 			{
@@ -208,7 +208,7 @@ namespace ReaderFunctionsClass
 
 			if (await _setProfileLock.WaitAsync(_timeout))
 			{
-				Reset(RRU4DotNetEventHandler.EventSetProfile);
+				try { Reset(RRU4DotNetEventHandler.EventSetProfile);
 				operation.ReaderErrorCode = await Task.Run(() => _reader.SetProfile(profile));
 				if (operation.ReaderErrorCode == tReaderErrorCode.NOERROR)
 				{
@@ -221,7 +221,7 @@ namespace ReaderFunctionsClass
 						operation.Timeout = true;
 					}
 				}
-				_setProfileLock.Release();
+				} finally { _setProfileLock.Release(); }
 			}
 			else
 			{
@@ -235,7 +235,7 @@ namespace ReaderFunctionsClass
 
 			if (await _setParameterByConfigIDLock.WaitAsync(_timeout))
 			{
-				Reset(RRU4DotNetEventHandler.EventSetParameterByConfigID);
+				try { Reset(RRU4DotNetEventHandler.EventSetParameterByConfigID);
 				operation.ReaderErrorCode = await Task.Run(() => _reader.SetParameterByConfigId(configID, value));
 				if (operation.ReaderErrorCode == tReaderErrorCode.NOERROR)
 				{
@@ -248,7 +248,7 @@ namespace ReaderFunctionsClass
 						operation.Timeout = true;
 					}
 				}
-				_setParameterByConfigIDLock.Release();
+				} finally { _setParameterByConfigIDLock.Release(); }
 			}
 			else
 			{
@@ -262,7 +262,7 @@ namespace ReaderFunctionsClass
 
 			if (await _setDefaultParameterSetLock.WaitAsync(_timeout))
 			{
-				Reset(RRU4DotNetEventHandler.EventSetDefaultParameterSet);
+				try { Reset(RRU4DotNetEventHandler.EventSetDefaultParameterSet);
 				operation.ReaderErrorCode = await Task.Run(() => _reader.SetDefaultParameterSet(parameterSet));
 				if (operation.ReaderErrorCode == tReaderErrorCode.NOERROR)
 				{
@@ -275,7 +275,7 @@ namespace ReaderFunctionsClass
 						operation.Timeout = true;
 					}
 				}
-				_setDefaultParameterSetLock.Release();
+				} finally { _setDefaultParameterSetLock.Release(); }
 			}
 			else
 			{
@@ -289,7 +289,7 @@ namespace ReaderFunctionsClass
 
 			if (await _getExtendedResultFlagLock.WaitAsync(_timeout))
 			{
-				Reset(RRU4DotNetEventHandler.EventGetExtendedResultFlag);
+				try { Reset(RRU4DotNetEventHandler.EventGetExtendedResultFlag);
 				operation.ReaderErrorCode = await Task.Run(() => _reader.GetExtendedResultFlag());
 				if (operation.ReaderErrorCode == tReaderErrorCode.NOERROR)
 				{
@@ -302,7 +302,7 @@ namespace ReaderFunctionsClass
 						operation.Timeout = true;
 					}
 				}
-				_getExtendedResultFlagLock.Release();
+				} finally { _getExtendedResultFlagLock.Release(); }
 			}
 			else
 			{
@@ -316,7 +316,7 @@ namespace ReaderFunctionsClass
 
 			if (await _setExtendedResultFlagLock.WaitAsync(_timeout))
 			{
-				Reset(RRU4DotNetEventHandler.EventSetExtendedResultFlag);
+				try { Reset(RRU4DotNetEventHandler.EventSetExtendedResultFlag);
 				operation.ReaderErrorCode = await Task.Run(() => _reader.SetExtendedResultFlag(extendedResultFlag));
 				if (operation.ReaderErrorCode == tReaderErrorCode.NOERROR)
 				{
@@ -329,7 +329,7 @@ namespace ReaderFunctionsClass
 						operation.Timeout = true;
 					}
 				}
-				_setExtendedResultFlagLock.Release();
+				} finally { _setExtendedResultFlagLock.Release(); }
 			}
 			else
 			{
@@ -343,7 +343,7 @@ namespace ReaderFunctionsClass
 
 			if (await _aSyncGetEPCsSyncLock.WaitAsync(_timeout))
 			{
-				Reset(RRU4DotNetEventHandler.EventASyncGetEPCsSync);
+				try { Reset(RRU4DotNetEventHandler.EventASyncGetEPCsSync);
 				operation.ReaderErrorCode = await Task.Run(() => _reader.ASyncGetEPCs());
 				if (operation.ReaderErrorCode == tReaderErrorCode.NOERROR)
 				{
@@ -356,7 +356,7 @@ namespace ReaderFunctionsClass
 						operation.Timeout = true;
 					}
 				}
-				_aSyncGetEPCsSyncLock.Release();
+				} finally { _aSyncGetEPCsSyncLock.Release(); }
 			}
 			else
 			{
@@ -370,7 +370,7 @@ namespace ReaderFunctionsClass
 
 			if (await _aSyncGetRawEPCsSyncLock.WaitAsync(_timeout))
 			{
-				Reset(RRU4DotNetEventHandler.EventASyncGetRawEPCsSync);
+				try { Reset(RRU4DotNetEventHandler.EventASyncGetRawEPCsSync);
 				operation.ReaderErrorCode = await Task.Run(() => _reader.ASyncGetRawEPCs());
 				if (operation.ReaderErrorCode == tReaderErrorCode.NOERROR)
 				{
@@ -383,7 +383,7 @@ namespace ReaderFunctionsClass
 						operation.Timeout = true;
 					}
 				}
-				_aSyncGetRawEPCsSyncLock.Release();
+				} finally { _aSyncGetRawEPCsSyncLock.Release(); }
 			}
 			else
 			{
@@ -397,7 +397,7 @@ namespace ReaderFunctionsClass
 
 			if (await _aSyncGetTagRateLock.WaitAsync(_timeout))
 			{
-				Reset(RRU4DotNetEventHandler.EventASyncGetTagRate);
+				try { Reset(RRU4DotNetEventHandler.EventASyncGetTagRate);
 				operation.ReaderErrorCode = await Task.Run(() => _reader.ASyncGetTagRate());
 				if (operation.ReaderErrorCode == tReaderErrorCode.NOERROR)
 				{
@@ -410,7 +410,7 @@ namespace ReaderFunctionsClass
 						operation.Timeout = true;
 					}
 				}
-				_aSyncGetTagRateLock.Release();
+				} finally { _aSyncGetTagRateLock.Release(); }
 			}
 			else
 			{
@@ -424,7 +424,7 @@ namespace ReaderFunctionsClass
 
 			if (await _aSyncStopCommandLock.WaitAsync(_timeout))
 			{
-				Reset(RRU4DotNetEventHandler.EventASyncStopCommand);
+				try { Reset(RRU4DotNetEventHandler.EventASyncStopCommand);
 				operation.ReaderErrorCode = await Task.Run(() => _reader.ASyncStopCommand());
 				if (operation.ReaderErrorCode == tReaderErrorCode.NOERROR)
 				{
@@ -437,7 +437,7 @@ namespace ReaderFunctionsClass
 						operation.Timeout = true;
 					}
 				}
-				_aSyncStopCommandLock.Release();
+				} finally { _aSyncStopCommandLock.Release(); }
 			}
 			else
 			{
@@ -451,7 +451,7 @@ namespace ReaderFunctionsClass
 
 			if (await _getCableLossAndAntennaGainLock.WaitAsync(_timeout))
 			{
-				Reset(RRU4DotNetEventHandler.EventGetCableLossAndAntennaGain);
+				try { Reset(RRU4DotNetEventHandler.EventGetCableLossAndAntennaGain);
 				operation.ReaderErrorCode = await Task.Run(() => _reader.GetCableLossAndAntennaGain(port));
 				if (operation.ReaderErrorCode == tReaderErrorCode.NOERROR)
 				{
@@ -464,7 +464,7 @@ namespace ReaderFunctionsClass
 						operation.Timeout = true;
 					}
 				}
-				_getCableLossAndAntennaGainLock.Release();
+				} finally { _getCableLossAndAntennaGainLock.Release(); }
 			}
 			else
 			{
