@@ -114,6 +114,9 @@ namespace ReaderStartV3.Tests
             Assert.Equal(CommunicationStandardClass.CommunicationStandardETSI.Frequencies.Select(c => c.Frequency == 866300 ? -45.12 : -90), tab.Values.Select(c => c.Y));
             Assert.Equal((byte)3, reader.Values["Antenna"]);
             Assert.Equal(tCommandFunctionMode.normal, reader.Values["Mode"]);
+            await ((IDeactivate)tab).DeactivateAsync(false);
+            tab.ResetMaxima();
+            Assert.Equal(Effects.GlowBehavior.GlowState.OK, tab.ResetMaximaGlowState);
         }
 
         [Fact]

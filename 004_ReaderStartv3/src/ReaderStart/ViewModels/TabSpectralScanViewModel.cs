@@ -396,7 +396,7 @@ namespace ReaderStartV3.ViewModels
         public void ResetMaxima()
         {
             MaxY = Gen3MaxY;
-            Values.Apply(c => c.MaxY = c.Y);
+            Values?.Apply(c => c.MaxY = c.Y);
             ResetMaximaGlowState = GlowState.OK;
         }
 
