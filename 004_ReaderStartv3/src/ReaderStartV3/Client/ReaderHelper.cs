@@ -109,6 +109,7 @@ namespace ReaderHelperClass
         {
             if (reverseList == true)
             {
+                list = new List<byte>(list);
                 list.Reverse();
             }
             return String.Join(separator, list.Select(c => c.ToString("X2")));
@@ -133,6 +134,7 @@ namespace ReaderHelperClass
         {
             if (reverseList == true)
             {
+                list = new List<ushort>(list);
                 list.Reverse();
             }
             return String.Join(separator, list.Select(c => c.ToString("X4")));
