@@ -114,7 +114,8 @@ namespace ReaderStartV3.Tests
             using var aes = Aes.Create();
             aes.Key = Key;
             Assert.Equal((GlowBehavior.GlowState.OK, GlowBehavior.GlowState.OK), (tab.HSMSetWrappingKeyGlowState, tab.HSMSetAESKeyGlowState));
-            Assert.Equal(string.Join(" ", aes.EncryptEcb(Convert.FromHexString(plaintext), PaddingMode.None).Select(b => b.ToString("X2"))), tab.CiphertextAsString);
+            Assert.Equal(Convert.ToHexString(aes.EncryptEcb(Convert.FromHexString(plaintext), PaddingMode.None)), tab.CiphertextAsString);
+            Assert.True(tab.CanHSMDecrypt);
         }
 
         /// <summary>WindowDateTimeSettingsViewModel's constructor makes a WPF CollectionViewSource: the window without it, with its reader.</summary>

@@ -624,7 +624,7 @@ namespace ReaderStartV3.ViewModels
                 {
                     if (result.ResultData.ResultFlag == tResultFlag.NOERROR)
                     {
-                        plaintext = string.Join(" ", result.ResultData.Plaintext.Select(c => c.ToString("X2")));
+                        plaintext = string.Join(string.Empty, result.ResultData.Plaintext.Select(c => c.ToString("X2")));
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"HSMDecrypt: {TranslateResultFlag.Translate(result.ResultData.ResultFlag)}", EnumMessageType.Info));
                         HSMDecryptGlowState = Effects.GlowBehavior.GlowState.OK;
                     }
@@ -673,7 +673,7 @@ namespace ReaderStartV3.ViewModels
                 {
                     if (result.ResultData.ResultFlag == tResultFlag.NOERROR)
                     {
-                        ciphertext = string.Join(" ", result.ResultData.Ciphertext.Select(c => c.ToString("X2")));
+                        ciphertext = string.Join(string.Empty, result.ResultData.Ciphertext.Select(c => c.ToString("X2")));
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"HSMEncrypt: {TranslateResultFlag.Translate(result.ResultData.ResultFlag)}", EnumMessageType.Info));
                         HSMEncryptGlowState = Effects.GlowBehavior.GlowState.OK;
                     }
