@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Threading.Tasks;
 using Caliburn.Micro;
 using Effects;
@@ -12,7 +13,7 @@ using static ReaderStartV3.Tests.ReaderFixture;
 
 namespace ReaderStartV3.Tests
 {
-    /// <summary>The settings tabs that load without WPF (the GPIO functions tab) against the simulated reader.</summary>
+    /// <summary>The settings tabs that load without WPF (the GPIO functions tab) against the simulated reader, and the user's settings file.</summary>
     [Collection("Reader")]
     public class SettingsTabsTests
     {
@@ -86,6 +87,26 @@ namespace ReaderStartV3.Tests
 
             Assert.Equal(0b100, on.ResultData.LogicOutputs);
             Assert.Equal(0, off.ResultData.LogicOutputs);
+        }
+
+        /// <summary>The main window saves the settings when it closes; the next start loads them.</summary>
+        [Fact]
+        public void ApplicationSettings_TheYesNoOptionsTurnedOnAreOnAgainAtTheNextStart()
+        {
+            var file = GlobalStrings.Paths.ApplicationSettings;
+            var before = File.Exists(file) ? File.ReadAllBytes(file) : null;
+            try
+            {
+                new ApplicationSettings(new EventAggregator()) { AutoTagReadOnTabChange = true, ShowNoTagAsWarning = true }.Save();
+                var loaded = new ApplicationSettings(new EventAggregator());
+
+                Assert.Equal((true, true), (loaded.AutoTagReadOnTabChange, loaded.ShowNoTagAsWarning));
+            }
+            finally
+            {
+                if (before == null) File.Delete(file);
+                else File.WriteAllBytes(file, before);
+            }
         }
     }
 }

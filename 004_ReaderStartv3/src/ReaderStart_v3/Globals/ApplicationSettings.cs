@@ -148,8 +148,8 @@ namespace ReaderStartV3.Globals
             List(nameof(FirmwareUpdateLinuxModuleFiles), FirmwareUpdateLinuxModuleFiles);
             PathToLogFile = Text(nameof(PathToLogFile));
             MasterKey = Text(nameof(MasterKey));
-            AutoTagReadOnTabChange = Text(nameof(AutoTagReadOnTabChange)) == bool.TrueString;
-            ShowNoTagAsWarning = Text(nameof(ShowNoTagAsWarning)) == bool.TrueString;
+            AutoTagReadOnTabChange = string.Equals(Text(nameof(AutoTagReadOnTabChange)), bool.TrueString, StringComparison.OrdinalIgnoreCase);
+            ShowNoTagAsWarning = string.Equals(Text(nameof(ShowNoTagAsWarning)), bool.TrueString, StringComparison.OrdinalIgnoreCase);
             UpdateRootURL = Text(nameof(UpdateRootURL)) ?? UpdateRootURL;
             _brSplitViewHeight = Number(nameof(BRSplitViewHeight)) ?? _brSplitViewHeight;
             Left = Number(nameof(Left)) ?? Left;
