@@ -203,7 +203,7 @@ namespace ReaderStartV3.ViewModels
             // Transmit data
             try
             {
-                using (FileStream fileStream = new FileStream(_filename, FileMode.Open))
+                using (FileStream fileStream = new FileStream(_filename, FileMode.Open, FileAccess.Read))
                 {
                     dataLengthTotal = fileStream.Length;
 
