@@ -207,6 +207,11 @@ namespace ReaderStartV3.ViewModels
                     break;
 
                 case "ERPPowerUI":
+                    if (_allAntennasSamePower && sender is TabExpertSettings1PortClass changedPort)
+                    {
+                        _ports?.Where(c => c != null && c != changedPort && c.PortSelected && c.ERPPowerUI != changedPort.ERPPowerUI)
+                            .Apply(c => c.ERPPowerUI = changedPort.ERPPowerUI);
+                    }
                     break;
             }
         }
@@ -638,7 +643,10 @@ namespace ReaderStartV3.ViewModels
                     EnumMessageType.Error));
             }
 
-            CurrentParameterSet = currentParameterSet;
+            _currentParameterSet = currentParameterSet;
+            NotifyOfPropertyChange(() => CurrentParameterSet);
+            NotifyOfPropertyChange(() => CanGetConfiguration);
+            NotifyOfPropertyChange(() => CanSetConfiguration);
 
             var portPower = 0;
             var antennaGain = 0;
