@@ -94,7 +94,7 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
                     }
                 case "UserGroup":
                     {
-                        UserGroupHasError = TagUserGroup.UserGroup == null || TagUserGroup.UserGroup.Faulty;
+                        UserGroupHasError = IsEnabled && (TagUserGroup.UserGroup == null || TagUserGroup.UserGroup.Faulty);
                         break;
                     }
             }
