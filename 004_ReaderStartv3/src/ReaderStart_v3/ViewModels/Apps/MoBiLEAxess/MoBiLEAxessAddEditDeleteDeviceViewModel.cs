@@ -83,6 +83,7 @@ namespace ReaderStartV3.ViewModels.Apps.MoBiLEAxess
             _device = device;
 
             _id = device.Id;
+            _idHasError = string.IsNullOrWhiteSpace(_id);
             _time = device.Time;
             _color = Color.FromRgb((byte)(device.ColorValue >> 16), (byte)(device.ColorValue >> 8), (byte)device.ColorValue);
 
