@@ -302,6 +302,10 @@ namespace ReaderStartV3.ViewModels
         private async Task DoLEDBarAsync()
         {
             var selectedAntenna = GetSelectedAntenna();
+            if(null == selectedAntenna)
+            {
+                return;
+            }
 
             InitializeAntennas(selectedAntenna);
             InitializeColors();
