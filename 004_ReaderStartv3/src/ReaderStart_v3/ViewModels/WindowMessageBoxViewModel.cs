@@ -71,6 +71,11 @@ namespace ReaderStartV3.ViewModels
         {
             Master = master;
             Detail = detail;
+            ShowDetail = string.IsNullOrWhiteSpace(Detail) ? Visibility.Collapsed : Visibility.Visible;
+            NormalDetailVisibility = Visibility.Visible;
+            ErrorDetailVisibility = Visibility.Collapsed;
+            ShowSaveToFile = Visibility.Collapsed;
+            Initialize(MessageBoxImage.Information);
             Image = kind;
             InitializeButtons(messageBoxButton);
         }
