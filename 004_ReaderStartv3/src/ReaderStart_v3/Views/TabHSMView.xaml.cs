@@ -9,6 +9,7 @@ namespace ReaderStartV3.Views
     {
         public TabHSMView()
         {
+            InitializeComponent();
         }
     }
 }
