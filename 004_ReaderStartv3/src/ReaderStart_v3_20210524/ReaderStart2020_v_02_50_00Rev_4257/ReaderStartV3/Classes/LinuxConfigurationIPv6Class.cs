@@ -22,6 +22,19 @@ namespace ReaderStartV3.Classes
 				if (_dhcp != value)
 				{
 					_dhcp = value;
+
+					IPAddress address = null, gateway = null;
+					IPAddressHasError = ((_ipAddressAsString == null) || (!IPAddress.TryParse(_ipAddressAsString, out address))) && (!_dhcp) ? true : false;
+					if (!IPAddressHasError)
+					{
+						IPAddress = address;
+					}
+					GatewayHasError = ((_gatewayAsString == null) || (!IPAddress.TryParse(_gatewayAsString, out gateway))) && (!_dhcp) ? true : false;
+					if (!GatewayHasError)
+					{
+						Gateway = gateway;
+					}
+
 					NotifyOfPropertyChange(() => DHCP);
 				}
 			}
