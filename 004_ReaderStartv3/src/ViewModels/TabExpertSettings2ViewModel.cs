@@ -758,6 +758,7 @@ namespace ReaderStartV3.ViewModels
             IsBusy = true;
 
             var parameterDictionary = new Dictionary<tConfigId, uint>();
+            Classes.ParameterSetClass currentParameterSet = null;
             var totalParameter = 2 * Enum.GetNames(typeof(tConfigId)).Length;
 
             var taskResultGetActiveParameterSet = await ReaderFunctionsClass.ReaderFunctions.GetActiveParameterSetTask();
@@ -766,7 +767,7 @@ namespace ReaderStartV3.ViewModels
             {
                 if (taskResultGetActiveParameterSet.Timeout == false)
                 {
-                    var currentParameterSet = Classes.ParameterSetClass.ParameterSets0To7.FirstOrDefault(c => c.Value == taskResultGetActiveParameterSet.ResultData.ParameterSet);
+                    currentParameterSet = Classes.ParameterSetClass.ParameterSets0To7.FirstOrDefault(c => c.Value == taskResultGetActiveParameterSet.ResultData.ParameterSet);
 
                     var taskResultSetActiveParameterSet = await ReaderFunctionsClass.ReaderFunctions.SetActiveParameterSetTask(parameterSetSource);
 
@@ -958,6 +959,16 @@ namespace ReaderStartV3.ViewModels
             {
                 error = true;
                 info = $"GetActiveParameterSet: " + Helper.TranslateReaderErrorCode.Translate(taskResultGetActiveParameterSet.ReaderErrorCode);
+            }
+
+            if (currentParameterSet is not null && ActiveParameterSet?.Value != currentParameterSet.Value)
+            {
+                var taskResultRestoreActiveParameterSet = await ReaderFunctionsClass.ReaderFunctions.SetActiveParameterSetTask(currentParameterSet.Value);
+
+                if (taskResultRestoreActiveParameterSet.ReaderErrorCode == tReaderErrorCode.NOERROR && taskResultRestoreActiveParameterSet.Timeout == false && taskResultRestoreActiveParameterSet.ResultData.ResultFlag == tResultFlag.NOERROR)
+                {
+                    ActiveParameterSet = currentParameterSet;
+                }
             }
 
             CopyParameterSetProgress = 0;
