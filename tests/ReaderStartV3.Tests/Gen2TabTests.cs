@@ -64,6 +64,25 @@ namespace ReaderStartV3.Tests
         }
 
         [Fact]
+        public async Task ReadDataUntilEndOfBankSpecific_TwoTagsWithTheSelectedEPCAreBothListedWithTheirDataAndMarkedAsMultiple()
+        {
+            _fixture.Fresh().Field.AddRange(new[]
+            {
+                new SimulatedTag(EPC1, user: new ushort[] { 1, 2 }),
+                new SimulatedTag(EPC1, user: new ushort[] { 3, 4 }),
+            });
+            var tab = NewTab();
+            await Run(tab, tab.SyncGetEPCs);
+            tab.Tag = tab.Tags.First();
+            tab.MemoryBankRead = MemoryBankClass.MemoryBankUser;
+
+            await Run(tab, tab.ReadDataUntilEndOfBankSpecific);
+
+            Assert.Equal(new[] { "1,2", "3,4" }, tab.Tags.Select(t => string.Join(",", t.Data.Select(d => d.Value))));
+            Assert.All(tab.Tags, t => Assert.True(t.MultipleTag));
+        }
+
+        [Fact]
         public async Task WriteDataSpecific_WritesTheSelectedTagOnly()
         {
             var tag1 = new SimulatedTag(EPC1);

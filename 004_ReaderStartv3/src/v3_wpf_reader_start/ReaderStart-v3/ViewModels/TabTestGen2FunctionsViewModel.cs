@@ -155,6 +155,7 @@ namespace ReaderStartV3.ViewModels
         public async Task SyncReadDataUntilEndOfBankSpecific(TagClass tag)
         {
             TagWithDataAndTypeClass? sameTag;
+            var addedTags = new List<TagWithDataAndTypeClass>();
             var glow = false;
 
             var oldEPC = tag.EPC;
@@ -183,7 +184,7 @@ namespace ReaderStartV3.ViewModels
                             var newTag = new TagWithDataAndTypeClass(tagFromResult.pEPC, tagFromResult.ubPort);
 
                             //Remove existing catched tags with data
-                            while ((sameTag = Tags?.FirstOrDefault(i => i.EPC.Compare(newTag.EPC))) != null)
+                            while ((sameTag = Tags?.FirstOrDefault(i => i.EPC.Compare(newTag.EPC) && !addedTags.Any(a => ReferenceEquals(a, i)))) != null)
                             {
                                 Tags?.Remove(sameTag);
                             }
@@ -222,6 +223,7 @@ namespace ReaderStartV3.ViewModels
                             }
 
                             Tags.Add(newTag);
+                            addedTags.Add(newTag);
                         }
 
                         //Reselect the previously selected tag
