@@ -30,7 +30,7 @@ namespace ReaderFunctionsClass
             var result = new ResultClass<RRU4DotNetEventHandler.StructGetMode>();
             if (await _getModeLock.WaitAsync(_timeout))
             {
-                RRU4DotNetEventHandler.EventGetMode.Reset();
+                try { RRU4DotNetEventHandler.EventGetMode.Reset();
                 result.ReaderErrorCode = await Task.Run(() => _reader.GetMode());
                 if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
@@ -45,7 +45,7 @@ namespace ReaderFunctionsClass
                     }
                 }
 
-                _getModeLock.Release();
+                } finally { _getModeLock.Release(); }
             }
             else
             {
@@ -61,7 +61,7 @@ namespace ReaderFunctionsClass
             var result = new ResultClass<RRU4DotNetEventHandler.StructSetMode>();
             if (await _setModeLock.WaitAsync(_timeout))
             {
-                RRU4DotNetEventHandler.EventSetMode.Reset();
+                try { RRU4DotNetEventHandler.EventSetMode.Reset();
                 result.ReaderErrorCode = await Task.Run(() => _reader.SetMode(commandFunctionMode));
                 if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
@@ -75,7 +75,7 @@ namespace ReaderFunctionsClass
                         Debug.WriteLine("EventSetMode timeout");
                     }
                 }
-                _setModeLock.Release();
+                } finally { _setModeLock.Release(); }
             }
             else
             {
@@ -91,7 +91,7 @@ namespace ReaderFunctionsClass
             var result = new ResultClass<RRU4DotNetEventHandler.StructGetActiveParameterSet>();
             if (await _getActiveParameterSetLock.WaitAsync(_timeout))
             {
-                RRU4DotNetEventHandler.EventGetActiveParameterSet.Reset();
+                try { RRU4DotNetEventHandler.EventGetActiveParameterSet.Reset();
                 result.ReaderErrorCode = await Task.Run(() => _reader.GetActiveParameterSet());
                 if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
@@ -105,7 +105,7 @@ namespace ReaderFunctionsClass
                         Debug.WriteLine("EventGetActiveParameterSet timeout");
                     }
                 }
-                _getActiveParameterSetLock.Release();
+                } finally { _getActiveParameterSetLock.Release(); }
             }
             else
             {
@@ -121,7 +121,7 @@ namespace ReaderFunctionsClass
             var result = new ResultClass<RRU4DotNetEventHandler.StructSetActiveParameterSet>();
             if (await _setActiveParameterSetLock.WaitAsync(_timeout))
             {
-                RRU4DotNetEventHandler.EventSetActiveParameterSet.Reset();
+                try { RRU4DotNetEventHandler.EventSetActiveParameterSet.Reset();
                 result.ReaderErrorCode = await Task.Run(() => _reader.SetActiveParameterSet(parameterSet));
                 if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
@@ -135,7 +135,7 @@ namespace ReaderFunctionsClass
                         Debug.WriteLine("EventSetActiveParameterSet timeout");
                     }
                 }
-                _setActiveParameterSetLock.Release();
+                } finally { _setActiveParameterSetLock.Release(); }
             }
             else
             {
@@ -151,7 +151,7 @@ namespace ReaderFunctionsClass
             var result = new ResultClass<RRU4DotNetEventHandler.StructSaveActiveParameterSet>();
             if (await _saveActiveParameterSetLock.WaitAsync(_timeout))
             {
-                RRU4DotNetEventHandler.EventSaveActiveParameterSet.Reset();
+                try { RRU4DotNetEventHandler.EventSaveActiveParameterSet.Reset();
                 result.ReaderErrorCode = await Task.Run(() => _reader.SaveActiveParameterSet());
                 if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
@@ -165,7 +165,7 @@ namespace ReaderFunctionsClass
                         Debug.WriteLine("EventSaveActiveParameterSet timeout");
                     }
                 }
-                _saveActiveParameterSetLock.Release();
+                } finally { _saveActiveParameterSetLock.Release(); }
             }
             else
             {
@@ -181,7 +181,7 @@ namespace ReaderFunctionsClass
             var result = new ResultClass<RRU4DotNetEventHandler.StructGetDefaultParameterSet>();
             if (await _getDefaultParameterSetLock.WaitAsync(_timeout))
             {
-                RRU4DotNetEventHandler.EventGetDefaultParameterSet.Reset();
+                try { RRU4DotNetEventHandler.EventGetDefaultParameterSet.Reset();
                 result.ReaderErrorCode = await Task.Run(() => _reader.GetDefaultParameterSet());
                 if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
@@ -195,7 +195,7 @@ namespace ReaderFunctionsClass
                         Debug.WriteLine("EventGetDefaultParameterSet timeout");
                     }
                 }
-                _getDefaultParameterSetLock.Release();
+                } finally { _getDefaultParameterSetLock.Release(); }
             }
             else
             {
@@ -211,7 +211,7 @@ namespace ReaderFunctionsClass
             var result = new ResultClass<RRU4DotNetEventHandler.StructGetAntennaList>();
             if (await _getAntennaListLock.WaitAsync(_timeout))
             {
-                RRU4DotNetEventHandler.EventGetAntennaList.Reset();
+                try { RRU4DotNetEventHandler.EventGetAntennaList.Reset();
                 result.ReaderErrorCode = await Task.Run(() => _reader.GetAntennaList());
                 if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
@@ -225,7 +225,7 @@ namespace ReaderFunctionsClass
                         Debug.WriteLine("EventGetAntennaList timeout");
                     }
                 }
-                _getAntennaListLock.Release();
+                } finally { _getAntennaListLock.Release(); }
             }
             else
             {
@@ -241,7 +241,7 @@ namespace ReaderFunctionsClass
             var result = new ResultClass<RRU4DotNetEventHandler.StructRebootSystem>();
             if (await _rebootSystemLock.WaitAsync(_timeout))
             {
-                RRU4DotNetEventHandler.EventCustomCommand.Reset();
+                try { RRU4DotNetEventHandler.EventCustomCommand.Reset();
                 result.ReaderErrorCode = await Task.Run(() => _reader.ReaderCustomCommand(68, data));
                 if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
@@ -255,7 +255,7 @@ namespace ReaderFunctionsClass
                         Debug.WriteLine("EventCustomCommand timeout");
                     }
                 }
-                _rebootSystemLock.Release();
+                } finally { _rebootSystemLock.Release(); }
             }
             else
             {
@@ -271,7 +271,7 @@ namespace ReaderFunctionsClass
             var result = new ResultClass<RRU4DotNetEventHandler.StructRebootSystem>();
             if (await _rebootSystemLock.WaitAsync(_timeout))
             {
-                RRU4DotNetEventHandler.EventRebootSystem.Reset();
+                try { RRU4DotNetEventHandler.EventRebootSystem.Reset();
                 result.ReaderErrorCode = await Task.Run(() => _reader.RebootSystem(data));
                 if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
@@ -285,7 +285,7 @@ namespace ReaderFunctionsClass
                         Debug.WriteLine("EventRebootSystem timeout");
                     }
                 }
-                _rebootSystemLock.Release();
+                } finally { _rebootSystemLock.Release(); }
             }
             else
             {
@@ -301,7 +301,7 @@ namespace ReaderFunctionsClass
             var result = new ResultClass<RRU4DotNetEventHandler.StructGetErrorStatus>();
             if (await _getErrorStatusLock.WaitAsync(_timeout))
             {
-                RRU4DotNetEventHandler.EventGetErrorStatus.Reset();
+                try { RRU4DotNetEventHandler.EventGetErrorStatus.Reset();
                 result.ReaderErrorCode = await Task.Run(() => _reader.GetErrorStatus());
                 if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
@@ -315,7 +315,7 @@ namespace ReaderFunctionsClass
                         Debug.WriteLine("EventGetErrorStatus timeout");
                     }
                 }
-                _getErrorStatusLock.Release();
+                } finally { _getErrorStatusLock.Release(); }
             }
             else
             {
@@ -331,7 +331,7 @@ namespace ReaderFunctionsClass
             var result = new ResultClass<RRU4DotNetEventHandler.StructClearErrorStatus>();
             if (await _clearErrorStatusLock.WaitAsync(_timeout))
             {
-                RRU4DotNetEventHandler.EventClearErrorStatus.Reset();
+                try { RRU4DotNetEventHandler.EventClearErrorStatus.Reset();
                 result.ReaderErrorCode = await Task.Run(() => _reader.ClearErrorStatus());
                 if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
@@ -345,7 +345,7 @@ namespace ReaderFunctionsClass
                         Debug.WriteLine("EventClearErrorStatus timeout");
                     }
                 }
-                _clearErrorStatusLock.Release();
+                } finally { _clearErrorStatusLock.Release(); }
             }
             else
             {
@@ -361,7 +361,7 @@ namespace ReaderFunctionsClass
             var result = new ResultClass<RRU4DotNetEventHandler.StructGetSwVersion>();
             if (await _setSwVersionLock.WaitAsync(_timeout))
             {
-                RRU4DotNetEventHandler.EventGetSwVersion.Reset();
+                try { RRU4DotNetEventHandler.EventGetSwVersion.Reset();
                 result.ReaderErrorCode = await Task.Run(() => _reader.GetSwVersion());
                 if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
@@ -375,7 +375,7 @@ namespace ReaderFunctionsClass
                         Debug.WriteLine("EventGetSwVersion timeout");
                     }
                 }
-                _setSwVersionLock.Release();
+                } finally { _setSwVersionLock.Release(); }
             }
             else
             {
@@ -391,7 +391,7 @@ namespace ReaderFunctionsClass
             var result = new ResultClass<RRU4DotNetEventHandler.StructGetDeviceSerialNumber>();
             if (await _getDeviceSerialNumberLock.WaitAsync(_timeout))
             {
-                RRU4DotNetEventHandler.EventGetDeviceSerialNumber.Reset();
+                try { RRU4DotNetEventHandler.EventGetDeviceSerialNumber.Reset();
                 result.ReaderErrorCode = await Task.Run(() => _reader.GetDeviceSerialNumber());
                 if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
@@ -405,7 +405,7 @@ namespace ReaderFunctionsClass
                         Debug.WriteLine("EventGetDeviceSerialNumber timeout");
                     }
                 }
-                _getDeviceSerialNumberLock.Release();
+                } finally { _getDeviceSerialNumberLock.Release(); }
             }
             else
             {
@@ -421,7 +421,7 @@ namespace ReaderFunctionsClass
             var result = new ResultClass<RRU4DotNetEventHandler.StructGetDeviceTypeNumber>();
             if (await _getDeviceTypeNumberLock.WaitAsync(_timeout))
             {
-                RRU4DotNetEventHandler.EventGetDeviceTypeNumber.Reset();
+                try { RRU4DotNetEventHandler.EventGetDeviceTypeNumber.Reset();
                 result.ReaderErrorCode = await Task.Run(() => _reader.GetDeviceTypeNumber());
                 if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
@@ -435,7 +435,7 @@ namespace ReaderFunctionsClass
                         Debug.WriteLine("EventGetDeviceTypeNumber timeout");
                     }
                 }
-                _getDeviceTypeNumberLock.Release();
+                } finally { _getDeviceTypeNumberLock.Release(); }
             }
             else
             {
@@ -451,7 +451,7 @@ namespace ReaderFunctionsClass
             var result = new ResultClass<RRU4DotNetEventHandler.StructGetCommunicationStandard>();
             if (await _getCommunicationStandardLock.WaitAsync(_timeout))
             {
-                RRU4DotNetEventHandler.EventGetCommunicationStandard.Reset();
+                try { RRU4DotNetEventHandler.EventGetCommunicationStandard.Reset();
                 result.ReaderErrorCode = await Task.Run(() => _reader.GetCommunicationStandard());
                 if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
@@ -465,7 +465,7 @@ namespace ReaderFunctionsClass
                         Debug.WriteLine("EventGetCommunicationStandard timeout");
                     }
                 }
-                _getCommunicationStandardLock.Release();
+                } finally { _getCommunicationStandardLock.Release(); }
             }
             else
             {
@@ -495,7 +495,7 @@ namespace ReaderFunctionsClass
             }
             if (await _readerCustomCommandLock.WaitAsync(timeout))
             {
-                RRU4DotNetEventHandler.EventCustomCommand.Reset();
+                try { RRU4DotNetEventHandler.EventCustomCommand.Reset();
                 result.ReaderErrorCode = await Task.Run(() => _reader.ReaderCustomCommand(customCommand, parameter));
                 if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
@@ -511,7 +511,7 @@ namespace ReaderFunctionsClass
                         Debug.WriteLine("EventCustomCommand timeout");
                     }
                 }
-                _readerCustomCommandLock.Release();
+                } finally { _readerCustomCommandLock.Release(); }
             }
             else
             {

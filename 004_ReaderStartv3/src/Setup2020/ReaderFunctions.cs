@@ -14,7 +14,7 @@ namespace ReaderFunctionsClass
 
             if (await _syncAuthenticateSpecificLock.WaitAsync(_timeout))
             {                
-                Reset(RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.EventSyncAuthenticateSpecific);
+                try { Reset(RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.EventSyncAuthenticateSpecific);
                 result.ReaderErrorCode = (await Task.Run(() => { return _reader.SyncAuthenticateSpecific(epc, password, csi, messageLength, message); }));
                 if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                 {
@@ -23,7 +23,7 @@ namespace ReaderFunctionsClass
                     else
                         result.Timeout = true;                        
                 }
-                _syncAuthenticateSpecificLock.Release();
+                } finally { _syncAuthenticateSpecificLock.Release(); }
             }
             else result.Timeout = true;
             return result;
@@ -36,7 +36,7 @@ namespace ReaderFunctionsClass
 
             if (await _syncAuthenticateAnyLock.WaitAsync(_timeout))
             {                
-                Reset(RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.EventSyncAuthenticateAny);
+                try { Reset(RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.EventSyncAuthenticateAny);
                 result.ReaderErrorCode = (await Task.Run(() => { return _reader.SyncAuthenticateAny(password, csi, messageLength, message); }));
                 if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                 {
@@ -45,7 +45,7 @@ namespace ReaderFunctionsClass
                     else
                         result.Timeout = true;                        
                 }
-                _syncAuthenticateAnyLock.Release();
+                } finally { _syncAuthenticateAnyLock.Release(); }
             }
             else result.Timeout = true;
             return result;
@@ -58,7 +58,7 @@ namespace ReaderFunctionsClass
 
             if (await _syncUntraceableSpecificLock.WaitAsync(_timeout))
             {                
-                Reset(RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.EventSyncUntraceableSpecific);
+                try { Reset(RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.EventSyncUntraceableSpecific);
                 result.ReaderErrorCode = (await Task.Run(() => { return _reader.SyncUntraceableSpecific(epc, password, u, memoryBankEPC, memoryBankTID, memoryBankUser, range); }));
                 if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                 {
@@ -67,7 +67,7 @@ namespace ReaderFunctionsClass
                     else
                         result.Timeout = true;                        
                 }
-                _syncUntraceableSpecificLock.Release();
+                } finally { _syncUntraceableSpecificLock.Release(); }
             }
             else result.Timeout = true;
             return result;
@@ -85,7 +85,7 @@ namespace ReaderFunctionsClass
             
             if (await _syncReadDataAnyLock.WaitAsync(_timeout))
             {                
-                Reset(RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.EventSyncReadDataAny);
+                try { Reset(RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.EventSyncReadDataAny);
                 result.ReaderErrorCode = (await Task.Run(() => { return _reader.SyncReadDataAny(password, memoryBank, pointer, wordCount); }));
                 if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                 {
@@ -94,7 +94,7 @@ namespace ReaderFunctionsClass
                     else
                         result.Timeout = true;                        
                 }
-                _syncReadDataAnyLock.Release();
+                } finally { _syncReadDataAnyLock.Release(); }
             }
             else result.Timeout = true;
             return result;
@@ -108,7 +108,7 @@ namespace ReaderFunctionsClass
 
             if (await _syncReadDataSpecificLock.WaitAsync(_timeout))
             {                
-                Reset(RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.EventSyncReadDataSpecific);
+                try { Reset(RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.EventSyncReadDataSpecific);
                 result.ReaderErrorCode = (await Task.Run(() => { return _reader.SyncReadDataSpecific(epc, password, memoryBank, pointer, wordCount); }));
                 if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                 {
@@ -117,7 +117,7 @@ namespace ReaderFunctionsClass
                     else
                         result.Timeout = true;                        
                 }
-                _syncReadDataSpecificLock.Release();
+                } finally { _syncReadDataSpecificLock.Release(); }
             }
             else result.Timeout = true;
             return result;
@@ -131,7 +131,7 @@ namespace ReaderFunctionsClass
             
             if (await _syncReadDataUntilEndOfBankSpecificLock.WaitAsync(_timeout))
             {                
-                Reset(RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.EventSyncReadDataUntilEndOfBankSpecific);
+                try { Reset(RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.EventSyncReadDataUntilEndOfBankSpecific);
                 result.ReaderErrorCode = (await Task.Run(() => { return _reader.SyncReadDataUntilEndOfBankSpecific(epc, password, memoryBank, pointer, wordCount); }));
                 if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                 {
@@ -140,7 +140,7 @@ namespace ReaderFunctionsClass
                     else
                         result.Timeout = true;                        
                 }
-                _syncReadDataUntilEndOfBankSpecificLock.Release();
+                } finally { _syncReadDataUntilEndOfBankSpecificLock.Release(); }
             }
             else result.Timeout = true;
             return result;
@@ -153,7 +153,7 @@ namespace ReaderFunctionsClass
 
             if (await _syncMultiReadDataSpecificLock.WaitAsync(_timeout))
             {                
-                Reset(RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.EventSyncMultiReadDataSpecific);
+                try { Reset(RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.EventSyncMultiReadDataSpecific);
                 result.ReaderErrorCode = (await Task.Run(() => { return _reader.SyncMultiReadDataSpecific(epc, password, multiReadDataCall); }));
                 if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                 {
@@ -162,7 +162,7 @@ namespace ReaderFunctionsClass
                     else
                         result.Timeout = true;                        
                 }
-                _syncMultiReadDataSpecificLock.Release();
+                } finally { _syncMultiReadDataSpecificLock.Release(); }
             }
             else result.Timeout = true;
             return result;
@@ -176,7 +176,7 @@ namespace ReaderFunctionsClass
             
             if (await _syncReadAndAuthenticateSpecificLock.WaitAsync(_timeout))
             {                
-                Reset(RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.EventSyncReadAndAuthenticateSpecific);
+                try { Reset(RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.EventSyncReadAndAuthenticateSpecific);
                 result.ReaderErrorCode = (await Task.Run(() => { return _reader.SyncReadAndAuthenticateSpecific(epc, password, memoryBank, pointer, wordCount, csi, messageLength, message); }));
                 if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                 {
@@ -185,7 +185,7 @@ namespace ReaderFunctionsClass
                     else
                         result.Timeout = true;                        
                 }
-                _syncReadAndAuthenticateSpecificLock.Release();
+                } finally { _syncReadAndAuthenticateSpecificLock.Release(); }
             }
             else result.Timeout = true;
             return result;
@@ -199,7 +199,7 @@ namespace ReaderFunctionsClass
             
             if (await _syncWriteDataSpecificLock.WaitAsync(_timeout))
             {                
-                Reset(RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.EventSyncWriteDataSpecific);
+                try { Reset(RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.EventSyncWriteDataSpecific);
                 result.ReaderErrorCode = (await Task.Run(() => { return _reader.SyncWriteDataSpecific(epc, password, memoryBank, pointer, data); }));
                 if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                 {
@@ -208,7 +208,7 @@ namespace ReaderFunctionsClass
                     else
                         result.Timeout = true;                        
                 }
-                _syncWriteDataSpecificLock.Release();
+                } finally { _syncWriteDataSpecificLock.Release(); }
             }
             else result.Timeout = true;
             return result;
@@ -222,7 +222,7 @@ namespace ReaderFunctionsClass
             
             if (await _syncReadAfterWriteAnyLock.WaitAsync(_timeout))
             {                
-                Reset(RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.EventSyncReadAfterWriteAny);
+                try { Reset(RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.EventSyncReadAfterWriteAny);
                 result.ReaderErrorCode = (await Task.Run(() => { return _reader.SyncReadAfterWriteAny(password, memoryBank, pointer, data); }));
                 if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                 {
@@ -231,7 +231,7 @@ namespace ReaderFunctionsClass
                     else
                         result.Timeout = true;                        
                 }
-                _syncReadAfterWriteAnyLock.Release();
+                } finally { _syncReadAfterWriteAnyLock.Release(); }
             }
             else result.Timeout = true;
             return result;
@@ -245,7 +245,7 @@ namespace ReaderFunctionsClass
             
             if (await _syncReadAfterWriteSpecificLock.WaitAsync(_timeout))
             {                
-                Reset(RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.EventSyncReadAfterWriteSpecific);
+                try { Reset(RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.EventSyncReadAfterWriteSpecific);
                 result.ReaderErrorCode = (await Task.Run(() => { return _reader.SyncReadAfterWriteSpecific(epc, password, memoryBank, pointer, data); }));
                 if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                 {
@@ -254,7 +254,7 @@ namespace ReaderFunctionsClass
                     else
                         result.Timeout = true;                        
                 }
-                _syncReadAfterWriteSpecificLock.Release();
+                } finally { _syncReadAfterWriteSpecificLock.Release(); }
             }
             else result.Timeout = true;
             return result;
@@ -267,7 +267,7 @@ namespace ReaderFunctionsClass
             
             if (await _syncWriteEPCToSingleTagLock.WaitAsync(_timeout))
             {                
-                Reset(RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.EventSyncWriteEPCToSingleTag);
+                try { Reset(RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.EventSyncWriteEPCToSingleTag);
                 result.ReaderErrorCode = (await Task.Run(() => { return _reader.SyncWriteEPCToSingleTag(epc, password); }));
                 if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                 {
@@ -276,7 +276,7 @@ namespace ReaderFunctionsClass
                     else
                         result.Timeout = true;                        
                 }
-                _syncWriteEPCToSingleTagLock.Release();
+                } finally { _syncWriteEPCToSingleTagLock.Release(); }
             }
             else result.Timeout = true;
             return result;
@@ -290,7 +290,7 @@ namespace ReaderFunctionsClass
             
             if (await _syncWriteEPCSpecificLock.WaitAsync(_timeout))
             {                
-                Reset(RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.EventSyncWriteEPCSpecific);
+                try { Reset(RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.EventSyncWriteEPCSpecific);
                 result.ReaderErrorCode = (await Task.Run(() => { return _reader.SyncWriteEPCSpecific(epc, password, newEPC); }));
                 if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                 {
@@ -299,7 +299,7 @@ namespace ReaderFunctionsClass
                     else
                         result.Timeout = true;                        
                 }
-                _syncWriteEPCSpecificLock.Release();
+                } finally { _syncWriteEPCSpecificLock.Release(); }
             }
             else result.Timeout = true;
             return result;
@@ -315,7 +315,7 @@ namespace ReaderFunctionsClass
             ResultClass<RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.StructTxGen2CommandBlockWrite> result = new ResultClass<RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.StructTxGen2CommandBlockWrite>();
             if (await _txGen2CommandBlockWriteLock.WaitAsync(_timeout))
             {                
-                Reset(RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.EventTxGen2CommandBlockWrite);
+                try { Reset(RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.EventTxGen2CommandBlockWrite);
                 result.ReaderErrorCode = (await Task.Run(() => { return _reader.TxGen2CommandBlockWrite(handle, memoryBank, pointer, data); }));
                 if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                 {
@@ -324,7 +324,7 @@ namespace ReaderFunctionsClass
                     else
                         result.Timeout = true;                        
                 }
-                _txGen2CommandBlockWriteLock.Release();
+                } finally { _txGen2CommandBlockWriteLock.Release(); }
             }
             else result.Timeout = true;
             return result;
@@ -336,7 +336,7 @@ namespace ReaderFunctionsClass
             ResultClass<RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.StructTxGen2CommandWrite> result = new ResultClass<RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.StructTxGen2CommandWrite>();
             if (await _txGen2CommandWriteLock.WaitAsync(_timeout))
             {                
-                Reset(RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.EventTxGen2CommandWrite);
+                try { Reset(RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.EventTxGen2CommandWrite);
                 result.ReaderErrorCode = (await Task.Run(() => { return _reader.TxGen2CommandWrite(handle, memoryBank, pointer, data); }));
                 if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                 {
@@ -345,7 +345,7 @@ namespace ReaderFunctionsClass
                     else
                         result.Timeout = true;                        
                 }
-                _txGen2CommandWriteLock.Release();
+                } finally { _txGen2CommandWriteLock.Release(); }
             }
             else result.Timeout = true;
             return result;
@@ -357,7 +357,7 @@ namespace ReaderFunctionsClass
             ResultClass<RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.StructTxGen2CommandReqRN> result = new ResultClass<RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.StructTxGen2CommandReqRN>();
             if (await _txGen2CommandReqRNLock.WaitAsync(_timeout))
             {                
-                Reset(RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.EventTxGen2CommandReqRN);
+                try { Reset(RRU4DotNetEventHandlerClass.RRU4DotNetEventHandler.EventTxGen2CommandReqRN);
                 result.ReaderErrorCode = (await Task.Run(() => { return _reader.TxGen2CommandReqRN(handle); }));
                 if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                 {
@@ -366,7 +366,7 @@ namespace ReaderFunctionsClass
                     else
                         result.Timeout = true;                        
                 }
-                _txGen2CommandReqRNLock.Release();
+                } finally { _txGen2CommandReqRNLock.Release(); }
             }
             else result.Timeout = true;
             return result;

@@ -14,7 +14,7 @@ namespace ReaderFunctionsClass
             ResultClass<RRU4DotNetEventHandler.StructSyncNXPG2XReadProtectAny> result = new ResultClass<RRU4DotNetEventHandler.StructSyncNXPG2XReadProtectAny>();
             if (await _syncNXPG2XReadProtectAnyLock.WaitAsync(_timeout))
             {
-                Reset(RRU4DotNetEventHandler.EventSyncNXPG2XReadProtectAny);
+                try { Reset(RRU4DotNetEventHandler.EventSyncNXPG2XReadProtectAny);
                 result.ReaderErrorCode = await Task.Run(() => { return _reader.SyncNXPG2XReadProtectAny(password); });
                 if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
@@ -27,7 +27,7 @@ namespace ReaderFunctionsClass
                         result.Timeout = true;
                     }
                 }
-                _syncNXPG2XReadProtectAnyLock.Release();
+                } finally { _syncNXPG2XReadProtectAnyLock.Release(); }
             }
             else
             {
@@ -41,7 +41,7 @@ namespace ReaderFunctionsClass
             ResultClass<RRU4DotNetEventHandler.StructSyncNXPG2XReadProtectSpecific> result = new ResultClass<RRU4DotNetEventHandler.StructSyncNXPG2XReadProtectSpecific>();
             if (await _syncNXPG2XReadProtectSpecificLock.WaitAsync(_timeout))
             {
-                Reset(RRU4DotNetEventHandler.EventSyncNXPG2XReadProtectSpecific);
+                try { Reset(RRU4DotNetEventHandler.EventSyncNXPG2XReadProtectSpecific);
                 result.ReaderErrorCode = await Task.Run(() => { return _reader.SyncNXPG2XReadProtectSpecific(epc, password); });
                 if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
@@ -54,7 +54,7 @@ namespace ReaderFunctionsClass
                         result.Timeout = true;
                     }
                 }
-                _syncNXPG2XReadProtectSpecificLock.Release();
+                } finally { _syncNXPG2XReadProtectSpecificLock.Release(); }
             }
             else
             {
@@ -68,7 +68,7 @@ namespace ReaderFunctionsClass
             ResultClass<RRU4DotNetEventHandler.StructSyncKillAny> result = new ResultClass<RRU4DotNetEventHandler.StructSyncKillAny>();
             if (await _syncKillAnyLock.WaitAsync(_timeout))
             {
-                Reset(RRU4DotNetEventHandler.EventSyncKillAny);
+                try { Reset(RRU4DotNetEventHandler.EventSyncKillAny);
                 result.ReaderErrorCode = await Task.Run(() => { return _reader.SyncKillAny(password, recommissioningBits); });
                 if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
@@ -81,7 +81,7 @@ namespace ReaderFunctionsClass
                         result.Timeout = true;
                     }
                 }
-                _syncKillAnyLock.Release();
+                } finally { _syncKillAnyLock.Release(); }
             }
             else
             {
@@ -95,7 +95,7 @@ namespace ReaderFunctionsClass
             ResultClass<RRU4DotNetEventHandler.StructSyncKillSpecific> result = new ResultClass<RRU4DotNetEventHandler.StructSyncKillSpecific>();
             if (await _syncKillSpecificLock.WaitAsync(_timeout))
             {
-                Reset(RRU4DotNetEventHandler.EventSyncKillSpecific);
+                try { Reset(RRU4DotNetEventHandler.EventSyncKillSpecific);
                 result.ReaderErrorCode = await Task.Run(() => { return _reader.SyncKillSpecific(epc, password, recommissioningBits); });
                 if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
@@ -108,7 +108,7 @@ namespace ReaderFunctionsClass
                         result.Timeout = true;
                     }
                 }
-                _syncKillSpecificLock.Release();
+                } finally { _syncKillSpecificLock.Release(); }
             }
             else
             {
@@ -122,7 +122,7 @@ namespace ReaderFunctionsClass
             ResultClass<RRU4DotNetEventHandler.StructSyncLockAny> result = new ResultClass<RRU4DotNetEventHandler.StructSyncLockAny>();
             if (await _syncLockAnyLock.WaitAsync(_timeout))
             {
-                Reset(RRU4DotNetEventHandler.EventSyncLockAny);
+                try { Reset(RRU4DotNetEventHandler.EventSyncLockAny);
                 result.ReaderErrorCode = await Task.Run(() => { return _reader.SyncLockAny(password, payload); });
                 if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
@@ -135,7 +135,7 @@ namespace ReaderFunctionsClass
                         result.Timeout = true;
                     }
                 }
-                _syncLockAnyLock.Release();
+                } finally { _syncLockAnyLock.Release(); }
             }
             else
             {
@@ -149,7 +149,7 @@ namespace ReaderFunctionsClass
             ResultClass<RRU4DotNetEventHandler.StructSyncLockSpecific> result = new ResultClass<RRU4DotNetEventHandler.StructSyncLockSpecific>();
             if (await _syncLockSpecificLock.WaitAsync(_timeout))
             {
-                Reset(RRU4DotNetEventHandler.EventSyncLockSpecific);
+                try { Reset(RRU4DotNetEventHandler.EventSyncLockSpecific);
                 result.ReaderErrorCode = await Task.Run(() => { return _reader.SyncLockSpecific(epc, password, payload); });
                 if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
@@ -162,7 +162,7 @@ namespace ReaderFunctionsClass
                         result.Timeout = true;
                     }
                 }
-                _syncLockSpecificLock.Release();
+                } finally { _syncLockSpecificLock.Release(); }
             }
             else
             {
@@ -176,7 +176,7 @@ namespace ReaderFunctionsClass
             ResultClass<RRU4DotNetEventHandler.StructSyncWriteMaskedDataAny> result = new ResultClass<RRU4DotNetEventHandler.StructSyncWriteMaskedDataAny>();
             if (await _syncWriteMaskedDataAnyLock.WaitAsync(_timeout))
             {
-                Reset(RRU4DotNetEventHandler.EventSyncWriteMaskedDataAny);
+                try { Reset(RRU4DotNetEventHandler.EventSyncWriteMaskedDataAny);
                 result.ReaderErrorCode = await Task.Run(() => { return _reader.SyncWriteMaskedDataAny(password, memoryBank, wordPointer, data, mask); });
                 if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
@@ -189,7 +189,7 @@ namespace ReaderFunctionsClass
                         result.Timeout = true;
                     }
                 }
-                _syncWriteMaskedDataAnyLock.Release();
+                } finally { _syncWriteMaskedDataAnyLock.Release(); }
             }
             else
             {
@@ -203,7 +203,7 @@ namespace ReaderFunctionsClass
             ResultClass<RRU4DotNetEventHandler.StructSyncWriteMaskedDataSpecific> result = new ResultClass<RRU4DotNetEventHandler.StructSyncWriteMaskedDataSpecific>();
             if (await _syncWriteMaskedDataSpecificLock.WaitAsync(_timeout))
             {
-                Reset(RRU4DotNetEventHandler.EventSyncWriteMaskedDataSpecific);
+                try { Reset(RRU4DotNetEventHandler.EventSyncWriteMaskedDataSpecific);
                 result.ReaderErrorCode = await Task.Run(() => { return _reader.SyncWriteMaskedDataSpecific(epc, password, memoryBank, wordPointer, data, mask); });
                 if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
@@ -216,7 +216,7 @@ namespace ReaderFunctionsClass
                         result.Timeout = true;
                     }
                 }
-                _syncWriteMaskedDataSpecificLock.Release();
+                } finally { _syncWriteMaskedDataSpecificLock.Release(); }
             }
             else
             {
@@ -230,7 +230,7 @@ namespace ReaderFunctionsClass
             ResultClass<RRU4DotNetEventHandler.StructSyncWriteDataAny> result = new ResultClass<RRU4DotNetEventHandler.StructSyncWriteDataAny>();
             if (await _syncWriteDataAnyLock.WaitAsync(_timeout))
             {
-                Reset(RRU4DotNetEventHandler.EventSyncWriteDataAny);
+                try { Reset(RRU4DotNetEventHandler.EventSyncWriteDataAny);
                 result.ReaderErrorCode = await Task.Run(() => { return _reader.SyncWriteDataAny(password, memoryBank, wordPointer, data); });
                 if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
@@ -243,7 +243,7 @@ namespace ReaderFunctionsClass
                         result.Timeout = true;
                     }
                 }
-                _syncWriteDataAnyLock.Release();
+                } finally { _syncWriteDataAnyLock.Release(); }
             }
             else
             {
@@ -257,7 +257,7 @@ namespace ReaderFunctionsClass
             ResultClass<RRU4DotNetEventHandler.StructHSMEncrypt> result = new ResultClass<RRU4DotNetEventHandler.StructHSMEncrypt>();
             if (await _hsmEncryptLock.WaitAsync(_timeout))
             {
-                Reset(RRU4DotNetEventHandler.EventHSMEncrypt);
+                try { Reset(RRU4DotNetEventHandler.EventHSMEncrypt);
                 result.ReaderErrorCode = await Task.Run(() => { return _reader.HSMEncrypt(keyIndex, aesMode, plaintext, iv, diversificationData); });
                 if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
@@ -272,7 +272,7 @@ namespace ReaderFunctionsClass
                         result.Timeout = true;
                     }
                 }
-                _hsmEncryptLock.Release();
+                } finally { _hsmEncryptLock.Release(); }
             }
             else
             {
@@ -286,7 +286,7 @@ namespace ReaderFunctionsClass
             ResultClass<RRU4DotNetEventHandler.StructHSMDecrypt> result = new ResultClass<RRU4DotNetEventHandler.StructHSMDecrypt>();
             if (await _hsmDecryptLock.WaitAsync(_timeout))
             {
-                Reset(RRU4DotNetEventHandler.EventHSMDecrypt);
+                try { Reset(RRU4DotNetEventHandler.EventHSMDecrypt);
                 result.ReaderErrorCode = await Task.Run(() => { return _reader.HSMDecrypt(keyIndex, aesMode, ciphertext, iv, diversificationData); });
                 if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
@@ -301,7 +301,7 @@ namespace ReaderFunctionsClass
                         result.Timeout = true;
                     }
                 }
-                _hsmDecryptLock.Release();
+                } finally { _hsmDecryptLock.Release(); }
             }
             else
             {
@@ -315,7 +315,7 @@ namespace ReaderFunctionsClass
             ResultClass<RRU4DotNetEventHandler.StructHSMGetRandomData> result = new ResultClass<RRU4DotNetEventHandler.StructHSMGetRandomData>();
             if (await _hsmGetRandomDataLock.WaitAsync(_timeout))
             {
-                Reset(RRU4DotNetEventHandler.EventHSMGetRandomData);
+                try { Reset(RRU4DotNetEventHandler.EventHSMGetRandomData);
                 result.ReaderErrorCode = await Task.Run(() => { return _reader.HSMGetRandomData(randomDataLength); });
                 if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
@@ -330,7 +330,7 @@ namespace ReaderFunctionsClass
                         result.Timeout = true;
                     }
                 }
-                _hsmGetRandomDataLock.Release();
+                } finally { _hsmGetRandomDataLock.Release(); }
             }
             else
             {
@@ -344,7 +344,7 @@ namespace ReaderFunctionsClass
             ResultClass<RRU4DotNetEventHandler.StructHSMGetChallenge> result = new ResultClass<RRU4DotNetEventHandler.StructHSMGetChallenge>();
             if (await _hsmGetChallengeLock.WaitAsync(_timeout))
             {
-                Reset(RRU4DotNetEventHandler.EventHSMGetChallenge);
+                try { Reset(RRU4DotNetEventHandler.EventHSMGetChallenge);
                 result.ReaderErrorCode = await Task.Run(() => { return _reader.HSMGetChallenge(); });
                 if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
@@ -359,7 +359,7 @@ namespace ReaderFunctionsClass
                         result.Timeout = true;
                     }
                 }
-                _hsmGetChallengeLock.Release();
+                } finally { _hsmGetChallengeLock.Release(); }
             }
             else
             {
@@ -373,7 +373,7 @@ namespace ReaderFunctionsClass
             ResultClass<RRU4DotNetEventHandler.StructHSMAuthenticate> result = new ResultClass<RRU4DotNetEventHandler.StructHSMAuthenticate>();
             if (await _hsmAuthenticateLock.WaitAsync(_timeout))
             {
-                Reset(RRU4DotNetEventHandler.EventHSMAuthenticate);
+                try { Reset(RRU4DotNetEventHandler.EventHSMAuthenticate);
                 result.ReaderErrorCode = await Task.Run(() => { return _reader.HSMAuthenticate(signedChallenge); });
                 if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
@@ -386,7 +386,7 @@ namespace ReaderFunctionsClass
                         result.Timeout = true;
                     }
                 }
-                _hsmAuthenticateLock.Release();
+                } finally { _hsmAuthenticateLock.Release(); }
             }
             else
             {
@@ -400,7 +400,7 @@ namespace ReaderFunctionsClass
             ResultClass<RRU4DotNetEventHandler.StructHSMSetPublicCertificate> result = new ResultClass<RRU4DotNetEventHandler.StructHSMSetPublicCertificate>();
             if (await _hsmSetPublicCertificateLock.WaitAsync(_timeout))
             {
-                Reset(RRU4DotNetEventHandler.EventHSMSetPublicCertificate);
+                try { Reset(RRU4DotNetEventHandler.EventHSMSetPublicCertificate);
                 result.ReaderErrorCode = await Task.Run(() => { return _reader.HSMSetPublicCertificate(publicCertificate); });
                 if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
@@ -413,7 +413,7 @@ namespace ReaderFunctionsClass
                         result.Timeout = true;
                     }
                 }
-                _hsmSetPublicCertificateLock.Release();
+                } finally { _hsmSetPublicCertificateLock.Release(); }
             }
             else
             {
@@ -427,7 +427,7 @@ namespace ReaderFunctionsClass
             ResultClass<RRU4DotNetEventHandler.StructHSMSetWrappingKey> result = new ResultClass<RRU4DotNetEventHandler.StructHSMSetWrappingKey>();
             if (await _hsmSetWrappingKeyLock.WaitAsync(_timeout))
             {
-                Reset(RRU4DotNetEventHandler.EventHSMSetWrappingKey);
+                try { Reset(RRU4DotNetEventHandler.EventHSMSetWrappingKey);
                 result.ReaderErrorCode = await Task.Run(() => { return _reader.HSMSetWrappingKey(wrappingKey, iv, hsmWrappingAlgorithm); });
                 if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
@@ -440,7 +440,7 @@ namespace ReaderFunctionsClass
                         result.Timeout = true;
                     }
                 }
-                _hsmSetWrappingKeyLock.Release();
+                } finally { _hsmSetWrappingKeyLock.Release(); }
             }
             else
             {

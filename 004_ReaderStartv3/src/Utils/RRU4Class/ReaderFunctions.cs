@@ -15,7 +15,7 @@ namespace ReaderFunctionsClass
             var result = new ResultClass<StructTxGen2CommandRead>();
             if (await _txGen2CommandReadLock.WaitAsync(_timeout))
             {
-                Reset(EventTxGen2CommandRead);
+                try { Reset(EventTxGen2CommandRead);
 
                 result.ReaderErrorCode = await Task.Run(() => _reader.TxGen2CommandRead(handle, tagMemoryBank, pointer, wordCount));
 
@@ -27,7 +27,7 @@ namespace ReaderFunctionsClass
                         result.Timeout = true;
                 }
 
-                _txGen2CommandReadLock.Release();
+                } finally { _txGen2CommandReadLock.Release(); }
             }
             else
             {
@@ -42,7 +42,7 @@ namespace ReaderFunctionsClass
             var result = new ResultClass<StructSyncReadDataUntilEndOfBankAny>();
             if (await _syncReadDataUntilEndOfBankAnyLock.WaitAsync(_timeout))
             {
-                Reset(EventSyncReadDataUntilEndOfBankAny);
+                try { Reset(EventSyncReadDataUntilEndOfBankAny);
 
                 result.ReaderErrorCode = await Task.Run(() => _reader.SyncReadDataUntilEndOfBankAny(password, memoryBank, pointer, wordCount));
 
@@ -54,7 +54,7 @@ namespace ReaderFunctionsClass
                         result.Timeout = true;
                 }
 
-                _syncReadDataUntilEndOfBankAnyLock.Release();
+                } finally { _syncReadDataUntilEndOfBankAnyLock.Release(); }
             }
             else
             {
@@ -69,7 +69,7 @@ namespace ReaderFunctionsClass
             var result = new ResultClass<StructSyncMultiReadDataAny>();
             if (await _syncMultiReadDataAnyLock.WaitAsync(_timeout))
             {
-                Reset(EventSyncMultiReadDataAny);
+                try { Reset(EventSyncMultiReadDataAny);
 
                 result.ReaderErrorCode = await Task.Run(() => _reader.SyncMultiReadDataAny(password, multiReadDataCall));
 
@@ -81,7 +81,7 @@ namespace ReaderFunctionsClass
                         result.Timeout = true;
                 }
 
-                _syncMultiReadDataAnyLock.Release();
+                } finally { _syncMultiReadDataAnyLock.Release(); }
             }
             else
             {
@@ -97,7 +97,7 @@ namespace ReaderFunctionsClass
             var result = new ResultClass<StructSyncReadAndAuthenticateAny>();
             if (await _syncReadAndAuthenticateAnyLock.WaitAsync(_timeout))
             {
-                Reset(EventSyncReadAndAuthenticateAny);
+                try { Reset(EventSyncReadAndAuthenticateAny);
 
                 result.ReaderErrorCode = await Task.Run(() => _reader.SyncReadAndAuthenticateAny(password, memoryBank, pointer, wordCount,
                     csi, messageLength, message));
@@ -110,7 +110,7 @@ namespace ReaderFunctionsClass
                         result.Timeout = true;
                 }
 
-                _syncReadAndAuthenticateAnyLock.Release();
+                } finally { _syncReadAndAuthenticateAnyLock.Release(); }
             }
             else
             {
@@ -125,7 +125,7 @@ namespace ReaderFunctionsClass
             var result = new ResultClass<StructGetLEDMode>();
             if (await _getLEDModeLock.WaitAsync(_timeout))
             {
-                Reset(EventGetLEDMode);
+                try { Reset(EventGetLEDMode);
 
                 result.ReaderErrorCode = await Task.Run(() => _reader.GetLEDMode());
 
@@ -137,7 +137,7 @@ namespace ReaderFunctionsClass
                         result.Timeout = true;
                 }
 
-                _getLEDModeLock.Release();
+                } finally { _getLEDModeLock.Release(); }
             }
             else
             {
@@ -152,7 +152,7 @@ namespace ReaderFunctionsClass
             var result = new ResultClass<StructSetLEDMode>();
             if (await _setLEDModeLock.WaitAsync(_timeout))
             {
-                Reset(EventSetLEDMode);
+                try { Reset(EventSetLEDMode);
 
                 result.ReaderErrorCode = await Task.Run(() => _reader.SetLEDMode(ledMode));
 
@@ -164,7 +164,7 @@ namespace ReaderFunctionsClass
                         result.Timeout = true;
                 }
 
-                _setLEDModeLock.Release();
+                } finally { _setLEDModeLock.Release(); }
             }
             else
             {
@@ -179,7 +179,7 @@ namespace ReaderFunctionsClass
             var result = new ResultClass<StructASyncReadDataUntilEndOfBankAnySync>();
             if (await _aSyncReadDataUntilEndOfBankAnySyncLock.WaitAsync(_timeout))
             {
-                Reset(EventASyncReadDataUntilEndOfBankAnySync);
+                try { Reset(EventASyncReadDataUntilEndOfBankAnySync);
 
                 result.ReaderErrorCode = await Task.Run(() => _reader.ASyncReadDataUntilEndOfBankAny(password, memoryBank, pointer, wordCount));
 
@@ -191,7 +191,7 @@ namespace ReaderFunctionsClass
                         result.Timeout = true;
                 }
 
-                _aSyncReadDataUntilEndOfBankAnySyncLock.Release();
+                } finally { _aSyncReadDataUntilEndOfBankAnySyncLock.Release(); }
             }
             else
             {
@@ -206,7 +206,7 @@ namespace ReaderFunctionsClass
             var result = new ResultClass<StructASyncMultiReadDataAnySync>();
             if (await _aSyncMultiReadDataAnySyncLock.WaitAsync(_timeout))
             {
-                Reset(EventASyncMultiReadDataAnySync);
+                try { Reset(EventASyncMultiReadDataAnySync);
 
                 result.ReaderErrorCode = await Task.Run(() => _reader.ASyncMultiReadDataAny(password, multiReadDataCall));
 
@@ -218,7 +218,7 @@ namespace ReaderFunctionsClass
                         result.Timeout = true;
                 }
 
-                _aSyncMultiReadDataAnySyncLock.Release();
+                } finally { _aSyncMultiReadDataAnySyncLock.Release(); }
             }
             else
             {
@@ -234,7 +234,7 @@ namespace ReaderFunctionsClass
             var result = new ResultClass<StructASyncReadAndAuthenticateAnySync>();
             if (await _aSyncReadAndAuthenticateAnySyncLock.WaitAsync(_timeout))
             {
-                Reset(EventASyncReadAndAuthenticateAnySync);
+                try { Reset(EventASyncReadAndAuthenticateAnySync);
 
                 result.ReaderErrorCode = await Task.Run(() => _reader.ASyncReadAndAuthenticateAny(password, memoryBank, pointer, wordCount,
                     csi, messageLength, message));
@@ -247,7 +247,7 @@ namespace ReaderFunctionsClass
                         result.Timeout = true;
                 }
 
-                _aSyncReadAndAuthenticateAnySyncLock.Release();
+                } finally { _aSyncReadAndAuthenticateAnySyncLock.Release(); }
             }
             else
             {

@@ -20,7 +20,7 @@ namespace ReaderFunctionsClass
             var result = new ResultClass<StructEVSANEXInitializePort>();
             if (await _evsanexInitializePortLock.WaitAsync(_timeout))
             {
-                Reset(EventEVSANEXInitializePort);
+                try { Reset(EventEVSANEXInitializePort);
                 result.ReaderErrorCode = await Task.Run(() => _reader.EVSANEXInitializePort(port));
                 if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                 {
@@ -29,7 +29,7 @@ namespace ReaderFunctionsClass
                     else
                         result.Timeout = true;
                 }
-                _evsanexInitializePortLock.Release();
+                } finally { _evsanexInitializePortLock.Release(); }
             }
             else
                 result.Timeout = true;
@@ -41,7 +41,7 @@ namespace ReaderFunctionsClass
             var result = new ResultClass<StructEVSANEXGetPortInfo>();
             if (await _evsanexGetPortInfoLock.WaitAsync(_timeout))
             {
-                Reset(EventEVSANEXGetPortInfo);
+                try { Reset(EventEVSANEXGetPortInfo);
                 result.ReaderErrorCode = await Task.Run(() => _reader.EVSANEXGetPortInfo(port));
                 if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                 {
@@ -50,7 +50,7 @@ namespace ReaderFunctionsClass
                     else
                         result.Timeout = true;
                 }
-                _evsanexGetPortInfoLock.Release();
+                } finally { _evsanexGetPortInfoLock.Release(); }
             }
             else
                 result.Timeout = true;
@@ -62,7 +62,7 @@ namespace ReaderFunctionsClass
             var result = new ResultClass<StructEVSANEXSetLED>();
             if (await _evsanexSetLEDLock.WaitAsync(_timeout))
             {
-                Reset(EventEVSANEXSetLED);
+                try { Reset(EventEVSANEXSetLED);
                 result.ReaderErrorCode = await Task.Run(() => _reader.EVSANEXSetLED(port, led, time));
                 if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                 {
@@ -71,7 +71,7 @@ namespace ReaderFunctionsClass
                     else
                         result.Timeout = true;
                 }
-                _evsanexSetLEDLock.Release();
+                } finally { _evsanexSetLEDLock.Release(); }
             }
             else
                 result.Timeout = true;
@@ -83,7 +83,7 @@ namespace ReaderFunctionsClass
             var result = new ResultClass<StructEVSANEXGetSwVersion>();
             if (await _ktaiGetSwVersionLock.WaitAsync(_timeout))
             {
-                Reset(EventEVSANEXGetSwVersion);
+                try { Reset(EventEVSANEXGetSwVersion);
                 result.ReaderErrorCode = await Task.Run(() => _reader.EVSANEXGetSwVersion());
                 if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                 {
@@ -92,7 +92,7 @@ namespace ReaderFunctionsClass
                     else
                         result.Timeout = true;
                 }
-                _ktaiGetSwVersionLock.Release();
+                } finally { _ktaiGetSwVersionLock.Release(); }
             }
             else
                 result.Timeout = true;
@@ -104,7 +104,7 @@ namespace ReaderFunctionsClass
             var result = new ResultClass<StructStartInventory>();
             if (await _startInventoryLock.WaitAsync(_timeout))
             {
-                Reset(EventStartInventory);
+                try { Reset(EventStartInventory);
                 result.ReaderErrorCode = await Task.Run(() => _reader.StartInventory());
                 if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                 {
@@ -113,7 +113,7 @@ namespace ReaderFunctionsClass
                     else
                         result.Timeout = true;
                 }
-                _startInventoryLock.Release();
+                } finally { _startInventoryLock.Release(); }
             }
             else
                 result.Timeout = true;
@@ -125,7 +125,7 @@ namespace ReaderFunctionsClass
             var result = new ResultClass<StructOpenSpecificTag>();
             if (await _openSpecificTagLock.WaitAsync(_timeout))
             {
-                Reset(EventOpenSpecificTag);
+                try { Reset(EventOpenSpecificTag);
                 result.ReaderErrorCode = await Task.Run(() => _reader.OpenSpecificTag(tag));
                 if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                 {
@@ -134,7 +134,7 @@ namespace ReaderFunctionsClass
                     else
                         result.Timeout = true;
                 }
-                _openSpecificTagLock.Release();
+                } finally { _openSpecificTagLock.Release(); }
             }
             else
                 result.Timeout = true;
@@ -146,7 +146,7 @@ namespace ReaderFunctionsClass
             var result = new ResultClass<StructOpenNoninventoriedTag>();
             if (await _openNoninventoriedTagLock.WaitAsync(_timeout))
             {
-                Reset(EventOpenNoninventoriedTag);
+                try { Reset(EventOpenNoninventoriedTag);
                 result.ReaderErrorCode = await Task.Run(() => _reader.OpenNoninventoriedTag(flag));
                 if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                 {
@@ -155,7 +155,7 @@ namespace ReaderFunctionsClass
                     else
                         result.Timeout = true;
                 }
-                _openNoninventoriedTagLock.Release();
+                } finally { _openNoninventoriedTagLock.Release(); }
             }
             else
                 result.Timeout = true;
@@ -167,7 +167,7 @@ namespace ReaderFunctionsClass
             var result = new ResultClass<StructDirectBulkGetEPCs>();
             if (await _directBulkGetEPCsLock.WaitAsync(timeToRead + _timeout))
             {
-                Reset(EventDirectBulkGetEPCs);
+                try { Reset(EventDirectBulkGetEPCs);
                 result.ReaderErrorCode = await Task.Run(() => _reader.DirectBulkGetEPCs(timeToRead));
                 if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                 {
@@ -176,7 +176,7 @@ namespace ReaderFunctionsClass
                     else
                         result.Timeout = true;
                 }
-                _directBulkGetEPCsLock.Release();
+                } finally { _directBulkGetEPCsLock.Release(); }
             }
             else
                 result.Timeout = true;
@@ -189,7 +189,7 @@ namespace ReaderFunctionsClass
             var result = new ResultClass<StructSetConfigPassword>();
             if (await _setConfigPasswordLock.WaitAsync(_timeout))
             {
-                Reset(EventSetConfigPassword);
+                try { Reset(EventSetConfigPassword);
                 result.ReaderErrorCode = await Task.Run(() => _reader.SetConfigPassword(password, newPassword));
                 if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                 {
@@ -198,7 +198,7 @@ namespace ReaderFunctionsClass
                     else
                         result.Timeout = true;
                 }
-                _setConfigPasswordLock.Release();
+                } finally { _setConfigPasswordLock.Release(); }
             }
             else
                 result.Timeout = true;
@@ -210,7 +210,7 @@ namespace ReaderFunctionsClass
             var result = new ResultClass<StructEnterConfigPassword>();
             if (await _enterConfigPasswordLock.WaitAsync(_timeout))
             {
-                Reset(EventEnterConfigPassword);
+                try { Reset(EventEnterConfigPassword);
                 result.ReaderErrorCode = await Task.Run(() => _reader.EnterConfigPassword(password));
                 if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                 {
@@ -219,7 +219,7 @@ namespace ReaderFunctionsClass
                     else
                         result.Timeout = true;
                 }
-                _enterConfigPasswordLock.Release();
+                } finally { _enterConfigPasswordLock.Release(); }
             }
             else
                 result.Timeout = true;
@@ -231,7 +231,7 @@ namespace ReaderFunctionsClass
             var result = new ResultClass<StructGPIOGetActionlist>();
             if (await _gpioGetActionlistLock.WaitAsync(_timeout))
             {
-                Reset(EventGPIOGetActionlist);
+                try { Reset(EventGPIOGetActionlist);
                 result.ReaderErrorCode = await Task.Run(() => _reader.GPIOGetActionlist(actionlist));
                 if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                 {
@@ -243,7 +243,7 @@ namespace ReaderFunctionsClass
                     else
                         result.Timeout = true;
                 }
-                _gpioGetActionlistLock.Release();
+                } finally { _gpioGetActionlistLock.Release(); }
             }
             else
                 result.Timeout = true;
@@ -255,7 +255,7 @@ namespace ReaderFunctionsClass
             var result = new ResultClass<StructGPIOSetActionlist>();
             if (await _gpioSetActionlistLock.WaitAsync(_timeout))
             {
-                Reset(EventGPIOSetActionlist);
+                try { Reset(EventGPIOSetActionlist);
                 result.ReaderErrorCode = await Task.Run(() => _reader.GPIOSetActionlist(actionlist, actions));
                 if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                 {
@@ -264,7 +264,7 @@ namespace ReaderFunctionsClass
                     else
                         result.Timeout = true;
                 }
-                _gpioSetActionlistLock.Release();
+                } finally { _gpioSetActionlistLock.Release(); }
             }
             else
                 result.Timeout = true;
@@ -276,7 +276,7 @@ namespace ReaderFunctionsClass
             var result = new ResultClass<StructSetLED>();
             if (await _setLEDLock.WaitAsync(_timeout))
             {
-                Reset(EventSetLED);
+                try { Reset(EventSetLED);
                 result.ReaderErrorCode = await Task.Run(() => _reader.SetLED(ledNumber, duration));
                 if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                 {
@@ -285,7 +285,7 @@ namespace ReaderFunctionsClass
                     else
                         result.Timeout = true;
                 }
-                _setLEDLock.Release();
+                } finally { _setLEDLock.Release(); }
             }
             else
                 result.Timeout = true;
@@ -298,7 +298,7 @@ namespace ReaderFunctionsClass
             var result = new ResultClass<StructSyncBlockPermalockAny>();
             if (await _syncBlockPermalockAnyLock.WaitAsync(_timeout))
             {
-                Reset(EventSyncBlockPermalockAny);
+                try { Reset(EventSyncBlockPermalockAny);
                 result.ReaderErrorCode = await Task.Run(() => _reader.SyncBlockPermalockAny(password, readLock, memoryBank, blockPointer, mask));
                 if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                 {
@@ -307,7 +307,7 @@ namespace ReaderFunctionsClass
                     else
                         result.Timeout = true;
                 }
-                _syncBlockPermalockAnyLock.Release();
+                } finally { _syncBlockPermalockAnyLock.Release(); }
             }
             else
                 result.Timeout = true;
@@ -321,7 +321,7 @@ namespace ReaderFunctionsClass
             var result = new ResultClass<StructSyncBlockPermalockSpecific>();
             if (await _syncBlockPermalockSpecificLock.WaitAsync(_timeout))
             {
-                Reset(EventSyncBlockPermalockSpecific);
+                try { Reset(EventSyncBlockPermalockSpecific);
                 result.ReaderErrorCode = await Task.Run(() => _reader.SyncBlockPermalockSpecific(epc, password, readLock, memoryBank, blockPointer, mask));
                 if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                 {
@@ -330,7 +330,7 @@ namespace ReaderFunctionsClass
                     else
                         result.Timeout = true;
                 }
-                _syncBlockPermalockSpecificLock.Release();
+                } finally { _syncBlockPermalockSpecificLock.Release(); }
             }
             else
                 result.Timeout = true;
@@ -343,7 +343,7 @@ namespace ReaderFunctionsClass
             var result = new ResultClass<StructSyncNXPG2XResetReadProtectAny>();
             if (await _syncNXPG2XResetReadProtectAnyLock.WaitAsync(_timeout))
             {
-                Reset(EventSyncNXPG2XResetReadProtectAny);
+                try { Reset(EventSyncNXPG2XResetReadProtectAny);
                 result.ReaderErrorCode = await Task.Run(() => _reader.SyncNXPG2XResetReadProtectAny(password));
                 if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                 {
@@ -352,7 +352,7 @@ namespace ReaderFunctionsClass
                     else
                         result.Timeout = true;
                 }
-                _syncNXPG2XResetReadProtectAnyLock.Release();
+                } finally { _syncNXPG2XResetReadProtectAnyLock.Release(); }
             }
             else
                 result.Timeout = true;
@@ -364,7 +364,7 @@ namespace ReaderFunctionsClass
             var result = new ResultClass<StructSyncNXPG2XResetReadProtectSpecific>();
             if (await _syncNXPG2XResetReadProtectSpecificLock.WaitAsync(_timeout))
             {
-                Reset(EventSyncNXPG2XResetReadProtectSpecific);
+                try { Reset(EventSyncNXPG2XResetReadProtectSpecific);
                 result.ReaderErrorCode = await Task.Run(() => _reader.SyncNXPG2XResetReadProtectSpecific(epc, password));
                 if (result.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                 {
@@ -373,7 +373,7 @@ namespace ReaderFunctionsClass
                     else
                         result.Timeout = true;
                 }
-                _syncNXPG2XResetReadProtectSpecificLock.Release();
+                } finally { _syncNXPG2XResetReadProtectSpecificLock.Release(); }
             }
             else
                 result.Timeout = true;

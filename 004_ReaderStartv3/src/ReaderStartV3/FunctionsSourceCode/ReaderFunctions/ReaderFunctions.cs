@@ -22,7 +22,7 @@ namespace ReaderFunctionsClass
 
             if (await _getPortMultiplexSequenceAndExposureTimeLock.WaitAsync(_timeout))
             {
-                Reset(RRU4DotNetEventHandler.EventGetPortMultiplexSequenceAndExposureTime);
+                try { Reset(RRU4DotNetEventHandler.EventGetPortMultiplexSequenceAndExposureTime);
 
                 result.ReaderErrorCode = await Task.Run(() => { return _reader.GetPortMultiplexSequenceAndExposureTime(); });
 
@@ -38,7 +38,7 @@ namespace ReaderFunctionsClass
                     }
                 }
 
-                _getPortMultiplexSequenceAndExposureTimeLock.Release();
+                } finally { _getPortMultiplexSequenceAndExposureTimeLock.Release(); }
             }
             else
             {
@@ -58,7 +58,7 @@ namespace ReaderFunctionsClass
 
             if (await _getModulationTypeLock.WaitAsync(_timeout))
             {
-                Reset(RRU4DotNetEventHandler.EventGetModulationType);
+                try { Reset(RRU4DotNetEventHandler.EventGetModulationType);
 
                 result.ReaderErrorCode = await Task.Run(() => { return _reader.GetModulationType(); });
 
@@ -74,7 +74,7 @@ namespace ReaderFunctionsClass
                     }
                 }
 
-                _getModulationTypeLock.Release();
+                } finally { _getModulationTypeLock.Release(); }
             }
             else
             {
@@ -94,7 +94,7 @@ namespace ReaderFunctionsClass
 
             if (await _getProfileLock.WaitAsync(_timeout))
             {
-                Reset(RRU4DotNetEventHandler.EventGetProfile);
+                try { Reset(RRU4DotNetEventHandler.EventGetProfile);
 
                 result.ReaderErrorCode = await Task.Run(() => { return _reader.GetProfile(); });
 
@@ -110,7 +110,7 @@ namespace ReaderFunctionsClass
                     }
                 }
 
-                _getProfileLock.Release();
+                } finally { _getProfileLock.Release(); }
             }
             else
             {
@@ -131,7 +131,7 @@ namespace ReaderFunctionsClass
 
             if (await _getETSIPortChannelListLock.WaitAsync(_timeout))
             {
-                Reset(RRU4DotNetEventHandler.EventGetETSIPortChannelList);
+                try { Reset(RRU4DotNetEventHandler.EventGetETSIPortChannelList);
 
                 result.ReaderErrorCode = await Task.Run(() => { return _reader.GetETSIPortChannelList(port); });
 
@@ -151,7 +151,7 @@ namespace ReaderFunctionsClass
                     }
                 }
 
-                _getETSIPortChannelListLock.Release();
+                } finally { _getETSIPortChannelListLock.Release(); }
             }
             else
             {
@@ -171,7 +171,7 @@ namespace ReaderFunctionsClass
 
             if (await _getCarrierFollowUpTimeLock.WaitAsync(_timeout))
             {
-                Reset(RRU4DotNetEventHandler.EventGetCarrierFollowUpTime);
+                try { Reset(RRU4DotNetEventHandler.EventGetCarrierFollowUpTime);
 
                 result.ReaderErrorCode = await Task.Run(() => { return _reader.GetCarrierFollowUpTime(); });
 
@@ -187,7 +187,7 @@ namespace ReaderFunctionsClass
                     }
                 }
 
-                _getCarrierFollowUpTimeLock.Release();
+                } finally { _getCarrierFollowUpTimeLock.Release(); }
             }
             else
             {
@@ -207,7 +207,7 @@ namespace ReaderFunctionsClass
 
             if (await _getInitialQLock.WaitAsync(_timeout))
             {
-                Reset(RRU4DotNetEventHandler.EventGetInitialQ);
+                try { Reset(RRU4DotNetEventHandler.EventGetInitialQ);
 
                 result.ReaderErrorCode = await Task.Run(() => { return _reader.GetInitialQ(); });
 
@@ -223,7 +223,7 @@ namespace ReaderFunctionsClass
                     }
                 }
 
-                _getInitialQLock.Release();
+                } finally { _getInitialQLock.Release(); }
             }
             else
             {
@@ -243,7 +243,7 @@ namespace ReaderFunctionsClass
 
             if (await _getSelSessionAndTargetLock.WaitAsync(_timeout))
             {
-                Reset(RRU4DotNetEventHandler.EventGetSelSessionAndTarget);
+                try { Reset(RRU4DotNetEventHandler.EventGetSelSessionAndTarget);
 
                 result.ReaderErrorCode = await Task.Run(() => { return _reader.GetSelSessionAndTarget(); });
 
@@ -259,7 +259,7 @@ namespace ReaderFunctionsClass
                     }
                 }
 
-                _getSelSessionAndTargetLock.Release();
+                } finally { _getSelSessionAndTargetLock.Release(); }
             }
             else
             {
@@ -282,7 +282,7 @@ namespace ReaderFunctionsClass
 
             if (await _setCableLossAndAntennaGainLock.WaitAsync(_timeout))
             {
-                Reset(RRU4DotNetEventHandler.EventSetCableLossAndAntennaGain);
+                try { Reset(RRU4DotNetEventHandler.EventSetCableLossAndAntennaGain);
 
                 result.ReaderErrorCode = await Task.Run(() => { return _reader.SetCableLossAndAntennaGain(port, cableLoss, antennaGain); });
 
@@ -298,7 +298,7 @@ namespace ReaderFunctionsClass
                     }
                 }
 
-                _setCableLossAndAntennaGainLock.Release();
+                } finally { _setCableLossAndAntennaGainLock.Release(); }
             }
             else
             {
@@ -319,7 +319,7 @@ namespace ReaderFunctionsClass
 
             if (await _setPortMultiplexSequenceAndExposureTimeLock.WaitAsync(_timeout))
             {
-                Reset(RRU4DotNetEventHandler.EventSetPortMultiplexSequenceAndExposureTime);
+                try { Reset(RRU4DotNetEventHandler.EventSetPortMultiplexSequenceAndExposureTime);
 
                 result.ReaderErrorCode = await Task.Run(() => { return _reader.SetPortMultiplexSequenceAndExposureTime(portMultiplexAndExposureTimeList); });
 
@@ -335,7 +335,7 @@ namespace ReaderFunctionsClass
                     }
                 }
 
-                _setPortMultiplexSequenceAndExposureTimeLock.Release();
+                } finally { _setPortMultiplexSequenceAndExposureTimeLock.Release(); }
             }
             else
             {
@@ -356,7 +356,7 @@ namespace ReaderFunctionsClass
 
             if (await _setCommunicationStandardLock.WaitAsync(_timeout))
             {
-                Reset(RRU4DotNetEventHandler.EventSetCommunicationStandard);
+                try { Reset(RRU4DotNetEventHandler.EventSetCommunicationStandard);
 
                 result.ReaderErrorCode = await Task.Run(() => { return _reader.SetCommunicationStandard(communicationStandard); });
 
@@ -372,7 +372,7 @@ namespace ReaderFunctionsClass
                     }
                 }
 
-                _setCommunicationStandardLock.Release();
+                } finally { _setCommunicationStandardLock.Release(); }
             }
             else
             {
@@ -394,7 +394,7 @@ namespace ReaderFunctionsClass
 
             if (await _setETSIPortChannelListLock.WaitAsync(_timeout))
             {
-                Reset(RRU4DotNetEventHandler.EventSetETSIPortChannelList);
+                try { Reset(RRU4DotNetEventHandler.EventSetETSIPortChannelList);
 
                 result.ReaderErrorCode = await Task.Run(() => { return _reader.SetETSIPortChannelList(port, channelList); });
 
@@ -410,7 +410,7 @@ namespace ReaderFunctionsClass
                     }
                 }
 
-                _setETSIPortChannelListLock.Release();
+                } finally { _setETSIPortChannelListLock.Release(); }
             }
             else
             {
@@ -431,7 +431,7 @@ namespace ReaderFunctionsClass
 
             if (await _setCarrierFollowUpTimeLock.WaitAsync(_timeout))
             {
-                Reset(RRU4DotNetEventHandler.EventSetCarrierFollowUpTime);
+                try { Reset(RRU4DotNetEventHandler.EventSetCarrierFollowUpTime);
 
                 result.ReaderErrorCode = await Task.Run(() => { return _reader.SetCarrierFollowUpTime(carrierFollowUpTime); });
 
@@ -447,7 +447,7 @@ namespace ReaderFunctionsClass
                     }
                 }
 
-                _setCarrierFollowUpTimeLock.Release();
+                } finally { _setCarrierFollowUpTimeLock.Release(); }
             }
             else
             {
@@ -468,7 +468,7 @@ namespace ReaderFunctionsClass
 
             if (await _setInitialQLock.WaitAsync(_timeout))
             {
-                Reset(RRU4DotNetEventHandler.EventSetInitialQ);
+                try { Reset(RRU4DotNetEventHandler.EventSetInitialQ);
 
                 result.ReaderErrorCode = await Task.Run(() => { return _reader.SetInitialQ(initialQ); });
 
@@ -484,7 +484,7 @@ namespace ReaderFunctionsClass
                     }
                 }
 
-                _setInitialQLock.Release();
+                } finally { _setInitialQLock.Release(); }
             }
             else
             {
@@ -507,7 +507,7 @@ namespace ReaderFunctionsClass
 
             if (await _setSelSessionAndTargetLock.WaitAsync(_timeout))
             {
-                Reset(RRU4DotNetEventHandler.EventSetSelSessionAndTarget);
+                try { Reset(RRU4DotNetEventHandler.EventSetSelSessionAndTarget);
 
                 result.ReaderErrorCode = await Task.Run(() => { return _reader.SetSelSessionAndTarget(sel, session, target); });
 
@@ -523,7 +523,7 @@ namespace ReaderFunctionsClass
                     }
                 }
 
-                _setSelSessionAndTargetLock.Release();
+                } finally { _setSelSessionAndTargetLock.Release(); }
             }
             else
             {
@@ -544,7 +544,7 @@ namespace ReaderFunctionsClass
 
             if (await _getParameterByConfigIDLock.WaitAsync(_timeout))
             {
-                Reset(RRU4DotNetEventHandler.EventGetParameterByConfigID);
+                try { Reset(RRU4DotNetEventHandler.EventGetParameterByConfigID);
 
                 result.ReaderErrorCode = await Task.Run(() => { return _reader.GetParameterByConfigId(configID); });
 
@@ -560,7 +560,7 @@ namespace ReaderFunctionsClass
                     }
                 }
 
-                _getParameterByConfigIDLock.Release();
+                } finally { _getParameterByConfigIDLock.Release(); }
             }
             else
             {
@@ -581,7 +581,7 @@ namespace ReaderFunctionsClass
 
             if (await _getSelectFilterDataLock.WaitAsync(_timeout))
             {
-                Reset(RRU4DotNetEventHandler.EventGetSelectFilterData);
+                try { Reset(RRU4DotNetEventHandler.EventGetSelectFilterData);
 
                 result.ReaderErrorCode = await Task.Run(() => { return _reader.GetSelectFilterData(selectFilter); });
 
@@ -601,7 +601,7 @@ namespace ReaderFunctionsClass
                     }
                 }
 
-                _getSelectFilterDataLock.Release();
+                } finally { _getSelectFilterDataLock.Release(); }
             }
             else
             {
@@ -629,7 +629,7 @@ namespace ReaderFunctionsClass
 
             if (await _setSelectFilterDataLock.WaitAsync(_timeout))
             {
-                Reset(RRU4DotNetEventHandler.EventSetSelectFilterData);
+                try { Reset(RRU4DotNetEventHandler.EventSetSelectFilterData);
 
                 result.ReaderErrorCode = await Task.Run(() => { return _reader.SetSelectFilterData(selectFilter, onOffFlag, target, action, memoryBank, bitPointer, maskBitLength, maskData); });
 
@@ -645,7 +645,7 @@ namespace ReaderFunctionsClass
                     }
                 }
 
-                _setSelectFilterDataLock.Release();
+                } finally { _setSelectFilterDataLock.Release(); }
             }
             else
             {

@@ -15,7 +15,7 @@ namespace ReaderFunctionsClass
             var success = await _measureTxPowerLock.WaitAsync(_timeout);
             if (success)
             {
-                Reset(EventMeasureTxPower);
+                try { Reset(EventMeasureTxPower);
                 result.ReaderErrorCode = await Task.Run(() => _reader.MeasureTxPower());
                 if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
@@ -29,7 +29,7 @@ namespace ReaderFunctionsClass
                         result.Timeout = true;
                     }
                 }
-                _measureTxPowerLock.Release();
+                } finally { _measureTxPowerLock.Release(); }
             }
             else
             {
@@ -46,7 +46,7 @@ namespace ReaderFunctionsClass
             var success = await _measureRxPowerLock.WaitAsync(_timeout);
             if (success)
             {
-                Reset(EventMeasureRxPower);
+                try { Reset(EventMeasureRxPower);
                 result.ReaderErrorCode = await Task.Run(() => _reader.MeasureRxPower());
                 if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
@@ -60,7 +60,7 @@ namespace ReaderFunctionsClass
                         result.Timeout = true;
                     }
                 }
-                _measureRxPowerLock.Release();
+                } finally { _measureRxPowerLock.Release(); }
             }
             else
             {
@@ -76,7 +76,7 @@ namespace ReaderFunctionsClass
             var success = await _measureVSWRLock.WaitAsync(_timeout);
             if (success)
             {
-                Reset(EventMeasureVSWR);
+                try { Reset(EventMeasureVSWR);
                 result.ReaderErrorCode = await Task.Run(() => _reader.MeasureVSWR());
                 if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
@@ -90,7 +90,7 @@ namespace ReaderFunctionsClass
                         result.Timeout = true;
                     }
                 }
-                _measureVSWRLock.Release();
+                } finally { _measureVSWRLock.Release(); }
             }
             else
             {
@@ -107,7 +107,7 @@ namespace ReaderFunctionsClass
             var success = await _getTemperatureLock.WaitAsync(_timeout);
             if (success)
             {
-                Reset(EventGetTemperature);
+                try { Reset(EventGetTemperature);
                 result.ReaderErrorCode = await Task.Run(() => _reader.GetTemperature());
                 if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
@@ -121,7 +121,7 @@ namespace ReaderFunctionsClass
                         result.Timeout = true;
                     }
                 }
-                _getTemperatureLock.Release();
+                } finally { _getTemperatureLock.Release(); }
             }
             else
             {
@@ -138,7 +138,7 @@ namespace ReaderFunctionsClass
             var success = await _getTimeLock.WaitAsync(_timeout);
             if (success)
             {
-                Reset(EventGetTime);
+                try { Reset(EventGetTime);
                 result.ReaderErrorCode = await Task.Run(() => _reader.GetTime());
                 if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
@@ -152,7 +152,7 @@ namespace ReaderFunctionsClass
                         result.Timeout = true;
                     }
                 }
-                _getTimeLock.Release();
+                } finally { _getTimeLock.Release(); }
             }
             else
             {
@@ -169,7 +169,7 @@ namespace ReaderFunctionsClass
             var success = await _getUptimeInMillisecondsLock.WaitAsync(_timeout);
             if (success)
             {
-                Reset(EventGetUptimeInMilliseconds);
+                try { Reset(EventGetUptimeInMilliseconds);
                 result.ReaderErrorCode = await Task.Run(() => _reader.GetUptimeInMilliseconds());
                 if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
@@ -183,7 +183,7 @@ namespace ReaderFunctionsClass
                         result.Timeout = true;
                     }
                 }
-                _getUptimeInMillisecondsLock.Release();
+                } finally { _getUptimeInMillisecondsLock.Release(); }
             }
             else
             {
@@ -200,7 +200,7 @@ namespace ReaderFunctionsClass
             var success = await _getUptimeInSecondsLock.WaitAsync(_timeout);
             if (success)
             {
-                Reset(EventGetUptimeInSeconds);
+                try { Reset(EventGetUptimeInSeconds);
                 result.ReaderErrorCode = await Task.Run(() => _reader.GetUptimeInSeconds());
                 if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
@@ -214,7 +214,7 @@ namespace ReaderFunctionsClass
                         result.Timeout = true;
                     }
                 }
-                _getUptimeInSecondsLock.Release();
+                } finally { _getUptimeInSecondsLock.Release(); }
             }
             else
             {
@@ -231,7 +231,7 @@ namespace ReaderFunctionsClass
             var success = await _setTimeLock.WaitAsync(_timeout);
             if (success)
             {
-                Reset(EventSetTime);
+                try { Reset(EventSetTime);
                 result.ReaderErrorCode = await Task.Run(() => _reader.SetTime(time));
                 if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
@@ -245,7 +245,7 @@ namespace ReaderFunctionsClass
                         result.Timeout = true;
                     }
                 }
-                _setTimeLock.Release();
+                } finally { _setTimeLock.Release(); }
             }
             else
             {
@@ -262,7 +262,7 @@ namespace ReaderFunctionsClass
             var success = await _getLicenseKeyLock.WaitAsync(_timeout);
             if (success)
             {
-                Reset(EventGetLicenseKey);
+                try { Reset(EventGetLicenseKey);
                 result.ReaderErrorCode = await Task.Run(() => _reader.GetLicenseKey());
                 if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
@@ -276,7 +276,7 @@ namespace ReaderFunctionsClass
                         result.Timeout = true;
                     }
                 }
-                _getLicenseKeyLock.Release();
+                } finally { _getLicenseKeyLock.Release(); }
             }
             else
             {
@@ -293,7 +293,7 @@ namespace ReaderFunctionsClass
             var success = await _setLicenseKeyLock.WaitAsync(_timeout);
             if (success)
             {
-                Reset(EventSetLicenseKey);
+                try { Reset(EventSetLicenseKey);
                 result.ReaderErrorCode = await Task.Run(() => _reader.SetLicenseKey(licenseKey));
                 if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
@@ -307,7 +307,7 @@ namespace ReaderFunctionsClass
                         result.Timeout = true;
                     }
                 }
-                _setLicenseKeyLock.Release();
+                } finally { _setLicenseKeyLock.Release(); }
             }
             else
             {
@@ -323,7 +323,7 @@ namespace ReaderFunctionsClass
 
             if (success)
             {
-                Reset(EventGetIOCardExtendedInfo);
+                try { Reset(EventGetIOCardExtendedInfo);
 
                 result.ReaderErrorCode = await Task.Run(() => _reader.GetIOCardExtendedInfo(cardNumber));
                 if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
@@ -340,7 +340,7 @@ namespace ReaderFunctionsClass
                         result.Timeout = true;
                     }
                 }
-                _getIOCardExtendedInfoLock.Release();
+                } finally { _getIOCardExtendedInfoLock.Release(); }
             }
             else
             {
@@ -356,7 +356,7 @@ namespace ReaderFunctionsClass
             var success = await _getIOCardHwConfigLock.WaitAsync(_timeout);
             if (success)
             {
-                Reset(EventGetIOCardHwConfig);
+                try { Reset(EventGetIOCardHwConfig);
                 result.ReaderErrorCode = await Task.Run(() => _reader.GetIOCardHwConfig(cardNumber));
                 if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
@@ -370,7 +370,7 @@ namespace ReaderFunctionsClass
                         result.Timeout = true;
                     }
                 }
-                _getIOCardHwConfigLock.Release();
+                } finally { _getIOCardHwConfigLock.Release(); }
             }
             else
             {
@@ -386,7 +386,7 @@ namespace ReaderFunctionsClass
             var success = await _firmwareUpdatePrepareLock.WaitAsync(_timeout);
             if (success)
             {
-                Reset(EventFirmwareUpdatePrepare);
+                try { Reset(EventFirmwareUpdatePrepare);
                 result.ReaderErrorCode = await Task.Run(() => _reader.FirmwareUpdatePrepare(length, crc));
 
                 if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
@@ -401,7 +401,7 @@ namespace ReaderFunctionsClass
                         result.Timeout = true;
                     }
                 }
-                _firmwareUpdatePrepareLock.Release();
+                } finally { _firmwareUpdatePrepareLock.Release(); }
             }
             else
             {
@@ -416,7 +416,7 @@ namespace ReaderFunctionsClass
             var success = await _firmwareUpdateTransmitDataLock.WaitAsync(_timeout);
             if (success)
             {
-                Reset(EventFirmwareUpdateTransmitData);
+                try { Reset(EventFirmwareUpdateTransmitData);
                 result.ReaderErrorCode = await Task.Run(() => _reader.FirmwareUpdateTransmitData(data));
                 if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
@@ -430,7 +430,7 @@ namespace ReaderFunctionsClass
                         result.Timeout = true;
                     }
                 }
-                _firmwareUpdateTransmitDataLock.Release();
+                } finally { _firmwareUpdateTransmitDataLock.Release(); }
             }
             else
             {
@@ -449,7 +449,7 @@ namespace ReaderFunctionsClass
             var success = await _firmwareUpdateFlashLock.WaitAsync(flashTimeout);
             if (success)
             {
-                Reset(EventFirmwareUpdateFlash);
+                try { Reset(EventFirmwareUpdateFlash);
                 result.ReaderErrorCode = await Task.Run(() => _reader.FirmwareUpdateFlash());
 
                 if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
@@ -464,7 +464,7 @@ namespace ReaderFunctionsClass
                         result.Timeout = true;
                     }
                 }
-                _firmwareUpdateFlashLock.Release();
+                } finally { _firmwareUpdateFlashLock.Release(); }
             }
             else { result.Timeout = true; }
             return result;
@@ -477,7 +477,7 @@ namespace ReaderFunctionsClass
             var success = await _syncGetEPCsLock.WaitAsync(time + _timeout);
             if (success)
             {
-                Reset(EventSyncGetEPCs);
+                try { Reset(EventSyncGetEPCs);
                 result.ReaderErrorCode = await Task.Run(() => _reader.SyncBulkGetEPCs(time));
                 if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
@@ -491,7 +491,7 @@ namespace ReaderFunctionsClass
                         result.Timeout = true;
                     }
                 }
-                _syncGetEPCsLock.Release();
+                } finally { _syncGetEPCsLock.Release(); }
             }
             else
             {
@@ -508,7 +508,7 @@ namespace ReaderFunctionsClass
             var success = await _syncGetEPCsLock.WaitAsync(_timeout);
             if (success)
             {
-                Reset(EventSyncGetEPCs);
+                try { Reset(EventSyncGetEPCs);
                 result.ReaderErrorCode = await Task.Run(() => _reader.SyncGetEPCs());
                 if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
@@ -522,7 +522,7 @@ namespace ReaderFunctionsClass
                         result.Timeout = true;
                     }
                 }
-                _syncGetEPCsLock.Release();
+                } finally { _syncGetEPCsLock.Release(); }
             }
             else
             {
@@ -539,7 +539,7 @@ namespace ReaderFunctionsClass
             var success = await _syncRSSILEDBarSpecificLock.WaitAsync(_timeout);
             if (success)
             {
-                Reset(EventSyncRSSILEDBarSpecific);
+                try { Reset(EventSyncRSSILEDBarSpecific);
                 result.ReaderErrorCode = await Task.Run(() => _reader.SyncRSSILedBarSpecific(epc, rssiLEDBarControlFlag, port));
                 if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
@@ -553,7 +553,7 @@ namespace ReaderFunctionsClass
                         result.Timeout = true;
                     }
                 }
-                _syncRSSILEDBarSpecificLock.Release();
+                } finally { _syncRSSILEDBarSpecificLock.Release(); }
             }
             else
             {

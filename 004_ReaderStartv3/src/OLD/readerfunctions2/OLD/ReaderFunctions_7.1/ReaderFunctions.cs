@@ -189,7 +189,7 @@ namespace ReaderFunctionsClass
             var success = await _hsmSetAESKeyLock.WaitAsync(_timeout);
             if (success)
             {
-                RRU4DotNetEventHandler.EventHSMSetAESKey.Reset();
+                try { RRU4DotNetEventHandler.EventHSMSetAESKey.Reset();
                 rc.ReaderErrorCode = await Task.Run((() =>
                 {
                     var ec = _reader.HSMSetAESKey(keyIndex, aesKey, iv, hsmWrappingAlgorithm);
@@ -209,7 +209,7 @@ namespace ReaderFunctionsClass
                     }
                 }
 
-                _hsmSetAESKeyLock.Release();
+                } finally { _hsmSetAESKeyLock.Release(); }
             }
             else
             {
@@ -228,7 +228,7 @@ namespace ReaderFunctionsClass
             var success = await _txGen2CommandSelectLock.WaitAsync(_timeout);
             if (success)
             {
-                RRU4DotNetEventHandler.EventTxGen2CommandSelect.Reset();
+                try { RRU4DotNetEventHandler.EventTxGen2CommandSelect.Reset();
                 rc.ReaderErrorCode = await Task.Run((() =>
                 {
                     var ec = _reader.TxGen2CommandSelect(target, action, tagMemoryBank, pointer, maskBitLength, mask);
@@ -248,7 +248,7 @@ namespace ReaderFunctionsClass
                     }
                 }
 
-                _txGen2CommandSelectLock.Release();
+                } finally { _txGen2CommandSelectLock.Release(); }
             }
             else
             {
