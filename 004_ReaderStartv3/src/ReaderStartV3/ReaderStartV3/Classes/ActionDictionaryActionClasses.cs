@@ -475,6 +475,13 @@ namespace ReaderStartV3.Classes
                 if (_dhcp != value)
                 {
                     _dhcp = value;
+                    System.Net.IPAddress ipAddress = null, subnetMask = null, gateway = null;
+                    IPAddressHasError = (_ipAddressAsString == null || !System.Net.IPAddress.TryParse(_ipAddressAsString, out ipAddress)) && !_dhcp;
+                    if (!IPAddressHasError) IPAddress = ipAddress;
+                    SubnetMaskHasError = (_subnetMaskAsString == null || !System.Net.IPAddress.TryParse(_subnetMaskAsString, out subnetMask)) && !_dhcp;
+                    if (!SubnetMaskHasError) SubnetMask = subnetMask;
+                    GatewayHasError = (_gatewayAsString == null || !System.Net.IPAddress.TryParse(_gatewayAsString, out gateway)) && !_dhcp;
+                    if (!GatewayHasError) Gateway = gateway;
                     NotifyOfPropertyChange(() => DHCP);
                 }
             }
