@@ -64,7 +64,7 @@ namespace ReaderStartV3.Tests
         }
 
         [Fact]
-        public async Task ReadDataUntilEndOfBankSpecific_TwoTagsWithTheSelectedEPCAreBothListedWithTheirDataAndMarkedAsMultiple()
+        public async Task ReadDataSpecific_AndUntilEndOfBank_TwoTagsWithTheSelectedEPCAreBothListedWithTheirDataAndMarkedAsMultiple()
         {
             _fixture.Fresh().Field.AddRange(new[]
             {
@@ -77,9 +77,13 @@ namespace ReaderStartV3.Tests
             tab.MemoryBankRead = MemoryBankClass.MemoryBankUser;
 
             await Run(tab, tab.ReadDataUntilEndOfBankSpecific);
+            var untilEndOfBank = tab.Tags.Select(t => (string.Join(",", t.Data.Select(d => d.Value)), t.MultipleTag)).ToList();
+            tab.Tag = tab.Tags.First();
+            tab.WordCount = 1;
+            await Run(tab, tab.ReadDataSpecific);
 
-            Assert.Equal(new[] { "1,2", "3,4" }, tab.Tags.Select(t => string.Join(",", t.Data.Select(d => d.Value))));
-            Assert.All(tab.Tags, t => Assert.True(t.MultipleTag));
+            Assert.Equal(new[] { ("1,2", true), ("3,4", true) }, untilEndOfBank);
+            Assert.Equal(new[] { ("1", true), ("3", true) }, tab.Tags.Select(t => (string.Join(",", t.Data.Select(d => d.Value)), t.MultipleTag)));
         }
 
         [Fact]

@@ -8,6 +8,7 @@ using ReaderStartV3.Classes;
 using ReaderStartV3.Helper;
 using ReaderStartV3.Properties;
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 
@@ -28,13 +29,14 @@ namespace ReaderStartV3.ViewModels
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncReadDataSpecific: {Resources.Successful}", Classes.EnumMessageType.Info));
                         var EPCList = result.ResultData.EPCList;
+                        var addedTags = new List<TagWithDataAndTypeClass>();
                         for (int i = 0; i < EPCList!.Length; i++)
                         {
                             var tEPCListEntry = EPCList[i];
                             TagWithDataAndTypeClass newTag = new TagWithDataAndTypeClass(tEPCListEntry.pEPC, tEPCListEntry.ubPort)!;
 
                             TagWithDataAndTypeClass? existingTag;
-                            while ((existingTag = this.Tags?.FirstOrDefault(e => string.Equals(e.EPCAsString, newTag.EPCAsString, StringComparison.Ordinal) && e.PortAndProperty == newTag.PortAndProperty)) != null)
+                            while ((existingTag = this.Tags?.FirstOrDefault(e => string.Equals(e.EPCAsString, newTag.EPCAsString, StringComparison.Ordinal) && e.PortAndProperty == newTag.PortAndProperty && !addedTags.Any(a => ReferenceEquals(a, e)))) != null)
                             {
                                 this.Tags!.Remove(existingTag);
                             }
@@ -64,6 +66,7 @@ namespace ReaderStartV3.ViewModels
                                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Resources.Tag}: {EPCToString.FormatNullEPC(newTag.EPC, " ")}: {TranslateTagErrorCode.Translate(tEPCListEntry.enTagErrorCode)}", Classes.EnumMessageType.Error));
                             }
                             this.Tags.Add(newTag);
+                            addedTags.Add(newTag);
                         }
 
                         this.Tag = this.Tags?.FirstOrDefault(e => string.Equals(e.EPCAsString, oldEPC, StringComparison.Ordinal) && e.PortAndProperty == oldPortAndProperty)!;
