@@ -104,7 +104,7 @@ namespace ReaderStartV3.Tests
         private static XElement WLANRequest(string name, object autoStart, object accessPoints) =>
             new XElement("RRU4Configuration", new XElement("Network", new XElement(name, new XElement("General", new XElement("AutoStart", autoStart)), new XElement("AccessPoints", accessPoints))));
 
-        /// <summary>WLANAddAccessPoint shows the window through the dialog manager (WPF): the window set up as WLANAddEditDeleteAcessPoint
+        /// <summary>WLANAddAccessPoint shows the window through the dialog manager (WPF): the window set up as WLANAddEditDeleteAccessPoint
         /// sets it up, its access point added to the interface's list on OK, then written and read back.</summary>
         [Fact]
         public async Task WLANAccessPoint_AddedThroughTheWindowIsWrittenToTheLinuxModuleAndReadBack()

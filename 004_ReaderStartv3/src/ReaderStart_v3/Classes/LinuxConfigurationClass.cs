@@ -409,11 +409,11 @@ namespace ReaderStartV3.Classes
             LinuxConfigurationGeneralClass linuxConfigurationGeneral = new LinuxConfigurationGeneralClass();
             try
             {
-                XmlNode? hostnameTEstNode = xmlDocument.SelectSingleNode(@"RRU4Configuration")?.SelectSingleNode(@"Hostname");
+                XmlNode? hostnameNode = xmlDocument.SelectSingleNode(@"RRU4Configuration")?.SelectSingleNode(@"Hostname");
 
-                if (hostnameTEstNode != null)
+                if (hostnameNode != null)
                 {
-                    linuxConfigurationGeneral.Hostname = hostnameTEstNode.InnerText;
+                    linuxConfigurationGeneral.Hostname = hostnameNode.InnerText;
                 }
 
                 XmlNode? keepAliveTimeNode = xmlDocument.SelectSingleNode(@"RRU4Configuration")?.SelectSingleNode(@"Network")?.SelectSingleNode(@"eth0")?.SelectSingleNode(@"IPv4");
@@ -1172,22 +1172,22 @@ namespace ReaderStartV3.Classes
 
         public async void WLANAddAccessPoint()
         {
-            await WLANAddEditDeleteAcessPoint(EnumAddEditDelete.Add);
+            await WLANAddEditDeleteAccessPoint(EnumAddEditDelete.Add);
         }
 
         public bool CanWLANEditAccessPoint => _linuxConfigurationWiFi?.AccessPoint != null;
         public async void WLANEditAccessPoint()
         {
-            await WLANAddEditDeleteAcessPoint(EnumAddEditDelete.Edit);
+            await WLANAddEditDeleteAccessPoint(EnumAddEditDelete.Edit);
         }
 
         public bool CanWLANDeleteAccessPoint => _linuxConfigurationWiFi?.AccessPoint != null;
         public async void WLANDeleteAccessPoint()
         {
-            await WLANAddEditDeleteAcessPoint(EnumAddEditDelete.Delete);
+            await WLANAddEditDeleteAccessPoint(EnumAddEditDelete.Delete);
         }
 
-        private async Task WLANAddEditDeleteAcessPoint(EnumAddEditDelete addEditDelete)
+        private async Task WLANAddEditDeleteAccessPoint(EnumAddEditDelete addEditDelete)
         {
             LinuxConfigurationWiFiAccessPointClass? linuxConfigurationWiFiAccessPoint;
             switch (addEditDelete)
@@ -2640,7 +2640,7 @@ namespace ReaderStartV3.Classes
         
         public async void RowSelect()
         {
-            await WLANAddEditDeleteAcessPoint(EnumAddEditDelete.Edit);
+            await WLANAddEditDeleteAccessPoint(EnumAddEditDelete.Edit);
         }
 
         #endregion

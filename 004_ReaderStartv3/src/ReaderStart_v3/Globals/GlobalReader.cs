@@ -508,11 +508,11 @@ namespace ReaderStartV3.Globals
                     if (numberOfTx160KEntries != null) tx160MaxPortPower = ini.ReadInteger("Tx160k", $"Entry{numberOfTx160KEntries}MaxPortPower") ?? 0;
                     for (var i = 1; i <= numberOfAntennaPorts; i++)
                     {
-                        var krakiId = ini.ReadInteger($"AntennaPort{i}", "EVSANEXId");
+                        var evsanexId = ini.ReadInteger($"AntennaPort{i}", "EVSANEXId");
                         var maxPortPower = ini.ReadInteger($"AntennaPort{i}", "MaxPortPower");
                         var cableLoss = ini.ReadInteger($"AntennaPort{i}", "CableLoss");
                         var antennaGain = ini.ReadInteger($"AntennaPort{i}", "AntennaGain");
-                        antennaPorts.Add(new AntennaPortClass(i) { KRAIID = krakiId, MaxPortPower = maxPortPower, CableLoss = cableLoss, AntennaGain = antennaGain });
+                        antennaPorts.Add(new AntennaPortClass(i) { KRAIID = evsanexId, MaxPortPower = maxPortPower, CableLoss = cableLoss, AntennaGain = antennaGain });
                     }
                 }
             }
@@ -760,22 +760,22 @@ namespace ReaderStartV3.Globals
         {
             var ok = false;
             string message;
-            var customCommandResult = await SetExtendedResultFlagTask(extendedResultFlagMask).ConfigureAwait(false);
-            if (customCommandResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
+            var setExtendedResultFlagResult = await SetExtendedResultFlagTask(extendedResultFlagMask).ConfigureAwait(false);
+            if (setExtendedResultFlagResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
             {
-                if (!customCommandResult.Timeout)
+                if (!setExtendedResultFlagResult.Timeout)
                 {
-                    if (customCommandResult.ResultData.ResultFlag == tResultFlag.NOERROR)
+                    if (setExtendedResultFlagResult.ResultData.ResultFlag == tResultFlag.NOERROR)
                     {
                         ok = true;
                         message = $@"{nameof(SetExtendedResultFlag)}({extendedResultFlagMask}): {Properties.Resources.Successful}";
                     }
-                    else message = $@"{nameof(SetExtendedResultFlag)}({extendedResultFlagMask}): {customCommandResult.ResultData.ResultFlag.Translate()}";
+                    else message = $@"{nameof(SetExtendedResultFlag)}({extendedResultFlagMask}): {setExtendedResultFlagResult.ResultData.ResultFlag.Translate()}";
                 }
                 else message = $@"{nameof(SetExtendedResultFlag)}({extendedResultFlagMask}): {Properties.Resources.Timeout}";
             }
             else
-                message = $@"{nameof(SetExtendedResultFlag)}({extendedResultFlagMask}): {customCommandResult.ReaderErrorCode.Translate()}";
+                message = $@"{nameof(SetExtendedResultFlag)}({extendedResultFlagMask}): {setExtendedResultFlagResult.ReaderErrorCode.Translate()}";
             return (ok, message);
         }
 

@@ -437,13 +437,13 @@ namespace RRU4DotNetEventHandlerClass
         #endregion
         #region ResultHandlerGetHwVersion
 
-        private static void ResultHandlerGetHwVersion(CRRU4 rru4, string cpuDescription, string paDescription, string[] modulDesciptionList)
+        private static void ResultHandlerGetHwVersion(CRRU4 rru4, string cpuDescription, string paDescription, string[] moduleDescriptionList)
         {
             DataGetHwVersion.RRU4 = rru4;
             DataGetHwVersion.CPUDescription = cpuDescription;
             DataGetHwVersion.PADescription = paDescription;
-            DataGetHwVersion.ModulDesciptionList = new string[modulDesciptionList.Length];
-            Array.Copy(modulDesciptionList, DataGetHwVersion.ModulDesciptionList, modulDesciptionList.Length);
+            DataGetHwVersion.ModuleDescriptionList = new string[moduleDescriptionList.Length];
+            Array.Copy(moduleDescriptionList, DataGetHwVersion.ModuleDescriptionList, moduleDescriptionList.Length);
 
             EventGetHwVersion.Release();
         }

@@ -59,7 +59,7 @@ namespace RRU4DotNetEventHandlerClass
         /// <param name="data">Byte data</param>
         public delegate void AppDelegate(RRU4DotNet.CRRU4 rru4, RRU4DotNet.tResultFlag resultFlag, byte[] data);
 
-        #region Appplication Event Structs
+        #region Application Event Structs
 
         public struct StructASyncAuthenticateAnyASync
         {
@@ -537,7 +537,7 @@ namespace RRU4DotNetEventHandlerClass
             public RRU4DotNet.CRRU4 RRU4;
             public string CPUDescription;
             public string PADescription;
-            public string[] ModulDesciptionList;
+            public string[] ModuleDescriptionList;
         }
 
         public struct StructGetIOCardExtendedInfo

@@ -235,7 +235,7 @@ namespace ReaderFunctionsClass
                     switch (command)
                     {
                         case EnumProfinetIO.GetVersion:
-                            ProfinetIOGetVersion = (reder, resultFlag, resultData) =>
+                            ProfinetIOGetVersion = (reader, resultFlag, resultData) =>
                             {
                                 result.ResultFlag = resultFlag;
                                 result.ResultData = CopyArray(resultData);

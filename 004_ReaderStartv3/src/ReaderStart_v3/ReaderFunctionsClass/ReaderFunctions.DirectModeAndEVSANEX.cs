@@ -81,7 +81,7 @@ namespace ReaderFunctionsClass
         internal static async Task<ResultClass<StructEVSANEXGetSwVersion>> EVSANEXGetSwVersionTask()
         {
             var result = new ResultClass<StructEVSANEXGetSwVersion>();
-            if (await _ktaiGetSwVersionLock.WaitAsync(_timeout))
+            if (await _evsanexGetSwVersionLock.WaitAsync(_timeout))
             {
                 try { Reset(EventEVSANEXGetSwVersion);
                 result.ReaderErrorCode = await Task.Run(() => _reader.EVSANEXGetSwVersion());
@@ -92,7 +92,7 @@ namespace ReaderFunctionsClass
                     else
                         result.Timeout = true;
                 }
-                } finally { _ktaiGetSwVersionLock.Release(); }
+                } finally { _evsanexGetSwVersionLock.Release(); }
             }
             else
                 result.Timeout = true;

@@ -24,7 +24,7 @@ namespace ReaderFunctionsClass
         private static readonly SemaphoreSlim _rebootSystemLock = new SemaphoreSlim(1);
         private static readonly SemaphoreSlim _getErrorStatusLock = new SemaphoreSlim(1);
         private static readonly SemaphoreSlim _clearErrorStatusLock = new SemaphoreSlim(1);
-        private static readonly SemaphoreSlim _setSwVersionLock = new SemaphoreSlim(1);
+        private static readonly SemaphoreSlim _getSwVersionLock = new SemaphoreSlim(1);
         private static readonly SemaphoreSlim _getDeviceSerialNumberLock = new SemaphoreSlim(1);
         private static readonly SemaphoreSlim _getDeviceTypeNumberLock = new SemaphoreSlim(1);
         private static readonly SemaphoreSlim _getCommunicationStandardLock = new SemaphoreSlim(1);
@@ -136,7 +136,7 @@ namespace ReaderFunctionsClass
 
         private static readonly SemaphoreSlim _evsanexSetLEDLock = new SemaphoreSlim(1);
 
-        private static readonly SemaphoreSlim _ktaiGetSwVersionLock = new SemaphoreSlim(1);
+        private static readonly SemaphoreSlim _evsanexGetSwVersionLock = new SemaphoreSlim(1);
 
         private static readonly SemaphoreSlim _startInventoryLock = new SemaphoreSlim(1);
         private static readonly SemaphoreSlim _openSpecificTagLock = new SemaphoreSlim(1);

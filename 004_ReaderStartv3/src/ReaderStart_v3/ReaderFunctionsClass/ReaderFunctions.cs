@@ -359,7 +359,7 @@ namespace ReaderFunctionsClass
         internal static async Task<ResultClass<RRU4DotNetEventHandler.StructGetSwVersion>> GetSwVersionTask()
         {
             var result = new ResultClass<RRU4DotNetEventHandler.StructGetSwVersion>();
-            if (await _setSwVersionLock.WaitAsync(_timeout))
+            if (await _getSwVersionLock.WaitAsync(_timeout))
             {
                 try { RRU4DotNetEventHandler.EventGetSwVersion.Reset();
                 result.ReaderErrorCode = await Task.Run(() => _reader.GetSwVersion());
@@ -375,7 +375,7 @@ namespace ReaderFunctionsClass
                         Debug.WriteLine("EventGetSwVersion timeout");
                     }
                 }
-                } finally { _setSwVersionLock.Release(); }
+                } finally { _getSwVersionLock.Release(); }
             }
             else
             {

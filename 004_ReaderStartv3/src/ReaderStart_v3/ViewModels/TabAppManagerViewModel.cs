@@ -437,12 +437,12 @@ namespace ReaderStartV3.ViewModels
                                         int offsetVersion = Array.IndexOf(ret.ResultData, (byte)0, offsetName) + 1;
                                         if (offsetVersion != 0)
                                         {
-                                            int offsetDesciption = Array.IndexOf(ret.ResultData, (byte)0, offsetVersion) + 1;
-                                            if (offsetDesciption != 0)
+                                            int offsetDescription = Array.IndexOf(ret.ResultData, (byte)0, offsetVersion) + 1;
+                                            if (offsetDescription != 0)
                                             {
                                                 string uuid = Encoding.UTF8.GetString(ret.ResultData, offsetUUID, offsetName - offsetUUID - 1);
                                                 string name = Encoding.UTF8.GetString(ret.ResultData, offsetName, offsetVersion - offsetName - 1);
-                                                string version = Encoding.UTF8.GetString(ret.ResultData, offsetVersion, offsetDesciption - offsetVersion - 1);
+                                                string version = Encoding.UTF8.GetString(ret.ResultData, offsetVersion, offsetDescription - offsetVersion - 1);
 
                                                 IAppContract app;
 #pragma warning disable IDE0010
@@ -481,8 +481,8 @@ namespace ReaderStartV3.ViewModels
                                                 app.Version = version;
                                                 apps.Add(app);
 
-                                                start = offsetDesciption + 1;
-                                                j -= offsetDesciption - offsetUUID + 1;
+                                                start = offsetDescription + 1;
+                                                j -= offsetDescription - offsetUUID + 1;
                                             }
                                             else
                                                 j = 0;
@@ -611,8 +611,8 @@ namespace ReaderStartV3.ViewModels
                 {
                     IsBusy = true;
                     byte[] appsbin = File.ReadAllBytes(filename);
-                    var timout = (int)Math.Ceiling(appsbin.Length / 1048576D);
-                    ret = await ReaderFunctions.RRU4ConfiguratorTask(ReaderFunctions.EnumRRU4Configurator.InstallApp, appsbin, -1, timout * _applicationSettings.CommandTimeout);
+                    var timeoutFactor = (int)Math.Ceiling(appsbin.Length / 1048576D);
+                    ret = await ReaderFunctions.RRU4ConfiguratorTask(ReaderFunctions.EnumRRU4Configurator.InstallApp, appsbin, -1, timeoutFactor * _applicationSettings.CommandTimeout);
                     bool error;
                     string info;
                     if (ret.ReaderErrorCode == tReaderErrorCode.NOERROR)

@@ -29,7 +29,7 @@ namespace ReaderStartV3.ViewModels
     {
         private bool _isBusy;
         private bool _showTab;
-        private int _seletcedTabIndex;
+        private int _selectedTabIndex;
         private TagWithDataClass _tag;
         private List<TagWithDataClass> _tags;
         private byte _keyID;
@@ -114,10 +114,10 @@ namespace ReaderStartV3.ViewModels
             }
         }
 
-        public int SeletcedTabIndex
+        public int SelectedTabIndex
         {
-            get => this._seletcedTabIndex;
-            set => this._seletcedTabIndex = value;
+            get => this._selectedTabIndex;
+            set => this._selectedTabIndex = value;
         }
 
         public List<TagWithDataClass> Tags
@@ -157,10 +157,10 @@ namespace ReaderStartV3.ViewModels
             get => this._keyID;
             set
             {
-                byte kkey = value.GetValueOrDefault();
-                if (this._keyID != kkey)
+                byte keyID = value.GetValueOrDefault();
+                if (this._keyID != keyID)
                 {
-                    this._keyID = kkey;
+                    this._keyID = keyID;
                     this.NotifyOfPropertyChange(nameof(this.KeyID));
                 }
             }
@@ -258,10 +258,10 @@ namespace ReaderStartV3.ViewModels
             get => this._newEPCLength;
             set
             {
-                byte kkey = value.GetValueOrDefault();
-                if (this._newEPCLength != kkey)
+                byte newEPCLength = value.GetValueOrDefault();
+                if (this._newEPCLength != newEPCLength)
                 {
-                    this._newEPCLength = kkey;
+                    this._newEPCLength = newEPCLength;
                     this.NotifyOfPropertyChange(nameof(this.NewEPCLength));
                 }
             }
@@ -324,10 +324,10 @@ namespace ReaderStartV3.ViewModels
             get => this._tam2Offset;
             set
             {
-                int key = value.GetValueOrDefault();
-                if (this._tam2Offset != key)
+                int offset = value.GetValueOrDefault();
+                if (this._tam2Offset != offset)
                 {
-                    this._tam2Offset = key;
+                    this._tam2Offset = offset;
                     this.NotifyOfPropertyChange(nameof(this.TAM2Offset));
                 }
             }
@@ -338,10 +338,10 @@ namespace ReaderStartV3.ViewModels
             get => this._tam2BlockCount;
             set
             {
-                int key = value ?? 64;
-                if (this._tam2BlockCount != key)
+                int blockCount = value ?? 64;
+                if (this._tam2BlockCount != blockCount)
                 {
-                    this._tam2BlockCount = key;
+                    this._tam2BlockCount = blockCount;
                     this.NotifyOfPropertyChange(nameof(this.TAM2BlockCount));
                 }
             }

@@ -958,12 +958,12 @@ namespace ReaderStartV3.ViewModels
                                         csvData = $"{tagInList.EPCBitCount};{tagInList.EPCAsString};{tagInList.PC:X4};{tagInList.XPCW1:X4};{tagInList.XPCW2:X4};{tagInList.Port};{tagInList.PropertyAsString};{tagInList.RSSI};{tagInList.RSSIDBMDouble:0.0};{tagInList.FirstRead:O};{tagInList.LastRead:O};{tagInList.TagPhase};{tagInList.Frequency}{Environment.NewLine}";
                                     }
 
-                                    var messageBoxResult = FileHandling.AppendText(path, csvData);
-                                    if (messageBoxResult != null)
+                                    var exception = FileHandling.AppendText(path, csvData);
+                                    if (exception != null)
                                     {
                                         SaveToFile = false;
-                                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(messageBoxResult.Message, EnumMessageType.Error));
-                                        _ = _dialogCoordinator.ShowMessageAsync(this, Resources.Error, messageBoxResult.Message);
+                                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(exception.Message, EnumMessageType.Error));
+                                        _ = _dialogCoordinator.ShowMessageAsync(this, Resources.Error, exception.Message);
                                     }
                                 }
                             }
@@ -1251,12 +1251,12 @@ namespace ReaderStartV3.ViewModels
                                                 csvData = $"{tagInList.EPCBitCount};{tagInList.EPCAsString};{tagInList.PC:X4};{tagInList.XPCW1:X4};{tagInList.XPCW2:X4};{tagInList.Port};{tagInList.PropertyAsString};{tagInList.RSSI};{tagInList.RSSIDBMDouble:0.0};{tagInList.FirstRead:O};{tagInList.LastRead:O};{tagInList.TagPhase};{tagInList.Frequency};{tagList.Item1};{tagInList.Reads}{Environment.NewLine}";
                                             }
 
-                                            var messageBoxResult = FileHandling.AppendText(path, csvData);
-                                            if (messageBoxResult != null)
+                                            var exception = FileHandling.AppendText(path, csvData);
+                                            if (exception != null)
                                             {
                                                 SaveToFile = false;
-                                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(messageBoxResult.Message, EnumMessageType.Error));
-                                                _ = _dialogCoordinator.ShowMessageAsync(this, Resources.Error, messageBoxResult.Message);
+                                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(exception.Message, EnumMessageType.Error));
+                                                _ = _dialogCoordinator.ShowMessageAsync(this, Resources.Error, exception.Message);
                                             }
                                         }
                                     }
@@ -1418,12 +1418,12 @@ namespace ReaderStartV3.ViewModels
 
                                     // Write data without data
                                     var csvData = $"{tagInList.EPCBitCount};{tagInList.EPCAsString};{tagInList.PC:X4};{tagInList.XPCW1:X4};{tagInList.XPCW2:X4};{tagInList.Port};{tagInList.PropertyAsString};{tagInList.RSSI};{tagInList.RSSIDBMDouble:0.0};{tagInList.FirstRead:O};{tagInList.LastRead:O};{tagInList.TagPhase};{tagInList.Frequency}{Environment.NewLine}";
-                                    var messageBoxResult = FileHandling.AppendText(path, csvData);
-                                    if (messageBoxResult != null)
+                                    var exception = FileHandling.AppendText(path, csvData);
+                                    if (exception != null)
                                     {
                                         SaveToFile = false;
-                                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(messageBoxResult.Message, EnumMessageType.Error));
-                                        _ = _dialogCoordinator.ShowMessageAsync(this, Resources.Error, messageBoxResult.Message);
+                                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(exception.Message, EnumMessageType.Error));
+                                        _ = _dialogCoordinator.ShowMessageAsync(this, Resources.Error, exception.Message);
                                     }
                                 }
                             }
@@ -1609,12 +1609,12 @@ namespace ReaderStartV3.ViewModels
 
                                     var csvData = $"{tagInList.EPCBitCount};{tagInList.EPCAsString};{tagInList.PC:X4};{tagInList.XPCW1:X4};{tagInList.XPCW2:X4};{tagInList.Port};{tagInList.PropertyAsString};{tagInList.RSSI};{tagInList.RSSIDBMDouble:0.0};{tagInList.FirstRead:O};{tagInList.LastRead:O};{tagInList.TagPhase};{tagInList.Frequency};{comingGoing};{tagInList.Reads}{Environment.NewLine}";
 
-                                    var messageBoxResult = FileHandling.AppendText(path, csvData);
-                                    if (messageBoxResult != null)
+                                    var exception = FileHandling.AppendText(path, csvData);
+                                    if (exception != null)
                                     {
                                         SaveToFile = false;
-                                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(messageBoxResult.Message, EnumMessageType.Error));
-                                        _ = _dialogCoordinator.ShowMessageAsync(this, Resources.Error, messageBoxResult.Message);
+                                        await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(exception.Message, EnumMessageType.Error));
+                                        _ = _dialogCoordinator.ShowMessageAsync(this, Resources.Error, exception.Message);
                                     }
                                 }
                             }

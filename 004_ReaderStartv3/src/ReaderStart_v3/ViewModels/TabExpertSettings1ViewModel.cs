@@ -155,7 +155,7 @@ namespace ReaderStartV3.ViewModels
                         Task.Run(async () =>
                         {
                             IsBusy = true;
-                            await ChangeActiveParemeterSet();
+                            await ChangeActiveParameterSet();
                             IsBusy = false;
                         });
                     }
@@ -1709,7 +1709,7 @@ namespace ReaderStartV3.ViewModels
             {
                 string strRet = null;
                 var inRange = true;
-                var evsaNexCascadableWarningVisibility = Visibility.Collapsed;
+                var evsanexCascadableWarningVisibility = Visibility.Collapsed;
 
                 if (_portSelected && (_evsanexAntenna == null || _evsanexAntenna.AntennaGainInternal != null))
                 {
@@ -1741,17 +1741,17 @@ namespace ReaderStartV3.ViewModels
                     {
                         var val1 = _portPowerInternal + (_evsanexAntenna.AttenuationInternal + _evsanexJumperCableAttenuationInternal) * (_evsanexAntenna.AntennaCount - 1);
 
-                        evsaNexCascadableWarningVisibility = val1 > MaxPortPowerInternal ? Visibility.Visible : Visibility.Collapsed;
+                        evsanexCascadableWarningVisibility = val1 > MaxPortPowerInternal ? Visibility.Visible : Visibility.Collapsed;
                     }
                     else
                     {
-                        evsaNexCascadableWarningVisibility = Visibility.Collapsed;
+                        evsanexCascadableWarningVisibility = Visibility.Collapsed;
                     }
                 }
 
                 PortPowerAsString = strRet;
                 PortPowerInRange = inRange;
-                EVSANEXCascadableWarningVisibility = evsaNexCascadableWarningVisibility;
+                EVSANEXCascadableWarningVisibility = evsanexCascadableWarningVisibility;
             }
         }
 
@@ -2051,7 +2051,7 @@ namespace ReaderStartV3.ViewModels
         public static Array RadiationUnits => Enum.GetValues(typeof(EnumRadiationUnit));
 
 
-        private async Task ChangeActiveParemeterSet()
+        private async Task ChangeActiveParameterSet()
         {
             var ok = true;
 

@@ -986,33 +986,33 @@ namespace ReaderStartV3.ViewModels
                 {
                     if (output.ConfigIdLogicalOutputInvert != null)
                     {
-                        tConfigId configIdLogicalInputInvert = output.ConfigIdLogicalOutputInvert.GetValueOrDefault();
-                        bool valueLogicalInputInvert = output.LogicalOutputInvert;
-                        var taskResultLogicalInputInvert = await ReaderFunctions.SetParameterByConfigIDTask(configIdLogicalInputInvert, (uint)(valueLogicalInputInvert ? 255 : 0));
-                        if (taskResultLogicalInputInvert.ReaderErrorCode == tReaderErrorCode.NOERROR)
+                        tConfigId configIdLogicalOutputInvert = output.ConfigIdLogicalOutputInvert.GetValueOrDefault();
+                        bool valueLogicalOutputInvert = output.LogicalOutputInvert;
+                        var taskResultLogicalOutputInvert = await ReaderFunctions.SetParameterByConfigIDTask(configIdLogicalOutputInvert, (uint)(valueLogicalOutputInvert ? 255 : 0));
+                        if (taskResultLogicalOutputInvert.ReaderErrorCode == tReaderErrorCode.NOERROR)
                         {
-                            if (!taskResultLogicalInputInvert.Timeout)
+                            if (!taskResultLogicalOutputInvert.Timeout)
                             {
-                                if (taskResultLogicalInputInvert.ResultData.ResultFlag == 0)
+                                if (taskResultLogicalOutputInvert.ResultData.ResultFlag == 0)
                                 {
-                                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("SetParameterByConfigID({0}, {1}): {2}", configIdLogicalInputInvert, valueLogicalInputInvert, Properties.Resources.Successful), EnumMessageType.Info));
+                                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("SetParameterByConfigID({0}, {1}): {2}", configIdLogicalOutputInvert, valueLogicalOutputInvert, Properties.Resources.Successful), EnumMessageType.Info));
                                 }
                                 else
                                 {
                                     ok = false;
-                                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("SetParameterByConfigID({0}, {1}): {2}", configIdLogicalInputInvert, valueLogicalInputInvert, TranslateResultFlag.Translate(taskResultLogicalInputInvert.ResultData.ResultFlag)), EnumMessageType.Error));
+                                    await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("SetParameterByConfigID({0}, {1}): {2}", configIdLogicalOutputInvert, valueLogicalOutputInvert, TranslateResultFlag.Translate(taskResultLogicalOutputInvert.ResultData.ResultFlag)), EnumMessageType.Error));
                                 }
                             }
                             else
                             {
                                 ok = false;
-                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("SetParameterByConfigID({0}, {1}): {2}", configIdLogicalInputInvert, valueLogicalInputInvert, Properties.Resources.Timeout), EnumMessageType.Error));
+                                await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("SetParameterByConfigID({0}, {1}): {2}", configIdLogicalOutputInvert, valueLogicalOutputInvert, Properties.Resources.Timeout), EnumMessageType.Error));
                             }
                         }
                         else
                         {
                             ok = false;
-                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("SetParameterByConfigID({0}, {1}): {2}", configIdLogicalInputInvert, valueLogicalInputInvert, TranslateReaderErrorCode.Translate(taskResultLogicalInputInvert.ReaderErrorCode)), EnumMessageType.Error));
+                            await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("SetParameterByConfigID({0}, {1}): {2}", configIdLogicalOutputInvert, valueLogicalOutputInvert, TranslateReaderErrorCode.Translate(taskResultLogicalOutputInvert.ReaderErrorCode)), EnumMessageType.Error));
                         }
                     }
                     if (output.ConfigIdFirstAntennaPort != null)
@@ -1335,17 +1335,17 @@ namespace ReaderStartV3.ViewModels
         {
             if (actionList != null)
             {
-                var acitonsData = new byte[actionListActions.Count][];
+                var actionsData = new byte[actionListActions.Count][];
                 for (int i = 0; i < actionListActions.Count; i++)
                 {
                     var val = actionListActions[i].CommandData;
                     if (val != null)
                     {
-                        acitonsData[i] = val;
+                        actionsData[i] = val;
                     }
                 }
 
-                var taskResult = await ReaderFunctions.GPIOSetActionlistTask((byte)actionList.Value, acitonsData);
+                var taskResult = await ReaderFunctions.GPIOSetActionlistTask((byte)actionList.Value, actionsData);
                 if (taskResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
                 {
                     if (!taskResult.Timeout)

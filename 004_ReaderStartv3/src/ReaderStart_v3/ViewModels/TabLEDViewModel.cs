@@ -83,7 +83,7 @@ namespace ReaderStartV3.ViewModels
 		private byte _brightness;
 		private byte _brightnessBackup;
 		private bool _brightnessLive;
-		private ushort _ledTestDuartion;
+		private ushort _ledTestDuration;
 
 		#region Live
 		private bool _ignoreChanges;
@@ -192,15 +192,15 @@ namespace ReaderStartV3.ViewModels
 			}
 		}
 
-		public ushort? LEDTestDuartion
+		public ushort? LEDTestDuration
 		{
-			get => _ledTestDuartion;
+			get => _ledTestDuration;
 			set
 			{
 				var newValue = value ?? (ushort)0;
-				if (_ledTestDuartion != newValue)
+				if (_ledTestDuration != newValue)
 				{
-					_ledTestDuartion = newValue;
+					_ledTestDuration = newValue;
 					NotifyOfPropertyChange();
 				}
 			}
@@ -231,7 +231,7 @@ namespace ReaderStartV3.ViewModels
 			if (_selectedLED != null)
 			{
 				IsBusy = true;
-				await SetLEDTestOnTask((byte)(_selectedLED.Value + 1), _ledTestDuartion);
+				await SetLEDTestOnTask((byte)(_selectedLED.Value + 1), _ledTestDuration);
 				IsBusy = false;
 			}
 		}

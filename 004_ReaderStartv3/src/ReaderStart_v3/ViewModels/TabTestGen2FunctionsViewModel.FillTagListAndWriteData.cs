@@ -19,7 +19,7 @@ namespace ReaderStartV3.ViewModels
 		#region private async Task FillTagListAsync(TagWithDataAndTypeClass tag)
 		private async Task FillTagListAsync(TagWithDataAndTypeClass tag)
 		{
-				var resultSyncReadDataAny = await ReaderFunctions.SyncReadDataSpecificTask(
+				var resultSyncReadDataSpecific = await ReaderFunctions.SyncReadDataSpecificTask(
 					tag.EPC,
 					this._password, 
 					RRU4Dot.tTagMemoryBank.TID,
@@ -27,21 +27,21 @@ namespace ReaderStartV3.ViewModels
 					2,
                     false);
 
-			if (resultSyncReadDataAny.ReaderErrorCode == RRU4Dot.tReaderErrorCode.NOERROR)
+			if (resultSyncReadDataSpecific.ReaderErrorCode == RRU4Dot.tReaderErrorCode.NOERROR)
 			{
-			    if (resultSyncReadDataAny.Timeout)
+			    if (resultSyncReadDataSpecific.Timeout)
 			    {
 			        await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
 			                $"SyncReadDataSpecific: {ReaderStartV3.Properties.Resources.Timeout}",
 			                Classes.EnumMessageType.Error));
 			    }
-			    else if (resultSyncReadDataAny.ResultData.ResultFlag == RRU4Dot.tResultFlag.NOERROR)
+			    else if (resultSyncReadDataSpecific.ResultData.ResultFlag == RRU4Dot.tResultFlag.NOERROR)
 				{
 					await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
 						$"SyncReadDataSpecific: {ReaderStartV3.Properties.Resources.Successful}",
 						Classes.EnumMessageType.Info));
 
-					RRU4Dot.tEPCListEntry[] epcListEntries = resultSyncReadDataAny.ResultData.EPCList;
+					RRU4Dot.tEPCListEntry[] epcListEntries = resultSyncReadDataSpecific.ResultData.EPCList;
 
 					foreach (RRU4Dot.tEPCListEntry epclistentry in epcListEntries)
 					{
@@ -84,14 +84,14 @@ namespace ReaderStartV3.ViewModels
 				else
 				{
 					await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
-						$"SyncReadDataSpecific: {TranslateResultFlag.Translate(resultSyncReadDataAny.ResultData.ResultFlag)}",
+						$"SyncReadDataSpecific: {TranslateResultFlag.Translate(resultSyncReadDataSpecific.ResultData.ResultFlag)}",
 						Classes.EnumMessageType.Error));
 				}
 			}
 			else
 			{
 				await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
-					$"SyncReadDataSpecific: {TranslateReaderErrorCode.Translate(resultSyncReadDataAny.ReaderErrorCode)}",
+					$"SyncReadDataSpecific: {TranslateReaderErrorCode.Translate(resultSyncReadDataSpecific.ReaderErrorCode)}",
 					Classes.EnumMessageType.Error));
 			}
         }
@@ -101,32 +101,32 @@ namespace ReaderStartV3.ViewModels
 		{
 		    BindableCollection<TagWithDataAndTypeClass> tags = new BindableCollection<TagWithDataAndTypeClass>();
 
-		    bool paintTooltipSimple = false;
+		    bool writeSucceeded = false;
             var tag = this._tag?.EPC;
 
-            var resultSyncReadDataSpecific = await ReaderFunctions.SyncWriteDataAnyTask(
+            var resultSyncWriteDataAny = await ReaderFunctions.SyncWriteDataAnyTask(
 					this._password,
 					(RRU4Dot.tTagMemoryBank)this._memoryBankWrite.Value,
 					this._memoryAddressWrite,
 					this._data.ToArray());
 
-			if (resultSyncReadDataSpecific.ReaderErrorCode == RRU4Dot.tReaderErrorCode.NOERROR)
+			if (resultSyncWriteDataAny.ReaderErrorCode == RRU4Dot.tReaderErrorCode.NOERROR)
 			{
-			    if (resultSyncReadDataSpecific.Timeout)
+			    if (resultSyncWriteDataAny.Timeout)
 			    {
 			        await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
 			            $"SyncWriteDataAny: {ReaderStartV3.Properties.Resources.Timeout}",
 			            Classes.EnumMessageType.Error));
 			    }
-			    else if (resultSyncReadDataSpecific.ResultData.ResultFlag == RRU4Dot.tResultFlag.NOERROR)
+			    else if (resultSyncWriteDataAny.ResultData.ResultFlag == RRU4Dot.tResultFlag.NOERROR)
 				{
 					await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
 						$"SyncWriteDataAny: {ReaderStartV3.Properties.Resources.Successful}",
 						Classes.EnumMessageType.Info));
 
-                    paintTooltipSimple = true;
+                    writeSucceeded = true;
 
-                    RRU4Dot.tEPCListEntry[] epcListEntries = resultSyncReadDataSpecific.ResultData.EPCList;
+                    RRU4Dot.tEPCListEntry[] epcListEntries = resultSyncWriteDataAny.ResultData.EPCList;
 
 					foreach (RRU4Dot.tEPCListEntry epclistentry in epcListEntries)
 					{
@@ -157,20 +157,20 @@ namespace ReaderStartV3.ViewModels
 				else
 				{
 					await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
-						$"SyncWriteDataAny: {TranslateResultFlag.Translate(resultSyncReadDataSpecific.ResultData.ResultFlag)}",
+						$"SyncWriteDataAny: {TranslateResultFlag.Translate(resultSyncWriteDataAny.ResultData.ResultFlag)}",
 						Classes.EnumMessageType.Error));
 				}
 			}
 			else
 			{
 				await this._eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(
-					$"SyncWriteDataAny: {TranslateReaderErrorCode.Translate(resultSyncReadDataSpecific.ReaderErrorCode)}",
+					$"SyncWriteDataAny: {TranslateReaderErrorCode.Translate(resultSyncWriteDataAny.ReaderErrorCode)}",
 					Classes.EnumMessageType.Error));
 			}
 
 		    this.Tags = tags;
 		    this.Tag = this.Tags.FirstOrDefault(c => c.EPC.Compare(tag));
-		    this.WriteDataAnyGlowState = paintTooltipSimple ? Effects.GlowBehavior.GlowState.OK : Effects.GlowBehavior.GlowState.None;
+		    this.WriteDataAnyGlowState = writeSucceeded ? Effects.GlowBehavior.GlowState.OK : Effects.GlowBehavior.GlowState.None;
 		}
 		#endregion
         #endregion

@@ -258,7 +258,7 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
 
             // #GPIO
 
-            accessManagerGPIOCards.Add(new AccessManagerGPIOCardClass("GPIO", 0, new List<ReaderStartV3.Interfaces.IKeyValue>(GlobalReader.Inputs?.Select(c => new AccessManagerGPIOInputClasss(c.Description, c.Number, false)) ?? Array.Empty<AccessManagerGPIOInputClasss>())));
+            accessManagerGPIOCards.Add(new AccessManagerGPIOCardClass("GPIO", 0, new List<ReaderStartV3.Interfaces.IKeyValue>(GlobalReader.Inputs?.Select(c => new AccessManagerGPIOInputClass(c.Description, c.Number, false)) ?? Array.Empty<AccessManagerGPIOInputClass>())));
 
             return accessManagerGPIOCards;
         }

@@ -130,7 +130,7 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
         {
             var cards = new List<AccessManagerGPIOCardClass>
             {
-                new AccessManagerGPIOCardClass("GPIO", 0, null, new List<IKeyValue>(GlobalReader.Outputs?.Select(c => new AccessManagerGPIOInputClasss($"{c.Number}", c.Number, false)) ?? Array.Empty<AccessManagerGPIOInputClasss>()))
+                new AccessManagerGPIOCardClass("GPIO", 0, null, new List<IKeyValue>(GlobalReader.Outputs?.Select(c => new AccessManagerGPIOInputClass($"{c.Number}", c.Number, false)) ?? Array.Empty<AccessManagerGPIOInputClass>()))
             };
             return Task.FromResult(cards);
         }

@@ -463,7 +463,7 @@ namespace ReaderStartV3.ViewModels.Apps.SJ5511
 
         #endregion
 
-        #region AppBaseClass methodes
+        #region AppBaseClass methods
 
         /// <summary>
         /// Method definition to execution code after the app has been started.

@@ -2,13 +2,13 @@ using ReaderStartV3.Interfaces;
 
 namespace ReaderStartV3.Classes
 {
-    public class AccessManagerGPIOInputClasss : IKeyValue
+    public class AccessManagerGPIOInputClass : IKeyValue
     {
         public string Key { get; }
         public int Value { get; }
         public bool Faulty { get; }
 
-        public AccessManagerGPIOInputClasss(string key, int value, bool faulty)
+        public AccessManagerGPIOInputClass(string key, int value, bool faulty)
         {
             Key = key;
             Value = value;
