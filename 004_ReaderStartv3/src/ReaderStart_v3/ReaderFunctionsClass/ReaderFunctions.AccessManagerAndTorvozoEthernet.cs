@@ -276,7 +276,7 @@ namespace ReaderFunctionsClass
 
                     result.ReaderErrorCode = await Task.Run(() =>
                     {
-                        return _reader.KBRPTInterProcComm(2, accessManagerData);
+                        return _reader.KBRPTInterProcComm((ushort)EnumIPCClients.AccessManager, accessManagerData);
                     });
 
                     if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
@@ -527,7 +527,7 @@ namespace ReaderFunctionsClass
 
                     result.ReaderErrorCode = await Task.Run(() =>
                     {
-                        return _reader.KBRPTInterProcComm(3, torvozoEthernetData);
+                        return _reader.KBRPTInterProcComm((ushort)EnumIPCClients.TorvozoEthernet, torvozoEthernetData);
                     });
 
                     if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)

@@ -138,7 +138,7 @@ namespace ReaderFunctionsClass
 
                     result.ReaderErrorCode = await Task.Run(() =>
                     {
-                        return _reader.KBRPTInterProcComm((ushort)5, tagBlowerData);
+                        return _reader.KBRPTInterProcComm((ushort)EnumIPCClients.TagBlower, tagBlowerData);
                     });
 
                     if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
@@ -292,7 +292,7 @@ namespace ReaderFunctionsClass
 
                     result.ReaderErrorCode = await Task.Run(() =>
                     {
-                        return _reader.KBRPTInterProcComm((ushort)6, profinetIOData);
+                        return _reader.KBRPTInterProcComm((ushort)EnumIPCClients.ProfinetIO, profinetIOData);
                     });
 
                     if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
@@ -411,7 +411,7 @@ namespace ReaderFunctionsClass
 
                     result.ReaderErrorCode = await Task.Run(() =>
                     {
-                        return _reader.KBRPTInterProcComm((ushort)256, sj5511Data);
+                        return _reader.KBRPTInterProcComm((ushort)EnumIPCClients.SJ5511, sj5511Data);
                     });
 
                     if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)
@@ -509,7 +509,7 @@ namespace ReaderFunctionsClass
 
                     result.ReaderErrorCode = await Task.Run(() =>
                     {
-                        return _reader.KBRPTInterProcComm((ushort)9, moBiLEAxessData);
+                        return _reader.KBRPTInterProcComm((ushort)EnumIPCClients.MoBiLEAxess, moBiLEAxessData);
                     });
 
                     if (result.ReaderErrorCode == tReaderErrorCode.NOERROR)

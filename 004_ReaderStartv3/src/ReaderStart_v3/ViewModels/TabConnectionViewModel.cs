@@ -1037,7 +1037,7 @@ namespace ReaderStartV3.ViewModels
 
                 var tasks = new[] { WaitForRRU4Configurator(), WaitForDefault() };
 
-                var returnDataAError = await Task.Run(() => GlobalReader.Reader.KBRPTInterProcComm(1, new byte[] { 0x00, 0x00 }));
+                var returnDataAError = await Task.Run(() => GlobalReader.Reader.KBRPTInterProcComm((ushort)ReaderFunctions.EnumIPCClients.RRU4Configurator, new byte[] { 0x00, 0x00 }));
                 if (returnDataAError == tReaderErrorCode.NOERROR)
                 {
                     var taskAResult = await Task.WhenAny(tasks);

@@ -661,7 +661,7 @@ namespace ReaderStartV3.ViewModels
                         {
                             if (!taskResultDebounceTime.Timeout)
                             {
-                                if (taskResultDebounceTime.ResultData.ResultFlag == 0)
+                                if (taskResultDebounceTime.ResultData.ResultFlag == tResultFlag.NOERROR)
                                 {
                                     input.DebounceTime = (ushort)taskResultDebounceTime.ResultData.Value;
                                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("GetParameterByConfigID({0}): {1}", configIdDebounceTime, Properties.Resources.Successful), EnumMessageType.Info));
@@ -692,7 +692,7 @@ namespace ReaderStartV3.ViewModels
                         {
                             if (!taskResultLogicalInputInvert.Timeout)
                             {
-                                if (taskResultLogicalInputInvert.ResultData.ResultFlag == 0)
+                                if (taskResultLogicalInputInvert.ResultData.ResultFlag == tResultFlag.NOERROR)
                                 {
                                     input.LogicalInputInvert = taskResultLogicalInputInvert.ResultData.Value != 0;
                                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("GetParameterByConfigID({0}): {1}", configIdLogicalInputInvert, Properties.Resources.Successful), EnumMessageType.Info));
@@ -734,7 +734,7 @@ namespace ReaderStartV3.ViewModels
                         {
                             if (!taskResultLogicalOutputInvert.Timeout)
                             {
-                                if (taskResultLogicalOutputInvert.ResultData.ResultFlag == 0)
+                                if (taskResultLogicalOutputInvert.ResultData.ResultFlag == tResultFlag.NOERROR)
                                 {
                                     output.LogicalOutputInvert = taskResultLogicalOutputInvert.ResultData.Value != 0;
                                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("GetParameterByConfigID({0}): {1}", configIdLogicalOutputInvert, Properties.Resources.Successful), EnumMessageType.Info));
@@ -765,7 +765,7 @@ namespace ReaderStartV3.ViewModels
                         {
                             if (!taskResultFirstAntennaPort.Timeout)
                             {
-                                if (taskResultFirstAntennaPort.ResultData.ResultFlag == 0)
+                                if (taskResultFirstAntennaPort.ResultData.ResultFlag == tResultFlag.NOERROR)
                                 {
                                     AntennaPortClass firstAntennaPort = output.FirstAntennaPorts.FirstOrDefault(c => c.Port == taskResultFirstAntennaPort.ResultData.Value);
                                     if (firstAntennaPort == null)
@@ -802,7 +802,7 @@ namespace ReaderStartV3.ViewModels
                         {
                             if (!taskResultFunction.Timeout)
                             {
-                                if (taskResultFunction.ResultData.ResultFlag == 0)
+                                if (taskResultFunction.ResultData.ResultFlag == tResultFlag.NOERROR)
                                 {
                                     OutputFunctionClass function = output.Functions.FirstOrDefault(c => (byte)c.Value == (byte)taskResultFunction.ResultData.Value);
                                     if (function == null)
@@ -839,7 +839,7 @@ namespace ReaderStartV3.ViewModels
                         {
                             if (!taskResultLastAntennaPort.Timeout)
                             {
-                                if (taskResultLastAntennaPort.ResultData.ResultFlag == 0)
+                                if (taskResultLastAntennaPort.ResultData.ResultFlag == tResultFlag.NOERROR)
                                 {
                                     AntennaPortClass lastAntennaPort = output.LastAntennaPorts.FirstOrDefault(c => c.Port == taskResultLastAntennaPort.ResultData.Value);
                                     if (lastAntennaPort == null)
@@ -876,7 +876,7 @@ namespace ReaderStartV3.ViewModels
                         {
                             if (!taskResultTimeToSwitchOff.Timeout)
                             {
-                                if (taskResultTimeToSwitchOff.ResultData.ResultFlag == 0)
+                                if (taskResultTimeToSwitchOff.ResultData.ResultFlag == tResultFlag.NOERROR)
                                 {
                                     output.TimeToSwitchOff = (ushort)taskResultTimeToSwitchOff.ResultData.Value;
                                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("GetParameterByConfigID({0}): {1}", configIdTimeToSwitchOff, Properties.Resources.Successful), EnumMessageType.Info));
@@ -923,7 +923,7 @@ namespace ReaderStartV3.ViewModels
                         {
                             if (!taskResultDebounceTime.Timeout)
                             {
-                                if (taskResultDebounceTime.ResultData.ResultFlag == 0)
+                                if (taskResultDebounceTime.ResultData.ResultFlag == tResultFlag.NOERROR)
                                 {
                                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("SetParameterByConfigID({0}, {1}): {2}", configIdDebounceTime, valueDebounceTime, Properties.Resources.Successful), EnumMessageType.Info));
                                 }
@@ -954,7 +954,7 @@ namespace ReaderStartV3.ViewModels
                         {
                             if (!taskResultLogicalInputInvert.Timeout)
                             {
-                                if (taskResultLogicalInputInvert.ResultData.ResultFlag == 0)
+                                if (taskResultLogicalInputInvert.ResultData.ResultFlag == tResultFlag.NOERROR)
                                 {
                                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("SetParameterByConfigID({0}, {1}): {2}", configIdLogicalInputInvert, valueLogicalInputInvert, Properties.Resources.Successful), EnumMessageType.Info));
                                 }
@@ -993,7 +993,7 @@ namespace ReaderStartV3.ViewModels
                         {
                             if (!taskResultLogicalOutputInvert.Timeout)
                             {
-                                if (taskResultLogicalOutputInvert.ResultData.ResultFlag == 0)
+                                if (taskResultLogicalOutputInvert.ResultData.ResultFlag == tResultFlag.NOERROR)
                                 {
                                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("SetParameterByConfigID({0}, {1}): {2}", configIdLogicalOutputInvert, valueLogicalOutputInvert, Properties.Resources.Successful), EnumMessageType.Info));
                                 }
@@ -1027,7 +1027,7 @@ namespace ReaderStartV3.ViewModels
                             {
                                 if (!taskResultFirstAntennaPort.Timeout)
                                 {
-                                    if (taskResultFirstAntennaPort.ResultData.ResultFlag == 0)
+                                    if (taskResultFirstAntennaPort.ResultData.ResultFlag == tResultFlag.NOERROR)
                                     {
                                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("SetParameterByConfigID({0}, {1}): {2}", configIdFirstAntennaPort, valueFirstAntennaPort, Properties.Resources.Successful), EnumMessageType.Info));
                                     }
@@ -1062,7 +1062,7 @@ namespace ReaderStartV3.ViewModels
                             {
                                 if (!taskResultFunction.Timeout)
                                 {
-                                    if (taskResultFunction.ResultData.ResultFlag == 0)
+                                    if (taskResultFunction.ResultData.ResultFlag == tResultFlag.NOERROR)
                                     {
                                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("SetParameterByConfigID({0}, {1}): {2}", configIdFunction, valueFunction, Properties.Resources.Successful), EnumMessageType.Info));
                                     }
@@ -1097,7 +1097,7 @@ namespace ReaderStartV3.ViewModels
                             {
                                 if (!taskResultLastAntennaPort.Timeout)
                                 {
-                                    if (taskResultLastAntennaPort.ResultData.ResultFlag == 0)
+                                    if (taskResultLastAntennaPort.ResultData.ResultFlag == tResultFlag.NOERROR)
                                     {
                                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("SetParameterByConfigID({0}, {1}): {2}", configIdLastAntennaPort, valueLastAntennaPort, Properties.Resources.Successful), EnumMessageType.Info));
                                     }
@@ -1130,7 +1130,7 @@ namespace ReaderStartV3.ViewModels
                         {
                             if (!taskResultTimeToSwitchOff.Timeout)
                             {
-                                if (taskResultTimeToSwitchOff.ResultData.ResultFlag == 0)
+                                if (taskResultTimeToSwitchOff.ResultData.ResultFlag == tResultFlag.NOERROR)
                                 {
                                     await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("SetParameterByConfigID({0}, {1}): {2}", configIdTimeToSwitchOff, valueTimeToSwitchOff, Properties.Resources.Successful), EnumMessageType.Info));
                                 }
@@ -1160,7 +1160,7 @@ namespace ReaderStartV3.ViewModels
             {
                 if (!taskResultSaveActiveParameterSet.Timeout)
                 {
-                    if (taskResultSaveActiveParameterSet.ResultData.ResultFlag == 0)
+                    if (taskResultSaveActiveParameterSet.ResultData.ResultFlag == tResultFlag.NOERROR)
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("SaveActiveParameterSet: {0}", Properties.Resources.Successful), EnumMessageType.Info));
                     }
@@ -1304,7 +1304,7 @@ namespace ReaderStartV3.ViewModels
                 {
                     if (!taskResult.Timeout)
                     {
-                        if (taskResult.ResultData.ResultFlag == 0)
+                        if (taskResult.ResultData.ResultFlag == tResultFlag.NOERROR)
                         {
                             actions.AddRange(taskResult.ResultData.Actions.Select(c => new ActionListActionClass(c)));
                             GetActionListGlowState = Effects.GlowBehavior.GlowState.OK;
@@ -1350,7 +1350,7 @@ namespace ReaderStartV3.ViewModels
                 {
                     if (!taskResult.Timeout)
                     {
-                        if (taskResult.ResultData.ResultFlag == 0)
+                        if (taskResult.ResultData.ResultFlag == tResultFlag.NOERROR)
                         {
                             SetActionListGlowState = Effects.GlowBehavior.GlowState.OK;
                             await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("GPIOSetActionList({0}): {1}", (byte)actionList.Value, Properties.Resources.Successful), EnumMessageType.Info));
@@ -1382,7 +1382,7 @@ namespace ReaderStartV3.ViewModels
             {
                 if (!taskResult.Timeout)
                 {
-                    if (taskResult.ResultData.ResultFlag == 0)
+                    if (taskResult.ResultData.ResultFlag == tResultFlag.NOERROR)
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("GPIOSetOutput({0}, {1}, {2}): {3}", ioCard, output, duration, Properties.Resources.Successful), EnumMessageType.Info));
                         if (on)
@@ -1448,7 +1448,7 @@ namespace ReaderStartV3.ViewModels
             {
                 if (!taskResult.Timeout)
                 {
-                    if (taskResult.ResultData.ResultFlag == 0)
+                    if (taskResult.ResultData.ResultFlag == tResultFlag.NOERROR)
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass(string.Format("GPIOAssignInputToActionList({0}, {1}, {2}, {3}): {4}", ioCard, input, edge, actionList, Properties.Resources.Successful), EnumMessageType.Info));
                         if (edge == 0)
@@ -1508,7 +1508,7 @@ namespace ReaderStartV3.ViewModels
             {
                 if (!taskResult.Timeout)
                 {
-                    if (taskResult.ResultData.ResultFlag == 0)
+                    if (taskResult.ResultData.ResultFlag == tResultFlag.NOERROR)
                     {
                         if (GlobalReader.Inputs != null)
                         {

@@ -568,7 +568,7 @@ namespace ReaderStartV3.ViewModels
                         };
 
                         tReaderErrorCode readerErrorCode;
-                        if ((readerErrorCode = await Task.Run(() => _globalReader.Reader.KBRPTInterProcComm(1, updateOptionData))) == tReaderErrorCode.NOERROR)
+                        if ((readerErrorCode = await Task.Run(() => _globalReader.Reader.KBRPTInterProcComm((ushort)ReaderFunctions.EnumIPCClients.RRU4Configurator, updateOptionData))) == tReaderErrorCode.NOERROR)
                             await semaphoreSlim.WaitAsync();
                         else
                         {

@@ -347,7 +347,7 @@ namespace ReaderStartV3.ViewModels.Apps.TorvozoEthernet
 
             var getVersionResult = await ReaderFunctions.TorvozoEthernetTask(ReaderFunctions.EnumTorvozoEthernet.GetVersion, null);
 
-            if (getVersionResult.ReaderErrorCode == (tReaderErrorCode)0 && getVersionResult.Timeout == false && getVersionResult.ResultFlag == (tResultFlag)0)
+            if (getVersionResult.ReaderErrorCode == tReaderErrorCode.NOERROR && getVersionResult.Timeout == false && getVersionResult.ResultFlag == tResultFlag.NOERROR)
             {
                 if (getVersionResult.ResultData?.Length > 9)
                 {
@@ -383,7 +383,7 @@ namespace ReaderStartV3.ViewModels.Apps.TorvozoEthernet
             var prioTags = new BindableCollection<PrioTagClass>();
             var getConfigurationResult = await ReaderFunctions.TorvozoEthernetTask(ReaderFunctions.EnumTorvozoEthernet.GetConfig, null);
 
-            if (getConfigurationResult.ReaderErrorCode != (tReaderErrorCode)0)
+            if (getConfigurationResult.ReaderErrorCode != tReaderErrorCode.NOERROR)
             {
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($@"{Name}: GetConfiguration: {TranslateReaderErrorCode.Translate(getConfigurationResult.ReaderErrorCode)}", Classes.EnumMessageType.Error));
                 GetConfigurationGlowState = GlowBehavior.GlowState.Error;
@@ -393,7 +393,7 @@ namespace ReaderStartV3.ViewModels.Apps.TorvozoEthernet
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($@"{Name}: GetConfiguration: {Resources.Timeout}", Classes.EnumMessageType.Error));
                 GetConfigurationGlowState = GlowBehavior.GlowState.Error;
             }
-            else if (getConfigurationResult.ResultFlag != (tResultFlag)0)
+            else if (getConfigurationResult.ResultFlag != tResultFlag.NOERROR)
             {
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($@"{Name}: GetConfiguration: {TranslateResultFlag.Translate(getConfigurationResult.ResultFlag)}", Classes.EnumMessageType.Error));
                 GetConfigurationGlowState = GlowBehavior.GlowState.Error;
@@ -532,7 +532,7 @@ namespace ReaderStartV3.ViewModels.Apps.TorvozoEthernet
 
             var setConfigurationResult = await ReaderFunctions.TorvozoEthernetTask(ReaderFunctions.EnumTorvozoEthernet.SetConfig, data);
 
-            if (setConfigurationResult.ReaderErrorCode != (tReaderErrorCode)0)
+            if (setConfigurationResult.ReaderErrorCode != tReaderErrorCode.NOERROR)
             {
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($@"{Name}: SetConfiguration: {TranslateReaderErrorCode.Translate(setConfigurationResult.ReaderErrorCode)}", Classes.EnumMessageType.Error));
                 SetConfigurationGlowState = GlowBehavior.GlowState.Error;
@@ -542,7 +542,7 @@ namespace ReaderStartV3.ViewModels.Apps.TorvozoEthernet
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($@"{Name}: SetConfiguration: {Resources.Timeout}", Classes.EnumMessageType.Error));
                 SetConfigurationGlowState = GlowBehavior.GlowState.Error;
             }
-            else if (setConfigurationResult.ResultFlag != (tResultFlag)0)
+            else if (setConfigurationResult.ResultFlag != tResultFlag.NOERROR)
             {
                 string addInfo = null;
 
@@ -777,7 +777,7 @@ namespace ReaderStartV3.ViewModels.Apps.TorvozoEthernet
 
             var getHardwareKeyResult = await ReaderFunctions.TorvozoEthernetTask(ReaderFunctions.EnumTorvozoEthernet.GetHardwareKey, null);
 
-            if (getHardwareKeyResult.ReaderErrorCode != (tReaderErrorCode)0)
+            if (getHardwareKeyResult.ReaderErrorCode != tReaderErrorCode.NOERROR)
             {
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: GetHardwareKey: {TranslateReaderErrorCode.Translate(getHardwareKeyResult.ReaderErrorCode)}", Classes.EnumMessageType.Error));
                 GetHardwareKeyGlowState = GlowBehavior.GlowState.Error;
@@ -787,7 +787,7 @@ namespace ReaderStartV3.ViewModels.Apps.TorvozoEthernet
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($@"{Name}: GetHardwareKey: {Resources.Timeout}", Classes.EnumMessageType.Error));
                 GetHardwareKeyGlowState = GlowBehavior.GlowState.Error;
             }
-            else if (getHardwareKeyResult.ResultFlag != (tResultFlag)0)
+            else if (getHardwareKeyResult.ResultFlag != tResultFlag.NOERROR)
             {
                 string addInfo = null;
 
@@ -827,7 +827,7 @@ namespace ReaderStartV3.ViewModels.Apps.TorvozoEthernet
 
             var getHardwareKeyResult = await ReaderFunctions.TorvozoEthernetTask(ReaderFunctions.EnumTorvozoEthernet.GetLicenseKey, null);
 
-            if (getHardwareKeyResult.ReaderErrorCode != (tReaderErrorCode)0)
+            if (getHardwareKeyResult.ReaderErrorCode != tReaderErrorCode.NOERROR)
             {
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: GetLicenseKey: {TranslateReaderErrorCode.Translate(getHardwareKeyResult.ReaderErrorCode)}", Classes.EnumMessageType.Error));
                 GetLicenseKeyGlowState = GlowBehavior.GlowState.Error;
@@ -837,7 +837,7 @@ namespace ReaderStartV3.ViewModels.Apps.TorvozoEthernet
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($@"{Name}: GetLicenseKey: {Resources.Timeout}", Classes.EnumMessageType.Error));
                 GetLicenseKeyGlowState = GlowBehavior.GlowState.Error;
             }
-            else if (getHardwareKeyResult.ResultFlag != (tResultFlag)0)
+            else if (getHardwareKeyResult.ResultFlag != tResultFlag.NOERROR)
             {
                 string addInfo = null;
 
@@ -931,7 +931,7 @@ namespace ReaderStartV3.ViewModels.Apps.TorvozoEthernet
         {
             var setLicenseKeyResult = await ReaderFunctions.TorvozoEthernetTask(ReaderFunctions.EnumTorvozoEthernet.SetLicenseKey, Encoding.ASCII.GetBytes($@"{LicenseKey}{'\x00'}"));
 
-            if (setLicenseKeyResult.ReaderErrorCode != (tReaderErrorCode)0)
+            if (setLicenseKeyResult.ReaderErrorCode != tReaderErrorCode.NOERROR)
             {
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: SetLicenseKey: {TranslateReaderErrorCode.Translate(setLicenseKeyResult.ReaderErrorCode)}", Classes.EnumMessageType.Error));
                 SetLicenseKeyGlowState = GlowBehavior.GlowState.Error;
@@ -941,7 +941,7 @@ namespace ReaderStartV3.ViewModels.Apps.TorvozoEthernet
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($@"{Name}: SetLicenseKey: {Resources.Timeout}", Classes.EnumMessageType.Error));
                 SetLicenseKeyGlowState = GlowBehavior.GlowState.Error;
             }
-            else if (setLicenseKeyResult.ResultFlag != (tResultFlag)0)
+            else if (setLicenseKeyResult.ResultFlag != tResultFlag.NOERROR)
             {
                 string addInfo = null;
 
@@ -966,7 +966,7 @@ namespace ReaderStartV3.ViewModels.Apps.TorvozoEthernet
 
             var getReleaseKeyResult = await ReaderFunctions.TorvozoEthernetTask(ReaderFunctions.EnumTorvozoEthernet.ReleaseLicenseKey, null);
 
-            if (getReleaseKeyResult.ReaderErrorCode != (tReaderErrorCode)0)
+            if (getReleaseKeyResult.ReaderErrorCode != tReaderErrorCode.NOERROR)
             {
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: GetReleaseKey: {TranslateReaderErrorCode.Translate(getReleaseKeyResult.ReaderErrorCode)}", Classes.EnumMessageType.Error));
                 GetReleaseKeyGlowState = GlowBehavior.GlowState.Error;
@@ -976,7 +976,7 @@ namespace ReaderStartV3.ViewModels.Apps.TorvozoEthernet
                 await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($@"{Name}: GetReleaseKey: {Resources.Timeout}", Classes.EnumMessageType.Error));
                 GetReleaseKeyGlowState = GlowBehavior.GlowState.Error;
             }
-            else if (getReleaseKeyResult.ResultFlag != (tResultFlag)0)
+            else if (getReleaseKeyResult.ResultFlag != tResultFlag.NOERROR)
             {
                 string addInfo = null;
 
