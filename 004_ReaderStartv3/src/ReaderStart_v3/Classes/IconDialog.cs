@@ -10,7 +10,7 @@ namespace ReaderStartV3.Classes
 
         public object DialogLeft
         {
-            get { return (object)GetValue(DialogLeftProperty); }
+            get { return GetValue(DialogLeftProperty); }
             set { SetValue(DialogLeftProperty, value); }
         }
     }

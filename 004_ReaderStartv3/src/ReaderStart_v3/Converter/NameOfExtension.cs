@@ -17,7 +17,6 @@ namespace ReaderStartV3.Converter
         public override object? ProvideValue(IServiceProvider? serviceProvider)
         {
             int index1 = _propertyPath!.Path.LastIndexOf('.');
-            int index2 = _propertyPath!.Path.LastIndexOf(')');
 
             return _propertyPath!.Path.Substring(index1 + 1);
         }

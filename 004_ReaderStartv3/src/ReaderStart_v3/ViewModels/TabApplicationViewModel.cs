@@ -556,7 +556,7 @@ namespace ReaderStartV3.ViewModels
                 configID = (tConfigId)272637954;
                 value = _application.TagCommSession;
 
-                var result = await ReaderFunctions.SetParameterByConfigIDTask(configID, (uint)value);
+                var result = await ReaderFunctions.SetParameterByConfigIDTask(configID, value);
                 if ( result.ReaderErrorCode == tReaderErrorCode.NOERROR )
                 {
                     if ( !result.Timeout )

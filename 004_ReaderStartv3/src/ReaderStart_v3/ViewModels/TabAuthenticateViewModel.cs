@@ -899,11 +899,11 @@ namespace ReaderStartV3.ViewModels
             authenticateData[0] = 0x20;
             authenticateData[1] = this._keyID;
             Array.Copy(tam2RandomChallenge, 0, authenticateData, 2, tam2RandomChallenge.Length);
-            authenticateData[12] = (byte)((byte)this._tam2Profile.Value << 4);
+            authenticateData[12] = (byte)(this._tam2Profile.Value << 4);
             authenticateData[12] |= (byte)((this._tam2Offset / 64 & 0x0F00) >> 8);
             authenticateData[13] = (byte)(this._tam2Offset / 64 & 0x00FF);
             authenticateData[14] = (byte)((this._tam2BlockCount / 64 - 1) << 4);
-            authenticateData[14] |= (byte)((byte)this._tam2ProtMode.Value & 0x0F);
+            authenticateData[14] |= (byte)(this._tam2ProtMode.Value & 0x0F);
 
             this._tag.DataTAM2.Clear();
             this._tag.DataMemoryBankTAM2 = Resources.Data;

@@ -721,7 +721,7 @@ namespace ReaderStartV3.ViewModels
 				if (led.HasConfigChanged(nameof(led.LEDOutputFunction)))
 				{
 					configID = led.ConfigIDFunction;
-					var value = (EnumLEDOutputFunction)led.LEDOutputFunction!.Value!;
+					var value = led.LEDOutputFunction!.Value;
 					taskResult = await ReaderFunctionsClass.ReaderFunctions.SetParameterByConfigIDTask(led.ConfigIDFunction, (uint)value);
 					if (taskResult.ReaderErrorCode == tReaderErrorCode.NOERROR)
 					{

@@ -349,7 +349,7 @@ namespace ReaderStartV3.ViewModels
                 }
             }
 
-            var taskResultSyncRSSILedBarSpecific = await ReaderFunctionsClass.ReaderFunctions.SyncRSSILedBarSpecificTask(_tag.EPC, tRSSILedBarControlFlag.RSSI_LED_BAR_CONTROL_START, (byte)selectedAntenna.AntennaPort);
+            var taskResultSyncRSSILedBarSpecific = await ReaderFunctionsClass.ReaderFunctions.SyncRSSILedBarSpecificTask(_tag.EPC, tRSSILedBarControlFlag.RSSI_LED_BAR_CONTROL_START, selectedAntenna.AntennaPort);
             if(tReaderErrorCode.NOERROR == taskResultSyncRSSILedBarSpecific.ReaderErrorCode)
             {
                 if(false == taskResultSyncRSSILedBarSpecific.Timeout)
@@ -394,7 +394,7 @@ namespace ReaderStartV3.ViewModels
                                         }
                                     }
 
-                                    taskResultSyncRSSILedBarSpecific = await ReaderFunctionsClass.ReaderFunctions.SyncRSSILedBarSpecificTask(_tag.EPC, tRSSILedBarControlFlag.RSSI_LED_BAR_CONTROL_DO, (byte)selectedAntenna.AntennaPort);
+                                    taskResultSyncRSSILedBarSpecific = await ReaderFunctionsClass.ReaderFunctions.SyncRSSILedBarSpecificTask(_tag.EPC, tRSSILedBarControlFlag.RSSI_LED_BAR_CONTROL_DO, selectedAntenna.AntennaPort);
                                     if(tReaderErrorCode.NOERROR == taskResultSyncRSSILedBarSpecific.ReaderErrorCode)
                                     {
                                         if(false == taskResultSyncRSSILedBarSpecific.Timeout)
@@ -472,7 +472,7 @@ namespace ReaderStartV3.ViewModels
                                     }
                                 }
 
-                                taskResultSyncRSSILedBarSpecific = await ReaderFunctionsClass.ReaderFunctions.SyncRSSILedBarSpecificTask(_tag.EPC, tRSSILedBarControlFlag.RSSI_LED_BAR_CONTROL_STOP, (byte)selectedAntenna.AntennaPort);
+                                taskResultSyncRSSILedBarSpecific = await ReaderFunctionsClass.ReaderFunctions.SyncRSSILedBarSpecificTask(_tag.EPC, tRSSILedBarControlFlag.RSSI_LED_BAR_CONTROL_STOP, selectedAntenna.AntennaPort);
                                 if(tReaderErrorCode.NOERROR == taskResultSyncRSSILedBarSpecific.ReaderErrorCode)
                                 {
                                     if(false == taskResultSyncRSSILedBarSpecific.Timeout)

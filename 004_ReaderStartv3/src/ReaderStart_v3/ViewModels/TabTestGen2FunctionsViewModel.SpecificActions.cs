@@ -442,8 +442,6 @@ namespace ReaderStartV3.ViewModels
         /// <param name="tag">The tag</param>
         private async Task ReadDataSpecificTask(TagClass tag)
         {
-            var ok = false;
-
             var taskResult = await ReaderFunctions.SyncGetDataSpecificTask(tag, _password, TestGloballyVariables.LatestTestSettingsSpecificClass.OffsetTag, TestGloballyVariables.LatestTestSettingsSpecificClass.Len).ConfigureAwait(false);
 
             if (taskResult.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
@@ -453,8 +451,6 @@ namespace ReaderStartV3.ViewModels
                     if (taskResult.ResultData.ResultFlag == RRU4DotNet.tResultFlag.NOERROR)
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncGetDataSpecific: {Resources.Successful}", EnumMessageType.Info));
-
-                        ok = true;
 
                         foreach (var e in taskResult.ResultData.DataList)
                         {
@@ -520,8 +516,6 @@ namespace ReaderStartV3.ViewModels
         /// <param name="tag">The tag</param>
         private async Task ReadDataUntilEndOfBankSpecificTask(TagClass tag)
         {
-            var ok = false;
-
             var taskResult = await ReaderFunctions.SyncGetDataSpecificTask(tag, _password, TestGloballyVariables.LatestTestSettingsSpecificClass.OffsetTag, 0).ConfigureAwait(false);
 
             if (taskResult.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
@@ -531,8 +525,6 @@ namespace ReaderStartV3.ViewModels
                     if (taskResult.ResultData.ResultFlag == RRU4DotNet.tResultFlag.NOERROR)
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncGetDataSpecific: {Resources.Successful}", EnumMessageType.Info));
-
-                        ok = true;
 
                         foreach (var e in taskResult.ResultData.DataList)
                         {
@@ -778,8 +770,6 @@ namespace ReaderStartV3.ViewModels
         /// </summary>
         private async Task GetDataAnyTask()
         {
-            var ok = false;
-
             var taskResult = await ReaderFunctions.SyncGetDataSpecificTask(null, _password, TestGloballyVariables.LatestTestSettingsSpecificClass.OffsetTag, TestGloballyVariables.LatestTestSettingsSpecificClass.Len).ConfigureAwait(false);
 
             if (taskResult.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
@@ -789,8 +779,6 @@ namespace ReaderStartV3.ViewModels
                     if (taskResult.ResultData.ResultFlag == RRU4DotNet.tResultFlag.NOERROR)
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncGetDataSpecific (Any): {Resources.Successful}", EnumMessageType.Info));
-
-                        ok = true;
 
                         foreach (var e in taskResult.ResultData.DataList)
                         {
@@ -829,8 +817,6 @@ namespace ReaderStartV3.ViewModels
         /// </summary>
         private async Task ReadDataUntilEndOfBankAnyTask()
         {
-            var ok = false;
-
             var taskResult = await ReaderFunctions.SyncGetDataSpecificTask(null, _password, TestGloballyVariables.LatestTestSettingsSpecificClass.OffsetTag, 0).ConfigureAwait(false);
 
             if (taskResult.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
@@ -840,8 +826,6 @@ namespace ReaderStartV3.ViewModels
                     if (taskResult.ResultData.ResultFlag == RRU4DotNet.tResultFlag.NOERROR)
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncGetDataSpecific (Any): {Resources.Successful}", EnumMessageType.Info));
-
-                        ok = true;
 
                         foreach (var e in taskResult.ResultData.DataList)
                         {
@@ -880,8 +864,6 @@ namespace ReaderStartV3.ViewModels
         /// </summary>
         private async Task WriteDataAnyTask()
         {
-            var ok = false;
-
             byte[] data;
 
             switch (TestGloballyVariables.LatestTestSettingsSpecificClass.EnumConversionType)
@@ -907,8 +889,6 @@ namespace ReaderStartV3.ViewModels
                     if (taskResult.ResultData.ResultFlag == RRU4DotNet.tResultFlag.NOERROR)
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteDataSpecific (Any): {Resources.Successful}", EnumMessageType.Info));
-
-                        ok = true;
 
                         foreach (var e in taskResult.ResultData.EPCList)
                         {
@@ -947,8 +927,6 @@ namespace ReaderStartV3.ViewModels
         /// </summary>
         private async Task WriteMaskedDataAnyTask()
         {
-            var ok = false;
-
             byte[] data;
 
             switch (TestGloballyVariables.LatestTestSettingsSpecificClass.EnumConversionType)
@@ -990,8 +968,6 @@ namespace ReaderStartV3.ViewModels
                     if (taskResult.ResultData.ResultFlag == RRU4DotNet.tResultFlag.NOERROR)
                     {
                         await _eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"SyncWriteMaskedAsmPro88GeneralBits (Any): {Resources.Successful}", EnumMessageType.Info));
-
-                        ok = true;
 
                         foreach (var e in taskResult.ResultData.EPCList)
                         {

@@ -198,7 +198,7 @@ namespace ReaderStartV3.ViewModels
           ReaderFunctions.EnumRRU4Configurator.GetPassword,
           System.Text.Encoding.UTF8.GetBytes($"{_username}\0"));
 
-        if ((RRU4DotNet.tReaderErrorCode)rc.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
+        if (rc.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
         {
           if (rc.Timeout == false)
           {
@@ -218,7 +218,7 @@ namespace ReaderStartV3.ViewModels
                     rc = await ReaderFunctions.RRU4ConfiguratorTask(
                       ReaderFunctions.EnumRRU4Configurator.SetPassword,
                       System.Text.Encoding.UTF8.GetBytes($"{_username}\0{ClassLibrary.MD5SaltEncryptionClass.MD5SaltEncrypt(_newPassword)}\0{ClassLibrary.MD5SaltEncryptionClass.MD5SaltEncrypt(_oldPassword, md5Old)}\0"));
-                    if ((RRU4DotNet.tReaderErrorCode)rc.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
+                    if (rc.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                     {
                       if (rc.Timeout == false)
                       {
@@ -249,7 +249,7 @@ namespace ReaderStartV3.ViewModels
                         ReaderFunctions.EnumRRU4Configurator.SetPassword,
                         System.Text.Encoding.UTF8.GetBytes($"{_username}\0{ClassLibrary.MD5SaltEncryptionClass.MD5SaltEncrypt(_newPassword)}\0"));
 
-                      if ((RRU4DotNet.tReaderErrorCode)rc.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
+                      if (rc.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
                       {
                         if (rc.Timeout == false)
                         {

@@ -188,11 +188,11 @@ namespace ReaderStartV3.ViewModels
         ReaderFunctions.EnumRRU4Configurator.GetConfig,
         xml);
 
-      if (rc.ReaderErrorCode == (RRU4DotNet.tReaderErrorCode)RRU4DotNet.tReaderErrorCode.NOERROR)
+      if (rc.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
       {
         if (rc.Timeout == false)
         {
-          if (rc.ResultFlag == (RRU4DotNet.tResultFlag)RRU4DotNet.tResultFlag.NOERROR)
+          if (rc.ResultFlag == RRU4DotNet.tResultFlag.NOERROR)
           {
             if (rc.ResultData?.Length > 0)
             {
@@ -286,11 +286,11 @@ namespace ReaderStartV3.ViewModels
         ReaderFunctions.EnumRRU4Configurator.SetConfig,
         xml);
 
-      if (rc.ReaderErrorCode == (RRU4DotNet.tReaderErrorCode)RRU4DotNet.tReaderErrorCode.NOERROR)
+      if (rc.ReaderErrorCode == RRU4DotNet.tReaderErrorCode.NOERROR)
       {
         if (rc.Timeout == false)
         {
-          if (rc.ResultFlag == (RRU4DotNet.tResultFlag)RRU4DotNet.tResultFlag.NOERROR)
+          if (rc.ResultFlag == RRU4DotNet.tResultFlag.NOERROR)
           {
             SetConfigurationGlowState = GlowBehavior.GlowState.OK;
           }

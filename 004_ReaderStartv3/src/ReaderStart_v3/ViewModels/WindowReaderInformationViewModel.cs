@@ -18,7 +18,6 @@ using ReaderStartV3.Helper;
 using ReaderStartV3.Interfaces;
 using ReaderStartV3.Properties;
 using RRU4DotNet;
-using Extensions = System.IO.Extensions;
 using Res = ReaderStartV3.Properties.Resources;
 
 namespace ReaderStartV3.ViewModels

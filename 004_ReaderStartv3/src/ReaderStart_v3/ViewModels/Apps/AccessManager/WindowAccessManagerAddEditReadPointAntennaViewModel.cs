@@ -166,8 +166,7 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
                 },
                 delegate
                 {
-                    var result = !_readPointHasError && !_antennaHasError;
-                    return result;
+                    return !_readPointHasError && !_antennaHasError;
                 }));
 
         #endregion

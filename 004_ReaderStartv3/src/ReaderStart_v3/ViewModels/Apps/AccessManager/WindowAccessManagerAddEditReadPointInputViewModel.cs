@@ -141,8 +141,7 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
                 },
                 delegate
                 {
-                    var result = !_readPointHasError && !_inputHasError;
-                    return result;
+                    return !_readPointHasError && !_inputHasError;
                 }));
 
         #endregion

@@ -167,8 +167,7 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
                 },
                 delegate
                 {
-                    var result = !_readPointHasError && !_userGroupHasError && !_outputHasError;
-                    return result;
+                    return !_readPointHasError && !_userGroupHasError && !_outputHasError;
                 }));
 
         #endregion

@@ -158,8 +158,7 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
                 },
                 delegate
                 {
-                    var result = !_nameHasError;
-                    return result;
+                    return !_nameHasError;
                 }));
 
         #endregion

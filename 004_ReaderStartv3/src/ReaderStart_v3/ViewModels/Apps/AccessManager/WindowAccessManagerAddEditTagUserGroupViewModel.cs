@@ -336,8 +336,7 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
         {
             get
             {
-                var result = !_nameAsStringHasError && !_epcAsStringHasError && !_tidAsStringHasError && !_userGroupHasError;
-                return result;
+                return !_nameAsStringHasError && !_epcAsStringHasError && !_tidAsStringHasError && !_userGroupHasError;
             }
         }
 
