@@ -53,6 +53,23 @@ namespace ReaderStartV3.Tests
         }
 
         [Fact]
+        public async Task OutputEdited_OnADatabaseOfSchema3WithoutColor_IsSaved()
+        {
+            var viewModel = AccessManagerOnReader();
+            await AccessManagerTask(EnumAccessManager.SQLTableCommand, Encoding.UTF8.GetBytes("DROP TABLE Output; CREATE TABLE Output (Id INTEGER PRIMARY KEY, Name TEXT, GPIOCard INTEGER, GPIOOutput INTEGER, Duration INTEGER); " +
+                "INSERT INTO Output (Name, GPIOCard, GPIOOutput, Duration) VALUES ('Door', 0, 1, 500); UPDATE DBInfo SET Value = '3' WHERE Key = 'SchemaVersion'\0"));
+            // what GetSchemaVersionTask reads from DBInfo; its SchemaVersion setter notifies a WPF Visibility
+            typeof(AppAccessManagerViewModel).GetField("_schemaVersion", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(viewModel, 3);
+            var card = new AccessManagerGPIOCardClass("GPIO", 0, null, new System.Collections.Generic.List<Interfaces.IKeyValue> { new AccessManagerGPIOInputClass("1", 1, false) });
+
+            await Call(viewModel, "EditOutputTask", new AccessManagerOutputClass(1, "Gate", card, card.Outputs[0], 300, 0));
+            var select = await AccessManagerTask(EnumAccessManager.SQLTableCommand, Encoding.UTF8.GetBytes($"{AccessManagerOutputClass.Select(3)}\0"));
+
+            Assert.Equal(GlowBehavior.GlowState.OK, viewModel.EditOutputGlowState);
+            Assert.Contains("Gate\0" + "0\0" + "1\0" + "300", Encoding.UTF8.GetString(select.ResultData));
+        }
+
+        [Fact]
         public async Task FailingStatement_ReachesTheProgramAsAnError()
         {
             var viewModel = AccessManagerOnReader();

@@ -154,14 +154,14 @@ namespace ReaderStartV3.Classes
             }
         }
 
-        internal static string Edit(AccessManagerOutputClass output)
+        internal static string Edit(AccessManagerOutputClass output, int schemaVersion)
         {
             if (output.Card == null || output.Output == null)
                 return null;
 
             return "UPDATE " + TableName + " SET " + _columnNames[1] + " = \"" + output.Name?.Replace("\"", "\"\"") + "\", " +
                 _columnNames[2] + " = " + output.Card.CardNumber + ", " + _columnNames[3] + " = " + (byte)output.Output.Value + ", " +
-                _columnNames[4] + " = " + output.Duration + ", " + _columnNames[5] + " = " + output.Color + " WHERE " + _columnNames[0] + " = " + output.Id;
+                _columnNames[4] + " = " + output.Duration + (schemaVersion >= 4 ? ", " + _columnNames[5] + " = " + output.Color : "") + " WHERE " + _columnNames[0] + " = " + output.Id;
         }
 
         public static bool ColumnsOk(string[] columns, int schemaVersion)

@@ -161,7 +161,7 @@ namespace ReaderStartV3.ViewModels.Apps.AccessManager
             SQLTableCommandTask(AccessManagerOutputClass.Delete(output), nameof(DeleteOutput), g => DeleteOutputGlowState = g);
 
         private Task EditOutputTask(AccessManagerOutputClass output) =>
-            SQLTableCommandTask(AccessManagerOutputClass.Edit(output), nameof(EditOutput), g => EditOutputGlowState = g);
+            SQLTableCommandTask(AccessManagerOutputClass.Edit(output, _schemaVersion), nameof(EditOutput), g => EditOutputGlowState = g);
         #endregion
 
         #region Inputs
