@@ -114,6 +114,24 @@ namespace ReaderStartV3.Tests
             Assert.Equal((true, "EPC", false), (app.ComingTextChecked, app.ComingText, app.GoingTextChecked));
         }
 
+        [Fact]
+        public async Task Listeners_WithNoIPAddressInTheSettings_StopWithAnErrorAndCanStartAgain()
+        {
+            var eventAggregator = new EventAggregator();
+            var status = new StatusLines();
+            eventAggregator.Subscribe(status, c => c());
+            var settings = new ApplicationSettings(eventAggregator) { IPAddr = "" };
+            var moBiLEAxess = new AppMoBiLEAxessViewModel(eventAggregator, settings, null) { Name = "MoBiLEAxess" };
+            var wakeUp = new AppTagBlowerViewModel(eventAggregator, null, settings) { Name = "WakeUp" };
+
+            moBiLEAxess.StartListener();
+            wakeUp.StartListener();
+            await Until(() => moBiLEAxess.CanStartListener && wakeUp.CanStartListener);
+
+            Assert.Contains(status, c => c.MessageType == EnumMessageType.Error && c.Message.StartsWith("MoBiLEAxess: TcpClient: "));
+            Assert.Contains(status, c => c.MessageType == EnumMessageType.Error && c.Message.StartsWith("WakeUp: Socket: "));
+        }
+
         /// <summary>Without colours: reading a colour sets DeviceClass.ColorValue, which names its WPF brush.</summary>
         [Fact]
         public async Task MoBiLEAxess_TheDevicesStoredOnTheAppAreListedAfterTheDefaultDevice()

@@ -725,12 +725,12 @@ namespace ReaderStartV3.ViewModels.Apps.MoBiLEAxess
     
     private void StartListenerTask()
     {
-      IPAddress ipAddress = IPAddress.Parse(_applicationSettings.IPAddr);
-      
-      using Socket socket = new(ipAddress.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
-      
       try
       {
+        IPAddress ipAddress = IPAddress.Parse(_applicationSettings.IPAddr);
+      
+        using Socket socket = new(ipAddress.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
+      
         socket.Connect(ipAddress, _port);
 
         while (socket.Connected && !_taskCancelled)

@@ -1249,10 +1249,10 @@ namespace ReaderStartV3.ViewModels.Apps.TagBlower
 
 		private void Do()
 		{
-			var ipAddress = IPAddress.Parse(_applicationSettings.IPAddr);
-			using (var socket = new Socket(ipAddress.AddressFamily, SocketType.Stream, ProtocolType.Tcp))
+			try
 			{
-				try
+				var ipAddress = IPAddress.Parse(_applicationSettings.IPAddr);
+				using (var socket = new Socket(ipAddress.AddressFamily, SocketType.Stream, ProtocolType.Tcp))
 				{
 					socket.Connect(ipAddress, _port);
 					while (socket.Connected && !_taskCancelled)
@@ -1272,10 +1272,10 @@ namespace ReaderStartV3.ViewModels.Apps.TagBlower
 						}
 					}
 				}
-				catch (Exception exception)
-				{
-					_eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: Socket: {exception.Message}", EnumMessageType.Error));
-				}
+			}
+			catch (Exception exception)
+			{
+				_eventAggregator.PublishOnCurrentThreadAsync(new StatusDataClass($"{Name}: Socket: {exception.Message}", EnumMessageType.Error));
 			}
 		}
 
