@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Text;
@@ -7,6 +8,7 @@ using Caliburn.Micro;
 using Effects;
 using ReaderStartV3.Classes;
 using ReaderStartV3.Globals;
+using ReaderStartV3.Interfaces;
 using ReaderStartV3.ViewModels.Apps.AccessManager;
 using RRU4DotNet;
 using Xunit;
@@ -60,7 +62,7 @@ namespace ReaderStartV3.Tests
                 "INSERT INTO Output (Name, GPIOCard, GPIOOutput, Duration) VALUES ('Door', 0, 1, 500); UPDATE DBInfo SET Value = '3' WHERE Key = 'SchemaVersion'\0"));
             // what GetSchemaVersionTask reads from DBInfo; its SchemaVersion setter notifies a WPF Visibility
             typeof(AppAccessManagerViewModel).GetField("_schemaVersion", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(viewModel, 3);
-            var card = new AccessManagerGPIOCardClass("GPIO", 0, null, new System.Collections.Generic.List<Interfaces.IKeyValue> { new AccessManagerGPIOInputClass("1", 1, false) });
+            var card = new AccessManagerGPIOCardClass("GPIO", 0, null, new List<IKeyValue> { new AccessManagerGPIOInputClass("1", 1, false) });
 
             await Call(viewModel, "EditOutputTask", new AccessManagerOutputClass(1, "Gate", card, card.Outputs[0], 300, 0));
             var select = await AccessManagerTask(EnumAccessManager.SQLTableCommand, Encoding.UTF8.GetBytes($"{AccessManagerOutputClass.Select(3)}\0"));
